@@ -1,0 +1,5 @@
+namespace BraroLio.Settlements.Model.Interfaces.Services;
+
+public class SettlementComparisonItemDto
+{
+}

@@ -1,0 +1,7 @@
+using BraroLio.Portal.Model;
+
+namespace BraroLio.Settlements.Model.Interfaces.Services;
+
+public class SettlementComparisonQueryDto : QueryRequest
+{
+}

@@ -1,0 +1,30 @@
+using Common.Interfaces;
+using System.Net.Http;
+using BraroLio.Portal.Client.Service;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.AnonymousDto;
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Portal.Client.Service
+{
+    /// <summary>
+    /// This Service client supports the Transaction API
+    /// </summary>
+    public class PortalTransactionService :
+        ClientEntityService<TransactionDataDto, TransactionUpdateDto, TransactionUpdateDtoValidator, TransactionUpdateDto, TransactionUpdateDtoValidator, TransactionQueryDto, QueryRequestValidator<TransactionQueryDto>, TransactionItemDto>,
+        ITransaction
+    {
+        public PortalTransactionService(IHttpClientService httpClient, string orgCode) : base(httpClient, orgCode) { }
+
+        #region ITransaction Interface
+        /// <summary>
+        /// This entity name differs from the transactions route that the Api property uses.
+        /// </summary>
+        public override string EntityName => "FileDownloadRequest";
+        /// <summary>
+        /// Overrides the base route so transactions are read under FileDownloadRequest.
+        /// </summary>
+        public override string Api => "api/org/" + _orgCode + "/FileDownloadRequest/transactions";
+        #endregion
+    }
+}

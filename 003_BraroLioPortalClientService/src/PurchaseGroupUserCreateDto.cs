@@ -1,0 +1,11 @@
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Portal.Client.Service
+{
+    /// <summary>
+    /// Has no properties, so it carries no data to the portal.
+    /// </summary>
+    public class PurchaseGroupUserCreateDto
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using FluentValidation;
+using BraroLio.Common.Extensions;
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Portal.Client.Service
+{
+    /// <summary>
+    /// Holds no rules, so every member query passes validation.
+    /// </summary>
+    public class PurchaseGroupUserQueryRequestValidator : AbstractValidator<PurchaseGroupUserQueryDto>
+    {
+        public PurchaseGroupUserQueryRequestValidator()
+        {
+        }
+    }
+}

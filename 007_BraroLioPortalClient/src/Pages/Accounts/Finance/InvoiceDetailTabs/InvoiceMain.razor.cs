@@ -1,0 +1,132 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using MudBlazor;
+using BraroLio.Portal.Controls.General;
+using BraroLio.Portal.Controls.GeneralControls;
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Portal.Client.Pages.Accounts.Finance.InvoiceDetailTabs
+{
+    /// <summary>
+    /// Main tab of an invoice. It loads the invoice PDF the same way StatementMain loads the
+    /// statement PDF.
+    /// </summary>
+    [Authorize]
+    public class InvoiceMain : ComponentBase
+    {
+        private string _error { get; set; } = string.Empty;
+        [CascadingParameter]
+        public Task<OrgService>? OrgServiceProvider { get; set; }
+
+        [Parameter]
+        public Dictionary<string, (string, string)>? InvoiceData { get; set; }
+        OrgService? _orgService;
+        Stream? stream;
+
+        /// <summary>
+        /// async void does not hold up the first render. _orgService may still be null on the first
+        /// render, and the error path is taken then.
+        /// </summary>
+        protected override async void OnInitialized()
+        {
+            base.OnInitialized();
+
+            if (OrgServiceProvider is null) { return; }
+            this._orgService = await OrgServiceProvider;
+        }
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            // Runs once after the first render, then forces a redraw so the viewer receives the
+            // stream or the error text.
+            if (firstRender)
+            {
+                if (_orgService != null && InvoiceData != null)
+                {
+                    var invoiceId = InvoiceData["InvoiceNumber"].Item1;
+                    var files = (await _orgService.Api.Invoice[invoiceId].DataAsync()).Files;
+                    // This takes the first file whatever its type, unlike StatementMain, which
+                    // filters for Pdf. An empty list gives a null token.
+                    var token = files.FirstOrDefault()?.DownloadToken;
+                    if (!string.IsNullOrEmpty(token))
+                    {
+                        stream = await _orgService.Api.PortalFile[token].DownloadFileRequest();
+                        // The error is cleared before the null check, so a non-null stream always
+                        // leaves the viewer without a message.
+                        _error = "";
+                        if (stream == null)
+                            _error = "Sorry, Pdf data not available.";
+
+                    }
+                    else _error = "Sorry, Pdf is not available.";
+                }
+                else
+                {
+                    // This text mentions statement data even though this component fetches an
+                    // invoice.
+                    _error = "Sorry, Error fetching statement data.";
+                }
+                StateHasChanged();
+            }
+            await base.OnAfterRenderAsync(firstRender);
+        }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<MudGrid>(0);
+            builder.AddComponentParameter(1, "Justify", Justify.FlexStart);
+            builder.AddComponentParameter(2, "Style", "justify-content:space-between;");
+            builder.AddAttribute(3, "ChildContent", (RenderFragment)(grid =>
+            {
+                grid.OpenComponent<MudItem>(0);
+                grid.AddComponentParameter(1, "md", 4);
+                grid.AddAttribute(2, "ChildContent", (RenderFragment)RenderInformation);
+                grid.CloseComponent();
+
+                grid.OpenComponent<MudItem>(3);
+                grid.AddComponentParameter(4, "md", 8);
+                grid.AddComponentParameter(5, "Style", "min-height:80vh");
+                grid.AddAttribute(6, "ChildContent", (RenderFragment)RenderPdf);
+                grid.CloseComponent();
+            }));
+            builder.CloseComponent();
+        }
+
+        private void RenderInformation(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<MudPaper>(0);
+            builder.AddComponentParameter(1, "Elevation", 0);
+            builder.AddComponentParameter(2, "Class", "pa-2");
+            builder.AddComponentParameter(3, "Style", "background-color:var(--mud-palette-background-grey);");
+            builder.AddAttribute(4, "ChildContent", (RenderFragment)(paper =>
+            {
+                paper.OpenComponent<AlsalioInfoCard>(0);
+                paper.AddComponentParameter(1, "Title", "Information");
+                paper.AddComponentParameter(2, "KeyValueDictionary", InvoiceData);
+                // The style has no bottom margin, unlike the statement and payment cards.
+                paper.AddComponentParameter(3, "Style", "background-color:transparent");
+                paper.CloseComponent();
+            }));
+            builder.CloseComponent();
+        }
+
+        private void RenderPdf(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<MudPaper>(0);
+            builder.AddComponentParameter(1, "Class", "d-flex pa-2");
+            builder.AddComponentParameter(2, "Elevation", 0);
+            builder.AddComponentParameter(3, "Height", "100%");
+            builder.AddComponentParameter(4, "Style", "background-color:var(--mud-palette-background-grey); align-items:center; justify-content:center");
+            builder.AddAttribute(5, "ChildContent", (RenderFragment)(paper =>
+            {
+                paper.OpenComponent<AlsalioPdfViewer>(0);
+                paper.AddComponentParameter(1, "Title", "PDF Details");
+                paper.AddComponentParameter(2, "Stream", stream);
+                paper.AddComponentParameter(3, "ShowToolBar", true);
+                paper.AddComponentParameter(4, "ErrorMessage", _error);
+                paper.CloseComponent();
+            }));
+            builder.CloseComponent();
+        }
+    }
+}

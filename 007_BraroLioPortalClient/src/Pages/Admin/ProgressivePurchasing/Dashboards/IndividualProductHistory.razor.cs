@@ -1,0 +1,18 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using BraroLio.Portal.Client.Service.Interface.ClosedTrades;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+using Alsalio.Common.Models;
+
+namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards;
+
+[Authorize]
+public partial class IndividualProductHistory
+{
+    /// <summary>
+    /// Set by the parent component; this class does nothing with it beyond exposing it to the
+    /// markup, so a null value is passed through as is.
+    /// </summary>
+    [Parameter]
+    public ProductPriceDto ProductPriceDto { get; set; }
+}

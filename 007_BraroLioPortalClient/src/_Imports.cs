@@ -1,0 +1,2 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;

@@ -1,0 +1,10 @@
+namespace BraroLio.Common.Enums;
+
+/// <summary>
+/// Chooses whether a chart line marks the maximum or the minimum value.
+/// </summary>
+public enum LineTypes
+{
+    MaxValue,
+    MinValue
+}

@@ -1,0 +1,11 @@
+namespace BraroLio.Common.Enums;
+
+/// <summary>
+/// Roles in declared order from User to Admin; the stored numbers depend on that order.
+/// </summary>
+public enum UserRole
+{
+    User,
+    Owner,
+    Admin
+}

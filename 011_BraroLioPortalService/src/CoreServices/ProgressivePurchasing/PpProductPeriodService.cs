@@ -1,0 +1,24 @@
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+using BraroLio.Portal.Service.CoreServices.ProductPeriods;
+
+namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
+
+/// <summary>
+/// Entry point for product periods; each indexer access builds a new instance bound to the shared
+/// InternalContext, so nothing is cached between lookups.
+/// </summary>
+public class PpProductPeriodService(InternalContext internalContext) : IPpProductPeriod
+{
+    public IPpProductPeriodInstance this[string name] => new PpProductPeriodInstanceService(internalContext, name);
+
+    public IPpProductPeriodInstance this[int id] => new PpProductPeriodInstanceService(internalContext, id);
+
+    /// <summary>
+    /// EntityName is a fixed literal, so renaming the class does not change the reported name.
+    /// </summary>
+    public MetaData Info()
+    {
+        return new MetaData { EntityName = "ProductPeriod" };
+    }
+}

@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using BraroLio.Common.Extensions;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Interface;
+using Common.Exceptions;
+using Microsoft.EntityFrameworkCore;
+
+namespace BraroLio.Portal.Service.OrgServices;
+
+public class NoteService(InternalContext internalContext) : INote
+{
+  private readonly InternalContext _internalContext = internalContext;
+  private IQueryable<Note> _queryable = internalContext.CoreRepo.Notes.Items.Where(n=>n.OrgId ==internalContext.EntityOrg!.OrgId && !n.DeletedDate.HasValue);
+
+  public INoteInstance this[string name] => throw new NotImplementedException();
+
+  public INoteInstance this[int id] => new NoteInstanceService(id, _internalContext);
+
+  public async Task<NoteDataDto> CreateAsync(NoteCreateDto item)
+  {
+
+    var noteValidator =  new NoteCreateDtoValidator();
+    var result = await noteValidator.ValidateAsync(item);
+    if (!result.IsValid)
+    {
+      throw new AlsalioArgumentException(result.GetErrorMessage());
+    }
+    var note = new Note
+    {
+        NoteType = item.NoteType,
+        EntityRef = item.EntityRef,
+        EntityType = item.EntityType,
+        Title = item.Title,
+        HtmlContent = item.HtmlContent,
+        ExternalRef = item.ExternalRef,
+        OrgId = _internalContext.EntityOrg!.OrgId,
+        CreatedBy = _internalContext.EntityLogin.Email,
+        CreatedByUniqueIdentifier = _internalContext.EntityLogin.UserIdentifier,
+        CreatedDate = DateTime.UtcNow
+    };
+    _internalContext.CoreRepo.Notes.Add(note);
+    await _internalContext.CoreRepo.SaveChangesAsync();
+    return note;
+  }
+
+  public async Task<QueryResult<NoteItemDto>> ListAsync(NoteQueryDto queryRequest)
+  {
+    var result = new QueryResult<NoteItemDto>()
+    {
+      PageSize = queryRequest.PageSize,
+      PageNum = queryRequest.PageNum
+    };
+
+    
+
+    if(string.IsNullOrWhiteSpace(queryRequest.Search))
+    {
+      queryRequest.Search = null;
+    }
+
+    if(queryRequest.FromCreatedDate.HasValue && queryRequest.ToCreatedDate.HasValue)
+    {
+      if(queryRequest.FromCreatedDate.Value.Date > queryRequest.ToCreatedDate.Value.Date)
+      {
+        result.AddError("From Created Date must be less than or equal to To Created Date", "FromCreatedDate");
+      }
+    }
+    if(!result.IsSuccess)
+    {
+      return result;
+    }
+
+    var query = _queryable.Select(n => new 
+    {
+        Note = n,
+        CreatedByName = n.CreatedByNavigation!.OrgUserName,
+        UpdatedByName = n.UpdatedByNavigation!.OrgUserName
+    });
+
+    if(queryRequest.Search != null)
+    {
+      query = query.Where(n => n.Note.Title!.ToLower() == queryRequest.Search.ToLower() || n.CreatedByName.ToLower() == queryRequest.Search.ToLower() || n.UpdatedByName.ToLower() == queryRequest.Search.ToLower());
+    }
+    
+    if(queryRequest.FromCreatedDate.HasValue)
+    {
+      query = query.Where(n => n.Note.CreatedDate >= queryRequest.FromCreatedDate);
+    }
+
+    if(queryRequest.ToCreatedDate.HasValue)
+    {
+      query = query.Where(n => n.Note.CreatedDate <= queryRequest.ToCreatedDate);
+    }
+    
+    result.TotalCount = await query.CountAsync();
+
+    var resultQuery = query.Select(n => new NoteItemDto
+    {
+        Id = n.Note.Id,
+        NoteType = n.Note.NoteType,
+        EntityType = n.Note.EntityType,
+        EntityRef = n.Note.EntityRef,
+        ExternalRef = n.Note.ExternalRef,
+        Title = n.Note.Title,
+        CreatedBy = n.CreatedByName,
+        CreatedDate = n.Note.CreatedDate,
+        UpdatedBy = n.UpdatedByName,
+        UpdatedDate = n.Note.UpdatedDate,
+        OrgId = n.Note.Org!.OrgId,
+        OrgCode = n.Note.Org.OrgCode,
+        OrgName = n.Note.Org.OrgName
+    }).OrderBy(n =>n.CreatedDate).Skip(result.Skip()).Take(result.Take());
+
+    result.Items = await resultQuery.ToListAsync();
+
+    return result;
+
+  }
+
+  public async Task<QueryResult<NoteItemDto>> ListAsync() => await ListAsync(new NoteQueryDto());
+
+  public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+
+  public Task<PortalFileDataDto> DownLoadAsync(NoteQueryDto query) => throw new NotImplementedException();
+
+  public Task<PortalFileDataDto> DownLoadAsync(NoteQueryDto query, string format) => throw new NotImplementedException();
+
+  public MetaData Info() => new ()
+  {
+      EntityName = "Note",
+      FileFormats = []
+  };
+}

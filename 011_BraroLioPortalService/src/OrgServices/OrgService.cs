@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Portal.Service.OrgServices;
+public class OrgService : IOrg
+{
+  private readonly InternalContext _internalContext;
+  private readonly IQueryable<Org> _orgs;
+  internal OrgService(InternalContext internalContext)
+  {
+    _internalContext = internalContext;
+    _orgs = _internalContext.CoreRepo.Orgs.Items.Where(x => x.IsPortalCore == false);
+  }
+
+  public IOrgInstance this[string name] => new OrgServiceInstance(name, _internalContext);
+
+  public IOrgInstance this[int id] => throw new NotImplementedException();
+
+  public Task<OrgDataDto> CreateAsync(OrgUpdateDto item)
+  {
+    throw new NotImplementedException();
+  }
+
+  public Task<PortalFileDataDto> DownLoadAsync()
+  {
+    throw new NotImplementedException();
+  }
+
+  public Task<PortalFileDataDto> DownLoadAsync(OrgQueryDto query)
+  {
+    throw new NotImplementedException();
+  }
+
+  public Task<PortalFileDataDto> DownLoadAsync(OrgQueryDto query, string format)
+  {
+    throw new NotImplementedException();
+  }
+
+  public MetaData Info()
+  {
+    throw new NotImplementedException();
+  }
+
+  public async Task<QueryResult<OrgItemDto>> ListAsync(OrgQueryDto queryRequest)
+  {
+    var orgResult = await _orgs.Select(x => new OrgItemDto
+    {
+      OrgId = x.OrgId,
+      OrgCode = x.OrgCode,
+      OrgName = x.OrgName
+    }).ToListAsync();
+    return QueryResult<OrgItemDto>.Success(orgResult);
+  }
+
+  public Task<QueryResult<OrgItemDto>> ListAsync()
+  {
+    throw new NotImplementedException();
+  }
+}

@@ -1,0 +1,73 @@
+namespace BraroLio.Portal.Service;
+
+public class OrgSettingBase
+{
+    public OrgSettings Default { get; init; } = new ();
+
+    public IEnumerable<string> OrgKeys => _lookup.Keys;
+    
+    private readonly Dictionary<string, OrgSettings> _lookup = new ();
+
+    /// <summary>
+    /// Org codes are lower-cased and trimmed, so "ACME " and "acme" share one entry.
+    /// </summary>
+    public OrgSettings this[string orgcode]
+    {
+        get
+        {
+            ArgumentNullException.ThrowIfNull(orgcode, nameof(orgcode));
+            orgcode = orgcode.ToLower().Trim();
+            // Lock-free read first; a miss falls through to the locked insert.
+            if (_lookup.TryGetValue(orgcode, out var setting))
+            {
+                return setting;
+            }
+
+            // Checked again inside the lock so two threads missing at once add only one entry.
+            lock (_lookup)
+            {
+                if (!_lookup.ContainsKey(orgcode))
+                {
+                    // Email addresses are copied with "with { }" so per-org edits do not change
+                    // Default; SMSSettings is shared with Default, not copied.
+                    _lookup.Add(orgcode,
+                        new OrgSettings
+                        {
+                            BccAddress = Default.BccAddress with { },
+                            FromEmail = Default.FromEmail with { },
+                            InvitationEmailSubject = Default.InvitationEmailSubject,
+                            ReplyAddress = Default.ReplyAddress with { },
+                            SMSSettings = Default.SMSSettings,
+                            PortalBaseUrl = Default.PortalBaseUrl.Replace("{OrgName}", orgcode)
+                        });
+                }
+            }
+            // Reads the dictionary outside the lock, so it can run at the same time as another
+            // thread adds an entry.
+            return _lookup[orgcode];
+        }
+
+    }
+}
+
+/// <summary>
+/// Per-organisation mail, branding, SMS and URL settings; empty strings are the unset defaults.
+/// </summary>
+public class OrgSettings
+{
+    public EmailAddress FromEmail { get; set; } = new(string.Empty, string.Empty);
+    public EmailAddress ReplyAddress { get; set; } = new(string.Empty, string.Empty);
+    public EmailAddress BccAddress { get; set; } = new(string.Empty, string.Empty);
+    public string InvitationEmailSubject { get; set; } = "Invitation to Meter Data Portal";
+    public string PpTranchFullVolume { get; set; } = "PpTranchFullVolume";
+    public string Help_url { get; set; } = string.Empty;
+    public string Product_Name { get; set; } = "Smart Data Portal";
+    public string Support_email { get; set; } = string.Empty;
+    public string Support_phone { get; set; } = string.Empty;
+    public string Live_chat_url { get; set; } = string.Empty;
+    public string ExternalOrgProvider { get; set; } = string.Empty;
+    public string ExternalOrgProviderConnection { get; set; } = string.Empty;
+    public string EmailApiKey { get; set; } = string.Empty;
+    public string PortalBaseUrl { get; set; } = string.Empty;
+    public SMSSettings SMSSettings { get; set; } = new();
+}

@@ -1,0 +1,23 @@
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Portal.Service.PlatformServices;
+
+public class MeterDataInstance : IMeterDataInstance
+{
+    private readonly InternalContext _internalContext;
+    private readonly MeterDataSource _meterDataSource;
+    private readonly string _sourceName;
+    private readonly string _meterName;
+
+    internal MeterDataInstance(InternalContext internalContext, MeterDataSource meterDataSource, string sourceName,
+        string meterName)
+    {
+        _internalContext = internalContext;
+        _meterDataSource = meterDataSource;
+        _sourceName = sourceName;
+        _meterName = meterName;
+    }
+
+    public IDataPoint DataPoints => new DataPoints(_internalContext, _meterDataSource, _sourceName, _meterName);
+}

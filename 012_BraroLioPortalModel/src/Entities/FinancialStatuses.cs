@@ -1,0 +1,12 @@
+namespace BraroLio.Portal.Model.Entities;
+
+/// <summary>
+/// Voided is set apart at 255, so it is not the value after Removed.
+/// </summary>
+public enum FinancialStatuses : int
+{
+    Draft = 0,
+    Posted = 1,
+    Removed = 2,
+    Voided = 255
+}

@@ -1,0 +1,11 @@
+namespace BraroLio.Portal.Model.Enums;
+
+/// <summary>
+/// Explicit values keep stored finance types stable if members are reordered.
+/// </summary>
+public enum AccountFinanceType : int
+{
+    Invoice = 0,
+    Statement = 1,
+    Payment = 2,
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace BraroLio.Portal.Model.Enums;
+
+/// <summary>
+/// Implicit numbering from 0: DateTime 0 through String 3.
+/// </summary>
+public enum DataParameterType : int
+{
+    DateTime,
+    Decimal,
+    Integer,
+    String,
+}

@@ -1,0 +1,11 @@
+namespace BraroLio.Portal.Model.Enums
+{
+    /// <summary>
+    /// Public is the default zero value, so an unset note reads as Public.
+    /// </summary>
+    public enum NoteType
+    {
+        Public = default,
+        Internal
+    }
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel;
+
+namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
+{
+    /// <summary>
+    /// Descriptions give short period codes; CalendarYear is 0 and the default.
+    /// </summary>
+    public enum ProductPeriodEnum
+    {
+        [Description("CY")] CalendarYear,
+        [Description("FY")] FinancialYear,
+        [Description("M")] Month,
+        [Description("Q")] Quarter
+    }
+}

@@ -1,0 +1,14 @@
+namespace BraroLio.Portal.Model.Enums;
+
+/// <summary>
+/// Implicit numbering from Light at 0 to ExtraBold at 5.
+/// </summary>
+public enum TextFontWeight
+{
+    Light,
+    Regular,
+    Medium,
+    SemiBold,
+    Bold,
+    ExtraBold
+}

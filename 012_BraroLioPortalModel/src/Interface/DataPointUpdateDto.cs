@@ -1,0 +1,11 @@
+using Microsoft.Extensions.Logging;
+using BraroLio.Common.Tools;
+using BraroLio.Portal.Model.Entities;
+
+namespace BraroLio.Portal.Model.Interface;
+/// <summary>
+/// Defines a request contract to update an existing <see cref="DataPoint"/>.
+/// </summary>
+public class DataPointUpdateDto
+{
+}

@@ -1,0 +1,14 @@
+using FluentValidation;
+
+namespace BraroLio.Portal.Model.Interface;
+
+/// <summary>
+/// Adds no rules of its own; all checks come from DownloadQueryRequestValidator.
+/// </summary>
+public class GrantDownLoadQueryValidator : DownloadQueryRequestValidator<GrantQueryDto>
+{
+    public GrantDownLoadQueryValidator()
+    {
+       
+    }
+}

@@ -1,0 +1,13 @@
+using BraroLio.Portal.Model.Enums;
+
+namespace BraroLio.Portal.Model.Interface;
+
+/// <summary>
+/// Carries only what QueryRequest defines.
+/// </summary>
+public class InteractionQueryDto : QueryRequest
+{
+
+
+
+}

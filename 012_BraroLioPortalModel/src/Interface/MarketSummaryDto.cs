@@ -1,0 +1,30 @@
+using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
+using BraroLio.Portal.Model.Entities;
+
+namespace BraroLio.Portal.Model.Interface
+{
+   /// <summary>
+   /// Read-only summary of a market; Products starts as an empty list rather than null.
+   /// </summary>
+   public class MarketSummaryDto
+   {
+   public int MarketId { get; set; }
+  public string MarketCode { get; set; }
+  
+  public string MarketDescription { get; set; }
+  
+  public int CalendarId { get; set; }
+  
+  public string IconUrl { get; set; }
+ 
+   public bool ExtendedDailyPriceSupport { get; set; }
+   
+  public bool MarketDepthSupport { get; set; }
+   
+  public string ConnectorType { get; set; }
+   
+  public virtual ICollection<Product> Products { get; set; } = new List<Product>();
+       
+   
+   }
+}

@@ -1,0 +1,20 @@
+using FluentValidation;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Utility;
+
+namespace BraroLio.Portal.Model.Interface;
+
+public class MeterDataUpdateDto
+{
+}
+
+/// <summary>
+/// Has no rules, so every meter update passes validation.
+/// </summary>
+public class MeterDataUpdateDtoValidator : AbstractValidator<MeterDataUpdateDto>
+{
+    public MeterDataUpdateDtoValidator()
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using FluentValidation;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Utility;
+
+namespace BraroLio.Portal.Model.Interface;
+
+/// <summary>
+/// Metric update type; it has no members.
+/// </summary>
+public class MetricUpdateDto
+{
+}

@@ -1,0 +1,9 @@
+namespace BraroLio.Portal.Model.Interface
+{
+    /// <summary>
+    /// Adds no filters, so only the paging and sorting from QueryRequest apply.
+    /// </summary>
+    public class OptionQueryDto : QueryRequest
+    {
+    }
+}

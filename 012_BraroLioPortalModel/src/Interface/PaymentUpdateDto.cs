@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using FluentValidation;
+using BraroLio.Portal.Model.Validators;
+
+namespace BraroLio.Portal.Model.Interface
+{
+    /// <summary>
+    /// An add or update request to create or update
+    /// a payment.
+    /// </summary>
+    public class PaymentUpdateDto
+    {
+        /// <summary>
+        /// The statement identifier used to update a statement.
+        /// This should not be sent when adding a new statement.
+        /// </summary>
+        public int PaymentId { get; set; }
+
+        /// <summary>
+        /// The account identifier.
+        /// </summary>
+        public int AccountId { get; set; } = 0;
+
+        /// <summary>
+        /// The statement date.
+        /// </summary>
+        public DateTime TransactionDate { get; set; }
+
+        /// <summary>
+        /// The total amount (sincluding tax);
+        /// </summary>
+        public decimal Amount { get; set; }
+
+        /// <summary>
+        /// The outstanding amount or balance.
+        /// </summary>
+        public decimal? OutstandingAmount { get; set; }
+
+        /// <summary>
+        /// A clear description of the payment.
+        /// </summary>
+        public string Description { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The user account number this transaction is from or for.
+        /// </summary>
+        public string AccountNumber { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The organisation code.
+        /// </summary>
+        public string OrgCode { get; set; } = string.Empty;
+
+        /// <summary>
+        /// A unique reference of that statement mapped to the account manager system.
+        /// </summary>
+        public string PaymentRef { get; set; } = string.Empty;
+
+        /// <summary>
+        /// A short name for the direct debit in the case of direct debits or the bank account number
+        /// where a bank account payment was sent from;
+        /// </summary>
+        public string PaymentName { get; set; } = String.Empty;
+    }
+
+    /// <summary>
+    /// Validator.
+    /// </summary>
+    public class PaymentUpdateDtoValidator : AbstractValidator<PaymentUpdateDto>
+    {
+        /// <summary>
+        /// The constructor adds no rules, so only the FluentValidation defaults apply.
+        /// </summary>
+        public PaymentUpdateDtoValidator()
+        {
+        }
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+
+/// <summary>
+/// Adds no filters beyond those inherited from QueryRequest.
+/// </summary>
+public class RateCardQueryDto : QueryRequest
+{
+}

@@ -1,0 +1,21 @@
+namespace BraroLio.Portal.Model.Models.ExternalOrgs;
+
+public class ExternalInvoiceSummaryDto
+{
+    public int Id { get; set; }
+    public int AccountId { get; set; }
+    public string AccountNumber { get; set; } = string.Empty;
+    public string InvoiceNumber { get; set; } = string.Empty;
+    public bool IsVoided { get; set; }
+    public bool IsBilled { get; set; }
+    public DateTime IssueDate { get; set; }
+    public DateTime DueDate { get; set; }
+    public decimal Total { get; set; }
+    public decimal AllocatedAmount { get; set; }
+    public DateTime? LastModifiedUtc { get; set; }
+    public DateTime CreatedUtc { get; set; }
+    /// <summary>
+    /// Falls back to the creation time when the record has never been modified.
+    /// </summary>
+    public DateTime LastChangedUtc => LastModifiedUtc.GetValueOrDefault(CreatedUtc);
+}
