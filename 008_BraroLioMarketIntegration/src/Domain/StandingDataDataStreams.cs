@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using BraroLio.MarketIntegration.Interfaces;
 
 namespace BraroLio.MarketIntegration.Domain;
