@@ -70,7 +70,7 @@ namespace BraroLio.Common.Enums
             }
             // Month steps need both dates on the first of a month, so a 31 day gap from 1 Jan to 1
             // Feb gives one month.
-            if (input[0].Day == 1 && input[1].Day == 1 && input[0].Month != input[1].Month)
+            if (input[0].Day == 1 && input[1].Day == 1 && (input[0].Month != input[1].Month || input[0].Year != input[1].Year))
             {
                 // Counting months as year times 12 plus month lets the gap cross year boundaries.
                 var monthsInit = input[0].Year * 12 + input[0].Month;
