@@ -1,3 +1,5 @@
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+
 namespace BraroLio.Portal.Model.Interface;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using FluentValidation;
-using BraroLio.Portal.Model.Constant;
 using BraroLio.Portal.Model.Enums;
 namespace BraroLio.Portal.Model.Interface;
 

@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Logging;
-using BraroLio.Common.Tools;
 using BraroLio.Portal.Model.Entities;
 
 namespace BraroLio.Portal.Model.Interface;

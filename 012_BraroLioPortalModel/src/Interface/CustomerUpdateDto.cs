@@ -1,7 +1,6 @@
 using FluentValidation;
 using Microsoft.Extensions.Logging;
 using System.Diagnostics.CodeAnalysis;
-using BraroLio.Common.Tools;
 using BraroLio.Portal.Model.Entities;
 
 namespace BraroLio.Portal.Model.Interface;

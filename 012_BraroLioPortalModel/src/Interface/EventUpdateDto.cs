@@ -1,6 +1,5 @@
 using FluentValidation;
 using Microsoft.Extensions.Logging;
-using BraroLio.Common.Tools;
 using BraroLio.Portal.Model.Entities;
 
 namespace BraroLio.Portal.Model.Interface;

@@ -1,4 +1,3 @@
-using BraroLio.Common.Tools;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 

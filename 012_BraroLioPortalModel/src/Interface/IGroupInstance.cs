@@ -1,4 +1,3 @@
-using BraroLio.Common.Model;
 
 namespace BraroLio.Portal.Model.Interface
 {

@@ -43,3 +43,10 @@ public interface ILabelSupportedEntityInstance<in T> where T : ILabelDataDto
 
     Task DeleteLabel(string label);
 }
+
+/// <summary>
+/// The labels of one entity type; a label is picked by id or name.
+/// </summary>
+public interface ILabel : IEntity<ILabelInstance, LabelDataDto, LabelCreateDto, LabelQueryDto, LabelItemDto>
+{
+}

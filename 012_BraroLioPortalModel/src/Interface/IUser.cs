@@ -63,4 +63,11 @@ namespace BraroLio.Portal.Model.Interface
         /// </summary>
         Task<string> CreateAvatar(string encodedByteArray);
     }
+
+    /// <summary>
+    /// The users of an org (or of a group or resource).
+    /// </summary>
+    public interface IUser : IEntity<IUserInstance, UserDataDto, UserUpdateDto, UserQueryDto, UserItemDto>
+    {
+    }
 }

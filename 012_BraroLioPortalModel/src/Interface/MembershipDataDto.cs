@@ -1,5 +1,4 @@
 using Common.Extensions;
-using Common.Json;
 using BraroLio.Portal.Model.Entities;
 
 namespace BraroLio.Portal.Model.Interface;

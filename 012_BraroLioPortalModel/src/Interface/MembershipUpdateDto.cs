@@ -2,7 +2,6 @@ using System.Linq;
 using Common.Exceptions;
 using FluentValidation;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.Utility;
 
 namespace BraroLio.Portal.Model.Interface;
 

@@ -1,7 +1,6 @@
 using FluentValidation;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
-using BraroLio.Portal.Model.Utility;
 
 namespace BraroLio.Portal.Model.Interface;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 using Common.Extensions;
-using Common.Json;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 

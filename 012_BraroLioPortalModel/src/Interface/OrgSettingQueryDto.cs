@@ -1,6 +1,5 @@
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
-using BraroLio.Portal.Model.NamingConstants;
 
 namespace BraroLio.Portal.Model.Interface
 {

@@ -1,5 +1,4 @@
 using FluentValidation;
-using BraroLio.Portal.Model.Validators;
 
 namespace BraroLio.Portal.Model.Interface
 {

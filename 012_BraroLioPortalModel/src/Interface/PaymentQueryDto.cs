@@ -1,7 +1,6 @@
 using System.Linq;
 using FluentValidation;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.Validators;
 
 namespace BraroLio.Portal.Model.Interface
 {

@@ -1,5 +1,4 @@
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.Qdos;
 
 namespace BraroLio.Portal.Model.Interface;
 

@@ -1,6 +1,7 @@
 using BraroLio.Portal.Model.Models;
 using BraroLio.Portal.Model.Models.ExternalOrgs;
 using BraroLio.Portal.Model.Models.ExternalOrgs.MsatsModels;
+using BraroLio.MarketIntegration.Domain;
 
 namespace BraroLio.Portal.Model.Interface.ExternalData
 {

@@ -1,4 +1,3 @@
-using BraroLio.Portal.Model.Common;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 

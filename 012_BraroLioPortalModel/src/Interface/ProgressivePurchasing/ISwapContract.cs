@@ -1,5 +1,4 @@
 using FluentValidation;
-using BraroLio.Portal.Model.Models.Core.Progressive_Purchasing;
 
 namespace BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 

@@ -98,7 +98,7 @@ public class AccountRecordDto
             child.SetCustomer(customer, false);
         }
     }
-    public Account? Account { get; set; }
+    public Entities.Account? Account { get; set; }
     /// <summary>
     /// Adds up this node's balance and every descendant's, e.g. 100 plus children 50 and -30 gives
     /// 120.
