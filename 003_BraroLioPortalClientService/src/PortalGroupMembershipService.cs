@@ -1,6 +1,6 @@
 namespace BraroLio.Portal.Client.Service;
 
-using Common.Interfaces;
+using global::Common.Interfaces;
 using Common.Exceptions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;

@@ -1,7 +1,7 @@
 namespace BraroLio.Portal.Client.Service;
 
-using Common.Interface;
-using Common.Interfaces;
+using global::Common.Interface;
+using global::Common.Interfaces;
 using Common.Exceptions;
 using BraroLio.Common.Enums;
 using BraroLio.Portal.Model.Interface;

@@ -19,6 +19,9 @@ namespace BraroLio.Portal.Client.Service
         public PortalInvoiceService(IHttpClientService httpClient, string orgCode) : base(httpClient, orgCode)
         {
         }
+
+        public override string EntityName => "invoice";
+
         public IInvoiceInstance this[string name] => new PortalInvoiceInstanceService(_httpClient,_orgCode,name);
 
         public IInvoiceInstance this[int id] => new PortalInvoiceInstanceService(_httpClient, _orgCode, id);

@@ -4,7 +4,6 @@ using BraroLio.Portal.Model.Interface;
 using Common.Interfaces;
 using Common.Exceptions;
 using Common.Models;
-using Common.Models.Enums;
 using BraroLio.Portal.Model;
 
 namespace BraroLio.Portal.Client.Service

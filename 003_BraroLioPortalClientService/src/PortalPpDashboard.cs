@@ -4,7 +4,6 @@ using System.Web;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
 using Common.Interfaces;
-using BraroLio.Portal.Model.Customer.OrgSettings;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Common.Extensions;
 using System.Threading.Tasks;

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Model.Interface.ProgressivePurchasing.ISwapContract;
+using static BraroLio.Portal.Model.Interface.ProgressivePurchasing.ISwapContract;
 
 namespace BraroLio.Portal.Client.Service
 {

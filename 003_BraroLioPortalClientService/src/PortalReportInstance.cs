@@ -1,5 +1,4 @@
 using Common.Interfaces;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

@@ -1,8 +1,6 @@
 using Common.Interfaces;
-using BraroLio.Common.Types;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

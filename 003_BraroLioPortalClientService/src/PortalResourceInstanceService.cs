@@ -1,12 +1,8 @@
 using Common.Exceptions;
 using Common.Interfaces;
-using BraroLio.Common.Common;
-using BraroLio.Common.Definitions;
 using BraroLio.Common.Exceptions;
 using BraroLio.Common.Extensions;
-using BraroLio.Common.Types;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

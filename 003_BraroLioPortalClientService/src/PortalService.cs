@@ -1,10 +1,8 @@
 using Common.Interfaces;
 using Microsoft.AspNetCore.Http.Extensions;
 using BraroLio.Common.Extensions;
-using BraroLio.Common.Types;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

@@ -1,9 +1,7 @@
 using System.Diagnostics.Contracts;
 using Common.Interfaces;
-using BraroLio.Common.Types;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

@@ -1,10 +1,7 @@
 using Common.Exceptions;
 using Common.Interfaces;
-using BraroLio.Common.Service;
-using BraroLio.Common.Types;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

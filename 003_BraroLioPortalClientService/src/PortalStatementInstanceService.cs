@@ -2,7 +2,6 @@ using Common.Exceptions;
 using Common.Interfaces;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

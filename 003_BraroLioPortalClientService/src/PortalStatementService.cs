@@ -3,10 +3,7 @@ using Microsoft.AspNetCore.Http.Extensions;
 using System;
 using System.Threading.Tasks;
 using BraroLio.Common.Extensions;
-using BraroLio.Common.Service;
-using BraroLio.Common.Types;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service

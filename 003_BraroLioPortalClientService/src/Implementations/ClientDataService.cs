@@ -17,6 +17,11 @@ public class ClientDataService : IClientDataService
 
     #endregion    
 
+    public ClientDataService(IHttpClientService httpClientService)
+    {
+        this.httpClientService = httpClientService;
+    }
+
     #region properties
     public string? Account { get; set; }
     public string? Customer { get; set; }

@@ -59,6 +59,7 @@ public partial class DataViewMasterService
         // waits for all of them to finish.
         await Task.WhenAll(Queries.Select(n => n.Status != DataViewQueryStatus.Unknown ? n.Run() : Task.CompletedTask));
     }
+    public PlotDataConfiguration? PlotData { get; set; }
     public  bool PlotDataAvailable => PlotData != null;
 
     public List<DataViewQuery> Queries { get; set; } 
