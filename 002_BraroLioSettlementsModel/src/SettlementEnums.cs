@@ -112,3 +112,16 @@ public enum CaseProcessingStatus
     ProcessingNotRequired = 200,
     Error=255,
 }
+
+/// <summary>
+/// Where a participant's settlement stands against its threshold; the name is also its display colour key.
+/// </summary>
+public enum ProcessStatus
+{
+    InProgress,
+    NotCompleted,
+    ExceedsAuthorised,
+    ExceedsNotAuthorised,
+    MatchesAuthorised,
+    MatchesNoAuthorised,
+}

@@ -292,13 +292,13 @@ public static class ComparisonHelper
     /// <summary>
     /// Returns the market volume of the chosen row, or 0 when none is available.
     /// </summary>
-    public static decimal CalcVolume(List<SettlementDiffItemDto> settlementDiffItemDtoList)
+    public static decimal CalcVolume(this List<SettlementDiffItemDto> settlementDiffItemDtoList)
     {
         var compareResult = GetVolumeCompare(settlementDiffItemDtoList);
         return compareResult.Market ?? 0;
     }
 
-    public static decimal CalcVolumeDiff(List<SettlementDiffItemDto> settlementDiffItemDtoList)
+    public static decimal CalcVolumeDiff(this List<SettlementDiffItemDto> settlementDiffItemDtoList)
     {
         var compareResult = GetVolumeCompare(settlementDiffItemDtoList);
         return compareResult.Diff ?? 0;
@@ -307,7 +307,7 @@ public static class ComparisonHelper
     /// <summary>
     /// Money figures come only from the TotalDollars row. A missing list, row or value gives 0.
     /// </summary>
-    public static decimal CalcMoney(List<SettlementDiffItemDto> settlementDiffItemDtoList)
+    public static decimal CalcMoney(this List<SettlementDiffItemDto> settlementDiffItemDtoList)
     {
         if (settlementDiffItemDtoList == null)
             return 0;
@@ -320,7 +320,7 @@ public static class ComparisonHelper
         return item?.Market ?? 0;
     }
 
-    public static decimal CalcMoneyDiff(List<SettlementDiffItemDto> settlementDiffItemDtoList)
+    public static decimal CalcMoneyDiff(this List<SettlementDiffItemDto> settlementDiffItemDtoList)
     {
         if (settlementDiffItemDtoList == null)
             return 0;

@@ -3,6 +3,7 @@ using Microsoft.Extensions.Logging;
 using BraroLio.Portal.Model.Interface.ExternalData;
 using BraroLio.Portal.Model.Models.ExternalOrgs;
 using BraroLio.Settlements.Model.Entities;
+using BraroLio.Settlements.Model.ViewModels;
 using SettlementException = BraroLio.Settlements.Model.Entities.SettlementException;
 
 namespace BraroLio.Settlements.Model.Interfaces

@@ -1,7 +1,6 @@
 using System;
 using System.Security.AccessControl;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.QueryExtensions;
 using BraroLio.Settlements.Model.Entities;
 using BraroLio.Settlements.Model.Enums;
 using static System.Runtime.InteropServices.JavaScript.JSType;

@@ -1,7 +1,6 @@
 using System;
 using System.Security.AccessControl;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.QueryExtensions;
 using BraroLio.Settlements.Model.Entities;
 using BraroLio.Settlements.Model.Enums;
 
@@ -13,7 +12,7 @@ namespace BraroLio.Settlements.Model.Interfaces.Services
         /// Fills only the identifiers. The dates, status, check flags and totals keep their
         /// defaults and must be set elsewhere.
         /// </summary>
-        public static explicit operator CaseDataDto(Entities.Case v)
+        public static explicit operator CaseDataDto(Case v)
         {
             var Result = new CaseDataDto()
             {

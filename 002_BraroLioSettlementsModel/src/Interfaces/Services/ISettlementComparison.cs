@@ -27,24 +27,4 @@ namespace BraroLio.Settlements.Model.Interfaces.Services
         /// </summary>
         Task<SettlementComparisonDataDto> DataAsync(SettlementGeoComparisonQueryDto query);
     }
-
-    /// <summary>
-    /// One node in a comparison tree. Children holds nested nodes, and totals at one level sit
-    /// beside the differences for that node.
-    /// </summary>
-    public interface ISettlementComparisonNode
-    {
-        string NodeValue { get; }
-        string NodeText { get; }
-        decimal Volume { get; }
-        /// <summary>
-        /// Diff members hold the gap between compared sources rather than absolute amounts.
-        /// </summary>
-        decimal VolumeDiff { get; }
-        decimal Money { get; }
-        decimal MoneyDIff { get; }
-        List<SettlementDiffItemDto> Differences { get; }
-        List<ISettlementComparisonNode> Children { get; }
-
-    }
 }

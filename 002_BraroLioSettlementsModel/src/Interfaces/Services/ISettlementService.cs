@@ -4,7 +4,6 @@ using BraroLio.Portal.Model;
 using BraroLio.Settlements.Model.Entities;
 using BraroLio.Settlements.Model.Enums;
 using BraroLio.Settlements.Model.Helpers;
-using BraroLio.Settlements.Model.Query;
 
 namespace BraroLio.Settlements.Model.Interfaces.Services
 {

@@ -11,6 +11,6 @@ namespace BraroLio.Settlements.Model.Interfaces.Services
             TniUpdateDto>
     {
 
-        ISite Sites { get; set; }
+        ISettlementSite Sites { get; set; }
     }
 }

@@ -1,0 +1,14 @@
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Settlements.Model.Interfaces.Services
+{
+    /// <summary>
+    /// One settlement case, as returned by the ICase lookups.
+    /// </summary>
+    public interface ICaseInstance
+        :IEntityInstance<
+            CaseDataDto,
+            CaseUpdateDto>
+    {
+    }
+}
