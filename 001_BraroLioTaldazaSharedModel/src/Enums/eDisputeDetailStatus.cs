@@ -18,4 +18,10 @@ public enum eDisputeDetailStatus
     CLOSED = 901,
     CANCELLED = 999,
     ERROR = 9999,
+    New = NEW,
+    Raised = SENT,
+    Approved = APPROVED,
+    Rejected = REJECTED,
+    Cancelled = CANCELLED,
+    DerivativeInvoiceExists = 950,
 }

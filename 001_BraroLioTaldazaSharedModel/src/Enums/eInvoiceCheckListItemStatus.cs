@@ -9,4 +9,7 @@ public enum eInvoiceCheckListItemStatus
     Pass = 1,
     Failed = 2,
     Warning = 3,
+    Outstanding = Pending,
+    Done = Pass,
+    InProgress = Warning,
 }

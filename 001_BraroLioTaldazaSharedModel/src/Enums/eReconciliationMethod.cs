@@ -11,5 +11,6 @@ public enum eReconciliationMethod
     Qty = 4,
     Uom = 5,
     Skipped = 6,
-    Total = 10
+    Total = 10,
+    Unreconciled = None,
 }

@@ -17,4 +17,5 @@ public enum eTaldazaInvoiceStatus
     Duplicate = 9,
     PartiallyPaid = 10,
     PartiallyRemitted = 11,
+    Unmatched = New,
 }

@@ -31,3 +31,12 @@ public interface IDispute : IEntity<IDisputeInstance,
     Task DeleteInvoiceDisputes(List<int> invoiceSummaryIds);
     Task DeleteDisputes(List<int> disputeDetailIds);
 }
+
+/// <summary>
+/// One dispute detail record.
+/// </summary>
+public interface IDisputeInstance : IEntityInstance<
+    DisputeDetailDataDto,
+    DisputeDetailUpdateDto>
+{
+}

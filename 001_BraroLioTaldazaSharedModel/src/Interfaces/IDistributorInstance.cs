@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 using BraroLio.Taldaza.SharedModel.Dto;
 using BraroLio.Taldaza.SharedModel.Response;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Models.Enums;
 
 namespace BraroLio.Taldaza.SharedModel.Interfaces;
 

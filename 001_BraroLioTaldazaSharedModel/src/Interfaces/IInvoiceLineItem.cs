@@ -19,3 +19,12 @@ public interface IInvoiceLineItem : IEntity<IInvoiceLineItemInstance,
     /// </summary>
     Task<List<TaldazaInvoiceLineItemItemDto>> ListAsync(List<TaldazaInvoiceReviewRequest> request);
 }
+
+/// <summary>
+/// One invoice line item.
+/// </summary>
+public interface IInvoiceLineItemInstance : IEntityInstance<
+    TaldazaInvoiceLineItemDto,
+    TaldazaInvoiceLineItemUpdateDto>
+{
+}

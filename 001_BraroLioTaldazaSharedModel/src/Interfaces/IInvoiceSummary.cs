@@ -3,7 +3,6 @@ using BraroLio.Taldaza.SharedModel.Dto;
 using BraroLio.Taldaza.SharedModel.Response;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ExternalData;
-using BraroLio.Portal.Model.Models.Enums;
 
 namespace BraroLio.Taldaza.SharedModel.Interfaces;
 

@@ -20,3 +20,12 @@ public interface IReconciliationResult : IEntity<IReconciliationResultInstance,
     Task<List<ReconciliationTimeSeriesDto>> ListTimeSeriesAsync(ReconciliationTimeSeriesQueryDto queryRequest);
     Task<QueryResult<ReconResultsNmiDto>> ListGroupedNmiAsync(ReconciliationResultQueryDto queryRequest);
 }
+
+/// <summary>
+/// One reconciliation result.
+/// </summary>
+public interface IReconciliationResultInstance : IEntityInstance<
+    ReconciliationResultDataDto,
+    ReconciliationResultUpdateDto>
+{
+}

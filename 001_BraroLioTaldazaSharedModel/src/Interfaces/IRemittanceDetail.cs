@@ -21,3 +21,12 @@ public interface IRemittanceDetail : IEntity<IRemittanceDetailInstance,
     /// </summary>
     Task<bool> GenerateRemittanceFiles(int distributorId, ILogger logger, int maxRecords = 10000);
 }
+
+/// <summary>
+/// One remittance detail record.
+/// </summary>
+public interface IRemittanceDetailInstance : IEntityInstance<
+    RemittanceDetailDataDto,
+    RemittanceDetailUpdateDto>
+{
+}

@@ -26,3 +26,12 @@ public interface ITaldazaFile : IEntity<ITaldazaFileInstance,
     /// </summary>
     Task<int> CreateIncommingTaldazaFile(string containerName, string folderName, string fileName);
 }
+
+/// <summary>
+/// One stored file record.
+/// </summary>
+public interface ITaldazaFileInstance : IEntityInstance<
+    TaldazaFileDataDto,
+    TaldazaFileUpdateDto>
+{
+}

@@ -25,3 +25,12 @@ public interface ITaldazaRemittanceDetailSummary : IEntity<ITaldazaRemittanceDet
     /// </summary>
     Task<RemittanceDetailSummaryPrintDto> PrintAsync(string remittanceReference);
 }
+
+/// <summary>
+/// One remittance summary.
+/// </summary>
+public interface ITaldazaRemittanceDetailSummaryInstance : IEntityInstance<
+    RemittanceDetailSummaryDataDto,
+    RemittanceDetailSummaryUpdateDto>
+{
+}
