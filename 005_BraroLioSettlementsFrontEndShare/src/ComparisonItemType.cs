@@ -16,5 +16,7 @@ public enum ComparisonItemType
     UfePrice,
     Total,
     TotalDollars,
-    TotalAvgPrice
+    TotalAvgPrice,
+    Dollars,
+    Volume
 }

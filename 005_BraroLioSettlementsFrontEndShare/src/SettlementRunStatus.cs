@@ -19,6 +19,28 @@ public enum SettlementRunStatus
     Rev1,
     [Description("Revision 2")]
     Rev2,
+    [Description("Preliminary")]
+    Preliminary,
+    [Description("Revision 1")]
+    Revision1,
+    [Description("Revision 2")]
+    Revision2,
+    [Description("Case Revision 1")]
+    CaseRevision1,
+    [Description("Case Revision 2")]
+    CaseRevision2,
+    [Description("Case Final Statement")]
+    CaseFinalStatement,
+    [Description("Case Preliminary Statement")]
+    CasePreliminaryStatement,
+    Interim,
+    [Description("Pre-Final")]
+    PreFinal,
+    Replacement,
+    Revision,
+    [Description("MPB Net Reversal")]
+    MpbNetReversal,
+    Withdrawn,
     /// <summary>
     /// None is 255, well clear of the ordered run values, so new statuses can be added before it.
     /// </summary>
@@ -37,5 +59,10 @@ public enum EnumCaseRunstatusCode
     FINAL,
     REV1,
     REV2,
+    StmAvailPrelimRun,
+    StmAvailFinalRun,
+    StmAvailRev1Run,
+    StmAvailRev2Run,
+    NoData,
     NONE = 255
 }

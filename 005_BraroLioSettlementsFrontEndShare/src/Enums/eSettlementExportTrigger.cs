@@ -8,6 +8,7 @@ namespace BraroLio.Settlements.FrontEnd.SharedModel.Enums
         Daily=1,
         Weekly=10,
         Monthly = 25,
-        Case=100
+        Case=100,
+        Job
     }
 }

@@ -63,7 +63,7 @@ public partial class SettlementWeek
         CaseHistory.Clear();
         // Only the first case with this status is linked. When none exists, SettlementCase stays
         // null and the entry links to the week page instead.
-        var caseItem = calendarItem.Cases.FirstOrDefault(x=>x.RunStatusCode== SettlementRunStatus.Preliminary);
+        var caseItem = calendarItem.Cases.FirstOrDefault(x=>x.RunStatusCode== (int)SettlementRunStatus.Preliminary);
         CaseHistory.Add(new CaseItem()
         {
             SettlementCase = caseItem?.SettlementCase,
@@ -73,7 +73,7 @@ public partial class SettlementWeek
             Href= caseItem==null? Case.CaseViewModel.GetWeekHref(OrgCode, ParticipantCode, SettlementYear, Week) : Case.CaseViewModel.GetCaseHref(OrgCode, ParticipantCode, caseItem.SettlementCase)
         });
 
-        caseItem = calendarItem.Cases.FirstOrDefault(x => x.RunStatusCode == SettlementRunStatus.Final);
+        caseItem = calendarItem.Cases.FirstOrDefault(x => x.RunStatusCode == (int)SettlementRunStatus.Final);
         CaseHistory.Add(new CaseItem()
         {
             SettlementCase = caseItem?.SettlementCase,
@@ -93,7 +93,7 @@ public partial class SettlementWeek
             Href = Case.CaseViewModel.GetWeekHref(OrgCode, ParticipantCode, SettlementYear, Week)
         });
 
-        caseItem = calendarItem.Cases.FirstOrDefault(x => x.RunStatusCode == SettlementRunStatus.Revision1);
+        caseItem = calendarItem.Cases.FirstOrDefault(x => x.RunStatusCode == (int)SettlementRunStatus.Revision1);
         CaseHistory.Add(new CaseItem()
         {
             SettlementCase = caseItem?.SettlementCase,
@@ -103,7 +103,7 @@ public partial class SettlementWeek
             Href = caseItem == null ? Case.CaseViewModel.GetWeekHref(OrgCode, ParticipantCode, SettlementYear, Week) : Case.CaseViewModel.GetCaseHref(OrgCode, ParticipantCode, caseItem.SettlementCase)
         });
 
-        caseItem = calendarItem.Cases.FirstOrDefault(x => x.RunStatusCode == SettlementRunStatus.Revision2);
+        caseItem = calendarItem.Cases.FirstOrDefault(x => x.RunStatusCode == (int)SettlementRunStatus.Revision2);
         CaseHistory.Add(new CaseItem()
         {
             SettlementCase = caseItem?.SettlementCase,

@@ -2,7 +2,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
-using static Case.CaseViewModel;
+using static BraroLio.Settlements.FrontEnd.Pages.Case.CaseViewModel;
 
 namespace BraroLio.Settlements.FrontEnd.Pages.CaseComponents;
 

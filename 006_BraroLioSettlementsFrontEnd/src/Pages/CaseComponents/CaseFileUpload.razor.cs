@@ -149,27 +149,25 @@ public class CaseFileUpload : ComponentBase
                 selected.CloseComponent();
             }
         }));
-        builder.AddAttribute(30, "ButtonTemplate", (RenderFragment<FileUploadButtonTemplateContext<IBrowserFile>>)(context => buttons =>
+        builder.AddAttribute(30, "ActivatorContent", (RenderFragment)(buttons =>
         {
+            // The file upload opens the file picker when its activator content is clicked.
             buttons.OpenComponent<MudButton>(31);
-            // Rendered as a label tied to the hidden input through context.Id, so clicking it
-            // opens the file picker.
-            buttons.AddComponentParameter(32, "HtmlTag", "label");
             buttons.AddComponentParameter(33, "Variant", Variant.Filled);
             buttons.AddComponentParameter(34, "Color", Color.Primary);
             buttons.AddComponentParameter(35, "StartIcon", UploadIcon);
-            buttons.AddComponentParameter(36, "for", context.Id);
             buttons.AddAttribute(37, "ChildContent", (RenderFragment)(text => text.AddContent(38, "Select File")));
             buttons.CloseComponent();
-
-            buttons.OpenComponent<MudButton>(40);
-            buttons.AddComponentParameter(41, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Clear));
-            buttons.AddComponentParameter(42, "Variant", Variant.Filled);
-            buttons.AddComponentParameter(43, "Color", Color.Primary);
-            buttons.AddComponentParameter(44, "StartIcon", ClearIcon);
-            buttons.AddAttribute(45, "ChildContent", (RenderFragment)(text => text.AddContent(46, "Clear")));
-            buttons.CloseComponent();
         }));
+        builder.CloseComponent();
+
+        // Clear sits beside the upload, not in its activator, so clicking it opens no picker.
+        builder.OpenComponent<MudButton>(40);
+        builder.AddComponentParameter(41, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Clear));
+        builder.AddComponentParameter(42, "Variant", Variant.Filled);
+        builder.AddComponentParameter(43, "Color", Color.Primary);
+        builder.AddComponentParameter(44, "StartIcon", ClearIcon);
+        builder.AddAttribute(45, "ChildContent", (RenderFragment)(text => text.AddContent(46, "Clear")));
         builder.CloseComponent();
 
         builder.OpenComponent<MudSelect<UploadFileType>>(48);

@@ -1,5 +1,4 @@
 using BraroLio.Settlements.FrontEnd.SharedModel;
-using BraroLio.Portal.Controls.ColorNg;
 using System.Runtime.CompilerServices;
 using System.Collections.Immutable;
 using Microsoft.AspNetCore.Components;
