@@ -13,7 +13,7 @@ public class DraveDorTheme : MudTheme
 	{
 		// Only the light palette is set, so the dark palette keeps MudBlazor defaults. Divider's
 		// trailing FF is full opacity.
-		Palette = new PaletteLight()
+		PaletteLight = new PaletteLight()
 		{
 			Primary                       = "#42A9A1",
 			PrimaryLighten                = "#79C3BD",

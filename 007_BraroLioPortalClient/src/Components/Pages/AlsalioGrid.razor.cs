@@ -189,7 +189,7 @@ namespace BraroLio.Portal.Client.Components.Pages
             _tableRef!.ReloadServerData();
         }
 
-        protected void OnFilterItemClosed(MudChip chip)
+        protected void OnFilterItemClosed(MudChip<string> chip)
         {
             var chipValue = chip.Value as string;
 

@@ -125,11 +125,11 @@ namespace BraroLio.Portal.Client.Components.Pages
             }
             else
             {
-                builder.OpenComponent<MudChipSet>(25);
+                builder.OpenComponent<MudChipSet<string>>(25);
                 builder.AddComponentParameter(26, "AllClosable", true);
                 // With AllClosable, every chip's close icon raises this single handler, which
                 // receives the closed chip.
-                builder.AddComponentParameter(27, "OnClose", EventCallback.Factory.Create<MudChip>(this, Closed));
+                builder.AddComponentParameter(27, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, Closed));
                 builder.AddComponentParameter(28, "ChildContent", (RenderFragment)(chips =>
                 {
                     foreach (var siteCode in SelectedIdList)
@@ -403,7 +403,7 @@ namespace BraroLio.Portal.Client.Components.Pages
         {
             await CallOnGetList(1);
         }
-        private void Closed(MudChip chip)
+        private void Closed(MudChip<string> chip)
         {
             // Chip text is the site code set in BuildSelectionPanel, so removing by Text drops
             // that site from the selection.

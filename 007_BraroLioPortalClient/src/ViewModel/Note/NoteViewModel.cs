@@ -1,4 +1,3 @@
-using BraroLio.Portal.Model.Entity;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 

@@ -1,4 +1,4 @@
-using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Entities;
 using static BraroLio.Portal.Model.Interface.LoginDataDto;
 
 namespace BraroLio.Portal.Client.ViewModel.User;
