@@ -150,7 +150,7 @@ namespace BraroLio.Portal.Controls
                     if (!HidePageFooter && Items != null && Items.Count > RowsPerPage)
                     {
                         pager.OpenComponent<MudDataGridPager<T>>(64);
-                        pager.AddComponentParameter(65, "DisableRowsPerPage", DisableRowsPerPage);
+                        pager.AddComponentParameter(65, "PageSizeSelector", !DisableRowsPerPage);
                         pager.AddComponentParameter(66, "PageSizeOptions", pageSizes);
                         pager.CloseComponent();
                     }

@@ -158,7 +158,7 @@ namespace BraroLio.Portal.Controls
             builder.AddAttribute(21, "style", "display: flex; justify-content: space-between");
 
             builder.OpenComponent<AlsalioText>(22);
-            builder.AddComponentParameter(23, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(23, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(24, "Style", "margin-bottom: 20px; margin-top: 12px");
             builder.AddComponentParameter(25, "Typo", Typo.subtitle1);
             builder.AddComponentParameter(26, "FontWeight", TextFontWeight.Bold);
@@ -210,7 +210,7 @@ namespace BraroLio.Portal.Controls
                 builder.OpenComponent<AlsalioText>(46);
                 builder.AddComponentParameter(47, "Typo", Typo.subtitle1);
                 builder.AddComponentParameter(48, "FontWeight", TextFontWeight.Bold);
-                builder.AddComponentParameter(49, "ThemeColor", Theme?.Palette.TextSecondary);
+                builder.AddComponentParameter(49, "ThemeColor", Theme?.PaletteLight.TextSecondary);
                 builder.AddAttribute(50, "ChildContent", (RenderFragment)(categoryBuilder =>
                     categoryBuilder.AddContent(51, category.Category)));
                 builder.CloseComponent();
@@ -276,7 +276,7 @@ namespace BraroLio.Portal.Controls
             builder.OpenComponent<AlsalioText>(82);
             builder.AddComponentParameter(83, "Typo", Typo.body2);
             builder.AddComponentParameter(84, "FontWeight", TextFontWeight.Medium);
-            builder.AddComponentParameter(85, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(85, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddAttribute(86, "ChildContent", (RenderFragment)(infoBuilder =>
                 infoBuilder.AddContent(87, item.AdditionalInformation)));
             builder.CloseComponent();

@@ -12,7 +12,7 @@ namespace BraroLio.Portal.Controls
     {
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<string>>(0);
             builder.AddComponentParameter(1, "Class", "alsalio-mini-chip");
             builder.AddComponentParameter(2, "Size", Size.Small);
             builder.AddComponentParameter(3, "Variant", Variant);

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Security.Claims;
 using BraroLio.Portal.Controls.ViewModels.Finance;
 using BraroLio.Portal.Model;
-using static BraroLio.Common.Store.StoreEnum;
 
 namespace BraroLio.Portal.Controls
 {

@@ -10,7 +10,6 @@ using MudBlazor;
 using BraroLio.Portal.ClientSecurityService;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Controls.Finance;
-using BraroLio.Portal.Controls.Grid;
 using BraroLio.Portal.Controls.ViewModels.Filter;
 using BraroLio.Portal.Controls.ViewModels.Finance;
 using BraroLio.Portal.Model;

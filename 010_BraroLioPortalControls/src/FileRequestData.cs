@@ -80,10 +80,10 @@ namespace BraroLio.Portal.Controls
                     card.AddAttribute(25, "style", "margin-top: 5px");
                     card.AddComponentParameter(26, "Color", Color.Primary);
                     card.AddComponentParameter(27, "Label", "Recreate all existing files");
-                    card.AddComponentParameter(28, "Checked", _recreate);
+                    card.AddComponentParameter(28, "Value", _recreate);
                     // Stores the value without raising an event. The choice reaches the parent
                     // only inside the request object.
-                    card.AddComponentParameter(29, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => _recreate = value));
+                    card.AddComponentParameter(29, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => _recreate = value));
                     card.CloseComponent();
                 }
 

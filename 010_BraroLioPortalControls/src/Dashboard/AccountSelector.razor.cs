@@ -77,7 +77,7 @@ namespace BraroLio.Portal.Controls.Dashboard
             AutocompleteValueChanged.InvokeAsync(customerItem);
         }
 
-        private async Task<IEnumerable<AccountItemViewModel>> SearchAccount(string value)
+        private async Task<IEnumerable<AccountItemViewModel>> SearchAccount(string value, CancellationToken token)
         {
             _searchString = value;
             

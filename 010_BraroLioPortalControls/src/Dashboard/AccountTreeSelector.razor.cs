@@ -34,7 +34,7 @@ public partial class AccountTreeSelector : ComponentBase
     #region Fields
 
     public string _selectedAccount { get; set; } = string.Empty;
-    private HashSet<AccountTreeItemData> AccountTreeItems { get; set; } = new();
+    private List<TreeItemData<AccountTreeItemData>> AccountTreeItems { get; set; } = new();
 
     #endregion
 
@@ -57,7 +57,7 @@ public partial class AccountTreeSelector : ComponentBase
     /// Children are built from the ChildAccounts already held by the parent node, so expanding an
     /// item calls no external source.
     /// </summary>
-    private Task<HashSet<AccountTreeItemData>> LoadServerData(AccountTreeItemData parentNode)
+    private Task<IReadOnlyCollection<TreeItemData<AccountTreeItemData>>> LoadServerData(AccountTreeItemData? parentNode)
     {
         var data = new HashSet<AccountTreeItemData>();
 
@@ -73,7 +73,7 @@ public partial class AccountTreeSelector : ComponentBase
         // template.
         parentNode.TreeItems = data;
 
-        return Task.FromResult(data);
+        return Task.FromResult<IReadOnlyCollection<TreeItemData<AccountTreeItemData>>>(data.Select(ToTreeItem).ToList());
     }
 
 
@@ -86,11 +86,16 @@ public partial class AccountTreeSelector : ComponentBase
         {
             foreach (AccountNodeViewModel account in InitialAccountNodes)
             {
-                AccountTreeItems.Add(new AccountTreeItemData(account.AccountId, account.AccountNumber, account.AccountName,
-                account.SiteCode, account.PhysicalAddress, account.IsHasChild, account.ChildAccounts));
+                AccountTreeItems.Add(ToTreeItem(new AccountTreeItemData(account.AccountId, account.AccountNumber, account.AccountName,
+                account.SiteCode, account.PhysicalAddress, account.IsHasChild, account.ChildAccounts)));
             }
         }
 
+    }
+
+    private static TreeItemData<AccountTreeItemData> ToTreeItem(AccountTreeItemData item)
+    {
+        return new TreeItemData<AccountTreeItemData> { Value = item, Expandable = item.CanExpand };
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels.Dashboard;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.UserDataDto;
+using static BraroLio.Portal.Model.Interface.UserDataDto;
 using BraroLio.Portal.Model.Models.Dashboards;
 
 namespace BraroLio.Portal.Controls.Dashboard

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
+using CategoryAttribute = System.ComponentModel.CategoryAttribute;
 
 namespace BraroLio.Portal.Controls.Dashboard;
 

@@ -46,7 +46,7 @@ public class MetricAcctBal : AlsalioControlComponentBase
                     {
                         content.OpenComponent<AlsalioText>(8);
                         content.AddComponentParameter(9, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
-                        content.AddComponentParameter(10, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                        content.AddComponentParameter(10, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                         content.AddComponentParameter(11, "Typo", Typo.subtitle2);
                         content.AddComponentParameter(12, "Align", Align.Center);
                         content.AddAttribute(13, "ChildContent", (RenderFragment)(titleText =>
@@ -71,7 +71,7 @@ public class MetricAcctBal : AlsalioControlComponentBase
                             {
                                 item.OpenComponent<AlsalioText>(23);
                                 item.AddComponentParameter(24, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
-                                item.AddComponentParameter(25, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                                item.AddComponentParameter(25, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                                 item.AddComponentParameter(26, "Typo", Typo.h3);
                                 item.AddComponentParameter(27, "Align", Align.Center);
                                 item.AddAttribute(28, "ChildContent", (RenderFragment)(valueText =>
@@ -102,7 +102,7 @@ public class MetricAcctBal : AlsalioControlComponentBase
                         content.AddMarkupContent(39, "\r\n                ");
                         content.OpenComponent<AlsalioText>(40);
                         content.AddComponentParameter(41, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
-                        content.AddComponentParameter(42, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                        content.AddComponentParameter(42, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                         content.AddComponentParameter(43, "Align", Align.Center);
                         content.AddComponentParameter(44, "Typo", Typo.h3);
                         content.AddAttribute(45, "ChildContent", (RenderFragment)(valueText =>

@@ -55,7 +55,7 @@ public class MetricConsumption : AlsalioControlComponentBase
                     {
                         content.OpenComponent<AlsalioText>(14);
                         content.AddComponentParameter(15, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
-                        content.AddComponentParameter(16, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                        content.AddComponentParameter(16, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                         content.AddComponentParameter(17, "Typo", Typo.subtitle2);
                         content.AddComponentParameter(18, "Align", Align.Center);
                         content.AddAttribute(19, "ChildContent", (RenderFragment)(titleText =>
@@ -80,7 +80,7 @@ public class MetricConsumption : AlsalioControlComponentBase
                             {
                                 item.OpenComponent<AlsalioText>(29);
                                 item.AddComponentParameter(30, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
-                                item.AddComponentParameter(31, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                                item.AddComponentParameter(31, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                                 item.AddComponentParameter(32, "Typo", Typo.h3);
                                 item.AddComponentParameter(33, "Align", Align.Center);
                                 item.AddAttribute(34, "ChildContent", (RenderFragment)(valueText =>

@@ -55,7 +55,7 @@ public class Rrp : AlsalioControlComponentBase
                     {
                         __builder5.OpenComponent<AlsalioText>(14);
                         __builder5.AddComponentParameter(15, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Bold));
-                        __builder5.AddComponentParameter(16, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                        __builder5.AddComponentParameter(16, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                         __builder5.AddComponentParameter(17, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h6);
                         __builder5.AddComponentParameter(18, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
                         __builder5.AddAttribute(19, "ChildContent", (RenderFragment)(__builder6 =>
@@ -70,7 +70,7 @@ public class Rrp : AlsalioControlComponentBase
                         {
                             __builder5.OpenComponent<AlsalioText>(21);
                             __builder5.AddComponentParameter(22, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Medium));
-                            __builder5.AddComponentParameter(23, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                            __builder5.AddComponentParameter(23, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                             __builder5.AddComponentParameter(24, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h4);
                             __builder5.AddComponentParameter(25, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
                             __builder5.AddAttribute(26, "ChildContent", (RenderFragment)(__builder6 =>
@@ -83,7 +83,7 @@ public class Rrp : AlsalioControlComponentBase
                             __builder5.AddMarkupContent(28, "\r\n                    ");
                             __builder5.OpenComponent<AlsalioText>(29);
                             __builder5.AddComponentParameter(30, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Bold));
-                            __builder5.AddComponentParameter(31, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                            __builder5.AddComponentParameter(31, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                             __builder5.AddComponentParameter(32, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.body2);
                             __builder5.AddComponentParameter(33, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
                             __builder5.AddAttribute(34, "ChildContent", (RenderFragment)(__builder6 =>
@@ -100,7 +100,7 @@ public class Rrp : AlsalioControlComponentBase
                         {
                             __builder5.OpenComponent<AlsalioText>(37);
                             __builder5.AddComponentParameter(38, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Medium));
-                            __builder5.AddComponentParameter(39, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+                            __builder5.AddComponentParameter(39, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
                             __builder5.AddComponentParameter(40, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h4);
                             __builder5.AddComponentParameter(41, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
                             __builder5.AddAttribute(42, "ChildContent", (RenderFragment)(__builder6 =>

@@ -10,6 +10,7 @@ using BraroLio.Common.Extensions;
 using BraroLio.Portal.Client.Service.Interfaces;
 using BraroLio.Portal.Controls.Enums;
 using BraroLio.Portal.Model.Models.DataServices;
+using ChartType = BraroLio.Portal.Controls.Enums.ChartType;
 
 namespace BraroLio.Portal.Controls.DataService
 {

@@ -10,7 +10,6 @@ using BraroLio.Portal.Client.Service.Models;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model.Constants;
-using BraroLio.Portal.Model.Dtos;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models.DataServices;
@@ -383,7 +382,7 @@ namespace BraroLio.Portal.Controls.DataService
         /// <summary>
         /// This removes only the first entry equal to the chip text.
         /// </summary>
-        void Closed(MudChip chip)
+        void Closed(MudChip<string> chip)
         {
             _accountsSelected.Remove(chip.Text);
         }
@@ -781,7 +780,7 @@ namespace BraroLio.Portal.Controls.DataService
             builder.OpenComponent<AlsalioText>(6);
             builder.AddComponentParameter(7, "Style", "padding:10px 0");
             builder.AddComponentParameter(8, "Typo", Typo.h3);
-            builder.AddComponentParameter(9, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(9, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(10, "FontWeight", TextFontWeight.SemiBold);
             builder.AddAttribute(11, "ChildContent", new RenderFragment(text => text.AddContent(0, "Compare")));
             builder.CloseComponent();
@@ -830,7 +829,7 @@ namespace BraroLio.Portal.Controls.DataService
             builder.OpenComponent<AlsalioText>(70);
             builder.AddComponentParameter(71, "Style", "padding:5px 0");
             builder.AddComponentParameter(72, "Typo", Typo.body1);
-            builder.AddComponentParameter(73, "ThemeColor", Theme?.Palette.Warning);
+            builder.AddComponentParameter(73, "ThemeColor", Theme?.PaletteLight.Warning);
             builder.AddComponentParameter(74, "FontWeight", TextFontWeight.SemiBold);
             builder.AddAttribute(75, "ChildContent", new RenderFragment(text => text.AddContent(0, "Note: Compare will reload the queries and graph with new configuration")));
             builder.CloseComponent();
@@ -848,7 +847,7 @@ namespace BraroLio.Portal.Controls.DataService
             builder.OpenComponent<AlsalioText>(6);
             builder.AddComponentParameter(7, "Style", "padding:5px 0");
             builder.AddComponentParameter(8, "Typo", Typo.h6);
-            builder.AddComponentParameter(9, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(9, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(10, "FontWeight", TextFontWeight.Bold);
             builder.AddAttribute(11, "ChildContent", title);
             builder.CloseComponent();
@@ -987,8 +986,8 @@ namespace BraroLio.Portal.Controls.DataService
 
             builder.OpenElement(20, "div");
             builder.OpenComponent<MudRadioGroup<CompareType>>(21);
-            builder.AddComponentParameter(22, "SelectedOption", SelectedCompareType);
-            builder.AddComponentParameter(23, "SelectedOptionChanged", EventCallback.Factory.Create<CompareType>(this, value => SelectedCompareType = value));
+            builder.AddComponentParameter(22, "Value", SelectedCompareType);
+            builder.AddComponentParameter(23, "ValueChanged", EventCallback.Factory.Create<CompareType>(this, value => SelectedCompareType = value));
             builder.AddAttribute(24, "ChildContent", new RenderFragment(group =>
             {
                 RenderCompareTypeRadio(group, 0, CompareType.Accounts, "Other accounts");
@@ -1121,7 +1120,7 @@ namespace BraroLio.Portal.Controls.DataService
             builder.OpenElement(40, "div");
             builder.OpenComponent<MudButton>(41);
             builder.AddComponentParameter(42, "Class", "mr-auto align-self-start");
-            builder.AddComponentParameter(43, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _picker.Clear(); }));
+            builder.AddComponentParameter(43, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _picker.ClearAsync(); }));
             builder.AddAttribute(44, "ChildContent", new RenderFragment(text => text.AddContent(0, "Clear")));
             builder.CloseComponent();
             builder.OpenComponent<MudButton>(45);

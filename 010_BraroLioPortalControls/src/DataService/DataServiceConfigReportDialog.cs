@@ -248,7 +248,7 @@ namespace BraroLio.Portal.Controls.DataService
             builder.OpenComponent<AlsalioText>(0);
             builder.AddComponentParameter(1, "Style", "padding:10px 0");
             builder.AddComponentParameter(2, "Typo", typo);
-            builder.AddComponentParameter(3, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(3, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(4, "FontWeight", TextFontWeight.Bold);
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(content => content.AddContent(0, text)));
             builder.CloseComponent();

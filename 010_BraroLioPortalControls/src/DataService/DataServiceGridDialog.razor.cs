@@ -59,7 +59,7 @@ namespace BraroLio.Portal.Controls.DataService
                     paper.AddComponentParameter(14, "Style", "padding:10px 0");
                     paper.AddComponentParameter(15, "Typo", Typo.h4);
                     // Theme may be null, in which case the text gets no theme colour.
-                    paper.AddComponentParameter(16, "ThemeColor", Theme?.Palette.TextSecondary);
+                    paper.AddComponentParameter(16, "ThemeColor", Theme?.PaletteLight.TextSecondary);
                     paper.AddComponentParameter(17, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
                     paper.AddAttribute(18, "ChildContent", (RenderFragment)(text => text.AddContent(19, "Data")));
                     paper.CloseComponent();

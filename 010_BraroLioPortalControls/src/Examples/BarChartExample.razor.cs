@@ -7,7 +7,7 @@ using Plotly.Blazor.Traces;
 
 namespace BraroLio.Portal.Controls.Examples;
 
-public partial class BarChartExample
+public partial class BarChartExample : ComponentBase
 {
     private bool _showToolBar = true;
     private bool _barMode = true;

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
-using BraroLio.Portal.Components;
 using BraroLio.Portal.Controls.Extensions;
 using Microsoft.AspNetCore.Components.Web;
 using System.Security.Claims;

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.AspNetCore.Components;
-using BraroLio.Portal.Components;
 using BraroLio.Portal.Controls.Extensions;
 
 

@@ -3,8 +3,6 @@ using BraroLio.Portal.Controls;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Components.Authorization;
-using BraroLio.Portal.ClientSecurityService.Models;
-using BraroLio.Portal.Service;
 using Microsoft.AspNetCore.Authorization;
 using MudBlazor;
 using BraroLio.Portal.Model.Interface;
@@ -20,11 +18,9 @@ using Microsoft.Extensions.Logging.Abstractions;
 using BraroLio.Portal.Controls.General;
 using System.Text.Json;
 using BraroLio.Portal.Model.Models.Label;
-using BraroLio.Portal.Model.Models.ChildAccount;
 using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model;
 using BraroLio.Common.Extensions;
-using BraroLio.Portal.Model.QueryOptions;
 
 namespace BraroLio.Portal.Controls.GeneralControls;
 
@@ -440,7 +436,7 @@ public partial class AlsalioAccountGridSelector
         return brightness > 0.5 ? "#000000" : "#ffffff";
     }
 
-    private void Closed(MudChip chip)
+    private void Closed(MudChip<string> chip)
     {
         // The chip text is the account number shown in the selected-accounts list.
         AccountsSelected.Remove(chip.Text);

@@ -104,7 +104,7 @@ public partial class AlsalioException : ComponentBase
     {
         builder.OpenElement(0, "table");
         builder.AddAttribute(1, "border", "1");
-        builder.AddAttribute(2, "Style", $"color:{global::MudBlazor.Colors.Shades.White}; background:{global::MudBlazor.Colors.Red.Darken4}; border-collapse: collapse ");
+        builder.AddAttribute(2, "Style", $"color:{(global::MudBlazor.Colors.Shades.White)}; background:{(global::MudBlazor.Colors.Red.Darken4)}; border-collapse: collapse ");
         builder.OpenElement(3, "tbody");
         builder.AddAttribute(4, "style", "border:solid white 2px; ");
         AddDetailRow(builder, 5, "Title", GetTitle());
@@ -177,6 +177,14 @@ public partial class AlsalioException : ComponentBase
             ? (Exception as AlsalioApiException)?.ErrorModel.Title ??
               string.Empty
             : "";
+    }
+    private string GetCode()
+    {
+        return Exception is AlsalioApiException apiException ? apiException.ErrorModel.StatusCode.ToString() : "";
+    }
+    private string GetId()
+    {
+        return Exception is AlsalioApiException apiException ? apiException.ErrorModel.Id.ToString() : "";
     }
     private void ShowMoreErrorInfo()
     {

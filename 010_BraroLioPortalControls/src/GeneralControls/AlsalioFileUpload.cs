@@ -93,7 +93,7 @@ public class AlsalioFileUpload : ComponentBase
                     // iteration is the same code position.
                     foreach (var file in _fileNames)
                     {
-                        paper.OpenComponent<MudChip>(24);
+                        paper.OpenComponent<MudChip<string>>(24);
                         paper.AddComponentParameter(25, "Color", Color.Primary);
                         paper.AddComponentParameter(26, "Text", file);
                         paper.CloseComponent();
@@ -101,7 +101,7 @@ public class AlsalioFileUpload : ComponentBase
                 }));
                 template.CloseComponent();
                 template.OpenComponent<MudToolBar>(28);
-                template.AddComponentParameter(29, "DisableGutters", true);
+                template.AddComponentParameter(29, "Gutters", false);
                 // z-30 keeps the buttons above the transparent input so their clicks reach them
                 // instead of the input.
                 template.AddComponentParameter(30, "Class", "relative d-flex justify-end gap-4 z-30");

@@ -1,6 +1,7 @@
 using MudBlazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
+using CategoryAttribute = System.ComponentModel.CategoryAttribute;
 
 namespace BraroLio.Portal.Controls.GeneralControls;
 

@@ -48,8 +48,8 @@ public partial class AlsalioLeftPanelListView2
         }
         else
         {
-            __builder.OpenComponent<MudList>(27);
-            __builder.AddComponentParameter(28, "Clickable", true);
+            __builder.OpenComponent<MudList<string>>(27);
+            __builder.AddComponentParameter(28, "ReadOnly", false);
             // Selection is tracked by the PanelListItem instance itself, so a new list with equal
             // but different objects shows nothing selected.
             __builder.AddComponentParameter(29, "SelectedValue", _selectedItem);
@@ -59,7 +59,7 @@ public partial class AlsalioLeftPanelListView2
             {
                 foreach (var item in _items)
                 {
-                    __builder2.OpenComponent<MudListItem>(33);
+                    __builder2.OpenComponent<MudListItem<string>>(33);
                     // Each row's value is the item object, which is what SelectedValueChanged
                     // receives and passes on through ValueChanged.
                     __builder2.AddComponentParameter(34, "Value", item);

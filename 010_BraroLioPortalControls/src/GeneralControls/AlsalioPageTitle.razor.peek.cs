@@ -61,7 +61,7 @@ public partial class AlsalioPageTitle
                 __builder.AddComponentParameter(24, "FontWeight", global::BraroLio.Portal.Model.Enums.TextFontWeight.Medium);
                 // Without a cascaded MudTheme this passes null, so the text falls back to
                 // AlsalioText's own color.
-                __builder.AddComponentParameter(25, "ThemeColor", Theme?.Palette.TextSecondary);
+                __builder.AddComponentParameter(25, "ThemeColor", Theme?.PaletteLight.TextSecondary);
                 __builder.AddAttribute(26, "ChildContent", (RenderFragment)(__builder2 =>
                 {
                     __builder2.AddContent(27, SubTitle);

@@ -3,8 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
 using System;
-using BraroLio.Portal.ClientSecurity;
-using BraroLio.Portal.ClientSecurity.Security;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Controls.General;

@@ -91,8 +91,8 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<MudBlazor.MudList>(0);
-            __builder.AddComponentParameter(1, "Clickable", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Clickable));
+            __builder.OpenComponent<MudBlazor.MudList<string>>(0);
+            __builder.AddComponentParameter(1, "ReadOnly", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!Clickable));
             __builder.AddComponentParameter(2, "Disabled", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disable));
             __builder.AddComponentParameter(3, "SelectedValue", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TItem>(SelectedValue));
             // The selection is routed through OnSelectedChanged rather than bound straight to the
@@ -132,7 +132,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                 /* Custom List render */
                 foreach (var item in ItemList)
                 {
-                    __builder2.OpenComponent<MudBlazor.MudListItem>(17);
+                    __builder2.OpenComponent<MudBlazor.MudListItem<string>>(17);
                     // Null-conditional calls let Avatar and AvatarClass be omitted; the list item
                     // then receives null.
                     __builder2.AddComponentParameter(18, "Avatar", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Avatar?.Invoke(item)));

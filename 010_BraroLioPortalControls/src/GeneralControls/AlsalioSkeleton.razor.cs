@@ -40,7 +40,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
 
                 // <MudList>
                 {
-                    __builder.OpenComponent<MudList>(0);
+                    __builder.OpenComponent<MudList<string>>(0);
                     __builder.AddAttribute(1, "ChildContent", (RenderFragment)(__builder2 =>
                     {
                         // The bound is inclusive, so Count = 5 draws six rows and Count = 0 still
@@ -51,7 +51,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                             {
                                 // Each row pairs a 50px circle with a bar. Both take ListMaxHeight
                                 // so they line up.
-                                __builder2.OpenComponent<MudListItem>(2);
+                                __builder2.OpenComponent<MudListItem<string>>(2);
                                 __builder2.AddAttribute(3, "ChildContent", (RenderFragment)(__builder3 =>
                                 {
                                     // <MudSkeleton SkeletonType="SkeletonType.Circle" Width="50px" Height="@ListMaxHeight" />

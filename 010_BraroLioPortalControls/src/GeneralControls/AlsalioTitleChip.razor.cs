@@ -30,7 +30,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
             {
                 // <MudChip Size="Size.Small" Color="@Color" Variant="Variant.Filled">@Text</MudChip>
                 {
-                    __builder.OpenComponent<MudChip>(0);
+                    __builder.OpenComponent<MudChip<string>>(0);
                     __builder.AddComponentParameter(1, "Size", Size.Small);
                     __builder.AddComponentParameter(2, "Color", Color);
                     __builder.AddComponentParameter(3, "Variant", Variant.Filled);

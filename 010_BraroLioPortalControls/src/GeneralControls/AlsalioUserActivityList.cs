@@ -37,7 +37,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
             // Taken before the state changes, so the backup is the text as it stood when editing
             // began.
             _backupContent = item.Text;
-            item.State = CommentStateType.Edit;
+            item.State = CommentStateType.Editable;
             StateHasChanged();
         }
 
@@ -58,7 +58,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<MudBlazor.MudList>(0);
+            __builder.OpenComponent<MudBlazor.MudList<string>>(0);
             __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 // An empty list renders a message in place of rows. The return leaves only this
@@ -70,7 +70,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                 }
                 foreach (CommentViewModel item in ItemList)
                 {
-                    __builder2.OpenComponent<MudBlazor.MudListItem>(3);
+                    __builder2.OpenComponent<MudBlazor.MudListItem<string>>(3);
                     __builder2.AddComponentParameter(4, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<CommentViewModel>(item));
                     __builder2.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder3) =>
                     {

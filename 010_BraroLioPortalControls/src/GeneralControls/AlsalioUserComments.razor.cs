@@ -11,7 +11,7 @@ using BraroLio.Common.Extensions;
 
 namespace BraroLio.Portal.Controls.GeneralControls;
 
-public partial class AlsalioUserComments
+public partial class AlsalioUserComments : ComponentBase
 {
     [Parameter] public string EntityType { get; set; } = string.Empty;
 

@@ -5,7 +5,6 @@ using MudBlazor;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Controls.ViewModels.Dashboard;
 using BraroLio.Portal.Controls.ViewModels.Replication;
-using BraroLio.Portal.Controls.ViewServices.Replication;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Controls.Replication
@@ -140,7 +139,7 @@ namespace BraroLio.Portal.Controls.Replication
             {
                 paper.OpenComponent<MudToolBar>(3);
                 paper.AddComponentParameter(4, "Dense", true);
-                paper.AddComponentParameter(5, "DisableGutters", true);
+                paper.AddComponentParameter(5, "Gutters", false);
                 paper.AddAttribute(6, "ChildContent", (RenderFragment)(toolbar =>
                 {
                     toolbar.OpenComponent<MudText>(7);

@@ -10,7 +10,7 @@ namespace BraroLio.Portal.Client.Extensions;
 
 public static class PlotlyExtensions
 {
-    public static IList<ITrace> GetLineGraph(DataResult dataResult)
+    public static IList<ITrace> GetLineGraph(this DataResult dataResult)
     {
         List<ITrace> traces = [];
         
@@ -100,7 +100,7 @@ public static class PlotlyExtensions
         return traces;
     }
 
-    public static IList<ITrace> GetAccumulatedAreaGraph(DataResult dataResult)
+    public static IList<ITrace> GetAccumulatedAreaGraph(this DataResult dataResult)
     {
         List<ITrace> traces = [];
         
@@ -183,7 +183,7 @@ public static class PlotlyExtensions
         return traces;
     }
 
-    public static IList<ITrace> GetStackedBarGraph(DataResult dataResult)
+    public static IList<ITrace> GetStackedBarGraph(this DataResult dataResult)
     {
         List<ITrace> traces = [];
         
@@ -259,7 +259,7 @@ public static class PlotlyExtensions
         return traces;
     }
 
-    public static (IList<ITrace> traces,Plotly.Blazor.LayoutLib.Grid) GetHeatMap(DataResult dataResult)
+    public static (IList<ITrace> traces,Plotly.Blazor.LayoutLib.Grid) GetHeatMap(this DataResult dataResult)
     {
         List<HeatMap> traces =[];
         
@@ -582,7 +582,7 @@ public static class PlotlyExtensions
         
     }
     
-    public static IList<ITrace> Get3D_Chart(DataResult dataResult)
+    public static IList<ITrace> Get3D_Chart(this DataResult dataResult)
     {
         var trace = new Plotly.Blazor.Traces.Surface();
         
@@ -707,7 +707,7 @@ public static class PlotlyExtensions
         return new List<ITrace>() { trace };
     }
 
-    public static IList<ITrace> GetTreeChart(DataResult dataResult)
+    public static IList<ITrace> GetTreeChart(this DataResult dataResult)
     {
         var borderWidth = 2;
         
@@ -769,7 +769,7 @@ public static class PlotlyExtensions
         };
         return new List<ITrace>() { trace };
     }
-   public static IList<ITrace> GetProfileChart(DataResult dataResult)
+   public static IList<ITrace> GetProfileChart(this DataResult dataResult)
     {
         var traces = new List<Scatter>();
         
@@ -882,7 +882,7 @@ public static class PlotlyExtensions
         }
         return traces.ToList<ITrace>();
     }
-   public static IList<ITrace> GetProfileDistChart(DataResult dataResult)
+   public static IList<ITrace> GetProfileDistChart(this DataResult dataResult)
     {
         var traces = new List<Scatter>();
         
@@ -1051,7 +1051,7 @@ public static class PlotlyExtensions
             
             var width = 1m;
             var mode = Plotly.Blazor.Traces.ScatterLib.ModeFlag.Lines;
-            var fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.Tonexty;
+            var fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.ToNextY;
             // The first band has no fill, because no earlier trace exists to fill toward. It is
             // drawn as a thin black edge.
             if (p < 1)
@@ -1066,28 +1066,28 @@ public static class PlotlyExtensions
                 fillColor = colors[p-1];
                 lineColor = colors[p];
                 mode = Plotly.Blazor.Traces.ScatterLib.ModeFlag.None;
-                fill =  Plotly.Blazor.Traces.ScatterLib.FillEnum.Tonexty;
+                fill =  Plotly.Blazor.Traces.ScatterLib.FillEnum.ToNextY;
                 
             } else if (p == 4)
             {
                     fillColor = colors[p-1];
                     lineColor = colors[p];
                     mode = Plotly.Blazor.Traces.ScatterLib.ModeFlag.Lines;
-                    fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.Tonexty;
+                    fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.ToNextY;
                     width = 3;
             }  else if (p > 4 && p < 8)
             {
                 fillColor = colors[8-p];
                 lineColor = colors[8-p];
                 mode = Plotly.Blazor.Traces.ScatterLib.ModeFlag.None;
-                fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.Tonexty;
+                fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.ToNextY;
             }   else if (p == 8)
             {
                 fillColor = colors[0];
                 lineColor = "rgb(0, 0, 0)";
                 width = 1;
                 mode = Plotly.Blazor.Traces.ScatterLib.ModeFlag.Lines;
-                fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.Tonexty;
+                fill = Plotly.Blazor.Traces.ScatterLib.FillEnum.ToNextY;
             }   
             areaTrace.FillColor = fillColor;
             areaTrace.Line = new Plotly.Blazor.Traces.ScatterLib.Line()
@@ -1168,7 +1168,7 @@ public static class PlotlyExtensions
             Name = name,
             X = x,
             Y = y,
-            Fill =  first ? Plotly.Blazor.Traces.ScatterLib.FillEnum.ToZeroY : Plotly.Blazor.Traces.ScatterLib.FillEnum.Tonexty,
+            Fill =  first ? Plotly.Blazor.Traces.ScatterLib.FillEnum.ToZeroY : Plotly.Blazor.Traces.ScatterLib.FillEnum.ToNextY,
             StackGroup = "one"
         };
     }
