@@ -23,4 +23,20 @@ public enum Permission
     /// </summary>
     Crud = Read | Write | Create | Delete,
     All = Read | Write | Create | Delete | Execute,
+
+    // Names the callers use for the members above.
+    ReadOnly = Read,
+    View = Read,
+    AllowView = Read,
+    Fetch = Read,
+    Update = Write,
+    Edit = Write,
+    Modify = Write,
+    AllowEdit = Write,
+    ReadWrite = Read | Write,
+    Read_Write = Read | Write,
+    CreateReadUpdateDelete = Crud,
+    Manage = Crud,
+    All_Stripped = Crud,
+    Full = All,
 }

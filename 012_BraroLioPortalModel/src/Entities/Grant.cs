@@ -18,7 +18,7 @@ public class Grant : IOrgEntity
 
     public int ResourceId { get; set; }
 
-    public Permission? Permission { get; set; }
+    public Permission Permission { get; set; }
 
     public bool Deny { get; set; }
 

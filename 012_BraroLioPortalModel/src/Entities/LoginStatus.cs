@@ -10,5 +10,16 @@ namespace BraroLio.Portal.Model.Entities
         Pending = default,
         Active = 1,
         Disabled = 2,
+
+        // Names the callers use for the members above.
+        New = Pending,
+        Accepted = Active,
+        UserActivated = Active,
+        AccountActivated = Active,
+        Locked = Disabled,
+        Suspended = Disabled,
+        Deactivated = Disabled,
+        Inactive = Disabled,
+        Expired = Disabled,
     }
 }

@@ -15,6 +15,31 @@ namespace BraroLio.Portal.Model.Enums
         DateRange,
         MultiSelectAutoComplete,
         Number,
-        Custom
+        Custom,
+        PassWord,
+
+        // Names the callers use for the members above.
+        TextOneLine = Input,
+        Text = Input,
+        TextField = Input,
+        Textbox = Input,
+        String = Input,
+        AlsalioTextInput = Input,
+        Search = Input,
+        InputSearch = Input,
+        KeySearch = Input,
+        SingleSelect = Select,
+        Dropdown = Select,
+        SingleSelectionDropdown = Select,
+        InputDropdown = Select,
+        Selector = Select,
+        MultiAutoComplete = MultiSelectAutoComplete,
+        AutoComplete = MultiSelectAutoComplete,
+        AutocompleteList = MultiSelectAutoComplete,
+        ComboTags = MultiSelectAutoComplete,
+        Date = DateTime,
+        DateRangePicker = DateRange,
+        NumberRange = Number,
+        DigitRange = Number,
     }
 }

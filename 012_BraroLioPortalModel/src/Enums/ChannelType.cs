@@ -1,7 +1,7 @@
 namespace BraroLio.Portal.Model.Enums;
 
 /// <summary>
-/// Values are grouped: 0-2 energy, 10-12 power, 100-112 other, 105-107 measurements, 255 unknown.
+/// Values are grouped: 0-4 energy, 10-12 power, 100-112 other, 105-107 measurements, 255 unknown.
 /// </summary>
 public enum ChannelType : int
 {
@@ -24,4 +24,6 @@ public enum ChannelType : int
     Current = 106,
     PowerFactor = 107,
     OtherUnknown = 255,
+    ApparentEnergyImport = 3,
+    ApparentEnergyExport = 4,
 }

@@ -9,6 +9,9 @@ namespace BraroLio.Portal.Model.Enums
         Secondary,
         SiteContact,
         LifeSupport,
-        Billing
+        Billing,
+
+        // The name a caller uses for Primary.
+        PrimaryContact = Primary,
     }
 }

@@ -11,4 +11,13 @@ public enum DataParameterType : int
     Decimal,
     Integer,
     String,
+
+    // Names the callers use for the members above.
+    DATE = DateTime,
+    Date = DateTime,
+    DECIMAL = Decimal,
+    Double = Decimal,
+    NUMBER = Integer,
+    Long = Integer,
+    STRING = String,
 }

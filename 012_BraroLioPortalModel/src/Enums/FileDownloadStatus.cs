@@ -11,4 +11,17 @@ public enum FileDownloadStatus: int
     Failed = 3,
     InvalidRequest = 4,
     Canceled = 5,
+
+    // Names the callers use for the same states.
+    New = Pending,
+    NotBegun = Pending,
+    Queued = Pending,
+    InQueue = Pending,
+    Unprocessed = Pending,
+    Validating = Pending,
+    InProcess = Processing,
+    Complete = Completed,
+    Ready = Completed,
+    Cached = Completed,
+    Cancelled = Canceled,
 }

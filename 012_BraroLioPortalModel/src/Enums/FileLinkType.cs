@@ -13,4 +13,9 @@ public enum FileLinkType
     EdiFiles = 4,
     Attachments = 8,
     AccountDocument = 2 | 8,
+    Pdf = 16,
+
+    // Names the callers use for the members above.
+    None = 0,
+    Edi = EdiFiles,
 }

@@ -10,6 +10,15 @@ namespace BraroLio.Portal.Model.Enums
         AWST = 3,
         AEDT = 4,
         ACDT = 5,
-        ATST = 6
+        ATST = 6,
+        Australia = 7,
+
+        // The states, by the time zone each keeps.
+        NT = ACST,
+        SA = ACDT,
+        NSW = AEDT,
+        QLD = AEST,
+        WA = AWST,
+        TAS = ATST,
     }
 }

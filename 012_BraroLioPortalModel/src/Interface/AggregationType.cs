@@ -24,4 +24,14 @@ public enum AggregationType
     First,
     Last,
     Key,
+    Raw,
+    Custom,
+    RecentValue,
+    OldestValue,
+    RecentNonNullValue,
+    DistinctCount,
+
+    // Names the callers use for the members above.
+    Maximum = Max,
+    Avg = Average,
 }

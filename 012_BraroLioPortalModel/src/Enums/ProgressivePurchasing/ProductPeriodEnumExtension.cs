@@ -6,7 +6,7 @@ namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
         /// Matching is exact and case-sensitive, so "cy" or " CY" gives null, as does any unknown
         /// code.
         /// </summary>
-        public static ProductPeriodEnum? GetDatePeriodEnum(string period)
+        public static ProductPeriodEnum? GetDatePeriodEnum(this string period)
         {
             return period switch
             {

@@ -11,7 +11,14 @@ namespace BraroLio.Portal.Model.Models.DataServices
         ReadyToRun = 1,
         Running = 2,
         Completed = 3,
-        Error = 4
+        Error = 4,
+
+        // Names the callers use for the members above.
+        None = NotConfigured,
+        New = NotConfigured,
+        Unknown = NotConfigured,
+        Ready = ReadyToRun,
+        Executing = Running,
     }
 
     /// <summary>

@@ -6,5 +6,9 @@ namespace BraroLio.Common.Enums;
 public enum LineTypes
 {
     MaxValue,
-    MinValue
+    MinValue,
+
+    // Names the callers use for the members above.
+    Maximum = MaxValue,
+    Minimum = MinValue
 }

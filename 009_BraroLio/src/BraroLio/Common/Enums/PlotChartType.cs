@@ -7,5 +7,14 @@ public enum PlotChartType
 {
     BarChart,
     LineChart,
-    AreaChart
+    AreaChart,
+    Scatter,
+    ScatterLines,
+    Spline,
+
+    // Names the callers use for the members above.
+    Bar = BarChart,
+    bar = BarChart,
+    Line = LineChart,
+    line = LineChart
 }

@@ -7,5 +7,14 @@ public enum UserRole
 {
     User,
     Owner,
-    Admin
+    Admin,
+    Customer,
+    SuperAdmin,
+
+    // Names the callers use for the members above.
+    None = User,
+    Member = User,
+    Read = User,
+    Administrator = Admin,
+    OrgAdmin = Admin
 }

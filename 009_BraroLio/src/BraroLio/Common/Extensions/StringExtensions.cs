@@ -46,10 +46,14 @@ namespace BraroLio.Common.Extensions
         [GeneratedRegex("^[0-9+-]+$")]
         private static partial Regex RegexMobileNumber();
         /// <summary>
-        /// The regex check runs first; a null email throws there.
+        /// The regex check runs first; a null email throws there unless exceptionOnNull is false,
+        /// when it is simply not valid.
         /// </summary>
-        public static bool IsValidEmailAddress(this string email, bool verifyDomain = false)
+        public static bool IsValidEmailAddress(this string email, bool verifyDomain = false, bool exceptionOnNull = true)
         {
+            if (email == null && !exceptionOnNull)
+                return false;
+
             if (!EmailRegEx().IsMatch(email))
                 return false;
 
