@@ -20,7 +20,6 @@ using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
-using BraroLio.Portal.Model.Extensions;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models.Label;
 

@@ -14,8 +14,6 @@ using BraroLio.Portal.Client.Components;
 using BraroLio.Portal.Client.Components.Pages;
 using BraroLio.Portal.Client.Enums;
 using BraroLio.Portal.Client.Extensions;
-using BraroLio.Portal.Client.Pages.Organisation.Account;
-using BraroLio.Portal.Client.Pages.Organisation.Reconciliation;
 using BraroLio.Portal.Client.ViewModel;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.Client.ViewModel.Report;

@@ -6,7 +6,6 @@ using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.Shared;
 using BraroLio.Portal.Client.ViewModel.Site;
 using BraroLio.Portal.Controls;
-using BraroLio.Portal.Controls.CommonControls;
 using BraroLio.Portal.Controls.Extensions;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;

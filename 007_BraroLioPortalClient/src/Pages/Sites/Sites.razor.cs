@@ -8,26 +8,19 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Components.Web;
 using BraroLio.Common;
-using BraroLio.Portal.Client.AppNotifier;
 using BraroLio.Portal.Client.Components;
-using BraroLio.Portal.Client.Model;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Models;
-using BraroLio.Portal.Model.QueryParameter;
 using BraroLio.Portal.Client.Components.Pages;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Client.Shared;
 using BraroLio.Portal.Client.ViewModel.Site;
-using BraroLio.Portal.Controls.Filter;
-using BraroLio.Portal.Controls.Filter.Base;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.Client.Enums;
 using BraroLio.Portal.Client.Extensions;
-using BraroLio.Portal.Controls.MudBlazorExtended;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models.Label;
-using BraroLio.Portal.Model.Models.Site;
 
 
 namespace BraroLio.Portal.Client.Pages.Sites;

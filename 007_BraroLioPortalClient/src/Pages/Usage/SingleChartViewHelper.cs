@@ -7,7 +7,6 @@ using BraroLio.Portal.Client.ViewModel.Chart;
 using Plotly.Blazor.LayoutLib;
 using Plotly.Blazor.Traces.ScatterLib;
 using Plotly.Blazor.ConfigLib;
-using BraroLio.Portal.Client.ViewModel.Plotly;
 using YAxisLib = Plotly.Blazor.LayoutLib.YAxisLib;
 using YAxisTitle = Plotly.Blazor.LayoutLib.YAxisLib.Title;
 using YAxisTitleFont = Plotly.Blazor.LayoutLib.YAxisLib.TitleLib.Font;

@@ -19,7 +19,6 @@ using BraroLio.Portal.Client.ViewModel.Account;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Models.Label;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Client.Client.Service;
 
 namespace BraroLio.Portal.Client.Pages.Usage
 {

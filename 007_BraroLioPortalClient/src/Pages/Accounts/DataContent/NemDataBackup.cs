@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
-using BraroLio.Portal.Client.Service.Services;
 using MudBlazor;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Controls;

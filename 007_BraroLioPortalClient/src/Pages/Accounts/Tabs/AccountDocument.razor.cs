@@ -7,7 +7,6 @@ using BraroLio.Common.Extensions;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.ViewModel.Account;
 using BraroLio.Portal.Controls.Accounts.Documents;
-using BraroLio.Portal.Controls.FileUpload;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;

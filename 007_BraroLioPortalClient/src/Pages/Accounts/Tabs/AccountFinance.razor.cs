@@ -14,7 +14,6 @@ using System.Linq;
 using BraroLio.Portal.Controls;
 using BraroLio.Portal.Controls.GeneralControls;
 using System;
-using BraroLio.Common.Models.Services;
 using BraroLio.Portal.Model.Entities;
 
 namespace BraroLio.Portal.Client.Pages.Accounts.Tabs

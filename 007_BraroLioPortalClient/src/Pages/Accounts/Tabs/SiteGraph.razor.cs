@@ -8,8 +8,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using BraroLio.Common;
 using BraroLio.Portal.Client.Pages.Accounts.Site;
-using BraroLio.Portal.Client.Validations;
-using BraroLio.Portal.Model.Dto.ReportStatus;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models.Graph;

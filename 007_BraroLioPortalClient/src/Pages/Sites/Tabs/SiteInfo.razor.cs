@@ -7,7 +7,6 @@ using BraroLio.Portal.Client.Pages.Sites;
 using BraroLio.Portal.Client.ViewModel.Site;
 using Microsoft.JSInterop;
 using BraroLio.Portal.Controls;
-using BraroLio.Portal.Controls.BaseComponents;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;

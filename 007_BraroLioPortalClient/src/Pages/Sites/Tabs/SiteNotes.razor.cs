@@ -7,19 +7,12 @@ using System.Net.Http.Json;
 using Microsoft.AspNetCore.Components.Authorization;
 
 using MudBlazor;
-using BraroLio.Common.Client.Util;
 using BraroLio.Portal.Client.Components;
-using BraroLio.Portal.Client.Components.DialogBoxes;
 using BraroLio.Portal.Client.Components.Pages;
-using BraroLio.Portal.Client.Components.Pages.Sites.Components;
 using BraroLio.Portal.Client.Helpers;
-using BraroLio.Portal.Client.Services;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model;
-using BraroLio.Settlements.FrontEnd.SharedModel.ContextInformation;
-using BraroLio.Portal.Client.Components.AlsalioIndicators;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Extensions;
 
 namespace BraroLio.Portal.Client.Pages.Sites.Tabs
 {
