@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BraroLio.Portal.Client.ViewModel.Account;
-using BraroLio.Portal.Client.ViewModel.Dashboard;
 using BraroLio.Portal.Controls.ViewModels.Dashboard;
 using BraroLio.Portal.Model.Interface;
 

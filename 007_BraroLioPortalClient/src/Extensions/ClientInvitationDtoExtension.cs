@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Client.ViewModel.Account;
-using BraroLio.Portal.Client.ViewModel.Customer;
 using BraroLio.Portal.Client.ViewModel.Invitation;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;

@@ -4,12 +4,9 @@ using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using System.Linq;
 using System.Reflection;
-using BraroLio.Portal.Client.Components.General;
 using BraroLio.Portal.Client.Shared;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.Controls.GeneralControls;
-using BraroLio.Portal.Extend.GeneralExtend;
-using BraroLio.Portal.Model.SolutionOptionModel;
 
 namespace BraroLio.Portal.Client.Components.Pages
 {

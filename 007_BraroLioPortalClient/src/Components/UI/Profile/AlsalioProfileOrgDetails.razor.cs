@@ -8,7 +8,7 @@ using BraroLio.Portal.Client.Enums;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.Client.ViewModel.Org;
 using BraroLio.Portal.Client.ViewModel.User;
-using BraroLio.Portal.Model.Interface.LoginDataDto;
+using static BraroLio.Portal.Model.Interface.LoginDataDto;
 
 namespace BraroLio.Portal.Client.Components.UI.Profile
 {

@@ -9,7 +9,6 @@ using System.Linq.Expressions;
 using System.Text.Json;
 using System.Threading.Tasks;
 using BraroLio.Portal.Client.Helpers;
-using BraroLio.Portal.Client.Services;
 using BraroLio.Portal.Client.ViewModel.Event;
 using BraroLio.Portal.Controls;
 using BraroLio.Portal.Controls.Extensions;

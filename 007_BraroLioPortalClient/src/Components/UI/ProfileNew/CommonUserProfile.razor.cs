@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model.Configurations;using FS = BraroLio.Settlements.FrontEnd;
 using NUS = BraroLio.Taldaza.FrontEnd;
-using LoginViewModel = BraroLio.Portal.Model.Security.LoginViewModel;
 using System.Linq.Expressions;
 using Blazored.LocalStorage;
 using FluentValidation;
@@ -14,24 +13,17 @@ using Microsoft.AspNetCore.Components.Forms;
 using MudBlazor;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Client.Enums;
-using BraroLio.Portal.Client.Dto.Tenant;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Controls;
 using BraroLio.Portal.Controls.Extensions;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.Security;
 using BraroLio.Settlements.FrontEnd.ClientService;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Controls.Model;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Client.Dto;
 using BraroLio.Portal.Client.ViewModel.Org;
-using BraroLio.Portal.Client.Dto.Event;
-using BraroLio.Portal.Client.Dto.OrgUser;
 using BraroLio.Portal.Client.ViewModel;
 using BraroLio.Portal.Client.ViewModel.Event;
-using BraroLio.Portal.Client.ViewModel.OrgUser;
 
 namespace BraroLio.Portal.Client.Components.UI.ProfileNew
 {

@@ -4,7 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using BraroLio.Portal.Client.Components.Pages;
-using BraroLio.Portal.Client.Components.UI.CommonUserProfile;
+using static BraroLio.Portal.Client.Components.UI.ProfileNew.CommonUserProfile;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Controls.Dashboard;
 using BraroLio.Portal.Controls.Extensions;
