@@ -78,6 +78,31 @@ public class PortalAccountDocumentService(IHttpClientService httpClient, string 
             $"api/org/{orgCode}/Account/{accountNumber}/documents{queryDic}");
     }
 
+    public Task<AccountDocumentDataDto> CreateAsync(AccountDocumentCreateDto item) => CreateAsync(item, []);
+
+    public Task<QueryResult<AccountDocumentDataDto>> ListAsync() => ListAsync(null!);
+
+    public Task<PortalFileDataDto> DownLoadAsync() => DownLoadAsync(new AccountDocumentQueryDto());
+
+    public Task<PortalFileDataDto> DownLoadAsync(AccountDocumentQueryDto query) => DownLoadAsync(query, null);
+
+    /// <summary>
+    /// The document list as a file; a blank format leaves the choice to the server.
+    /// </summary>
+    public async Task<PortalFileDataDto> DownLoadAsync(AccountDocumentQueryDto query, string? format)
+    {
+        var qsb = (query ?? new AccountDocumentQueryDto()).ReadQueryRequest();
+        if (!string.IsNullOrWhiteSpace(format)) qsb.Add("format", format);
+        return await httpClient.GetAsync<PortalFileDataDto>(
+            $"api/org/{orgCode}/Account/{accountNumber}/documents/download{qsb.ToQueryString()}");
+    }
+
+    public MetaData Info()
+    {
+        return httpClient.GetAsAnonymousAsync<MetaData>($"api/org/{orgCode}/Account/{accountNumber}/documents/info")
+            .GetAwaiter().GetResult();
+    }
+
     public async Task<Stream> DownloadDocumentFilesAsync(int[] idArr)
     {
         // Example: ids {3, 8} give "?ids=3,8"; an empty array gives "?ids=".

@@ -15,11 +15,9 @@ public class PortalAlertService : ClientEntityService<AlertDataDto, AlertCreateD
 
     public override string EntityName => "alert";
 
-    /// <summary>
-    /// The indexer returns a contract nomination instance, not an alert instance, keyed by the
-    /// given name.
-    /// </summary>
-    public new IContractNominationInstance this[string name] => new PortalContractNominationInstanceService(_httpClient, _orgCode, name); 
+    public IAlertInstance this[string name] => new PortalAlertInstanceService(_httpClient, _orgCode, name);
+
+    public IAlertInstance this[int id] => new PortalAlertInstanceService(_httpClient, _orgCode, id);
 
     public async Task CreateAlertAsync(AlertCreateDto item)
     {

@@ -61,7 +61,7 @@ internal class PortalFileInstanceService : IPortalFileInstance
         throw new NotImplementedException();
     }
 
-    Task<(string portalFileName, Stream portalFile)> IPortalFileInstance.DownLoadAsync()
+    Task<(string name, Stream stream)> IPortalFileInstance.DownLoadAsync()
     {
         throw new NotImplementedException();
     }

@@ -43,5 +43,20 @@ internal class PortalFileService : IPortalFile
     {
         throw new NotImplementedException();
     }
+
+    public Task<PortalFileDataDto> DownLoadAsync()
+    {
+        throw new NotImplementedException();
+    }
+
+    public Task<PortalFileDataDto> DownLoadAsync(PortalFileQueryDto query)
+    {
+        throw new NotImplementedException();
+    }
+
+    public Task<PortalFileDataDto> DownLoadAsync(PortalFileQueryDto query, string? format)
+    {
+        throw new NotImplementedException();
+    }
     
 }

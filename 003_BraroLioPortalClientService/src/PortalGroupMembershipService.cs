@@ -24,6 +24,19 @@ public class PortalGroupMembershipService(IHttpClientService httpClient, string 
 
     public override string EntityName => "membership";
     public override string Api => $"api/org/{_orgCode}/Group/{_groupId}/memberships";
+
+    public IMembershipInstance this[string name] => throw new NotImplementedException();
+
+    /// <summary>
+    /// A membership is addressed by its id org-wide, whichever group it belongs to.
+    /// </summary>
+    public IMembershipInstance this[int id] => new MembershipInstance(_httpClient, _orgCode, id);
+
+    /// <summary>
+    /// The signed-in user's memberships, from the same "me" route the user service uses.
+    /// </summary>
+    public Task<QueryResult<MembershipItemDto>> MyMembershipListAsync(MembershipQueryDto queryRequest)
+        => new PortalUserInstanceMemberships(_httpClient, _orgCode).MyMembershipListAsync(queryRequest);
     /// <summary>
     /// Bulk creation posts to an organisation-wide path that does not include the group id, so each
     /// item must carry its own group reference.

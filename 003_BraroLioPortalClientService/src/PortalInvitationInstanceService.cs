@@ -31,6 +31,11 @@ namespace BraroLio.Portal.Client.Service
             return response;
         }
 
+        public async Task<InvitationDataDto> UpdateAsync(InvitationCreateDto item)
+        {
+            return await _httpClient.PutAsync<InvitationCreateDto, InvitationDataDto>($"api/org/{_orgCode}/Invitation/{_token}", item);
+        }
+
         public async Task DeleteAsync()
         {
             await _httpClient.DeleteAsync($"api/org/{_orgCode}/Invitation/{_token}");
