@@ -164,7 +164,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                                         __builder5.OpenComponent<MudBlazor.MudIconButton>(57);
                                         __builder5.AddComponentParameter(58, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
                                         __builder5.AddComponentParameter(59, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Small));
-                                        __builder5.AddComponentParameter(60, "Title", "Edit");
+                                        __builder5.AddComponentParameter(60, "title", "Edit");
                                         __builder5.AddComponentParameter(61, "Class", "ml-1");
                                         __builder5.AddComponentParameter(62, "Icon", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M3 17.25V21h3.75L17.81 9.94l-3.75-3.75L3 17.25zM20.71 7.04c.39-.39.39-1.02 0-1.41l-2.34-2.34c-.39-.39-1.02-.39-1.41 0l-1.83 1.83 3.75 3.75 1.83-1.83z\"/>"));
                                         __builder5.AddComponentParameter(63, "OnClick", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, ((Action)(() => OnOpenEditArea(item))))));
@@ -203,7 +203,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                             __builder4.OpenComponent<MudBlazor.MudIconButton>(78);
                             __builder4.AddComponentParameter(79, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
                             __builder4.AddComponentParameter(80, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Small));
-                            __builder4.AddComponentParameter(81, "Title", "Save");
+                            __builder4.AddComponentParameter(81, "title", "Save");
                             __builder4.AddComponentParameter(82, "Icon", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M17 3H5c-1.11 0-2 .9-2 2v14c0 1.1.89 2 2 2h14c1.1 0 2-.9 2-2V7l-4-4zm-5 16c-1.66 0-3-1.34-3-3s1.34-3 3-3 3 1.34 3 3-1.34 3-3 3zm3-10H5V5h10v4z\"/>"));
                             // The Save button is disabled while EditLoading is true, which stops
                             // repeated saves of the same comment while the parent is still
@@ -217,7 +217,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                             __builder4.OpenComponent<MudBlazor.MudIconButton>(85);
                             __builder4.AddComponentParameter(86, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
                             __builder4.AddComponentParameter(87, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Small));
-                            __builder4.AddComponentParameter(88, "Title", "Cancel");
+                            __builder4.AddComponentParameter(88, "title", "Cancel");
                             __builder4.AddComponentParameter(89, "Icon", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M12 2C6.47 2 2 6.47 2 12s4.47 10 10 10 10-4.47 10-10S17.53 2 12 2zm5 13.59L15.59 17 12 13.41 8.41 17 7 15.59 10.59 12 7 8.41 8.41 7 12 10.59 15.59 7 17 8.41 13.41 12 17 15.59z\"/>"));
                             // Cancel returns the row to ReadOnly and restores the text captured
                             // when editing began.

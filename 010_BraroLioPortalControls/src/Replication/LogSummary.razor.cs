@@ -172,7 +172,7 @@ namespace BraroLio.Portal.Controls.Replication
 
                     toolbar.OpenComponent<MudIconButton>(22);
                     toolbar.AddComponentParameter(23, "Icon", "<rect fill=\"none\" height=\"24\" width=\"24\"/><path d=\"M5.77 7.15 7.2 4.78l1.03-1.71c.39-.65 1.33-.65 1.72 0l1.48 2.46-1.23 2.06-1 1.62-3.43-2.06zm15.95 5.82-1.6-2.66-3.46 2L18.87 16H20c.76 0 1.45-.43 1.79-1.11.14-.28.21-.58.21-.89 0-.36-.1-.71-.28-1.03zM16 21h1.5c.76 0 1.450-.43 1.79-1.11L20.74 17H16v-2l-4 4 4 4v-2zm-6-4H5.7l-.84 1.41c-.3.5-.32 1.12-.06 1.65.28.57.87.94 1.52.94H10v-4zm-3.88-2.65 1.73 1.04L6.48 9.9 1 11.27l1.7 1.02-.41.69c-.35.59-.38 1.31-.07 1.92l1.63 3.26 2.27-3.81zm10.9-9.21-1.3-2.17C15.35 2.37 14.7 2 14 2h-3.53l3.12 5.2-1.72 1.03 5.49 1.37 1.37-5.49-1.71 1.03z\"/>".Replace("1.450-.43", "1.45-.43"));
-                    toolbar.AddComponentParameter(24, "Title", "Refresh");
+                    toolbar.AddComponentParameter(24, "title", "Refresh");
                     toolbar.AddComponentParameter(25, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, RefreshLog));
                     toolbar.CloseComponent();
 
@@ -181,7 +181,7 @@ namespace BraroLio.Portal.Controls.Replication
                     // timer is created through the buttons.
                     toolbar.AddComponentParameter(28, "Disabled", !logLive);
                     toolbar.AddComponentParameter(29, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M6 6h12v12H6z\"/>");
-                    toolbar.AddComponentParameter(30, "Title", "Stop Live Refresh");
+                    toolbar.AddComponentParameter(30, "title", "Stop Live Refresh");
                     toolbar.AddComponentParameter(31, "Color", Color.Error);
                     toolbar.AddComponentParameter(32, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, DisableLogAutoRefresh));
                     toolbar.CloseComponent();
@@ -189,7 +189,7 @@ namespace BraroLio.Portal.Controls.Replication
                     toolbar.OpenComponent<MudIconButton>(34);
                     toolbar.AddComponentParameter(35, "Disabled", logLive);
                     toolbar.AddComponentParameter(36, "Icon", "<rect fill=\"none\" height=\"24\" width=\"24\"/><path d=\"M22,10v8h-2v-8H22z M20,20v2h2v-2H20z M18,17.29C16.53,18.95,14.39,20,12,20c-4.41,0-8-3.59-8-8c0-4.41,3.59-8,8-8v9 l7.55-7.55C17.72,3.34,15.02,2,12,2C6.48,2,2,6.48,2,12c0,5.52,4.48,10,10,10c2.25,0,4.33-0.74,6-2V17.29z\"/>");
-                    toolbar.AddComponentParameter(37, "Title", "Start Live Refresh");
+                    toolbar.AddComponentParameter(37, "title", "Start Live Refresh");
                     toolbar.AddComponentParameter(38, "Color", Color.Success);
                     toolbar.AddComponentParameter(39, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, EnableLogAutoRefresh));
                     toolbar.CloseComponent();
