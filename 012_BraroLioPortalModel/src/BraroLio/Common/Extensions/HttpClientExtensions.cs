@@ -26,6 +26,9 @@ public static class HttpClientExtensions
         if (queryRequestBase.CountOnly)
             httpParams.Add("CountOnly", queryRequestBase.CountOnly.ToString());
 
+        if (queryRequestBase.IsDescending)
+            httpParams.Add("IsDescending", queryRequestBase.IsDescending.ToString());
+
         if (!string.IsNullOrWhiteSpace(queryRequestBase.Where))
             httpParams.Add("Where", queryRequestBase.Where);
 
