@@ -50,6 +50,10 @@ public interface ICoreRepo
     ICoreEntity<MeterDataQuality> MeterDataQualities { get; }
     ICoreEntity<Invoice> Invoices { get; }
     ICoreEntity<InvoiceLineItem> InvoiceLineItems { get; }
+    /// <summary>
+    /// The invoice line items as a plain query (the same rows as InvoiceLineItems.Items).
+    /// </summary>
+    IQueryable<InvoiceLineItem> InvoicesLineItems { get; }
     ICoreEntity<BankTransaction> BankTransactions { get; }
     ICoreEntity<ReplicationActivityNode> ReplicationActivityNodes { get; }
     ICoreEntity<ReplicationJobNode> ReplicationJobNodes { get; }

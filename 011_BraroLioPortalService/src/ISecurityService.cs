@@ -1,6 +1,5 @@
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.Entities.Portfolio;
 using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Model.Interface;
 using System.Collections.Generic;

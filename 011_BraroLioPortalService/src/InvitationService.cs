@@ -7,7 +7,6 @@ using BraroLio.Common.Enums;
 using BraroLio.Common.Extensions;
 using BraroLio.Common.Exceptions;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Common.Interface;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service.ExtensionMethods;

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using BraroLio.Common.Exceptions;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.Ldap;
 
 namespace BraroLio.Portal.Service;
 

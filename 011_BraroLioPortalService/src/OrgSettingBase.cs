@@ -1,3 +1,5 @@
+using SendGrid.Helpers.Mail;
+
 namespace BraroLio.Portal.Service;
 
 public class OrgSettingBase

@@ -3,13 +3,11 @@ using Microsoft.Extensions.Logging;
 
 using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.Exceptions;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service.FileCreationServices;
 using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices;
 using BraroLio.Portal.Service.OrgServices.Files;
-using BraroLio.Portal.Service.OrgServices.Files.Options;
 
 namespace BraroLio.Portal.Service;
 

@@ -1,6 +1,5 @@
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Service.UserServices;
 
 namespace BraroLio.Portal.Service;
 

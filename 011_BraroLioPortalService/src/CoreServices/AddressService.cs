@@ -3,7 +3,6 @@ using Common;
 using Common.Exceptions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Models.UserAccess;
 
 namespace BraroLio.Portal.Service.CoreServices;
 

@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Microsoft.EntityFrameworkCore;
-using BraroLio.Common.Utilities;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Models.Replications;
 using BraroLio.Common.Exceptions;

@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.Context;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;

@@ -1,5 +1,4 @@
 using BraroLio.Portal.Model.Models.DataServices;
-using BraroLio.Portal.Model.Models.Sys;
 
 namespace BraroLio.Portal.Service.DataServices;
 

@@ -6,7 +6,6 @@ using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Service.FileCreationServices.Models;
 using BraroLio.Settlements.FrontEnd.SharedModel;
 
 namespace BraroLio.Portal.Service.FileCreationServices

@@ -1,3 +1,4 @@
+using SendGrid.Helpers.Mail;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;

@@ -11,7 +11,6 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Models;
 using BraroLio.Portal.Service.Helpers;
-using BraroLio.Portal.IdentityService.Resolvers;
 using FileLink = BraroLio.Portal.Model.Entities.FileLink;
 
 namespace BraroLio.Portal.Service.OrgServices;

@@ -2,7 +2,6 @@ using System.Linq.Dynamic.Core;
 using FluentValidation;
 using Humanizer.Localisation;
 using Microsoft.EntityFrameworkCore;
-using BraroLio.AzureServices.Infrastructure;
 using BraroLio.Common;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;

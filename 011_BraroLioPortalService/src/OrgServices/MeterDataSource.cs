@@ -1,11 +1,8 @@
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ExternalData;
-using BraroLio.Portal.Model.Interface.Invoices;
-using BraroLio.Portal.Model.Interface.MeterData;
 using BraroLio.Portal.Model.Models.DataServices;
 using BraroLio.Portal.Model.Models.FileRequests;
-using InvoiceGetRequest = BraroLio.Portal.Model.Interface.Invoices.InvoiceGetRequest;
 
 namespace BraroLio.Portal.Service.OrgServices;
 

@@ -6,7 +6,6 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using System.Linq.Dynamic.Core;
 using System.Text.Json;
-using BraroLio.Portal.Service.Extensions;
 
 namespace BraroLio.Portal.Service.OrgServices;
 

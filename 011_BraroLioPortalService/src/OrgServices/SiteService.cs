@@ -2,7 +2,6 @@ using System.Text.Json.Nodes;
 using Dapper;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.General;
 using BraroLio.Portal.Model.Interface;
 using Microsoft.EntityFrameworkCore;
 

@@ -2,7 +2,6 @@ using System.Linq.Dynamic.Core;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Extensions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Service.OrgServices.Base;
 using Humanizer;

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Common.Exceptions;
 using Common.Interface;
-using Common.Json;
-using Common.Utilities.Extentions;
 using FluentValidation;
 using Humanizer;
 using Microsoft.EntityFrameworkCore;

@@ -1,8 +1,6 @@
 using System.Linq;
 using Common.Exceptions;
 using Common.Interface;
-using Common.Json;
-using Common.Utilities.Extentions;
 using Microsoft.EntityFrameworkCore;
 using System.ComponentModel.DataAnnotations;
 using BraroLio.Portal.Model;

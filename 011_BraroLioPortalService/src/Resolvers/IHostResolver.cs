@@ -1,4 +1,3 @@
-using BraroLio.Portal.Model.AppConfig;
 using Microsoft.Extensions.Configuration;
 
 namespace BraroLio.Portal.Service.Resolvers;

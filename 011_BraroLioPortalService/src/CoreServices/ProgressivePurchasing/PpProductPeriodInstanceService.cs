@@ -1,5 +1,4 @@
 using System.Linq.Expressions;
-using Common.Enums.ProgressivePurchasing;
 using Common.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Common.Extensions;

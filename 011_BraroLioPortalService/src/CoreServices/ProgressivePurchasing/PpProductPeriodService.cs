@@ -1,6 +1,5 @@
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Service.CoreServices.ProductPeriods;
 
 namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 

@@ -3,10 +3,7 @@ using Microsoft.Extensions.Primitives;
 using BraroLio.Common.Enums;
 using BraroLio.Common.Exceptions.DataServices;
 using BraroLio.Common.Extensions;
-using BraroLio.Common.Guards;
 using BraroLio.Portal.Model.Constants;
-using BraroLio.Portal.Model.Extensions;
-using BraroLio.Portal.Model.Helpers.DashboardCharts;
 using BraroLio.Portal.Service.ExtensionMethods;
 
 namespace BraroLio.Portal.Service.DataServices.Providers;

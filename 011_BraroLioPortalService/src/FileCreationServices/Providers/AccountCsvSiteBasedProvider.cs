@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Logging;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
-using BraroLio.Portal.Service.Interface;
 
 namespace BraroLio.Portal.Service.FileCreationServices.Providers
 {

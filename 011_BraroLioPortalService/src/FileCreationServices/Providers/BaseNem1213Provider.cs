@@ -1,11 +1,8 @@
 using Common;
-using Common.Constants;
 using Common.Exceptions;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Service.FileCreationServices.FileProcessors;
-using BraroLio.Portal.Service.FileCreationServices.Models;
 
 namespace BraroLio.Portal.Service.FileCreationServices.Providers;
 public abstract class BaseNem1213Provider : AccountCsvSiteBasedProvider

@@ -1,6 +1,5 @@
 using System.Linq;
 using BraroLio.Portal.IdentityService;
-using BraroLio.Portal.Model.Database;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 

@@ -1,26 +1,15 @@
-using Common.Data.Contracts;
 using Common.Exceptions;
 using Common.Extensions;
-using Common.Utils.DateAndTime;
-using global::Common.Logging;
-using global::Common.Utils.Extensions;
 using Microsoft.EntityFrameworkCore;
 
 using Microsoft.IdentityModel.Tokens;
-using Repository.Core.Dtos;
 using BraroLio.Common;
-using BraroLio.Common.Data.Interface.Pagination;
 using BraroLio.Common.Extensions;
-using BraroLio.Common.Utils.PagingUtils;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.Equipment;
 using BraroLio.Portal.Model.Interface.Data;
-using BraroLio.Portal.Model.Interface.Files;
 using BraroLio.Portal.Service.OrgServices.Base;
-using BraroLio.Portal.Service.OrgServices.Billing;
-using BraroLio.Portal.Service.ServiceRequests;
 
 using BraroLio.Portal.Service.ExtensionMethods;
 using BraroLio.Portal.Service.OrgServices.Data;

@@ -1,9 +1,7 @@
 using Common.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Common.Exceptions;
-using BraroLio.Portal.Model.Dtos;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Service.Repository;
 
 namespace BraroLio.Portal.Service.OrgServices.Data
 {

@@ -8,9 +8,7 @@ using System.Data.Common;
 using System.Linq.Expressions;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface.Data;
-using BraroLio.Portal.Model.Migrations;
 using BraroLio.Portal.Model.Models.Dashboards;
-using BraroLio.Portal.Service.Model.Dashboards; 
 namespace BraroLio.Portal.Service.OrgServices.Data
 {
     public class MonthlyTotalsByTou : BaseAccountDataService, IDataProvider

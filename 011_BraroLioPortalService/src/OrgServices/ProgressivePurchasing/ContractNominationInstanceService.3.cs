@@ -10,27 +10,14 @@ using System.Data;
 using System.Dynamic;
 using System.Linq;
 using System.Reflection.Metadata;
-using BraroLio.AzureServices.Storage;
-using BraroLio.Portal.Common.Cryptography;
-using BraroLio.Portal.Common.DataContext;
-using BraroLio.Portal.Common.Extensions;
-using BraroLio.Portal.Common.Logger;
-using BraroLio.Portal.Common.Services;
-using BraroLio.Portal.Common.Utilities;
-using BraroLio.Portal.IdentityService.Data;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Entities.Base;
-using BraroLio.Portal.Model.Entities.Common;
-using BraroLio.Portal.Model.Entities.DSR;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.CommonIntegration;
-using BraroLio.Portal.Model.Interface.DSR;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Model.Services;
 using BraroLio.Settlements.FrontEnd.SharedModel;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing

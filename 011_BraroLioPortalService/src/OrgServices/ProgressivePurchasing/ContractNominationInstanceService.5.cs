@@ -1,13 +1,9 @@
 using Common.Exceptions;
 using Microsoft.EntityFrameworkCore;
-using BraroLio.Portal.Model.Entities.Masters;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.IdentityService;
-using BraroLio.Portal.Model.Interface.Masters;
-using BraroLio.Portal.Model.Interface.Organization;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using OrgSect = BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 

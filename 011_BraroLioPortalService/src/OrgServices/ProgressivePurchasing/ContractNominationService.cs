@@ -1,18 +1,12 @@
 using Common.Exceptions;
 using Microsoft.EntityFrameworkCore;
-using BraroLio.AzureServices.Interfaces;
 using BraroLio.Common.Extensions;
-using BraroLio.Portal.IdentityService.Constants;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Constants;
-using BraroLio.Portal.Model.Entities.Core;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
-using BraroLio.Portal.Model.Enums.Core;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Model.Interface.UserManagement;
-using BraroLio.Portal.Model.SearchQueries.Organisation.ProgressivePurchasing;
 using BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 using BraroLio.Settlements.FrontEnd.SharedModel;
 

@@ -3,15 +3,11 @@ using Common.Exceptions;
 using Common.Helpers;
 using Common.Interface;
 using Microsoft.EntityFrameworkCore;
-using BraroLio.Portal.DataAccess.Repository;
-using BraroLio.Portal.DataAccess.Repository.Interface;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Model.ViewModels.Dto.Year;
-using Common.Helpers.Sendgrid;
 using SendGrid.Helpers.Mail;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing

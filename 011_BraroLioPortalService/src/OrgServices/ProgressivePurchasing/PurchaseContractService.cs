@@ -13,7 +13,6 @@ using Microsoft.IdentityModel.Tokens;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
-using BraroLio.Portal.Service.OrgServices.PurchaseGroups;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
 
