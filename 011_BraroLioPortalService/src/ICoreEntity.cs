@@ -13,7 +13,10 @@ public interface ICoreEntity<T> where T : class
     /// </summary>
     T? Get(params object[] key);
 
-    void Add(T entity);
+    /// <summary>
+    /// Returns the entity added, so callers can keep it for its generated key after saving.
+    /// </summary>
+    T Add(T entity);
     void Update(T entity);
     void Delete(T entity);
     void AddRange(T[] entities);

@@ -343,5 +343,8 @@ namespace BraroLio.Portal.Service.CoreServices
             return await ListAsync(null);
         }
 
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(MarketDataQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(MarketDataQueryDto query, string? format) => throw new NotImplementedException();
     }
 }

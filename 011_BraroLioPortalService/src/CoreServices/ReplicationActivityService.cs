@@ -385,4 +385,7 @@ public class ReplicationActivityService : IReplicationActivity {
         return items;
     }
 
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ReplicationActivityDataQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ReplicationActivityDataQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -389,6 +389,9 @@ namespace BraroLio.Portal.Service.CoreServices
             }
             return result;
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(ReplicationJobDataQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(ReplicationJobDataQueryDto query, string? format) => throw new NotImplementedException();
     }
 
 }

@@ -105,5 +105,11 @@ namespace BraroLio.Portal.Service.CoreServices
 
             return filtered;
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(LogDataQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(LogDataQueryDto query, string? format) => throw new NotImplementedException();
+        public IReplicationLogInstance this[string name] => throw new NotImplementedException();
+        public IReplicationLogInstance this[int id] => throw new NotImplementedException();
+        public Task<ReplicationLogDataDto> CreateAsync(ReplicationLogDataUpdateDto item) => throw new NotImplementedException();
     }
 }

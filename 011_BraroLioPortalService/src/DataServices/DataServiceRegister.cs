@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BraroLio.Common.Exceptions.DataServices;
 using BraroLio.Common.Extensions;
+using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Models.DataServices;
 using BraroLio.Portal.Service.Security;

@@ -264,4 +264,12 @@ public class AccountDocumentService(
         // overwriting each other.
         return name.Trim('.').Length == 0 ? folder : $"{folder}/{name}";
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(AccountDocumentQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(AccountDocumentQueryDto query, string? format) => throw new NotImplementedException();
+    public IAccountDocumentInstance this[string name] => throw new NotImplementedException();
+    public IAccountDocumentInstance this[int id] => throw new NotImplementedException();
+    public Task<AccountDocumentDataDto> CreateAsync(AccountDocumentCreateDto item) => CreateAsync(item, []);
+    public Task<QueryResult<AccountDocumentDataDto>> ListAsync() => ListAsync(new AccountDocumentQueryDto());
+    public MetaData Info() => new() { EntityName = nameof(AccountDocument) };
 }

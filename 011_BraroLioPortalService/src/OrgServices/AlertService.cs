@@ -125,4 +125,10 @@ public class AlertService : IAlert
             }
         };
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(AlertQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(AlertQueryDto query, string? format) => throw new NotImplementedException();
+    public IAlertInstance this[string name] => throw new NotSupportedException();
+    public Task<QueryResult<AlertItemDto>> ListAsync() => ListAsync(new AlertQueryDto());
+    public MetaData Info() => new() { EntityName = "Alert" };
 }

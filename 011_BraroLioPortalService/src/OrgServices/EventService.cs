@@ -173,4 +173,7 @@ internal class EventService : IEvent
 
         return source;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(EventQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(EventQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -227,6 +227,9 @@ public class GrantService : Model.Interface.IGrant, IEntity<IGrantInstance, Gran
             await _internalContext.CoreRepo.SaveChangesAsync();
         }
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(GrantQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(GrantQueryDto query, string? format) => throw new NotImplementedException();
 }
 
 internal class GrantInstanceService : IGrantInstance, IEntityInstance<GrantDataDto, GrantUpdateDto>

@@ -237,4 +237,12 @@ public class MembershipService : IMembership
 
         return filter;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(MembershipQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(MembershipQueryDto query, string? format) => throw new NotImplementedException();
+    /// <summary>
+    /// The memberships of the calling user in this org.
+    /// </summary>
+    public Task<QueryResult<MembershipItemDto>> MyMembershipListAsync(MembershipQueryDto queryRequest) =>
+        new UserMembershipService(_internalContext, _internalContext.UserItemDto.UserId).MyMembershipListAsync(queryRequest);
 }

@@ -109,4 +109,7 @@ internal class PortalFileService : IPortalFile
     EntityName = "PortalFile",
     FileFormats = new[] { "csv" }
   };
+  public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+  public Task<PortalFileDataDto> DownLoadAsync(PortalFileQueryDto query) => throw new NotImplementedException();
+  public Task<PortalFileDataDto> DownLoadAsync(PortalFileQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -39,6 +39,7 @@ class PortalFileServiceInstance : IPortalFileInstance
 		var portalFile = await _internalContext.CoreRepo.PortalFiles.Items.FirstOrDefaultAsync(n => n.FileId == _id);
 		if (portalFile == null) throw new AlsalioNotFoundException("File not found");
 		_internalContext.CoreRepo.PortalFiles.Delete(portalFile);
+		await _internalContext.CoreRepo.SaveChangesAsync();
 	}
 
 	public async Task<(string name, Stream stream)> DownLoadAsync()
@@ -50,4 +51,15 @@ class PortalFileServiceInstance : IPortalFileInstance
 		// A null stored name comes back as an empty string.
 		return (portalFile.FileName ?? string.Empty, stream);
 	}
+
+	public Task<PortalFileDataDto> DataAsync() => throw new NotImplementedException();
+
+	public Task<PortalFileDataDto> UpdateAsync(PortalFileUpdateDto item) => throw new NotImplementedException();
+
+	/// <summary>
+	/// The file's content, as DownLoadAsync reads it.
+	/// </summary>
+	public async Task<Stream> DownloadFileRequest() => (await DownLoadAsync()).stream;
+
+	public Task<Stream> DownloadFileRequest(string downloadToken) => new PortalFileServiceInstance(downloadToken, _internalContext).DownloadFileRequest();
 }

@@ -15,4 +15,17 @@ public class ReportInstanceService : IReportInstance
 		_internalContext = internalContext;
 		_reference = reference;
 	}
+
+	/// <summary>
+	/// Data and updates come from the organisation's report service, as the report list does.
+	/// </summary>
+	public Task<ReportDataDto> DataAsync() => _internalContext.OrgService.Report[_reference].DataAsync();
+
+	public Task<ReportDataDto> UpdateAsync(ReportUpdateDto item) => _internalContext.OrgService.Report[_reference].UpdateAsync(item);
+
+	public Task DeleteAsync() => throw new NotImplementedException();
+
+	public Task<ReportDataDto> ExecuteAsync() => throw new NotImplementedException();
+
+	public IReport ReportRuns => throw new NotImplementedException();
 }

@@ -266,4 +266,7 @@ internal class ResourceService :
 
         return request;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ResourceQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ResourceQueryDto query, string? format) => throw new NotImplementedException();
 }

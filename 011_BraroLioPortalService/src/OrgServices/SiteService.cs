@@ -153,4 +153,9 @@ public class SiteService : ISite, IEntity<ISiteInstance, SiteDataDto, SiteUpdate
     {
         return await ListAsync((SiteQueryDto?)null);
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(SiteQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(SiteQueryDto query, string? format) => throw new NotImplementedException();
+    public Task<SiteDataDto> CreateAsync(SiteUpdateDto item) => throw new NotImplementedException();
+    public MetaData Info() => new() { EntityName = "Site" };
 }

@@ -191,4 +191,9 @@ public class UserMembershipService : IMembership
 
 
 
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(MembershipQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(MembershipQueryDto query, string? format) => throw new NotImplementedException();
+    public IMembershipInstance this[string name] => new MembershipInstanceService(name, _internalContext);
+    public Task CreateBulkAsync(List<MembershipUpdateDto> items) => new MembershipService(_internalContext).CreateBulkAsync(items);
 }

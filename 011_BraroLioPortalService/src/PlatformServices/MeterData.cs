@@ -1,5 +1,6 @@
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Service.OrgServices;
 
 namespace BraroLio.Portal.Service.PlatformServices;
 

@@ -20,4 +20,10 @@ public class PpProductPeriodService(InternalContext internalContext) : IPpProduc
     {
         return new MetaData { EntityName = "ProductPeriod" };
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PpProductPeriodQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PpProductPeriodQueryDto query, string? format) => throw new NotImplementedException();
+    public Task<PpProductPeriodDataDto> CreateAsync(PpProductPeriodCreateDto item) => throw new NotImplementedException();
+    public Task<QueryResult<PpProductPeriodItemDto>> ListAsync() => throw new NotImplementedException();
+    public Task<QueryResult<PpProductPeriodItemDto>> ListAsync(PpProductPeriodQueryDto queryRequest) => throw new NotImplementedException();
 }

@@ -234,5 +234,8 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
         {
             return new MetaData() { EntityName = "Product" };
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpProductQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpProductQueryDto query, string? format) => throw new NotImplementedException();
     }
 }

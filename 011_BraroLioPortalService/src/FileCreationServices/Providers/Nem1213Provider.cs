@@ -31,7 +31,7 @@ internal class Nem1213Provider: AccountCsvSiteBasedProvider
     /// Each child carries the request type of the provider that created it, and that type picks the
     /// delegate.
     /// </summary>
-    internal override Task<(string payload, bool required)> CreateCsvPayload(FileRequestDownload request)
+    internal override Task<(string payload, bool dataComplete)> CreateCsvPayload(FileRequestDownload request)
     {
         if (request.RequestType == FileRequestType.NEM12)
         {

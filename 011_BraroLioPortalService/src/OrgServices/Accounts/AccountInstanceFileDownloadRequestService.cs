@@ -103,4 +103,18 @@ public class AccountInstanceFileDownloadRequestService : IFileDownloadRequest
             RequestType = requestType
         });
     }
+
+    public Task<TransactionResponseDownloadDto> DownloadAsync(TransactionRequestDownloadDto request)
+        => new TransactionInstanceService(_internalContext, string.IsNullOrEmpty(_accountNumber) ? null : _accountNumber).DownloadAsync(request);
+
+    public Task<FileRequestStatusModel> GetFileDownloadRequestById(int id) => this[id].GetStatusAsync();
+
+    public async Task<FileRequestStatusModel> CancelFileDownloadRequestById(int id)
+    {
+        await _internalContext.MasterService.CancelFileRequest(id);
+        return await _internalContext.MasterService.GetFileStatus(id);
+    }
+
+    public async Task<Stream> DownloadFileRequest(string token)
+        => (await new FileDownloadRequestInstance(token, _internalContext).DownloadAsync()).Item2;
 }

@@ -1,3 +1,5 @@
+using BraroLio.Portal.Model.Entities;
+
 namespace BraroLio.Portal.Service.OrgServices.Base;
 
 public abstract class AccountCustomerBaseService(InternalContext internalContext)

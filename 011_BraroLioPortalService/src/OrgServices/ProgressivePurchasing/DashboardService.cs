@@ -217,5 +217,8 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
         {
             throw new NotSupportedException();
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpDashboardQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpDashboardQueryDto query, string? format) => throw new NotImplementedException();
     }
 }

@@ -119,4 +119,15 @@ public class
 
         return await DataAsync();
     }
+
+    public async Task DeleteAsync()
+    {
+        _internalContext.ValidatePermissions();
+
+        var entity = await _purchaseContractPeriod.FirstOrDefaultAsync() ??
+                     throw new BraroLio.Common.Exceptions.AlsalioNotFoundException("PP Tranche Not Found");
+
+        _internalContext.CoreRepo.PurchaseContractPeriods.Delete(entity);
+        await _internalContext.CoreRepo.SaveChangesAsync();
+    }
 }

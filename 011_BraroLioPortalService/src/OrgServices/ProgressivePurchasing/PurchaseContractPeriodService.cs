@@ -1,3 +1,5 @@
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
@@ -7,6 +9,8 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
     /// </summary>
     public partial class PurchaseContractPeriodService : IPurchaseContractPeriod
     {
+        private readonly InternalContext aop;
+
         public PurchaseContractPeriodService(InternalContext internalContext)
         {
             aop = internalContext;
@@ -16,5 +20,13 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
         /// cached between lookups.
         /// </summary>
         public IPurchaseContractPeriodInstance this[int id] => new PurchaseContractPeriodInstanceService(id, aop);
+        public IPurchaseContractPeriodInstance this[string name] => new PurchaseContractPeriodInstanceService(name, aop);
+        public Task<PurchaseContractPeriodDataDto> CreateAsync(PurchaseContractPeriodUpdateDto item) => throw new NotImplementedException();
+        public Task<QueryResult<PurchaseContractPeriodItemDto>> ListAsync() => throw new NotImplementedException();
+        public Task<QueryResult<PurchaseContractPeriodItemDto>> ListAsync(PurchaseContractPeriodQueryDto queryRequest) => throw new NotImplementedException();
+        public MetaData Info() => new() { EntityName = "PurchaseContractPeriod" };
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PurchaseContractPeriodQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PurchaseContractPeriodQueryDto query, string? format) => throw new NotImplementedException();
     }
 }

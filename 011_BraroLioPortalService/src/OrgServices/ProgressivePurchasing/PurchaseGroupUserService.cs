@@ -6,6 +6,7 @@ using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
 

@@ -122,4 +122,7 @@ public class PurchaseSwapService : IPurchaseSwap
             EntityName = "PurchaseSwap",
         };
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseSwapQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseSwapQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -37,4 +37,7 @@ public class SwapContractService : ISwapContract
     {
         throw new NotImplementedException();
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ISwapContract.SwapContractQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ISwapContract.SwapContractQueryDto query, string? format) => throw new NotImplementedException();
 }
