@@ -1,6 +1,5 @@
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.Context;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
@@ -344,5 +343,8 @@ namespace BraroLio.Portal.Service.CoreServices
             return await ListAsync(null);
         }
 
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(MarketDataQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(MarketDataQueryDto query, string? format) => throw new NotImplementedException();
     }
 }
