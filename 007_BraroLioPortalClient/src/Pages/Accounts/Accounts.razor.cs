@@ -516,7 +516,7 @@ public class Accounts : MenuPageComponentBase
             builder.OpenElement(58, "div");
             builder.AddAttribute(59, "style", "padding: 14px; display: flex");
             builder.OpenComponent<AlsalioText>(60);
-            builder.AddComponentParameter(61, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(61, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(62, "Style", "margin-top: 2px");
             builder.AddComponentParameter(63, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
             builder.AddAttribute(64, "ChildContent", (RenderFragment)(textBuilder =>
@@ -538,7 +538,7 @@ public class Accounts : MenuPageComponentBase
             builder.CloseComponent();
 
             builder.OpenComponent<AlsalioText>(74);
-            builder.AddComponentParameter(75, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(75, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(76, "Style", "margin-top: 2px");
             builder.AddComponentParameter(77, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
             builder.AddAttribute(78, "ChildContent", (RenderFragment)(textBuilder =>
@@ -769,7 +769,7 @@ public class Accounts : MenuPageComponentBase
 
     private static RenderFragment LabelChip(LabelItemDto label) => builder =>
     {
-        builder.OpenComponent<MudChip>(0);
+        builder.OpenComponent<MudChip<string>>(0);
         builder.AddComponentParameter(1, "Size", Size.Small);
         // The text colour is chosen to contrast with the label's own background colour.
         builder.AddComponentParameter(2, "Style", $"color: {LabelHelper.GetContrastingTextColor(label.LabelColor)}; background-color: {label.LabelColor}");

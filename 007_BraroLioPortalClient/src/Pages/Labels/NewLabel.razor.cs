@@ -18,7 +18,7 @@ using Microsoft.AspNetCore.Authorization;
 namespace BraroLio.Portal.Client.Pages.Labels;
 
 [Authorize]
-public class NewLabel : ComponentBase
+public class NewLabel : Microsoft.AspNetCore.Components.ComponentBase
 {
     [Inject]
     public ISnackbar SnackBar { get; set; } = null!;
@@ -44,7 +44,7 @@ public class NewLabel : ComponentBase
     /// Both values are read from the cascaded ClientConfig on every access, so they follow config
     /// changes on the next render.
     /// </summary>
-    protected MudBlazor.Utilities.MudColor BackgroundColor => ClientConfig.Theme.Palette.Primary;
+    protected MudBlazor.Utilities.MudColor BackgroundColor => ClientConfig.Theme.PaletteLight.Primary;
     protected string[] _colorArray => ClientConfig.ComponentColorPalette;
 
     /// <summary>
@@ -60,7 +60,7 @@ public class NewLabel : ComponentBase
             content.OpenElement(0, "div");
             content.AddAttribute(1, "style", "margin-top:10px");
 
-            content.OpenComponent<MudChip>(2);
+            content.OpenComponent<MudChip<string>>(2);
             // While Colour is unset, background-color is left empty, and the chip shows its
             // default styling.
             content.AddComponentParameter(3, "Style", $"color: {LabelHelper.GetContrastingTextColor(_createDto.Colour)}; background-color: {_createDto.Colour}");

@@ -38,7 +38,7 @@ namespace BraroLio.Portal.Client.Pages.Sites
         private DataFrame _dataFrameMonthly = default!;
         private List<BreadcrumbItem> Breadcrumbs { get; set; } = default!;
         private SiteConfigData? _siteConfigData = default!;
-        private DateRange _dateRange = default!;
+        private MudBlazor.DateRange _dateRange = default!;
         private AggregationLevel _aggregationLevel;
         private PortalSiteTabParameters _portalSiteTabParameters= default!;
         private readonly string _loginUser = string.Empty;
@@ -121,7 +121,7 @@ namespace BraroLio.Portal.Client.Pages.Sites
             return await OrgService.Api.Site[Nmi!].MeterData[Nmi!].DataPoints.ListAsync(query);
         }
 
-        private async Task OnChangeDate(DateRange dateRange)
+        private async Task OnChangeDate(MudBlazor.DateRange dateRange)
         {
             _dateRange = dateRange;
             // Reloads with the new range but the current aggregation level, so both stay in step.

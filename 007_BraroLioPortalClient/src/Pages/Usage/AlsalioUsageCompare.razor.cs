@@ -22,13 +22,13 @@ public partial class AlsalioUsageCompare : ComponentBase
     [Inject]
     protected IService PortalService { get; set; }
 
-    [Parameter] public DateRange DateRange { get; set; }
+    [Parameter] public MudBlazor.DateRange DateRange { get; set; }
 
     [Parameter] public List<ChartViewModel> SingleChartList { get; set; }
     [Parameter] public List<ChartViewModel> ComparisonChartList { get; set; }
 
     [Parameter]
-    public EventCallback<DateRange> OnChangeDate { get; set; }
+    public EventCallback<MudBlazor.DateRange> OnChangeDate { get; set; }
 
     [Parameter]
     public EventCallback<AggregationLevel> OnChangeAggregationLevel { get; set; }

@@ -28,7 +28,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
 
     public partial class Usage : MenuPageComponentBase
     {
-        private DateRange _dateRange { get; set; }
+        private MudBlazor.DateRange _dateRange { get; set; }
         private AggregationLevel _aggregationLevel;
         private List<ChartViewModel> SingleChartList { get; set; }
         private List<ChartViewModel> ComparisonChartList { get; set; }
@@ -147,7 +147,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
         /// The range is stored first for the same reason: each query takes its FromDate and ToDate
         /// from _dateRange.
         /// </summary>
-        private async Task OnChangeDate(DateRange dateRange)
+        private async Task OnChangeDate(MudBlazor.DateRange dateRange)
         {
             _dateRange = dateRange;
             await OnLoadUsage();

@@ -73,7 +73,7 @@ public class AlsalioFileDownloadRequest : ComponentBase
     
     private List<FileDownloadRequestItemDto> _fileRequestStatusList;
 
-    private DateRange _dateRange = new DateRange();
+    private MudBlazor.DateRange _dateRange = new MudBlazor.DateRange();
     private OrgService _orgService;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
@@ -167,7 +167,7 @@ public class AlsalioFileDownloadRequest : ComponentBase
         builder.AddAttribute(13, "DateRange", _dateRange);
         // The picker passes back a new DateRange, which replaces the field. Submit and validate
         // use the latest selection.
-        builder.AddAttribute(14, "DateRangeChanged", EventCallback.Factory.Create<DateRange>(this, value => _dateRange = value));
+        builder.AddAttribute(14, "DateRangeChanged", EventCallback.Factory.Create<MudBlazor.DateRange>(this, value => _dateRange = value));
         builder.CloseComponent();
     }
 
@@ -298,7 +298,7 @@ public class AlsalioFileDownloadRequest : ComponentBase
         {
             _dateRangeWithText.FromDate = FromDate;
             _dateRangeWithText.ToDate = ToDate;
-            _dateRange = new DateRange(FromDate, ToDate);
+            _dateRange = new MudBlazor.DateRange(FromDate, ToDate);
             _intervalWithText.Interval = Interval;
             _intervalWithText.Period = IntervalPeriod;
         }

@@ -89,18 +89,18 @@ public class NemDataBackup : ComponentBase
                     __builder4.OpenComponent<global::MudBlazor.MudSwitch<bool>>(30);
                     __builder4.AddComponentParameter(31, "Color", global::MudBlazor.Color.Primary);
                     __builder4.AddComponentParameter(32, "Label", "Recreate all existing files");
-                    __builder4.AddComponentParameter(33, "Checked", _recreate);
+                    __builder4.AddComponentParameter(33, "Value", _recreate);
                     // The inferred callback writes the switch value back into the field. Because
                     // this card and the estimate card share _recreate, the estimate text follows
                     // the switch on the next render.
-                    __builder4.AddComponentParameter(34, "CheckedChanged", EventCallback.Factory.Create<System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _recreate = __value, _recreate)));
+                    __builder4.AddComponentParameter(34, "ValueChanged", EventCallback.Factory.Create<System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _recreate = __value, _recreate)));
                     __builder4.CloseComponent();
                     __builder4.AddMarkupContent(35, "\r\n                    ");
                     __builder4.OpenComponent<global::MudBlazor.MudSwitch<bool>>(36);
                     __builder4.AddComponentParameter(37, "Color", global::MudBlazor.Color.Primary);
                     __builder4.AddComponentParameter(38, "Label", "Zip all file together");
-                    __builder4.AddComponentParameter(39, "Checked", _zip);
-                    __builder4.AddComponentParameter(40, "CheckedChanged", EventCallback.Factory.Create<System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _zip = __value, _zip)));
+                    __builder4.AddComponentParameter(39, "Value", _zip);
+                    __builder4.AddComponentParameter(40, "ValueChanged", EventCallback.Factory.Create<System.Boolean>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _zip = __value, _zip)));
                     __builder4.CloseComponent();
                     __builder4.CloseElement();
                     __builder4.CloseElement();

@@ -31,6 +31,9 @@ public partial class AccountHierarchy : ComponentBase
 
     private TreeItemData? RootTreeItems { get; set; }
 
+    private static List<MudBlazor.TreeItemData<TreeItemData>> ToTreeItems(HashSet<TreeItemData> items) =>
+        items.Select(i => new MudBlazor.TreeItemData<TreeItemData> { Value = i, Expandable = i.CanExpand, Children = ToTreeItems(i.TreeItems) }).ToList();
+
     private string[] ColorArray => ClientConfig.ComponentColorPalette;
 
     private TreeItemData? _selectedValue;

@@ -185,7 +185,7 @@ public class Payments : MenuPageComponentBase
                                     __builder5.OpenElement(46, "div");
                                     __builder5.AddAttribute(47, "style", "padding: 14px; display: flex");
                                     __builder5.OpenComponent<AlsalioText>(48);
-                                    __builder5.AddAttribute(49, "ThemeColor", Theme?.Palette.TextSecondary);
+                                    __builder5.AddAttribute(49, "ThemeColor", Theme?.PaletteLight.TextSecondary);
                                     __builder5.AddAttribute(50, nameof(AlsalioText.Style), "margin-top: 2px");
                                     __builder5.AddAttribute(51, nameof(AlsalioText.FontWeight), TextFontWeight.Bold);
                                     __builder5.AddAttribute(52, "ChildContent", (RenderFragment)(__builder6 =>
@@ -208,7 +208,7 @@ public class Payments : MenuPageComponentBase
                                     __builder5.CloseComponent();
                                     __builder5.AddMarkupContent(61, "\r\n                                ");
                                     __builder5.OpenComponent<AlsalioText>(62);
-                                    __builder5.AddAttribute(63, "ThemeColor", Theme?.Palette.TextSecondary);
+                                    __builder5.AddAttribute(63, "ThemeColor", Theme?.PaletteLight.TextSecondary);
                                     __builder5.AddAttribute(64, nameof(AlsalioText.Style), "margin-top: 2px");
                                     __builder5.AddAttribute(65, nameof(AlsalioText.FontWeight), TextFontWeight.Bold);
                                     __builder5.AddAttribute(66, "ChildContent", (RenderFragment)(__builder6 =>

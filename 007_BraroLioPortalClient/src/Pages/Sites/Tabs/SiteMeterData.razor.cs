@@ -28,8 +28,8 @@ public partial class  SiteMeterData : MenuPageComponentBase
     [Inject] protected IJSRuntime JsRuntime { get; set; } = null!;
     [Parameter] public string Nmi { get; set; } = null!;
     [Parameter] public DataFrame DataFrame { get; set; } = null!;
-    [Parameter] public DateRange DateRange { get; set; }
-    [Parameter] public EventCallback<DateRange> OnChangeDate { get; set; }
+    [Parameter] public MudBlazor.DateRange DateRange { get; set; }
+    [Parameter] public EventCallback<MudBlazor.DateRange> OnChangeDate { get; set; }
     [Parameter] public EventCallback<AggregationLevel> OnChangeAggregationLevel { get; set; }
 
     private PlotlyChart _chart = null!;
