@@ -1,4 +1,5 @@
 using System.Net;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -7,8 +8,9 @@ using MudBlazor;
 namespace BraroLio.Portal.Client.Components.UI;
 
 /// <summary>
-/// Editor for a note's content in its plainest form: a multi-line text box. Content loaded as HTML
-/// is edited as written; text typed without markup is returned as HTML with its line breaks kept.
+/// Editor for a note's content in its plainest form: a multi-line text box. Content holding HTML
+/// tags is edited and returned as written; text without tags is returned as HTML, encoded, with its
+/// line breaks kept.
 /// </summary>
 [Authorize]
 public class AlsalioRichTextEditor : ComponentBase
@@ -22,7 +24,7 @@ public class AlsalioRichTextEditor : ComponentBase
     public Task<string> GetHtml()
     {
         var text = _content ?? string.Empty;
-        if (text.Contains('<'))
+        if (Regex.IsMatch(text, "</?[a-zA-Z][^>]*>"))
             return Task.FromResult(text);
         var html = WebUtility.HtmlEncode(text).Replace("\r\n", "\n").Replace("\n", "<br />");
         return Task.FromResult(html);

@@ -23,7 +23,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioForm
         private bool _error;
         private string _errorMessage = string.Empty;
 
-        [Parameter] [Category(CategoryTypes.Form.Appearance)] public RenderFragment AlsalioFromComponent { get; set; }
+        [Parameter] [Category(CategoryTypes.Form.Behavior)] public RenderFragment AlsalioFromComponent { get; set; }
         /// <summary>
         /// The setter raises HeaderParametersChanged only when a different instance is assigned, so
         /// the parent binding is not echoed on every render. The reference check means changes made
@@ -45,7 +45,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioForm
         /// </summary>
         [Parameter] public bool Error { get => _error; set { if (_error != value) { _error = value; ErrorChanged.InvokeAsync(value); } } }
         [Parameter] public string ErrorMessage { get => _errorMessage; set { if (_errorMessage != value) { _errorMessage = value; ErrorMessageChanged.InvokeAsync(value); } } }
-        [Parameter] [Category(CategoryTypes.Form.Data)] public object DataModel { get; set; }
+        [Parameter] [Category(CategoryTypes.Form.ValidatedData)] public object DataModel { get; set; }
         [Parameter] public string SubmitButtonLabel { get; set; } = "Submit";
         [Parameter] public string CancelButtonLabel { get; set; } = "Cancel";
         [Parameter] public string OnFailMessage { get; set; }

@@ -8,6 +8,7 @@ using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Client.Components.UI.ProfileNew;
 
