@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels.Dashboard;
+using BraroLio.Portal.Controls.Widgets;
 using BraroLio.Portal.Model.Interface;
 using static BraroLio.Portal.Model.Interface.UserDataDto;
 using BraroLio.Portal.Model.Models.Dashboards;

@@ -244,7 +244,7 @@ namespace BraroLio.Portal.Controls.DataService;
             else
             {
                 var period = _range.GetAutoPeriod();
-                _interval = new IntervalWithText(period.timePeriod, period.number);
+                _interval = new IntervalWithText(period.Period, period.Interval);
             }
 
             // An interval whose text matches no default item falls back to Auto and is derived

@@ -4,6 +4,7 @@ using MudBlazor;
 using Plotly.Blazor;
 using Plotly.Blazor.LayoutLib;
 using Plotly.Blazor.Traces;
+using BraroLio.Portal.Controls.GeneralControls;
 
 namespace BraroLio.Portal.Controls.Examples;
 

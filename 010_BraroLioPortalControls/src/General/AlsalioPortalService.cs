@@ -54,11 +54,11 @@ public class AlsalioPortalService
     {
         if (user is null)
         {
-            return new AuthenticatedUserService(parent: this, claimsPrincipal: user, login:  new Model.Interface.LoginDataDto());
+            return new AuthenticatedUserService(parent: this, user: user, loginData:  new Model.Interface.LoginDataDto());
         }
 
         var login = await MemoryCacheApi.MyLoginData(user.Id(), isForce);
-        return new AuthenticatedUserService(parent: this, claimsPrincipal: user, login: login );
+        return new AuthenticatedUserService(parent: this, user: user, loginData: login );
     }
     public async Task<OrgService> OrgAsync(ClaimsPrincipal user, string org, bool isForce = false)
     {

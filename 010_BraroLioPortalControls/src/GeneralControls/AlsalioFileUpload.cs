@@ -58,6 +58,8 @@ public class AlsalioFileUpload : ComponentBase
 
     private void ClearDragClass() => _dragClass = DefaultDragClass;
 
+    private MudFileUpload<IReadOnlyList<IBrowserFile>>? _fileUpload;
+
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudStack>(0);
@@ -75,7 +77,7 @@ public class AlsalioFileUpload : ComponentBase
             stack.AddComponentParameter(9, "ondragenter", EventCallback.Factory.Create<DragEventArgs>(this, SetDragClass));
             stack.AddComponentParameter(10, "ondragleave", EventCallback.Factory.Create<DragEventArgs>(this, ClearDragClass));
             stack.AddComponentParameter(11, "ondragend", EventCallback.Factory.Create<DragEventArgs>(this, ClearDragClass));
-            stack.AddAttribute(12, "ButtonTemplate", (RenderFragment<FileUploadButtonTemplateContext<IReadOnlyList<IBrowserFile>>>)(context => template =>
+            stack.AddAttribute(12, "ActivatorContent", (RenderFragment)(template =>
             {
                 template.OpenComponent<MudPaper>(13);
                 template.AddComponentParameter(14, "Height", $"{Height}px");
@@ -108,11 +110,9 @@ public class AlsalioFileUpload : ComponentBase
                 template.AddAttribute(31, "ChildContent", (RenderFragment)(toolBar =>
                 {
                     toolBar.OpenComponent<MudButton>(32);
-                    // Rendered as a label tied to the input id, so a click opens the browser's
-                    // file dialog.
-                    toolBar.AddComponentParameter(33, "HtmlTag", "label");
+                    // A click opens the browser's file dialog.
+                    toolBar.AddComponentParameter(33, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _fileUpload!.OpenFilePickerAsync()));
                     toolBar.AddComponentParameter(34, "Color", Color.Primary);
-                    toolBar.AddComponentParameter(35, "for", context.Id);
                     toolBar.AddComponentParameter(36, "Variant", Variant.Filled);
                     toolBar.AddComponentParameter(37, "Style", "text-transform:none");
                     toolBar.AddAttribute(38, "ChildContent", (RenderFragment)(text => text.AddContent(39, "Open File Picker")));
@@ -136,6 +136,7 @@ public class AlsalioFileUpload : ComponentBase
                 }));
                 template.CloseComponent();
             }));
+            stack.AddComponentReferenceCapture(55, reference => _fileUpload = (MudFileUpload<IReadOnlyList<IBrowserFile>>)reference);
             stack.CloseComponent();
         }));
         builder.CloseComponent();

@@ -361,14 +361,14 @@ public class AlsalioFilter : ComponentBase
                 break;
 
             case AlsalioFilterType.Date:
-                _filterDateTimeItemRef?.Clear();
+                _filterDateTimeItemRef?.ClearAsync();
                 break;
 
             case AlsalioFilterType.DateRange:
                 // The host is told about the cleared range with null before the picker itself is
                 // cleared.
                 ValuesChanged?.Invoke(null);
-                _filterDateRangeItemRef?.Clear();
+                _filterDateRangeItemRef?.ClearAsync();
                 break;
 
             case AlsalioFilterType.MultiAutoComplete:

@@ -17,7 +17,18 @@ public partial class AlsalioLeftPanelListView2
         {
             // The search box's text comes from _searchTextInternal, and every change runs
             // SearchTextChanged to refilter _items.
-            __Blazor.BraroLio.Portal.Controls.GeneralControls.AlsalioLeftPanelListView2.TypeInference.CreateMudTextField_0(__builder2, 5, 6, global::MudBlazor.Adornment.Start, 7, "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M15.5 14h-.79l-.28-.27C15.41 12.59 16 11.11 16 9.5 16 5.91 13.09 3 9.5 3S3 5.91 3 9.5 5.91 16 9.5 16c1.61 0 3.09-.59 4.23-1.57l.27.28v.79l5 4.99L20.49 19l-4.99-5zm-6 0C7.01 14 5 11.99 5 9.5S7.01 5 9.5 5 14 7.01 14 9.5 11.99 14 9.5 14z\"/>", 8, _searchText, 9, 50d, 10, global::MudBlazor.InputMode.search, 11, _searchTextInternal, 12, EventCallback.Factory.Create<string>(this, SearchTextChanged), 13, global::MudBlazor.Variant.Outlined, 14, "pa-2", 15, global::MudBlazor.Margin.Dense);
+            __builder2.OpenComponent<MudTextField<string>>(5);
+            __builder2.AddComponentParameter(6, "Adornment", global::MudBlazor.Adornment.Start);
+            __builder2.AddComponentParameter(7, "AdornmentIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M15.5 14h-.79l-.28-.27C15.41 12.59 16 11.11 16 9.5 16 5.91 13.09 3 9.5 3S3 5.91 3 9.5 5.91 16 9.5 16c1.61 0 3.09-.59 4.23-1.57l.27.28v.79l5 4.99L20.49 19l-4.99-5zm-6 0C7.01 14 5 11.99 5 9.5S7.01 5 9.5 5 14 7.01 14 9.5 11.99 14 9.5 14z\"/>");
+            __builder2.AddComponentParameter(8, "Value", _searchText);
+            __builder2.AddComponentParameter(9, "DebounceInterval", 50d);
+            __builder2.AddComponentParameter(10, "InputMode", global::MudBlazor.InputMode.search);
+            __builder2.AddComponentParameter(11, "Text", _searchTextInternal);
+            __builder2.AddComponentParameter(12, "ValueChanged", EventCallback.Factory.Create<string>(this, SearchTextChanged));
+            __builder2.AddComponentParameter(13, "Variant", global::MudBlazor.Variant.Outlined);
+            __builder2.AddComponentParameter(14, "Class", "pa-2");
+            __builder2.AddComponentParameter(15, "Margin", global::MudBlazor.Margin.Dense);
+            __builder2.CloseComponent();
             // The add button only renders when ShowButton is set; its click forwards straight to
             // OnButtonClick.
             if (ShowButton)
@@ -26,7 +37,7 @@ public partial class AlsalioLeftPanelListView2
                 __builder2.AddComponentParameter(17, "StartIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>");
                 __builder2.AddComponentParameter(18, "Color", global::MudBlazor.Color.Primary);
                 __builder2.AddComponentParameter(19, "Size", global::MudBlazor.Size.Medium);
-                __builder2.AddComponentParameter(20, "Title", "Add Invitation");
+                __builder2.AddComponentParameter(20, "title", "Add Invitation");
                 __builder2.AddComponentParameter(21, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnButtonClick));
                 __builder2.CloseComponent();
             }
@@ -48,24 +59,23 @@ public partial class AlsalioLeftPanelListView2
         }
         else
         {
-            __builder.OpenComponent<MudList<string>>(27);
+            __builder.OpenComponent<MudList<PanelListItem>>(27);
             __builder.AddComponentParameter(28, "ReadOnly", false);
             // Selection is tracked by the PanelListItem instance itself, so a new list with equal
             // but different objects shows nothing selected.
             __builder.AddComponentParameter(29, "SelectedValue", _selectedItem);
-            __builder.AddComponentParameter(30, "SelectedValueChanged", EventCallback.Factory.Create<object>(this, SelectedValueChanged));
+            __builder.AddComponentParameter(30, "SelectedValueChanged", EventCallback.Factory.Create<PanelListItem>(this, item => SelectedValueChanged(item)));
             __builder.AddComponentParameter(31, "Dense", true);
             __builder.AddAttribute(32, "ChildContent", (RenderFragment)(__builder2 =>
             {
                 foreach (var item in _items)
                 {
-                    __builder2.OpenComponent<MudListItem<string>>(33);
+                    __builder2.OpenComponent<MudListItem<PanelListItem>>(33);
                     // Each row's value is the item object, which is what SelectedValueChanged
                     // receives and passes on through ValueChanged.
                     __builder2.AddComponentParameter(34, "Value", item);
                     __builder2.AddComponentParameter(35, "Dense", true);
-                    __builder2.AddComponentParameter(36, "Avatar", item.AvatarIcon);
-                    __builder2.AddComponentParameter(37, "AvatarClass", item.AvatarClass);
+                    __builder2.AddComponentParameter(36, "AvatarContent", ListItemAvatar.Render(item.AvatarIcon, item.AvatarClass));
                     __builder2.AddComponentParameter(38, "Class", item.ItemClass);
                     __builder2.AddComponentParameter(39, "IconSize", global::MudBlazor.Size.Large);
                     __builder2.AddComponentParameter(40, "IconColor", item.AvatarColor);

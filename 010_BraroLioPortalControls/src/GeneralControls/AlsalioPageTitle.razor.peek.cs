@@ -29,7 +29,7 @@ public partial class AlsalioPageTitle
             __builder.AddAttribute(6, "class", "d-flex");
             __builder.AddAttribute(7, "style", "align-items:center");
             __builder.OpenElement(8, "div");
-            __builder.OpenComponent<global::BraroLio.Portal.Controls.GeneralControls.AlsalioText>(9);
+            __builder.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(9);
             __builder.AddComponentParameter(10, "Typo", global::MudBlazor.Typo.h3);
             __builder.AddComponentParameter(11, "FontWeight", global::BraroLio.Portal.Model.Enums.TextFontWeight.SemiBold);
             __builder.AddAttribute(12, "ChildContent", (RenderFragment)(__builder2 =>
@@ -56,7 +56,7 @@ public partial class AlsalioPageTitle
             // The subtitle only shows when it is non-empty.
             if (!string.IsNullOrEmpty(SubTitle))
             {
-                __builder.OpenComponent<global::BraroLio.Portal.Controls.GeneralControls.AlsalioText>(22);
+                __builder.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(22);
                 __builder.AddComponentParameter(23, "Typo", global::MudBlazor.Typo.body2);
                 __builder.AddComponentParameter(24, "FontWeight", global::BraroLio.Portal.Model.Enums.TextFontWeight.Medium);
                 // Without a cascaded MudTheme this passes null, so the text falls back to

@@ -3,6 +3,7 @@ using Plotly.Blazor;
 using Plotly.Blazor.ConfigLib;
 using Plotly.Blazor.LayoutLib;
 using Plotly.Blazor.LayoutLib.LegendLib;
+using Title = Plotly.Blazor.LayoutLib.Title;
 using Plotly.Blazor.Traces;
 using BraroLio.Portal.Controls.ViewModels;
 

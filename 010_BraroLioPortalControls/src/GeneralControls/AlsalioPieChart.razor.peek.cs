@@ -13,7 +13,7 @@ public partial class AlsalioPieChart {
       __builder.AddComponentParameter(5, "Layout", _layout);
       // MinHeight defaults to "400px" and is passed through unchanged.
       __builder.AddComponentParameter(6, "MinHeight", MinHeight);
-      __builder.AddComponentParameter(7, "ToolTip", ToolTip);
+      __builder.AddComponentParameter(7, "Tooltip", ToolTip);
       __builder.AddComponentParameter(8, "ShowToolBar", ShowToolBar);
 
       __builder.CloseComponent();

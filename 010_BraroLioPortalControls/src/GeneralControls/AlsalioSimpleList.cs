@@ -91,13 +91,13 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<MudBlazor.MudList<string>>(0);
+            __builder.OpenComponent<MudBlazor.MudList<TItem>>(0);
             __builder.AddComponentParameter(1, "ReadOnly", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!Clickable));
             __builder.AddComponentParameter(2, "Disabled", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disable));
             __builder.AddComponentParameter(3, "SelectedValue", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TItem>(SelectedValue));
             // The selection is routed through OnSelectedChanged rather than bound straight to the
             // parent, so the loading flag and selected id are set first.
-            __builder.AddComponentParameter(4, "SelectedValueChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<object>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<object>(this, new Func<object, Task>(OnSelectedChanged))));
+            __builder.AddComponentParameter(4, "SelectedValueChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<TItem>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TItem>(this, value => OnSelectedChanged(value))));
             __builder.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 
@@ -132,11 +132,10 @@ namespace BraroLio.Portal.Controls.GeneralControls
                 /* Custom List render */
                 foreach (var item in ItemList)
                 {
-                    __builder2.OpenComponent<MudBlazor.MudListItem<string>>(17);
+                    __builder2.OpenComponent<MudBlazor.MudListItem<TItem>>(17);
                     // Null-conditional calls let Avatar and AvatarClass be omitted; the list item
                     // then receives null.
-                    __builder2.AddComponentParameter(18, "Avatar", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(Avatar?.Invoke(item)));
-                    __builder2.AddComponentParameter(19, "AvatarClass", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(AvatarClass?.Invoke(item)));
+                    __builder2.AddComponentParameter(18, "AvatarContent", ListItemAvatar.Render(Avatar?.Invoke(item), AvatarClass?.Invoke(item)));
                     __builder2.AddComponentParameter(20, "Text", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(ItemText(item)));
 
                     // Value is the item itself, which is what comes back through

@@ -58,7 +58,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<MudBlazor.MudList<string>>(0);
+            __builder.OpenComponent<MudBlazor.MudList<CommentViewModel>>(0);
             __builder.AddAttribute(1, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 // An empty list renders a message in place of rows. The return leaves only this
@@ -70,7 +70,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                 }
                 foreach (CommentViewModel item in ItemList)
                 {
-                    __builder2.OpenComponent<MudBlazor.MudListItem<string>>(3);
+                    __builder2.OpenComponent<MudBlazor.MudListItem<CommentViewModel>>(3);
                     __builder2.AddComponentParameter(4, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<CommentViewModel>(item));
                     __builder2.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder3) =>
                     {

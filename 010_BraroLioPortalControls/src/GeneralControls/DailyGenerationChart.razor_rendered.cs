@@ -31,7 +31,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         protected override void BuildRenderTree(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<global::BraroLio.Portal.Controls.WebComponents.AlsalioGridItem>(0);
+            __builder.OpenComponent<global::BraroLio.Portal.Controls.GeneralControls.AlsalioGridItem>(0);
             __builder.AddComponentParameter(1, "xs", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
 #nullable restore
 #line 16 "/home/dev/BraroLio.Portal/BraroLio.Portal.MAUI/BraroLio.Portal.Controls/Pages/Controls/GeneralControls/DailyGenerationChart.razor"
@@ -60,7 +60,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
 #nullable disable
             ));
             __builder.AddAttribute(4, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                __builder2.OpenComponent<global::BraroLio.Portal.Controls.WebComponents.AlsalioBarChart>(5);
+                __builder2.OpenComponent<global::BraroLio.Portal.Controls.GeneralControls.AlsalioBarChart>(5);
                 __builder2.AddComponentParameter(6, "MinHeight", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
 #nullable restore
 #line 20 "/home/dev/BraroLio.Portal/BraroLio.Portal.MAUI/BraroLio.Portal.Controls/Pages/Controls/GeneralControls/DailyGenerationChart.razor"
@@ -132,6 +132,8 @@ namespace BraroLio.Portal.Controls.GeneralControls
 #nullable restore
 #line 32 "/home/dev/BraroLio.Portal/BraroLio.Portal.MAUI/BraroLio.Portal.Controls/Pages/Controls/GeneralControls/DailyGenerationChart.razor"
        
+    [CascadingParameter]
+    public global::BraroLio.Portal.Model.AppState? AppState { get; set; }
     /// <summary>
     /// One label per day; each decimal list is expected to line up with this list by index, day i
     /// of every series matching TimeList[i].

@@ -32,7 +32,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         protected override void BuildRenderTree(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
-            __builder.OpenComponent<global::BraroLio.Portal.Controls.WebComponents.AlsalioGridItem>(0);
+            __builder.OpenComponent<global::BraroLio.Portal.Controls.GeneralControls.AlsalioGridItem>(0);
             __builder.AddComponentParameter(1, "xs", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck(
 #nullable restore
 #line 19 "/home/dev/BraroLio.Portal/BraroLio.Portal.MAUI/BraroLio.Portal.Controls/Pages/Controls/GeneralControls/MonthlyBillChart.razor"
@@ -61,7 +61,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
 #nullable disable
             ));
             __builder.AddAttribute(4, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
-                __builder2.OpenComponent<global::BraroLio.Portal.Controls.WebComponents.AlsalioBarChart>(5);
+                __builder2.OpenComponent<global::BraroLio.Portal.Controls.GeneralControls.AlsalioBarChart>(5);
                 __builder2.AddComponentParameter(6, "MinHeight", "400px");
                 // Group mode puts Paid, Unpaid and Overdue side by side for each month instead of
                 // stacking them.

@@ -65,7 +65,7 @@ namespace BraroLio.Portal.Controls.Helpers
         /// at that value and vertical lines stand at its x position. Defaults are a thin,
         /// half-transparent red dotted line labelled at the top right.
         /// </summary>
-        internal record Line(bool Horizontal = true, LineTypes LineType = LineTypes.MaxValue,
+        internal record Line(bool Horizontal = true, LineTypes LineType = LineTypes.Maximum,
                                string Color = "red", decimal Width = 0.5m, string Style = "dotted",
                              decimal Opacity = 0.5m, string Position = "top right")
         {
@@ -559,7 +559,7 @@ namespace BraroLio.Portal.Controls.Helpers
                     string linedesc = string.Empty;
                     switch (line.LineType)
                     {
-                        case LineTypes.MaxValue:
+                        case LineTypes.Maximum:
                             var max = GetMaxValue();
                             yvalue = max.Item1;
                             // For minute intervals the label keeps the time of day from Item3.
@@ -568,7 +568,7 @@ namespace BraroLio.Portal.Controls.Helpers
                             string xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item3 : Convert.ToDateTime(max.Item2).ToString("dd MMM yyyy");
                             linedesc = xLocation;
                             break;
-                        case LineTypes.MinValue:
+                        case LineTypes.Minimum:
                             var min = GetMinValue();
                             yvalue = min.Item1;
                             string xLocationMin = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item3 : Convert.ToDateTime(min.Item2).ToString("dd MMM yyyy");
@@ -603,7 +603,7 @@ namespace BraroLio.Portal.Controls.Helpers
                         XRef = GetXAxis() + " domain",
                         Y = yvalue,
                         YRef = GetYAxis() ?? "",
-                        Text = $"{(line.LineType == LineTypes.MaxValue ? "Maximum" : "Minimum")} {YAxisFrom} is {yvalue.ToString("N2")} at {linedesc} ",
+                        Text = $"{(line.LineType == LineTypes.Maximum ? "Maximum" : "Minimum")} {YAxisFrom} is {yvalue.ToString("N2")} at {linedesc} ",
 
                         Font = new()
                         {
@@ -621,7 +621,7 @@ namespace BraroLio.Portal.Controls.Helpers
                     string xLocation = string.Empty;
                     switch (line.LineType)
                     {
-                        case LineTypes.MaxValue:
+                        case LineTypes.Maximum:
                             var max = GetMaxValue();
                             // For minute intervals the raw x value is used, so the line sits
                             // exactly on that point. Otherwise a "dd MMM yyyy" string is used,
@@ -629,7 +629,7 @@ namespace BraroLio.Portal.Controls.Helpers
                             yvalue = max.Item1; xvalue = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item2 : Convert.ToDateTime(max.Item2).ToString("dd MMM yyyy");
                             xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item3 : Convert.ToDateTime(max.Item2).ToString("dd MMM yyyy");
                             break;
-                        case LineTypes.MinValue:
+                        case LineTypes.Minimum:
                             var min = GetMinValue();
                             yvalue = min.Item1; xvalue = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item2 : Convert.ToDateTime(min.Item2).ToString("dd MMM yyyy");
                             xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item3 : Convert.ToDateTime(min.Item2).ToString("dd MMM yyyy");
@@ -664,7 +664,7 @@ namespace BraroLio.Portal.Controls.Helpers
                         YRef = GetYAxis() + " domain",
                         X = xvalue,
                         XRef = GetXAxis() ?? "",
-                        Text = $"{(line.LineType == LineTypes.MaxValue ? "Maximum" : "Minimum")} {YAxisFrom} is {yvalue.ToString("N2")} at {xLocation} ",
+                        Text = $"{(line.LineType == LineTypes.Maximum ? "Maximum" : "Minimum")} {YAxisFrom} is {yvalue.ToString("N2")} at {xLocation} ",
 
                         Font = new()
                         {

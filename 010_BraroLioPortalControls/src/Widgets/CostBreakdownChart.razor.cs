@@ -6,6 +6,7 @@ using Plotly.Blazor.Traces;
 
 using BraroLio.Portal.Controls.Examples;
 using BraroLio.Portal.Controls.General;
+using BraroLio.Portal.Controls.GeneralControls;
 
 namespace BraroLio.Portal.Controls.Widgets;
 
