@@ -6,22 +6,20 @@ namespace BraroLio.Portal.Model.Enums;
 public enum FileDownloadStatus: int
 {
     Pending = 0,
-    Processing = 1,
-    Completed = 2,
-    Failed = 3,
-    InvalidRequest = 4,
-    Canceled = 5,
-
-    // Names the callers use for the same states.
     New = Pending,
     NotBegun = Pending,
     Queued = Pending,
     InQueue = Pending,
     Unprocessed = Pending,
     Validating = Pending,
+    Processing = 1,
     InProcess = Processing,
+    Completed = 2,
     Complete = Completed,
     Ready = Completed,
     Cached = Completed,
+    Failed = 3,
+    InvalidRequest = 4,
+    Canceled = 5,
     Cancelled = Canceled,
 }

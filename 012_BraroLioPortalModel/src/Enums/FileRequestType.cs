@@ -7,8 +7,12 @@ namespace BraroLio.Portal.Model.Enums
         /// number.
         /// </summary>
         NEM12,
+        Nem12 = NEM12,
         NEM13,
+        Nem13 = NEM13,
         NEM1213,
+        Nem1213 = NEM1213,
+        Nem12And13 = NEM1213,
         ChannelReads,
         DailySummary,
         AccountFinance,
@@ -17,9 +21,15 @@ namespace BraroLio.Portal.Model.Enums
         BillingEDI,
         BillingDocuments,
         TESTNEM12,
+        TestNem12 = TESTNEM12,
         TESTNEM13,
+        TestNem13 = TESTNEM13,
         TESTNEM1213,
+        TestNem1213 = TESTNEM1213,
         DetailUsage,
+        DetailUsageMeterData = DetailUsage,
+        DetailUsageDownload = DetailUsage,
+        DetailUsageDataCSV = DetailUsage,
         TaldazaInvoice,
         AccountDocument,
         InvoicePdf,
@@ -30,17 +40,5 @@ namespace BraroLio.Portal.Model.Enums
         File,
         Download,
         CsvWithHeaderRecords,
-
-        // Names the callers use for the members above.
-        Nem12 = NEM12,
-        Nem13 = NEM13,
-        Nem1213 = NEM1213,
-        Nem12And13 = NEM1213,
-        TestNem12 = TESTNEM12,
-        TestNem13 = TESTNEM13,
-        TestNem1213 = TESTNEM1213,
-        DetailUsageMeterData = DetailUsage,
-        DetailUsageDownload = DetailUsage,
-        DetailUsageDataCSV = DetailUsage,
     }
 }

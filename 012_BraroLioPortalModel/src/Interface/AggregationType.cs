@@ -17,8 +17,10 @@ public enum AggregationType
     /// </summary>
     Sum,
     Average,
+    Avg = Average,
     Min,
     Max,
+    Maximum = Max,
     Count,
     CheckSum,
     First,
@@ -30,8 +32,4 @@ public enum AggregationType
     OldestValue,
     RecentNonNullValue,
     DistinctCount,
-
-    // Names the callers use for the members above.
-    Maximum = Max,
-    Avg = Average,
 }

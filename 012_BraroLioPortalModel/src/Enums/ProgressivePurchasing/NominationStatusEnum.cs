@@ -10,15 +10,22 @@ namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
     public enum NominationStatusEnum
     {
         [Description("New")] New = 1,
+        [Description("New")] Draft = New,
         [Description("Submitted")] Submitted,
+        [Description("Submitted")] Requested = Submitted,
         [Description("Acknowledged")] Acknowledged,
         [Description("Review In Progress")] ReviewInProgress,
+        [Description("Review In Progress")] InReview = ReviewInProgress,
+        [Description("Review In Progress")] NominationReviewInProgress = ReviewInProgress,
         [Description("Partially Accepted")] PartiallyAccepted,
         [Description("Accepted")] Accepted,
+        [Description("Accepted")] FullAcceptanceMade = Accepted,
         [Description("Rejected")] Rejected,
+        [Description("Rejected")] Declined = Rejected,
         [Description("Expired - No trader response")] ExpiredNoTraderResponse,
         [Description("Counter offer Rejected")] RejectedCounterOfferMade,
         [Description("Counter offer Submitted")] SubmittedCounterOfferMade,
+        [Description("Counter offer Submitted")] CounterOffered = SubmittedCounterOfferMade,
         [Description("Counter offer Accepted")] AcceptedCounterOfferMade,
         [Description("Cancelled")] Cancelled,
         [Description("Expired - No customer response")] ExpiredNoCustomerResponse,
@@ -40,14 +47,5 @@ namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
         PartiallyPurchased,
         Purchased,
         Completed,
-
-        // Names the callers use for the members above.
-        Draft = New,
-        Requested = Submitted,
-        InReview = ReviewInProgress,
-        NominationReviewInProgress = ReviewInProgress,
-        FullAcceptanceMade = Accepted,
-        Declined = Rejected,
-        CounterOffered = SubmittedCounterOfferMade,
     }
 }
