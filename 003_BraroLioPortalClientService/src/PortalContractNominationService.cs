@@ -18,6 +18,8 @@ public class PortalContractNominationService: ClientEntityService<ContractNomina
     public override string EntityName => "ContractNomination";
     public new IContractNominationInstance this[string name] => new PortalContractNominationInstanceService(_httpClient, _orgCode, name);
 
+    public IContractNominationInstance this[int id] => throw new NotImplementedException();
+
     public override async Task<QueryResult<ContractNominationItemDto>> ListAsync(ContractNominationQueryDto queryRequest)
     {
         var urlQueryString = queryRequest?.ReadQueryRequest()?.ToQueryString();

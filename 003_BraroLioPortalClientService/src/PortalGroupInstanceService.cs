@@ -44,6 +44,10 @@ namespace BraroLio.Portal.Client.Service
         public IUser Users => new PortalGroupUserService(_httpClient, _orgCode, _groupId!.Value);
         public IGrant Grants => new PortalGroupGrantService(_httpClient, _orgCode, _groupId!.Value);
         public IMembership Memberships => new PortalGroupMembershipService(_httpClient, _orgCode, _groupId!.Value);
+        /// <summary>
+        /// The organisation's resources, to which this group's grants refer.
+        /// </summary>
+        public IResource Resources => new PortalResource(_httpClient, _orgCode);
 
         public async Task<GroupDataDto> DataAsync()
         {

@@ -25,4 +25,8 @@ public class PortalGroupUserService(IHttpClientService httpClient, string orgCod
 
     public override string EntityName => "groupuser";
     public override string Api => $"api/org/{_orgCode}/Group/{_groupId}/users";
+
+    public IUserInstance this[string name] => throw new NotImplementedException();
+
+    public IUserInstance this[int id] => new PortalUserInstance(httpClient, orgCode, id);
 }

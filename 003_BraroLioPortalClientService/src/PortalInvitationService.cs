@@ -25,6 +25,8 @@ namespace BraroLio.Portal.Client.Service
         /// </summary>
         public IInvitationInstance this[string token] => new PortalInvitationInstanceService(_httpClient,_orgCode,token);
 
+        public IInvitationInstance this[int id] => throw new NotImplementedException();
+
         public override string EntityName => "invitation";
 
         /// <summary>

@@ -1,5 +1,6 @@
 using Common.Exceptions;
 using Common.Interfaces;
+using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service
@@ -40,6 +41,35 @@ namespace BraroLio.Portal.Client.Service
         {
             var response = await _httpClient.GetAsync<InvoiceDataDto>(InstanceUrl(_invoiceNumber));
             return response;
+        }
+
+        public async Task<InvoiceDataDto> UpdateAsync(InvoiceUpdateDto item)
+        {
+            await ValidationHelper.ValidateDto(item, new InvoiceUpdateDtoValidator());
+            return await _httpClient.PutAsync<InvoiceUpdateDto, InvoiceDataDto>(InstanceUrl(_invoiceNumber), item);
+        }
+
+        public async Task DeleteAsync()
+        {
+            await _httpClient.DeleteAsync(InstanceUrl(_invoiceNumber));
+        }
+
+        /// <summary>
+        /// The invoice document itself, e.g. "api/org/A1/Invoice/INV9/download".
+        /// </summary>
+        public async Task<Stream> DownloadAsync()
+        {
+            return await _httpClient.GetStreamAsync(InstanceUrl(_invoiceNumber) + "/download");
+        }
+
+        public async Task<List<InvoiceLineItemDto>> GetInvoiceLineItemsAsync()
+        {
+            return await _httpClient.GetAsync<List<InvoiceLineItemDto>>(InstanceUrl(_invoiceNumber) + "/lineitems");
+        }
+
+        public async Task<InvoiceRelatedDiagramDto> GetInvoiceRelatedDiagramAsync()
+        {
+            return await _httpClient.GetAsync<InvoiceRelatedDiagramDto>(InstanceUrl(_invoiceNumber) + "/Diagram");
         }
 
         private string InstanceUrl(string invoiceNumber)

@@ -26,7 +26,16 @@ namespace BraroLio.Portal.Client.Service
         {
         }
         public ILoginInstance this[int id]=> new PortalLoginInstanceService(_httpClient, id);
+        public ILoginInstance this[string name] => throw new NotImplementedException();
         public IMe Me => new PortalMe(_httpClient);
+
+        /// <summary>
+        /// Asked without credentials, as the code arrives by an e-mailed link before sign-in.
+        /// </summary>
+        public async Task<bool> VerifyEmailLink(string code)
+        {
+            return await _httpClient.GetAsAnonymousAsync<bool>($"/api/core/Login/verify/{Uri.EscapeDataString(code)}");
+        }
         public async override Task<QueryResult<LoginItemDto>> ListAsync(LoginQueryDto queryRequest)
         {
             var query = queryRequest?.ReadQueryRequest();

@@ -3,6 +3,7 @@ using Common.Interfaces;
 using System.Threading.Tasks;
 using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Client.Service
 {

@@ -6,6 +6,7 @@ using BraroLio.Common.Extensions;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Client.Service
 {

@@ -26,6 +26,7 @@ namespace BraroLio.Portal.Client.Service
         /// <summary>
         /// Entity name the base service uses when it builds resource requests.
         /// </summary>
+        public IResourceInstance this[string name] => new PortalResourceInstanceService(_httpClient, _orgCode, name);
         public override string EntityName => "resource";
 
         #endregion

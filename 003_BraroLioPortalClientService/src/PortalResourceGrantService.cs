@@ -30,6 +30,20 @@ namespace BraroLio.Portal.Client.Service
         /// </summary>
         public override string Api { get => $"api/org/{_orgCode}/Resource/{_resourceId}/grants"; }
 
+        public IGrantInstance this[string name] => new PortalGrantInstanceService(_httpClient, _orgCode, name);
+
+        public IGrantInstance this[int id] => new PortalGrantInstanceService(_httpClient, _orgCode, id);
+
+        public async Task CreateBulkAsync(List<GrantUpdateDto> items)
+        {
+            await _httpClient.PostAsync(Api + "/bulk", items);
+        }
+
+        public async Task DeleteBulkAsync(List<int> items)
+        {
+            await _httpClient.DeleteAsync(Api + "/bulk", items);
+        }
+
         #endregion
     }
 }

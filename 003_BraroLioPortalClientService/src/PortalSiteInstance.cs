@@ -28,7 +28,26 @@ namespace BraroLio.Portal.Client.Service
 
         #region Navigation Properties
         public IMeterData MeterData => new PortalSiteMeterData(HttpClient, OrgCode, _nmi);
+        public IAccount Accounts => throw new NotImplementedException();
+        public IServiceRequest ServiceRequests
+        {
+            get => throw new NotImplementedException();
+            set => throw new NotImplementedException();
+        }
+        public ISiteHistory SiteHistories
+        {
+            get => throw new NotImplementedException();
+            set => throw new NotImplementedException();
+        }
         #endregion
+
+        /// <summary>
+        /// Example: "api/org/A1/Site/6100012345/Diagram".
+        /// </summary>
+        public async Task<DiagramDto> GetDiagram()
+        {
+            return await HttpClient.GetAsync<DiagramDto>(Api + "/Diagram");
+        }
 
         public async Task AddLabel(LabelItemDto label)
         {

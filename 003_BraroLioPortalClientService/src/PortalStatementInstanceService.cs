@@ -1,5 +1,6 @@
 using Common.Exceptions;
 using Common.Interfaces;
+using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
@@ -49,6 +50,26 @@ namespace BraroLio.Portal.Client.Service
         {
             return await _httpClient.GetAsync<StatementDataDto>(InstanceUrl(_statementNumber));
         }
+
+        public async Task<StatementDataDto> UpdateAsync(StatementUpdateDto item)
+        {
+            await ValidationHelper.ValidateDto(item, new StatementUpdateDtoValidator());
+            return await _httpClient.PutAsync<StatementUpdateDto, StatementDataDto>(InstanceUrl(_statementNumber), item);
+        }
+
+        public async Task DeleteAsync()
+        {
+            await _httpClient.DeleteAsync(InstanceUrl(_statementNumber));
+        }
+
+        public async Task<Stream> DownloadAsync()
+        {
+            return await _httpClient.GetStreamAsync(InstanceUrl(_statementNumber) + "/download");
+        }
+
+        public IInvoice Invoices => throw new NotImplementedException();
+
+        public IAttachment Attachments => throw new NotImplementedException();
 
         #endregion
     }

@@ -24,6 +24,15 @@ namespace BraroLio.Portal.Client.Service
         /// Overrides the base route so transactions are read under FileDownloadRequest.
         /// </summary>
         public override string Api => "api/org/" + _orgCode + "/FileDownloadRequest/transactions";
+
+        public ITransactionInstance this[string name] => throw new NotImplementedException();
+
+        public ITransactionInstance this[int id] => throw new NotImplementedException();
+
+        public async Task<TransactionResponseDownloadDto> DownloadAsync(TransactionRequestDownloadDto request)
+        {
+            return await _httpClient.PostAsync<TransactionRequestDownloadDto, TransactionResponseDownloadDto>($"{Api}/download", request);
+        }
         #endregion
     }
 }

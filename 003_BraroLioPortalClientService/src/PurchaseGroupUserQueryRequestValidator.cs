@@ -1,6 +1,7 @@
 using FluentValidation;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Client.Service
 {

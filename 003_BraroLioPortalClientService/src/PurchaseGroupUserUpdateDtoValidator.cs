@@ -1,5 +1,6 @@
 using FluentValidation;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Client.Service
 {
