@@ -1,5 +1,6 @@
 using System;
 using BraroLio.Taldaza.SharedModel.Exceptions;
+using AlsalioException = BraroLio.Taldaza.SharedModel.Exceptions.AlsalioException;
 using Common.Exceptions.Base;
 
 namespace BraroLio.Taldaza.FrontEnd.Helpers;
@@ -15,7 +16,7 @@ public static class ExceptionHelpers
     /// <param name="e">The exception</param>
     /// <returns>The exception message</returns>
     /// The method checks if the exception is a alsalio exception or a velrania portal exception
-    public static string GetExceptionMessage(Exception e)
+    public static string GetExceptionMessage(this Exception e)
     {
         // Only messages from these two exception types reach the user; any other exception's text
         // is replaced by the generic message so internal details stay off the page.

@@ -4,7 +4,6 @@ using System.Text;
 using BraroLio.Taldaza.FrontEnd.Pages.ReconPageComponents;
 using BraroLio.Taldaza.SharedModel.Exceptions;
 using BraroLio.Portal.Model.Models.DataServices;
-using BraroLio.Taldaza.SharedModel.Responses.Recons;
 
 namespace BraroLio.Taldaza.FrontEnd.Helpers;
 

@@ -272,7 +272,7 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
         // Clicking the backdrop does not close the dialog, so it closes only from inside.
         var options = new DialogOptions()
         {
-            DisableBackdropClick = true,
+            BackdropClick = false,
             MaxWidth = MaxWidth.Medium,
             FullWidth = true
         };
@@ -294,7 +294,7 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
 
         var options = new DialogOptions()
         {
-            DisableBackdropClick = true,
+            BackdropClick = false,
             MaxWidth = MaxWidth.Medium,
             FullWidth = true
         };
@@ -321,7 +321,7 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
 
         var options = new DialogOptions()
         {
-            DisableBackdropClick = true,
+            BackdropClick = false,
             MaxWidth = MaxWidth.Medium,
             FullWidth = true
         };
@@ -441,7 +441,7 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
             grid.AddAttribute(2, "sm", 6);
             grid.AddAttribute(3, "ChildContent", (RenderFragment)(item => AddPaper(item, 0, 1, summary =>
             {
-                summary.OpenComponent<InvoiceSummary>(0);
+                summary.OpenComponent<InvoiceDetailsPageComponents.InvoiceSummary>(0);
                 summary.AddAttribute(1, "InvoiceSummaryData", _invoiceSummaryDataDto);
                 summary.CloseComponent();
             })));
@@ -668,7 +668,7 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
                 columns.AddAttribute(9, "Filterable", (bool?)false);
                 columns.AddAttribute(10, "CellTemplate", (RenderFragment<CellContext<InvoiceCheckListItemDto>>)(context => cell =>
                 {
-                    cell.OpenComponent<MudChip>(0);
+                    cell.OpenComponent<MudChip<string>>(0);
                     cell.AddAttribute(1, "Size", Size.Small);
                     cell.AddAttribute(2, "Color", GetChipColor(context.Item.CheckStatusId));
                     cell.AddAttribute(3, "ChildContent", (RenderFragment)(chip => chip.AddContent(0, context.Item.CheckStatusId.ToString())));

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
-using static MudBlazor.CategoryTypes;
 using BraroLio.Portal.Controls;
 using InvoiceSummaryDataDto = BraroLio.Taldaza.SharedModel.Dto.InvoiceSummaryDataDto;
 using InvoiceSummaryItemDto = BraroLio.Taldaza.SharedModel.Dto.InvoiceSummaryItemDto;
@@ -65,7 +64,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            if (!Distributor.IsNullOrEmpty())
+            if (!string.IsNullOrEmpty(Distributor))
             {
                 _selectedDistributor = Distributor;
                 // A participant taken from the route is copied into the dropdown selection before

@@ -1,6 +1,5 @@
 using System;
 using MudBlazor;
-using BraroLio.Taldaza.FrontEnd.Controls;
 using BraroLio.Taldaza.SharedModel;
 
 namespace BraroLio.Taldaza.FrontEnd.Pages

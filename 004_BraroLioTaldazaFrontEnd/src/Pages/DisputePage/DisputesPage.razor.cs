@@ -43,7 +43,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.DisputePage
         }
         protected override async Task OnInitializedAsync()
         {
-            if (!Distributor.IsNullOrEmpty())
+            if (!string.IsNullOrEmpty(Distributor))
             {
                 _selectedDistributor = Distributor;
                 // Runs only when the route supplied a distributor, so the first load is already

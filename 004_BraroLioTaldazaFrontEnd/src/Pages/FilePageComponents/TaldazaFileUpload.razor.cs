@@ -48,6 +48,7 @@ public partial class TaldazaFileUpload
     private bool _isTouched;
 
     private MudForm _form = new();
+    private MudFileUpload<IReadOnlyList<IBrowserFile>> _fileUpload = null!;
     private ModelFluentValidator _validationRules = new();
 
     private const string DefaultDragClass = "relative rounded-lg border-2 border-dashed pa-4 mt-4 mud-width-full mud-height-full z-10";
@@ -73,7 +74,7 @@ public partial class TaldazaFileUpload
                 var parameters = new DialogParameters<FilePreviewDialog>();
                 parameters.Add(x => x.InvoicePreviewData, FileUploadResponse);
 
-                await Dialog.ShowAsync<FilePreviewDialog>("File Preview", parameters, new DialogOptions { DisableBackdropClick = true });
+                await Dialog.ShowAsync<FilePreviewDialog>("File Preview", parameters, new DialogOptions { BackdropClick = false });
             }
         }
 

@@ -71,7 +71,7 @@ public class DistributorStatus : ComponentBase
         // shows nothing, and it uses the same colour as the avatar.
         if (Model.NumberOfDaysInDue > 0)
         {
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<string>>(0);
             builder.AddComponentParameter(1, "Variant", Variant.Outlined);
             builder.AddComponentParameter(2, "Color", Model.AvatarColor());
             builder.AddComponentParameter(3, "Size", Size.Small);

@@ -207,7 +207,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.InvoiceDetailsPageComponents
             {
                 if (context.Item.DisputeDetails.Count > 0)
                 {
-                    stack.OpenComponent<MudChip>(0);
+                    stack.OpenComponent<MudChip<string>>(0);
                     stack.AddComponentParameter(1, "Color", Color.Error);
                     stack.AddComponentParameter(2, "Size", Size.Small);
                     stack.AddAttribute(3, "ChildContent", (RenderFragment)(chip => chip.AddContent(0, "Raised")));

@@ -1,7 +1,6 @@
 using BraroLio.Taldaza.SharedModel.Common;
 using BraroLio.Taldaza.SharedModel.Dto;
 using BraroLio.Portal.Controls.Helpers;
-using eDisputeDetailStatus = BraroLio.Portal.Model.Interface.eDisputeDetailStatus;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Taldaza.FrontEnd.Pages.ReconPageComponents;

@@ -7,8 +7,8 @@ using BraroLio.Taldaza.SharedModel.Dto;
 using BraroLio.Taldaza.SharedModel.Enums;
 using BraroLio.Portal.Controls.Helpers;
 using BraroLio.Portal.Model;
-using static MudBlazor.CategoryTypes;
 using BraroLio.Taldaza.SharedModel.Exceptions;
+using AlsalioException = BraroLio.Taldaza.SharedModel.Exceptions.AlsalioException;
 using BraroLio.Taldaza.FrontEnd.Helpers;
 
 namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
@@ -231,7 +231,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
             parameters.Add("OrgCode", OrgCode);
             parameters.Add("Distributors", this._distributors);
             Console.WriteLine("Create Remittance Clicked");
-            var dialog = await Dialog.ShowAsync<RemittanceCreateWizard>("Create Remittance Wizard", parameters, new DialogOptions { DisableBackdropClick = true, CloseButton = true, MaxWidth = MaxWidth.Medium });
+            var dialog = await Dialog.ShowAsync<RemittanceCreateWizard>("Create Remittance Wizard", parameters, new DialogOptions { BackdropClick = false, CloseButton = true, MaxWidth = MaxWidth.Medium });
             // The dialog result is not inspected; the grid reloads whether the wizard was
             // completed or dismissed.
             var result = await dialog.Result;
