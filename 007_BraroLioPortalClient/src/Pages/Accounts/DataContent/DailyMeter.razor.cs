@@ -46,7 +46,7 @@ public partial class DailyMeterData : ComponentBase
         _dateRange = new DateRange(date.Date, DateTime.Now.Date);
         
         // for now, generate dummy generation up data
-        _dailyGenerationValues = DummyDataHelper.GenerateRandomNumbersDecimal();
+        _dailyGenerationValues = DummyDataHelper.GenerateRandomNumbersDecimal((DateTime.Now.Date - date.Date).Days + 1, 0, 100);
     }
      
 

@@ -315,7 +315,7 @@ public class DailyMeterDataDemo : ComponentBase
 
     readonly Config _chartConsumptionConfig = new()
     {
-        ScrollZoom = ConfigLib.ScrollZoomFlag.Cartesian
+        ScrollZoom = Plotly.Blazor.ConfigLib.ScrollZoomFlag.Cartesian
     };
 
     readonly Layout _chartConsumptionLayout = new Layout();
@@ -323,7 +323,7 @@ public class DailyMeterDataDemo : ComponentBase
 
     readonly Config _chartGenerationConfig = new()
     {
-        ScrollZoom = ConfigLib.ScrollZoomFlag.Cartesian
+        ScrollZoom = Plotly.Blazor.ConfigLib.ScrollZoomFlag.Cartesian
     };
 
     readonly Layout _chartGenerationLayout = new Layout();
@@ -332,7 +332,7 @@ public class DailyMeterDataDemo : ComponentBase
 
     readonly Config _chartDemandConfig = new()
     {
-        ScrollZoom = ConfigLib.ScrollZoomFlag.Cartesian
+        ScrollZoom = Plotly.Blazor.ConfigLib.ScrollZoomFlag.Cartesian
     };
 
     readonly Layout _chartDemandLayout = new Layout();
@@ -345,7 +345,7 @@ public class DailyMeterDataDemo : ComponentBase
 
     Config _chartHeatMapConfig = new()
     {
-        ScrollZoom = ConfigLib.ScrollZoomFlag.Cartesian
+        ScrollZoom = Plotly.Blazor.ConfigLib.ScrollZoomFlag.Cartesian
     };
 
     Layout _chartHeatMapLayout = new Layout();

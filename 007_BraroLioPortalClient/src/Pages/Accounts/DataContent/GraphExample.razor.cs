@@ -5,6 +5,7 @@ using MudBlazor;
 using System;
 using System.Threading.Tasks;
 using BraroLio.Portal.Controls.GeneralControls;
+using BraroLio.Portal.Controls.Examples;
 
 namespace BraroLio.Portal.Client.Pages.Accounts.DataContent
 {

@@ -109,11 +109,11 @@ public partial class MeterData
 
         // Only positive consumption reads go into the stacks, so exported energy, which arrives as
         // negative values, is left out.
-        var peakSeries = _data.Values.Where(x => x.TouCode == RawReadTou.PeakKwh && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var offpeakSeries = _data.Values.Where(x => x.TouCode == RawReadTou.OffPeakKwh && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var shoulderSeries = _data.Values.Where(x => x.TouCode == RawReadTou.ShoulderKwh && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var flatSeries = _data.Values.Where(x => x.TouCode == RawReadTou.FlatKwh && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var ctlSeries = _data.Values.Where(x => x.TouCode == RawReadTou.ControlKwh && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var peakSeries = _data.Values.Where(x => x.TouCode == RawReadTou.Peak && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var offpeakSeries = _data.Values.Where(x => x.TouCode == RawReadTou.OffPeak && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var shoulderSeries = _data.Values.Where(x => x.TouCode == RawReadTou.Shoulder && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var flatSeries = _data.Values.Where(x => x.TouCode == RawReadTou.Flat && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var ctlSeries = _data.Values.Where(x => x.TouCode == RawReadTou.Controlled && x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
 
         ts.AddSeries("PK", peakSeries);
         ts.AddSeries("OP", offpeakSeries);

@@ -203,7 +203,7 @@ public class NemDataBackup : ComponentBase
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(98, "\r\n                ");
                 __builder2.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(99);
-                __builder2.AddComponentParameter(100, "FontWeight", (TextFontWeight?)TextFontWeight.Semibold);
+                __builder2.AddComponentParameter(100, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
                 __builder2.AddComponentParameter(101, "Typo", Typo.body2);
                 __builder2.AddComponentParameter(102, "Style", "color: var(--mud-palette-text-secondary);");
                 __builder2.AddAttribute(103, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {

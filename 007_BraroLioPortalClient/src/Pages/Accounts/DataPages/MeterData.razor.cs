@@ -288,7 +288,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
         var offpeak = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.OffPeak && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var shoulder = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Shoulder && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var flat = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Flat && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var control = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.ControlledLoad && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var control = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Controlled && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         series.AddSeries("PK", peak);
         series.AddSeries("OP", offpeak);
         series.AddSeries("SH", shoulder);
