@@ -1,12 +1,12 @@
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
-using BraroLio.Portal.Controls.General;
 
 namespace BraroLio.Portal.Controls
 {
     /// <summary>
     /// Base for the shared portal controls: the organisation they show, the cascading theme and
-    /// org service, and navigation.
+    /// navigation. Each control that needs the org service declares its own cascading
+    /// OrgServiceProvider (a second declaration here would clash at render time).
     /// </summary>
     public class AlsalioControlComponentBase : ComponentBase
     {
@@ -24,11 +24,5 @@ namespace BraroLio.Portal.Controls
         /// </summary>
         [CascadingParameter]
         public MudTheme? Theme { get; set; }
-
-        /// <summary>
-        /// Cascading org service provider.
-        /// </summary>
-        [CascadingParameter]
-        public Task<OrgService>? OrgServiceProvider { get; set; }
     }
 }

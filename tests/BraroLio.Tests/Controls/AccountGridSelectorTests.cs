@@ -1,0 +1,81 @@
+using System.Reflection;
+using System.Security.Claims;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+using MudBlazor.Services;
+using BraroLio.Portal.Controls.General;
+using BraroLio.Portal.Controls.GeneralControls;
+using BraroLio.Portal.Model.Interface;
+using Security = BraroLio.Portal.ClientSecurityService.ClientSecurityService;
+
+namespace BraroLio.Tests.Controls;
+
+public class AccountGridSelectorTests
+{
+    [Fact]
+    public async Task Search_accounts_sends_the_typed_search_as_the_account_query()
+    {
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        var calls = new List<(string Method, object?[]? Args)>();
+        var api = ApiRecorder.Create<IService>(calls);
+        var portal = new AlsalioPortalService(new TenantConfig(), ctx.Services.GetRequiredService<NavigationManager>(),
+            api, new MemoryCache(new MemoryCacheOptions()), new Security());
+        var org = new OrgService("ORG", new UserDataDto(), portal, new ClaimsPrincipal(), new Security());
+
+        ctx.Render<MudPopoverProvider>();
+        var cut = ctx.Render<CascadingValue<Task<OrgService>>>(p => p
+            .Add(c => c.Value, Task.FromResult(org))
+            .AddChildContent<AlsalioAccountGridSelector>());
+
+        cut.FindAll("input")[0].Change("north");
+        cut.FindAll("button").First(b => b.TextContent.Contains("Search accounts")).Click();
+
+        cut.WaitForAssertion(() =>
+        {
+            var query = calls.Where(c => c.Method == "ListAsync").Select(c => c.Args?.FirstOrDefault()).OfType<AccountQueryDto>().Last();
+            Assert.Equal("north", query.Search);
+            Assert.Equal(1, query.PageNum);
+            Assert.Empty(query.Labels ?? []);
+        });
+    }
+}
+
+/// <summary>
+/// Test fake of the portal API: records every call; interfaces answer with further recorders,
+/// tasks with an empty result.
+/// </summary>
+public class ApiRecorder : DispatchProxy
+{
+    private List<(string Method, object?[]? Args)> _calls = [];
+
+    public static T Create<T>(List<(string, object?[]?)> calls) => (T)Create(typeof(T), calls);
+
+    private static object Create(Type type, List<(string, object?[]?)> calls)
+    {
+        var proxy = (ApiRecorder)DispatchProxy.Create(type, typeof(ApiRecorder));
+        proxy._calls = calls;
+        return proxy;
+    }
+
+    protected override object? Invoke(MethodInfo? method, object?[]? args)
+    {
+        _calls.Add((method!.Name, args));
+        var type = method.ReturnType;
+        if (type == typeof(Task)) return Task.CompletedTask;
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
+        {
+            var result = Empty(type.GetGenericArguments()[0]);
+            return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(type.GetGenericArguments()[0]).Invoke(null, [result]);
+        }
+        return Empty(type);
+    }
+
+    private object? Empty(Type type) =>
+        type.IsInterface ? Create(type, _calls)
+        : type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
+}
