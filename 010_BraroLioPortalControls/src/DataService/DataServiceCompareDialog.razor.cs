@@ -225,46 +225,46 @@ namespace BraroLio.Portal.Controls.DataService
             DataViewConfigHelper.RemoveAllQueries(DataViewMaster.Config);
             switch (compareType)
             {
-                case CompareType.Meters:
+                case CompareType.OtherPeriods:
                     // Create query compare configurations
                     switch (compareConfiguration.Name)
                     {
                         case "Consumption":
-                            UpdateConfig(CompareType.Meters, "Consumption");
+                            UpdateConfig(CompareType.OtherPeriods, "Consumption");
                             break;
                         case "TimeOfUse":
-                            UpdateConfig(CompareType.Meters, "TimeOfUse");
+                            UpdateConfig(CompareType.OtherPeriods, "TimeOfUse");
                             break;
                         case "DetailedDemand":
-                            UpdateConfig(CompareType.Meters, "DetailedDemand");
+                            UpdateConfig(CompareType.OtherPeriods, "DetailedDemand");
                             break;
                         case "BillingHistory":
-                            UpdateConfig(CompareType.Meters, "BillingHistory");
+                            UpdateConfig(CompareType.OtherPeriods, "BillingHistory");
                             break;
                         case "BilledDemand":
-                            UpdateConfig(CompareType.Meters, "BilledDemand");
+                            UpdateConfig(CompareType.OtherPeriods, "BilledDemand");
                             break;
                     }
                 
                     break;
                 
-                case CompareType.Accounts:
+                case CompareType.OtherAccounts:
                     switch (compareConfiguration.Name)
                     {
                         case "Consumption":
-                            UpdateConfig(CompareType.Accounts, "Consumption");
+                            UpdateConfig(CompareType.OtherAccounts, "Consumption");
                             break;
                         case "TimeOfUse":
-                            UpdateConfig(CompareType.Accounts, "TimeOfUse");
+                            UpdateConfig(CompareType.OtherAccounts, "TimeOfUse");
                             break;
                         case "DetailedDemand":
-                            UpdateConfig(CompareType.Accounts, "DetailedDemand");
+                            UpdateConfig(CompareType.OtherAccounts, "DetailedDemand");
                             break;
                         case "BillingHistory":
-                            UpdateConfig(CompareType.Accounts, "BillingHistory");
+                            UpdateConfig(CompareType.OtherAccounts, "BillingHistory");
                             break;
                         case "BilledDemand":
-                            UpdateConfig(CompareType.Accounts, "BilledDemand");
+                            UpdateConfig(CompareType.OtherAccounts, "BilledDemand");
                             break;
                     }
                 
@@ -501,7 +501,7 @@ namespace BraroLio.Portal.Controls.DataService
             var maxQueryPerElement = 2;
             switch (compareType)
             {
-                case CompareType.Meters:
+                case CompareType.OtherPeriods:
                     switch (compareConfigName)
                     {
                         case "Consumption":
@@ -525,7 +525,7 @@ namespace BraroLio.Portal.Controls.DataService
                             if (copiedMetadataList.Count == 4)
                             {
                                 DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, storeMetadata:true, title:$"Compare Consumption -{mainAccount}"));
+                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, haveSecondYAxis:true, title:$"Compare Consumption -{mainAccount}"));
                             }
                             break;
                         
@@ -545,7 +545,7 @@ namespace BraroLio.Portal.Controls.DataService
                             if (copiedMetadataList.Count == 2)
                             {
                                 DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, storeMetadata:false, title:$"Compare Time Of Use -{mainAccount}"));
+                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, haveSecondYAxis:false, title:$"Compare Time Of Use -{mainAccount}"));
                             }
 
                             break;
@@ -571,7 +571,7 @@ namespace BraroLio.Portal.Controls.DataService
                             if (copiedMetadataList.Count == 8)
                             {
                                 DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, storeMetadata:true, title:$"Compare Detailed Demand -{mainAccount}"));
+                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, haveSecondYAxis:true, title:$"Compare Detailed Demand -{mainAccount}"));
                             }
                             break;
                         
@@ -592,7 +592,7 @@ namespace BraroLio.Portal.Controls.DataService
                             if (copiedMetadataList.Count == 4)
                             {
                                 DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, storeMetadata:true, title:$"Compare Billing History -{mainAccount}"));
+                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, haveSecondYAxis:true, title:$"Compare Billing History -{mainAccount}"));
                             }
                             break;
                         
@@ -616,14 +616,14 @@ namespace BraroLio.Portal.Controls.DataService
                             if (copiedMetadataList.Count == 8)
                             {
                                 DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, storeMetadata:true, title:$"Compare Billed Demand -{mainAccount}"));
+                                DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(2, maxQueryPerElement, haveSecondYAxis:true, title:$"Compare Billed Demand -{mainAccount}"));
                             }
                             break;
                     }
 
                     break;
 
-                case CompareType.Accounts:
+                case CompareType.OtherAccounts:
                     switch (compareConfigName)
                     {
                         case "Consumption":
@@ -649,7 +649,7 @@ namespace BraroLio.Portal.Controls.DataService
                             }
                             
                             DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, storeMetadata:true, title:$"Compare Consumption"));
+                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, haveSecondYAxis:true, title:$"Compare Consumption"));
                             break;
                         
                         case "TimeOfUse":
@@ -667,7 +667,7 @@ namespace BraroLio.Portal.Controls.DataService
                             }
                             
                             DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, storeMetadata:false, title:"Compare Time Of Use"));
+                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, haveSecondYAxis:false, title:"Compare Time Of Use"));
                             break;
                         
                         case "DetailedDemand":
@@ -690,7 +690,7 @@ namespace BraroLio.Portal.Controls.DataService
                             }
                             
                             DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, storeMetadata:true, title:"Compare Detailed Demand"));
+                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, haveSecondYAxis:true, title:"Compare Detailed Demand"));
                             break;
                         
                         case "BillingHistory":
@@ -711,7 +711,7 @@ namespace BraroLio.Portal.Controls.DataService
                             }
                             
                             DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, storeMetadata:true, title:"Compare Billing History"));
+                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, haveSecondYAxis:true, title:"Compare Billing History"));
                             break;
                         
                         case "BilledDemand":
@@ -733,7 +733,7 @@ namespace BraroLio.Portal.Controls.DataService
                             }
                             
                             DataViewConfigHelper.ApplyUpdates(DataViewMaster.Config, updates);
-                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, storeMetadata:true, title:"Compare Billed Demand"));
+                            DataViewConfigHelper.UpdateMainDisplay(DataViewMaster.Config, DataViewCompareUpdateHelper.CreateMainDisplay(_accountsSelected.Count, maxQueryPerElement, haveSecondYAxis:true, title:"Compare Billed Demand"));
                             break;
                     }
 
@@ -990,15 +990,15 @@ namespace BraroLio.Portal.Controls.DataService
             builder.AddComponentParameter(23, "ValueChanged", EventCallback.Factory.Create<CompareType>(this, value => SelectedCompareType = value));
             builder.AddAttribute(24, "ChildContent", new RenderFragment(group =>
             {
-                RenderCompareTypeRadio(group, 0, CompareType.Accounts, "Other accounts");
-                RenderCompareTypeRadio(group, 10, CompareType.Meters, "Different period");
+                RenderCompareTypeRadio(group, 0, CompareType.OtherAccounts, "Other accounts");
+                RenderCompareTypeRadio(group, 10, CompareType.OtherPeriods, "Different period");
             }));
             builder.CloseComponent();
             builder.CloseElement();
 
             // The account grid replaces the period picker. The early return keeps the period
             // section from rendering in accounts mode.
-            if (SelectedCompareType == CompareType.Accounts)
+            if (SelectedCompareType == CompareType.OtherAccounts)
             {
                 builder.OpenComponent<AlsalioAccountGridSelector>(30);
                 builder.AddComponentParameter(31, "AccountsSelectedChanged", EventCallback.Factory.Create<List<string>>(this, OnAccountsSelectedChanged));
@@ -1027,7 +1027,7 @@ namespace BraroLio.Portal.Controls.DataService
         {
             builder.OpenComponent<MudRadio<CompareType>>(sequence);
             builder.AddComponentParameter(sequence + 1, "Color", Color.Primary);
-            builder.AddComponentParameter(sequence + 2, "Option", value);
+            builder.AddComponentParameter(sequence + 2, "Value", value);
             builder.AddAttribute(sequence + 3, "ChildContent", new RenderFragment(content => content.AddContent(0, text)));
             builder.CloseComponent();
         }
@@ -1126,12 +1126,12 @@ namespace BraroLio.Portal.Controls.DataService
             builder.OpenComponent<MudButton>(45);
             // Close(false) discards the pending selection. Close(true) in the Ok button below
             // commits it and raises DateRangeChanged.
-            builder.AddComponentParameter(46, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _picker.Close(false); }));
+            builder.AddComponentParameter(46, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _picker.CloseAsync(false); }));
             builder.AddAttribute(47, "ChildContent", new RenderFragment(text => text.AddContent(0, "Cancel")));
             builder.CloseComponent();
             builder.OpenComponent<MudButton>(48);
             builder.AddComponentParameter(49, "Color", Color.Primary);
-            builder.AddComponentParameter(50, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _picker.Close(true); }));
+            builder.AddComponentParameter(50, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _picker.CloseAsync(true); }));
             builder.AddAttribute(51, "ChildContent", new RenderFragment(text => text.AddContent(0, "Ok")));
             builder.CloseComponent();
             builder.CloseElement();
@@ -1229,8 +1229,8 @@ namespace BraroLio.Portal.Controls.DataService
             // Confirm needs at least two accounts in accounts mode, because the main account alone
             // has nothing to compare against. In period mode it is blocked by the overlap flag.
             builder.AddComponentParameter(7, "Disabled",
-                (SelectedCompareType == CompareType.Accounts && _accountsSelected.Count < 2) ||
-                (SelectedCompareType == CompareType.Meters && _dateRangeOverlapError));
+                (SelectedCompareType == CompareType.OtherAccounts && _accountsSelected.Count < 2) ||
+                (SelectedCompareType == CompareType.OtherPeriods && _dateRangeOverlapError));
             builder.AddAttribute(8, "ChildContent", new RenderFragment(text => text.AddContent(0, "Confirm")));
             builder.CloseComponent();
         }
