@@ -38,6 +38,6 @@ public interface IAsyncService
     /// <summary>
     /// softLockedDuration is passed through as given; its unit is not fixed by this contract.
     /// </summary>
-    Task StartNominationNotificationProcessAsync(int contractNominationId, int softLockedDuration,
+    Task StartNominationNotificationProcessAsync(int contractNominationId, int softLockedDuration = 0,
         bool isAssigneeChanged = false);
 }

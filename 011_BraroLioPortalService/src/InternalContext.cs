@@ -339,7 +339,7 @@ public class InternalContext
     {
         // With no login set, the user identifier is an empty string, so this can be called before
         // authentication finishes.
-        return new ExceptionContext(EntityName, _entityLogin?.UserIdentifier ?? string.Empty);
+        return new ExceptionContext(EntityName, _entityLogin?.UserIdentifier ?? string.Empty, string.Empty, string.Empty);
     }
 
     public IExceptionContext GetExceptionContext(string message, eSeverityLevel severityLevel)

@@ -74,7 +74,7 @@ internal class InvitationService : IInvitation
 
 		var entities = new List<Invitation>();
 
-		string baseUrl = _internalContext.GetService<Service.Resolvers.IHostResolver>().GetBaseUrl();
+		string baseUrl = _internalContext.GetService<Resolvers.IHostResolver>().GetBaseUrl();
 
 		foreach (var email in item.EmailAddressList)
 		{
@@ -473,4 +473,7 @@ internal class InvitationService : IInvitation
 		return result;
 	}
 
+	public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+	public Task<PortalFileDataDto> DownLoadAsync(InvitationQueryDto query) => throw new NotImplementedException();
+	public Task<PortalFileDataDto> DownLoadAsync(InvitationQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -28,7 +28,7 @@ public class InvoiceDataProvider : IInvoiceDataProvider
     {
         var invoices = await _repo.Invoices.Items
             .Include(i => i.InvoiceLineItemInvoices)
-            .Where(i => i.SiteRef == nmi && i.InvoiceStatus == BraroLio.Portal.Model.Entities.InvoiceStatus.Issued)
+            .Where(i => i.SiteRef == nmi && i.InvoiceStatus == BraroLio.Portal.Model.Entities.FinancialStatuses.Posted)
             .Where(i => i.PeriodFromDate >= fromDate || i.PeriodToDate <= toDate)
             .ToListAsync();
 
@@ -70,7 +70,7 @@ public class InvoiceDataProvider : IInvoiceDataProvider
     {
         var invoices = await _repo.Invoices.Items
             .Include(i => i.InvoiceLineItemInvoices)
-            .Where(i => i.SiteRef == nmi && i.InvoiceStatus == BraroLio.Portal.Model.Entities.InvoiceStatus.Issued)
+            .Where(i => i.SiteRef == nmi && i.InvoiceStatus == BraroLio.Portal.Model.Entities.FinancialStatuses.Posted)
             .Where(i => i.PeriodFromDate <= toDate && i.PeriodToDate >= fromDate)
             .ToListAsync();
 
@@ -105,7 +105,7 @@ public class InvoiceDataProvider : IInvoiceDataProvider
         var invoicesLineItems = await _repo.InvoicesLineItems
             .Include(i => i.Invoice)
             .Where(i => nmis.Contains(i.Invoice.SiteRef))
-            .Where(i => i.Invoice.InvoiceStatus == BraroLio.Portal.Model.Entities.InvoiceStatus.Issued && !i.Invoice.IsVoided)
+            .Where(i => i.Invoice.InvoiceStatus == BraroLio.Portal.Model.Entities.FinancialStatuses.Posted && !i.Invoice.IsVoided)
             .Where(i => i.Category == "Network Charges" && i.BillItem)
             .Where(i => i.ToDate >= fromDate && i.ToDate <= toDate)
             .ToListAsync();
@@ -129,7 +129,7 @@ public class InvoiceDataProvider : IInvoiceDataProvider
         var invoicesLineItems = await _repo.InvoicesLineItems
             .Include(i => i.Invoice)
             .Where(i => nmis.Contains(i.Invoice.SiteRef))
-            .Where(i => i.Invoice.InvoiceStatus == BraroLio.Portal.Model.Entities.InvoiceStatus.Issued && !i.Invoice.IsVoided)
+            .Where(i => i.Invoice.InvoiceStatus == BraroLio.Portal.Model.Entities.FinancialStatuses.Posted && !i.Invoice.IsVoided)
             .Where(i => i.BillItem)
             .Where(i => mdpProducts.Contains(i.ProductOrTariffCode))
             .Where(i => i.ToDate >= fromDate && i.ToDate <= toDate)

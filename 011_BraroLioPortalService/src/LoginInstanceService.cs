@@ -101,7 +101,7 @@ public class LoginInstanceService : ILoginInstance, IEntityInstance<LoginDataDto
             await _internalContext.CoreRepo.SaveChangesAsync();
         }
 
-        return login;
+        return (LoginDataDto)login;
     }
 
     public async Task<LoginDataDto> DataAsync()
@@ -120,7 +120,7 @@ public class LoginInstanceService : ILoginInstance, IEntityInstance<LoginDataDto
         _internalContext.CoreRepo.Logins.Update(login);
         await _internalContext.CoreRepo.SaveChangesAsync();
 
-        return login;
+        return (LoginDataDto)login;
     }
 
     public async Task DeleteAsync()

@@ -74,7 +74,7 @@ namespace BraroLio.Portal.Service
 
             }
 
-            LoginDataDto result = login ?? new Login();
+            LoginDataDto result = (LoginDataDto)(login ?? new Login());
             // An invitation is looked up only for an active login; any other status returns the
             // profile without one.
             if (login.Status != LoginStatus.Active)

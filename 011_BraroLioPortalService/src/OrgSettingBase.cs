@@ -30,15 +30,15 @@ public class OrgSettingBase
             {
                 if (!_lookup.ContainsKey(orgcode))
                 {
-                    // Email addresses are copied with "with { }" so per-org edits do not change
+                    // Email addresses are copied (new EmailAddress) so per-org edits do not change
                     // Default; SMSSettings is shared with Default, not copied.
                     _lookup.Add(orgcode,
                         new OrgSettings
                         {
-                            BccAddress = Default.BccAddress with { },
-                            FromEmail = Default.FromEmail with { },
+                            BccAddress = new EmailAddress(Default.BccAddress.Email, Default.BccAddress.Name),
+                            FromEmail = new EmailAddress(Default.FromEmail.Email, Default.FromEmail.Name),
                             InvitationEmailSubject = Default.InvitationEmailSubject,
-                            ReplyAddress = Default.ReplyAddress with { },
+                            ReplyAddress = new EmailAddress(Default.ReplyAddress.Email, Default.ReplyAddress.Name),
                             SMSSettings = Default.SMSSettings,
                             PortalBaseUrl = Default.PortalBaseUrl.Replace("{OrgName}", orgcode)
                         });

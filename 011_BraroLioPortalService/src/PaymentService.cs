@@ -23,7 +23,7 @@ namespace BraroLio.Portal.Service
             _paymentQuery = _internalContext.CoreRepo.Payments.Items
                 .AsNoTracking()
                 .Include(x => x.Account)
-                .Where(x => x.OrgId == _internalContext.EntityOrg.OrgId && x.PaymentStatus != Common.PaymentStatus.Matched)
+                .Where(x => x.OrgId == _internalContext.EntityOrg.OrgId && x.PaymentStatus != FinancialStatuses.Removed)
                 .AsQueryable();
 
 
@@ -126,5 +126,8 @@ namespace BraroLio.Portal.Service
             }
             return result;
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PaymentQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PaymentQueryDto query, string? format) => throw new NotImplementedException();
     }
 }

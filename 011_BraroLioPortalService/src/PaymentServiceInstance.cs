@@ -27,7 +27,7 @@ public class PaymentServiceInstance : AccountCustomerBaseService, IPaymentInstan
                 .Include(i => i.Org)
                 .Where(x => x.PaymentName == paymentName &&
                             x.OrgId == internalContext.EntityOrg.OrgId &&
-                            x.PaymentStatus != Common.PaymentStatus.Deleted);
+                            x.PaymentStatus != FinancialStatuses.Removed);
         }
     }
 

@@ -82,7 +82,7 @@ internal class UserInstanceService : IUserInstance
         // accounts into one result set.
         var user = await users.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("User not found");
         
-        UserDataDto dto = user;
+        UserDataDto dto = (UserDataDto)user;
         
         //fetch all accounts and customers grouped by customer
         var orgId = _internalContext.EntityOrg.OrgId;
@@ -283,7 +283,7 @@ internal class UserInstanceService : IUserInstance
 
         await _internalContext.CoreRepo.SaveChangesAsync();
 
-        return user.Login;
+        return (LoginDataDto)user.Login;
     }
 
     public async Task<LoginDataDto> ActivateAsync()
@@ -296,7 +296,7 @@ internal class UserInstanceService : IUserInstance
 
         await _internalContext.CoreRepo.SaveChangesAsync();
 
-        return user.Login;
+        return (LoginDataDto)user.Login;
     }
 
     public async Task<UserDataDto> UpdateActiveStatusAsync(bool isActive)
@@ -309,7 +309,7 @@ internal class UserInstanceService : IUserInstance
 
         await _internalContext.CoreRepo.SaveChangesAsync();
 
-        return user;
+        return (UserDataDto)user;
     }
 
     public async Task CreateUserAccountsAsync(UserAssociateRecordsDto userUpdateDto)

@@ -191,4 +191,7 @@ public class LoginService : ILogin
         await _internalContext.CoreRepo.SaveChangesAsync();
         return true;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(LoginQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(LoginQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -191,7 +191,7 @@ namespace BraroLio.Portal.Service.CoreServices
                 .FirstOrDefaultAsync();
             if (jobNode != null)
             {
-                jobNode.ReplicationJobStatusId = ReplicationJobStatuses.NotRunning;
+                jobNode.ReplicationJobStatusId = ReplicationJobStatuses.NotStarted;
                 jobNode.ErrorMessage = null;
                 jobNode.ErrorCounter = 0;
                 await _internalContext.CoreRepo.SaveChangesAsync();
@@ -209,7 +209,7 @@ namespace BraroLio.Portal.Service.CoreServices
                 .FirstOrDefaultAsync();
             if (jobNode != null)
             {
-                jobNode.ReplicationJobStatusId = ReplicationJobStatuses.Paused;
+                jobNode.ReplicationJobStatusId = ReplicationJobStatuses.Suspended;
                 await _internalContext.CoreRepo.SaveChangesAsync();
             }
         }

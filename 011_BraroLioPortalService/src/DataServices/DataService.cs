@@ -1,6 +1,6 @@
 using Dapper;
 using Microsoft.Data.SqlClient;
-using Microsoft.IdentityModel.Tokens;
+using BraroLio.Portal.Service.ExtensionMethods;
 using BraroLio.Common.Enums;
 using BraroLio.Common.Exceptions.DataServices;
 using BraroLio.Common.Extensions;

@@ -75,4 +75,9 @@ public static class Extensions
 
         return cleaned;
     }
+
+    /// <summary>
+    /// True when the sequence (or string) is null or holds no element.
+    /// </summary>
+    public static bool IsNullOrEmpty<T>(this IEnumerable<T>? source) => source == null || !source.Any();
 }

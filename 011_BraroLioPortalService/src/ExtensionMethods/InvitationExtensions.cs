@@ -1,3 +1,4 @@
+using SendGrid.Helpers.Mail;
 using BraroLio.Portal.Model.Entities;
 
 namespace BraroLio.Portal.Service.ExtensionMethods;
@@ -20,7 +21,7 @@ public static class InvitationExtensions
             new EmailAddress(email),
             internalContext.Settings.Org[orgCode].InvitationEmailSubject,
             emailBody,
-            from: new EmailAddress(internalContext.EntityLogin.Email, internalContext.EntityLogin.Name),
-            bccAddress: internalContext.Settings.Org[orgCode].BccAddress);
+            replyAddress: new EmailAddress(internalContext.EntityLogin.Email, internalContext.EntityLogin.Name),
+            bcc: internalContext.Settings.Org[orgCode].BccAddress);
     }
 }

@@ -8,7 +8,7 @@ public static class ProcessRequestResultOutcomeExtensions
     {
         return outcome switch
         {
-            ProcessRequestResultOutcome.Completed => true,
+            ProcessRequestResultOutcome.CompletedFileCreated => true,
             ProcessRequestResultOutcome.CompletedFromExistingFile => true,
             ProcessRequestResultOutcome.CompletedChildFilesOnly => true,
             _ => false

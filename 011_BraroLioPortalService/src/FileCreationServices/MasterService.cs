@@ -21,9 +21,9 @@ namespace BraroLio.Portal.Service.FileCreationServices
         public MasterService(IFileRequestServiceDependencies dependencies)
         {
             Dependencies = dependencies;
-            // The manager gets this instance as providerBase, so providers are built with a way
+            // The manager gets this instance as parent, so providers are built with a way
             // back into this service.
-            ProviderManager = new(providerBase: this, dependencies);
+            ProviderManager = new(parent: this, dependencies);
         }
 
 
@@ -42,7 +42,7 @@ namespace BraroLio.Portal.Service.FileCreationServices
 
                 if (payloadRequest.Request.ValidateOnly)
                 {
-                    return requestEntity;
+                    return (FileDownloadRequestDataDto)requestEntity;
                 }
 
 
@@ -51,7 +51,7 @@ namespace BraroLio.Portal.Service.FileCreationServices
                     //start the job order 
 
 
-                    await Dependencies.Database.SaveFileRequest(requestEntity, saveFile: true);
+                    await Dependencies.Database.SaveFileRequest(requestEntity, isSaveChildRequest: true);
 
                     var orderId = await Dependencies.JobSystem.CreateJobAsync(requestEntity.FileRequestId);
                     // A null or empty job id means no job was made; the exception leaves the
@@ -68,7 +68,7 @@ namespace BraroLio.Portal.Service.FileCreationServices
                 // first time.
                 await Dependencies.Database.SaveFileRequest(requestEntity, false);
 
-                return requestEntity;
+                return (FileDownloadRequestDataDto)requestEntity;
 
             }
             catch (Exception e)

@@ -136,11 +136,11 @@ namespace BraroLio.Portal.Service.OrgDbSettings
 
         public async Task<EmailSettings> EmailSettingsAsync(string orgCode)
         {
-            // Email values come from the SolarModelToRetailerDownload group, Email sub group only.
+            // Email values come from the Notification group, Email sub group only.
             QueryResult<OrgSettingItemDto> result = await ListAsync(new()
             {
                 OrgCode = orgCode,
-                SettingGroup = SettingGroupType.SolarModelToRetailerDownload,
+                SettingGroup = SettingGroupType.Notification,
                 SettingSubGroup = SettingSubGroupType.Email,
             });
 
@@ -153,7 +153,7 @@ namespace BraroLio.Portal.Service.OrgDbSettings
             QueryResult<OrgSettingItemDto> result = await ListAsync(new()
             {
                 OrgCode = orgCode,
-                SettingGroup = SettingGroupType.SolarModelToRetailerDownload,
+                SettingGroup = SettingGroupType.Notification,
                 SettingSubGroup = SettingSubGroupType.SMS,
             });
 

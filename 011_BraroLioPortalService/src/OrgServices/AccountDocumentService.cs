@@ -11,6 +11,7 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Models;
 using BraroLio.Portal.Service.Helpers;
+using BraroLio.Portal.IdentityService;
 using FileLink = BraroLio.Portal.Model.Entities.FileLink;
 
 namespace BraroLio.Portal.Service.OrgServices;
@@ -63,11 +64,11 @@ public class AccountDocumentService(
             {
                 Container = alsalioDocumentsFolder,
                 ContentType = file.ContentType,
-                Direction = FileDirection.Outbound,
+                Direction = FileDirection.Download,
                 FileName = file.FileName,
                 Format = file.ContentType,
                 Location = blobPath,
-                Status = FileStatus.Ready.ToString(),
+                Status = FileStatus.Completed.ToString(),
                 DataComplete = true,
                 DownloadToken = string.Empty,
                 Error = null,

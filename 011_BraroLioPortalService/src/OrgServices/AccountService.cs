@@ -248,13 +248,13 @@ namespace BraroLio.Portal.Service.OrgServices
 
             switch (query.Balance)
             {
-                case AccountBalance.GetPositive:
+                case AccountBalance.Positive:
                     source = source.Where(a => a.AccountBalance > 0);
                     break;
-                case AccountBalance.GetZero:
+                case AccountBalance.Zero:
                     source = source.Where(a => a.AccountBalance == 0);
                     break;
-                case AccountBalance.GetNegative:
+                case AccountBalance.Negative:
                     source = source.Where(a => a.AccountBalance < 0);
                     break;
             }

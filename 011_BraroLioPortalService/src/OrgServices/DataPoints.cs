@@ -210,7 +210,7 @@ public class DataPoints : IDataPoint
                     case DataColumnType.Consumption:
                     case DataColumnType.DemandKva:
                         decimal? val = null;
-                        if (res.MeterDataDevice.ChannelType == MeterChannelType.Consumption || res.MeterDataDevice.ChannelType == MeterChannelType.Generation)
+                        if (res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyImport || res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyExport)
                         {
                             // The sign of the reading decides which column gets it. Values of zero
                             // or more go to Consumption and DemandKva, and negative values go to
@@ -223,7 +223,7 @@ public class DataPoints : IDataPoint
 
                     case DataColumnType.Generation:
                         decimal? valKva = null;
-                        if (res.MeterDataDevice.ChannelType == MeterChannelType.Consumption || res.MeterDataDevice.ChannelType == MeterChannelType.Generation)
+                        if (res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyImport || res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyExport)
                         {
                             if ((res.MeterDataRead).Value < 0)
                                 valKva = (res.MeterDataRead).Value;
@@ -418,15 +418,15 @@ public class DataPoints : IDataPoint
                 return d.Date.AddDays(-(int)d.DayOfWeek);
             case AggregationLevel.Yearly:
                 return new DateTime(d.Year, 1, 1);
-            case AggregationLevel.FiveMinute:
+            case AggregationLevel.M5:
                 // Five-minute buckets floor the minute of the day. For example, 13:47 is minute
                 // 827, and 5*(827/5) = 825, which is 13:45.
                 return d.Date.AddMinutes(5 * ((d.Hour * 60 + d.Minute) / 5));
-            case AggregationLevel.FifteenMinute:
+            case AggregationLevel.M15:
                 return d.Date.AddMinutes(15 * ((d.Hour * 60 + d.Minute) / 15));
-            case AggregationLevel.ThirtyMinute:
+            case AggregationLevel.M30:
                 return d.Date.AddMinutes(30 * ((d.Hour * 60 + d.Minute) / 30));
-            case AggregationLevel.Record:
+            case AggregationLevel.Raw:
                 return d;
             default:
                 return null;
@@ -474,7 +474,7 @@ public class DataPoints : IDataPoint
                 List<DateTime> formattedYearly = [];
                 formattedYearly.AddRange(all.Select(d => new DateTime(d.Year, 1, 1)).Distinct().OrderBy(x => x));
                 return formattedYearly;
-            case AggregationLevel.FiveMinute:
+            case AggregationLevel.M5:
                 {
                     // There are 288 five-minute slots in a day (24*60/5). In the same way, 96 and
                     // 48 are the counts for 15- and 30-minute slots.
@@ -483,21 +483,21 @@ public class DataPoints : IDataPoint
                     formatted5.AddRange(all.SelectMany(days => mins5, (x, y) => x.AddMinutes(y * 5)).OrderBy(x => x));
                     return formatted5;
                 }
-            case AggregationLevel.FifteenMinute:
+            case AggregationLevel.M15:
                 {
                     IEnumerable<int> mins15 = Enumerable.Range(0, 96);
                     List<DateTime> formatted15 = [];
                     formatted15.AddRange(all.SelectMany(days => mins15, (x, y) => x.AddMinutes(y * 15)).OrderBy(x => x));
                     return formatted15;
                 }
-            case AggregationLevel.ThirtyMinute:
+            case AggregationLevel.M30:
                 {
                     IEnumerable<int> mins30 = Enumerable.Range(0, 48);
                     List<DateTime> formatted30 = [];
                     formatted30.AddRange(all.SelectMany(days => mins30, (x, y) => x.AddMinutes(y * 30)).OrderBy(x => x));
                     return formatted30;
                 }
-            case AggregationLevel.Record:
+            case AggregationLevel.Raw:
                 return [];
             default:
                 return [];

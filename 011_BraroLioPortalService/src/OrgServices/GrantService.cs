@@ -274,7 +274,7 @@ internal class GrantInstanceService : IGrantInstance, IEntityInstance<GrantDataD
     public async Task<GrantDataDto> DataAsync()
     {
         _internalContext.ValidatePermissions();
-        return await _grants.FirstAsync();
+        return (GrantDataDto)await _grants.FirstAsync();
     }
 
     public async Task DeleteAsync()

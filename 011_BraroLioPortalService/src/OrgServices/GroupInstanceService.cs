@@ -73,7 +73,7 @@ namespace BraroLio.Portal.Service.OrgServices
     {
       _internalContext.ValidatePermissions();
 
-      return await _groups.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Group Not Found");
+      return (GroupDataDto)(await _groups.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Group Not Found"));
     }
 
     public async Task DeleteAsync()

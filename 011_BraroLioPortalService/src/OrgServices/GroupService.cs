@@ -214,5 +214,8 @@ namespace BraroLio.Portal.Service.OrgServices
 
       return filteredSource;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(GroupQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(GroupQueryDto query, string? format) => throw new NotImplementedException();
   }
 }

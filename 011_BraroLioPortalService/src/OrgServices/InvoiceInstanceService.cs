@@ -112,5 +112,11 @@ namespace BraroLio.Portal.Service.OrgServices
                     this.IsUserAbleToViewAccount( accountPath);
             }
         }
+
+        public Task<InvoiceDataDto> UpdateAsync(InvoiceUpdateDto item) => throw new NotImplementedException();
+        public Task DeleteAsync() => throw new NotImplementedException();
+        public Task<Stream> DownloadAsync() => throw new NotImplementedException();
+        public Task<List<InvoiceLineItemDto>> GetInvoiceLineItemsAsync() => throw new NotImplementedException();
+        public Task<InvoiceRelatedDiagramDto> GetInvoiceRelatedDiagramAsync() => throw new NotImplementedException();
     }
 }

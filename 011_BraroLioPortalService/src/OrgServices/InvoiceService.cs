@@ -158,6 +158,9 @@ namespace BraroLio.Portal.Service.OrgServices
         {
             throw new NotImplementedException();
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(InvoiceQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(InvoiceQueryDto query, string? format) => throw new NotImplementedException();
     }
 
     public class LabelEntitySelector: ILabelEntitySelector

@@ -44,7 +44,7 @@ internal class MembershipInstanceService : IMembershipInstance
     public async Task<MembershipDataDto> DataAsync()
     {
         _internalContext.ValidatePermissions();
-        return await _memberships.FirstAsync();
+        return (MembershipDataDto)await _memberships.FirstAsync();
     }
 
     public async Task DeleteAsync()

@@ -25,7 +25,7 @@ public class NoteInstanceService : INoteInstance
 
   public async Task<NoteDataDto> DataAsync()
   {
-    return await _queryable.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Note not found");
+    return (NoteDataDto)(await _queryable.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Note not found"));
   }
 
   public async Task<NoteDataDto> UpdateAsync(NoteUpdateDto item)
@@ -80,7 +80,7 @@ public class NoteInstanceService : INoteInstance
       throw new AlsalioArgumentException("No changes found");
     }
     await _internalContext.CoreRepo.SaveChangesAsync();
-    return entity;
+    return (NoteDataDto)entity;
   }
 
   public async Task DeleteAsync()

@@ -43,7 +43,7 @@ public class NoteService(InternalContext internalContext) : INote
     };
     _internalContext.CoreRepo.Notes.Add(note);
     await _internalContext.CoreRepo.SaveChangesAsync();
-    return note;
+    return (NoteDataDto)note;
   }
 
   public async Task<QueryResult<NoteItemDto>> ListAsync(NoteQueryDto queryRequest)

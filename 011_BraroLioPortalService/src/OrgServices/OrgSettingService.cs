@@ -8,6 +8,9 @@ namespace BraroLio.Portal.Service.OrgServices
     /// </summary>
     public partial class OrgSettingService : IOrgSetting
     {
+        private readonly OrgDbSettings.IOrgSettingFinder _orgSettingFinder;
+        private readonly string _orgCode;
+
         /// <summary>
         /// Captures the finder and organisation code once per context.
         /// </summary>

@@ -1,6 +1,7 @@
 using System.Linq.Expressions;
 using FluentValidation;
 using Microsoft.EntityFrameworkCore;
+using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 
@@ -79,7 +80,7 @@ namespace BraroLio.Portal.Service.OrgServices
         {
             _internalContext.ValidatePermissions();
             // FirstAsync throws when no resource matches, and does not return null.
-            return await _resources.FirstAsync();
+            return (ResourceDataDto)await _resources.FirstAsync();
         }
 
         /// <summary>
@@ -110,6 +111,27 @@ namespace BraroLio.Portal.Service.OrgServices
            // The result is read again after saving, so it shows the stored state, and permissions
            // are checked again.
            return await DataAsync();
+        }
+
+        /// <summary>
+        /// True when the org user named may read this resource (the security service's grant rules).
+        /// </summary>
+        public async Task<bool> Access(string userName, string? instanceType = null, string? instanceName = null)
+        {
+            var user = await UserItemDto.Select(_internalContext.CoreRepo.Users.Items)
+                .FirstOrDefaultAsync(u => u.OrgId == _internalContext.EntityOrg.OrgId && u.OrgUserName == userName);
+            var resource = await _resources.FirstOrDefaultAsync();
+            if (user == null || resource == null) return false;
+            try
+            {
+                _internalContext.Security.ValidateResourceAccess(user, resource, Permission.Read,
+                    new Dictionary<string, string> { { instanceType ?? resource.ResourceName, instanceName ?? string.Empty } });
+                return true;
+            }
+            catch (global::Common.Exceptions.AlsalioAccessDeniedException)
+            {
+                return false;
+            }
         }
     }
 }

@@ -2,6 +2,7 @@ using Common.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Service.PlatformServices;
 
 namespace BraroLio.Portal.Service.OrgServices;
 

@@ -209,4 +209,7 @@ public class StatementService : AccountCustomerBaseService, IStatement
 
 
     #endregion
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(StatementQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(StatementQueryDto query, string? format) => throw new NotImplementedException();
 }

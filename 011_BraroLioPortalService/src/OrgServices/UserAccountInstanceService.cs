@@ -39,7 +39,7 @@ internal class UserAccountInstanceService : IUserAccountInstance, IEntityInstanc
         _internalContext.ValidatePermissions();
         UserAccount? item = _userAccounts == null ? null : await _userAccounts.FirstOrDefaultAsync();  
         
-        return item != null ? item : new UserAccountDataDto();
+        return item != null ? (UserAccountDataDto)item : new UserAccountDataDto();
     }
 
    

@@ -294,4 +294,7 @@ internal class UserService : IUser
 
         return source;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(UserQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(UserQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -21,4 +21,8 @@ public class MeterDataInstance : IMeterDataInstance
     }
 
     public IDataPoint DataPoints => new DataPoints(_internalContext, _meterDataSource, _sourceName, _meterName);
+
+    public Task<MeterDataDataDto> DataAsync() => throw new NotImplementedException();
+    public Task<MeterDataDataDto> UpdateAsync(MeterDataUpdateDto item) => throw new NotImplementedException();
+    public Task DeleteAsync() => throw new NotImplementedException();
 }

@@ -139,8 +139,8 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
         {
             var eligibleStatuses = new List<PPStatusEnum>(2)
             {
-                PPStatusEnum.Open,
-                PPStatusEnum.Preparing,
+                PPStatusEnum.Active,
+                PPStatusEnum.Pending,
             };
 
             return await this.coreRepo.ProductPeriods.Items

@@ -1,7 +1,7 @@
 using Common.Exceptions;
 using FluentValidation;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.IdentityModel.Tokens;
+using BraroLio.Portal.Service.ExtensionMethods;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
@@ -15,7 +15,7 @@ public class PpProductInstanceService : IPpProductInstance
 {
     private readonly InternalContext _internalContext;
     private readonly IQueryable<Product> _productQuery;
-    private static List<PPStatusEnum> NotAbleToDeleteStatus => [PPStatusEnum.Active, PPStatusEnum.New];
+    private static List<PPStatusEnum> NotAbleToDeleteStatus => [PPStatusEnum.Active, PPStatusEnum.Pending];
 
     public PpProductInstanceService(InternalContext internalContext, string productCode)
     {

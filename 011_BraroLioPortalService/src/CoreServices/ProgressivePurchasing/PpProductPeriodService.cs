@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 

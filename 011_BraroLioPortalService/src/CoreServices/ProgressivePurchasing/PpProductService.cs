@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using System;
 using System.Linq;
 using System.Linq.Dynamic.Core;

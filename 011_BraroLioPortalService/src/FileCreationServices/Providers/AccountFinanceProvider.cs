@@ -215,7 +215,7 @@ public class AccountFinanceProvider : FileRequestProvider
             ContentType = "application/zip",
             LastStatusUpdateUtc = DateTime.UtcNow,
             Container = org ?? "accountfinance",
-            Direction = FileDirection.Outward,
+            Direction = FileDirection.Download,
             Format = "zip",
             Location = "accountfinance/" + (request.Account?.AccountNumber ?? "general"),
             OrgId = request.OrgId,

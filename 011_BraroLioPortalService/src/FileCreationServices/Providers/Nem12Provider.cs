@@ -48,7 +48,7 @@ internal class Nem12Provider : BaseNem1213Provider
 
         // Only MTR reads inside the requested dates are used, sorted by date. If none match, the
         // result is empty content with complete still true.
-        var periodFileData = mtrData.Where(x => x.ReadTypeEnum == MeterRead_ReadType.MTR &&
+        var periodFileData = mtrData.Where(x => x.ReadTypeEnum == MeterRead_ReadType.Index &&
                                                 x.ReadDate >= request.FromDate && x.ReadDate <= request.ToDate)
             .OrderBy(x => x.ReadDate).ToList();
 

@@ -38,7 +38,7 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
             // Keeps interval reads whose date falls from FromDate through ToDate inclusive, using
             // the day after ToDate as the exclusive bound. A read without a date counts as
             // DateTime's default day, so it drops out of any normal range.
-            var meterReads = mtrData.Where(x => x.ReadTypeEnum == MeterRead_ReadType.INTERVAL && x.IndexReadingDateTime.GetValueOrDefault().Date >= request.FromDate && x.IndexReadingDateTime.GetValueOrDefault().Date < request.ToDate!.Value.AddDays(1)).OrderBy(x => x.IndexReadingDateTime).ToList();
+            var meterReads = mtrData.Where(x => x.ReadTypeEnum == MeterRead_ReadType.Interval && x.IndexReadingDateTime.GetValueOrDefault().Date >= request.FromDate && x.IndexReadingDateTime.GetValueOrDefault().Date < request.ToDate!.Value.AddDays(1)).OrderBy(x => x.IndexReadingDateTime).ToList();
             // With no reads the payload is empty and still marked complete, with no 100 header or
             // 900 footer.
             if (meterReads.Count == 0)
@@ -92,7 +92,7 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
                     // Searches all fetched reads, not just the filtered range, for the read that
                     // supplied the previous value. It must be on the previous read's day and have
                     // the same serial, register, channel and an index equal to the previous index.
-                    var metrXXXX = mtrData.Where(x => x.IndexReadingDateTime.GetValueOrDefault().Date == dataRecord.PrevIndexReadingDateTime.GetValueOrDefault().Date && x.SerialNumber == dataRecord.SerialNumber && x.RegisterId == dataRecord.RegisterId && x.Channel == dataRecord.NMISuffix && x.ReadTypeEnum == MeterRead_ReadType.INTERVAL && x.Index.GetValueOrDefault() == dataRecord.PrevIndexValue).FirstOrDefault();
+                    var metrXXXX = mtrData.Where(x => x.IndexReadingDateTime.GetValueOrDefault().Date == dataRecord.PrevIndexReadingDateTime.GetValueOrDefault().Date && x.SerialNumber == dataRecord.SerialNumber && x.RegisterId == dataRecord.RegisterId && x.Channel == dataRecord.NMISuffix && x.ReadTypeEnum == MeterRead_ReadType.Interval && x.Index.GetValueOrDefault() == dataRecord.PrevIndexValue).FirstOrDefault();
                     string meterPreviousDataQualityMethod = dataRecord.PreviousQualityMethod;
                     int meterPreviousReadingReasonCode = dataRecord.PreviousReasonCode;
                     // When no earlier read is found, the defaults "A" and 0 from the record are

@@ -49,8 +49,8 @@ public class AccountInstanceFileDownloadRequestService : IFileDownloadRequest
             {
                 FileDownloadRequestId = n.FileRequestId, 
                 AccountNumber = n.Account.AccountNumber,
-                FromDate = (DateOnly)n.FromDate,
-                ToDate = (DateOnly)n.ToDate,
+                FromDate = (DateTime)n.FromDate,
+                ToDate = (DateTime)n.ToDate,
                 NoCache = n.NoCache,
                 RequestType = n.RequestType,
                 Status = n.Status,

@@ -21,4 +21,14 @@ public class AccountInstanceInvoiceService : IInvoice
     {
         return await _internalContext.OrgService.Account[_reference].ListAsync(queryRequest);
     }
+
+    public IInvoiceInstance this[string name] => throw new NotImplementedException();
+    public IInvoiceInstance this[int id] => throw new NotImplementedException();
+    public Task<InvoiceDataDto> CreateAsync(InvoiceUpdateDto item) => throw new NotImplementedException();
+    public Task<QueryResult<InvoiceItemDto>> ListAsync() => ListAsync(new InvoiceQueryDto());
+    public MetaData Info() => new() { EntityName = "Invoice" };
+    public Task<List<InvoiceHistoryDto>> GetInvoiceHistoryAsync(DateOnly startDate, DateOnly endDate) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(InvoiceQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(InvoiceQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -101,7 +101,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
          // Only labels owned by the current user in this org are returned, so two users see
          // different labels on the same account.
          resp.Labels.AddRange(
-         await aos.CoreRepo.Labels.Items
+         await LabelItemDto.Select(aos.CoreRepo.Labels.Items
              .Include(x => x.OwnerUser)
              .ThenInclude(x => x.Login)
              .Join(aos.CoreRepo.LabelMembers.Items, labels => labels.LabelId, members => members.LabelId, (labels, members) => new { labels, members })
@@ -109,8 +109,8 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
              && x.labels.OrgId == _orgId 
              && x.members.MemberKey == _accountNumber 
              && x.labels.OwnerUserId == _userId)
-             .Select(n => n.labels)
-             .Select(LabelItemDto.Select).ToListAsync()
+             .Select(n => n.labels))
+             .ToListAsync()
          );
 
         return resp;
@@ -202,7 +202,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
         var startOfYearDate = DateTime.UtcNow.StartOfYear();
 
         var usageData = aos.CoreRepo.MeterReads.Items
-            .Where(n => n.AccountId == account.AccountId && n.ReadDate >= startOfYearDate && actualReadQualityIds.Contains(n.ReadQuality))
+            .Where(n => n.AccountId == account.AccountId && n.ReadDate >= startOfYearDate && actualReadQualityIds.Contains((byte)n.ReadQuality))
             .Select(n => new { RegisterChannel = n.Channel, Value = n.ReadValue });
 
         var usageDataList = await usageData.ToListAsync();

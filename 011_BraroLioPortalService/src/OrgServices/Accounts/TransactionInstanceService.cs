@@ -227,5 +227,8 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
         {
             return ListAsync(new TransactionQueryDto());
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(TransactionQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(TransactionQueryDto query, string? format) => throw new NotImplementedException();
     }
 }

@@ -1,3 +1,6 @@
+using Microsoft.EntityFrameworkCore;
+using BraroLio.Common.Exceptions;
+using Common.Exceptions;
 using BraroLio.Portal.Model.Entities;
 
 namespace BraroLio.Portal.Service.OrgServices.Base;

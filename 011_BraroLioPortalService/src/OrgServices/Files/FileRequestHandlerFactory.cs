@@ -13,7 +13,6 @@ public class FileRequestHandlerFactory : IFileRequestHandlerFactory
         return entityType switch
         {
             FileDownloadEntityType.Account => new AccountFileRequestHandler(),
-            FileDownloadEntityType.Org => throw new ArgumentOutOfRangeException(nameof(entityType), entityType, null),
             _ => throw new ArgumentOutOfRangeException(nameof(entityType), entityType, null)
         };
     }

@@ -482,5 +482,8 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
             => internalContext.CoreRepo.Groups.Items
                .Where(x => x.GroupTypeId == GroupTypeEnum.Company)
                .Any(x => x.Memberships.Any(x => x.UserId == userId));
+
+    public Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> UpdateAsync(Model.Interface.ProgressivePurchasing.ContractNominationUpdateDto item) => throw new NotImplementedException();
+    public Task DeleteAsync() => throw new NotImplementedException();
 }
 }

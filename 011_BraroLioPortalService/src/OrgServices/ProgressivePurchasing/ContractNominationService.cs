@@ -1,4 +1,5 @@
 using Common.Exceptions;
+using SendGrid.Helpers.Mail;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
@@ -185,7 +186,7 @@ public class ContractNominationService(InternalContext internalContext) : IContr
         var subject = $"Your Progressive Purchase Nomination {item.NominationNumber} is {expiredStatus.GetDescription()}";
 
         await emailService.SendEmail(orgSettings.FromEmail, new EmailAddress(item.CreatedByLogin.Email), subject, htmlText,
-            bccAddress: orgSettings.BccAddress, replyToAddress: orgSettings.ReplyAddress);
+            bcc: orgSettings.BccAddress, replyAddress: orgSettings.ReplyAddress);
     }
 
     public Task<QueryResult<ContractNominationItemDto>> ListAsync()
@@ -296,4 +297,7 @@ public class ContractNominationService(InternalContext internalContext) : IContr
     {
         await _statusUpdateService.UpdateNominationStatusAsync(updateNominationStatusDto);
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ContractNominationQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ContractNominationQueryDto query, string? format) => throw new NotImplementedException();
 }

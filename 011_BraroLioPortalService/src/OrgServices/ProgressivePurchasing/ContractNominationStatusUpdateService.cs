@@ -247,13 +247,13 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             // update contract nomination lock state
             if (ShouldSoftLockNomination(nomination))
             {
-                nomination.NominationLockedStatusId = NominationLockedStatusEnum.LockedWithNotificationStarted;
+                nomination.NominationLockedStatusId = NominationLockedStatusEnum.SoftLocked;
                 nomination.LockedTimeUtc = DateTime.UtcNow;
                 await _asyncService.StartNominationNotificationProcessAsync(nomination.ContractNominationId, SoftLockedDuration);
             }
             else if (ShouldLockNomination(nomination))
             {
-                nomination.NominationLockedStatusId = NominationLockedStatusEnum.HardLocked;
+                nomination.NominationLockedStatusId = NominationLockedStatusEnum.Locked;
             }
         }
 
@@ -269,7 +269,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
         private bool ShouldLockNomination(ContractNomination nomination)
         {
             var currentTimeStamp = DateTime.UtcNow;
-            if (nomination.NominationLockedStatusId == NominationLockedStatusEnum.LockedWithNotificationStarted)
+            if (nomination.NominationLockedStatusId == NominationLockedStatusEnum.SoftLocked)
             {
                 // True only while now is between LockedTimeUtc and LockedTimeUtc plus
                 // SoftLockedDuration. With a lock at 10:00:00, a change at 10:01:30 hard locks and
@@ -307,7 +307,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                      throw new AlsalioArgumentException("Nomination " + updateNominationStatusDto.NominationNumber + " not found");
             // Hard locked nominations reject every change, including ones the transition map
             // allows.
-            if (nomination.NominationLockedStatusId == NominationLockedStatusEnum.HardLocked)
+            if (nomination.NominationLockedStatusId == NominationLockedStatusEnum.Locked)
             {
                 throw new AlsalioBadRequestException("The nomination is locked and cannot be changed anymore");
             }
@@ -345,7 +345,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
         private bool CheckIfUserIsInGroup(int userId)
         {
             return _context.CoreRepo.Groups.Items.Where(x =>
-                x.GroupTypeId == GroupTypeEnum.Traders &&
+                x.GroupTypeId == GroupTypeEnum.PpTrader &&
                 x.Memberships.Any(x => x.UserId == userId)).Any();
         }
     }

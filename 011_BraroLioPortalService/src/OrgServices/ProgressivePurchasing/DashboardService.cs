@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using System;
 using System.Collections.Generic;

@@ -201,7 +201,7 @@ internal static class ProductTypeHelper
         if (products.IsNullOrEmpty())
             throw new AlsalioArgumentException("Invalid products");
         // The market code comparison uses the Eq extension, and any single non-ENV product makes
-        // the contract Commodity.
-        return (products.All(x => x.Market.MarketCode.Eq("ENV"))) ? PurchaseContractProductTypeEnum.Environmental : PurchaseContractProductTypeEnum.Commodity;
+        // the contract Energy.
+        return (products.All(x => x.Market.MarketCode.Eq("ENV"))) ? PurchaseContractProductTypeEnum.EnvironmentCertificate : PurchaseContractProductTypeEnum.Energy;
     }
 }

@@ -55,7 +55,7 @@ public class
         var entity = purchaseContractPeriod ??
                      throw new BraroLio.Common.Exceptions.AlsalioNotFoundException("PP Tranche Not Found");
         
-        PurchaseContractPeriodDataDto response = entity;
+        PurchaseContractPeriodDataDto response = (PurchaseContractPeriodDataDto)entity;
         response.PurchasedVolume =
             await _internalContext.PpCommonService.CalculatePurchasedVolumeAsync(entity.PurchaseContractPeriodId);
         response.PendingVolume =

@@ -9,7 +9,7 @@ using System.Linq.Dynamic.Core;
 using System.Linq.Expressions;
 using System;
 using Common.Exceptions;
-using Microsoft.IdentityModel.Tokens;
+using BraroLio.Portal.Service.ExtensionMethods;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
@@ -143,7 +143,7 @@ internal class PurchaseContractService : IPurchaseContract
             throw new AlsalioArgumentException("Error while creating the purchase contract");
         }
 
-        entity.ContractNumber = StringExtensions.GenerateFormattedId(10, "C", entity.PurchaseContractId);
+        entity.ContractNumber = BraroLio.Common.Extensions.StringExtensions.GenerateFormattedId(10, "C", entity.PurchaseContractId);
 
         _internalContext.CoreRepo.PurchaseContracts.Update(entity);
         await _internalContext.CoreRepo.SaveChangesAsync();
@@ -234,4 +234,15 @@ internal class PurchaseContractService : IPurchaseContract
 
         return result;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseContractQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseContractQueryDto query, string? format) => throw new NotImplementedException();
+
+    /// <summary>
+    /// The products a contract can be made for, as the product list gives them.
+    /// </summary>
+    public Task<QueryResult<PpProductItemDto>> ListProductsAsync(PpProductQueryDto queryRequest) =>
+        new CoreServices.ProgressivePurchasing.PpProductService(_internalContext).ListAsync(queryRequest);
+
+    public MetaData Info() => new() { EntityName = nameof(PurchaseContract) };
 }

@@ -174,4 +174,7 @@ public class PurchaseGroupService : IPurchaseGroup
 
         return result;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseGroupQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseGroupQueryDto query, string? format) => throw new NotImplementedException();
 }

@@ -77,4 +77,14 @@ public class PurchaseGroupUserService : IPurchaseGroupUser
 
         return result;
     }
+
+    public IPurchaseGroupUserInstance this[string name] => throw new NotImplementedException();
+    public IPurchaseGroupUserInstance this[int id] => throw new NotImplementedException();
+    public Task<PurchaseGroupUserDataDto> CreateAsync(PurchaseGroupUserUpdateDto item) => throw new NotImplementedException();
+    public Task<QueryResult<PurchaseGroupUserItemDto>> ListAsync() => throw new NotImplementedException();
+    public Task<QueryResult<PurchaseGroupUserItemDto>> ListAsync(PurchaseGroupUserQueryDto queryRequest) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseGroupUserQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseGroupUserQueryDto query, string? format) => throw new NotImplementedException();
+    public MetaData Info() => new() { EntityName = nameof(PurchaseGroupUser) };
 }

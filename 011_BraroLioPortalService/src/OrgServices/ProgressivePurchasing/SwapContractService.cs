@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using System;
 using System.Threading.Tasks;
 using BraroLio.Portal.Model;
