@@ -24,46 +24,46 @@ public partial class ContractNominationInstanceService
 {
     public async Task<ContractNominationDataDto> UpdateNominationOfferPricesAsync(List<NominationOfferItemDto> offerItems)
     {
-        (int nominationId, List<NominationOffer> offers) = await ValidateOfferItemsAsync(offerItems);
+        (int nominationId, List<NominationOffer> offers) = await ValidateOfferInputFormOrThrow(offerItems);
 
         foreach (var item in offers)
         {
             // First throws if an offer has no matching item, so this relies on
-            // ValidateOfferItemsAsync returning only offers whose ids appear in offerItems.
+            // ValidateOfferInputFormOrThrow returning only offers whose ids appear in offerItems.
             var matchingOfferItem = offerItems.First(o => o.OfferId == item.OfferId);
             // Only Accepted true marks the offer accepted; false and null both leave it at
             // OfferSubmitted, yet the acting user is still recorded below.
             item.StatusId = matchingOfferItem.Accepted is true ? NominationStatusEnum.Accepted : NominationStatusEnum.OfferSubmitted;
-            item.AcceptedBy = _orgContext.EntityLogin.UserIdentifier;
-            item.AcceptedName = _orgContext.EntityLogin.Name;
+            item.AcceptedBy = internalContext.EntityLogin.UserIdentifier;
+            item.AcceptedName = internalContext.EntityLogin.Name;
             item.AcceptedUtc = DateTime.UtcNow;
         }
         // Offer statuses are saved before the nomination status changes and before the average
         // price is recalculated from stored data, so both later steps see the new values.
-        await _orgContext.CoreRepo.SaveChangesAsync();
+        await internalContext.CoreRepo.SaveChangesAsync();
         // True only when every submitted item is explicitly false; an item with Accepted null
         // counts as neither, so the nomination becomes FinalOfferSubmitted unless all were
         // rejected.
         var noOfPriceAccepted = offerItems.All(o => o.Accepted == false);
         var newStatus = new UpdateNominationStatusDto
         {
-            NominationNumber = this.ContractNominationNumber,
+            NominationNumber = nominationNumber,
             NewStatus = noOfPriceAccepted ? NominationStatusEnum.TenderRejected : NominationStatusEnum.FinalOfferSubmitted
         };
-        await _tenderInstanceService.UpdateNominationStatusAsync(newStatus);
+        await statusUpdateService.UpdateNominationStatusAsync(newStatus);
 
         // No matching period means the average is left as it was and the method carries on.
-        var contractNomination = await _orgContext.CoreRepo.PurchaseContractPeriods.Items.Where(x => x.ContractNominations.Any(n => n.NominationNumber == ContractNominationNumber)).FirstOrDefaultAsync();
+        var contractNomination = await internalContext.CoreRepo.PurchaseContractPeriods.Items.Where(x => x.ContractNominations.Any(n => n.NominationNumber == nominationNumber)).FirstOrDefaultAsync();
         if (contractNomination != null)
         {
             // Recomputed for the whole period the nomination belongs to, since accepting or
             // rejecting one nomination's prices changes that period's average.
             contractNomination.VolumeWeightedAvgPrice = await _priceService.CalculateVolumeWeightedAveragePriceAsync(contractNomination.PurchaseContractPeriodId);
-            await _orgContext.CoreRepo.SaveChangesAsync();
+            await internalContext.CoreRepo.SaveChangesAsync();
         }
 
         //send accepted/rejected offer notification email to trader
-        await _nominationChangeNotifService.StartNominationNotificationProcessAsync(nominationId, 0, false);
+        await asyncService.StartNominationNotificationProcessAsync(nominationId, 0, false);
 
         // Rebuilt after saving so the caller gets the updated nomination.
         return await DataAsync();
@@ -71,21 +71,21 @@ public partial class ContractNominationInstanceService
 
     public async Task<ContractNominationDataDto> UpdateAssigneeAsync(AssignTraderRequestDto dto)
     {
-        var nomination = await _orgContext.CoreRepo.ContractNominations.Items.SingleOrDefaultAsync(x => x.NominationNumber == ContractNominationNumber);
-        if (nomination == null) throw new AlsalioNotFoundException($"Not found nomination number: {ContractNominationNumber}");
+        var nomination = await internalContext.CoreRepo.ContractNominations.Items.SingleOrDefaultAsync(x => x.NominationNumber == nominationNumber);
+        if (nomination == null) throw new AlsalioNotFoundException($"Not found nomination number: {nominationNumber}");
 
         // Checked before any change, so a non-trader assignee leaves the nomination untouched.
         if (!IsTraderMember(dto.AssigneeId))
             throw new global::Common.Exceptions.AlsalioBadRequestException($"User {dto.AssigneeId} doesn't belong to any PP Trader group", null);
 
         nomination.AssigneeId = dto.AssigneeId;
-        await _orgContext.CoreRepo.SaveChangesAsync();
+        await internalContext.CoreRepo.SaveChangesAsync();
 
         // The assignment is saved whatever the status; the trader is emailed only when the
         // nomination is awaiting them.
         if (nomination.NominationStatusId == NominationStatusEnum.AwaitingTrader)
         {
-            await _nominationChangeNotifService.StartNominationNotificationProcessAsync(nomination.ContractNominationId, 0, true); //send nomination request assignment email to trader
+            await asyncService.StartNominationNotificationProcessAsync(nomination.ContractNominationId, 0, true); //send nomination request assignment email to trader
         }
 
         return await DataAsync();

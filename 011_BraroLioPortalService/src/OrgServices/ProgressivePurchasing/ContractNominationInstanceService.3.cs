@@ -58,8 +58,8 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
 
             // Nomination numbers are expected to be unique, since SingleOrDefaultAsync throws when
             // more than one nomination matches.
-            var contractNomination = await _velraniaCoreUnitOfWork.CoreRepo.ContractNominations.Items
-                .Where(x => x.NominationNumber == _nominationNumber)
+            var contractNomination = await internalContext.CoreRepo.ContractNominations.Items
+                .Where(x => x.NominationNumber == nominationNumber)
                 .Select(x => new
                 {
                     x.ContractNominationId,
@@ -72,7 +72,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             if (contractNomination == null) { throw new AlsalioArgumentException("Contract nomination not found"); }
             if (contractNomination.NominationStatusId != NominationStatusEnum.NominationReviewInProgress && contractNomination.NominationStatusId != NominationStatusEnum.SubmittedCounterOfferMade)
             { throw new AlsalioArgumentException("Contract nomination has to be in Review In Progress or Submitted Counter Offer Made status to add items"); }
-            if (contractNomination.NominationLockedStatusId == NominationLockedStatusEnum.InLocked)
+            if (contractNomination.NominationLockedStatusId == NominationLockedStatusEnum.Locked)
             { throw new AlsalioArgumentException("Nomination is in locked status which cannot be updated"); }
 
             // One item without an offer price marks the whole batch as a full acceptance, even
@@ -90,12 +90,12 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                     OfferVolume = offerItem.OfferVolume,
                 };
 
-                _velraniaCoreUnitOfWork.CoreRepo.NominationOffers.Add(nominationOffer);
+                internalContext.CoreRepo.NominationOffers.Add(nominationOffer);
             }
 
             // The offers are saved before the status update, and the update runs as a separate
             // call, so a failure there leaves the saved offers in place.
-            await _velraniaCoreUnitOfWork.CoreRepo.SaveChangesAsync();
+            await internalContext.CoreRepo.SaveChangesAsync();
 
             // The status only moves out of Review In Progress. When the nomination is already in
             // Submitted Counter Offer Made, the offers are saved but the status stays as it is and
@@ -104,17 +104,17 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             {
                 var nominationStatus = new UpdateNominationStatusDto
                 {
-                    NominationNumber = _nominationNumber,
+                    NominationNumber = nominationNumber,
                     NewStatus = isFullAcceptence ? NominationStatusEnum.FullAcceptanceMade : NominationStatusEnum.SubmittedCounterOfferMade
                 };
-                await _contractNominations.UpdateNominationStatusAsync(nominationStatus);
+                await statusUpdateService.UpdateNominationStatusAsync(nominationStatus);
 
                 //if counter offer made then start notification logic
                 if (nominationStatus.NewStatus == NominationStatusEnum.SubmittedCounterOfferMade)
                 {
                     // The notification process starts only for a new counter offer. A full
                     // acceptance never triggers it here.
-                    await _notificationService.StartNominationNotificationProcessAsync(contractNomination.ContractNominationId, 0, false);
+                    await asyncService.StartNominationNotificationProcessAsync(contractNomination.ContractNominationId, 0, false);
                 }
 
 
@@ -126,7 +126,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             // calculation can see them.
             if (isFullAcceptence)
             {
-                var purchaseContractPeriod = await _velraniaCoreUnitOfWork.CoreRepo.PurchaseContractPeriods.Items
+                var purchaseContractPeriod = await internalContext.CoreRepo.PurchaseContractPeriods.Items
                 .Where(x => x.PurchaseContractPeriodId == contractNomination.PurchaseContractPeriodId)
                 .FirstOrDefaultAsync();
 
@@ -140,7 +140,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
 
                     // calculate prices and save
                     purchaseContractPeriod.VolumeWeightedAvgPrice = purchasePrice;
-                    await _velraniaCoreUnitOfWork.CoreRepo.SaveChangesAsync();
+                    await internalContext.CoreRepo.SaveChangesAsync();
                 }
             }
 

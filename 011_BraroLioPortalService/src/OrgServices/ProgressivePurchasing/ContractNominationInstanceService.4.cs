@@ -13,7 +13,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
         ///<inheritdoc/>
         public async Task<ContractNominationDataDto> CounterOfferUpdatePartialAcceptanceAsync(NominationOfferItemDto item)
         {
-            var lockedStatus = await _org.CoreRepo.ContractNominations.Items.Where(x => x.NominationNumber == NominationNumber).Select(n => n.NominationLockedStatusId).FirstOrDefaultAsync();
+            var lockedStatus = await internalContext.CoreRepo.ContractNominations.Items.Where(x => x.NominationNumber == nominationNumber).Select(n => n.NominationLockedStatusId).FirstOrDefaultAsync();
             if (lockedStatus == NominationLockedStatusEnum.Locked)
             {
                 throw new AlsalioArgumentException("Nomination is in locked status which cannot be updated");
@@ -28,7 +28,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             }
 
             //update
-            var offer = await _org.CoreRepo.NominationOffers.Items.Where(x => x.OfferId == item.OfferId).SingleOrDefaultAsync();
+            var offer = await internalContext.CoreRepo.NominationOffers.Items.Where(x => x.OfferId == item.OfferId).SingleOrDefaultAsync();
             if (offer == null)
             {
                 throw new AlsalioArgumentException("Item not found");
@@ -37,7 +37,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             offer.AcceptedVolume = item.AcceptedVolume;
             offer.OfferPrice = item.OfferPrice;
             offer.OfferVolume = item.OfferVolume;
-            await _org.CoreRepo.SaveChangesAsync();
+            await internalContext.CoreRepo.SaveChangesAsync();
             return await DataAsync();
         }
 
@@ -48,24 +48,24 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             {
                 throw new AlsalioArgumentException("Id cannot be less than or equal to 0");
             }
-            var lockedStatus = await _org.CoreRepo.ContractNominations.Items.Where(x => x.NominationNumber == NominationNumber).Select(n => n.NominationLockedStatusId).FirstOrDefaultAsync();
+            var lockedStatus = await internalContext.CoreRepo.ContractNominations.Items.Where(x => x.NominationNumber == nominationNumber).Select(n => n.NominationLockedStatusId).FirstOrDefaultAsync();
             if (lockedStatus == NominationLockedStatusEnum.Locked)
             {
                 throw new AlsalioArgumentException("Nomination is in locked status which cannot be updated");
             }
-            var deleteOffer = await _org.CoreRepo.NominationOffers.Items.Where(x => x.OfferId == id).SingleOrDefaultAsync();
+            var deleteOffer = await internalContext.CoreRepo.NominationOffers.Items.Where(x => x.OfferId == id).SingleOrDefaultAsync();
 
             if (deleteOffer == null)
             {
                 throw new AlsalioArgumentException("Item not found");
             }
             deleteOffer.IsDeleted = true;
-            await _org.CoreRepo.SaveChangesAsync();
+            await internalContext.CoreRepo.SaveChangesAsync();
             var nominationId = deleteOffer.ContractNominationId;
-            var isDeemedAcceptanceOffersexists = await _org.CoreRepo.NominationOffers.Items.AnyAsync(x => x.ContractNominationId == nominationId && !x.IsDeleted);
+            var isDeemedAcceptanceOffersexists = await internalContext.CoreRepo.NominationOffers.Items.AnyAsync(x => x.ContractNominationId == nominationId && !x.IsDeleted);
             if (!isDeemedAcceptanceOffersexists)
             {
-                await _nominationStatus.UpdateNominationStatusAsync(new UpdateNominationStatusDto { NominationNumber = NominationNumber, NewStatus = NominationStatusEnum.Draft });
+                await statusUpdateService.UpdateNominationStatusAsync(new UpdateNominationStatusDto { NominationNumber = nominationNumber, NewStatus = NominationStatusEnum.Draft });
             }
             return true;
         }

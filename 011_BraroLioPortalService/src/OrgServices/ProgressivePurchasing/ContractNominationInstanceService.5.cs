@@ -18,7 +18,7 @@ public partial class ContractNominationInstanceService : IContractNominationInst
     private async Task<(int, List<NominationOffer>)> ValidateOfferInputFormOrThrow(List<NominationOfferItemDto> offerItems)
     {
         // SingleOrDefaultAsync throws if more than one nomination shares the number.
-        var contractNomination = (await orgContext.CoreRepo.ContractNominations.Items
+        var contractNomination = (await internalContext.CoreRepo.ContractNominations.Items
                 .Where(x => x.NominationNumber == nominationNumber)
                 .Select(x => new { x.ContractNominationId, x.NominationStatusId, x.PurchaseContractPeriodId })
                 .SingleOrDefaultAsync())
@@ -28,20 +28,20 @@ public partial class ContractNominationInstanceService : IContractNominationInst
         // Sorting before Distinct gives an ascending id list, so it can be compared element by
         // element with the stored ids. A shorter list after Distinct means an id was submitted
         // twice.
-        var incomingOfferIds = offerItems.Select(x => x.NominationOfferId).OrderBy(x => x).Distinct().ToList();
+        var incomingOfferIds = offerItems.Select(x => x.OfferId).OrderBy(x => x).Distinct().ToList();
         if (incomingOfferIds.Count != offerItems.Count)
             throw new AlsalioArgumentException("Invalid offer items");
 
         // Deleted offers and offers without a volume are left out. The submission must not include
         // them.
-        var nominationOffers = await orgContext.CoreRepo.NominationOffers.Items
+        var nominationOffers = await internalContext.CoreRepo.NominationOffers.Items
             .Where(x => !x.IsDeleted && x.ContractNominationId == contractNomination.ContractNominationId && x.OfferVolume.HasValue)
             .ToListAsync();
 
         // Both lists are sorted the same way, so SequenceEqual passes only when the two sets of
         // ids match exactly. An empty submission passes only if the nomination has no offers with
         // a volume.
-        var nominationOfferIds = nominationOffers.Select(x => x.NominationOfferId).OrderBy(x => x).Distinct().ToList();
+        var nominationOfferIds = nominationOffers.Select(x => x.OfferId).OrderBy(x => x).Distinct().ToList();
         if (!incomingOfferIds.SequenceEqual(nominationOfferIds))
             throw new AlsalioArgumentException("Offer items doesn't match");
         return (contractNomination.ContractNominationId, nominationOffers);

@@ -1,0 +1,116 @@
+using Microsoft.EntityFrameworkCore;
+using BraroLio.Common.Exceptions;
+using BraroLio.Common.Extensions;
+using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
+using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+
+namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
+
+/// <summary>
+/// The fields and constructor of the main file (kept out: it is written against another nomination
+/// model), and the instance members over the pieces .2 to .5, which work on this model.
+/// </summary>
+public partial class ContractNominationInstanceService
+{
+    InternalContext internalContext;
+    string nominationNumber;
+    IContractNominationStatusUpdateService statusUpdateService;
+    IAsyncService asyncService;
+    readonly IVolumeWeightedAvgPriceService _priceService;
+
+    public ContractNominationInstanceService(InternalContext internalContext, string nominationNumber, IContractNominationStatusUpdateService statusUpdateService, IAsyncService asyncService)
+    {
+        this.internalContext = internalContext;
+        this.nominationNumber = nominationNumber;
+        this.statusUpdateService = statusUpdateService;
+        this.asyncService = asyncService;
+        _priceService = this.internalContext.VolumeWeightedAvgPriceService;
+    }
+
+    public async Task<ContractNominationDataDto> DataAsync()
+    {
+        var n = await internalContext.CoreRepo.ContractNominations.Items.AsNoTracking()
+                    .Include(x => x.PurchaseContractPeriod!).ThenInclude(x => x.PurchaseContract!).ThenInclude(x => x.PurchaseGroup)
+                    .Include(x => x.PurchaseContractPeriod!).ThenInclude(x => x.ProductPeriod).ThenInclude(x => x.Product)
+                    .Include(x => x.CreatedByLogin)
+                    .Include(x => x.NominationOffer)
+                    .FirstOrDefaultAsync(x => x.NominationNumber == nominationNumber)
+                ?? throw new AlsalioNotFoundException($"Not found nomination number: {nominationNumber}");
+
+        return new ContractNominationDataDto
+        {
+            ContractNominationId = n.ContractNominationId,
+            PurchaseContractPeriodId = n.PurchaseContractPeriodId,
+            NominationDateUtc = n.NominationDate,
+            NominationStatusId = n.NominationStatusId,
+            NominationLockedStatusId = n.NominationLockedStatusId,
+            Source = n.Source,
+            ForcedNomination = n.ForcedNomination,
+            NominationVolume = (int?)n.NominationVolume,
+            VolumePercentage = n.VolumePercentage,
+            NominationPrice = n.NominationPrice,
+            VoluntaryVolume = (int?)n.VoluntaryVolume,
+            VoluntaryPrice = n.VoluntaryPrice,
+            RevisedNominationVolume = (int)n.RevisedNominationVolume,
+            RevisedNominationPrice = n.RevisedNominationPrice,
+            PurchasedVolume = (int?)n.PurchasedVolume,
+            PurchasedPrice = n.PurchasedPrice,
+            ExpiryDateTimeUtc = n.ExpiryDateTime,
+            Note = n.Note,
+            NoteUpdatedBy = n.NoteUpdatedBy,
+            NoteUpdatedOn = n.NoteUpdatedOn,
+            RejectedReason = n.RejectedReason,
+            RelatedNominationId = n.RelatedNominationId,
+            RelationshipReason = n.RelationshipReason,
+            CustomerLoginId = n.CustomerLoginId,
+            TraderLoginId = n.TraderLoginId,
+            NominationNumber = n.NominationNumber,
+            GroupName = n.PurchaseContractPeriod?.PurchaseContract?.PurchaseGroup?.PurchaseGroupName,
+            ProductName = n.PurchaseContractPeriod?.ProductPeriod?.Product?.ProductName,
+            PeriodCode = n.PurchaseContractPeriod?.ProductPeriod?.PeriodCode,
+            AgreementNumber = n.PurchaseContractPeriod?.PurchaseContract?.ContractNumber,
+            SubmittedTimeUtc = n.CreatedTimeStampUtc,
+            SubmittedId = n.CreatedBy,
+            SubmittedBy = n.CreatedByLogin?.Name,
+            NominationStatusName = n.NominationStatusId.GetDescription(),
+            AssigneeId = n.AssigneeId,
+            // An offer answered by UpdateNominationOfferPricesAsync carries AcceptedUtc; only an
+            // Accepted status counts as accepted.
+            NominationOfferItems = n.NominationOffer.Where(o => !o.IsDeleted).OrderBy(o => o.OfferId).Select(o => new NominationOfferItemDto
+            {
+                OfferId = o.OfferId,
+                AcceptedVolume = o.AcceptedVolume,
+                AcceptedPrice = o.AcceptedPrice,
+                OfferVolume = o.OfferVolume,
+                OfferPrice = o.OfferPrice,
+                CreatedUtc = o.CreatedUtc,
+                CreatedName = o.CreatedName ?? string.Empty,
+                Accepted = o.StatusId == NominationStatusEnum.Accepted ? true : o.AcceptedUtc.HasValue ? false : null
+            }).ToList()
+        };
+    }
+
+    public Task<ContractNominationDataDto> UpdateAsync(ContractNominationUpdateDto item) => throw new NotImplementedException();
+
+    public Task DeleteAsync() => throw new NotImplementedException();
+
+    public Task<ContractNominationDataDto> AssignTraderAsync(AssignTraderRequestDto dto) => UpdateAssigneeAsync(dto);
+
+    public Task<ContractNominationDataDto> CreateNominationOfferAsync(List<NominationOfferItemDto> offerItems) => AddNewOfferAsync(offerItems);
+
+    public Task<ContractNominationDataDto> UpdateNominationOfferItemAsync(NominationOfferItemDto item) => CounterOfferUpdatePartialAcceptanceAsync(item);
+
+    public Task<ContractNominationDataDto> AcceptNominationOfferAsync(List<NominationOfferItemDto> offerItems) => UpdateNominationOfferPricesAsync(offerItems);
+
+    public Task<ContractNominationDataDto> UpdateNominationOfferAsync(List<NominationOfferItemDto> offerItems) => throw new NotImplementedException();
+
+    /// <summary>
+    /// True when the user belongs to a PP trader group.
+    /// </summary>
+    bool IsTraderMember(int userId)
+        => internalContext.CoreRepo.Groups.Items
+            .Where(x => x.GroupTypeId == GroupTypeEnum.PpTrader)
+            .Any(x => x.Memberships.Any(m => m.UserId == userId));
+}
