@@ -58,7 +58,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.InvoiceDetailsPageComponents
             // parameter's declared type.
             builder.AddComponentParameter(2, "Items", (IEnumerable<TaldazaInvoiceLineItemDto>)LineItems);
             builder.AddComponentParameter(3, "Filterable", false);
-            builder.AddComponentParameter(4, "Sortable", "true");
+            builder.AddComponentParameter(4, "SortMode", SortMode.Multiple);
             builder.AddComponentParameter(5, "Striped", true);
             builder.AddComponentParameter(6, "Culture", CurrencyHelper.Culture);
             builder.AddComponentParameter(7, "Dense", true);

@@ -294,7 +294,6 @@ public class CaseFinancialDataGrid : ComponentBase
             paper.AddAttribute(41, "Height", "700px");
             paper.AddAttribute(42, "Elevation", 0);
             paper.AddAttribute(43, "Culture", CurrencyHelper.Culture);
-            paper.AddAttribute(44, "HeaderStyle", "border-color:#8c8c8c;");
             paper.AddAttribute(45, "Columns", (RenderFragment)BuildColumns);
             paper.CloseComponent();
         }));
