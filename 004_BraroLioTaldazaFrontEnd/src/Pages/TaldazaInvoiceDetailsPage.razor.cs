@@ -603,8 +603,8 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
         builder.AddAttribute(1, "Elevation", 0);
         builder.AddAttribute(2, "Items", _relatedFiles);
         builder.AddAttribute(3, "Filterable", false);
-        // "Sortable" is passed as a string here, while the template columns pass (bool?)false.
-        builder.AddAttribute(4, "Sortable", "true");
+        // The grid sorts through SortMode, while the template columns pass Sortable (bool?)false.
+        builder.AddAttribute(4, "SortMode", SortMode.Multiple);
         builder.AddAttribute(5, "Hover", false);
         builder.AddAttribute(6, "Dense", true);
         builder.AddAttribute(7, "Columns", (RenderFragment)(columns =>
@@ -645,7 +645,7 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
             builder.AddAttribute(1, "Elevation", 0);
             builder.AddAttribute(2, "Items", _checkListItems);
             builder.AddAttribute(3, "Filterable", false);
-            builder.AddAttribute(4, "Sortable", "true");
+            builder.AddAttribute(4, "SortMode", SortMode.Multiple);
             builder.AddAttribute(5, "Hover", false);
             builder.AddAttribute(6, "Dense", true);
             builder.AddAttribute(7, "Columns", (RenderFragment)(columns =>
