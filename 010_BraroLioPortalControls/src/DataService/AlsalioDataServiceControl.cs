@@ -13,7 +13,8 @@ using BraroLio.Portal.Model.Models.DataServices;
 namespace BraroLio.Portal.Controls.DataService;
 
 /// <summary>
-/// A data view of one account: runs the view's queries through the data services and draws their
+/// A data view of one account (the configuration's; AccountPath is its place in the account tree):
+/// runs the view's queries through the data services and draws their
 /// results as one chart, with a toolbar to change the time range, compare, view the data and,
 /// for admins, edit the queries.
 /// </summary>
@@ -53,10 +54,6 @@ public class AlsalioDataServiceControl : ComponentBase
             return;
         }
         _config = Config;
-        if (!string.IsNullOrEmpty(AccountPath))
-        {
-            Config.Account = AccountPath;
-        }
         _master = new DataViewMasterService(OrgCode, Config, StaticDataService, RemoteDataService);
         await RunAllAsync();
     }
@@ -213,7 +210,8 @@ public class AlsalioDataServiceControl : ComponentBase
             { nameof(DataServiceTimeSelectorDialog.Duration), Config.Duration },
             { nameof(DataServiceTimeSelectorDialog.MinimumIntervalPeriod), MinimumIntervalPeriod },
             { nameof(DataServiceTimeSelectorDialog.MinimumInterval), MinimumInterval },
-            { nameof(DataServiceTimeSelectorDialog.AccountPath), AccountPath }
+            { nameof(DataServiceTimeSelectorDialog.AccountPath), AccountPath },
+            { nameof(DataServiceTimeSelectorDialog.AccountNumber), Config.Account }
         };
         var dialog = await DialogService.ShowAsync<DataServiceTimeSelectorDialog>("Time range", parameters,
             new DialogOptions { MaxWidth = MaxWidth.Medium, CloseButton = true });
