@@ -28,5 +28,5 @@ public class PortalGroupUserService(IHttpClientService httpClient, string orgCod
 
     public IUserInstance this[string name] => throw new NotImplementedException();
 
-    public IUserInstance this[int id] => new PortalUserInstance(httpClient, orgCode, id);
+    public IUserInstance this[int id] => new PortalUserInstance(_httpClient, _orgCode, id);
 }
