@@ -1,7 +1,7 @@
 namespace BraroLio.Portal.Client.Service;
 
-using Common.Interface;
-using Common.Interfaces;
+using global::Common.Interface;
+using global::Common.Interfaces;
 using Common.Exceptions;
 using BraroLio.Common.Enums;
 using BraroLio.Portal.Model.Interface;
@@ -25,4 +25,8 @@ public class PortalGroupUserService(IHttpClientService httpClient, string orgCod
 
     public override string EntityName => "groupuser";
     public override string Api => $"api/org/{_orgCode}/Group/{_groupId}/users";
+
+    public IUserInstance this[string name] => throw new NotImplementedException();
+
+    public IUserInstance this[int id] => new PortalUserInstance(_httpClient, _orgCode, id);
 }

@@ -2,7 +2,6 @@ using System.Net.Http;
 using Common.Interfaces;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service
@@ -27,6 +26,7 @@ namespace BraroLio.Portal.Client.Service
         /// <summary>
         /// Entity name the base service uses when it builds resource requests.
         /// </summary>
+        public IResourceInstance this[string name] => new PortalResourceInstanceService(_httpClient, _orgCode, name);
         public override string EntityName => "resource";
 
         #endregion

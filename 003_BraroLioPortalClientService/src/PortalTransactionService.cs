@@ -2,7 +2,6 @@ using Common.Interfaces;
 using System.Net.Http;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service
@@ -25,6 +24,15 @@ namespace BraroLio.Portal.Client.Service
         /// Overrides the base route so transactions are read under FileDownloadRequest.
         /// </summary>
         public override string Api => "api/org/" + _orgCode + "/FileDownloadRequest/transactions";
+
+        public ITransactionInstance this[string name] => throw new NotImplementedException();
+
+        public ITransactionInstance this[int id] => throw new NotImplementedException();
+
+        public async Task<TransactionResponseDownloadDto> DownloadAsync(TransactionRequestDownloadDto request)
+        {
+            return await _httpClient.PostAsync<TransactionRequestDownloadDto, TransactionResponseDownloadDto>($"{Api}/download", request);
+        }
         #endregion
     }
 }
