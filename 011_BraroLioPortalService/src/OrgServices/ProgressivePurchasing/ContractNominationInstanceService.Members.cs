@@ -4,6 +4,7 @@ using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
@@ -35,7 +36,9 @@ public partial class ContractNominationInstanceService
                     .Include(x => x.PurchaseContractPeriod!).ThenInclude(x => x.PurchaseContract!).ThenInclude(x => x.PurchaseGroup)
                     .Include(x => x.PurchaseContractPeriod!).ThenInclude(x => x.ProductPeriod).ThenInclude(x => x.Product)
                     .Include(x => x.CreatedByLogin)
-                    .Include(x => x.NominationOffer)
+                    .Include(x => x.NominationOffer).ThenInclude(o => o.Assignee!).ThenInclude(u => u.Login)
+                    .Include(x => x.NominationOffer).ThenInclude(o => o.Assignee!).ThenInclude(u => u.Org)
+                    .Include(x => x.NominationOffer).ThenInclude(o => o.Assignee!).ThenInclude(u => u.UserCustomers)
                     .FirstOrDefaultAsync(x => x.NominationNumber == nominationNumber)
                 ?? throw new AlsalioNotFoundException($"Not found nomination number: {nominationNumber}");
 
@@ -87,7 +90,12 @@ public partial class ContractNominationInstanceService
                 OfferPrice = o.OfferPrice,
                 CreatedUtc = o.CreatedUtc,
                 CreatedName = o.CreatedName ?? string.Empty,
-                Accepted = o.StatusId == NominationStatusEnum.Accepted ? true : o.AcceptedUtc.HasValue ? false : null
+                Accepted = o.StatusId == NominationStatusEnum.Accepted ? true : o.AcceptedUtc.HasValue ? false : null,
+                AcceptedUtc = o.AcceptedUtc,
+                AcceptedName = o.AcceptedName ?? string.Empty,
+                AssigneeId = o.AssigneeId,
+                Assignee = o.Assignee == null ? null : (UserItemDto)o.Assignee,
+                ExtendResponseDateTime = o.ExtendResponseDateTime
             }).ToList()
         };
     }
@@ -104,7 +112,32 @@ public partial class ContractNominationInstanceService
 
     public Task<ContractNominationDataDto> AcceptNominationOfferAsync(List<NominationOfferItemDto> offerItems) => UpdateNominationOfferPricesAsync(offerItems);
 
-    public Task<ContractNominationDataDto> UpdateNominationOfferAsync(List<NominationOfferItemDto> offerItems) => throw new NotImplementedException();
+    /// <summary>
+    /// Sets each offer's assignee and response deadline from its item. A change of assignee is read
+    /// from the first item and the first offer only, and then starts the notification.
+    /// </summary>
+    public async Task<ContractNominationDataDto> UpdateNominationOfferAsync(List<NominationOfferItemDto> offerItems)
+    {
+        var (contractNominationId, nominationOffers) = await ValidateOfferInputFormOrThrow(offerItems);
+
+        var assignedUserChange = offerItems.First().AssigneeId != null && nominationOffers.First().AssigneeId != offerItems.First().AssigneeId;
+
+        foreach (var nominationOffer in nominationOffers)
+        {
+            var newOffer = offerItems.First(o => o.OfferId == nominationOffer.OfferId);
+            nominationOffer.ExtendResponseDateTime = newOffer.ExtendResponseDateTime;
+            nominationOffer.AssigneeId = newOffer.AssigneeId;
+        }
+
+        await internalContext.CoreRepo.SaveChangesAsync();
+
+        if (assignedUserChange)
+        {
+            await asyncService.StartNominationNotificationProcessAsync(contractNominationId, 0, false);
+        }
+
+        return await DataAsync();
+    }
 
     /// <summary>
     /// True when the user belongs to a PP trader group.
