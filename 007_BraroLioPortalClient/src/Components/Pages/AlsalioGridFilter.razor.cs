@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Components.Web.Virtualization;
 using BraroLio.Portal.Client.Enums;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.Controls;
+using BraroLio.Portal.Controls.GeneralControls;
 
 namespace BraroLio.Portal.Client.Components.Pages;
 
