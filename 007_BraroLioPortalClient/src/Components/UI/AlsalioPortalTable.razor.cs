@@ -35,7 +35,7 @@ namespace BraroLio.Portal.Client.Components.UI
         [Parameter]
         public RenderFragment<T> PortalTableRowTemplate { get; set; }
 
-        private async Task<TableData<T>> GetTableData(TableState state)
+        private async Task<TableData<T>> GetTableData(TableState state, CancellationToken cancellationToken)
         {
             // Requests a render before the loading flag is set.
             StateHasChanged();

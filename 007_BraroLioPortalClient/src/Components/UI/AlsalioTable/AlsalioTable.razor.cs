@@ -36,7 +36,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioTable
         /// becomes the selected item. A null or empty result, or no ServerDataApiAsync, sets
         /// _noResults, which shows a warning in the pager.
         /// </summary>
-        private async Task<TableData<TRow>> GetTableData(MudBlazor.TableState state)
+        private async Task<TableData<TRow>> GetTableData(MudBlazor.TableState state, CancellationToken cancellationToken)
         {
             StateHasChanged();
             var tableData = new TableData<TRow>();
