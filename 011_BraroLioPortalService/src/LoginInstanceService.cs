@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using BraroLio.Common.Exceptions;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.Ldap;
 
 namespace BraroLio.Portal.Service;
 
@@ -102,7 +101,7 @@ public class LoginInstanceService : ILoginInstance, IEntityInstance<LoginDataDto
             await _internalContext.CoreRepo.SaveChangesAsync();
         }
 
-        return login;
+        return (LoginDataDto)login;
     }
 
     public async Task<LoginDataDto> DataAsync()
@@ -121,7 +120,7 @@ public class LoginInstanceService : ILoginInstance, IEntityInstance<LoginDataDto
         _internalContext.CoreRepo.Logins.Update(login);
         await _internalContext.CoreRepo.SaveChangesAsync();
 
-        return login;
+        return (LoginDataDto)login;
     }
 
     public async Task DeleteAsync()

@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using BraroLio.Common.ApiTokenHandling;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service.OrgServices.Base;
 using BraroLio.Common.Exceptions;
 using BraroLio.Common;
-using BraroLio.Portal.Model.RepositoryInterface;
 using System.IO;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Enums;
@@ -114,5 +112,11 @@ namespace BraroLio.Portal.Service.OrgServices
                     this.IsUserAbleToViewAccount( accountPath);
             }
         }
+
+        public Task<InvoiceDataDto> UpdateAsync(InvoiceUpdateDto item) => throw new NotImplementedException();
+        public Task DeleteAsync() => throw new NotImplementedException();
+        public Task<Stream> DownloadAsync() => throw new NotImplementedException();
+        public Task<List<InvoiceLineItemDto>> GetInvoiceLineItemsAsync() => throw new NotImplementedException();
+        public Task<InvoiceRelatedDiagramDto> GetInvoiceRelatedDiagramAsync() => throw new NotImplementedException();
     }
 }

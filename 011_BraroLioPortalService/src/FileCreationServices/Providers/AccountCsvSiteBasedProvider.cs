@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Logging;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
-using BraroLio.Portal.Service.Interface;
 
 namespace BraroLio.Portal.Service.FileCreationServices.Providers
 {
@@ -212,7 +211,7 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
                 ContentType = "text/csv",
                 LastStatusUpdateUtc = DateTime.UtcNow,
                 Container = org != null ? org : "meterdata",
-                Direction = FileDirection.Outgoing,
+                Direction = FileDirection.Download,
                 Format = "csv",
                 Location = $"meterdata/{request.RequestType}/{request.Account?.AccountNumber ?? "general"}",
                 OrgId = request.OrgId,
@@ -239,7 +238,7 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
                 ContentType = "application/zip",
                 LastStatusUpdateUtc = DateTime.UtcNow,
                 Container = org != null ? org : "meterdata",
-                Direction = FileDirection.Outgoing,
+                Direction = FileDirection.Download,
                 Format = "zip",
                 Location = $"meterdata/{request.RequestType}/{request.Account?.AccountNumber ?? "general"}",
                 OrgId = request.OrgId,
