@@ -171,8 +171,8 @@ public class Accounts : MenuPageComponentBase
             accountQueryDto.Balance = accountBalance switch
             {
                 "Zero balance" => AccountBalance.Zero,
-                "Debit balance" => AccountBalance.Debit,
-                "Credit balance" => AccountBalance.Credit,
+                "Debit balance" => AccountBalance.Positive,
+                "Credit balance" => AccountBalance.Negative,
                 _ => accountQueryDto.Balance
             };
         }

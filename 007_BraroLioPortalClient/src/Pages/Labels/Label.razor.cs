@@ -32,9 +32,9 @@ namespace BraroLio.Portal.Client.Pages.Labels
             AppNotifier?.UpdateBreadcrumb(new List<BreadcrumbItem>
             {
                 new BreadcrumbItem("Home", $"/Org/{ AppNotifier?.CurrentOrgCode }/Home"),
-                new BreadcrumbItem("Labels", isLastItem: true),
+                new BreadcrumbItem("Labels", href: null, disabled: true),
                 new BreadcrumbItem(string.IsNullOrWhiteSpace(EntityType) ? string.Empty : EntityType, $"/Org/{ AppNotifier?.CurrentOrgCode }/Labels/{EntityType}"),
-                new BreadcrumbItem(string.IsNullOrWhiteSpace(LabelId) ? string.Empty : LabelId, isLastItem: true)
+                new BreadcrumbItem(string.IsNullOrWhiteSpace(LabelId) ? string.Empty : LabelId, href: null, disabled: true)
             });
 
             await base.OnInitializedAsync();

@@ -36,8 +36,8 @@ namespace BraroLio.Portal.Client.Pages.Optimise
                 AppNotifier?.UpdateBreadcrumb(new List<BreadcrumbItem>
                 {
                     new BreadcrumbItem("Home", $"/Org/{ AppNotifier?.CurrentOrgCode }/Home"),
-                    new BreadcrumbItem("Optimise", isLastItem: true),
-                    new BreadcrumbItem("List", isLastItem: true)
+                    new BreadcrumbItem("Optimise", href: null, disabled: true),
+                    new BreadcrumbItem("List", href: null, disabled: true)
                 });
                 // The trail is hidden straight after it is set.
                 AppNotifier?.SetBreadcrumbVisibility(false);

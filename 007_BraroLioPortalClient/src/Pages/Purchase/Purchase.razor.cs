@@ -38,8 +38,8 @@ namespace BraroLio.Portal.Client.Pages.Purchase
                 AppNotifier?.UpdateBreadcrumb(new List<BreadcrumbItem>
                 {
                     new BreadcrumbItem("Home", $"/Org/{ AppNotifier?.CurrentOrgCode }/Home"),
-                    new BreadcrumbItem("Purchase", isLastItem: true),
-                    new BreadcrumbItem("List", isLastItem: true)
+                    new BreadcrumbItem("Purchase", href: null, disabled: true),
+                    new BreadcrumbItem("List", href: null, disabled: true)
                 });
                 // The trail is hidden right after being set. It is kept for when another page
                 // turns visibility back on.

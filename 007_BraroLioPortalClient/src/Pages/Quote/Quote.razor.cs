@@ -34,8 +34,8 @@ namespace BraroLio.Portal.Client.Pages.Quote
                 AppNotifier?.UpdateBreadcrumb(new List<BreadcrumbItem>
                 {
                     new BreadcrumbItem("Home", $"/Org/{ AppNotifier?.CurrentOrgCode }/Home"),
-                    new BreadcrumbItem("Quote", isLastItem: true),
-                    new BreadcrumbItem("List", isLastItem: true)
+                    new BreadcrumbItem("Quote", href: null, disabled: true),
+                    new BreadcrumbItem("List", href: null, disabled: true)
                 });
                 // The trail is set and then hidden straight away, so the nav bar keeps the items
                 // but does not show them.

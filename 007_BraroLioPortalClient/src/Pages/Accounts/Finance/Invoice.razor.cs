@@ -172,7 +172,7 @@ public class Invoice : ComponentBase
 
                 containerBuilder.OpenComponent<AlsalioErrorMessage>(11);
                 containerBuilder.AddComponentParameter(12, "Message", _errorMessage);
-                containerBuilder.AddComponentParameter(13, "Size", AlsalioErrorMessage.ErrorSize.Normal);
+                containerBuilder.AddComponentParameter(13, "Size", AlsalioErrorMessage.ErrorSize.Medium);
                 containerBuilder.AddComponentParameter(14, "Visible", !string.IsNullOrEmpty(_errorMessage));
                 containerBuilder.CloseComponent();
 

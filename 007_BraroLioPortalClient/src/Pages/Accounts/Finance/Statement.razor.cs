@@ -144,7 +144,7 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Finance
 
             builder.OpenComponent<AlsalioErrorMessage>(2);
             builder.AddComponentParameter(3, "Message", _errorMessage);
-            builder.AddComponentParameter(4, "Size", AlsalioErrorMessage.ErrorSize.Normal);
+            builder.AddComponentParameter(4, "Size", AlsalioErrorMessage.ErrorSize.Medium);
             builder.AddComponentParameter(5, "Visible", !string.IsNullOrEmpty(_errorMessage));
             builder.CloseComponent();
 
