@@ -54,7 +54,7 @@ public partial class File
             {
                 FileData = base64,
                 FileName = file.Name,
-                Source = eTaldazaFileUploadSource.Manual
+                Source = eTaldazaFileUploadSource.UserUpload
             });
             _fileUploaderViewModel.FileUploadResponse = rsp;
         }
