@@ -3,8 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Common.Exceptions;
 using Common.Interface;
-using Common.Json;
-using Common.Utilities.Extentions;
 using FluentValidation;
 using Humanizer;
 using Microsoft.EntityFrameworkCore;
@@ -41,7 +39,7 @@ internal class UserAccountInstanceService : IUserAccountInstance, IEntityInstanc
         _internalContext.ValidatePermissions();
         UserAccount? item = _userAccounts == null ? null : await _userAccounts.FirstOrDefaultAsync();  
         
-        return item != null ? item : new UserAccountDataDto();
+        return item != null ? (UserAccountDataDto)item : new UserAccountDataDto();
     }
 
    

@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using System;
 using System.Linq;
 using System.Linq.Dynamic.Core;
@@ -234,5 +235,8 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
         {
             return new MetaData() { EntityName = "Product" };
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpProductQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpProductQueryDto query, string? format) => throw new NotImplementedException();
     }
 }

@@ -1,26 +1,15 @@
-using Common.Data.Contracts;
 using Common.Exceptions;
 using Common.Extensions;
-using Common.Utils.DateAndTime;
-using global::Common.Logging;
-using global::Common.Utils.Extensions;
 using Microsoft.EntityFrameworkCore;
 
 using Microsoft.IdentityModel.Tokens;
-using Repository.Core.Dtos;
 using BraroLio.Common;
-using BraroLio.Common.Data.Interface.Pagination;
 using BraroLio.Common.Extensions;
-using BraroLio.Common.Utils.PagingUtils;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.Equipment;
 using BraroLio.Portal.Model.Interface.Data;
-using BraroLio.Portal.Model.Interface.Files;
 using BraroLio.Portal.Service.OrgServices.Base;
-using BraroLio.Portal.Service.OrgServices.Billing;
-using BraroLio.Portal.Service.ServiceRequests;
 
 using BraroLio.Portal.Service.ExtensionMethods;
 using BraroLio.Portal.Service.OrgServices.Data;
@@ -112,7 +101,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
          // Only labels owned by the current user in this org are returned, so two users see
          // different labels on the same account.
          resp.Labels.AddRange(
-         await aos.CoreRepo.Labels.Items
+         await LabelItemDto.Select(aos.CoreRepo.Labels.Items
              .Include(x => x.OwnerUser)
              .ThenInclude(x => x.Login)
              .Join(aos.CoreRepo.LabelMembers.Items, labels => labels.LabelId, members => members.LabelId, (labels, members) => new { labels, members })
@@ -120,8 +109,8 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
              && x.labels.OrgId == _orgId 
              && x.members.MemberKey == _accountNumber 
              && x.labels.OwnerUserId == _userId)
-             .Select(n => n.labels)
-             .Select(LabelItemDto.Select).ToListAsync()
+             .Select(n => n.labels))
+             .ToListAsync()
          );
 
         return resp;
@@ -213,7 +202,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
         var startOfYearDate = DateTime.UtcNow.StartOfYear();
 
         var usageData = aos.CoreRepo.MeterReads.Items
-            .Where(n => n.AccountId == account.AccountId && n.ReadDate >= startOfYearDate && actualReadQualityIds.Contains(n.ReadQuality))
+            .Where(n => n.AccountId == account.AccountId && n.ReadDate >= startOfYearDate && actualReadQualityIds.Contains((byte)n.ReadQuality))
             .Select(n => new { RegisterChannel = n.Channel, Value = n.ReadValue });
 
         var usageDataList = await usageData.ToListAsync();

@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -122,4 +123,7 @@ public class PurchaseSwapService : IPurchaseSwap
             EntityName = "PurchaseSwap",
         };
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseSwapQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PurchaseSwapQueryDto query, string? format) => throw new NotImplementedException();
 }
