@@ -1,18 +1,13 @@
 using Common.Exceptions;
+using SendGrid.Helpers.Mail;
 using Microsoft.EntityFrameworkCore;
-using BraroLio.AzureServices.Interfaces;
 using BraroLio.Common.Extensions;
-using BraroLio.Portal.IdentityService.Constants;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Constants;
-using BraroLio.Portal.Model.Entities.Core;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
-using BraroLio.Portal.Model.Enums.Core;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Model.Interface.UserManagement;
-using BraroLio.Portal.Model.SearchQueries.Organisation.ProgressivePurchasing;
 using BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 using BraroLio.Settlements.FrontEnd.SharedModel;
 
@@ -191,7 +186,7 @@ public class ContractNominationService(InternalContext internalContext) : IContr
         var subject = $"Your Progressive Purchase Nomination {item.NominationNumber} is {expiredStatus.GetDescription()}";
 
         await emailService.SendEmail(orgSettings.FromEmail, new EmailAddress(item.CreatedByLogin.Email), subject, htmlText,
-            bccAddress: orgSettings.BccAddress, replyToAddress: orgSettings.ReplyAddress);
+            bcc: orgSettings.BccAddress, replyAddress: orgSettings.ReplyAddress);
     }
 
     public Task<QueryResult<ContractNominationItemDto>> ListAsync()
@@ -302,4 +297,7 @@ public class ContractNominationService(InternalContext internalContext) : IContr
     {
         await _statusUpdateService.UpdateNominationStatusAsync(updateNominationStatusDto);
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ContractNominationQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ContractNominationQueryDto query, string? format) => throw new NotImplementedException();
 }

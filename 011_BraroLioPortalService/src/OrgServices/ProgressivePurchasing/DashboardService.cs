@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using System;
 using System.Collections.Generic;
@@ -217,5 +218,8 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
         {
             throw new NotSupportedException();
         }
+        public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpDashboardQueryDto query) => throw new NotImplementedException();
+        public Task<PortalFileDataDto> DownLoadAsync(PpDashboardQueryDto query, string? format) => throw new NotImplementedException();
     }
 }
