@@ -8,4 +8,11 @@ public enum AccountFinanceType : int
     Invoice = 0,
     Statement = 1,
     Payment = 2,
+    Journal = 3,
+
+    Account = Statement,
+    ACCOUNTS_RECEIVABLE = Invoice,
+    ACCPAY = Invoice,
+    Credit = Payment,
+    JOURNAL = Journal,
 }

@@ -17,5 +17,11 @@ public enum JobInstanceStatus
     [Description("Terminated")]
     Terminated,
     [Description("Suspended")]
-    Suspended
+    Suspended,
+    [Description("Started")]
+    Started,
+    [Description("Starting")]
+    Starting,
+    [Description("Unknown")]
+    Unknown
 }

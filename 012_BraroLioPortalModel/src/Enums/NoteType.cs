@@ -6,6 +6,9 @@ namespace BraroLio.Portal.Model.Enums
     public enum NoteType
     {
         Public = default,
-        Internal
+        Internal,
+        Html,
+
+        Private = Internal
     }
 }

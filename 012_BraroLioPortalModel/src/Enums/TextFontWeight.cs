@@ -10,5 +10,10 @@ public enum TextFontWeight
     Medium,
     SemiBold,
     Bold,
-    ExtraBold
+    ExtraBold,
+
+    Semibold = SemiBold,
+    Main_600 = SemiBold,
+    Strong = Bold,
+    Bolder = ExtraBold
 }

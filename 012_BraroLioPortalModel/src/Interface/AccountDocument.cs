@@ -111,4 +111,6 @@ public interface IAccountDocument
     /// Takes several document ids and returns one stream for all their files.
     /// </summary>
     Task<Stream> DownloadDocumentFilesAsync(int[] idArr);
+
+    Task<AccountDocumentDataDto> CreateAsync(AccountDocumentCreateDto item, FormFile[] files);
 }
