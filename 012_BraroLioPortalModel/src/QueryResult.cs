@@ -24,6 +24,20 @@ public class QueryResult<TItem>
     public int TotalPages => GetTotalPages();
 
     /// <summary>
+    /// Messages per field for a query that was refused; the result holds no items then.
+    /// </summary>
+    public Dictionary<string, List<string>> Errors { get; set; } = [];
+
+    public bool IsSuccess => Errors.Count == 0;
+
+    public void AddError(string message, string field)
+    {
+        if (!Errors.TryGetValue(field, out var messages))
+            Errors[field] = messages = [];
+        messages.Add(message);
+    }
+
+    /// <summary>
     /// Rows to skip for the current page. When everything fits on one page, PageNum is reset to 1
     /// and the skip is 0. Example: page 3 of size 50 skips 100.
     /// </summary>

@@ -76,8 +76,8 @@ public class NoteService(InternalContext internalContext) : INote
     var query = _queryable.Select(n => new 
     {
         Note = n,
-        CreatedByName = n.CreatedByNavigation!.OrgUserName,
-        UpdatedByName = n.UpdatedByNavigation!.OrgUserName
+        CreatedByName = _internalContext.CoreRepo.Users.Items.Where(u => u.OrgId == n.OrgId && u.Login.UserIdentifier == n.CreatedByUniqueIdentifier).Select(u => u.OrgUserName).FirstOrDefault(),
+        UpdatedByName = _internalContext.CoreRepo.Users.Items.Where(u => u.OrgId == n.OrgId && u.Login.UserIdentifier == n.UpdatedByUniqueIdentifier).Select(u => u.OrgUserName).FirstOrDefault()
     });
 
     if(queryRequest.Search != null)

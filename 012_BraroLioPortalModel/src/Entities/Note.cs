@@ -52,6 +52,8 @@ public class Note : IOrgEntity
 
     public string? DeletedByUniqueIdentifier { get; set; }
 
+    public virtual Org? Org { get; set; }
+
     public virtual ICollection<FileLink> FileLinks { get; set; } = new List<FileLink>();
 
     public virtual ICollection<NoteLink> NoteLinks { get; set; } = new List<NoteLink>();

@@ -9,4 +9,5 @@ public enum ReplicationActivityStatuses
     Completed,
     Failed = 200,
     Suspended = 300,
+    Flagged,
 }

@@ -13,4 +13,5 @@ public enum ReplicationJobStatuses
     Pending,
     Failed = 200,
     Suspended,
+    HasFailure,
 }

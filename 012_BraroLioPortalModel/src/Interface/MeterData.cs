@@ -27,4 +27,6 @@ public class BillingNmiLineItemsDto
 {
     public string Nmi { get; set; } = string.Empty;
     public List<InvoiceLineItemDto> LineItems { get; set; } = [];
+    public DateTime Date { get; set; }
+    public decimal Amount { get; set; }
 }

@@ -14,8 +14,12 @@ public class NoteItemDto
     public string EntityType { get; set; } = string.Empty;
     public string EntityRef { get; set; } = string.Empty;
     public NoteType NoteType { get; set; }
+    public string? ExternalRef { get; set; }
     public string? Title { get; set; }
     public string CreatedBy { get; set; } = string.Empty;
+    public string? UpdatedBy { get; set; }
+    public string? OrgCode { get; set; }
+    public string? OrgName { get; set; }
     
     public string? CreatedByUniqueIdentifier { get; set; }
     public string? HtmlContent { get; set; }

@@ -12,6 +12,8 @@ namespace BraroLio.Portal.Model.Interface
     {
         public string? EntityType { get; set; }
         public List<string>? EntityRefList { get; set; }
+        public DateTime? FromCreatedDate { get; set; }
+        public DateTime? ToCreatedDate { get; set; }
     }
 
     /// <summary>

@@ -329,7 +329,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
     {
         // Matches the lower-cased request type against the enum description, so the description
         // must itself be lower case to ever match.
-        if (requestType.ToLower() == DiagramType.StatementOfAccount.GetDescription())
+        if (requestType.ToLower() == DiagramType.Site.GetDescription())
         {
             return await Site.GetDiagram();
         }

@@ -103,7 +103,7 @@ internal class PurchaseContractService : IPurchaseContract
             CreatedDateTimeUtc = DateTime.UtcNow
         };
         
-        if (productType == PurchaseContractProductTypeEnum.Retail)
+        if (productType == PurchaseContractProductTypeEnum.Energy)
         {
             entity.RetailMargin = item.RetailMargin;
             entity.MaxNominations = item.MaxNominations;
