@@ -278,7 +278,7 @@ namespace BraroLio.Portal.Service
             get { return new OrgServices.ProgressivePurchasing.DashboardService(_internalContext); }
         }
 
-        public ISwapContract SwapContract => throw new NotImplementedException();
+        public ISwapContract SwapContract => new OrgServices.ProgressivePurchasing.SwapContractService(_internalContext);
 
         public IPpProduct PpProducts
         {

@@ -1,16 +1,18 @@
 using BraroLio.Portal.Model.Interface;
 using System;
+using System.Linq;
 using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
 
 /// <summary>
-/// Every member throws NotImplementedException, so any caller reaching this service through
-/// ISwapContract fails at runtime, including Info.
+/// Lists the settlement contracts a purchase contract period can be swapped against. Creating one
+/// and the instance lookups are not offered here.
 /// </summary>
-public class SwapContractService : ISwapContract
+public class SwapContractService(InternalContext internalContext) : ISwapContract
 {
     public ISwapContractInstance this[string name] => throw new NotImplementedException();
     public ISwapContractInstance this[int id] => throw new NotImplementedException();
@@ -24,19 +26,52 @@ public class SwapContractService : ISwapContract
         throw new NotImplementedException();
     }
 
-    public Task<QueryResult<ISwapContract.SwapContractItemDto>> ListAsync(ISwapContract.SwapContractQueryDto? queryRequest)
+    /// <summary>
+    /// Filters by contract name, region and org code. The contracts carry no dates, so the
+    /// purchase contract's start and end dates select nothing.
+    /// </summary>
+    public async Task<QueryResult<ISwapContract.SwapContractItemDto>> ListAsync(ISwapContract.SwapContractQueryDto? queryRequest)
     {
-        throw new NotImplementedException();
+        internalContext.ValidatePermissions();
+        queryRequest ??= new ISwapContract.SwapContractQueryDto();
+
+        var vresult = await new ISwapContract.SwapContractQueryDtoValidator().ValidateAsync(queryRequest);
+        if (!vresult.IsValid)
+            throw new global::Common.Exceptions.AlsalioArgumentException(string.Join(Environment.NewLine, vresult.Errors.Select(n => n.ErrorMessage)));
+
+        var result = new QueryResult<ISwapContract.SwapContractItemDto>(queryRequest);
+        var query = internalContext.CoreRepo.Contracts.Items.AsNoTracking();
+        if (!string.IsNullOrWhiteSpace(queryRequest.ContractName))
+            query = query.Where(n => n.ContractName.Contains(queryRequest.ContractName));
+        if (!string.IsNullOrWhiteSpace(queryRequest.Region))
+            query = query.Where(n => n.Region == queryRequest.Region);
+        if (!string.IsNullOrWhiteSpace(queryRequest.OrgCode))
+            query = query.Where(n => n.OrgCode == queryRequest.OrgCode);
+
+        result.TotalCount = await query.CountAsync();
+        result.Items = await query.OrderBy(n => n.ContractName)
+            .Skip(result.Skip())
+            .Take(result.Take())
+            .Select(n => new ISwapContract.SwapContractItemDto
+            {
+                ContractId = n.ContractId,
+                OrgCode = n.OrgCode,
+                ContractName = n.ContractName
+            }).ToListAsync();
+        return result;
     }
 
-    public Task<QueryResult<ISwapContract.SwapContractItemDto>> ListAsync()
+    public async Task<QueryResult<ISwapContract.SwapContractItemDto>> ListAsync()
     {
-        throw new NotImplementedException();
+        return await ListAsync(new ISwapContract.SwapContractQueryDto());
     }
 
     public MetaData Info()
     {
-        throw new NotImplementedException();
+        return new MetaData()
+        {
+            EntityName = "SwapContract",
+        };
     }
     public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
     public Task<PortalFileDataDto> DownLoadAsync(ISwapContract.SwapContractQueryDto query) => throw new NotImplementedException();
