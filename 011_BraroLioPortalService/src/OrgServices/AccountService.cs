@@ -62,30 +62,39 @@ namespace BraroLio.Portal.Service.OrgServices
             return aos.OrgService.Account.HierarchyAllAsync(accountIdOrNumber);
         }
 
+        /// <summary>
+        /// The file requests of one account, as its account instance hands them out.
+        /// </summary>
+        private AccountInstanceFileDownloadRequestService FileRequests(string accountNumber) => new(accountNumber, aos);
+
         public Task<FileDownloadRequestDataDto> CreateFileRequestAsync(
             FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto> payloadRequest)
         {
-            throw new NotImplementedException();
+            return FileRequests(payloadRequest.AccountNumber).CreateAsync(payloadRequest.RequestType, payloadRequest.Request);
         }
 
         public Task<QueryResult<FileDownloadRequestItemDto>> GetFileRequestList(FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto> payloadRequest)
         {
-            throw new NotImplementedException();
+            return FileRequests(payloadRequest.AccountNumber).ListAsync(new FileDownloadRequestQueryDto
+            {
+                AccountNumber = payloadRequest.AccountNumber,
+                RequestType = payloadRequest.RequestType
+            });
         }
 
-        public Task<FileRequestStatusModel?> GetFileRequestById(FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto> payloadRequest)
+        public async Task<FileRequestStatusModel?> GetFileRequestById(FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto> payloadRequest)
         {
-            throw new NotImplementedException();
+            return await FileRequests(payloadRequest.AccountNumber).GetFileDownloadRequestById(payloadRequest.FileDownloadRequestId);
         }
 
         public Task CancelFileRequestById(FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto> payloadRequest)
         {
-            throw new NotImplementedException();
+            return FileRequests(payloadRequest.AccountNumber).CancelFileDownloadRequestById(payloadRequest.FileDownloadRequestId);
         }
         
         public Task<FileDownloadRequestDataDto> GetDetailUsageCsv(FileDownloadRequestCreateExtendedDto<DetailUsageDownloadModel> payloadRequest)
         {
-            throw new NotImplementedException();
+            return FileRequests(payloadRequest.AccountNumber).CreateAsync(FileRequestType.DetailUsageMeterData, payloadRequest.Request);
         }
 
         public async Task<TreeQueryResult<AccountNodeDto>> HierarchyAsync()
@@ -401,7 +410,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public Task<Stream> DownloadFileRequest(string downloadToken)
         {
-            throw new NotImplementedException();
+            return FileRequests(string.Empty).DownloadFileRequest(downloadToken);
         }
         
         private static IEnumerable<string> AddPartial(IEnumerable<string>? labelKeysQuery, IEnumerable<string>? partialLabelKeysQuery)
