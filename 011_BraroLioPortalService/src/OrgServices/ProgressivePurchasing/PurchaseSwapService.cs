@@ -98,12 +98,13 @@ public class PurchaseSwapService : IPurchaseSwap
 
         // Items come from the paged query and TotalCount from the unpaged one, so with skip 20 and
         // take 10 over 25 rows, 5 items return with a total of 25.
+        // The total is counted first: Skip reads it, and skips nothing while it is 0.
+        result.TotalCount = await filteredQuery.CountAsync();
         var query = filteredQuery
             .Skip(result.Skip())
             .Take(result.Take());
 
         result.Items = await query.ToListAsync();
-        result.TotalCount = await filteredQuery.CountAsync();
         return result;
     }
 
