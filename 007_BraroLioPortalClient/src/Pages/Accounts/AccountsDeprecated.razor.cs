@@ -295,13 +295,13 @@ namespace BraroLio.Portal.Client.Pages.Accounts
             builder.OpenComponent<AlsalioGridPage<AccountViewModel>>(7);
             builder.AddComponentParameter(8, "Title", "Accounts");
             builder.AddComponentParameter(9, "GridPageParameters", _gridPageParameters);
-            builder.AddComponentParameter(10, "ShowFilters", true);
-            builder.AddComponentParameter(11, "HeaderContent", (RenderFragment)BuildGridHeaders);
+            builder.AddComponentParameter(10, "NoFilter", false);
+            builder.AddComponentParameter(11, "AlsalioGridPageHeaderContentTemplate", (RenderFragment)BuildGridHeaders);
             // Sequence numbers jump to 35, 60 and 86 so the numbers used inside the header, filter
             // and row fragments (12 to 33, 36 to 59, 61 to 85) never overlap with these; keep any
             // new entries within their own range.
-            builder.AddComponentParameter(35, "FilterContent", (RenderFragment)BuildGridFilters);
-            builder.AddComponentParameter(60, "RowTemplate", (RenderFragment<AccountViewModel>)BuildGridRow);
+            builder.AddComponentParameter(35, "AlsalioGridFilterContentTemplate", (RenderFragment)BuildGridFilters);
+            builder.AddComponentParameter(60, "AlsalioGridPageRowContentTemplate", (RenderFragment<AccountViewModel>)BuildGridRow);
             // The captured reference is what the filter handlers use to add, remove and reload;
             // before the first render it is null and those calls do nothing.
             builder.AddComponentReferenceCapture(86, value => _alsalioGridPage = (AlsalioGridPage<AccountViewModel>)value);

@@ -311,12 +311,11 @@ namespace BraroLio.Portal.Client.Pages.Report
         {
             builder.OpenComponent<AlsalioGridPage<AgedDebtReportViewModel>>(0);
             builder.AddComponentParameter(1, "Title", "Aged Debt Report");
-            builder.AddComponentParameter(2, "Parameters", _gridPageParameters);
-            builder.AddComponentParameter(3, "ShowSearch", false);
-            builder.AddComponentParameter(4, "ShowAddButton", false);
-            builder.AddComponentParameter(5, "HeaderContent", (RenderFragment)BuildHeader);
-            builder.AddComponentParameter(6, "FilterContent", (RenderFragment)BuildFilters);
-            builder.AddComponentParameter(7, "RowTemplate", (RenderFragment<AgedDebtReportViewModel>)BuildRow);
+            builder.AddComponentParameter(2, "GridPageParameters", _gridPageParameters);
+            builder.AddComponentParameter(3, "NoSearch", true);
+            builder.AddComponentParameter(5, "AlsalioGridPageHeaderContentTemplate", (RenderFragment)BuildHeader);
+            builder.AddComponentParameter(6, "AlsalioGridFilterContentTemplate", (RenderFragment)BuildFilters);
+            builder.AddComponentParameter(7, "AlsalioGridPageRowContentTemplate", (RenderFragment<AgedDebtReportViewModel>)BuildRow);
             // The captured reference is what the filter handlers use to add filters and reload. It
             // stays null until this component has rendered.
             builder.AddComponentReferenceCapture(8, value => _alsalioGridPage = (AlsalioGridPage<AgedDebtReportViewModel>)value);

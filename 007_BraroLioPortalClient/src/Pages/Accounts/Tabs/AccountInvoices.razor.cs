@@ -4,6 +4,7 @@ using MudBlazor;
 using BraroLio.Portal.Client.Components.Pages;
 using BraroLio.Portal.Client.ViewModel.Account;
 using BraroLio.Portal.Client.ViewModel.General;
+using BraroLio.Portal.Controls.ViewModels.Finance;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;

@@ -152,10 +152,9 @@ public class AccountPayments: ComponentBase
         builder.OpenComponent<AlsalioGridPage<PaymentViewModel>>(5);
         builder.AddComponentParameter(6, "Elevation", 0);
         builder.AddComponentParameter(7, "GridPageParameters", _gridPageParameters);
-        builder.AddComponentParameter(8, "Dense", true);
-        builder.AddComponentParameter(9, "HeaderContent", (RenderFragment)BuildHeader);
-        builder.AddComponentParameter(29, "FilterContent", (RenderFragment)BuildFilters);
-        builder.AddComponentParameter(35, "RowTemplate", (RenderFragment<PaymentViewModel>)(item => rowBuilder => BuildRow(rowBuilder, item)));
+        builder.AddComponentParameter(9, "AlsalioGridPageHeaderContentTemplate", (RenderFragment)BuildHeader);
+        builder.AddComponentParameter(29, "AlsalioGridFilterContentTemplate", (RenderFragment)BuildFilters);
+        builder.AddComponentParameter(35, "AlsalioGridPageRowContentTemplate", (RenderFragment<PaymentViewModel>)(item => rowBuilder => BuildRow(rowBuilder, item)));
         // The reference is only set after the first render, which is why the filter handler uses
         // null-conditional calls on _alsalioGridPage.
         builder.AddComponentReferenceCapture(55, value => _alsalioGridPage = (AlsalioGridPage<PaymentViewModel>)value);

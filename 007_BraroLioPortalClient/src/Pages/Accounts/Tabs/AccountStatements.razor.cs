@@ -6,6 +6,7 @@ using System.Globalization;
 using BraroLio.Portal.Client.Components.Pages;
 using BraroLio.Portal.Client.ViewModel.Account;
 using BraroLio.Portal.Client.ViewModel.General;
+using BraroLio.Portal.Controls.ViewModels.Finance;
 using BraroLio.Portal.Controls.GeneralControls;
 
 namespace BraroLio.Portal.Client.Pages.Accounts.Tabs
@@ -113,11 +114,10 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Tabs
             builder.OpenComponent<AlsalioGridPage<InvoiceViewModel>>(10);
             builder.AddComponentParameter(11, "Elevation", 0);
             builder.AddComponentParameter(12, "GridPageParameters", _gridPageParameters);
-            builder.AddComponentParameter(13, "Dense", true);
-            builder.AddComponentParameter(14, "HeaderContent", (RenderFragment)BuildGridHeader);
+            builder.AddComponentParameter(14, "AlsalioGridPageHeaderContentTemplate", (RenderFragment)BuildGridHeader);
             // Sequences 15–33 are used by the five header columns (4 each), so the row template
             // starts at 34.
-            builder.AddComponentParameter(34, "RowTemplate",
+            builder.AddComponentParameter(34, "AlsalioGridPageRowContentTemplate",
                 (RenderFragment<InvoiceViewModel>)(invoiceViewModel => rowBuilder => BuildGridRow(rowBuilder, invoiceViewModel)));
             // Keeps a reference to the rendered grid; the reference is reassigned each time the
             // grid component is rendered.
