@@ -15,9 +15,9 @@ public static class ErrorHandlingExtensions
     /// </summary>
     /// <param name="snackbar"><see cref="MudBlazor.ISnackbar"/></param>
     /// <param name="message">Message to display.</param>
-    /// <param name="type"><see cref="Severity"/> type.</param>
+    /// <param name="type"><see cref="Severity"/> type; an error when not given.</param>
     /// <param name="position">The snackbar position. By default, the snackbar will be positioned at the top center.</param>
-    public static void ShowSnackBar(this ISnackbar snackbar, string message, Severity type,
+    public static void ShowSnackBar(this ISnackbar snackbar, string message, Severity type = Severity.Error,
         string position = "mud-snackbar-location-top-center")
     {
         // A null snackbar is silently ignored, so no message is shown.

@@ -3,6 +3,8 @@ using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Helpers
 {
+    public record DayConsumption(DateTime day, double consumption);
+
     public record DayGeneration(DateTime day, double generation);
 
     public record GroupedMeterData(DateTime day, double peakConsumption, double offPeakConsumption, double shoulderConsumption, double peakDemand, double offPeakDemand, double? peakGeneration, double? offPeakGeneration);

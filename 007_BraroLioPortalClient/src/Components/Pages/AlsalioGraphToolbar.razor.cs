@@ -226,7 +226,7 @@ namespace BraroLio.Portal.Client.Components.Pages
             // picker's DateRangeChanged callback when Close(true) commits it, not by a direct
             // OnChangeDate call.
             DateRange = dateRange;
-            _picker?.Close(true);
+            _picker?.CloseAsync(true);
         }
 
         private void ZoomIn()

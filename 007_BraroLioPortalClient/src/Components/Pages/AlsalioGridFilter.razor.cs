@@ -274,7 +274,7 @@ public class AlsalioGridFilter : ComponentBase
                 break;
             // The date picker and autocomplete are cleared without awaiting, unlike the other
             // branches.
-            case AlsalioGridFilterType.DateTime: _filterDateTimeItemRef?.Clear();
+            case AlsalioGridFilterType.DateTime: _filterDateTimeItemRef?.ClearAsync();
                 break;
             case AlsalioGridFilterType.MultiSelectAutoComplete: _alsalioMultiAutoCompleteRef?.SetSelectedItems(new List<string>());
                 break;

@@ -52,7 +52,7 @@ namespace BraroLio.Portal.Client.Components.Pages
         /// Child loads share _tableLoading with the parent table, so the flag shows whichever load
         /// finished last.
         /// </summary>
-        private async Task<TableData<TChild>> GetChildData(TableState state)
+        private async Task<TableData<TChild>> GetChildData(TableState state, CancellationToken cancellationToken)
         {
             _tableLoading = true;
             var data = await GridChildPageParameters?.ServerChildDataApiAsync?.Invoke(state);

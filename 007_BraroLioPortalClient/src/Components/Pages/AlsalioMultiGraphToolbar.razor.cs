@@ -72,8 +72,8 @@ public class AlsalioMultiGraphToolbar : ComponentBase
         {
             switchBuilder.OpenComponent<MudSwitch<bool>>(0);
             switchBuilder.AddComponentParameter(1, "Size", Size.Medium);
-            switchBuilder.AddComponentParameter(2, "Checked", _isSingleView);
-            switchBuilder.AddComponentParameter(3, "CheckedChanged",
+            switchBuilder.AddComponentParameter(2, "Value", _isSingleView);
+            switchBuilder.AddComponentParameter(3, "ValueChanged",
                 EventCallback.Factory.Create<bool>(this, async isChecked =>
                 {
                     // The field is set before notifying so the chip below and the parent see the
@@ -148,7 +148,7 @@ public class AlsalioMultiGraphToolbar : ComponentBase
 
     private static void AddViewModeChip(RenderTreeBuilder builder, int sequence, string icon, string text)
     {
-        builder.OpenComponent<MudChip>(sequence);
+        builder.OpenComponent<MudChip<string>>(sequence);
         builder.AddComponentParameter(sequence + 1, "Icon", icon);
         builder.AddComponentParameter(sequence + 2, "Label", true);
         builder.AddComponentParameter(sequence + 3, "Color", Color.Warning);
@@ -204,7 +204,7 @@ public class AlsalioMultiGraphToolbar : ComponentBase
         DateRange = dateRange;
         // Closing with true submits the range through the picker, which is expected to raise
         // DateRangeChanged and so reach HandleDateRangeChanged.
-        _picker?.Close(true);
+        _picker?.CloseAsync(true);
     }
 
 

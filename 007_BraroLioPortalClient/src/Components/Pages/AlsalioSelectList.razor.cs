@@ -6,6 +6,7 @@ using MudBlazor;
 using BraroLio.Portal.Client.ViewModel.Account;
 using BraroLio.Portal.Client.ViewModel.Site;
 using BraroLio.Portal.Controls;
+using BraroLio.Portal.Controls.GeneralControls;
 
 namespace BraroLio.Portal.Client.Components.Pages
 {
@@ -319,10 +320,10 @@ namespace BraroLio.Portal.Client.Components.Pages
             builder.AddComponentParameter(1, "Disabled", DisableCheckbox(siteCode));
             builder.AddComponentParameter(2, "Size", Size.Small);
             builder.AddComponentParameter(3, "Dense", false);
-            builder.AddComponentParameter(4, "Checked", IsSelected(siteCode));
+            builder.AddComponentParameter(4, "Value", IsSelected(siteCode));
             builder.AddComponentParameter(5, "Color", Color.Secondary);
             // siteCode is captured per row, so each box toggles only its own site.
-            builder.AddComponentParameter(6, "CheckedChanged", EventCallback.Factory.Create<bool>(this, (bool value) => SetSelected(siteCode, value)));
+            builder.AddComponentParameter(6, "ValueChanged", EventCallback.Factory.Create<bool>(this, (bool value) => SetSelected(siteCode, value)));
             builder.AddComponentParameter(7, "Style", style);
             builder.AddComponentParameter(8, "ChildContent", label);
             builder.CloseComponent();

@@ -90,10 +90,10 @@ public class AlsalioCheckBox: ComponentBase
             itemBuilder.AddComponentParameter(24, "Error", Error);
             itemBuilder.AddComponentParameter(25, "ErrorText", ErrorText);
             itemBuilder.AddComponentParameter(26, "RequiredError", RequiredError);
-            itemBuilder.AddComponentParameter(27, "Checked", CheckedState);
+            itemBuilder.AddComponentParameter(27, "Value", CheckedState);
             // Clicks are routed through the CheckedState setter, which updates the field and
             // notifies the parent.
-            itemBuilder.AddComponentParameter(28, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => CheckedState = value));
+            itemBuilder.AddComponentParameter(28, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => CheckedState = value));
             itemBuilder.CloseComponent();
         }));
         builder.CloseComponent();

@@ -45,7 +45,7 @@ public class AlsalioChip: ComponentBase
         builder.AddComponentParameter(2, "Placement", Placement);
         builder.AddAttribute(3, "ChildContent", (RenderFragment)(tooltipBuilder =>
         {
-            tooltipBuilder.OpenComponent<MudChip>(4);
+            tooltipBuilder.OpenComponent<MudChip<string>>(4);
             // Text colour is fixed whatever Color is chosen.
             tooltipBuilder.AddComponentParameter(5, "Style", "color:#333333");
             tooltipBuilder.AddComponentParameter(6, "Size", Size);

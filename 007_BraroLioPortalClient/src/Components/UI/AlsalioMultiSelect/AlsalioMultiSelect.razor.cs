@@ -744,7 +744,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
             builder.OpenComponent<MudItem>(30);
             builder.AddComponentParameter(31, "ChildContent", (RenderFragment)(itemBuilder =>
             {
-                itemBuilder.OpenComponent<MudChipSet>(32);
+                itemBuilder.OpenComponent<MudChipSet<string>>(32);
                 itemBuilder.AddComponentParameter(33, "ChildContent", (RenderFragment)(chipSetBuilder =>
                 {
                     chipSetBuilder.OpenComponent<Virtualize<AlsalioMultiSelectItem<T>>>(34);
@@ -794,7 +794,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
         {
             if (ReadOnly)
             {
-                tooltipBuilder.OpenComponent<MudChip>(57);
+                tooltipBuilder.OpenComponent<MudChip<string>>(57);
                 tooltipBuilder.AddComponentParameter(58, "Class", "mt-3");
                 tooltipBuilder.AddComponentParameter(59, "Color", item.IsValid ? Color.Default : Color.Error);
                 tooltipBuilder.AddComponentParameter(60, "Text", item.Name);
@@ -802,13 +802,13 @@ public class AlsalioMultiSelect<T> : ComponentBase
             }
             else
             {
-                tooltipBuilder.OpenComponent<MudChip>(61);
+                tooltipBuilder.OpenComponent<MudChip<string>>(61);
                 tooltipBuilder.AddComponentParameter(62, "Class", "mt-3");
                 tooltipBuilder.AddComponentParameter(63, "Color", item.IsValid ? Color.Default : Color.Error);
                 // The close button appears only when the component is not read-only, and it
                 // removes the chip by Name.
                 tooltipBuilder.AddComponentParameter(64, "OnClose",
-                    EventCallback.Factory.Create<MudChip>(this, () => RemoveSelectedItem(item.Name)));
+                    EventCallback.Factory.Create<MudChip<string>>(this, () => RemoveSelectedItem(item.Name)));
                 tooltipBuilder.AddComponentParameter(65, "Text", item.Name);
                 tooltipBuilder.CloseComponent();
             }
@@ -828,7 +828,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
         builder.AddComponentParameter(69, "Immediate", true);
         builder.AddComponentParameter(70, "FullWidth", true);
         builder.AddComponentParameter(71, "Margin", Margin.Dense);
-        builder.AddComponentParameter(72, "DisableUnderLine", true);
+        builder.AddComponentParameter(72, "Underline", false);
         builder.AddComponentParameter(73, "Variant", HideChipsOnField ? Variant.Outlined : Variant.Text);
         builder.AddComponentParameter(74, "Adornment", Adornment.End);
         builder.AddComponentParameter(75, "AdornmentIcon", _searchIcon);
@@ -853,8 +853,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
         {
             if (ItemList.Count > 0)
             {
-                paperBuilder.OpenComponent<MudList>(87);
-                paperBuilder.AddComponentParameter(88, "Clickable", true);
+                paperBuilder.OpenComponent<MudList<string>>(87);
                 paperBuilder.AddComponentParameter(89, "ChildContent", (RenderFragment)(listBuilder =>
                 {
                     listBuilder.OpenComponent<MudListSubheader>(90);
@@ -905,7 +904,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
 
     private RenderFragment RenderOptionItem(AlsalioMultiSelectItem<T> item) => builder =>
     {
-        builder.OpenComponent<MudListItem>(111);
+        builder.OpenComponent<MudListItem<string>>(111);
         builder.AddComponentParameter(112, "Value", item);
         builder.AddComponentParameter(113, "ChildContent", (RenderFragment)(listItemBuilder =>
         {
@@ -918,10 +917,10 @@ public class AlsalioMultiSelect<T> : ComponentBase
                 {
                     checkBuilder.OpenComponent<MudCheckBox<bool>>(119);
                     checkBuilder.AddComponentParameter(120, "Dense", true);
-                    checkBuilder.AddComponentParameter(121, "Checked", item.IsSelected);
+                    checkBuilder.AddComponentParameter(121, "Value", item.IsSelected);
                     // Ticking goes through OnOptionSelectionChanged, so the chip list follows the
                     // checkbox.
-                    checkBuilder.AddComponentParameter(122, "CheckedChanged",
+                    checkBuilder.AddComponentParameter(122, "ValueChanged",
                         EventCallback.Factory.Create<bool>(this, value => OnOptionSelectionChanged(item, value)));
                     checkBuilder.CloseComponent();
                 }));
@@ -940,14 +939,14 @@ public class AlsalioMultiSelect<T> : ComponentBase
                         textBuilder.OpenElement(128, "div");
                         textBuilder.AddAttribute(129, "style", "display:flex;");
 
-                        textBuilder.OpenComponent<MudChip>(130);
+                        textBuilder.OpenComponent<MudChip<string>>(130);
                         textBuilder.AddComponentParameter(131, "Color", Color.Primary);
                         textBuilder.AddComponentParameter(132, "Size", Size.Small);
                         textBuilder.AddComponentParameter(133, "ChildContent", (RenderFragment)(chipBuilder =>
                             chipBuilder.AddContent(134, item.AdditionalData1)));
                         textBuilder.CloseComponent();
 
-                        textBuilder.OpenComponent<MudChip>(135);
+                        textBuilder.OpenComponent<MudChip<string>>(135);
                         textBuilder.AddComponentParameter(136, "Color", Color.Secondary);
                         textBuilder.AddComponentParameter(137, "Size", Size.Small);
                         textBuilder.AddComponentParameter(138, "ChildContent", (RenderFragment)(chipBuilder =>

@@ -740,7 +740,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
                 grid.OpenComponent<MudItem>(0);
                 grid.AddAttribute(1, "ChildContent", (RenderFragment)(gridItem =>
                 {
-                    gridItem.OpenComponent<MudChipSet>(0);
+                    gridItem.OpenComponent<MudChipSet<string>>(0);
                     gridItem.AddAttribute(1, "ChildContent", (RenderFragment)(chips =>
                     {
                         chips.OpenComponent<Virtualize<AlsalioMultiSelectItem<T>>>(0);
@@ -797,13 +797,13 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
             chip.AddAttribute(2, "Color", item.IsValid ? Color.Primary : Color.Error);
             chip.AddAttribute(3, "ChildContent", (RenderFragment)(tooltip =>
             {
-                tooltip.OpenComponent<MudChip>(0);
+                tooltip.OpenComponent<MudChip<string>>(0);
                 tooltip.AddAttribute(1, "Class", "mt-3");
                 tooltip.AddAttribute(2, "Size", Size.Small);
                 tooltip.AddAttribute(3, "Color", item.IsValid ? Color.Default : Color.Error);
                 if (!ReadOnly)
                 {
-                    tooltip.AddAttribute(4, "OnClose", EventCallback.Factory.Create<MudChip>(this, () => RemoveSelectedItem(item.Key)));
+                    tooltip.AddAttribute(4, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => RemoveSelectedItem(item.Key)));
                 }
                 tooltip.AddAttribute(5, "Text", item.Name);
                 tooltip.CloseComponent();
@@ -821,7 +821,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
             field.AddAttribute(3, "Immediate", true);
             field.AddAttribute(4, "FullWidth", true);
             field.AddAttribute(5, "Margin", Margin.Dense);
-            field.AddAttribute(6, "DisableUnderLine", true);
+            field.AddAttribute(6, "Underline", false);
             field.AddAttribute(7, "Variant", HideChipsOnField ? Variant.Outlined : Variant.Text);
             field.AddAttribute(8, "Adornment", Adornment.End);
             field.AddAttribute(9, "AdornmentIcon", _searchIcon);
@@ -839,8 +839,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
         {
             if (ItemList.Count > 0)
             {
-                list.OpenComponent<MudList>(0);
-                list.AddAttribute(1, "Clickable", true);
+                list.OpenComponent<MudList<string>>(0);
                 list.AddAttribute(2, "ChildContent", (RenderFragment)(options =>
                 {
                     options.OpenComponent<MudListSubheader>(0);
@@ -887,16 +886,16 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
 
         private RenderFragment RenderOptionItem(AlsalioMultiSelectItem<T> item) => option =>
         {
-            option.OpenComponent<MudListItem>(0);
+            option.OpenComponent<MudListItem<string>>(0);
             option.AddAttribute(1, "Value", (object)item);
             option.AddAttribute(2, "ChildContent", (RenderFragment)(listItem =>
             {
                 listItem.OpenComponent<MudCheckBox<bool>>(0);
                 listItem.AddAttribute(1, "Dense", true);
-                listItem.AddAttribute(2, "Checked", item.IsSelected);
+                listItem.AddAttribute(2, "Value", item.IsSelected);
                 // Checkbox changes go through OnOptionSelectionChanged, which keeps ItemList
                 // flags, chips and the parent callback in step.
-                listItem.AddAttribute(3, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => OnOptionSelectionChanged(item, value)));
+                listItem.AddAttribute(3, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => OnOptionSelectionChanged(item, value)));
                 listItem.AddAttribute(4, "ChildContent", (RenderFragment)(checkBox =>
                 {
                     checkBox.OpenComponent<AlsalioText>(0);
@@ -908,14 +907,14 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
                     {
                         checkBox.OpenElement(3, "div");
                         checkBox.AddAttribute(4, "style", "display:flex;");
-                        checkBox.OpenComponent<MudChip>(5);
+                        checkBox.OpenComponent<MudChip<string>>(5);
                         checkBox.AddAttribute(6, "Color", Color.Primary);
                         checkBox.AddAttribute(7, "Size", Size.Small);
                         checkBox.AddAttribute(8, "ChildContent", (RenderFragment)(info => info.AddContent(0, item.AdditionalData1)));
                         checkBox.CloseComponent();
                         if (!string.IsNullOrWhiteSpace(item.AdditionalData2))
                         {
-                            checkBox.OpenComponent<MudChip>(9);
+                            checkBox.OpenComponent<MudChip<string>>(9);
                             checkBox.AddAttribute(10, "Color", Color.Primary);
                             checkBox.AddAttribute(11, "Size", Size.Small);
                             checkBox.AddAttribute(12, "ChildContent", (RenderFragment)(info => info.AddContent(0, item.AdditionalData2)));

@@ -72,7 +72,7 @@ namespace BraroLio.Portal.Client.Components.UI.DropZoneContainer
             builder.AddAttribute(6, "ItemRenderer", (RenderFragment<AlsalioDropZoneItem<TItem, TSelect>>)(context => itemBuilder =>
             {
                 // Each item is drawn as a plain list entry that shows only its Name.
-                itemBuilder.OpenComponent<MudListItem>(0);
+                itemBuilder.OpenComponent<MudListItem<string>>(0);
                 itemBuilder.AddAttribute(1, "Text", context.Name);
                 itemBuilder.CloseComponent();
             }));
@@ -100,8 +100,7 @@ namespace BraroLio.Portal.Client.Components.UI.DropZoneContainer
                 builder.AddAttribute(1, "Class", "ma-4 flex-grow-1");
                 builder.AddAttribute(2, "ChildContent", (RenderFragment)(paperBuilder =>
                 {
-                    paperBuilder.OpenComponent<MudList>(0);
-                    paperBuilder.AddAttribute(1, "Clickable", true);
+                    paperBuilder.OpenComponent<MudList<string>>(0);
                     paperBuilder.AddAttribute(2, "Class", "d-flex flex-column mud-height-full");
                     // The lambda captures the foreach variable. C# gives each iteration its own
                     // variable, so each list renders its own zone rather than the last one.

@@ -289,7 +289,7 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                     {
                         itemBuilder.OpenComponent<MudAlert>(8);
                         itemBuilder.AddAttribute(9, "Severity", Severity.Info);
-                        itemBuilder.AddAttribute(10, "ContentAlignment", HorizontalAlignment.Justify);
+                        itemBuilder.AddAttribute(10, "ContentAlignment", HorizontalAlignment.Start);
                         itemBuilder.AddAttribute(11, "ShowCloseIcon", true);
                         // The close icon passes the MudAlert to the callback; CloseAlert ignores
                         // it.
@@ -404,10 +404,10 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                     // The switch is locked on the user's own profile and when the viewer lacks
                     // edit permission on /org/user.
                     switchBuilder.AddAttribute(26, "Disabled", Type == ProfileContentType.MyProfile || _isOwnProfile || !_canEditUser);
-                    switchBuilder.AddAttribute(27, "Checked", org.IsSelectedOrg);
+                    switchBuilder.AddAttribute(27, "Value", org.IsSelectedOrg);
                     // The lambda captures the org object from this render; OnOrgChanged looks it
                     // up again by OrgId.
-                    switchBuilder.AddAttribute(28, "CheckedChanged", EventCallback.Factory.Create<bool>(this, isActive => OnOrgChanged(isActive, org)));
+                    switchBuilder.AddAttribute(28, "ValueChanged", EventCallback.Factory.Create<bool>(this, isActive => OnOrgChanged(isActive, org)));
                     switchBuilder.AddAttribute(29, "Color", Color.Primary);
                     switchBuilder.CloseComponent();
                 }));
@@ -443,25 +443,25 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                 paperBuilder.OpenComponent<MudRadioGroup<UserRole>>(3);
                 // The role choice is locked under the same conditions as the organisation switch.
                 paperBuilder.AddAttribute(4, "Disabled", Type == ProfileContentType.MyProfile || _isOwnProfile || !_canEditUser);
-                paperBuilder.AddAttribute(5, "SelectedOption", org.SelectedRole);
-                paperBuilder.AddAttribute(6, "SelectedOptionChanged", EventCallback.Factory.Create<UserRole>(this, role => OnRoleChanged(role, org)));
+                paperBuilder.AddAttribute(5, "Value", org.SelectedRole);
+                paperBuilder.AddAttribute(6, "ValueChanged", EventCallback.Factory.Create<UserRole>(this, role => OnRoleChanged(role, org)));
                 paperBuilder.AddAttribute(7, "ChildContent", (RenderFragment)(radioBuilder =>
                 {
                     radioBuilder.OpenComponent<MudRadio<UserRole>>(8);
-                    radioBuilder.AddAttribute(9, "Option", UserRole.Admin);
+                    radioBuilder.AddAttribute(9, "Value", UserRole.Admin);
                     radioBuilder.AddAttribute(10, "Color", Color.Primary);
                     radioBuilder.AddAttribute(11, "ChildContent", (RenderFragment)(labelBuilder => labelBuilder.AddContent(12, UserRole.Admin.ToString())));
                     radioBuilder.CloseComponent();
 
                     radioBuilder.OpenComponent<MudRadio<UserRole>>(13);
-                    radioBuilder.AddAttribute(14, "Option", UserRole.Owner);
+                    radioBuilder.AddAttribute(14, "Value", UserRole.Owner);
                     radioBuilder.AddAttribute(15, "Color", Color.Primary);
                     // The Owner option is shown to the user as "Retailer Staff Member".
                     radioBuilder.AddAttribute(16, "ChildContent", (RenderFragment)(labelBuilder => labelBuilder.AddContent(17, "Retailer Staff Member")));
                     radioBuilder.CloseComponent();
 
                     radioBuilder.OpenComponent<MudRadio<UserRole>>(18);
-                    radioBuilder.AddAttribute(19, "Option", UserRole.None);
+                    radioBuilder.AddAttribute(19, "Value", UserRole.None);
                     radioBuilder.AddAttribute(20, "Color", Color.Primary);
                     radioBuilder.AddAttribute(21, "ChildContent", (RenderFragment)(labelBuilder => labelBuilder.AddContent(22, UserRole.None.ToString())));
                     radioBuilder.CloseComponent();
@@ -486,8 +486,8 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                         // IsEditGroup returns true when the checkbox should be disabled, despite
                         // its name.
                         groupsBuilder.AddAttribute(27, "Disabled", IsEditGroup());
-                        groupsBuilder.AddAttribute(28, "Checked", group.IsSelectedGroup);
-                        groupsBuilder.AddAttribute(29, "CheckedChanged", EventCallback.Factory.Create<bool>(this, isActive => OnGroupChanged(isActive, group)));
+                        groupsBuilder.AddAttribute(28, "Value", group.IsSelectedGroup);
+                        groupsBuilder.AddAttribute(29, "ValueChanged", EventCallback.Factory.Create<bool>(this, isActive => OnGroupChanged(isActive, group)));
                         groupsBuilder.AddAttribute(30, "ChildContent", (RenderFragment)(labelBuilder => labelBuilder.AddContent(31, group.GroupName)));
                         groupsBuilder.CloseComponent();
                     }

@@ -91,7 +91,7 @@ public partial class CommonAlertAddDialog
         var purchaseGroupItemsResponse = await _orgService.Api.PurchaseGroup.ListAsync();
         _purchaseGroupItems = purchaseGroupItemsResponse.Items;
     }
-    private async Task<IEnumerable<PurchaseGroupItemDto>> OnSearchPpGroup(string value)
+    private async Task<IEnumerable<PurchaseGroupItemDto>> OnSearchPpGroup(string value, CancellationToken cancellationToken)
     {
         _isLoadingPpGroup = true;
         StateHasChanged();
@@ -120,7 +120,7 @@ public partial class CommonAlertAddDialog
         await Task.CompletedTask;
     }
 
-    private async Task<IEnumerable<PpTranch>> OnSearchPpTranch(string value)
+    private async Task<IEnumerable<PpTranch>> OnSearchPpTranch(string value, CancellationToken cancellationToken)
     {
         // Until a purchase group is chosen, the current tranche list is returned without calling
         // the server.
@@ -201,7 +201,7 @@ public partial class CommonAlertAddDialog
 
         var alertData = await _orgService.Api.Alert.CreateAsync(_alertCreateDto);
 
-        Snackbar.ShowSnackBar("A new alert was created successfully", Severity.Success, "mud-snackbar-location-top-center");
+        Snackbar.ShowSnackBar("A new alert was created successfully", MudBlazor.Severity.Success, "mud-snackbar-location-top-center");
 
         // The caller is told about the new alert before the dialog closes.
         await OnAlertCreated.InvokeAsync(alertData);

@@ -71,7 +71,7 @@ public class CommonOrgAssignComponent: ComponentBase
     /// The appbar colour comes from the cascaded configuration of the current organisation, not
     /// from the listed ones.
     /// </summary>
-    protected MudColor BackgroundColor => ClientConfig.Theme.Palette.AppbarBackground;
+    protected MudColor BackgroundColor => ClientConfig.Theme.PaletteLight.AppbarBackground;
     #endregion
 
     #region Render
@@ -434,7 +434,7 @@ public class CommonOrgAssignComponent: ComponentBase
         ClientConfig clientConfig = AlsalioPortalService.Configuration.ClientConfig(orgCode, Navigation.BaseUri);
         // An empty logo URL falls back to the placeholder image.
         string imgPath = string.IsNullOrEmpty(clientConfig.MenuPageLogoWebUrl) ? "img/logo_placeholder.png" : clientConfig.MenuPageLogoWebUrl;
-        var background = clientConfig.Theme.Palette.Primary;
+        var background = clientConfig.Theme.PaletteLight.Primary;
         
         return (imgPath, background);
     }
@@ -449,7 +449,7 @@ public class CommonOrgAssignComponent: ComponentBase
         
         // The entry is not edited in place. A copy with the new IsSelectedOrg value replaces it in
         // OrgList, so a failed save can restore the untouched original by index.
-        LoginDataDto.LoginOrgUser? org = OrgList.FirstOrDefault(or => or.OrgId == selectedOrg.OrgId);
+        LoginDataDto.LoginOrgUser org = OrgList.FirstOrDefault(or => or.OrgId == selectedOrg.OrgId);
         int index = OrgList.IndexOf(org);
         LoginDataDto.LoginOrgUser updatedOrg = new LoginDataDto.LoginOrgUser
         {

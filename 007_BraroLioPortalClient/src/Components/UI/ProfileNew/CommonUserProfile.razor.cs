@@ -347,7 +347,7 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
             if (_imageUrlUpdated)
             {
                 builder.OpenComponent<MudAlert>(12);
-                builder.AddComponentParameter(13, "Severity", Severity.Info);
+                builder.AddComponentParameter(13, "Severity", MudBlazor.Severity.Info);
                 builder.AddComponentParameter(14, "ChildContent", (RenderFragment)(alert => alert.AddContent(15, "Image changed - Hit SAVE to update")));
                 builder.CloseComponent();
             }
@@ -381,12 +381,10 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                 builder.AddComponentParameter(9, "FilesChanged", EventCallback.Factory.Create<IBrowserFile>(this, OnUploadNewAvatar));
                 builder.AddComponentParameter(10, "Accept", ".png, .jpg, .gif");
                 builder.AddComponentParameter(11, "Style", "margin-top:0px");
-                builder.AddComponentParameter(12, "ButtonTemplate", (RenderFragment<FileUploadButtonTemplateContext<IBrowserFile>>)(context => button =>
+                builder.AddComponentParameter(12, "ActivatorContent", (RenderFragment)(button =>
                 {
                     button.OpenComponent<MudButton>(13);
-                    button.AddComponentParameter(14, "HtmlTag", "label");
                     button.AddComponentParameter(15, "StartIcon", UploadIcon);
-                    button.AddComponentParameter(16, "for", context);
                     button.AddComponentParameter(17, "Color", Color.Primary);
                     button.AddComponentParameter(18, "Style", "width:100%;");
                     button.AddComponentParameter(19, "Variant", Variant.Filled);
