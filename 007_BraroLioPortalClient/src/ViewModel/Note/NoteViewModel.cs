@@ -57,7 +57,7 @@ public class NoteViewModel
     /// <summary>
     /// Maps the same fields as the NoteItemDto cast, so both need to change together.
     /// </summary>
-    public static explicit operator NoteViewModel(NoteDataDto note)
+    public static implicit operator NoteViewModel(NoteDataDto note)
     {
         return new()
         {
