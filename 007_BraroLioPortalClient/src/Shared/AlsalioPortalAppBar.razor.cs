@@ -234,8 +234,8 @@ namespace BraroLio.Portal.Client.Shared
                 bar.OpenComponent<MudButton>(10);
                 bar.AddAttribute(11, "Href", "authentication/login");
                 bar.AddAttribute(12, "Variant", Variant.Filled);
-                bar.AddAttribute(13, "DisableElevation", true);
-                bar.AddAttribute(14, "DisableRipple", true);
+                bar.AddAttribute(13, "DropShadow", false);
+                bar.AddAttribute(14, "Ripple", false);
                 bar.AddAttribute(15, "Size", Size.Large);
                 bar.AddAttribute(16, "EndIcon", LoginIcon);
                 bar.AddAttribute(17, "data-cy-ref", "alsalio-portal-btn-login");

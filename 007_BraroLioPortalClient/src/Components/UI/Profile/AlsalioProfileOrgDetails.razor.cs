@@ -345,7 +345,7 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                     panelsBuilder.OpenComponent<MudExpansionPanel>(6);
                     panelsBuilder.AddAttribute(7, "HideIcon", true);
                     // A panel starts expanded only when its organisation is selected.
-                    panelsBuilder.AddAttribute(8, "IsExpanded", org.IsSelectedOrg);
+                    panelsBuilder.AddAttribute(8, "Expanded", org.IsSelectedOrg);
                     panelsBuilder.AddAttribute(9, "TitleContent", (RenderFragment)(titleBuilder => RenderOrgTitle(titleBuilder, org)));
                     panelsBuilder.AddAttribute(10, "ChildContent", (RenderFragment)(contentBuilder => RenderOrgContent(contentBuilder, org)));
                     panelsBuilder.CloseComponent();

@@ -216,7 +216,7 @@ public class CommonOrgAssignComponent: ComponentBase
                 panels.AddComponentParameter(42, "HideIcon", true);
                 // The panel is expanded exactly when the organisation is selected, so role and
                 // groups show only for assigned organisations.
-                panels.AddComponentParameter(43, "IsExpanded", org.IsSelectedOrg);
+                panels.AddComponentParameter(43, "Expanded", org.IsSelectedOrg);
                 panels.AddComponentParameter(44, "Style", "padding:0 0 !important");
                 panels.AddAttribute(45, "TitleContent", RenderOrgTitle(org));
                 panels.AddAttribute(99, "ChildContent", RenderOrgDetails(org));

@@ -129,7 +129,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioTable.TableHeader
                             stack.AddComponentParameter(31, "StartIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>");
                             stack.AddComponentParameter(32, "Color", Color.Primary);
                             stack.AddComponentParameter(33, "Size", Size.Medium);
-                            stack.AddComponentParameter(34, "Title", ButtonTitle);
+                            stack.AddComponentParameter(34, "title", ButtonTitle);
                             stack.AddComponentParameter(35, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnButtonClick));
                             stack.CloseComponent();
                         }
