@@ -1,0 +1,37 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Interface;
+
+namespace BraroLio.Portal.Server.Controllers;
+
+/// <summary>
+/// Orgs and the signed-in user in one org (003's PortalOrg and PortalUserMeInstance): api/org/...
+/// </summary>
+[ApiController]
+[Authorize]
+[Route("api/org")]
+public class OrgController(PortalServiceFactory factory) : ControllerBase
+{
+    [HttpGet]
+    [AllowAnonymous]
+    public Task<QueryResult<OrgItemDto>> List([FromQuery] OrgQueryDto query) => factory.Create().Org.ListAsync(query);
+
+    [HttpGet("{org}/me")]
+    public Task<UserDataDto> Me(string org) => factory.Create().Org[org].Me.DataAsync();
+
+    [HttpPut("{org}/me")]
+    public Task<UserDataDto> UpdateMe(string org, UserUpdateDto item) => factory.Create().Org[org].Me.UpdateAsync(item);
+
+    [HttpPost("{org}/me/CreateAvatar")]
+    public Task<string> CreateAvatar(string org, [FromBody] string encodedByteArray) =>
+        factory.Create().Org[org].Me.CreateAvatar(encodedByteArray);
+
+    [HttpGet("{org}/me/groups")]
+    public Task<QueryResult<GroupItemDto>> MyGroups(string org, [FromQuery] GroupQueryDto query) =>
+        factory.Create().Org[org].Me.Groups.ListAsync(query);
+
+    [HttpGet("{org}/me/memberships")]
+    public Task<QueryResult<MembershipItemDto>> MyMemberships(string org, [FromQuery] MembershipQueryDto query) =>
+        factory.Create().Org[org].Me.Memberships.MyMembershipListAsync(query);
+}

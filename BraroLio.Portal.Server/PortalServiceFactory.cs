@@ -1,0 +1,36 @@
+using BraroLio.Portal.IdentityService;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Service;
+using BraroLio.Portal.Service.FileCreationServices;
+using BraroLio.Portal.Service.OrgDbSettings;
+using BraroLio.Portal.Service.OrgServices.Files;
+
+namespace BraroLio.Portal.Server;
+
+/// <summary>
+/// Builds 011's Service for one request: the caller's identity, the permissions the route asks for,
+/// and the request's scoped services.
+/// </summary>
+public class PortalServiceFactory(IServiceProvider services, IIdentityResolver identityResolver, ILogger<Service.Service> log)
+{
+    private T Get<T>() where T : notnull => services.GetRequiredService<T>();
+
+    public Service.Service Create(params (string action, Permission permission)[] permissions) =>
+        new(services,
+            Get<IOrgServiceFactory>(),
+            log,
+            identityResolver.Resolve(),
+            Get<ICoreRepo>(),
+            Get<ISecurityService>(),
+            Get<IAsyncService>(),
+            Get<IStorageProvider>(),
+            Get<IEmailServiceFactory>(),
+            Get<ISMSServiceFactory>(),
+            Get<ITemplateService>(),
+            Get<ServiceSettings>(),
+            Get<IFileRequestHandlerFactory>(),
+            Get<IDateTimeProvider>(),
+            permissions.ToList(),
+            Get<MasterService>(),
+            Get<IOrgSettingFinder>());
+}

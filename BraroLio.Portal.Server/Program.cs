@@ -1,0 +1,66 @@
+using Common.Helpers;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.EntityFrameworkCore;
+using BraroLio.Portal.IdentityService;
+using BraroLio.Portal.Server;
+using BraroLio.Portal.Service;
+using BraroLio.Portal.Service.ExtensionMethods;
+
+// The portal's host: serves the WebAssembly client (007) and answers its api/... routes through
+// 011's Service, over PostgreSQL, for callers signed in by the OIDC authority (setting Auth0:Authority).
+var builder = WebApplication.CreateBuilder(args);
+var config = builder.Configuration;
+
+builder.Services.AddDbContext<CoreRepo>(o => o.UseNpgsql(config.GetConnectionString("Core")));
+builder.Services.AddScoped<ICoreRepo>(sp => sp.GetRequiredService<CoreRepo>());
+builder.Services.AddCoreServices(config);
+builder.Services.AddPortalService();
+builder.Services.AddPortalServer(config);
+
+builder.Services.AddHttpContextAccessor();
+builder.Services.AddScoped<IIdentityResolver, ClaimsIdentityResolver>();
+builder.Services.AddScoped<PortalServiceFactory>();
+
+builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
+    .AddJwtBearer(o =>
+    {
+        o.Authority = config["Auth0:Authority"];
+        o.Audience = config["Auth0:Audience"];
+        o.RequireHttpsMetadata = config.GetValue("Auth0:RequireHttpsMetadata", true);
+        o.MapInboundClaims = false;
+        o.TokenValidationParameters.NameClaimType = "name";
+        o.TokenValidationParameters.RoleClaimType = "role";
+        o.TokenValidationParameters.ValidateAudience = !string.IsNullOrEmpty(config["Auth0:Audience"]);
+    });
+builder.Services.AddAuthorization();
+builder.Services.AddControllers();
+
+var app = builder.Build();
+
+using (var scope = app.Services.CreateScope())
+{
+    var repo = scope.ServiceProvider.GetRequiredService<CoreRepo>();
+    repo.Database.EnsureCreated();
+    CoreSeed.Apply(repo, config.GetSection("Seed"));
+}
+
+// Exceptions become the status codes and error model 009's ExceptionHelper maps.
+app.UseExceptionHandler(error => error.Run(async context =>
+{
+    var model = ExceptionHelper.GetError(context);
+    context.Response.StatusCode = (int)model.StatusCode;
+    await context.Response.WriteAsJsonAsync(model, model.GetType());
+}));
+
+app.UseBlazorFrameworkFiles();
+app.UseStaticFiles();
+app.UseRouting();
+app.UseAuthentication();
+app.UseAuthorization();
+app.MapControllers();
+app.MapFallback("api/{**path}", () => Results.NotFound());
+app.MapFallbackToFile("index.html");
+
+app.Run();
+
+public partial class Program;

@@ -1,0 +1,41 @@
+using BraroLio.Portal.Model.Configurations;
+using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ExternalData;
+using BraroLio.Portal.Service;
+using BraroLio.Portal.Service.DataServices;
+using BraroLio.Portal.Service.FileCreationServices;
+using BraroLio.Portal.Service.OrgDbSettings;
+using BraroLio.Portal.Service.OrgServices.Files;
+
+namespace BraroLio.Portal.Server;
+
+public static class ServerServices
+{
+    /// <summary>
+    /// What 011's Service takes from the container besides the Azure and security services
+    /// (AddCoreServices) and the date/business-day services (AddPortalService).
+    /// </summary>
+    public static IServiceCollection AddPortalServer(this IServiceCollection services, IConfiguration config)
+    {
+        services.AddSingleton(config.GetSection("ServiceSettings").Get<ServiceSettings>() ?? new ServiceSettings());
+        services.AddScoped<IOrgSettingFinder, OrgSettingFinder>();
+        services.AddScoped<IFileRequestHandlerFactory, FileRequestHandlerFactory>();
+        services.AddScoped<IRequestDbProvider, RequestDbProvider>();
+        services.AddScoped<IFileRequestServiceDependencies, FileRequestServiceDependencies>();
+        services.AddScoped<MasterService>();
+        return services;
+    }
+}
+
+/// <summary>
+/// The file-request providers' dependencies, each taken from the container when a provider first asks.
+/// </summary>
+public class FileRequestServiceDependencies(IServiceProvider services) : IFileRequestServiceDependencies
+{
+    public IRequestDbProvider Database => services.GetRequiredService<IRequestDbProvider>();
+    public IRequestJobProvider JobSystem => services.GetRequiredService<IRequestJobProvider>();
+    public IStorageProvider Storage => services.GetRequiredService<IStorageProvider>();
+    public IMeterDataProvider MeterData => services.GetRequiredService<IMeterDataProvider>();
+    public AzureStorageProviderOptions AzureStorageProviderOptions => services.GetRequiredService<AzureStorageProviderOptions>();
+    public DataServiceRegister DataServiceRegister => services.GetRequiredService<DataServiceRegister>();
+}
