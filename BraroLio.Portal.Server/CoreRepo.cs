@@ -11,7 +11,7 @@ namespace BraroLio.Portal.Service;
 /// The portal database (PostgreSQL through Npgsql): every entity set ICoreRepo names is mapped from
 /// the model; what the model says only for SQL Server is mapped in OnModelCreating.
 /// </summary>
-public class CoreRepo : DbContext, ICoreRepo
+public partial class CoreRepo : DbContext, ICoreRepo
 {
     static CoreRepo()
     {
@@ -66,6 +66,7 @@ public class CoreRepo : DbContext, ICoreRepo
     public ICoreEntity<MeterDataQuality> MeterDataQualities => Entity<MeterDataQuality>();
     public ICoreEntity<Invoice> Invoices => Entity<Invoice>();
     public ICoreEntity<InvoiceLineItem> InvoiceLineItems => Entity<InvoiceLineItem>();
+    public IQueryable<InvoiceLineItem> InvoicesLineItems => Set<InvoiceLineItem>();
     public ICoreEntity<BankTransaction> BankTransactions => Entity<BankTransaction>();
     public ICoreEntity<ReplicationActivityNode> ReplicationActivityNodes => Entity<ReplicationActivityNode>();
     public ICoreEntity<ReplicationJobNode> ReplicationJobNodes => Entity<ReplicationJobNode>();
@@ -108,12 +109,17 @@ public class CoreRepo : DbContext, ICoreRepo
         }
 
         base.OnModelCreating(modelBuilder);
+        MapModel(modelBuilder);
 
-        // SQL Server's "datetime" has no PostgreSQL type of that name.
         foreach (var property in modelBuilder.Model.GetEntityTypes().SelectMany(e => e.GetProperties()))
         {
+            // SQL Server's "datetime" has no PostgreSQL type of that name.
             if (string.Equals(property.GetColumnType(), "datetime", StringComparison.OrdinalIgnoreCase))
                 property.SetColumnType("timestamp without time zone");
+            // Text columns the code leaves unset (Login.Mobile, EmailVerificationCode ...) are declared
+            // as non-nullable strings; only key text stays required.
+            if (property.ClrType == typeof(string) && !property.IsKey())
+                property.IsNullable = true;
         }
     }
 
