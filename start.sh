@@ -56,7 +56,8 @@ dotnet run --no-build --project stubs/SignIn -- --urls "$SIGNIN_URL" \
 pids+=($!)
 # Static web assets are served from the build output only in the Development environment.
 ASPNETCORE_ENVIRONMENT=Development dotnet run --no-build --project BraroLio.Portal.Server -- \
-    --urls "$PORTAL_URL" --Auth0:Authority="$SIGNIN_URL/" --Data:Folder="$PWD/data" >data/server.log 2>&1 &
+    --urls "$PORTAL_URL" --Auth0:Authority="$SIGNIN_URL/" \
+    --Storage:RootPath="$PWD/data/storage" --Messaging:Folder="$PWD/data/messages" >data/server.log 2>&1 &
 pids+=($!)
 
 for _ in $(seq 60); do

@@ -15,6 +15,10 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
 {
     private T Get<T>() where T : notnull => services.GetRequiredService<T>();
 
+    // Services the context only checks when a job first uses them (it throws then); none is
+    // registered here for the async job system or the e-mail templates yet.
+    private T? Optional<T>() where T : class => services.GetService<T>();
+
     public Service.Service Create(params (string action, Permission permission)[] permissions) =>
         new(services,
             Get<IOrgServiceFactory>(),
@@ -22,11 +26,11 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
             identityResolver.Resolve(),
             Get<ICoreRepo>(),
             Get<ISecurityService>(),
-            Get<IAsyncService>(),
+            Optional<IAsyncService>(),
             Get<IStorageProvider>(),
             Get<IEmailServiceFactory>(),
             Get<ISMSServiceFactory>(),
-            Get<ITemplateService>(),
+            Optional<ITemplateService>(),
             Get<ServiceSettings>(),
             Get<IFileRequestHandlerFactory>(),
             Get<IDateTimeProvider>(),

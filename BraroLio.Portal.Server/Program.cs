@@ -1,6 +1,7 @@
 using Common.Helpers;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.FileProviders;
 using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Server;
 using BraroLio.Portal.Service;
@@ -54,6 +55,16 @@ app.UseExceptionHandler(error => error.Run(async context =>
 
 app.UseBlazorFrameworkFiles();
 app.UseStaticFiles();
+// The files the storage stand-in keeps on local disk (avatars ...), at Storage:BaseUrl.
+var storageRoot = config["Storage:RootPath"];
+if (string.IsNullOrWhiteSpace(storageRoot)) storageRoot = Path.Combine(Path.GetTempPath(), "storage");
+storageRoot = Path.GetFullPath(storageRoot);
+Directory.CreateDirectory(storageRoot);
+app.UseStaticFiles(new StaticFileOptions
+{
+    FileProvider = new PhysicalFileProvider(storageRoot),
+    RequestPath = config["Storage:BaseUrl"] ?? "/storage",
+});
 app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();

@@ -6,6 +6,8 @@ using BraroLio.Portal.Service.DataServices;
 using BraroLio.Portal.Service.FileCreationServices;
 using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices.Files;
+using BraroLio.Portal.Service.Resolvers;
+using BraroLio.Stubs.Messaging;
 
 namespace BraroLio.Portal.Server;
 
@@ -23,6 +25,9 @@ public static class ServerServices
         services.AddScoped<IRequestDbProvider, RequestDbProvider>();
         services.AddScoped<IFileRequestServiceDependencies, FileRequestServiceDependencies>();
         services.AddScoped<MasterService>();
+        services.AddScoped<IHostResolver, HostResolver>();
+        services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
+        services.AddFolderMessaging(config);
         return services;
     }
 }

@@ -1,6 +1,6 @@
 // STAND-IN: replaces the e-mail provider (SendGrid) and the SMS provider, which cannot be reached
-// here. Every message is written as one file into a folder (setting Messaging:Folder, default
-// data/messages), one sub-folder per org, so a run can be checked by reading what was "sent".
+// here. Every message is written as one file into a folder (setting Messaging:Folder; start.sh
+// uses data/messages, default: "messages" under the temp folder), one sub-folder per org, so a run can be checked by reading what was "sent".
 using System.Text;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -13,7 +13,8 @@ public static class MessagingServiceCollectionExtensions
 {
     public static IServiceCollection AddFolderMessaging(this IServiceCollection services, IConfiguration config)
     {
-        var folder = new MessageFolder(config["Messaging:Folder"] ?? Path.Combine("data", "messages"));
+        var root = config["Messaging:Folder"];
+        var folder = new MessageFolder(string.IsNullOrWhiteSpace(root) ? Path.Combine(Path.GetTempPath(), "messages") : root);
         services.AddSingleton(folder);
         services.AddSingleton<IEmailServiceFactory, FolderEmailServiceFactory>();
         services.AddSingleton<ISMSServiceFactory, FolderSmsServiceFactory>();
