@@ -15,8 +15,8 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
 {
     private T Get<T>() where T : notnull => services.GetRequiredService<T>();
 
-    // Services the context only checks when a job first uses them (it throws then); none is
-    // registered here for the async job system or the e-mail templates yet.
+    // A service the context checks only when a job first uses it (it throws then): nothing is
+    // registered for the async job system (IAsyncService) yet.
     private T? Optional<T>() where T : class => services.GetService<T>();
 
     public Service.Service Create(params (string action, Permission permission)[] permissions) =>
@@ -30,7 +30,7 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
             Get<IStorageProvider>(),
             Get<IEmailServiceFactory>(),
             Get<ISMSServiceFactory>(),
-            Optional<ITemplateService>(),
+            Get<ITemplateService>(),
             Get<ServiceSettings>(),
             Get<IFileRequestHandlerFactory>(),
             Get<IDateTimeProvider>(),

@@ -26,6 +26,7 @@ public static class ServerServices
         services.AddScoped<IFileRequestServiceDependencies, FileRequestServiceDependencies>();
         services.AddScoped<MasterService>();
         services.AddScoped<IHostResolver, HostResolver>();
+        services.AddSingleton<ITemplateService, TemplateService>();
         services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
         return services;
