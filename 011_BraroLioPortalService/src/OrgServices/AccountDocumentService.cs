@@ -11,6 +11,7 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Models;
 using BraroLio.Portal.Service.Helpers;
+using BraroLio.Portal.IdentityService;
 using FileLink = BraroLio.Portal.Model.Entities.FileLink;
 
 namespace BraroLio.Portal.Service.OrgServices;
@@ -63,11 +64,11 @@ public class AccountDocumentService(
             {
                 Container = alsalioDocumentsFolder,
                 ContentType = file.ContentType,
-                Direction = FileDirection.Outbound,
+                Direction = FileDirection.Download,
                 FileName = file.FileName,
                 Format = file.ContentType,
                 Location = blobPath,
-                Status = FileStatus.Ready.ToString(),
+                Status = FileStatus.Completed.ToString(),
                 DataComplete = true,
                 DownloadToken = string.Empty,
                 Error = null,
@@ -264,4 +265,12 @@ public class AccountDocumentService(
         // overwriting each other.
         return name.Trim('.').Length == 0 ? folder : $"{folder}/{name}";
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(AccountDocumentQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(AccountDocumentQueryDto query, string? format) => throw new NotImplementedException();
+    public IAccountDocumentInstance this[string name] => throw new NotImplementedException();
+    public IAccountDocumentInstance this[int id] => throw new NotImplementedException();
+    public Task<AccountDocumentDataDto> CreateAsync(AccountDocumentCreateDto item) => CreateAsync(item, []);
+    public Task<QueryResult<AccountDocumentDataDto>> ListAsync() => ListAsync(new AccountDocumentQueryDto());
+    public MetaData Info() => new() { EntityName = nameof(AccountDocument) };
 }

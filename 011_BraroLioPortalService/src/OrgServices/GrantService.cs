@@ -227,6 +227,9 @@ public class GrantService : Model.Interface.IGrant, IEntity<IGrantInstance, Gran
             await _internalContext.CoreRepo.SaveChangesAsync();
         }
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(GrantQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(GrantQueryDto query, string? format) => throw new NotImplementedException();
 }
 
 internal class GrantInstanceService : IGrantInstance, IEntityInstance<GrantDataDto, GrantUpdateDto>
@@ -271,7 +274,7 @@ internal class GrantInstanceService : IGrantInstance, IEntityInstance<GrantDataD
     public async Task<GrantDataDto> DataAsync()
     {
         _internalContext.ValidatePermissions();
-        return await _grants.FirstAsync();
+        return (GrantDataDto)await _grants.FirstAsync();
     }
 
     public async Task DeleteAsync()

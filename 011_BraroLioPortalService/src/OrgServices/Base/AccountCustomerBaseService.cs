@@ -1,3 +1,8 @@
+using Microsoft.EntityFrameworkCore;
+using BraroLio.Common.Exceptions;
+using Common.Exceptions;
+using BraroLio.Portal.Model.Entities;
+
 namespace BraroLio.Portal.Service.OrgServices.Base;
 
 public abstract class AccountCustomerBaseService(InternalContext internalContext)

@@ -55,7 +55,7 @@ public class
         var entity = purchaseContractPeriod ??
                      throw new BraroLio.Common.Exceptions.AlsalioNotFoundException("PP Tranche Not Found");
         
-        PurchaseContractPeriodDataDto response = entity;
+        PurchaseContractPeriodDataDto response = (PurchaseContractPeriodDataDto)entity;
         response.PurchasedVolume =
             await _internalContext.PpCommonService.CalculatePurchasedVolumeAsync(entity.PurchaseContractPeriodId);
         response.PendingVolume =
@@ -118,5 +118,16 @@ public class
         await _internalContext.CoreRepo.SaveChangesAsync();
 
         return await DataAsync();
+    }
+
+    public async Task DeleteAsync()
+    {
+        _internalContext.ValidatePermissions();
+
+        var entity = await _purchaseContractPeriod.FirstOrDefaultAsync() ??
+                     throw new BraroLio.Common.Exceptions.AlsalioNotFoundException("PP Tranche Not Found");
+
+        _internalContext.CoreRepo.PurchaseContractPeriods.Delete(entity);
+        await _internalContext.CoreRepo.SaveChangesAsync();
     }
 }

@@ -1,3 +1,4 @@
+using BraroLio.Portal.Model.Interface;
 using System;
 using System.Threading.Tasks;
 using BraroLio.Portal.Model;
@@ -37,4 +38,7 @@ public class SwapContractService : ISwapContract
     {
         throw new NotImplementedException();
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ISwapContract.SwapContractQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ISwapContract.SwapContractQueryDto query, string? format) => throw new NotImplementedException();
 }
