@@ -4,10 +4,11 @@ using MudBlazor;
 using Plotly.Blazor;
 using Plotly.Blazor.LayoutLib;
 using Plotly.Blazor.Traces;
+using BraroLio.Portal.Controls.GeneralControls;
 
 namespace BraroLio.Portal.Controls.Examples;
 
-public partial class BarChartExample
+public partial class BarChartExample : ComponentBase
 {
     private bool _showToolBar = true;
     private bool _barMode = true;
