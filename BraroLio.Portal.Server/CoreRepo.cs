@@ -192,7 +192,7 @@ public class CoreEntity<T>(DbSet<T> set) : ICoreEntity<T> where T : class
 
     public T? Get(params object[] key) => set.Find(key);
 
-    public void Add(T entity) => set.Add(entity);
+    public T Add(T entity) => set.Add(entity).Entity;
 
     public void Update(T entity) => set.Update(entity);
 
