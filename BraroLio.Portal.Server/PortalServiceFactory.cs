@@ -1,5 +1,6 @@
 using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service;
 using BraroLio.Portal.Service.FileCreationServices;
 using BraroLio.Portal.Service.OrgDbSettings;

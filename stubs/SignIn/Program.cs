@@ -295,10 +295,11 @@ public class TokenIssuer(SignInKey key, IConfiguration config)
             ["given_name"] = names.Length > 0 ? names[0] : string.Empty,
             ["family_name"] = names.Length > 1 ? names[1] : string.Empty,
         };
-        // Setting SignIn:AdminEmails (comma separated) names the e-mails that sign in as portal admins.
+        // Setting SignIn:AdminEmails (comma separated, "*" for every e-mail) names the e-mails that
+        // sign in as portal admins.
         var admins = (config["SignIn:AdminEmails"] ?? string.Empty)
             .Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-        if (admins.Contains(user.Email, StringComparer.OrdinalIgnoreCase))
+        if (admins.Contains("*") || admins.Contains(user.Email, StringComparer.OrdinalIgnoreCase))
             claims["role"] = new[] { "AlsalioAdmin" };
         return claims;
     }
