@@ -44,8 +44,8 @@ ensure_db() {
 ensure_db
 [ "${1:-}" = "--db" ] && exit 0
 
-dotnet build stubs/SignIn/SignIn.csproj -nologo -v:q
-dotnet build BraroLio.Portal.Server/BraroLio.Portal.Server.csproj -nologo -v:q
+dotnet build stubs/SignIn/SignIn.csproj -nologo -v:q -clp:ErrorsOnly
+dotnet build BraroLio.Portal.Server/BraroLio.Portal.Server.csproj -nologo -v:q -clp:ErrorsOnly
 
 mkdir -p data
 pids=()
@@ -61,7 +61,7 @@ ASPNETCORE_ENVIRONMENT=Development dotnet run --no-build --project BraroLio.Port
 pids+=($!)
 
 for _ in $(seq 60); do
-    if curl -fsS -o /dev/null "$PORTAL_URL/" && curl -fsS -o /dev/null "$SIGNIN_URL/.well-known/openid-configuration"; then
+    if curl -fs -o /dev/null "$PORTAL_URL/" && curl -fs -o /dev/null "$SIGNIN_URL/.well-known/openid-configuration"; then
         echo "Portal running: open $PORTAL_URL   (sign-in stand-in: $SIGNIN_URL; logs in data/)"
         wait
         exit 0

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Mvc;
 using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
@@ -38,4 +39,12 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
             permissions.ToList(),
             Get<MasterService>(),
             Get<IOrgSettingFinder>());
+}
+
+/// <summary>
+/// The API's controllers: each action builds the request's Service through Portal.
+/// </summary>
+public abstract class PortalControllerBase : ControllerBase
+{
+    protected PortalServiceFactory Portal => ActivatorUtilities.CreateInstance<PortalServiceFactory>(HttpContext.RequestServices);
 }

@@ -20,7 +20,6 @@ builder.Services.AddPortalServer(config);
 
 builder.Services.AddHttpContextAccessor();
 builder.Services.AddScoped<IIdentityResolver, ClaimsIdentityResolver>();
-builder.Services.AddScoped<PortalServiceFactory>();
 
 builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
     .AddJwtBearer(o =>

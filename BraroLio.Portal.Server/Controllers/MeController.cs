@@ -10,11 +10,11 @@ namespace BraroLio.Portal.Server.Controllers;
 [ApiController]
 [Authorize]
 [Route("api/me")]
-public class MeController(PortalServiceFactory factory) : ControllerBase
+public class MeController : PortalControllerBase
 {
     [HttpGet]
-    public Task<LoginDataDto> Get() => factory.Create().Me.MyDataAsync();
+    public Task<LoginDataDto> Get() => Portal.Create().Me.MyDataAsync();
 
     [HttpPut]
-    public Task<LoginDataDto> Put(LoginUpdateDto item) => factory.Create().Me.UpdateMeAsync(item);
+    public Task<LoginDataDto> Put(LoginUpdateDto item) => Portal.Create().Me.UpdateMeAsync(item);
 }

@@ -11,27 +11,27 @@ namespace BraroLio.Portal.Server.Controllers;
 [ApiController]
 [Authorize]
 [Route("api/org")]
-public class OrgController(PortalServiceFactory factory) : ControllerBase
+public class OrgController : PortalControllerBase
 {
     [HttpGet]
     [AllowAnonymous]
-    public Task<QueryResult<OrgItemDto>> List([FromQuery] OrgQueryDto query) => factory.Create().Org.ListAsync(query);
+    public Task<QueryResult<OrgItemDto>> List([FromQuery] OrgQueryDto query) => Portal.Create().Org.ListAsync(query);
 
     [HttpGet("{org}/me")]
-    public Task<UserDataDto> Me(string org) => factory.Create().Org[org].Me.DataAsync();
+    public Task<UserDataDto> Me(string org) => Portal.Create().Org[org].Me.DataAsync();
 
     [HttpPut("{org}/me")]
-    public Task<UserDataDto> UpdateMe(string org, UserUpdateDto item) => factory.Create().Org[org].Me.UpdateAsync(item);
+    public Task<UserDataDto> UpdateMe(string org, UserUpdateDto item) => Portal.Create().Org[org].Me.UpdateAsync(item);
 
     [HttpPost("{org}/me/CreateAvatar")]
     public Task<string> CreateAvatar(string org, [FromBody] string encodedByteArray) =>
-        factory.Create().Org[org].Me.CreateAvatar(encodedByteArray);
+        Portal.Create().Org[org].Me.CreateAvatar(encodedByteArray);
 
     [HttpGet("{org}/me/groups")]
     public Task<QueryResult<GroupItemDto>> MyGroups(string org, [FromQuery] GroupQueryDto query) =>
-        factory.Create().Org[org].Me.Groups.ListAsync(query);
+        Portal.Create().Org[org].Me.Groups.ListAsync(query);
 
     [HttpGet("{org}/me/memberships")]
     public Task<QueryResult<MembershipItemDto>> MyMemberships(string org, [FromQuery] MembershipQueryDto query) =>
-        factory.Create().Org[org].Me.Memberships.MyMembershipListAsync(query);
+        Portal.Create().Org[org].Me.Memberships.MyMembershipListAsync(query);
 }
