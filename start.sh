@@ -44,10 +44,12 @@ ensure_db() {
 ensure_db
 [ "${1:-}" = "--db" ] && exit 0
 
-dotnet build stubs/SignIn/SignIn.csproj -nologo -v:q -clp:ErrorsOnly
-dotnet build BraroLio.Portal.Server/BraroLio.Portal.Server.csproj -nologo -v:q -clp:ErrorsOnly
-
 mkdir -p data
+echo "Building the sign-in stand-in and the portal (log: data/build.log)..."
+{ dotnet build stubs/SignIn/SignIn.csproj -nologo -v:q &&
+  dotnet build BraroLio.Portal.Server/BraroLio.Portal.Server.csproj -nologo -v:q; } >data/build.log 2>&1 ||
+    { cat data/build.log; exit 1; }
+
 pids=()
 trap 'kill "${pids[@]}" 2>/dev/null' EXIT INT TERM
 

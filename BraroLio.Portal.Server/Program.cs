@@ -33,7 +33,8 @@ builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
         o.TokenValidationParameters.ValidateAudience = !string.IsNullOrEmpty(config["Auth0:Audience"]);
     });
 builder.Services.AddAuthorization();
-builder.Services.AddControllers();
+// The DTOs declare optional text as non-nullable strings and 011 validates them itself (FluentValidation).
+builder.Services.AddControllers(o => o.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true);
 
 var app = builder.Build();
 
