@@ -3,4 +3,5 @@
 set -eu
 cd "$(dirname "$0")"
 dotnet build BraroLio.sln -nologo -v:q
+bash ./start.sh --db
 dotnet test tests/BraroLio.Tests/BraroLio.Tests.csproj --no-build -nologo
