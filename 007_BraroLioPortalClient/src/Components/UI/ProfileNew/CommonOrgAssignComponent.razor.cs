@@ -71,7 +71,7 @@ public class CommonOrgAssignComponent: ComponentBase
     /// The appbar colour comes from the cascaded configuration of the current organisation, not
     /// from the listed ones.
     /// </summary>
-    protected MudColor BackgroundColor => ClientConfig.Theme.Palette.AppbarBackground;
+    protected MudColor BackgroundColor => ClientConfig.Theme.PaletteLight.AppbarBackground;
     #endregion
 
     #region Render
@@ -216,7 +216,7 @@ public class CommonOrgAssignComponent: ComponentBase
                 panels.AddComponentParameter(42, "HideIcon", true);
                 // The panel is expanded exactly when the organisation is selected, so role and
                 // groups show only for assigned organisations.
-                panels.AddComponentParameter(43, "IsExpanded", org.IsSelectedOrg);
+                panels.AddComponentParameter(43, "Expanded", org.IsSelectedOrg);
                 panels.AddComponentParameter(44, "Style", "padding:0 0 !important");
                 panels.AddAttribute(45, "TitleContent", RenderOrgTitle(org));
                 panels.AddAttribute(99, "ChildContent", RenderOrgDetails(org));
@@ -434,7 +434,7 @@ public class CommonOrgAssignComponent: ComponentBase
         ClientConfig clientConfig = AlsalioPortalService.Configuration.ClientConfig(orgCode, Navigation.BaseUri);
         // An empty logo URL falls back to the placeholder image.
         string imgPath = string.IsNullOrEmpty(clientConfig.MenuPageLogoWebUrl) ? "img/logo_placeholder.png" : clientConfig.MenuPageLogoWebUrl;
-        var background = clientConfig.Theme.Palette.Primary;
+        var background = clientConfig.Theme.PaletteLight.Primary;
         
         return (imgPath, background);
     }
@@ -449,7 +449,7 @@ public class CommonOrgAssignComponent: ComponentBase
         
         // The entry is not edited in place. A copy with the new IsSelectedOrg value replaces it in
         // OrgList, so a failed save can restore the untouched original by index.
-        LoginDataDto.LoginOrgUser? org = OrgList.FirstOrDefault(or => or.OrgId == selectedOrg.OrgId);
+        LoginDataDto.LoginOrgUser org = OrgList.FirstOrDefault(or => or.OrgId == selectedOrg.OrgId);
         int index = OrgList.IndexOf(org);
         LoginDataDto.LoginOrgUser updatedOrg = new LoginDataDto.LoginOrgUser
         {
