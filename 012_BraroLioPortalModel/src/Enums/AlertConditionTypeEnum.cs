@@ -6,6 +6,7 @@ namespace BraroLio.Portal.Model.Enums
     public enum AlertConditionTypeEnum
     {
         Above = 1,
-        Below = 2
+        Below = 2,
+        On = 3
     }
 }

@@ -15,5 +15,10 @@ namespace BraroLio.Portal.Model.Interface
         Monthly,
         Quarterly,
         Yearly,
+
+        Day = Daily,
+        Week = Weekly,
+        Month = Monthly,
+        Year = Yearly,
     }
 }
