@@ -101,7 +101,7 @@ public class Accounts : MenuPageComponentBase
         if (_orgService == null)
             return;
         // This flag controls the Manage Labels button in BuildTitleActions.
-        _canManageLabel = await _orgService.AllowedAccess("/org/label");
+        _canManageLabel = await _orgService.AllowedAccess("/org/label", Permission.Read);
     }
 
     protected override async Task OnAfterRenderAsync(bool firstRender)

@@ -154,8 +154,8 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Tabs
             // below the reference capture at 54.
             AddColumnCell(builder, 35, "StatementNumber", invoiceViewModel.InvoiceNumber);
             AddColumnCell(builder, 39, "DueDate", FormatDate(invoiceViewModel.DueDate));
-            AddColumnCell(builder, 43, "StartDate", FormatDate(invoiceViewModel.FromDate));
-            AddColumnCell(builder, 47, "EndDate", FormatDate(invoiceViewModel.ToDate));
+            AddColumnCell(builder, 43, "StartDate", FormatDate(invoiceViewModel.PeriodFromDate));
+            AddColumnCell(builder, 47, "EndDate", FormatDate(invoiceViewModel.PeriodToDate));
             // Formatted with the en-AU currency culture regardless of the user's culture, e.g.
             // 1234.5 becomes "$1,234.50". A null total gives a null cell value.
             AddColumnCell(builder, 51, "Total", invoiceViewModel.Total?.ToString("C", CultureInfo.CreateSpecificCulture("en-au")));
