@@ -710,7 +710,6 @@ public class Accounts : MenuPageComponentBase
         builder.CloseComponent();
 
         builder.OpenComponent<TemplateColumn<AccountViewModel>>(189);
-        builder.AddComponentParameter(190, "TProperty", "string");
         builder.AddComponentParameter(191, "Title", "Labels");
         // The Labels column has no natural sort key, so sorting it orders rows by account number.
         builder.AddComponentParameter(192, "SortBy", new Func<AccountViewModel, object>(x => x.AccountNumber));
