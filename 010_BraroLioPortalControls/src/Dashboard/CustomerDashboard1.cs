@@ -10,8 +10,9 @@ using System.Threading.Tasks;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels.Dashboard;
+using BraroLio.Portal.Controls.Widgets;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.UserDataDto;
+using static BraroLio.Portal.Model.Interface.UserDataDto;
 using BraroLio.Portal.Model.Models.Dashboards;
 
 namespace BraroLio.Portal.Controls.Dashboard
