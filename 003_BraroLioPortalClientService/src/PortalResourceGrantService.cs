@@ -1,8 +1,6 @@
 using Common.Interfaces;
-using BraroLio.Common.Types;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.AnonymousDto;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Service
@@ -31,6 +29,20 @@ namespace BraroLio.Portal.Client.Service
         /// api/org/ABC/Resource/7/grants.
         /// </summary>
         public override string Api { get => $"api/org/{_orgCode}/Resource/{_resourceId}/grants"; }
+
+        public IGrantInstance this[string name] => new PortalGrantInstanceService(_httpClient, _orgCode, name);
+
+        public IGrantInstance this[int id] => new PortalGrantInstanceService(_httpClient, _orgCode, id);
+
+        public async Task CreateBulkAsync(List<GrantUpdateDto> items)
+        {
+            await _httpClient.PostAsync(Api + "/bulk", items);
+        }
+
+        public async Task DeleteBulkAsync(List<int> items)
+        {
+            await _httpClient.DeleteAsync(Api + "/bulk", items);
+        }
 
         #endregion
     }
