@@ -6,7 +6,6 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using System.Linq.Dynamic.Core;
 using System.Text.Json;
-using BraroLio.Portal.Service.Extensions;
 
 namespace BraroLio.Portal.Service.OrgServices;
 
@@ -267,4 +266,7 @@ internal class ResourceService :
 
         return request;
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ResourceQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(ResourceQueryDto query, string? format) => throw new NotImplementedException();
 }
