@@ -7,7 +7,6 @@ using BraroLio.Common.Enums;
 using BraroLio.Common.Extensions;
 using BraroLio.Common.Exceptions;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Common.Interface;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service.ExtensionMethods;
@@ -75,7 +74,7 @@ internal class InvitationService : IInvitation
 
 		var entities = new List<Invitation>();
 
-		string baseUrl = _internalContext.GetService<Service.Resolvers.IHostResolver>().GetBaseUrl();
+		string baseUrl = _internalContext.GetService<Resolvers.IHostResolver>().GetBaseUrl();
 
 		foreach (var email in item.EmailAddressList)
 		{
@@ -474,4 +473,7 @@ internal class InvitationService : IInvitation
 		return result;
 	}
 
+	public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+	public Task<PortalFileDataDto> DownLoadAsync(InvitationQueryDto query) => throw new NotImplementedException();
+	public Task<PortalFileDataDto> DownLoadAsync(InvitationQueryDto query, string? format) => throw new NotImplementedException();
 }

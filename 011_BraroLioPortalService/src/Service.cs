@@ -2,14 +2,13 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
 using BraroLio.Portal.IdentityService;
+using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.Exceptions;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service.FileCreationServices;
 using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices;
 using BraroLio.Portal.Service.OrgServices.Files;
-using BraroLio.Portal.Service.OrgServices.Files.Options;
 
 namespace BraroLio.Portal.Service;
 

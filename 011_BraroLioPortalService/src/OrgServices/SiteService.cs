@@ -2,7 +2,6 @@ using System.Text.Json.Nodes;
 using Dapper;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
-using BraroLio.Portal.Model.General;
 using BraroLio.Portal.Model.Interface;
 using Microsoft.EntityFrameworkCore;
 
@@ -154,4 +153,9 @@ public class SiteService : ISite, IEntity<ISiteInstance, SiteDataDto, SiteUpdate
     {
         return await ListAsync((SiteQueryDto?)null);
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(SiteQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(SiteQueryDto query, string? format) => throw new NotImplementedException();
+    public Task<SiteDataDto> CreateAsync(SiteUpdateDto item) => throw new NotImplementedException();
+    public MetaData Info() => new() { EntityName = "Site" };
 }

@@ -1,6 +1,6 @@
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Service.CoreServices.ProductPeriods;
 
 namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 
@@ -21,4 +21,10 @@ public class PpProductPeriodService(InternalContext internalContext) : IPpProduc
     {
         return new MetaData { EntityName = "ProductPeriod" };
     }
+    public Task<PortalFileDataDto> DownLoadAsync() => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PpProductPeriodQueryDto query) => throw new NotImplementedException();
+    public Task<PortalFileDataDto> DownLoadAsync(PpProductPeriodQueryDto query, string? format) => throw new NotImplementedException();
+    public Task<PpProductPeriodDataDto> CreateAsync(PpProductPeriodCreateDto item) => throw new NotImplementedException();
+    public Task<QueryResult<PpProductPeriodItemDto>> ListAsync() => throw new NotImplementedException();
+    public Task<QueryResult<PpProductPeriodItemDto>> ListAsync(PpProductPeriodQueryDto queryRequest) => throw new NotImplementedException();
 }
