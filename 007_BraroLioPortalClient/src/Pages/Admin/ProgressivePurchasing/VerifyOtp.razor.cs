@@ -6,14 +6,9 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Http;
 using MudBlazor;
 using System.Threading.Tasks;
-using BraroLio.Portal.Client.Service.User;
 using BraroLio.Portal.Client.Shared;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.Commerce;
-using BraroLio.Portal.Model.Common;
 using BraroLio.Portal.Model.Enums;
-using BraroLio.Portal.Model.Permission;
-using BraroLio.Portal.Model.User;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing
 {
@@ -143,7 +138,6 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing
 			builder.AddAttribute(11, "style", "padding-left: 2%");
 			builder.OpenComponent<MudTextField<string>>(12);
 			builder.AddComponentParameter(13, "Label", "Enter OTP");
-			builder.AddComponentParameter(14, "HideSpinButtons", "true");
 			builder.AddComponentParameter(15, "Variant", Variant.Outlined);
 			builder.AddComponentParameter(16, "Margin", Margin.Dense);
 			builder.AddComponentParameter(17, "Value", UserEnteredOTP);

@@ -7,7 +7,6 @@ using BraroLio.Common.Extensions;
 using BraroLio.Taldaza.SharedModel;
 using BraroLio.Portal.Controls.Extensions;
 using BraroLio.Portal.Controls.General;
-using BraroLio.Portal.Controls.Portal;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tabs;

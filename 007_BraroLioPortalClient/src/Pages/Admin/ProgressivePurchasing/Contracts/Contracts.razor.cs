@@ -218,7 +218,7 @@ public class Contracts : ComponentBase
                 DataList = Enum.GetValues(typeof(PPStatusEnum))
                     .Cast<PPStatusEnum>()
                     .Select(s => s.ToString())
-                    .Where(it => it != PPStatusEnum.Null.ToString())
+                    .Where(it => it != "Null")
                     .ToList(),
                 GridStyle = "padding:12px 12px 0 12px",
                 Width = 3

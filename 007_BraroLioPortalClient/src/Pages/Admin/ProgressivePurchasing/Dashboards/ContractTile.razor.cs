@@ -20,7 +20,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards
         /// </summary>
         private readonly ChartOptions _chartOptions = new ChartOptions
         {
-            DisableLegend = true,
+            ShowLegend = false,
             ChartPalette = new[] { "#0ac36aa6", "#ffd41ea8", "#ef121273" }
         };
 

@@ -23,7 +23,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards
         private PpDashboardItemDto _ppDashboardItemDto { get; set; } = new();
         private ChartOptions _chartOptions = new ChartOptions
         {
-            DisableLegend = true,
+            ShowLegend = false,
             ChartPalette = new string[] { "#0ac36aa6", "#ffd41ea8", "#ef121273" }
         };
         [Inject]

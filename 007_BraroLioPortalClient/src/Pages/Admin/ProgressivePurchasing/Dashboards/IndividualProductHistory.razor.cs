@@ -1,8 +1,7 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
-using BraroLio.Portal.Client.Service.Interface.ClosedTrades;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using Alsalio.Common.Models;
+using ProductPriceDto = BraroLio.Portal.Model.Interface.ProgressivePurchasing.ProductPriceHistoryDto;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards;
 

@@ -116,7 +116,7 @@ public class MarketTile : AlsalioControlComponentBase {
 	{
 		// If Theme is null, this produces "color: ;", which leaves the text colour unset rather
 		// than throwing.
-		var textStyle = $"color: {Theme?.Palette.PrimaryContrastText};";
+		var textStyle = $"color: {Theme?.PaletteLight.PrimaryContrastText};";
 
 		builder.OpenComponent<AlsalioText>(14);
 		builder.AddComponentParameter(15, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
@@ -168,7 +168,7 @@ public class MarketTile : AlsalioControlComponentBase {
 		{
 			builder.OpenComponent<AlsalioText>(57);
 			builder.AddComponentParameter(58, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
-			builder.AddComponentParameter(59, "style", $"color: {Theme?.Palette.PrimaryContrastText}; margin-top:5px");
+			builder.AddComponentParameter(59, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText}; margin-top:5px");
 			builder.AddComponentParameter(60, "Typo", Typo.body1);
 			builder.AddComponentParameter(61, "Align", Align.Center);
 			builder.AddAttribute(62, "ChildContent", (RenderFragment)(text => text.AddContent(63, "Not available")));
@@ -185,7 +185,7 @@ public class MarketTile : AlsalioControlComponentBase {
 	{
 		builder.OpenComponent<AlsalioText>(sequence);
 		builder.AddComponentParameter(sequence + 1, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
-		builder.AddComponentParameter(sequence + 2, "style", $"color: {Theme?.Palette.PrimaryContrastText};");
+		builder.AddComponentParameter(sequence + 2, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
 		builder.AddComponentParameter(sequence + 3, "Typo", Typo.body2);
 		builder.AddComponentParameter(sequence + 4, "Align", Align.Center);
 		builder.AddAttribute(sequence + 5, "ChildContent", (RenderFragment)(text =>

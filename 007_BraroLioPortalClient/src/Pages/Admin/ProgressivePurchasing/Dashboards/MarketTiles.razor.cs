@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using BraroLio.Portal.Model;
-using BraroLio.Portal.Model.Results;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Controls;
 using BraroLio.Portal.Controls.GeneralControls;

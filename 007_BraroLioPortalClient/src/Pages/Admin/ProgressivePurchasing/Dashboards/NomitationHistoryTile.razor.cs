@@ -5,7 +5,6 @@ using MudBlazor;
 using BraroLio.Portal.Controls;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Model.Results;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Controls.GeneralControls;
 
@@ -76,7 +75,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards
             builder.AddComponentParameter(18, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
             // Theme may still be null here when no cascading theme is supplied, so the colour
             // falls back to null.
-            builder.AddComponentParameter(19, "ThemeColor", Theme?.Palette.TextSecondary);
+            builder.AddComponentParameter(19, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddAttribute(20, "ChildContent", (RenderFragment)(message => message.AddMarkupContent(0, "\r\n                    No data available\r\n                ")));
             builder.CloseComponent();
             builder.CloseElement();

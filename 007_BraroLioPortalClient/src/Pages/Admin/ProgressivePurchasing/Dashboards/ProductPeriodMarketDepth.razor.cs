@@ -1,8 +1,6 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
-using BraroLio.Portal.Client.Service.Interface.ClosedTrades;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using Alsalio.Common.Models;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards;
 

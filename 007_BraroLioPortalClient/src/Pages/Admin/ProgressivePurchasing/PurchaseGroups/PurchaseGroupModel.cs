@@ -1,4 +1,5 @@
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.PurchaseGroups;
 

@@ -59,7 +59,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
             FullWidth = true,
             CloseButton = true,
             NoHeader = false,
-            ClassBackground = "custom-dialog-height",
+            BackgroundClass = "custom-dialog-height",
         };
 
 

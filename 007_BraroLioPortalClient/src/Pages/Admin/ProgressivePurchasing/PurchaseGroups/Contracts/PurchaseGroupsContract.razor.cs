@@ -48,8 +48,8 @@ public partial class PurchaseGroupsContract : ComponentBase
         return contract.Status switch
         {
             Model.Enums.ProgressivePurchasing.PPStatusEnum.Draft => $"teal lighten-4",
-            Model.Enums.ProgressivePurchasing.PPStatusEnum.SubmittedForApproval => $"blue-grey lighten-3",
-            Model.Enums.ProgressivePurchasing.PPStatusEnum.Complete => $"grey lighten-4",
+            Model.Enums.ProgressivePurchasing.PPStatusEnum.Pending => $"blue-grey lighten-3",
+            Model.Enums.ProgressivePurchasing.PPStatusEnum.Expired => $"grey lighten-4",
             _ => "bg-secondary",
         };
     }

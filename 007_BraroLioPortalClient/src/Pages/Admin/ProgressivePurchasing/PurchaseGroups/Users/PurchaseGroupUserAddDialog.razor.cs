@@ -10,6 +10,7 @@ using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Client.Components.UI;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.PurchaseGroups.Users;
@@ -128,13 +129,12 @@ public class PurchaseGroupUserAddDialog : ComponentBase
             return new List<UserItemDto>();
         }
 
-        // Each fetch is limited to the chosen customer and to its admin and ordinary user group
-        // types, whatever query the caller built.
+        // Each fetch is limited to the chosen customer and to the customer group type, whatever
+        // query the caller built.
         userQueryDto.CustomerId = SelectedPurchaseGroupCustomerId;
         userQueryDto.GroupTypes = new List<int>
         {
-            (int)GroupType.CustomerAdmin,
-            (int)GroupType.CustomerUser,
+            (int)GroupTypeEnum.PpCustomer,
         };
 
         var allUsers = (await _orgService.Api.User.ListAsync(userQueryDto))
@@ -275,7 +275,6 @@ public class PurchaseGroupUserAddDialog : ComponentBase
         {
             actionsBuilder.OpenComponent<MudTooltip>(11);
             actionsBuilder.AddAttribute(12, "Text", "Close Lookup");
-            actionsBuilder.AddAttribute(13, "OnClick", new Func<Action>(() => OnLookupClose));
             actionsBuilder.AddAttribute(14, "ChildContent", (RenderFragment)(tooltipBuilder =>
             {
                 tooltipBuilder.OpenComponent<MudIconButton>(15);

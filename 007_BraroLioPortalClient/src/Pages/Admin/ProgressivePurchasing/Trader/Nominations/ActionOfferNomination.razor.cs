@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using BraroLio.Portal.Client.Components.AdminConfig;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nominations;
 [Authorize]
@@ -136,25 +135,25 @@ public class
         builder.OpenComponent<PropertyColumn<ProcessOfferItem, int>>(0);
         builder.AddComponentParameter(1, "Property", (Expression<Func<ProcessOfferItem, int>>)(x => x.OfferVolume));
         builder.AddComponentParameter(2, "Title", "Counter Offer Volume");
-        builder.AddComponentParameter(3, "IsEditable", false);
+        builder.AddComponentParameter(3, "Editable", false);
         builder.CloseComponent();
 
         builder.OpenComponent<PropertyColumn<ProcessOfferItem, decimal>>(4);
         builder.AddComponentParameter(5, "Property", (Expression<Func<ProcessOfferItem, decimal>>)(x => x.OfferPrice));
         builder.AddComponentParameter(6, "Title", "Counter Offer Price");
-        builder.AddComponentParameter(7, "IsEditable", false);
+        builder.AddComponentParameter(7, "Editable", false);
         builder.CloseComponent();
 
         builder.OpenComponent<PropertyColumn<ProcessOfferItem, string>>(8);
         builder.AddComponentParameter(9, "Property", (Expression<Func<ProcessOfferItem, string>>)(x => x.CreatedName));
         builder.AddComponentParameter(10, "Title", "Created Name");
-        builder.AddComponentParameter(11, "IsEditable", false);
+        builder.AddComponentParameter(11, "Editable", false);
         builder.CloseComponent();
 
         builder.OpenComponent<PropertyColumn<ProcessOfferItem, string>>(12);
         builder.AddComponentParameter(13, "Property", (Expression<Func<ProcessOfferItem, string>>)(x => x.Status!));
         builder.AddComponentParameter(14, "Title", "Status");
-        builder.AddComponentParameter(15, "IsEditable", true);
+        builder.AddComponentParameter(15, "Editable", true);
         builder.AddComponentParameter(16, "EditTemplate", (RenderFragment<CellContext<ProcessOfferItem>>)BuildStatusEditor);
         builder.CloseComponent();
     }

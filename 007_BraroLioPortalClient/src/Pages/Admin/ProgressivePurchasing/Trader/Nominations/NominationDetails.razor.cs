@@ -120,11 +120,11 @@ public class NominationDetails : ComponentBase
         }
         or
         {
-            NominationLockedStatusId: NominationLockedStatusEnum.Customer
+            NominationLockedStatusId: NominationLockedStatusEnum.SoftLocked
         }
         or
         {
-            NominationLockedStatusId: NominationLockedStatusEnum.Trader
+            NominationLockedStatusId: NominationLockedStatusEnum.Locked
         };
 
     /// <summary>
@@ -132,11 +132,11 @@ public class NominationDetails : ComponentBase
     /// </summary>
     private bool _shouldDisableAssignedToField => _nominationDto is
         {
-            NominationLockedStatusId: NominationLockedStatusEnum.Customer
+            NominationLockedStatusId: NominationLockedStatusEnum.SoftLocked
         }
         or
         {
-            NominationLockedStatusId: NominationLockedStatusEnum.Trader
+            NominationLockedStatusId: NominationLockedStatusEnum.Locked
         };
 
     /// <summary>
@@ -144,7 +144,7 @@ public class NominationDetails : ComponentBase
     /// </summary>
     private bool _shouldDisableUpdateStatusButton => _nominationDto is
         {
-            NominationLockedStatusId: NominationLockedStatusEnum.Trader
+            NominationLockedStatusId: NominationLockedStatusEnum.Locked
         };
 
     /// <summary>
@@ -277,7 +277,7 @@ public class NominationDetails : ComponentBase
         var traderGroups = (await this._orgService.Api.Group.ListAsync(
             new GroupQueryDto
             {
-                GroupType = GroupTypeEnum.Traders,
+                GroupType = GroupTypeEnum.PpTrader,
             })).Items;
 
         // If there are no trader groups, _availableOrgTraders stays empty. Search then returns
@@ -849,7 +849,7 @@ public class NominationDetails : ComponentBase
                                         PartialAcceptanceItems?.Count == 0 || _nominationDto is
                                         {
                                             NominationStatusId: NominationStatusEnum.PartiallyAccepted,
-                                            NominationLockedStatusId: NominationLockedStatusEnum.Trader
+                                            NominationLockedStatusId: NominationLockedStatusEnum.Locked
                                         });
                                     inner.AddComponentParameter(194, "Variant", Variant.Filled);
                                     inner.AddComponentParameter(195, "Color", Color.Primary);
@@ -1181,7 +1181,7 @@ public class NominationDetails : ComponentBase
         // that is not locked by the trader, so the accepted items can be revised.
         if (_nominationDto?.NominationStatusId == NominationStatusEnum.InReview ||
             (_nominationDto?.NominationStatusId == NominationStatusEnum.PartiallyAccepted &&
-             _nominationDto?.NominationLockedStatusId != NominationLockedStatusEnum.Trader))
+             _nominationDto?.NominationLockedStatusId != NominationLockedStatusEnum.Locked))
         {
             builder.OpenComponent<MudButton>(131);
             builder.AddComponentParameter(132, "Disabled", _shouldDisableUpdateStatusButton);

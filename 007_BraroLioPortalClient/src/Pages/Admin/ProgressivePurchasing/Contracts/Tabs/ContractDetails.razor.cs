@@ -127,7 +127,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
         /// <summary>
         /// Gets or sets the agreement date range
         /// </summary>
-        private DateRange? ContractDateRange
+        private MudBlazor.DateRange? ContractDateRange
         {
             get
             {
@@ -136,7 +136,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
                     // The start is taken at 00:00 and the end at 23:59:59, so the picker range
                     // covers the whole last day. For example, 1 Jul to 30 Jun becomes 1 Jul 00:00
                     // to 30 Jun 23:59:59.
-                    return new DateRange(SelectedContract.ContractFrom?.ToDateTime(new TimeOnly(0, 0)), SelectedContract.ContractTo?.ToDateTime(new TimeOnly(23, 59, 59)));
+                    return new MudBlazor.DateRange(SelectedContract.ContractFrom?.ToDateTime(new TimeOnly(0, 0)), SelectedContract.ContractTo?.ToDateTime(new TimeOnly(23, 59, 59)));
                 }
                 return null;
             }
