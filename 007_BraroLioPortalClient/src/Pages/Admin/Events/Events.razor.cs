@@ -335,7 +335,7 @@ public class Events : MenuPageComponentBase
                             __builder5.CloseComponent();
                             __builder5.AddMarkupContent(46, "\r\n                            ");
                             __builder5.OpenComponent<AlsalioText>(47);
-                            __builder5.AddComponentParameter(48, "ThemeColor", this.Theme?.Palette.TextSecondary);
+                            __builder5.AddComponentParameter(48, "ThemeColor", this.Theme?.PaletteLight.TextSecondary);
                             __builder5.AddComponentParameter(49, "Style", "margin-top: 2px");
                             __builder5.AddComponentParameter(50, "FontWeight", new BraroLio.Portal.Model.Enums.TextFontWeight?(TextFontWeight.SemiBold));
                             __builder5.AddAttribute(51, "ChildContent", (RenderFragment)((__builder6) => {

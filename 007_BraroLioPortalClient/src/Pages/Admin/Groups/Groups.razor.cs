@@ -791,7 +791,7 @@ public class Groups : ComponentBase
         builder.OpenComponent<AlsalioText>(158);
         builder.AddComponentParameter(159, "Typo", Typo.body2);
         builder.AddComponentParameter(160, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
-        builder.AddComponentParameter(161, "ThemeColor", this.Theme?.Palette.TextSecondary);
+        builder.AddComponentParameter(161, "ThemeColor", this.Theme?.PaletteLight.TextSecondary);
         builder.AddAttribute(162, "ChildContent", (RenderFragment)(textBuilder =>
         {
             textBuilder.AddContent(163, _current.GroupType?.GetDescription() ?? string.Empty);

@@ -12,7 +12,6 @@ using BraroLio.Portal.Controls;
 using BraroLio.Portal.Controls.Extensions;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
-using BraroLio.Portal.Controls.Nav;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 
@@ -87,7 +86,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Logins
                         item.OpenComponent<AlsalioText>(22);
                         item.AddComponentParameter(23, "Typo", Typo.body2);
                         item.AddComponentParameter(24, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
-                        item.AddComponentParameter(25, "ThemeColor", Theme?.Palette.TextSecondary);
+                        item.AddComponentParameter(25, "ThemeColor", Theme?.PaletteLight.TextSecondary);
                         item.AddAttribute(26, "ChildContent", (RenderFragment)(text =>
                         {
                             text.AddContent(27, "Last Login: " + _profile.LastLogin);

@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using BraroLio.Portal.Client.Enums;
-using BraroLio.Portal.Client.Pages.Admin.Groups.Modal;
 using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Client.ViewModel.Grant;
 using BraroLio.Portal.Controls;
@@ -194,7 +193,7 @@ public class GroupsForResources : ComponentBase
         {
             Expression<Func<GrantViewModel, string>> groupName = x => x.GroupName;
             columnBuilder.OpenComponent<PropertyColumn<GrantViewModel, string>>(9);
-            columnBuilder.AddComponentParameter(10, "IsEditable", false);
+            columnBuilder.AddComponentParameter(10, "Editable", false);
             columnBuilder.AddComponentParameter(11, "Property", groupName);
             columnBuilder.AddComponentParameter(12, "Title", "Group");
             columnBuilder.CloseComponent();
@@ -205,7 +204,7 @@ public class GroupsForResources : ComponentBase
             columnBuilder.CloseComponent();
 
             columnBuilder.OpenComponent<TemplateColumn<GrantViewModel>>(16);
-            columnBuilder.AddComponentParameter(17, "IsEditable", false);
+            columnBuilder.AddComponentParameter(17, "Editable", false);
             columnBuilder.AddComponentParameter(18, "Title", "Action");
             columnBuilder.AddAttribute(19, "CellTemplate", new RenderFragment<CellContext<GrantViewModel>>(context => BuildDeleteButton(context)));
             columnBuilder.CloseComponent();

@@ -15,6 +15,7 @@ using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
 using static BraroLio.Portal.Client.Pages.Admin.Groups.Permission.AddGrantsOverlay;
+using static BraroLio.Portal.Client.Pages.Admin.Groups.Groups;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission;
 
@@ -354,7 +355,7 @@ public class GroupPermissionAllocation : MenuPageComponentBase
         });
     }
 
-    private void OnGrantQueryItemClosed(MudChip chip)
+    private void OnGrantQueryItemClosed(MudChip<string> chip)
     {
         // The chip's Value holds the query item type, not the search text. That type is how the
         // closed chip is matched back to the Search field.
@@ -482,12 +483,12 @@ public class GroupPermissionAllocation : MenuPageComponentBase
             // Empty or whitespace searches produce no chip.
             if (string.IsNullOrWhiteSpace(item.Value)) continue;
 
-            builder.OpenComponent<MudChip>(15);
+            builder.OpenComponent<MudChip<string>>(15);
             builder.AddComponentParameter(16, "Variant", Variant.Outlined);
             builder.AddComponentParameter(17, "Value", item.Type);
             builder.AddComponentParameter(18, "Text", item.Value);
             builder.AddComponentParameter(19, "OnClose",
-                EventCallback.Factory.Create<MudChip>(this, OnGrantQueryItemClosed));
+                EventCallback.Factory.Create<MudChip<string>>(this, OnGrantQueryItemClosed));
             builder.AddAttribute(20, "ChildContent",
                 (RenderFragment)(chipBuilder => chipBuilder.AddContent(21, item.Value)));
             builder.CloseComponent();
@@ -543,7 +544,7 @@ public class GroupPermissionAllocation : MenuPageComponentBase
                 cellBuilder.OpenComponent<MudCheckBox<bool>>(68);
                 // In read mode the boxes only display the flags and cannot be changed.
                 cellBuilder.AddComponentParameter(69, "Disabled", true);
-                cellBuilder.AddComponentParameter(70, "Checked", HavePermission(grantViewModel.Permission, permission));
+                cellBuilder.AddComponentParameter(70, "Value", HavePermission(grantViewModel.Permission, permission));
                 cellBuilder.CloseComponent();
             }));
             builder.CloseComponent();
@@ -589,10 +590,10 @@ public class GroupPermissionAllocation : MenuPageComponentBase
                 // rewrites all flags at once, so individual boxes would otherwise fight the
                 // preset.
                 cellBuilder.AddComponentParameter(146, "Disabled", grantViewModel.AccessType != AccessType.Custom);
-                cellBuilder.AddComponentParameter(147, "CheckedChanged",
+                cellBuilder.AddComponentParameter(147, "ValueChanged",
                     EventCallback.Factory.Create<bool>(this,
                         isChecked => OnChangePermission(isChecked, permission, grantViewModel)));
-                cellBuilder.AddComponentParameter(148, "Checked", HavePermission(grantViewModel.Permission, permission));
+                cellBuilder.AddComponentParameter(148, "Value", HavePermission(grantViewModel.Permission, permission));
                 cellBuilder.CloseComponent();
             }));
             builder.CloseComponent();

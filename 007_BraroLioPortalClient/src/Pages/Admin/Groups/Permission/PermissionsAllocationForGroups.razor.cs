@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Severity = MudBlazor.Severity;
 using BraroLio.Portal.Client.Enums;
 using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Client.ViewModel;
@@ -14,6 +15,7 @@ using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using static BraroLio.Portal.Client.Pages.Admin.Groups.Groups;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
 {

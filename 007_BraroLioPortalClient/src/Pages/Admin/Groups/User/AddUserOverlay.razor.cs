@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
+using Severity = MudBlazor.Severity;
 using System;
 using System.Collections.Generic;
 using System.Linq;

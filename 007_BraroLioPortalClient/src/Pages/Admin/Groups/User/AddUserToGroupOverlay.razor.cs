@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 using BraroLio.Portal.Client.Components.UI;
 using BraroLio.Portal.Client.Service.Helpers;
-using BraroLio.Portal.Client.Services;
 using BraroLio.Portal.Controls;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;

@@ -12,9 +12,9 @@ using BraroLio.Portal.Controls.Dialogs;
 using BraroLio.Portal.Client.Pages.Admin.Groups;
 using BraroLio.Portal.Client.ViewModel.Group;
 using Microsoft.AspNetCore.Components.Web;
-using BraroLio.Portal.Client.Pages.Admin.Groups.User.Components;
 using BraroLio.Common.Extensions;
 using Common.Exceptions;
+using static BraroLio.Portal.Client.Pages.Admin.Groups.Groups;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
 {

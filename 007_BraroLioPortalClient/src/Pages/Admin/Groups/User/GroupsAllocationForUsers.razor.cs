@@ -6,10 +6,10 @@ using BraroLio.Portal.Controls.Extensions;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels;
-using BraroLio.Portal.Controls.ViewModels.OptionItems;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using static BraroLio.Portal.Client.Pages.Admin.Groups.Groups;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
 {

@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
+using BraroLio.Portal.Client.Components;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.ViewModel.Event;
 using BraroLio.Portal.Client.ViewModel.General;
@@ -9,7 +10,7 @@ using BraroLio.Portal.Client.ViewModel.User;
 namespace BraroLio.Portal.Client.Pages.Admin.Logins.LoginTabs;
 
 [Authorize]
-public partial class Events
+public partial class Events : MenuPageComponentBase
 { 
     [Parameter] public UserViewModel UserData { get; set; } = new();
     

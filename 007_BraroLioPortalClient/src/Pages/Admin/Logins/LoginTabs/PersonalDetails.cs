@@ -5,7 +5,6 @@ using BraroLio.Portal.Client.Components;
 using BraroLio.Portal.Client.Components.Pages;
 using BraroLio.Portal.Client.Components.UI.Profile;
 using BraroLio.Portal.Client.Components.UI.AlsalioForm;
-using BraroLio.Portal.Client.Components.UI.Wrapper.Profile;
 using BraroLio.Portal.Client.Enums;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.ViewModel.General;

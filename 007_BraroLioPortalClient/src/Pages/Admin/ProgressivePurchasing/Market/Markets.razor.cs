@@ -874,7 +874,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 					titles.OpenComponent<Controls.AlsalioText>(13);
 					titles.AddAttribute(14, "Typo", Typo.body2);
 					titles.AddAttribute(15, "FontWeight", TextFontWeight.SemiBold);
-					titles.AddAttribute(16, "ThemeColor", Theme?.Palette.TextSecondary);
+					titles.AddAttribute(16, "ThemeColor", Theme?.PaletteLight.TextSecondary);
 					titles.AddAttribute(17, "ChildContent", (RenderFragment)(text =>
 						text.AddContent(18, string.Format("Description:{0}", _displayMarket.MarketId == 0 ? "N/A" : marketHeaderDescription))));
 					titles.CloseComponent();
@@ -999,10 +999,10 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 			// sent when the market is saved.
 			foreach (var day in _displayMarket.Calendar.CalendarDays.Where(value => value.CalendarDate > DateTime.Today))
 			{
-				builder.OpenComponent<MudChip>(0);
+				builder.OpenComponent<MudChip<string>>(0);
 				builder.AddAttribute(1, "T", "DateTime?");
 				builder.AddAttribute(2, "Color", Color.Primary);
-				builder.AddAttribute(3, "OnClose", EventCallback.Factory.Create<MudChip>(this, () => RemoveDate(day.CalendarDate)));
+				builder.AddAttribute(3, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => RemoveDate(day.CalendarDate)));
 				builder.AddAttribute(4, "Value", day.CalendarDate);
 				builder.AddAttribute(5, "Size", Size.Small);
 				builder.AddAttribute(6, "ChildContent", (RenderFragment)(text => text.AddContent(7, day.CalendarDate.ToString(CommonDateFormat))));
@@ -1023,7 +1023,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 		{
 			foreach (var product in _displayMarket.Products)
 			{
-				builder.OpenComponent<MudChip>(0);
+				builder.OpenComponent<MudChip<string>>(0);
 				builder.AddAttribute(1, "Color", Color.Primary);
 				builder.AddAttribute(2, "Value", product);
 				builder.AddAttribute(3, "Size", Size.Small);
@@ -1040,7 +1040,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 				builder.CloseComponent();
 			}
 
-			builder.OpenComponent<MudChip>(12);
+			builder.OpenComponent<MudChip<string>>(12);
 			builder.AddAttribute(13, "Disabled", true);
 			builder.AddAttribute(14, "Color", Color.Info);
 			builder.AddAttribute(15, "Size", Size.Small);

@@ -13,7 +13,7 @@ using BraroLio.Portal.Model.Constants;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
-using BraroLio.Portal.Model.Response;
+using static BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Products.Products;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Products;
 
@@ -403,9 +403,9 @@ public class ProductDetailsForm : ComponentBase
         return false;
     }
 
-    private DateRange GetDateRange(DateTime startDate, DateTime endDate)
+    private MudBlazor.DateRange GetDateRange(DateTime startDate, DateTime endDate)
     {
-        return new DateRange(startDate, endDate);
+        return new MudBlazor.DateRange(startDate, endDate);
     }
 
     private async Task OnProductPeriodSuspendFlagChanged(PpProductPeriodDataDto dto, bool isChecked)

@@ -7,22 +7,10 @@ using Microsoft.Extensions.Logging;
 using MudBlazor;
 using System.Timers;
 using BraroLio.Common.Extensions;
-using BraroLio.Taldaza.FrontEnd.Model;
-using BraroLio.Portal.Client.Dialogs;
-using BraroLio.Portal.Client.Pages.Common;
 using BraroLio.Portal.Client.Shared;
-using BraroLio.Portal.Client.Validators;
-using BraroLio.Portal.Client.Store.Replication;
-using BraroLio.Portal.Client.Store.Utilities;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model.Enums;
-using BraroLio.Portal.Model.Extensions;
-using BraroLio.Portal.Model.Models.KeyedData;
 using BraroLio.Portal.Model.Models.Replications;
-using BraroLio.Settlements.FrontEnd.Extensions;
-using BraroLio.Settlements.FrontEnd.SettlementModel;
-using BraroLio.Portal.Client.Dialogs.Taldaza;
-using BraroLio.Common.Extensions.Serialization;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs;
 

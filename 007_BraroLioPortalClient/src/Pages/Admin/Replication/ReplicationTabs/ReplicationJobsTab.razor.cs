@@ -275,7 +275,7 @@ public class ReplicationJobsTab: ComponentBase
         // shows just the "Ok" chip.
         if (count > 0)
         {
-            builder.OpenComponent<MudChip>(0);
+            builder.OpenComponent<MudChip<string>>(0);
             builder.AddComponentParameter(1, "Variant", Variant.Filled);
             builder.AddComponentParameter(2, "Color", color);
             builder.AddComponentParameter(3, "Size", Size.Small);

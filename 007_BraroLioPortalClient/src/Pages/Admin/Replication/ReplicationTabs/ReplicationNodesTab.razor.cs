@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
 
 using BraroLio.Common.Extensions;
-using BraroLio.Taldaza.FrontEnd.ViewModels.Customer;
 using BraroLio.Portal.Controls.ViewModels.Replication;
 
 using static MudBlazor.CategoryTypes;

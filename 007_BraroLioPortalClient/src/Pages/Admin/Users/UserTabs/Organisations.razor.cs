@@ -14,7 +14,7 @@ using BraroLio.Portal.Client.ViewModel.Org;
 using BraroLio.Portal.Client.ViewModel.User;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Interface.LoginDataDto;
+using static BraroLio.Portal.Model.Interface.LoginDataDto;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Users.UserTabs;
 
