@@ -68,7 +68,7 @@ public class Index : ComponentBase
 
             builder.OpenComponent<AlsalioText>(12);
             builder.AddComponentParameter(13, "Typo", Typo.h5);
-            builder.AddComponentParameter(14, "FontWeight", Enums.TextFontWeight.Medium);
+            builder.AddComponentParameter(14, "FontWeight", BraroLio.Portal.Model.Enums.TextFontWeight.Medium);
             builder.AddAttribute(15, "ChildContent", (RenderFragment)(textBuilder =>
             {
                 textBuilder.AddContent(16, "Change a password");

@@ -9,7 +9,7 @@ using BraroLio.Portal.Model;
 namespace BraroLio.Portal.Client.Pages.Admin.Developer;
 
 [Authorize]
-public partial class SampleNormalUserGroupPage : MenuPageComponentBase 
+public partial class SampleNormalUser : MenuPageComponentBase 
 {
     List<(string, Permission)>? _permissions = new();
     protected override async Task OnParametersSetAsync()
@@ -18,9 +18,9 @@ public partial class SampleNormalUserGroupPage : MenuPageComponentBase
         // Set after the base call, so this fixed organisation wins over anything the base assigns.
         this.OrgCode = "ixnevia";
         // With no _crs the list keeps its last value, empty at first.
-        if( this._crs != null) 
+        if( this.deb != null) 
         {
-            var crsPerms = this.ClientSecurity.GetSecurityInfo(this._crs);
+            var crsPerms = this.ClientSecurity.GetSecurityInfo(this.deb);
 
             // A null security info gives an empty list, so the page never holds a null list.
             _permissions = crsPerms?.Permissions.ToList() ??

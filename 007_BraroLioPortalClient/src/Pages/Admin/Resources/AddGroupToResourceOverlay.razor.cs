@@ -280,7 +280,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Resources
                         return;
                     }
 
-                    var myLoginData = await PortalService.MemoryCacheApi.MyLoginData(loginId.ToString(), refresh: false);
+                    var myLoginData = await PortalService.MemoryCacheApi.MyLoginData(loginId.ToString(), isForce: false);
 
 
                     var groupListResult = await PortalService.MemoryCacheApi.GetGroups(myLoginData, loginOrgIemFirst.OrgId , loginOrgIemFirst.OrgCode);

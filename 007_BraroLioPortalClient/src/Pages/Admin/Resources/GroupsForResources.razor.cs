@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Severity = MudBlazor.Severity;
 using BraroLio.Portal.Client.Enums;
 using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Client.ViewModel.Grant;

@@ -120,6 +120,12 @@ public partial class Resources : ComponentBase
         }
     }
 
+    /// <summary>
+    /// MudTreeView takes its nodes wrapped in its own item type; the page's nodes stay the values.
+    /// </summary>
+    private static IReadOnlyCollection<MudBlazor.TreeItemData<TreeItemData>> ToMudItems(IEnumerable<TreeItemData> items) =>
+        items.Select(i => new MudBlazor.TreeItemData<TreeItemData> { Value = i }).ToList();
+
     private async Task NodeSelected(TreeItemData selected)
     {
         _SelectedValue = selected;
@@ -249,7 +255,7 @@ public partial class Resources : ComponentBase
             await _orgService.Api.Resource[_SelectedValue.Source.ResourceId].UpdateOrgResourceAsync(isChecked);
             // The cached resource list is reloaded after the change, but _resources and the tree
             // are not rebuilt here.
-            await _orgService.GetResources(forceReload: true);
+            await _orgService.GetResources(isForceReload: true);
         }
     }
 

@@ -1136,12 +1136,10 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 				builder.AddAttribute(9, "FilesChanged", EventCallback.Factory.Create<IBrowserFile>(this, OnUploadImage));
 				builder.AddAttribute(10, "Accept", ".png, .jpg, .gif");
 				builder.AddAttribute(11, "Style", "margin-top:0px");
-				builder.AddAttribute(12, "ButtonTemplate", (RenderFragment<FileUploadButtonTemplateContext<IBrowserFile>>)(context => button =>
+				builder.AddAttribute(12, "ActivatorContent", (RenderFragment)(button =>
 				{
 					button.OpenComponent<MudButton>(13);
-					button.AddAttribute(14, "HtmlTag", "label");
 					button.AddAttribute(15, "StartIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19.35 10.04C18.67 6.59 15.64 4 12 4 9.11 4 6.6 5.64 5.35 8.04 2.34 8.36 0 10.91 0 14c0 3.31 2.69 6 6 6h13c2.76 0 5-2.24 5-5 0-2.64-2.05-4.78-4.65-4.96zM14 13v4h-4v-4H7l5-5 5 5h-3z\"/>");
-					button.AddAttribute(16, "for", context);
 					button.AddAttribute(17, "Color", Color.Primary);
 					button.AddAttribute(18, "Style", "width:100%;");
 					button.AddAttribute(19, "Variant", Variant.Filled);
