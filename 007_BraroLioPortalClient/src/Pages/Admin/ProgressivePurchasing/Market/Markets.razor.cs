@@ -874,7 +874,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 					titles.OpenComponent<Controls.AlsalioText>(13);
 					titles.AddAttribute(14, "Typo", Typo.body2);
 					titles.AddAttribute(15, "FontWeight", TextFontWeight.SemiBold);
-					titles.AddAttribute(16, "ThemeColor", Theme?.Palette.TextSecondary);
+					titles.AddAttribute(16, "ThemeColor", Theme?.PaletteLight.TextSecondary);
 					titles.AddAttribute(17, "ChildContent", (RenderFragment)(text =>
 						text.AddContent(18, string.Format("Description:{0}", _displayMarket.MarketId == 0 ? "N/A" : marketHeaderDescription))));
 					titles.CloseComponent();
@@ -999,10 +999,10 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 			// sent when the market is saved.
 			foreach (var day in _displayMarket.Calendar.CalendarDays.Where(value => value.CalendarDate > DateTime.Today))
 			{
-				builder.OpenComponent<MudChip>(0);
+				builder.OpenComponent<MudChip<string>>(0);
 				builder.AddAttribute(1, "T", "DateTime?");
 				builder.AddAttribute(2, "Color", Color.Primary);
-				builder.AddAttribute(3, "OnClose", EventCallback.Factory.Create<MudChip>(this, () => RemoveDate(day.CalendarDate)));
+				builder.AddAttribute(3, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => RemoveDate(day.CalendarDate)));
 				builder.AddAttribute(4, "Value", day.CalendarDate);
 				builder.AddAttribute(5, "Size", Size.Small);
 				builder.AddAttribute(6, "ChildContent", (RenderFragment)(text => text.AddContent(7, day.CalendarDate.ToString(CommonDateFormat))));
@@ -1023,7 +1023,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 		{
 			foreach (var product in _displayMarket.Products)
 			{
-				builder.OpenComponent<MudChip>(0);
+				builder.OpenComponent<MudChip<string>>(0);
 				builder.AddAttribute(1, "Color", Color.Primary);
 				builder.AddAttribute(2, "Value", product);
 				builder.AddAttribute(3, "Size", Size.Small);
@@ -1040,7 +1040,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 				builder.CloseComponent();
 			}
 
-			builder.OpenComponent<MudChip>(12);
+			builder.OpenComponent<MudChip<string>>(12);
 			builder.AddAttribute(13, "Disabled", true);
 			builder.AddAttribute(14, "Color", Color.Info);
 			builder.AddAttribute(15, "Size", Size.Small);
@@ -1136,12 +1136,10 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 				builder.AddAttribute(9, "FilesChanged", EventCallback.Factory.Create<IBrowserFile>(this, OnUploadImage));
 				builder.AddAttribute(10, "Accept", ".png, .jpg, .gif");
 				builder.AddAttribute(11, "Style", "margin-top:0px");
-				builder.AddAttribute(12, "ButtonTemplate", (RenderFragment<FileUploadButtonTemplateContext<IBrowserFile>>)(context => button =>
+				builder.AddAttribute(12, "ActivatorContent", (RenderFragment)(button =>
 				{
 					button.OpenComponent<MudButton>(13);
-					button.AddAttribute(14, "HtmlTag", "label");
 					button.AddAttribute(15, "StartIcon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19.35 10.04C18.67 6.59 15.64 4 12 4 9.11 4 6.6 5.64 5.35 8.04 2.34 8.36 0 10.91 0 14c0 3.31 2.69 6 6 6h13c2.76 0 5-2.24 5-5 0-2.64-2.05-4.78-4.65-4.96zM14 13v4h-4v-4H7l5-5 5 5h-3z\"/>");
-					button.AddAttribute(16, "for", context);
 					button.AddAttribute(17, "Color", Color.Primary);
 					button.AddAttribute(18, "Style", "width:100%;");
 					button.AddAttribute(19, "Variant", Variant.Filled);
