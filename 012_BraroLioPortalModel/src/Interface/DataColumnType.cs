@@ -7,22 +7,17 @@ namespace BraroLio.Portal.Model.Interface
         /// value.
         /// </summary>
         Consumption = 0,
-        TotalUsage = Consumption,
         Generation,
-        TotalGeneration = Generation,
         NetPower,
         PowerFactor,
         Voltage,
-        Voltage1 = Voltage,
         Current,
         Frequency,
         DemandKva,
-        RealPowerDemand = DemandKva,
         DemandKw,
         Dollars,
         Temperature,
         CO2Emission,
-        Co2 = CO2Emission,
         Water,
         Gas,
 
@@ -31,15 +26,10 @@ namespace BraroLio.Portal.Model.Interface
         /// </summary>
         CheckSum,
         ReadingDateTime,
-        ReadTimeStamp = ReadingDateTime,
-        ReadTime = ReadingDateTime,
-        timestamp = ReadingDateTime,
         Channel,
         Meter,
         ChannelType,
         TimeOfUse,
-        TariffSegment = TimeOfUse,
-        Tou = TimeOfUse,
         Tariff,
         SubSite,
         MeterType,
@@ -54,8 +44,6 @@ namespace BraroLio.Portal.Model.Interface
         Period,
         Time,
         Quality,
-        QualityCode = Quality,
-        ReadQuality = Quality,
         General,
         Interval,
         Q_Peak,
@@ -69,5 +57,20 @@ namespace BraroLio.Portal.Model.Interface
         Main,
         GeneralPurposeA,
         GeneralPurposeD,
+
+        // Other names callers use for the members above. They stand last, in this order, so that a
+        // value prints under its own member name.
+        TotalGeneration = Generation,
+        TotalUsage = Consumption,
+        Tou = TimeOfUse,
+        ReadTimeStamp = ReadingDateTime,
+        Voltage1 = Voltage,
+        timestamp = ReadingDateTime,
+        ReadTime = ReadingDateTime,
+        TariffSegment = TimeOfUse,
+        Co2 = CO2Emission,
+        ReadQuality = Quality,
+        QualityCode = Quality,
+        RealPowerDemand = DemandKva,
     }
 }
