@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using FluentValidation;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
@@ -791,7 +792,7 @@ public class Groups : ComponentBase
         builder.OpenComponent<AlsalioText>(158);
         builder.AddComponentParameter(159, "Typo", Typo.body2);
         builder.AddComponentParameter(160, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
-        builder.AddComponentParameter(161, "ThemeColor", this.Theme?.Palette.TextSecondary);
+        builder.AddComponentParameter(161, "ThemeColor", this.Theme?.PaletteLight.TextSecondary);
         builder.AddAttribute(162, "ChildContent", (RenderFragment)(textBuilder =>
         {
             textBuilder.AddContent(163, _current.GroupType?.GetDescription() ?? string.Empty);
