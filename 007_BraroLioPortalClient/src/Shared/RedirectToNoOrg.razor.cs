@@ -175,10 +175,10 @@ public class RedirectToNoOrg : ComponentBase
             builder.AddComponentParameter(55, "Margin", Margin.Dense);
             builder.AddComponentParameter(56, "Label", "Organization");
             builder.AddComponentParameter(57, "Variant", Variant.Outlined);
-            builder.AddComponentParameter(58, "SelectedValue", SelectedOrg);
+            builder.AddComponentParameter(58, "SelectedValues", SelectedOrg);
             // MudSelect reports its selection as a collection. AcceptInvitation uses only the
             // first selected item.
-            builder.AddComponentParameter(59, "SelectedValueChanged", EventCallback.Factory.Create<IEnumerable<OrgItemDto>>(this, (IEnumerable<OrgItemDto> value) => SelectedOrg = value));
+            builder.AddComponentParameter(59, "SelectedValuesChanged", EventCallback.Factory.Create<IEnumerable<OrgItemDto>>(this, (IEnumerable<OrgItemDto> value) => SelectedOrg = value));
             builder.AddAttribute(60, "ChildContent", (RenderFragment)(select =>
             {
                 // A null or empty Orgs list leaves the dropdown with no options. Entries with no

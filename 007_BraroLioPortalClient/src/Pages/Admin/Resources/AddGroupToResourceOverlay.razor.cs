@@ -91,7 +91,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Resources
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudBlazor.MudDialog>(0);
-            builder.AddComponentParameter(1, "DisableSidePadding", true);
+            builder.AddComponentParameter(1, "Gutters", false);
             // The dialog frame is made transparent and borderless, so only the card inside it is
             // visible.
             builder.AddComponentParameter(2, "Style", "background-color:transparent;border:none;box-shadow: 0px 0px #fff;overflow-y:hidden");
@@ -116,7 +116,6 @@ namespace BraroLio.Portal.Client.Pages.Admin.Resources
                     {
                         actionsBuilder.OpenComponent<MudTooltip>(14);
                         actionsBuilder.AddComponentParameter(15, "Text", "Close Lookup");
-                        actionsBuilder.AddComponentParameter(16, "OnClick", new Func<Action>(() => OnLookupClose));
                         actionsBuilder.AddAttribute(17, "ChildContent", (RenderFragment)(tooltipBuilder =>
                         {
                             tooltipBuilder.OpenComponent<MudIconButton>(18);

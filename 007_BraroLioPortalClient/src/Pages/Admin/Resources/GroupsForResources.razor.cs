@@ -168,7 +168,7 @@ public class GroupsForResources : ComponentBase
 
             stackBuilder.OpenComponent<MudFab>(9);
             stackBuilder.AddComponentParameter(10, "Disabled", _loading);
-            stackBuilder.AddComponentParameter(11, "Title", _title);
+            stackBuilder.AddAttribute(11, "title", _title);
             stackBuilder.AddComponentParameter(12, "StartIcon", Icons.Material.Filled.Add);
             stackBuilder.AddComponentParameter(13, "Color", Color.Primary);
             stackBuilder.AddComponentParameter(14, "Size", Size.Medium);

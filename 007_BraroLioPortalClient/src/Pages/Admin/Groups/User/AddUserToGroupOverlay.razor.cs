@@ -236,7 +236,6 @@ public class AddUserToGroupOverlay : ComponentBase
     {
         actions.OpenComponent<MudTooltip>(11);
         actions.AddComponentParameter(12, "Text", "Close Lookup");
-        actions.AddComponentParameter(13, "OnClick", (Func<Action>)(() => OnLookupClose));
         actions.AddAttribute(14, "ChildContent", (RenderFragment)(tooltip =>
         {
             tooltip.OpenComponent<MudIconButton>(15);

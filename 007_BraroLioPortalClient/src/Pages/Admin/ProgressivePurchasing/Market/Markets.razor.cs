@@ -955,16 +955,12 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 
 			builder.OpenComponent<MudCheckBox<bool>>(35);
 			builder.AddAttribute(36, "Label", "Extended Daily Price Support ( Open/Close/High/Low/Volume)");
-			builder.AddAttribute(37, "Variant", "Variant.Outlined");
-			builder.AddAttribute(38, "Margin", "Margin.Dense");
 			builder.AddAttribute(39, "Value", _displayMarket.ExtendedDailyPriceSupport);
 			builder.AddAttribute(40, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => { _displayMarket.ExtendedDailyPriceSupport = value; }));
 			builder.CloseComponent();
 
 			builder.OpenComponent<MudCheckBox<bool>>(41);
 			builder.AddAttribute(42, "Label", "Market Depth Support (Bid/Offer/High/Low/Last/Volume/Settle)");
-			builder.AddAttribute(43, "Variant", "Variant.Outlined");
-			builder.AddAttribute(44, "Margin", "Margin.Dense");
 			builder.AddAttribute(45, "Value", _displayMarket.MarketDepthSupport);
 			builder.AddAttribute(46, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => { _displayMarket.MarketDepthSupport = value; }));
 			builder.CloseComponent();
@@ -999,10 +995,9 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 			// sent when the market is saved.
 			foreach (var day in _displayMarket.Calendar.CalendarDays.Where(value => value.CalendarDate > DateTime.Today))
 			{
-				builder.OpenComponent<MudChip<string>>(0);
-				builder.AddAttribute(1, "T", "DateTime?");
+				builder.OpenComponent<MudChip<DateTime?>>(0);
 				builder.AddAttribute(2, "Color", Color.Primary);
-				builder.AddAttribute(3, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => RemoveDate(day.CalendarDate)));
+				builder.AddAttribute(3, "OnClose", EventCallback.Factory.Create<MudChip<DateTime?>>(this, () => RemoveDate(day.CalendarDate)));
 				builder.AddAttribute(4, "Value", day.CalendarDate);
 				builder.AddAttribute(5, "Size", Size.Small);
 				builder.AddAttribute(6, "ChildContent", (RenderFragment)(text => text.AddContent(7, day.CalendarDate.ToString(CommonDateFormat))));
@@ -1046,7 +1041,6 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 			builder.AddAttribute(15, "Size", Size.Small);
 			builder.AddAttribute(16, "Href", "/admin/product-add");
 			builder.AddAttribute(17, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z\"/>");
-			builder.AddAttribute(18, "T", "string");
 			builder.AddAttribute(19, "ChildContent", (RenderFragment)(text => text.AddContent(20, "Add")));
 			builder.CloseComponent();
 		}
