@@ -155,7 +155,6 @@ namespace BraroLio.Portal.Client.Pages.Admin.Developer
             // sequences 0 to 5 and break diffing.
             builder.OpenRegion(sequence);
             builder.OpenComponent<AlsalioSecureComponent>(0);
-            builder.AddComponentParameter(1, "Org", OrgCode);
             builder.AddComponentParameter(2, "Resource", resource);
             builder.AddComponentParameter(3, "Permission", permission);
             if (notPermittedMarkup is not null)
