@@ -44,7 +44,7 @@ public class RawDetailedData : BaseAccountDataService, IDataProvider
 				ReadDateTime = r.ReadDate.Add(r.ReadTime.ToTimeSpan()), 
 				Interval = r.Interval,
 				ReadQuality = r.ReadQuality,
-				ReadType = r.ReadType,
+				ReadType = (RawMeterReadData.RawReadDirection)r.ReadType,
 				Channel = r.Channel,
 				ChannelType = r.ChannelType,
 				ReadValue = r.ReadValue,

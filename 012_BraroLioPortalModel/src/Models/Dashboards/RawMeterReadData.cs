@@ -34,7 +34,7 @@ namespace BraroLio.Portal.Model.Models.Dashboards
 			public DateTime ReadDateTime { get; set; }
 
 			[JsonPropertyName("Rt")]
-			public int ReadType { get; set; }
+			public RawReadDirection ReadType { get; set; }
 
 			[JsonPropertyName("I")]
 			public int Interval { get; set; }
@@ -109,6 +109,12 @@ namespace BraroLio.Portal.Model.Models.Dashboards
 			MarketEstimate = 3,
 			InternalEst = 4,
 			Missing = 5,
+		}
+
+		public enum RawReadDirection
+		{
+			Consumption = 0,
+			Reactive = 1,
 		}
 
 		public enum RawReadTou

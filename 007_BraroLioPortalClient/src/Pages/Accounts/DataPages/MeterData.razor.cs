@@ -460,7 +460,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
         var enetDem = series.AddSeries("E", e);
         // ReadType 1 feeds Q, the second component of kVA. Only positive values are used, as for
         // E.
-        var q = _data.Values.Where(x => x.ReadType == 1 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var q = _data.Values.Where(x => x.ReadType == RawMeterReadData.RawReadDirection.Reactive && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var qnetDem = series.AddSeries("Q", q);
         var kw = new decimal[series.Points];
         var kva = new decimal[series.Points];
