@@ -7,6 +7,9 @@ public enum FinancialStatuses : int
 {
     Draft = 0,
     Posted = 1,
+    // Names the screens filter by: a posted document is the open / active one.
+    Open = Posted,
+    Active = Posted,
     Removed = 2,
     Voided = 255
 }
