@@ -16,12 +16,17 @@ public enum SiteNodeType
     MPB,
     [Description("SiteInfo")]
     SiteInfo,
+    SiteInformation = SiteInfo,
     [Description("ConnetionDetails")]
     ConnetionDetails,
+    ConnectionDetails = ConnetionDetails,
     [Description("SiteType")]
     SiteType,
+    HouseInformation = SiteType,
     [Description("StandingDataStreams")]
     StandingDataStreams,
     [Description("EmbeddedNetwork")]
     EmbeddedNetwork,
+    [Description("Meter")]
+    Meter,
 }
