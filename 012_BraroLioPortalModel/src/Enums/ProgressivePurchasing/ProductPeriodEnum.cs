@@ -10,6 +10,10 @@ namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
         [Description("CY")] CalendarYear,
         [Description("FY")] FinancialYear,
         [Description("M")] Month,
-        [Description("Q")] Quarter
+        [Description("Q")] Quarter,
+
+        FinYear = FinancialYear,
+        Monthly = Month,
+        Quarterly = Quarter
     }
 }
