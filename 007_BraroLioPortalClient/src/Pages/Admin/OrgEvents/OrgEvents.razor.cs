@@ -13,7 +13,7 @@ using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Model.Permissions;
+using UserRoles = BraroLio.Portal.Model.Constants.IdentityConstants.RoleName;
 
 namespace BraroLio.Portal.Client.Pages.Admin.OrgEvents;
 
@@ -124,12 +124,11 @@ public class OrgEvents : MenuPageComponentBase
         builder.OpenComponent<AlsalioGridPage<EventViewModel>>(7);
         builder.AddComponentParameter(8, "Title", "Org Events");
         builder.AddComponentParameter(9, "GridPageParameters", _gridPageParameters);
-        builder.AddComponentParameter(10, "Dense", true);
-        builder.AddComponentParameter(11, "HeaderContent", (RenderFragment)RenderHeaders);
+        builder.AddComponentParameter(11, "AlsalioGridPageHeaderContentTemplate", (RenderFragment)RenderHeaders);
         // Sequence 38 comes after the header range, which runs from 12 up to 37 with the last
         // header taking 36 and 37. Sequence numbers must stay fixed literals per call site so the
         // renderer can diff frames.
-        builder.AddComponentParameter(38, "RowTemplate",
+        builder.AddComponentParameter(38, "AlsalioGridPageRowContentTemplate",
             (RenderFragment<EventViewModel>)(eventViewModel => rowBuilder => RenderRow(rowBuilder, eventViewModel)));
         builder.CloseComponent();
     }
