@@ -10,6 +10,12 @@ namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
         [Description("CY")] CalendarYear,
         [Description("FY")] FinancialYear,
         [Description("M")] Month,
-        [Description("Q")] Quarter
+        [Description("Q")] Quarter,
+
+        // Names the callers use for the members above.
+        [Description("CY")] Calendar = CalendarYear,
+        [Description("FY")] Financial = FinancialYear,
+        [Description("M")] Monthly = Month,
+        [Description("Q")] Quarterly = Quarter
     }
 }

@@ -9,6 +9,11 @@ namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
         Draft,
         Expired,
         Inactive,
-        Pending
+        Pending,
+
+        // Names the callers use for the members above (before, within and after trading dates).
+        Open = Active,
+        NotStarted = Pending,
+        Closed = Expired
     }
 }
