@@ -14,4 +14,13 @@ public enum ReplicationJobStatuses
     Failed = 200,
     Suspended,
     HasFailure,
+    Disabled,
+    Running,
+
+    // Names the callers use for the members above.
+    New = NotStarted,
+    Closed = Completed,
+    Waiting = Pending,
+    Error = Failed,
+    ChildError = HasFailure,
 }

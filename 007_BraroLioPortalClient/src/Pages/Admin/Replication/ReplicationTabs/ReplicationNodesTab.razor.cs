@@ -39,6 +39,12 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
 
         private HashSet<ReplicationTreeItemData> TreeItems { get; set; } = new HashSet<ReplicationTreeItemData>();
 
+        /// <summary>
+        /// MudTreeView takes its nodes wrapped in its own item type; the tab's nodes stay the values.
+        /// </summary>
+        private static IReadOnlyCollection<TreeItemData<ReplicationTreeItemData>> ToMudItems(IEnumerable<ReplicationTreeItemData> items) =>
+            items.Select(i => new TreeItemData<ReplicationTreeItemData> { Value = i }).ToList();
+
         string TextValue { get; set; } = "Text Value";
 
         DialogOptions _dialogOptions = new DialogOptions() { FullWidth = true };
@@ -202,7 +208,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
             // The initial fetch asks for three levels, so every node is processed with maxDepth 3,
             // starting at level 1; levels 1 and 2 open expanded and level-3 leaves stay expandable
             // for lazy loading.
-            HashSet<ReplicationTreeItemData> mains = extensions.ReplicationExtension.GetTree(first, 0);
+            HashSet<ReplicationTreeItemData> mains = extensions.ReplicationExtensions.GetTree(first, 0);
 
             // set up autoload 
 
@@ -283,7 +289,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
             {
                 parentNode.CanExpand = true;
                 parentNode.IsExpanded = true;
-                parentNode.TreeItems = extensions.ReplicationExtension.GetTree(lst, parentNode.Id);
+                parentNode.TreeItems = extensions.ReplicationExtensions.GetTree(lst, parentNode.Id);
 
                 // The parent is level 1 with autoExpand 1, so it stays open while its children
                 // stay collapsed. Children with no loaded items become leaves because 2 < 3.
@@ -351,7 +357,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
                         if (_selectedItem.Id == _selectedData.ReplicationJobNodeId)
                         {
                             /// if currently selected replace colour
-                            _selectedItem.Color = extensions.ReplicationExtension.GetColorForStatus(_selectedData.ReplicationJobStatusId);
+                            _selectedItem.Color = extensions.ReplicationExtensions.GetColorForStatus(_selectedData.ReplicationJobStatusId);
                         }
                     }
                 }
@@ -402,7 +408,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
                         if (_selectedItem.Id == _selectedData.ReplicationJobNodeId)
                         {
                             /// if currently selected replace colour
-                            _selectedItem.Color = extensions.ReplicationExtension.GetColorForStatus(_selectedData.ReplicationJobStatusId);
+                            _selectedItem.Color = extensions.ReplicationExtensions.GetColorForStatus(_selectedData.ReplicationJobStatusId);
                         }
                     }
                 }
@@ -543,7 +549,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
                         if (_selectedItem.Id == _selectedData.ReplicationJobNodeId)
                         {
                             /// if currently selected replace colour
-                            _selectedItem.Color = extensions.ReplicationExtension.GetColorForStatus(_selectedData.ReplicationJobStatusId);
+                            _selectedItem.Color = extensions.ReplicationExtensions.GetColorForStatus(_selectedData.ReplicationJobStatusId);
                         }
                     }
                 }
