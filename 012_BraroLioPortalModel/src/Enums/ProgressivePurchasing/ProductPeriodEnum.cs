@@ -12,8 +12,11 @@ namespace BraroLio.Portal.Model.Enums.ProgressivePurchasing
         [Description("M")] Month,
         [Description("Q")] Quarter,
 
-        FinYear = FinancialYear,
-        Monthly = Month,
-        Quarterly = Quarter
+        // Names the callers use for the members above.
+        [Description("CY")] Calendar = CalendarYear,
+        [Description("FY")] Financial = FinancialYear,
+        [Description("FY")] FinYear = FinancialYear,
+        [Description("M")] Monthly = Month,
+        [Description("Q")] Quarterly = Quarter
     }
 }
