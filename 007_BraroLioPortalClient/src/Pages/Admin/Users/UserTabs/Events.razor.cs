@@ -66,14 +66,11 @@ public class Events:MenuPageComponentBase
         builder.AddComponentParameter(3, "Permission", Permission.Read);
         builder.AddAttribute(4, "ChildContent", (RenderFragment)(pageBuilder =>
         {
-            // The grid is embedded, so it renders without its own page chrome inside the parent
-            // user tabs.
             pageBuilder.OpenComponent<AlsalioGridPage<EventViewModel>>(5);
             pageBuilder.AddComponentParameter(6, "Title", "Events");
             pageBuilder.AddComponentParameter(7, "GridPageParameters", _gridPageParameters);
-            pageBuilder.AddComponentParameter(8, "IsEmbedded", true);
-            pageBuilder.AddComponentParameter(9, "HeaderContent", (RenderFragment)RenderHeader);
-            pageBuilder.AddComponentParameter(29, "RowTemplate",
+            pageBuilder.AddComponentParameter(9, "AlsalioGridPageHeaderContentTemplate", (RenderFragment)RenderHeader);
+            pageBuilder.AddComponentParameter(29, "AlsalioGridPageRowContentTemplate",
                 (RenderFragment<EventViewModel>)(eventViewModel => rowBuilder => RenderRow(rowBuilder, eventViewModel)));
             pageBuilder.CloseComponent();
         }));
