@@ -51,7 +51,8 @@ namespace BraroLio.Portal.Controls.General
         }
 
         /// <summary>
-        /// Sets each colour the tenant gives onto the palette colour of the same name.
+        /// Sets each colour the tenant gives onto the palette colour of the same name (case aside:
+        /// the tenant's AppBarBackground is the palette's AppbarBackground).
         /// </summary>
         private static void CopyPalette(TenantConfig.TenantPalette? source, Palette target)
         {
@@ -59,7 +60,7 @@ namespace BraroLio.Portal.Controls.General
             foreach (var property in typeof(TenantConfig.TenantPalette).GetProperties())
             {
                 var value = property.GetValue(source) as string;
-                var targetProperty = target.GetType().GetProperty(property.Name);
+                var targetProperty = target.GetType().GetProperty(property.Name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
                 if (!string.IsNullOrWhiteSpace(value) && targetProperty?.PropertyType == typeof(MudColor))
                 {
                     targetProperty.SetValue(target, new MudColor(value));
