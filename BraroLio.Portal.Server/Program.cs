@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using Common.Helpers;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.EntityFrameworkCore;
@@ -53,6 +54,14 @@ app.UseExceptionHandler(error => error.Run(async context =>
     await context.Response.WriteAsJsonAsync(model, model.GetType());
 }));
 
+// The client signs in at the server's own authority (setting Auth0:Authority), so one setting points both at it.
+app.MapWhen(context => context.Request.Path == "/appsettings.json", client => client.Run(async context =>
+{
+    using var file = app.Environment.WebRootFileProvider.GetFileInfo("appsettings.json").CreateReadStream();
+    var settings = JsonNode.Parse(file)!;
+    settings["Auth0"]!["Authority"] = config["Auth0:Authority"]!.TrimEnd('/');
+    await context.Response.WriteAsJsonAsync(settings);
+}));
 app.UseBlazorFrameworkFiles();
 app.UseStaticFiles();
 // The files the storage stand-in keeps on local disk (avatars ...), at Storage:BaseUrl.
