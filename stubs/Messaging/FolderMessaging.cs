@@ -1,6 +1,9 @@
 // STAND-IN: replaces the e-mail provider (SendGrid) and the SMS provider, which cannot be reached
 // here. Every message is written as one file into a folder (setting Messaging:Folder; start.sh
 // uses data/messages, default: "messages" under the temp folder), one sub-folder per org, so a run can be checked by reading what was "sent".
+// The SMS provider's verification (a code sent to a number, then the typed code checked) is kept in memory.
+using System.Collections.Concurrent;
+using System.Security.Cryptography;
 using System.Text;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -81,17 +84,31 @@ public class FolderEmailService(MessageFolder folder, string orgCode) : IEmailSe
 
 public class FolderSmsServiceFactory(MessageFolder folder) : ISMSServiceFactory
 {
-    public ISMSService Create(string orgCode) => new FolderSmsService(folder, orgCode);
+    // The codes sent and not yet checked, by org and number (the provider keeps them across requests).
+    private readonly ConcurrentDictionary<string, string> _codes = new();
+
+    public ISMSService Create(string orgCode) => new FolderSmsService(folder, orgCode, _codes);
 }
 
-public class FolderSmsService(MessageFolder folder, string orgCode) : ISMSService
+/// <summary>
+/// SendSMS is the provider's verification: with no content it sends the number a new six-digit code;
+/// with a content it checks that content against the code last sent to the number (true once, then
+/// the code is used up).
+/// </summary>
+public class FolderSmsService(MessageFolder folder, string orgCode, ConcurrentDictionary<string, string> codes) : ISMSService
 {
     // Dashes and spaces are taken out of the number before it is "sent".
     private static string Number(string phoneNumber) => phoneNumber.Replace("-", string.Empty).Replace(" ", string.Empty);
 
     public Task<bool> SendSMS(InternalContext internalContext, string toPhoneNumber, string Content = "", string Orgcode = "")
     {
-        folder.Write(string.IsNullOrEmpty(Orgcode) ? orgCode : Orgcode, "sms", $"To: {Number(toPhoneNumber)}\n\n{Content}");
+        var org = string.IsNullOrEmpty(Orgcode) ? orgCode : Orgcode;
+        var key = $"{org}|{Number(toPhoneNumber)}";
+        if (!string.IsNullOrEmpty(Content))
+            return Task.FromResult(codes.TryGetValue(key, out var sent) && sent == Content.Trim() && codes.TryRemove(key, out _));
+        var code = RandomNumberGenerator.GetInt32(1_000_000).ToString("000000");
+        codes[key] = code;
+        folder.Write(org, "sms", $"To: {Number(toPhoneNumber)}\n\nYour verification code is {code}");
         return Task.FromResult(true);
     }
 
