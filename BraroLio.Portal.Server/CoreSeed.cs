@@ -1,13 +1,15 @@
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Service;
 
 namespace BraroLio.Portal.Server;
 
 /// <summary>
 /// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the setting groups
-/// (one row per enum member, as OrgSetting's foreign keys ask), the system login that seeded settings
+/// (one row per enum member, as OrgSetting's foreign keys ask), the progressive-purchasing status lookups, the system login that seeded settings
 /// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore) and their
 /// OrgSettings. Rows that exist already are left as they are.
 /// </summary>
@@ -21,6 +23,17 @@ public static class CoreSeed
         foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
+        // The progressive-purchasing status lookups (one row per enum value), as the nominations', products' and
+        // agreements' foreign keys ask.
+        foreach (var status in Enum.GetValues<NominationStatusEnum>().Distinct())
+            if (!repo.Set<NominationStatus>().Any(x => x.NominationStatusId == status))
+                repo.Add(new NominationStatus { NominationStatusId = status, NominationStatusName = status.ToString() });
+        foreach (var status in Enum.GetValues<NominationLockedStatusEnum>().Distinct())
+            if (!repo.Set<NominationLockedStatus>().Any(x => x.Id == status))
+                repo.Add(new NominationLockedStatus { Id = status, Name = status.ToString() });
+        foreach (var status in Enum.GetValues<PPStatusEnum>().Distinct())
+            if (!repo.Set<PPStatus>().Any(x => x.StatusId == status))
+                repo.Add(new PPStatus { StatusId = status, StatusDescription = status.ToString() });
 
         var loginSeed = seed.GetSection("Login");
         var login = repo.Logins.Items.FirstOrDefault(x => x.UserIdentifier == loginSeed["UserIdentifier"]);
