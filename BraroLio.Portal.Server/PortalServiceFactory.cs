@@ -17,10 +17,6 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
 {
     private T Get<T>() where T : notnull => services.GetRequiredService<T>();
 
-    // A service the context checks only when a job first uses it (it throws then): nothing is
-    // registered for the async job system (IAsyncService) yet.
-    private T? Optional<T>() where T : class => services.GetService<T>();
-
     public Service.Service Create(params (string action, Permission permission)[] permissions) =>
         new(services,
             Get<IOrgServiceFactory>(),
@@ -28,7 +24,7 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
             identityResolver.Resolve(),
             Get<ICoreRepo>(),
             Get<ISecurityService>(),
-            Optional<IAsyncService>(),
+            Get<IAsyncService>(),
             Get<IStorageProvider>(),
             Get<IEmailServiceFactory>(),
             Get<ISMSServiceFactory>(),
