@@ -1,6 +1,8 @@
+using BraroLio.Portal.Model.ExternalOrgs;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service;
 using BraroLio.Portal.Service.Resolvers;
+using BraroLio.Stubs.BillingSystem;
 
 namespace BraroLio.Portal.Server;
 
@@ -18,12 +20,37 @@ public class HostResolver(IHttpContextAccessor accessor) : IHostResolver
 }
 
 /// <summary>
-/// The orgs' external systems (their own billing/meter databases, setting ExternalOrgProvider) are
-/// not connected here: no org has one, so the context reports a configuration error when a job asks.
+/// The orgs' own systems (their billing and meter databases): the org settings ExternalOrgProvider and
+/// ExternalOrgProviderConnection name them. "BillingSystem" is the billing-system stand-in over its store
+/// in the named database (empty: the portal's own); an org without a provider gets none, so the context
+/// reports a configuration error when a job asks.
 /// </summary>
-public class OrgServiceFactory : IOrgServiceFactory
+public class OrgServiceFactory(ICoreRepo repo, IConfiguration config) : IOrgServiceFactory
 {
-    public IExternalOrgService GetOrgService(string org) => null!;
+    public IExternalOrgService GetOrgService(string org) =>
+        Connection(org) is { } connection ? new ExternalOrgService(new BillingSystemDataService(connection)) : null!;
 
     public bool IsConfiguredForDataSync(string org) => false;
+
+    /// <summary>
+    /// The billing-system store's connection for the org, when its provider setting names the stand-in.
+    /// </summary>
+    private string? Connection(string org)
+    {
+        var settings = repo.OrgSettings.Items.Where(x => x.Org.OrgCode == org &&
+                (x.SettingName == nameof(OrgSettings.ExternalOrgProvider) || x.SettingName == nameof(OrgSettings.ExternalOrgProviderConnection)))
+            .ToDictionary(x => x.SettingName!, x => x.SettingValue);
+        if (settings.GetValueOrDefault(nameof(OrgSettings.ExternalOrgProvider)) != BillingSystemDataService.ProviderName) return null;
+        var connection = settings.GetValueOrDefault(nameof(OrgSettings.ExternalOrgProviderConnection));
+        return string.IsNullOrWhiteSpace(connection) ? config.GetConnectionString("Core") : connection;
+    }
+
+    /// <summary>
+    /// Creates the store of every org whose settings name the billing-system stand-in, so it can be filled before first use.
+    /// </summary>
+    public void CreateStores()
+    {
+        foreach (var org in repo.Orgs.Items.Select(x => x.OrgCode).ToList())
+            if (Connection(org) is { } connection) BillingStore.EnsureCreated(connection);
+    }
 }

@@ -44,6 +44,7 @@ using (var scope = app.Services.CreateScope())
     var repo = scope.ServiceProvider.GetRequiredService<CoreRepo>();
     repo.Database.EnsureCreated();
     CoreSeed.Apply(repo, config.GetSection("Seed"));
+    ActivatorUtilities.CreateInstance<OrgServiceFactory>(scope.ServiceProvider).CreateStores();
 }
 
 // Exceptions become the status codes and error model 009's ExceptionHelper maps.

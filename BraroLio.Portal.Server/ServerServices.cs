@@ -27,7 +27,7 @@ public static class ServerServices
         services.AddScoped<MasterService>();
         services.AddScoped<IHostResolver, HostResolver>();
         services.AddSingleton<ITemplateService, TemplateService>();
-        services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
+        services.AddScoped<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
         return services;
     }
