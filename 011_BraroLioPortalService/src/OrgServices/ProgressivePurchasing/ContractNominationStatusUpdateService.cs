@@ -56,10 +56,54 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                             UpdateToCancelledStatusPostActionAsync)
                     }
                 },
+                // The moves the nomination screen's buttons (acknowledge a submitted buy order, review,
+                // accept, reject) and the offer members (a counter offer, the customer's answer to it) make.
+                {
+                    NominationStatusEnum.Submitted,
+                    new[]
+                    {
+                        new StatusTransitionAction(
+                            NominationStatusEnum.Acknowledged,
+                            UpdateToAcknowledgedActionAsync),
+                        new StatusTransitionAction(
+                            NominationStatusEnum.Cancelled,
+                            UpdateToCancelledStatusPostActionAsync)
+                    }
+                },
+                {
+                    NominationStatusEnum.ReviewInProgress,
+                    new[]
+                    {
+                        new StatusTransitionAction(
+                            NominationStatusEnum.Accepted,
+                            null),
+                        new StatusTransitionAction(
+                            NominationStatusEnum.Declined,
+                            UpdateNominationStatusToEndStatusesPostActionAsync),
+                        new StatusTransitionAction(
+                            NominationStatusEnum.SubmittedCounterOfferMade,
+                            null)
+                    }
+                },
+                {
+                    NominationStatusEnum.SubmittedCounterOfferMade,
+                    new[]
+                    {
+                        new StatusTransitionAction(
+                            NominationStatusEnum.FinalOfferSubmitted,
+                            null),
+                        new StatusTransitionAction(
+                            NominationStatusEnum.TenderRejected,
+                            null)
+                    }
+                },
                 {
                     NominationStatusEnum.Acknowledged,
                     new[]
                     {
+                        new StatusTransitionAction(
+                            NominationStatusEnum.ReviewInProgress,
+                            null),
                         new StatusTransitionAction(
                             NominationStatusEnum.Accepted,
                             null),

@@ -214,7 +214,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards
             // Each button captures its own period, so the click reports that period's identifiers
             // and codes to the parent.
             builder.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SelectProductPeriod(item)));
-            builder.AddComponentParameter(4, "DropShadow", "true");
+            builder.AddComponentParameter(4, "DropShadow", true);
             builder.AddAttribute(5, "ChildContent", RenderPeriodCard(item, data));
             builder.CloseComponent();
         }

@@ -234,7 +234,7 @@ public class NominationDetails : ComponentBase
         StateHasChanged();
     }
 
-    private async Task<IEnumerable<UserItemDto>> OnSearchAssignee(string value)
+    private async Task<IEnumerable<UserItemDto>> OnSearchAssignee(string value, CancellationToken token)
     {
         if (string.IsNullOrEmpty(value))
         {
@@ -1074,7 +1074,7 @@ public class NominationDetails : ComponentBase
             item.AddComponentParameter(55, "Label", "Assigned to");
             item.AddComponentParameter(56, "Variant", Variant.Outlined);
             item.AddComponentParameter(57, "Margin", Margin.Dense);
-            item.AddComponentParameter(58, "SearchFunc", new Func<string, Task<IEnumerable<UserItemDto>>>(OnSearchAssignee));
+            item.AddComponentParameter(58, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<UserItemDto>>>(OnSearchAssignee));
             // The assignee is displayed as given name and family name separated by a space.
             item.AddComponentParameter(59, "ToStringFunc", new Func<UserItemDto, string>(e => e.GivenName + " " + e.FamilyName));
             item.AddComponentParameter(60, "Value", _selectedAssignee);
@@ -1261,7 +1261,7 @@ public class NominationDetails : ComponentBase
             item.AddComponentParameter(233, "Label", "Assigned to customer");
             item.AddComponentParameter(234, "Variant", Variant.Outlined);
             item.AddComponentParameter(235, "Margin", Margin.Dense);
-            item.AddComponentParameter(236, "SearchFunc", new Func<string, Task<IEnumerable<UserItemDto>>>(OnSearchAssignee));
+            item.AddComponentParameter(236, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<UserItemDto>>>(OnSearchAssignee));
             item.AddComponentParameter(237, "ToStringFunc", new Func<UserItemDto, string>(e => e.GivenName + " " + e.FamilyName));
             item.AddComponentParameter(238, "Value", _selectedCustomerForOffer);
             item.AddComponentParameter(239, "ValueChanged", EventCallback.Factory.Create<UserItemDto>(this, OnAssigneeCustomerChanged));
