@@ -8,6 +8,9 @@ using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices.Files;
 using BraroLio.Portal.Service.Resolvers;
 using BraroLio.Stubs.Messaging;
+using BraroLio.Stubs.Taldaza;
+using BraroLio.Stubs.Taldaza.Controllers;
+using Microsoft.EntityFrameworkCore;
 
 namespace BraroLio.Portal.Server;
 
@@ -29,6 +32,14 @@ public static class ServerServices
         services.AddSingleton<ITemplateService, TemplateService>();
         services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
+        services.AddTaldaza(config);
+        // 011's billing invoice data: its EF queries read the portal's database; its SQL Server
+        // statements (the time series) run on the SQL Server named by ConnectionStrings:Billing.
+        services.AddScoped<IInvoiceDataProvider>(sp => new InvoiceDataProvider(sp.GetRequiredService<ICoreRepo>()));
+        services.AddKeyedScoped(ReconciliationController.SqlServerBilling, (_, _) =>
+            new CoreRepo(new DbContextOptionsBuilder<CoreRepo>().UseSqlServer(config.GetConnectionString("Billing")).Options));
+        services.AddKeyedScoped<IInvoiceDataProvider>(ReconciliationController.SqlServerBilling, (sp, key) =>
+            new InvoiceDataProvider(sp.GetRequiredKeyedService<CoreRepo>(key)));
         return services;
     }
 }

@@ -155,7 +155,7 @@ public class ReconciliationPage : ComponentBase
             {
                 Distributor = _selectedDistributor,
                 FromDate = GetPeriodStartDate(_selectedPeriod),
-                ToDate = GetPeriodStartDate(_selectedPeriod)
+                ToDate = DateTime.Now
             };
 
             var data = await _taldazaService.ReconciliationResult.ListTimeSeriesAsync(query);

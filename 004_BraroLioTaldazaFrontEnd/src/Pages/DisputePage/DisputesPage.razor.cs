@@ -171,7 +171,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.DisputePage
                 // One id per selected summary; the whole invoice summary is sent for deletion, not
                 // single detail rows.
                 var invoiceSummaryIds = _selectedSummaryItems.Select(x => x.InvoiceSummaryId).ToList() ?? new List<int>();
-                await _taldazaService.Dispute.DeleteDisputes(invoiceSummaryIds);
+                await _taldazaService.Dispute.DeleteInvoiceDisputes(invoiceSummaryIds);
 
                 // Reloading replaces the rows, but the selection set keeps the removed items until
                 // they are unticked.
