@@ -3,7 +3,6 @@
 // remittances) in the schema "taldaza" of the server's own PostgreSQL database, created at start, one
 // org apart from another by the portal org's id; its controllers answer 004's routes under
 // api/org/{org}/taldaza. The dispute codes it ships are its reference data.
-using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.EntityFrameworkCore.Storage;
