@@ -59,7 +59,10 @@ pids+=($!)
 # Static web assets are served from the build output only in the Development environment.
 ASPNETCORE_ENVIRONMENT=Development dotnet run --no-build --project BraroLio.Portal.Server -- \
     --urls "$PORTAL_URL" --Auth0:Authority="$SIGNIN_URL/" \
-    --Storage:RootPath="$PWD/data/storage" --Messaging:Folder="$PWD/data/messages" >data/server.log 2>&1 &
+    --Storage:RootPath="$PWD/data/storage" --Messaging:Folder="$PWD/data/messages" \
+    --AddressLookup:File="$PWD/data/addresses.csv" \
+    --ServiceSettings:AddressLookup:AuAddress:UrlAutoComplete="$PORTAL_URL/stubs/address/autocomplete?term=" \
+    --ServiceSettings:AddressLookup:AuAddress:UrlDetails="$PORTAL_URL/stubs/address/details?term=" >data/server.log 2>&1 &
 pids+=($!)
 
 for _ in $(seq 60); do

@@ -7,6 +7,9 @@ using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Server;
 using BraroLio.Portal.Service;
 using BraroLio.Portal.Service.ExtensionMethods;
+using BraroLio.Portal.Model.Interface.ExternalData;
+using BraroLio.Stubs.AddressLookup;
+using BraroLio.Stubs.MarketPrices;
 
 // The portal's host: serves the WebAssembly client (007) and answers its api/... routes through
 // 011's Service, over PostgreSQL, for callers signed in by the OIDC authority (setting Auth0:Authority).
@@ -45,6 +48,7 @@ using (var scope = app.Services.CreateScope())
     repo.Database.EnsureCreated();
     CoreSeed.Apply(repo, config.GetSection("Seed"));
     ActivatorUtilities.CreateInstance<OrgServiceFactory>(scope.ServiceProvider).CreateStores();
+    ((MarketPricesDb)scope.ServiceProvider.GetRequiredService<IEmms>()).EnsureCreated();
 }
 
 // Exceptions become the status codes and error model 009's ExceptionHelper maps.
@@ -79,6 +83,7 @@ app.UseRouting();
 app.UseAuthentication();
 app.UseAuthorization();
 app.MapControllers();
+app.MapAddressLookup("/stubs/address", config).AllowAnonymous();
 app.MapFallback("api/{**path}", () => Results.NotFound());
 app.MapFallbackToFile("index.html");
 

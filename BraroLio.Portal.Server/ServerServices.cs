@@ -8,6 +8,8 @@ using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices.Files;
 using BraroLio.Portal.Service.Resolvers;
 using BraroLio.Stubs.Messaging;
+using BraroLio.Stubs.MarketPrices;
+using BraroLio.Portal.Service.Cache;
 
 namespace BraroLio.Portal.Server;
 
@@ -29,6 +31,9 @@ public static class ServerServices
         services.AddSingleton<ITemplateService, TemplateService>();
         services.AddScoped<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
+        services.AddMemoryCache();
+        services.AddSingleton<ICacheManager, CacheManager>();
+        services.AddMarketPrices(config);
         return services;
     }
 }

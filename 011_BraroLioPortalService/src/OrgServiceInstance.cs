@@ -259,7 +259,7 @@ namespace BraroLio.Portal.Service
         }
         public IWholeSalePrice WholeSalePrice
         {
-            get { throw new NotImplementedException(); }
+            get { return new OrgServices.WholeSalePriceService(_internalContext); }
         }
 
         public IFileDownloadRequest FileDownloadRequest

@@ -156,6 +156,33 @@ public class DataPoints : IDataPoint
                         AxisName = "Energy"
                     });
                     break;
+                // The channel readings the site and usage pages ask for: energy (kWh) of the import
+                // or export channels, power (kW) from the import energy, the voltage channel and the
+                // read's quality and estimation reason.
+                case DataColumnType.KwhAll:
+                case DataColumnType.ImportActiveEnergy:
+                case DataColumnType.ExportActiveEnergy:
+                case DataColumnType.TotalActivePowerCalc:
+                case DataColumnType.PeakKwDailyAll:
+                case DataColumnType.Voltage:
+                case DataColumnType.CO2Emission:
+                    dataFrame.DataColumns.Add(new DataFrame.DataColumn()
+                    {
+                        Name = IsNullOrWhiteSpace(requestedColumn.Name) ? Enum.GetName(requestedColumn.ColumnType) : requestedColumn.Name,
+                        Aggregation = requestedColumn.Aggregation ?? AggregationType.Sum,
+                        DataColumnType = requestedColumn.ColumnType,
+                        AxisName = requestedColumn.ColumnType == DataColumnType.Voltage ? "Voltage" : "Energy"
+                    });
+                    break;
+                case DataColumnType.LoadProfileStatus:
+                case DataColumnType.EstimationReason:
+                    dataFrame.DataColumns.Add(new DataFrame.DataColumn()
+                    {
+                        Name = IsNullOrWhiteSpace(requestedColumn.Name) ? Enum.GetName(requestedColumn.ColumnType) : requestedColumn.Name,
+                        Aggregation = AggregationType.Custom,
+                        DataColumnType = requestedColumn.ColumnType
+                    });
+                    break;
                 // A requested ReadingDateTime is ignored because the date column is always added
                 // first.
                 case DataColumnType.ReadingDateTime:
@@ -255,6 +282,33 @@ public class DataPoints : IDataPoint
                         row[i] = res.MeterDataDevice.Channel.ToUpper();
 
                         key += $"[{row[i]}]";
+                        break;
+
+                    case DataColumnType.KwhAll:
+                    case DataColumnType.ImportActiveEnergy:
+                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyImport ? res.MeterDataRead.Value : null;
+                        break;
+                    case DataColumnType.ExportActiveEnergy:
+                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyExport ? res.MeterDataRead.Value : null;
+                        break;
+                    case DataColumnType.TotalActivePowerCalc:
+                    case DataColumnType.PeakKwDailyAll:
+                        // The interval's energy spread over the interval: kWh * 60 / minutes.
+                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyImport && res.MeterDataDevice.IntervalMinutes > 0
+                            ? res.MeterDataRead.Value * 60 / res.MeterDataDevice.IntervalMinutes : null;
+                        break;
+                    case DataColumnType.Voltage:
+                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.Voltage ? res.MeterDataRead.Value : null;
+                        break;
+                    // The reads carry no emission factor.
+                    case DataColumnType.CO2Emission:
+                        row[i] = null;
+                        break;
+                    case DataColumnType.LoadProfileStatus:
+                        row[i] = (int)res.MeterDataRead.QualityCode;
+                        break;
+                    case DataColumnType.EstimationReason:
+                        row[i] = res.MeterDataRead.Reason;
                         break;
                     default:
                         throw new NotImplementedException();
