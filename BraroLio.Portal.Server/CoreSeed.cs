@@ -22,6 +22,14 @@ public static class CoreSeed
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
 
+        // The entity types labels are made for, and the resources the pages and routes name.
+        foreach (var type in seed.GetSection("LabelEntityTypes").Get<string[]>() ?? [])
+            if (!repo.LabelEntityTypes.Items.Any(x => x.LabelEntityTypeName == type))
+                repo.LabelEntityTypes.Add(new LabelEntityType { LabelEntityTypeName = type });
+        foreach (var name in seed.GetSection("Resources").Get<string[]>() ?? [])
+            if (!repo.Resources.Items.Any(x => x.ResourceName == name))
+                repo.Resources.Add(new Resource { ResourceName = name });
+
         var loginSeed = seed.GetSection("Login");
         var login = repo.Logins.Items.FirstOrDefault(x => x.UserIdentifier == loginSeed["UserIdentifier"]);
         if (login is null)

@@ -1,0 +1,185 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using Microsoft.EntityFrameworkCore;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Interface;
+using BraroLio.Stubs.BillingSystem;
+
+namespace BraroLio.Tests.Server;
+
+/// <summary>
+/// The accounts, sites, usage, labels, notes and home-dashboard jobs through the server, over rows the
+/// billing system's replication writes (the portal's tables), its own store (the stand-in's schema
+/// "billing") and the market's trading prices.
+/// </summary>
+public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
+{
+    private static readonly DateTime Today = DateTime.Today;
+
+    /// <summary>
+    /// A customer with a parent account and two site accounts, in the portal's copy and in the
+    /// billing system's store, each site with a day of half-hourly reads (1 kWh each) yesterday.
+    /// </summary>
+    private async Task<(string parent, string first, string second)> AccountsAsync()
+    {
+        var key = Random.Shared.Next(10_000_000, 99_999_999);
+        var (parent, first, second) = ($"1{key}", $"2{key}", $"3{key}");
+        await app.Db(async repo =>
+        {
+            var org = await repo.Orgs.Items.SingleAsync(x => x.OrgCode == "demo");
+            var customer = new Customer { OrgId = org.OrgId, CustomerCode = $"C{key}", CustomerName = $"Customer {key}", Active = true };
+            repo.Customers.Add(customer);
+            await repo.SaveChangesAsync();
+            Account Make(string number, Account? up, decimal balance) => new()
+            {
+                OrgId = org.OrgId, CustomerId = customer.CustomerId, AccountNumber = number, AccountName = $"Name {number}",
+                Active = true, AccountStatus = "Active", AccountBalance = balance, ParentAccount = up,
+                Path = up is null ? number : $"{up.AccountNumber}/{number}", SiteCode = up is null ? null : $"S{number}",
+                ActualStartDate = Today.AddYears(-1), ActualEndDate = Today.AddYears(5),
+            };
+            var top = Make(parent, null, 0);
+            var accounts = new[] { top, Make(first, top, 412.5m), Make(second, top, 88.2m) };
+            foreach (var account in accounts) repo.Accounts.Add(account);
+            await repo.SaveChangesAsync();
+
+            await using var billing = new BillingStore(repo.Database.GetConnectionString()!);
+            billing.Customers.Add(new BillingCustomer { CustomerId = customer.CustomerId, CustomerNumber = customer.CustomerCode, CustomerName = customer.CustomerName });
+            billing.Accounts.AddRange(accounts.Select(x => new BillingAccount
+            {
+                AccountId = x.AccountId, AccountNumber = x.AccountNumber, AccountName = x.AccountName!, CustomerNumber = customer.CustomerCode,
+                ParentAccountId = x.ParentAccountId, SiteCode = x.SiteCode, Balance = x.AccountBalance ?? 0,
+            }));
+            foreach (var account in accounts.Skip(1))
+            {
+                billing.Sites.Add(new BillingSite { SiteCode = account.SiteCode!, SiteName = $"Site {account.AccountNumber}", AccountNumber = account.AccountNumber, NetworkName = "Energex" });
+                billing.MeterReads.AddRange(Enumerable.Range(0, 48).Select(i => new BillingMeterRead
+                {
+                    SiteCode = account.SiteCode!, MeterSerial = "M1", Channel = "E1", ReadTime = Today.AddDays(-1).AddMinutes(30 * i), Value = 1,
+                }));
+            }
+            await billing.SaveChangesAsync();
+            return 0;
+        });
+        return (parent, first, second);
+    }
+
+    private static DataPointQueryDto Daily(params DataColumnType[] columns) => new()
+    {
+        FromDate = Today.AddDays(-1), ToDate = Today.AddDays(-1), AggregationLevel = AggregationLevel.Daily,
+        Columns = columns.Select(x => new RequestedDataColumn { ColumnType = x, Aggregation = AggregationType.Sum }).ToList(),
+    };
+
+    [Fact]
+    public async Task HomeDashboardShowsTheAccountSummaryAndTheMarketPrices()
+    {
+        var (_, first, _) = await AccountsAsync();
+        await app.Db(repo => repo.Database.ExecuteSqlAsync(
+            $"INSERT INTO market.trading_price (settlement_date, region_id, rrp) VALUES ({DateTime.Now}, 'QLD1', 84.12)"));
+        var client = app.Admin();
+
+        var summary = await client.GetFromJsonAsync<AccountSummaryDto>($"api/org/demo/account/{first}/summary");
+        var prices = await client.GetFromJsonAsync<QueryResult<WholeSalePriceItemDto>>("api/market/currentprices");
+
+        Assert.Equal(412.5m, summary!.AccountBalance);
+        Assert.Contains(prices!.Items, x => x.RegionId == "QLD1" && x.RRP == 84.12m);
+    }
+
+    [Fact]
+    public async Task AccountsSearchFindsTheAccountAndItsEditIsWrittenToTheBillingSystem()
+    {
+        var (_, first, _) = await AccountsAsync();
+        var client = app.Admin();
+
+        var found = await client.GetFromJsonAsync<QueryResult<AccountItemDto>>($"api/org/demo/account?Search={first}");
+        var edited = await client.PutAsJsonAsync($"api/org/demo/account/{first}",
+            new AccountUpdateDto { AccountNumber = first, SiteNickName = "Depot", PrimaryContactEmail = "dana@example.com", PhoneNumber = "0733334444" });
+        var refused = await client.PutAsJsonAsync($"api/org/demo/account/{first}",
+            new AccountUpdateDto { AccountNumber = first, SiteNickName = "Other", PrimaryContactEmail = "" });
+
+        Assert.Equal(first, Assert.Single(found!.Items).AccountNumber);
+        Assert.Equal(HttpStatusCode.OK, edited.StatusCode);
+        Assert.Equal("dana@example.com", (await edited.Content.ReadFromJsonAsync<AccountDataDto>())!.Contacts.Single().Email);
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        var stored = await app.Db(async repo =>
+        {
+            await using var billing = new BillingStore(repo.Database.GetConnectionString()!);
+            return await billing.Accounts.SingleAsync(x => x.AccountNumber == first);
+        });
+        Assert.Equal("Depot", stored.SiteNickName);
+    }
+
+    [Fact]
+    public async Task SitesListAndASitesMeterDataComeFromTheBillingSystem()
+    {
+        var (_, first, second) = await AccountsAsync();
+        var client = app.Admin();
+
+        var sites = await client.GetFromJsonAsync<QueryResult<SiteItemDto>>($"api/org/demo/site?Search={first}");
+        var site = await client.GetFromJsonAsync<SiteDataDto>($"api/org/demo/site/S{first}");
+        var frame = await (await client.PostAsJsonAsync($"api/org/demo/site/S{first}/meterData",
+            Daily(DataColumnType.ReadTime, DataColumnType.KwhAll, DataColumnType.PeakKwDailyAll))).Content.ReadFromJsonAsync<JsonObject>();
+
+        Assert.Equal([$"S{first}"], sites!.Items.Select(x => x.SiteCode));
+        Assert.Equal(first, site!.AccountNumber);
+        var row = Assert.Single(frame!["data"]!.AsArray())!.AsArray();
+        Assert.Equal(48m, row[1]!.GetValue<decimal>());
+        Assert.Equal(96m, row[2]!.GetValue<decimal>());
+    }
+
+    [Fact]
+    public async Task UsageComparesTwoSitesUnderTheAccountTree()
+    {
+        var (parent, first, second) = await AccountsAsync();
+        var client = app.Admin();
+
+        var top = await client.GetFromJsonAsync<TreeQueryResult<AccountNodeDto>>("api/org/demo/account/tree");
+        var parentId = top!.Items.Single(x => x.AccountNumber == parent).AccountId;
+        var children = await client.GetFromJsonAsync<TreeQueryResult<AccountNodeDto>>($"api/org/demo/account/tree?accountId={parentId}");
+        var usage = new List<JsonObject>();
+        foreach (var child in children!.Items)
+            usage.Add((await (await client.PostAsJsonAsync($"api/org/demo/site/{child.SiteCode}/meterData",
+                Daily(DataColumnType.ImportActiveEnergy, DataColumnType.ExportActiveEnergy))).Content.ReadFromJsonAsync<JsonObject>())!);
+
+        Assert.True(top.Items.Single(x => x.AccountNumber == parent).IsHasChild);
+        Assert.Equal([first, second], children.Items.Select(x => x.AccountNumber));
+        Assert.All(usage, frame => Assert.Equal(48m, frame["data"]![0]![1]!.GetValue<decimal>()));
+    }
+
+    [Fact]
+    public async Task LabelPutOnTwoAccountsListsThemByLabel()
+    {
+        var (_, first, second) = await AccountsAsync();
+        var client = app.Admin();
+        var name = $"Key {first}";
+
+        var created = await client.PostAsJsonAsync("api/org/demo/label/Account", new LabelCreateDto { LabelName = name, LabelDescription = "Key sites", Colour = "#f00" });
+        var added = await client.PostAsJsonAsync($"api/org/demo/label/Account/{Uri.EscapeDataString(name)}/AddItems", new[] { first, second });
+        var listed = await client.GetFromJsonAsync<QueryResult<AccountItemDto>>($"api/org/demo/account?Labels={Uri.EscapeDataString(name)}");
+
+        Assert.Equal(HttpStatusCode.OK, created.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, added.StatusCode);
+        Assert.Equal([first, second], listed!.Items.Select(x => x.AccountNumber).Order());
+        Assert.All(listed.Items, x => Assert.Equal(name, Assert.Single(x.Labels).LabelName));
+    }
+
+    [Fact]
+    public async Task NoteOnAnAccountIsAddedEditedAndDeleted()
+    {
+        var (_, first, _) = await AccountsAsync();
+        var client = app.Admin();
+
+        var created = await (await client.PostAsJsonAsync("api/org/demo/note", new NoteCreateDto
+            { EntityType = "Account", EntityRef = first, Title = "Gate code", HtmlContent = "<p>1234</p>" })).Content.ReadFromJsonAsync<NoteDataDto>();
+        var edited = await client.PutAsJsonAsync($"api/org/demo/note/{created!.Id}", new NoteUpdateDto { Title = "Gate code", HtmlContent = "<p>4321</p>" });
+        var afterEdit = await client.GetFromJsonAsync<NoteDataDto>($"api/org/demo/note/{created.Id}");
+        var deleted = await client.DeleteAsync($"api/org/demo/note/{created.Id}");
+        var listed = await client.GetFromJsonAsync<QueryResult<NoteItemDto>>($"api/org/demo/note?EntityType=Account&EntityRefList={first}");
+
+        Assert.Equal(HttpStatusCode.OK, edited.StatusCode);
+        Assert.Equal("<p>4321</p>", afterEdit!.HtmlContent);
+        Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
+        Assert.Empty(listed!.Items);
+    }
+}
