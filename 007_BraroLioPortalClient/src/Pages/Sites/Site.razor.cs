@@ -82,13 +82,13 @@ namespace BraroLio.Portal.Client.Pages.Sites
             {
                 return null;
             }
-            // Before any date change _dateRange and _aggregationLevel are still at their defaults,
-            // so the first load sends those default values.
+            // Before any date change _dateRange is unset, so no dates are sent and the server takes
+            // its default range; _aggregationLevel is still at its default.
             var query = new DataPointQueryDto()
             {
                 Title = "Averaged Monthly Consumption",
-                FromDate = _dateRange.Start,
-                ToDate = _dateRange.End,
+                FromDate = _dateRange?.Start,
+                ToDate = _dateRange?.End,
                 AggregationLevel = _aggregationLevel,
                 Columns = new List<RequestedDataColumn>
                 {

@@ -163,8 +163,8 @@ namespace BraroLio.Portal.Client.Pages.Usage
             DataPointQueryDto dataPointQueryDto = new DataPointQueryDto
             {
                 Title = nmi,
-                FromDate = _dateRange.Start,
-                ToDate = _dateRange.End,
+                FromDate = _dateRange?.Start,
+                ToDate = _dateRange?.End,
                 AggregationLevel = _aggregationLevel,
                 Columns = new List<RequestedDataColumn>
                     {
