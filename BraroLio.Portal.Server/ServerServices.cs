@@ -12,6 +12,8 @@ using BraroLio.Stubs.Messaging;
 using BraroLio.Stubs.Taldaza;
 using BraroLio.Stubs.Taldaza.Controllers;
 using Microsoft.EntityFrameworkCore;
+using BraroLio.Stubs.MarketPrices;
+using BraroLio.Portal.Service.Cache;
 
 namespace BraroLio.Portal.Server;
 
@@ -42,6 +44,9 @@ public static class ServerServices
             new CoreRepo(new DbContextOptionsBuilder<CoreRepo>().UseSqlServer(config.GetConnectionString("Billing")).Options));
         services.AddKeyedScoped<IInvoiceDataProvider>(ReconciliationController.SqlServerBilling, (sp, key) =>
             new InvoiceDataProvider(sp.GetRequiredKeyedService<CoreRepo>(key)));
+        services.AddMemoryCache();
+        services.AddSingleton<ICacheManager, CacheManager>();
+        services.AddMarketPrices(config);
         return services;
     }
 }
