@@ -31,6 +31,8 @@ public static class ServerServices
         services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
         services.AddAsyncJobs();
+        services.AddScoped<IMeterDataProvider, MeterDataProvider>();
+        services.AddSingleton(config.GetSection(AzureStorageProviderOptions.SectionName).Get<AzureStorageProviderOptions>() ?? new AzureStorageProviderOptions());
         return services;
     }
 }

@@ -3,10 +3,12 @@
 // request itself) and a nomination's notification e-mail; other job names have no job here.
 using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using SendGrid.Helpers.Mail;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models.FileRequests;
 using BraroLio.Portal.Model.Models.ProgressivePurchasing;
@@ -16,7 +18,11 @@ using static BraroLio.Portal.Service.ITemplateService;
 
 namespace BraroLio.Stubs.AsyncJobs;
 
-public class AsyncService(JobHost host, MasterService masterService) : IAsyncService, IRequestJobProvider
+/// <summary>
+/// A file request's job starts AsyncJobs:FileRequestDelaySeconds after it is made (the queue's latency:
+/// the request is seen pending and can be cancelled before it runs).
+/// </summary>
+public class AsyncService(JobHost host, MasterService masterService, IConfiguration config) : IAsyncService, IRequestJobProvider
 {
     public const string FileRequestJob = "ProcessFileRequest";
     public const string NominationNotificationJob = "NominationNotification";
@@ -44,7 +50,8 @@ public class AsyncService(JobHost host, MasterService masterService) : IAsyncSer
     public Task<string> StartProcessingFileRequestAsync(int fileRequestId) => CreateJobAsync(fileRequestId);
 
     public Task<string> CreateJobAsync(int requestId) =>
-        Task.FromResult(host.Start(FileRequestJob, Json(new FileRequestInput(requestId))).InstanceId);
+        Task.FromResult(host.Start(FileRequestJob, Json(new FileRequestInput(requestId)),
+            TimeSpan.FromSeconds(config.GetValue("AsyncJobs:FileRequestDelaySeconds", 0))).InstanceId);
 
     public Task CancelJobAsync(string orchestrationId) => host.TerminateAsync(orchestrationId);
 
@@ -92,10 +99,15 @@ public class AsyncService(JobHost host, MasterService masterService) : IAsyncSer
         var id = JsonSerializer.Deserialize<FileRequestInput>(input)!.FileRequestId;
         var repo = services.GetRequiredService<ICoreRepo>();
         // The creator stores this job's id on the request right after starting it: waiting for that
-        // save keeps it from overwriting what the job stores.
-        for (var i = 0; i < 50 && string.IsNullOrEmpty(await repo.FileRequestDownloads.Items.AsNoTracking()
-                 .Where(r => r.FileRequestId == id).Select(r => r.OrchestrationId).FirstOrDefaultAsync(cancel)); i++)
+        // save keeps it from overwriting what the job stores. Only a pending request is worked.
+        var stored = await StoredAsync(repo, id, cancel);
+        for (var i = 0; i < 50 && string.IsNullOrEmpty(stored?.OrchestrationId); i++)
+        {
             await Task.Delay(100, cancel);
+            stored = await StoredAsync(repo, id, cancel);
+        }
+        if (stored is null || !FileDownloadStatusExtensions.PendingList.Contains(stored.Status))
+            return Json(new { Outcome = "NotPending", Status = stored?.Status.ToString() });
 
         var master = services.GetRequiredService<MasterService>();
         foreach (var child in await master.GetSubTasksAsync(id))
@@ -103,6 +115,9 @@ public class AsyncService(JobHost host, MasterService masterService) : IAsyncSer
         var result = await ProcessAsync(master, id, cancel);
         return Json(new { Outcome = result.resultOutcome.ToString(), result.ErrorMessage });
     }
+
+    private static Task<FileRequestDownload?> StoredAsync(ICoreRepo repo, int id, CancellationToken cancel) =>
+        repo.FileRequestDownloads.Items.AsNoTracking().FirstOrDefaultAsync(r => r.FileRequestId == id, cancel);
 
     /// <summary>One request, run again (up to three times) while the provider asks for a retry.</summary>
     private static async Task<ProcessRequestsResult> ProcessAsync(MasterService master, int requestId, CancellationToken cancel)

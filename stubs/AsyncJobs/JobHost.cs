@@ -148,6 +148,9 @@ public class JobHost(IReadOnlyDictionary<string, JobWork> jobs)
             lock (instance)
                 if (instance.Status == JobStatus.Running) instance.Set(JobStatus.Completed, output);
         }
+        catch (OperationCanceledException) when (instance.Cancel.IsCancellationRequested)
+        {
+        }
         catch (Exception e)
         {
             log.LogWarning(e, "Job {Name} {InstanceId} failed", instance.Name, instance.InstanceId);

@@ -67,7 +67,7 @@ public class LocalDiskStorageProvider : IStorageProvider
             foreach (var (name, file) in subFiles)
             {
                 if (file is null) continue;
-                zip.CreateEntryFromFile(PortalFilePath(file), name);
+                zip.CreateEntryFromFile(PortalFilePath(file), string.IsNullOrEmpty(name) ? file.FileName! : $"{name.TrimEnd('/')}/{file.FileName}");
             }
         }
         return Path.GetRelativePath(_root, path).Replace('\\', '/');

@@ -46,8 +46,8 @@ public interface IStorageProvider
     Task<Stream> ReadStream(PortalFile portalFile, bool isDownload = false);
     Task<bool> ConfirmFileExists(PortalFile portalFile);
     /// <summary>
-    /// Each sub-file is added under the name given in its tuple, so that name and not the file's
-    /// own name is the entry name.
+    /// Each sub-file is added under its own file name, in the zip folder given in its tuple (the
+    /// zip's root when that is empty).
     /// </summary>
     Task<string> ArchiveFile(PortalFile zipFile, List<(string name, PortalFile file)> subFiles);
 

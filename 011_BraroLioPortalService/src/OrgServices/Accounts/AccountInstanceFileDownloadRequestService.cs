@@ -39,18 +39,18 @@ public class AccountInstanceFileDownloadRequestService : IFileDownloadRequest
             queryRequest = new FileDownloadRequestQueryDto();
         }
 
-        // Account numbers match case-insensitively here, and child requests (those with a parent
-        // id) are left out. The request type must equal the query's, so a null type matches only
-        // rows whose type is also null.
+        // Account numbers match case-insensitively here (without one: every request of the org),
+        // and child requests (those with a parent id) are left out. Without a request type every
+        // type is listed.
         var query = _internalContext.CoreRepo.FileRequestDownloads.Items
-            .Where(n => n.Account.AccountNumber.ToLower() == _accountNumber.ToLower() 
-                        && (n.ParentFileRequestId.HasValue == false) && (int?)n.RequestType == (int?)queryRequest.RequestType) 
+            .Where(n => (_accountNumber == string.Empty ? n.OrgId == _internalContext.EntityOrg.OrgId : n.Account.AccountNumber.ToLower() == _accountNumber.ToLower())
+                        && (n.ParentFileRequestId.HasValue == false) && (queryRequest.RequestType == null || n.RequestType == queryRequest.RequestType)) 
             .Select(n => new FileDownloadRequestItemDto
             {
                 FileDownloadRequestId = n.FileRequestId, 
                 AccountNumber = n.Account.AccountNumber,
-                FromDate = (DateTime)n.FromDate,
-                ToDate = (DateTime)n.ToDate,
+                FromDate = n.FromDate ?? DateTime.MinValue,
+                ToDate = n.ToDate ?? DateTime.MinValue,
                 NoCache = n.NoCache,
                 RequestType = n.RequestType,
                 Status = n.Status,

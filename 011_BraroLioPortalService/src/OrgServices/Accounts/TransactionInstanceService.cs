@@ -60,7 +60,7 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
                 UserId = _internalContext.UserItemDto.UserId,
                 AccountNumber = _accountNumber ?? string.Empty,
                 EntityType = FileDownloadEntityType.Account,
-                RequestType = FileRequestType.AccountTransactions
+                RequestType = FileRequestType.AccountFinance
             });
 
             var response = new TransactionResponseDownloadDto
