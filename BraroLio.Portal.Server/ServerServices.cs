@@ -36,6 +36,8 @@ public static class ServerServices
         services.AddScoped<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
         services.AddAsyncJobs();
+        services.AddScoped<IMeterDataProvider, MeterDataProvider>();
+        services.AddSingleton(config.GetSection(AzureStorageProviderOptions.SectionName).Get<AzureStorageProviderOptions>() ?? new AzureStorageProviderOptions());
         services.AddTaldaza(config);
         // 011's billing invoice data: its EF queries read the portal's database; its SQL Server
         // statements (the time series) run on the SQL Server named by ConnectionStrings:Billing.
