@@ -21,8 +21,6 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
 {
     private const string Org = "api/org/demo/";
     private static readonly DateOnly From = new(DateTime.Today.Year + 1, 1, 1);
-    private static readonly string[] Resources =
-        ["/org/pp/agreements", "/org/pp/purchasecontractperiod", "/org/pp/purchasecontractperiod/purchaseswap", "/org/pp/purchase_groups"];
 
     private readonly HttpClient _admin = app.Admin();
 
@@ -35,13 +33,11 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
 
     /// <summary>
     /// Rows from outside the portal: a product with two quarterly periods in next year's first half and its prices
-    /// (system admin, market feed), a customer (billing replication), the pages' resources (system admin).
+    /// (system admin, market feed) and a customer (billing replication).
     /// </summary>
     private Task<(int ProductId, int CustomerId)> Market(string code) => app.Db(async repo =>
     {
         var org = await repo.Orgs.Items.SingleAsync(x => x.OrgCode == "demo");
-        foreach (var name in Resources.Where(n => !repo.Resources.Items.Any(x => x.ResourceName == n)))
-            repo.Resources.Add(new Resource { ResourceName = name });
         var product = new Product
         {
             ProductCode = code, ProductName = code, Region = "NSW", Unit = "$/MWh", DatePeriod = "Q", Active = true,
