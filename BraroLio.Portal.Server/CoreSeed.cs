@@ -8,8 +8,8 @@ namespace BraroLio.Portal.Server;
 /// <summary>
 /// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the setting groups
 /// (one row per enum member, as OrgSetting's foreign keys ask), the system login that seeded settings
-/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore) and their
-/// OrgSettings. Rows that exist already are left as they are.
+/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the resources
+/// named in "Resources" and the orgs' OrgSettings. Rows that exist already are left as they are.
 /// </summary>
 public static class CoreSeed
 {
@@ -52,6 +52,9 @@ public static class CoreSeed
                     OrgDb = string.Empty,
                 });
         }
+        foreach (var name in seed.GetSection("Resources").Get<string[]>() ?? [])
+            if (!repo.Resources.Items.Any(x => x.ResourceName == name))
+                repo.Resources.Add(new Resource { ResourceName = name });
         repo.SaveChanges();
 
         foreach (var setting in seed.GetSection("OrgSettings").GetChildren())

@@ -8,6 +8,7 @@ using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices.Files;
 using BraroLio.Portal.Service.Resolvers;
 using BraroLio.Stubs.Messaging;
+using BraroLio.Stubs.Settlements;
 
 namespace BraroLio.Portal.Server;
 
@@ -29,6 +30,7 @@ public static class ServerServices
         services.AddSingleton<ITemplateService, TemplateService>();
         services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
+        services.AddSettlementsStandIn(config);
         return services;
     }
 }
