@@ -34,10 +34,10 @@ public class SettlementContractController(SettlementStore store, ICoreRepo coreR
 
     /// <summary>
     /// Syncs one contract: added to or updated in the portal's list when the service holds it,
-    /// removed from it when the service does not (null then).
+    /// removed from it when the service does not (JSON null then, as the client reads an answer).
     /// </summary>
     [HttpPost("{contractName}/sync")]
-    public async Task<ContractDataDto?> Sync(string org, string contractName, DateTime date, bool force = false)
+    public async Task<JsonResult> Sync(string org, string contractName, DateTime date, bool force = false)
     {
         var contract = await Store.Contracts.FirstOrDefaultAsync(x => x.OrgCode == org && x.ContractName == contractName);
         if (contract is null)
@@ -46,12 +46,12 @@ public class SettlementContractController(SettlementStore store, ICoreRepo coreR
                 .FirstOrDefaultAsync(x => x.OrgCode == org && x.ContractName == contractName && !x.PurchaseSwaps.Any());
             if (portal is not null) coreRepo.Contracts.Delete(portal);
             await coreRepo.SaveChangesAsync();
-            return null;
+            return new JsonResult(null);
         }
         var synced = await SyncAsync(org, contract, date);
         await coreRepo.SaveChangesAsync();
         await Store.SaveChangesAsync();
-        return new ContractDataDto
+        return new JsonResult(new ContractDataDto
         {
             ContractId = synced.ContractId,
             OrgCode = contract.OrgCode,
@@ -71,7 +71,7 @@ public class SettlementContractController(SettlementStore store, ICoreRepo coreR
             LogTxt = contract.LogTxt,
             SuccessfulImport = contract.SuccessfulImport,
             LastImportRunDate = contract.LastImportRunDate,
-        };
+        });
     }
 
     private async Task<Contract> SyncAsync(string org, ContractItemDto contract, DateTime date)

@@ -68,16 +68,17 @@ public class CaseComparisonHierarchy : ComponentBase
         builder.CloseComponent();
 
         builder.OpenComponent<MudTreeView<TreeNodeModel>>(34);
-        builder.AddComponentParameter(35, "Items", _hierarchies.ComparisonTreeNodes);
+        builder.AddComponentParameter(35, "Items", ToTreeItems(_hierarchies.ComparisonTreeNodes));
         builder.AddComponentParameter(36, "Hover", true);
         builder.AddComponentParameter(37, "SelectedValueChanged", EventCallback.Factory.Create<TreeNodeModel>(this, OnSelectedTreeNodeChanged));
-        builder.AddAttribute(38, "ItemTemplate", (RenderFragment<TreeNodeModel>)(node => item =>
+        builder.AddAttribute(38, "ItemTemplate", (RenderFragment<TreeItemData<TreeNodeModel>>)(data => item =>
         {
+            var node = data.Value!;
             item.OpenComponent<MudTreeViewItem<TreeNodeModel>>(39);
             item.AddComponentParameter(40, "Text", node.NodeText);
             item.AddComponentParameter(41, "EndIcon", node.Icon);
             item.AddComponentParameter(42, "EndIconColor", node.Color);
-            item.AddComponentParameter(43, "Items", node.Children);
+            item.AddComponentParameter(43, "Items", data.Children);
             item.AddComponentParameter(44, "Value", node);
             item.AddComponentParameter(45, "Expanded", node.IsExpanded);
             // Expansion is stored on the node itself, so it survives re-renders only while the
@@ -87,6 +88,9 @@ public class CaseComparisonHierarchy : ComponentBase
         }));
         builder.CloseComponent();
     }
+
+    private static List<TreeItemData<TreeNodeModel>> ToTreeItems(IEnumerable<TreeNodeModel> nodes) =>
+        nodes.Select(n => new TreeItemData<TreeNodeModel> { Value = n, Expandable = n.Children.Count > 0, Children = ToTreeItems(n.Children) }).ToList();
 
     /// <summary>
     /// Uses sequence numbers sequence to sequence+5; callers must leave that range free.
