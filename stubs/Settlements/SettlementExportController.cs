@@ -112,8 +112,7 @@ public class SettlementExportController(SettlementStore store, IConfiguration co
     }
 
     /// <summary>
-    /// The address of an exported file of the participant: its FileUrl, else where the storage
-    /// stand-in serves {container}/{location}/{file name}.
+    /// The address of an exported file of the participant.
     /// </summary>
     [HttpGet("participant/{participantCode}/export/detail/{exportDetailId:int}/file")]
     public async Task<JsonResult> DetailFile(string org, string participantCode, int exportDetailId)
@@ -122,12 +121,10 @@ public class SettlementExportController(SettlementStore store, IConfiguration co
         var detail = await Store.ExportDetails.AsNoTracking()
             .FirstOrDefaultAsync(x => x.ExportDetailId == exportDetailId && x.ParticipantId == participant.ParticipantId)
             ?? throw new BraroLio.Common.Exceptions.AlsalioNotFoundException($"Export detail {exportDetailId} not found for {participantCode}");
-        return new JsonResult(!string.IsNullOrWhiteSpace(detail.FileUrl) ? detail.FileUrl
-            : SettlementController.StorageUrl(config, string.Join('/', new[] { detail.Container, detail.FileLocation, detail.FileName }
-                .Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => x.Trim('/')))));
+        return new JsonResult(Dto(detail).FileUrl);
     }
 
-    private static async Task<PageResponse<ExportDetail>> PageAsync<T>(IQueryable<ExportDetailRow> query, PageRequest<T> request)
+    private async Task<PageResponse<ExportDetail>> PageAsync<T>(IQueryable<ExportDetailRow> query, PageRequest<T> request)
     {
         request.ValidatePageParameters();
         var total = await query.CountAsync();
@@ -146,7 +143,11 @@ public class SettlementExportController(SettlementStore store, IConfiguration co
         };
     }
 
-    private static ExportDetail Dto(ExportDetailRow x) => new()
+    /// <summary>
+    /// An exported file's address is its FileUrl, else where the storage stand-in serves
+    /// {container}/{location}/{file name}.
+    /// </summary>
+    private ExportDetail Dto(ExportDetailRow x) => new()
     {
         ExportDetailId = x.ExportDetailId,
         OrgCode = x.OrgCode,
@@ -155,7 +156,9 @@ public class SettlementExportController(SettlementStore store, IConfiguration co
         Container = x.Container,
         FileLocation = x.FileLocation,
         FileName = x.FileName,
-        FileUrl = x.FileUrl,
+        FileUrl = !string.IsNullOrWhiteSpace(x.FileUrl) ? x.FileUrl
+            : SettlementController.StorageUrl(config, string.Join('/', new[] { x.Container, x.FileLocation, x.FileName }
+                .Where(p => !string.IsNullOrWhiteSpace(p)).Select(p => p.Trim('/')))),
         CaseId = x.CaseId,
         RowCount = x.RowCount,
         ParticipantId = x.ParticipantId,
