@@ -8,8 +8,8 @@ namespace BraroLio.Portal.Server;
 /// <summary>
 /// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the setting groups
 /// (one row per enum member, as OrgSetting's foreign keys ask), the system login that seeded settings
-/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore) and their
-/// OrgSettings. Rows that exist already are left as they are.
+/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the label entity types
+/// and resources named in "LabelEntityTypes" and "Resources", and the orgs' OrgSettings. Rows that exist already are left as they are.
 /// </summary>
 public static class CoreSeed
 {

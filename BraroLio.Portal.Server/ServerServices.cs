@@ -14,6 +14,7 @@ using BraroLio.Stubs.Taldaza.Controllers;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Stubs.MarketPrices;
 using BraroLio.Portal.Service.Cache;
+using BraroLio.Stubs.Settlements;
 
 namespace BraroLio.Portal.Server;
 
@@ -49,6 +50,7 @@ public static class ServerServices
         services.AddMemoryCache();
         services.AddSingleton<ICacheManager, CacheManager>();
         services.AddMarketPrices(config);
+        services.AddSettlementsStandIn(config);
         return services;
     }
 }
