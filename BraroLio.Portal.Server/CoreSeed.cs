@@ -21,6 +21,34 @@ public static class CoreSeed
         foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
+        // The lookup rows the alerts' and the event log's foreign keys ask for, one per enum member.
+        foreach (var type in Enum.GetValues<AlertTypeEnum>())
+            if (!repo.Set<AlertType>().Any(x => x.AlertTypeId == type))
+                repo.Add(new AlertType { AlertTypeId = type, Name = type.ToString() });
+        foreach (var type in Enum.GetValues<AlertConditionTypeEnum>())
+            if (!repo.Set<AlertConditionType>().Any(x => x.AlertConditionTypeId == type))
+                repo.Add(new AlertConditionType { AlertConditionTypeId = type, Name = type.ToString() });
+        foreach (var type in Enum.GetValues<DeliveryMethodTypeEnum>())
+            if (!repo.Set<DeliveryMethodType>().Any(x => x.DeliveryMethodTypeId == type))
+                repo.Add(new DeliveryMethodType { DeliveryMethodTypeId = type, Name = type.ToString() });
+        foreach (var type in Enum.GetValues<EventLogTypeEnum>())
+            if (!repo.Set<EventLogType>().Any(x => x.EventLogTypeId == type))
+                repo.Add(new EventLogType { EventLogTypeId = type, EventLogTypeName = type.ToString() });
+
+        // The resources the routes' permissions name (Seed:Resources); each one's parent is the one
+        // named by its path less the last segment ("/org" for "/org/user").
+        var resources = repo.Set<Resource>();
+        foreach (var name in (seed.GetSection("Resources").Get<string[]>() ?? []).OrderBy(x => x.Length))
+        {
+            if (resources.Any(x => x.ResourceName == name)) continue;
+            var parentName = name[..name.LastIndexOf('/')];
+            resources.Add(new Resource
+            {
+                ResourceName = name,
+                ParentResource = resources.Local.FirstOrDefault(x => x.ResourceName == parentName)
+                                 ?? resources.FirstOrDefault(x => x.ResourceName == parentName),
+            });
+        }
 
         var loginSeed = seed.GetSection("Login");
         var login = repo.Logins.Items.FirstOrDefault(x => x.UserIdentifier == loginSeed["UserIdentifier"]);

@@ -44,6 +44,7 @@ public class PortalServiceFactory(IServiceProvider services, IIdentityResolver i
 /// <summary>
 /// The API's controllers: each action builds the request's Service through Portal.
 /// </summary>
+[TypeFilter(typeof(EventLogFilter))]
 public abstract class PortalControllerBase : ControllerBase
 {
     protected PortalServiceFactory Portal => ActivatorUtilities.CreateInstance<PortalServiceFactory>(HttpContext.RequestServices);

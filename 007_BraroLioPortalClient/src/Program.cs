@@ -80,6 +80,9 @@ public class Program
         {
             builder.Configuration.Bind("Auth0", options.ProviderOptions);
             options.ProviderOptions.ResponseType = "code";
+            // The sign-in tokens carry the roles (AlsalioAdmin) in the "role" claim, which the
+            // [Authorize(Roles = ...)] pages check.
+            options.UserOptions.RoleClaim = "role";
 
             // The audience parameter is added only when configured. Adding a null value here would
             // send an empty audience to the provider.

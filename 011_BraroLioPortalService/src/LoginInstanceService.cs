@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using BraroLio.Common.Exceptions;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Service.ExtensionMethods;
 
 namespace BraroLio.Portal.Service;
 
@@ -161,17 +162,21 @@ public class LoginInstanceService : ILoginInstance, IEntityInstance<LoginDataDto
         _internalContext.ValidatePermissions();
 
         var login = await GetLogin();
-        ProcessLoginUpdate(item, login, _internalContext.Storage);
+        var (emailChanged, mobileChanged) = ProcessLoginUpdate(item, login, _internalContext.Storage);
 
         _internalContext.CoreRepo.Logins.Update(login);
         await _internalContext.CoreRepo.SaveChangesAsync();
+        await login.SendVerificationCodes(_internalContext, emailChanged, mobileChanged);
 
         // Reloads the login through the same lookup and permission check so the result reflects
         // the saved state.
         return await DataAsync();
     }
 
-    internal static void ProcessLoginUpdate(LoginUpdateDto item, Login login, IStorageProvider storageProvider)
+    /// <summary>
+    /// Applies the update; true for the e-mail and the mobile whose verification code was made anew.
+    /// </summary>
+    internal static (bool EmailChanged, bool MobileChanged) ProcessLoginUpdate(LoginUpdateDto item, Login login, IStorageProvider storageProvider)
     {
         //update the email verification status and generate a new email verification code if the email is changed
         var currentEmail = login.Email;
@@ -205,6 +210,7 @@ public class LoginInstanceService : ILoginInstance, IEntityInstance<LoginDataDto
             // six digits.
             login.MobileVerificationCode = RandomNumberGenerator.GetInt32(999999).ToString("000000");
             login.MobileVerificationSent = DateTime.UtcNow;
-        }  
+        }
+        return (currentEmail != login.Email, currentMobile != login.Mobile);
     }
 }

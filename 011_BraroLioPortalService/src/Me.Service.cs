@@ -2,6 +2,7 @@ using FluentValidation;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Service.ExtensionMethods;
 
 namespace BraroLio.Portal.Service
 {
@@ -114,9 +115,10 @@ namespace BraroLio.Portal.Service
             var login = await _internalContext.CoreRepo.Logins.Items
                 .Where(x => x.LoginId == _internalContext.EntityLogin.LoginId)
                 .FirstAsync();
-            LoginInstanceService.ProcessLoginUpdate(item, login, _internalContext.Storage);
+            var (emailChanged, mobileChanged) = LoginInstanceService.ProcessLoginUpdate(item, login, _internalContext.Storage);
             _internalContext.CoreRepo.Logins.Update(login);
             await _internalContext.CoreRepo.SaveChangesAsync();
+            await login.SendVerificationCodes(_internalContext, emailChanged, mobileChanged);
             // Reloading through MyDataAsync means an administrator's update can also add missing
             // organisation links.
             return await MyDataAsync();

@@ -20,7 +20,9 @@ namespace BraroLio.Portal.Service;
 public class Service : IService
 {
     private readonly InternalContext _internalContext;
-    public ICore Core => new Core(_internalContext, true);
+    private readonly Login? _login;
+    // An anonymous caller (the e-mailed verification link) has no user to bind in the core org.
+    public ICore Core => new Core(_internalContext, _login is not null);
 
     public IMe Me => new Me(_internalContext);
 
@@ -70,11 +72,11 @@ public class Service : IService
             orgSettingFinder
             );
 
-        // Without an identity EntityLogin stays unset, so calls that resolve an org depend on the
-        // security service accepting that.
+        // Without an identity EntityLogin stays unset (reading it throws), so the anonymous
+        // invitation checks hand the security service the login as it is: null.
         if (identity is not null)
         {
-            _internalContext.EntityLogin = securityService.GetLogin(identity);
+            _internalContext.EntityLogin = _login = securityService.GetLogin(identity);
         }
 
     }
@@ -99,8 +101,7 @@ public class Service : IService
 
     public async Task<InvitationDataDto> IsValidInvite(string org, string token)
     {
-        _internalContext.EntityOrg = _internalContext.Security.GetOrg(_internalContext.EntityLogin, org);
-        var login = _internalContext.EntityLogin;
+        _internalContext.EntityOrg = _internalContext.Security.GetOrg(_login!, org);
         var entity = await _internalContext.CoreRepo.Invitations.Items
             .Where(x => x.OrgId == _internalContext.EntityOrg.OrgId && x.Token == token)
             .Include(x => x.Org)
@@ -138,8 +139,7 @@ public class Service : IService
     /// </summary>
     public async Task<ValidationInvitationCodeDto> IsValidInviteCode(string org, string token)
     {
-        _internalContext.EntityOrg = _internalContext.Security.GetOrg(_internalContext.EntityLogin, org);
-        var login = _internalContext.EntityLogin;
+        _internalContext.EntityOrg = _internalContext.Security.GetOrg(_login!, org);
         var entity = await _internalContext.CoreRepo.Invitations.Items
             .Where(x => x.OrgId == _internalContext.EntityOrg.OrgId && x.Token == token)
             .Include(x => x.Org)
