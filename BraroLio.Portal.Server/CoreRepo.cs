@@ -2,6 +2,7 @@ using System.Data.Common;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
 using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Entities.Base;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Entities.Settlement;
 
@@ -124,6 +125,25 @@ public partial class CoreRepo : DbContext, ICoreRepo
     }
 
     public new Task SaveChangesAsync() => base.SaveChangesAsync();
+
+    // ICreatedBy: a new record carries its creation time; nothing in the services sets it.
+    public override int SaveChanges(bool acceptAllChangesOnSuccess)
+    {
+        StampCreated();
+        return base.SaveChanges(acceptAllChangesOnSuccess);
+    }
+
+    public override Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
+    {
+        StampCreated();
+        return base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
+    }
+
+    private void StampCreated()
+    {
+        foreach (var entry in ChangeTracker.Entries<ICreatedBy>().Where(x => x.State == EntityState.Added && x.Entity.CreatedUtc == default))
+            entry.Entity.CreatedUtc = DateTime.UtcNow;
+    }
 
     public new void SaveChanges() => base.SaveChanges();
 

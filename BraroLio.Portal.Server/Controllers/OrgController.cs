@@ -24,6 +24,7 @@ public class OrgController : PortalControllerBase
     public Task<UserDataDto> UpdateMe(string org, UserUpdateDto item) => Portal.Create().Org[org].Me.UpdateAsync(item);
 
     [HttpPost("{org}/me/CreateAvatar")]
+    [Produces("application/json")] // the client reads the address as a JSON string, not as text
     public Task<string> CreateAvatar(string org, [FromBody] string encodedByteArray) =>
         Portal.Create().Org[org].Me.CreateAvatar(encodedByteArray);
 

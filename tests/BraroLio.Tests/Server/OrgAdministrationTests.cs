@@ -1,0 +1,156 @@
+using System.Net.Http.Json;
+using System.Text.RegularExpressions;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using BraroLio.Common.Enums;
+using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Service;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Interface;
+using BraroLio.Stubs.Messaging;
+
+namespace BraroLio.Tests.Server;
+
+/// <summary>
+/// Onboarding and org administration as the client (003's PortalService) asks them of the real server
+/// (<see cref="PortalApp"/>): invitations, users, groups, grants, resources and the org's events.
+/// </summary>
+public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
+{
+    private const string Org = "demo";
+
+    /// <summary>003's client service over the server, signed in as the e-mail (anonymous calls unsigned).</summary>
+    internal static PortalService Api(PortalApp app, string email, string name) =>
+        new(new HttpClientService(new Clients(app.Client(email, name), app.Portal.CreateClient())));
+
+    private sealed class Clients(HttpClient signedIn, HttpClient anonymous) : IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => name == "Anonymous" ? anonymous : signedIn;
+    }
+
+    /// <summary>The last message the messaging stand-in wrote for the org to the address.</summary>
+    internal static string Mail(PortalApp app, string org, string to) =>
+        new DirectoryInfo(Path.Combine(app.Portal.Services.GetRequiredService<MessageFolder>().Root, org))
+            .GetFiles("*.txt").OrderBy(f => f.Name).Select(f => File.ReadAllText(f.FullName))
+            .Last(text => text.Contains($"<{to}>") || text.Contains($"To: {to}"));
+
+    internal static string Link(string mail) => Regex.Match(mail, "href=\"([^\"]+)\"").Groups[1].Value;
+
+    private static string Unique(string name) => $"{name}{Guid.NewGuid():N}"[..20];
+
+    /// <summary>Invites the e-mail into a new group and accepts as that e-mail: its client, user id and group.</summary>
+    internal static async Task<(PortalService Api, int UserId, GroupDataDto Group)> Member(PortalApp app, string email)
+    {
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin");
+        var group = await admin.Org[Org].Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Sales") });
+        await admin.Org[Org].Invitation.CreateAsync(new InvitationCreateDto
+        {
+            EmailAddressList = [email], Role = UserRole.User, Groups = [group.GroupName],
+        });
+        var member = Api(app, email, "Bea New");
+        var user = await member.AcceptInvite(Org, Link(Mail(app, Org, email)).Split('/').Last());
+        return (member, user.UserId, group);
+    }
+
+    [Fact]
+    public async Task InviteeOpensTheMailedLinkSignsInAndAcceptsIntoTheInvitedGroup()
+    {
+        var email = $"{Unique("bea")}@example.com";
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin");
+        var group = await admin.Org[Org].Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Sales") });
+        await admin.Org[Org].Invitation.CreateAsync(new InvitationCreateDto
+        {
+            EmailAddressList = [email], Role = UserRole.User, Groups = [group.GroupName],
+        });
+
+        var link = Link(Mail(app, Org, email));
+        Assert.StartsWith("http://localhost/org/demo/invitation/accept/", link);
+        var token = link.Split('/').Last();
+        var invitee = Api(app, email, "Bea New");
+        // The accept page checks the invitation before anyone signs in.
+        Assert.True((await invitee.IsValidInvite(Org, token)).Valid);
+        var user = await invitee.AcceptInvite(Org, token);
+
+        var memberships = await admin.Org[Org].User[user.UserId].Memberships.ListAsync(new MembershipQueryDto());
+        Assert.Equal(email, user.Email);
+        Assert.Contains(memberships.Items, m => m.GroupId == group.GroupId);
+        Assert.False((await invitee.IsValidInviteCode(Org, token)).Valid);
+    }
+
+    [Fact]
+    public async Task InvitationToAMalformedEmailIsRefusedAndNothingIsSent()
+    {
+        var response = await app.Admin().PostAsJsonAsync($"api/org/{Org}/invitation",
+            new InvitationCreateDto { EmailAddressList = ["not-an-email"], Role = UserRole.User, Groups = ["Sales"] });
+
+        Assert.False(response.IsSuccessStatusCode);
+        Assert.False(await app.Db(repo => repo.Invitations.Items.AnyAsync(x => x.Email == "not-an-email")));
+    }
+
+    [Fact]
+    public async Task UsersListDetailAndAGroupMembershipAddedAndTakenAway()
+    {
+        var email = $"{Unique("cy")}@example.com";
+        var (_, userId, _) = await Member(app, email);
+        var users = Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].User;
+        var support = await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Support") });
+
+        var list = await users.ListAsync(new UserQueryDto { Search = email });
+        var detail = await users[userId].DataAsync();
+        var added = await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Membership
+            .CreateAsync(new MembershipUpdateDto { GroupId = support.GroupId, UserId = userId });
+        var withSupport = await users[userId].Memberships.ListAsync(new MembershipQueryDto());
+        await users[userId].Memberships[added.MembershipId].DeleteAsync();
+        var withoutSupport = await users[userId].Memberships.ListAsync(new MembershipQueryDto());
+
+        Assert.Equal(userId, Assert.Single(list.Items).UserId);
+        Assert.Equal(email, detail.Email);
+        Assert.Contains(withSupport.Items, m => m.GroupId == support.GroupId);
+        Assert.DoesNotContain(withoutSupport.Items, m => m.GroupId == support.GroupId);
+    }
+
+    [Fact]
+    public async Task AGroupGrantedReadOnUsersLetsItsMembersListThemAndNoMore()
+    {
+        var email = $"{Unique("di")}@example.com";
+        var (_, _, group) = await Member(app, email);
+        var member = Api(app, email, "Di Member").Org[Org];
+        var before = await member.User.ListAsync(new UserQueryDto());
+
+        var grant = await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Group[group.GroupId].Grants
+            .CreateAsync(new GrantUpdateDto { ResourceName = "/org/user", Permission = Permission.Read, GroupId = group.GroupId });
+        var grants = await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Group[group.GroupId].Grants.ListAsync(new GrantQueryDto());
+
+        Assert.Null(before);
+        Assert.Contains(grants.Items, g => g.GrantId == grant.GrantId && g.ResourceName == "/org/user");
+        Assert.NotNull(await member.User.ListAsync(new UserQueryDto()));
+        Assert.Null(await member.Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Mine") }));
+    }
+
+    [Fact]
+    public async Task ResourcesListTheOrgResourcesTheRoutesCheck()
+    {
+        var resources = await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Resource.ListAsync(new ResourceQueryDto());
+
+        var user = Assert.Single(resources.Items, r => r.ResourceName == "/org/user");
+        Assert.Equal("/org", user.ParentResourceName);
+        Assert.DoesNotContain(resources.Items, r => r.ResourceName.StartsWith("/core"));
+    }
+
+    [Fact]
+    public async Task OrgEventsListTheChangesMadeInTheOrgWithTheStatusAnswered()
+    {
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin");
+        await admin.Org[Org].Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Audit") });
+        var refused = await app.Client($"{Unique("eve")}@example.com", "Eve").PostAsJsonAsync($"api/org/{Org}/group", new GroupUpdateDto { GroupName = "x" });
+
+        var events = await admin.Org[Org].Event.ListAsync(new EventQueryDto { PageSize = 100 });
+        var created = events.Items.First(e => e.Entity == "Group" && e.LoginUser == "Ada Admin");
+        var detail = await admin.Org[Org].Event[created.EventId].DataAsync();
+
+        Assert.Equal("200", detail.Type);
+        Assert.Contains($"POST /api/org/{Org}/group", detail.Description);
+        Assert.Contains(events.Items, e => e.LoginUser == "Eve" && e.Level == "Error" && e.Description.EndsWith($"answered {(int)refused.StatusCode}"));
+    }
+}
