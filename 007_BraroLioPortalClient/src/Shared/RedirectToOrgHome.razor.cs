@@ -12,15 +12,14 @@ public partial class RedirectToOrgHome : MenuPageComponentBase
 
     /// <summary>
     /// Only users whose login data lists the current org code are sent home. Anyone else stays on
-    /// this page.
+    /// this page. The base loads the login data first.
     /// </summary>
-    protected override Task OnInitializedAsync()
+    protected override async Task OnInitializedAsync()
     {
+        await base.OnInitializedAsync();
         if (LoginData.Orgs.Any(x => x.OrgCode == AlsalioPortalService.OrgCode))
         {
             AlsalioPortalService.Navigation().GoHome(false);
         }
-
-        return base.OnInitializedAsync();
     }
 }

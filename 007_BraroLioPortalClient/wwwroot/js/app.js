@@ -36,6 +36,8 @@ window.highlightCodeBlock = () => {
     const escape = s => s.replace(/&/g, "&amp;").replace(/</g, "&lt;").replace(/>/g, "&gt;");
     document.querySelectorAll("code.language-json").forEach(block => {
         let text = block.textContent;
+        // Before the data arrives the block is empty: left to Blazor, which fills it later.
+        if (!text.trim()) return;
         try { text = JSON.stringify(JSON.parse(text), null, 2); } catch { /* not JSON: keep as is */ }
         block.innerHTML = escape(text).replace(
             /("(\\u[a-fA-F0-9]{4}|\\[^u]|[^\\"])*"(\s*:)?|\b(true|false|null)\b|-?\d+(\.\d+)?([eE][+-]?\d+)?)/g,
