@@ -271,7 +271,7 @@ namespace BraroLio.Portal.Controls
         private RenderFragment FilterMenuItem(string text, Func<EventArgs, Task> onAction) => builder =>
         {
             builder.OpenComponent<MudMenuItem>(0);
-            builder.AddComponentParameter(1, "OnAction", EventCallback.Factory.Create<EventArgs>(this, onAction));
+            builder.AddComponentParameter(1, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, onAction));
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(0, text)));
             builder.CloseComponent();
         };

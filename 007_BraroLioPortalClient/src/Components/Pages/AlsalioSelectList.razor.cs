@@ -215,7 +215,7 @@ namespace BraroLio.Portal.Client.Components.Pages
                 itemBuilder.OpenComponent<MudTreeViewItem<AccountTreeItemData>>(0);
                 itemBuilder.AddComponentParameter(1, "Value", item);
                 itemBuilder.AddComponentParameter(2, "Items", item.TreeItems);
-                itemBuilder.AddComponentParameter(3, "ExpandedIconColor", Color.Primary);
+                itemBuilder.AddComponentParameter(3, "ExpandButtonIconColor", Color.Primary);
                 itemBuilder.AddComponentParameter(4, "CanExpand", item.CanExpand);
                 itemBuilder.AddComponentParameter(5, "Class", "alsalio-tree-item");
                 itemBuilder.AddComponentParameter(6, "Content", (RenderFragment<MudTreeViewItem<AccountTreeItemData>>)(context => contentBuilder =>
