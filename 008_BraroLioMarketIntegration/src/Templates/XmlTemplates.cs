@@ -22,7 +22,7 @@ public static class XmlTemplates
         // contain markup characters.
         return $@"<MeterDataMissingNotification xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance""  >
   <MissingMeterData   xsi:type=""ase:ElectricityProvideMeterRequestData"">
-    <NMI checksum=""' + {checksum} + '"">' + {nmi} + '</NMI>
+    <NMI checksum=""{checksum}"">{nmi}</NMI>
     <NMIStandingData   xsi:type=""ase:ElectricityStandingData"">
       <RoleAssignments>
         <RoleAssignment>
@@ -31,8 +31,8 @@ public static class XmlTemplates
       </RoleAssignments>
     </NMIStandingData>
     <RequestPeriod>
-      <BeginDate>'{fromDate:yyyy-MM-dd}'</BeginDate>
-      <EndDate>'{toDate:yyyy-MM-dd}'</EndDate>
+      <BeginDate>{fromDate:yyyy-MM-dd}</BeginDate>
+      <EndDate>{toDate:yyyy-MM-dd}</EndDate>
     </RequestPeriod>
   </MissingMeterData>
 </MeterDataMissingNotification>";

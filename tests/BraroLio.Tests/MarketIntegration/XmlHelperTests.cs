@@ -58,6 +58,16 @@ public class XmlHelperTests
     }
 
     [Fact]
+    public void A_meter_data_request_carries_the_nmi_its_checksum_and_plain_dates()
+    {
+        var xml = XmlHelper.GetElectricityProvideMeterRequestDataXml("MDP", "60012345675", new DateTime(2024, 7, 1), new DateTime(2024, 7, 31));
+
+        Assert.Contains("<NMI checksum=\"5\">6001234567</NMI>", xml);
+        Assert.Contains("<BeginDate>2024-07-01</BeginDate>", xml);
+        Assert.Contains("<EndDate>2024-07-31</EndDate>", xml);
+    }
+
+    [Fact]
     public void A_message_of_neither_shape_leaves_the_result_empty()
     {
         var data = new XmlHelper().ConvertFromXml("<aseXML><Transactions><Transaction><Other/></Transaction></Transactions></aseXML>");
