@@ -10,8 +10,8 @@ namespace BraroLio.Portal.Server;
 /// <summary>
 /// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the setting groups
 /// (one row per enum member, as OrgSetting's foreign keys ask), the progressive-purchasing status lookups, the system login that seeded settings
-/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore) and their
-/// OrgSettings. Rows that exist already are left as they are.
+/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the label entity types
+/// and resources named in "LabelEntityTypes" and "Resources", and the orgs' OrgSettings. Rows that exist already are left as they are.
 /// </summary>
 public static class CoreSeed
 {
@@ -34,14 +34,39 @@ public static class CoreSeed
         foreach (var status in Enum.GetValues<PPStatusEnum>().Distinct())
             if (!repo.Set<PPStatus>().Any(x => x.StatusId == status))
                 repo.Add(new PPStatus { StatusId = status, StatusDescription = status.ToString() });
+        // The lookup rows the alerts' and the event log's foreign keys ask for, one per enum member.
+        foreach (var type in Enum.GetValues<AlertTypeEnum>())
+            if (!repo.Set<AlertType>().Any(x => x.AlertTypeId == type))
+                repo.Add(new AlertType { AlertTypeId = type, Name = type.ToString() });
+        foreach (var type in Enum.GetValues<AlertConditionTypeEnum>())
+            if (!repo.Set<AlertConditionType>().Any(x => x.AlertConditionTypeId == type))
+                repo.Add(new AlertConditionType { AlertConditionTypeId = type, Name = type.ToString() });
+        foreach (var type in Enum.GetValues<DeliveryMethodTypeEnum>())
+            if (!repo.Set<DeliveryMethodType>().Any(x => x.DeliveryMethodTypeId == type))
+                repo.Add(new DeliveryMethodType { DeliveryMethodTypeId = type, Name = type.ToString() });
+        foreach (var type in Enum.GetValues<EventLogTypeEnum>())
+            if (!repo.Set<EventLogType>().Any(x => x.EventLogTypeId == type))
+                repo.Add(new EventLogType { EventLogTypeId = type, EventLogTypeName = type.ToString() });
 
-        // The entity types labels are made for, and the resources the pages and routes name.
+        // The resources the routes' permissions name (Seed:Resources); each one's parent is the one
+        // named by its path less the last segment ("/org" for "/org/user").
+        var resources = repo.Set<Resource>();
+        foreach (var name in (seed.GetSection("Resources").Get<string[]>() ?? []).OrderBy(x => x.Length))
+        {
+            if (resources.Any(x => x.ResourceName == name)) continue;
+            var parentName = name[..name.LastIndexOf('/')];
+            resources.Add(new Resource
+            {
+                ResourceName = name,
+                ParentResource = resources.Local.FirstOrDefault(x => x.ResourceName == parentName)
+                                 ?? resources.FirstOrDefault(x => x.ResourceName == parentName),
+            });
+        }
+
+        // The entity types labels are made for.
         foreach (var type in seed.GetSection("LabelEntityTypes").Get<string[]>() ?? [])
             if (!repo.LabelEntityTypes.Items.Any(x => x.LabelEntityTypeName == type))
                 repo.LabelEntityTypes.Add(new LabelEntityType { LabelEntityTypeName = type });
-        foreach (var name in seed.GetSection("Resources").Get<string[]>() ?? [])
-            if (!repo.Resources.Items.Any(x => x.ResourceName == name))
-                repo.Resources.Add(new Resource { ResourceName = name });
 
         var loginSeed = seed.GetSection("Login");
         var login = repo.Logins.Items.FirstOrDefault(x => x.UserIdentifier == loginSeed["UserIdentifier"]);
