@@ -23,8 +23,11 @@ public static class CoreSeed
         foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
-        // The progressive-purchasing status lookups (one row per enum value), as the nominations', products' and
-        // agreements' foreign keys ask.
+        // The progressive-purchasing lookups (one row per enum value), as the nominations', products', agreements'
+        // and PP groups' (trader, customer ...) foreign keys ask.
+        foreach (var type in Enum.GetValues<GroupTypeEnum>())
+            if (!repo.Set<GroupType>().Any(x => x.GroupTypeId == type))
+                repo.Add(new GroupType { GroupTypeId = type, Name = type.ToString() });
         foreach (var status in Enum.GetValues<NominationStatusEnum>().Distinct())
             if (!repo.Set<NominationStatus>().Any(x => x.NominationStatusId == status))
                 repo.Add(new NominationStatus { NominationStatusId = status, NominationStatusName = status.ToString() });
