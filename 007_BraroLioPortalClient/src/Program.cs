@@ -80,6 +80,8 @@ public class Program
         {
             builder.Configuration.Bind("Auth0", options.ProviderOptions);
             options.ProviderOptions.ResponseType = "code";
+            // The sign-in service issues the roles (AlsalioAdmin ...) in the "role" claim the pages' Authorize(Roles) check.
+            options.UserOptions.RoleClaim = "role";
 
             // The audience parameter is added only when configured. Adding a null value here would
             // send an empty audience to the provider.
