@@ -1,4 +1,5 @@
 using Microsoft.EntityFrameworkCore;
+using BraroLio.Portal.Model.Constants;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Service;
@@ -21,6 +22,10 @@ public static class CoreSeed
         foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
+        // The event log types, one row per enum member as EventLog's foreign key asks.
+        foreach (var type in Enum.GetValues<EventLogTypeEnum>())
+            if (!repo.Set<EventLogType>().Any(x => x.EventLogTypeId == type))
+                repo.Add(new EventLogType { EventLogTypeId = type, EventLogTypeName = type.ToString() });
 
         var loginSeed = seed.GetSection("Login");
         var login = repo.Logins.Items.FirstOrDefault(x => x.UserIdentifier == loginSeed["UserIdentifier"]);
@@ -52,6 +57,18 @@ public static class CoreSeed
                     OrgDb = string.Empty,
                 });
         }
+
+        // The resources the code names (012's ResourceName), each under the longest other one its path extends;
+        // kept in lower case, as the security service looks them up.
+        var resources = repo.Resources.Items.ToDictionary(x => x.ResourceName);
+        foreach (var name in typeof(ResourceName).GetNestedTypes().SelectMany(x => x.GetFields()).Where(x => x.IsLiteral)
+                     .Select(x => ((string)x.GetRawConstantValue()!).ToLowerInvariant()).Distinct().OrderBy(x => x.Length))
+            if (!resources.ContainsKey(name))
+                resources[name] = repo.Resources.Add(new Resource
+                {
+                    ResourceName = name,
+                    ParentResource = resources.Values.Where(x => name.StartsWith(x.ResourceName + "/")).MaxBy(x => x.ResourceName.Length),
+                });
         repo.SaveChanges();
 
         foreach (var setting in seed.GetSection("OrgSettings").GetChildren())
