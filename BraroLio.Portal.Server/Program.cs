@@ -43,6 +43,7 @@ using (var scope = app.Services.CreateScope())
 {
     var repo = scope.ServiceProvider.GetRequiredService<CoreRepo>();
     repo.Database.EnsureCreated();
+    repo.CreateViews();
     CoreSeed.Apply(repo, config.GetSection("Seed"));
 }
 
