@@ -34,4 +34,15 @@ public class OrgController : PortalControllerBase
     [HttpGet("{org}/me/memberships")]
     public Task<QueryResult<MembershipItemDto>> MyMemberships(string org, [FromQuery] MembershipQueryDto query) =>
         Portal.Create().Org[org].Me.Memberships.MyMembershipListAsync(query);
+
+    [HttpPost]
+    public Task<OrgDataDto> Create(OrgUpdateDto item) => Portal.Create(("/core/org", Permission.Create)).Org.CreateAsync(item);
+
+    [HttpGet("download")]
+    public Task<PortalFileDataDto> DownLoad([FromQuery] OrgQueryDto query, string? format) =>
+        Portal.Create(("/core/org", Permission.Read)).Org.DownLoadAsync(query, format);
+
+    [HttpGet("info")]
+    [AllowAnonymous]
+    public MetaData Info() => Portal.Create().Org.Info();
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Common.Exceptions;
+using FluentValidation;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
@@ -21,9 +23,21 @@ public class OrgService : IOrg
 
   public IOrgInstance this[int id] => throw new NotImplementedException();
 
-  public Task<OrgDataDto> CreateAsync(OrgUpdateDto item)
+  /// <summary>
+  /// Portal admins only; the org code must not be taken already.
+  /// </summary>
+  public async Task<OrgDataDto> CreateAsync(OrgUpdateDto item)
   {
-    throw new NotImplementedException();
+    if (!_internalContext.EntityLogin.IsAlsalioAdmin)
+      throw new AlsalioAccessDeniedException();
+    await new OrgUpdateDtoValidator().ValidateAndThrowAsync(item);
+    if (await _internalContext.CoreRepo.Orgs.Items.AnyAsync(x => x.OrgCode == item.OrgCode))
+      throw new AlsalioArgumentException($"Org code '{item.OrgCode}' already exists");
+
+    var org = new Org { OrgCode = item.OrgCode, OrgName = item.OrgName, MasterDb = string.Empty, ServiceCode = string.Empty, OrgDb = string.Empty };
+    _internalContext.CoreRepo.Orgs.Add(org);
+    await _internalContext.CoreRepo.SaveChangesAsync();
+    return new OrgDataDto { OrgId = org.OrgId, OrgCode = org.OrgCode, OrgName = org.OrgName };
   }
 
   public Task<PortalFileDataDto> DownLoadAsync()
