@@ -8,6 +8,8 @@ using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices.Files;
 using BraroLio.Portal.Service.Resolvers;
 using BraroLio.Stubs.Messaging;
+using BraroLio.Stubs.CoreMarket;
+using BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Server;
 
@@ -29,6 +31,8 @@ public static class ServerServices
         services.AddSingleton<ITemplateService, TemplateService>();
         services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
+        services.AddScoped<ICoreMarketService, CoreMarketService>();
+        services.AddTradeFileMarket(config);
         return services;
     }
 }
