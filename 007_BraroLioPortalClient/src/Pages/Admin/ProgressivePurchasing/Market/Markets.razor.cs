@@ -686,6 +686,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 		/// </summary>
 		private readonly Dictionary<int, string> _timeZoneRegions = Enum.GetValues(typeof(TimeZoneRegions))
 				.Cast<TimeZoneRegions>()
+				.Distinct()
 				.ToDictionary(tz => (int)tz, tz => tz.ToString());
 
     	private string _selectedTimeZone = string.Empty;
