@@ -45,6 +45,7 @@ using (var scope = app.Services.CreateScope())
     repo.Database.EnsureCreated();
     repo.CreateViews();
     CoreSeed.Apply(repo, config.GetSection("Seed"));
+    ActivatorUtilities.CreateInstance<OrgServiceFactory>(scope.ServiceProvider).CreateStores();
 }
 
 // Exceptions become the status codes and error model 009's ExceptionHelper maps.
