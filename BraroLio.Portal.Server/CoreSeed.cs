@@ -1,6 +1,8 @@
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Constants;
 using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
+using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Service;
 
@@ -26,6 +28,10 @@ public static class CoreSeed
         foreach (var type in Enum.GetValues<EventLogTypeEnum>())
             if (!repo.Set<EventLogType>().Any(x => x.EventLogTypeId == type))
                 repo.Add(new EventLogType { EventLogTypeId = type, EventLogTypeName = type.ToString() });
+        // The progressive-purchasing statuses (products' and periods' foreign keys), one row per enum value.
+        foreach (var status in Enum.GetValues<PPStatusEnum>().Distinct())
+            if (!repo.Set<PPStatus>().Any(x => x.StatusId == status))
+                repo.Add(new PPStatus { StatusId = status, StatusDescription = status.ToString() });
 
         var loginSeed = seed.GetSection("Login");
         var login = repo.Logins.Items.FirstOrDefault(x => x.UserIdentifier == loginSeed["UserIdentifier"]);

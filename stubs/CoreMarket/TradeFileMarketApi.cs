@@ -1,7 +1,7 @@
 // STAND-IN: replaces the environmental-certificate market (ICoreMarketApi) and the scheduler that has
 // the portal save its prices, neither of which can be reached here. The market's trades are the ones a
-// person puts in a JSON file (setting CoreMarket:TradesFile; default data/market-trades.json under the
-// current folder): an array of IProductTradeInfo objects, e.g.
+// person puts in a JSON file (setting CoreMarket:TradesFile, relative to the server's folder; start.sh:
+// data/market-trades.json): an array of IProductTradeInfo objects, e.g.
 //   [{ "ProductCode": "LGC2025", "ProductName": "LGC Cal 2025", "LastTradePrice": 45.5, "LastTradeVolume": 100,
 //      "LastTradeTime": "2025-06-02T03:00:00Z", "BestBidPrice": 45, "BestOfferPrice": 46,
 //      "PpProductScheme": { "Scheme": "LGC", "IsCalendarYearProduct": true, "Year": 2025 } }]
@@ -19,8 +19,7 @@ public static class CoreMarketServiceCollectionExtensions
 {
     public static IServiceCollection AddTradeFileMarket(this IServiceCollection services, IConfiguration config)
     {
-        var file = config["CoreMarket:TradesFile"];
-        services.AddSingleton<ICoreMarketApi>(new TradeFileMarketApi(string.IsNullOrWhiteSpace(file) ? Path.Combine("data", "market-trades.json") : file));
+        services.AddSingleton<ICoreMarketApi>(new TradeFileMarketApi(config["CoreMarket:TradesFile"] ?? "market-trades.json"));
         services.AddHostedService(sp => new MarketPriceFeed(sp.GetRequiredService<IServiceScopeFactory>(),
             sp.GetRequiredService<ILogger<MarketPriceFeed>>(), TimeSpan.FromMinutes(config.GetValue("CoreMarket:RefreshMinutes", 5.0))));
         return services;
