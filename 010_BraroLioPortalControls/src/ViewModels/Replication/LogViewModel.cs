@@ -28,13 +28,13 @@ public class LogViewModel
     }
 
     /// <summary>
-    /// Id is not copied and stays 0, so rows converted this way need their own identity if one is
-    /// required.
+    /// Id is the log entry's id, which the log tab asks for entries after.
     /// </summary>
     public static explicit operator LogViewModel(ReplicationLogDataItemDto replicationLogDto)
     {
         return new LogViewModel
         {
+            Id = replicationLogDto.ReplicationLogId,
             LogTime = replicationLogDto.LogTime,
             LogLevel = replicationLogDto.LogLevel,
             Message = replicationLogDto.Message,

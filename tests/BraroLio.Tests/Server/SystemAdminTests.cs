@@ -1,0 +1,166 @@
+using System.Net;
+using System.Net.Http.Json;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Service;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
+using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+using BraroLio.Stubs.AsyncJobs;
+
+namespace BraroLio.Tests.Server;
+
+/// <summary>
+/// The system administration jobs as 007's admin screens run them: 003's client services over the server,
+/// signed in as the portal admin.
+/// </summary>
+public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
+{
+    private sealed class OneClient(HttpClient client) : IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => client;
+    }
+
+    private IService Portal() => new PortalService(new HttpClientService(new OneClient(app.Admin())));
+
+    private static string Key() => Guid.NewGuid().ToString("N")[..8];
+
+    [Fact]
+    public async Task OrgIsCreatedAndListedByAdminsOnlyAndItsCodeOnce()
+    {
+        var code = "org" + Key();
+
+        var created = await Portal().Org.CreateAsync(new OrgUpdateDto { OrgCode = code, OrgName = "Acme Energy" });
+
+        Assert.Equal("Acme Energy", created.OrgName);
+        Assert.Contains((await Portal().Org.ListAsync(new OrgQueryDto())).Items, x => x.OrgCode == code);
+        var again = await app.Admin().PostAsJsonAsync("api/org", new OrgUpdateDto { OrgCode = code, OrgName = "Other" });
+        Assert.False(again.IsSuccessStatusCode);
+        var byUser = await app.Client($"u{Key()}@example.com", "Una User").PostAsJsonAsync("api/org", new OrgUpdateDto { OrgCode = "x" + code, OrgName = "X" });
+        Assert.Equal(HttpStatusCode.Forbidden, byUser.StatusCode);
+        Assert.Equal(1, await app.Db(repo => repo.Orgs.Items.CountAsync(x => x.OrgCode.EndsWith(code))));
+    }
+
+    [Fact]
+    public async Task PortalEventsListThePortalsOwnEvents()
+    {
+        var key = Key();
+        var ids = await app.Db(async repo =>
+        {
+            var events = new[] { "core", "demo" }.Select(org => new EventLog
+            {
+                ReferenceId = Guid.NewGuid(), EventName = "OrgCreated", OrgCode = org, Description = $"created {key}",
+                Level = "Information", EventLogTypeId = EventLogTypeEnum.Audit, TimeStamp = DateTime.UtcNow,
+            }).ToArray();
+            repo.Events.AddRange(events);
+            await repo.SaveChangesAsync();
+            return events.Select(x => x.EventId).ToArray();
+        });
+
+        var listed = await Portal().Core.Event.ListAsync(new EventQueryDto { Search = key });
+
+        Assert.Equal(ids[0], Assert.Single(listed.Items).EventId);
+        Assert.Equal("OrgCreated", (await Portal().Core.Event[ids[0]].DataAsync()).EventName);
+    }
+
+    [Fact]
+    public async Task MarketProductAndPeriodAreCreatedAndEdited()
+    {
+        var core = Portal().Core;
+        var market = await core.Market.CreateAsync(new MarketDataCreateDto { MarketCode = "ENV", MarketDescription = "Certificates", TimeZoneRegion = "AEST" });
+        var edited = await core.Market["ENV"].UpdateAsync(new MarketDataUpdateDto
+            { MarketCode = "ENV", MarketDescription = "Environmental certificates", TimeZoneRegion = "AEST" });
+        Assert.Equal("Environmental certificates", edited.MarketDescription);
+
+        var product = new PpProductUpdateDto
+        {
+            MarketId = market.MarketId, Scheme = "LGC", Region = "NSW", Unit = "$/Certificate", DatePeriod = "CY",
+            AvailableFrom = new DateOnly(2031, 1, 1), AvailableTo = new DateOnly(2032, 12, 31), TradingStartDate = 300,
+            TradingEndDays = 5, ProductStatusEnum = PPStatusEnum.Pending, Active = true,
+        };
+        var created = await core.PpProduct.CreateAsync(product);
+        Assert.Equal(["LGC-CY2031", "LGC-CY2032"], created.ProductPeriods.Select(x => x.Code).Order());
+
+        product.TradingEndDays = 10;
+        var updated = await core.PpProduct[created.ProductId].UpdateAsync(product);
+        var period = updated.ProductPeriods.OrderBy(x => x.Period.FromDate).First();
+        Assert.Equal(new DateOnly(2031, 12, 21), period.LastDateToTrade);
+
+        await core.PpProductPeriod[period.Id].SuspendProductPeriodAsync(true);
+        Assert.True((await core.PpProductPeriod[period.Code].DataAsync()).IsSuspended);
+    }
+
+    [Fact]
+    public async Task ReplicationNodesActivitiesAndLogsAreMonitored()
+    {
+        var key = Key();
+        var (node, firstLog) = await app.Db(async repo =>
+        {
+            var org = await repo.Orgs.Items.FirstAsync(x => x.OrgCode == "demo");
+            var parent = new ReplicationJobNode { OrgId = org.OrgId, ReplicationNodeTypeId = ReplicationNodeTypes.Org, EntityName = "demo", LastTimeCheckedUtc = DateTime.UtcNow };
+            var failed = new ReplicationJobNode
+            {
+                OrgId = org.OrgId, ParentReplicationJobNode = parent, ReplicationNodeTypeId = ReplicationNodeTypes.Customer, EntityName = key,
+                ReplicationJobStatusId = ReplicationJobStatuses.Failed, ErrorMessage = "missing ABN", ErrorCounter = 2, LastTimeCheckedUtc = DateTime.UtcNow,
+            };
+            repo.ReplicationJobNodes.Add(failed);
+            repo.ReplicationActivityNodes.Add(new ReplicationActivityNode { ParentReplicationJobNode = failed, RemoteTableName = "tbl" + key, RemoteKey = key, LastTimeCheckedUtc = DateTime.UtcNow });
+            var logs = new[] { "started", "failed" }.Select(m => new ReplicationLog { ReplicationJobNode = failed, LogMessage = $"{key} {m}", CreatedUtc = DateTime.UtcNow }).ToArray();
+            repo.ReplicationLogs.AddRange(logs);
+            await repo.SaveChangesAsync();
+            return (failed.ReplicationJobNodeId, logs[0].ReplicationLogId);
+        });
+        var core = Portal().Core;
+
+        Assert.Contains((await core.ReplicationJobNode.GetReplicationJobNodeSummary(new ReplicationSummaryQueryDto())).Items,
+            x => x.OrgCode == "demo" && x.TypeName == "Customer" && x.StatusName == "Failed");
+        Assert.Contains((await core.ReplicationJobNode.GetReplicationTopNodes(new ReplicationTopNodesQueryDto())).Items, x => x.EntityKey == key);
+        Assert.Contains("tbl" + key, (await core.ReplicationActivityNode.ListAsync(new ReplicationActivityDataQueryDto())).Items.Select(x => x.RemoteTableName));
+        var newer = await core.ReplicationLog.ListAsync(new LogDataQueryDto { LastRequestedId = firstLog, Search = key });
+        Assert.Equal($"{key} failed", Assert.Single(newer.Items).Message);
+
+        await core.ReplicationJobNode[node].SuspendNode();
+        Assert.Equal(ReplicationJobStatuses.Suspended, (await core.ReplicationJobNode[node].DataAsync()).ReplicationJobStatusId);
+        await core.ReplicationJobNode[node].EnableNode();
+        var enabled = await core.ReplicationJobNode[node].DataAsync();
+        Assert.Equal(ReplicationJobStatuses.NotStarted, enabled.ReplicationJobStatusId);
+        Assert.Null(enabled.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task AsyncJobIsSuspendedResumedTerminatedAndPurgedThroughTheJobService()
+    {
+        var host = app.Portal.Services.GetRequiredService<JobHost>();
+        var job = host.Start(AsyncService.FileRequestJob, "{}", TimeSpan.FromHours(1));
+        var asyncJob = Portal().Core.AsyncJob;
+
+        await asyncJob.SuspendJobInstance(job.InstanceId);
+        Assert.Equal(JobStatus.Suspended, job.Status);
+        await asyncJob.ResumeJobInstance(job.InstanceId);
+        Assert.Equal(JobStatus.Pending, job.Status);
+        await asyncJob.TerminateJobInstance(job.InstanceId);
+        Assert.Equal(JobStatus.Terminated, job.Status);
+        await asyncJob.PurgeJobInstance(job.InstanceId);
+        Assert.DoesNotContain(host.Instances, x => x.InstanceId == job.InstanceId);
+    }
+
+    [Fact]
+    public async Task StartingAReplicationNodeStartsItsJob()
+    {
+        var node = await app.Db(async repo =>
+        {
+            var entity = new ReplicationJobNode { OrgId = (await repo.Orgs.Items.FirstAsync()).OrgId, EntityName = Key(), LastTimeCheckedUtc = DateTime.UtcNow };
+            repo.ReplicationJobNodes.Add(entity);
+            await repo.SaveChangesAsync();
+            return entity.ReplicationJobNodeId;
+        });
+
+        await Portal().Core.ReplicationJobNode[node].StartNode();
+
+        Assert.Contains(app.Portal.Services.GetRequiredService<JobHost>().Instances,
+            x => x.Name == "ProcessReplicationNode" && x.Input.Contains($"\"ReplicationJobNodeId\":{node}"));
+    }
+}
