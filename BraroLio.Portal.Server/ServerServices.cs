@@ -14,6 +14,9 @@ using BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 using BraroLio.Stubs.Taldaza;
 using BraroLio.Stubs.Taldaza.Controllers;
 using Microsoft.EntityFrameworkCore;
+using BraroLio.Stubs.MarketPrices;
+using BraroLio.Portal.Service.Cache;
+using BraroLio.Stubs.Settlements;
 
 namespace BraroLio.Portal.Server;
 
@@ -38,6 +41,8 @@ public static class ServerServices
         services.AddScoped<ICoreMarketService, CoreMarketService>();
         services.AddTradeFileMarket(config);
         services.AddAsyncJobs();
+        services.AddScoped<IMeterDataProvider, MeterDataProvider>();
+        services.AddSingleton(config.GetSection(AzureStorageProviderOptions.SectionName).Get<AzureStorageProviderOptions>() ?? new AzureStorageProviderOptions());
         services.AddTaldaza(config);
         // 011's billing invoice data: its EF queries read the portal's database; its SQL Server
         // statements (the time series) run on the SQL Server named by ConnectionStrings:Billing.
@@ -46,6 +51,10 @@ public static class ServerServices
             new CoreRepo(new DbContextOptionsBuilder<CoreRepo>().UseSqlServer(config.GetConnectionString("Billing")).Options));
         services.AddKeyedScoped<IInvoiceDataProvider>(ReconciliationController.SqlServerBilling, (sp, key) =>
             new InvoiceDataProvider(sp.GetRequiredKeyedService<CoreRepo>(key)));
+        services.AddMemoryCache();
+        services.AddSingleton<ICacheManager, CacheManager>();
+        services.AddMarketPrices(config);
+        services.AddSettlementsStandIn(config);
         return services;
     }
 }

@@ -6,8 +6,8 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The portal's events (003's PortalCoreEventsOrg for "core", PortalCoreEvents, PortalEventInstanceService and
-/// PortalEventOrgInstanceService, IService.Core.Event): api/core/event/...
+/// The portal's events (003's PortalCoreEventsOrg for "core", PortalCoreEvents and PortalEventInstanceService,
+/// IService.Core.Event): api/core/event/...; Core.Event[id] is OrgEventController's api/org/core/Event/{id}.
 /// </summary>
 [ApiController]
 [Authorize]
@@ -32,12 +32,4 @@ public class CoreEventsController : PortalControllerBase
 
     [HttpGet("api/core/event/{eventId:int}")]
     public Task<EventDataDto> Get(int eventId) => Portal.Create((Events, Permission.Read)).Core.Event[eventId].DataAsync();
-
-    /// <summary>
-    /// One event of an org; 003 reaches the portal's own events (IService.Core.Event[id]) here with the org "core".
-    /// </summary>
-    [HttpGet("api/org/{org}/event/{eventId:int}")]
-    public Task<EventDataDto> GetOfOrg(string org, int eventId) => org == "core"
-        ? Portal.Create((Events, Permission.Read)).Core.Event[eventId].DataAsync()
-        : Portal.Create(("/org/event", Permission.Read)).Org[org].Event[eventId].DataAsync();
 }

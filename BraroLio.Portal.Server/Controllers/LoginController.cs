@@ -29,9 +29,11 @@ public class LoginController : PortalControllerBase
     [AllowAnonymous]
     public MetaData Info() => Portal.Create().Core.Login.Info();
 
+    // The link e-mailed to verify an address (LoginExtensions.SendVerificationCodes) is opened before
+    // sign-in. The code is Base64: a "/" in it reaches the route still escaped.
     [HttpGet("api/core/login/verify/{code}")]
     [AllowAnonymous]
-    public Task<bool> VerifyEmailLink(string code) => Portal.Create().Core.Login.VerifyEmailLink(code);
+    public Task<bool> VerifyEmailLink(string code) => Portal.Create().Core.Login.VerifyEmailLink(Uri.UnescapeDataString(code));
 
     [HttpGet("api/core/login/{loginId:int}")]
     public Task<LoginDataDto> Get(int loginId) => Portal.Create((Logins, Permission.Read)).Core.Login[loginId].DataAsync();

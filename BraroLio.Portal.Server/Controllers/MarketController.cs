@@ -1,38 +1,41 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Common.Exceptions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Markets (003's PortalMarket and PortalMarketInstanceService, IService.Core.Market): api/core/market/...
+/// The market's current wholesale prices (003's PortalWholeSalePriceService and
+/// PortalWholeSalePriceInstanceService): api/market/currentprices and api/org/{org}/wholesaleprice/...
 /// </summary>
 [ApiController]
 [Authorize]
 public class MarketController : PortalControllerBase
 {
-    private const string Markets = "/core/market";
+    /// <summary>
+    /// The route names no org; the prices are the market's, read through the caller's last (else first) org.
+    /// </summary>
+    [HttpGet("api/market/currentprices")]
+    public async Task<QueryResult<WholeSalePriceItemDto>> CurrentPrices()
+    {
+        var service = Portal.Create();
+        var me = await service.Me.MyDataAsync();
+        var org = me.Orgs.Any(x => x.OrgCode == me.LastOrg) ? me.LastOrg : me.Orgs.Select(x => x.OrgCode).FirstOrDefault()
+                  ?? throw new AlsalioAccessDeniedException();
+        return await service.Org[org].WholeSalePrice.GetWholesalePricesAsync();
+    }
 
-    [HttpPost("api/core/market")]
-    public Task<MarketDataDto> Create(MarketDataCreateDto item) => Portal.Create((Markets, Permission.Create)).Core.Market.CreateAsync(item);
+    [HttpGet("api/org/{org}/wholesaleprice")]
+    public Task<QueryResult<WholeSalePriceItemDto>> List(string org, [FromQuery] WholeSalePriceQueryDto query) =>
+        Portal.Create().Org[org].WholeSalePrice.ListAsync(query);
 
-    [HttpGet("api/core/market")]
-    public Task<QueryResult<MarketDataItemDto>> List([FromQuery] MarketDataQueryDto query) =>
-        Portal.Create((Markets, Permission.Read)).Core.Market.ListAsync(query);
+    [HttpGet("api/org/{org}/wholesaleprice/download")]
+    public Task<PortalFileDataDto> Download(string org, [FromQuery] WholeSalePriceQueryDto query, string? format) =>
+        Portal.Create().Org[org].WholeSalePrice.DownLoadAsync(query, format);
 
-    [HttpGet("api/org/core/market/download")]
-    public Task<PortalFileDataDto> DownLoad([FromQuery] MarketDataQueryDto query, string? format) =>
-        Portal.Create((Markets, Permission.Read)).Core.Market.DownLoadAsync(query, format);
-
-    [HttpGet("api/org/core/market/info")]
+    [HttpGet("api/org/{org}/wholesaleprice/info")]
     [AllowAnonymous]
-    public MetaData Info() => Portal.Create().Core.Market.Info();
-
-    [HttpGet("api/core/market/{marketCode}")]
-    public Task<MarketDataDto> Get(string marketCode) => Portal.Create((Markets, Permission.Read)).Core.Market[marketCode].DataAsync();
-
-    [HttpPut("api/core/market/{marketCode}")]
-    public Task<MarketDataDto> Update(string marketCode, MarketDataUpdateDto item) =>
-        Portal.Create((Markets, Permission.Write)).Core.Market[marketCode].UpdateAsync(item);
+    public MetaData Info(string org) => Portal.Create().Org[org].WholeSalePrice.Info();
 }
