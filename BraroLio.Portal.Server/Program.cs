@@ -46,6 +46,7 @@ using (var scope = app.Services.CreateScope())
 {
     var repo = scope.ServiceProvider.GetRequiredService<CoreRepo>();
     repo.Database.EnsureCreated();
+    repo.CreateViews();
     CoreSeed.Apply(repo, config.GetSection("Seed"));
     ActivatorUtilities.CreateInstance<OrgServiceFactory>(scope.ServiceProvider).CreateStores();
     ((MarketPricesDb)scope.ServiceProvider.GetRequiredService<IEmms>()).EnsureCreated();

@@ -9,6 +9,8 @@ using BraroLio.Portal.Service.OrgServices.Files;
 using BraroLio.Portal.Service.Resolvers;
 using BraroLio.Stubs.AsyncJobs;
 using BraroLio.Stubs.Messaging;
+using BraroLio.Stubs.CoreMarket;
+using BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 using BraroLio.Stubs.Taldaza;
 using BraroLio.Stubs.Taldaza.Controllers;
 using Microsoft.EntityFrameworkCore;
@@ -36,6 +38,8 @@ public static class ServerServices
         services.AddSingleton<ITemplateService, TemplateService>();
         services.AddScoped<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
+        services.AddScoped<ICoreMarketService, CoreMarketService>();
+        services.AddTradeFileMarket(config);
         services.AddAsyncJobs();
         services.AddScoped<IMeterDataProvider, MeterDataProvider>();
         services.AddSingleton(config.GetSection(AzureStorageProviderOptions.SectionName).Get<AzureStorageProviderOptions>() ?? new AzureStorageProviderOptions());
