@@ -31,6 +31,8 @@ public interface IAccountInstance : IEntityInstance<AccountDataDto, AccountUpdat
 
     IStatement Statements { get; }
 
+    IInvoice Invoices { get; }
+
     IAccountProduct AccountProducts { get; }
     
     IAccountDocument Documents { get; }

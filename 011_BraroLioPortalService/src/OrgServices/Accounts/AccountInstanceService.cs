@@ -66,6 +66,8 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
 
     public IStatement Statements => throw new NotImplementedException();
 
+    public IInvoice Invoices => new AccountInstanceInvoiceService(_accountNumber, aos);
+
     public IAccountProduct AccountProducts => throw new NotImplementedException();
 
     public IAccountDocument Documents => new AccountDocumentService(aos, _orgId, _accountNumber);
