@@ -29,6 +29,7 @@ public static class ServerServices
         services.AddSingleton<ITemplateService, TemplateService>();
         services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
+        services.AddDataServices(config);
         return services;
     }
 }
