@@ -1,0 +1,128 @@
+using System.Net;
+using System.Net.Http.Json;
+using Microsoft.EntityFrameworkCore;
+using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Interface;
+using BraroLio.Stubs.SignIn;
+
+namespace BraroLio.Tests.Server;
+
+/// <summary>
+/// Invoices, statements and payments through the server (<see cref="PortalApp"/>), over rows the billing
+/// system's replication writes: one account of the demo org with two invoices, a payment allocated to
+/// the first, a statement of both, and the invoice's PDF link.
+/// </summary>
+public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
+{
+    private record Seeded(string Account, string Invoice1, string Invoice2, string Payment, string Statement, string PdfToken);
+
+    private Task<Seeded> Seed() => app.Db(async repo =>
+    {
+        var n = Guid.NewGuid().ToString("N")[..8];
+        var org = await repo.Orgs.Items.SingleAsync(o => o.OrgCode == "demo");
+        var account = new Account
+        {
+            OrgId = org.OrgId, AccountNumber = $"A{n}", Path = $"A{n}/", Active = true,
+            Customer = new Customer { OrgId = org.OrgId, CustomerCode = $"C{n}", Active = true },
+        };
+        Invoice Invoice(string number, DateTime issued) => new()
+        {
+            OrgId = org.OrgId, Account = account, InvoiceNumber = number, InvoiceStatus = FinancialStatuses.Posted,
+            IssueDate = issued, DueDate = issued.AddDays(14), PeriodFromDate = issued.AddMonths(-1), PeriodToDate = issued.AddDays(-1),
+        };
+        var invoice1 = Invoice($"I{n}-1", new DateTime(2025, 2, 3));
+        var invoice2 = Invoice($"I{n}-2", new DateTime(2025, 3, 3));
+        var payment = new Payment
+        {
+            OrgId = org.OrgId, Account = account, PaymentName = $"P{n}", Amount = 100, PaymentDescription = "Direct debit",
+            TransactionDateUtc = new DateTime(2025, 2, 10), EffectiveDate = new DateTime(2025, 2, 10),
+        };
+        invoice1.AllocationInvoices.Add(new Allocation { Account = account, Payment = payment, Amt = 100 });
+        var pdf = new PortalFile { OrgId = org.OrgId, Container = "invoices", FileName = $"{invoice1.InvoiceNumber}.pdf", DownloadToken = $"T{n}" };
+        invoice1.FileLinks.Add(new FileLink { File = pdf, FileType = FileLinkType.Primary });
+        var statement = new Statement
+        {
+            OrgId = org.OrgId, Account = account, StatementNumber = $"S{n}", TotalAmount = 350,
+            IssueDate = new DateTime(2025, 3, 5), DueDate = new DateTime(2025, 3, 19), StatementStatus = FinancialStatuses.Posted,
+        };
+        statement.StatementItems.AddRange(new[] { invoice1, invoice2 }.Select(i => new StatementItem { Invoice = i, InvoiceNumber = i.InvoiceNumber }));
+        repo.AddRange(account, invoice1, invoice2, payment, statement);
+        // Totals and what is still owed are the billing system's figures (private setters in 012).
+        foreach (var (invoice, total, owed) in new[] { (invoice1, 220m, 120m), (invoice2, 130m, 130m) })
+        {
+            repo.Entry(invoice).Property(i => i.Total).CurrentValue = total;
+            repo.Entry(invoice).Property(i => i.UnAllocatedAmount).CurrentValue = owed;
+        }
+        await repo.SaveChangesAsync(default);
+        return new Seeded(account.AccountNumber, invoice1.InvoiceNumber, invoice2.InvoiceNumber, payment.PaymentName, statement.StatementNumber!, pdf.DownloadToken);
+    });
+
+    [Fact]
+    public async Task InvoicesListByIssueDateAndAnInvoiceOpensWithItsPaymentAndPdfLink()
+    {
+        var s = await Seed();
+        var client = app.Admin();
+
+        var list = await client.GetFromJsonAsync<QueryResult<InvoiceItemDto>>(
+            $"api/org/demo/Invoice?Search={s.Account}&IssueDateFromDate=2025-03-01&IssueDateToDate=2025-03-31");
+        var invoice = await client.GetFromJsonAsync<InvoiceDataDto>($"api/org/demo/Invoice/{s.Invoice1}");
+
+        Assert.Equal([s.Invoice2], list!.Items.Select(i => i.InvoiceNumber));
+        Assert.Equal((s.Account, 220m, 120m), (invoice!.AccountNumber, invoice.Total, invoice.Outstanding));
+        Assert.Equal(s.Payment, Assert.Single(invoice.Payments).PaymentNumber);
+        Assert.Equal(s.PdfToken, Assert.Single(invoice.Files, f => f.Type == FileLinkType.Download).DownloadToken);
+    }
+
+    [Fact]
+    public async Task StatementsListAndAStatementOpensWithWhatItsInvoicesStillOwe()
+    {
+        var s = await Seed();
+        var client = app.Admin();
+
+        var list = await client.GetFromJsonAsync<QueryResult<StatementItemDto>>($"api/org/demo/Statement?Search={s.Statement}");
+        var statement = await client.GetFromJsonAsync<StatementDataDto>($"api/org/demo/Statement/{s.Statement}");
+
+        Assert.Equal(s.Statement, Assert.Single(list!.Items).StatementNumber);
+        Assert.Equal((s.Account, 350m, 250m), (statement!.AccountNumber, statement.TotalAmount, statement.Outstanding));
+    }
+
+    [Fact]
+    public async Task PaymentsListAndAPaymentOpens()
+    {
+        var s = await Seed();
+        var client = app.Admin();
+
+        var list = await client.GetFromJsonAsync<QueryResult<PaymentItemDto>>($"api/org/demo/Payment?Search={s.Account}");
+        var payment = await client.GetFromJsonAsync<PaymentDataDto>($"api/org/demo/Payment/{s.Payment}");
+
+        Assert.Equal(s.Payment, Assert.Single(list!.Items).PaymentName);
+        Assert.Equal((s.Account, 100m, "Direct debit"), (payment!.AccountNumber, payment.Amount, payment.Description));
+    }
+
+    [Fact]
+    public async Task AMemberSeesOnlyTheInvoicesOfAccountsAssignedToThemAndIsRefusedOthers()
+    {
+        var mine = await Seed();
+        var other = await Seed();
+        var email = $"member.{Guid.NewGuid():N}@example.com";
+        var client = app.Client(email, "Mel Member");
+        await client.GetAsync("api/me");
+        await app.Db(async repo =>
+        {
+            var login = await repo.Logins.Items.SingleAsync(l => l.UserIdentifier == TokenIssuer.Subject(email));
+            var org = await repo.Orgs.Items.SingleAsync(o => o.OrgCode == "demo");
+            var account = await repo.Accounts.Items.SingleAsync(a => a.AccountNumber == mine.Account);
+            var user = new User { OrgId = org.OrgId, LoginId = login.LoginId, IsActive = true };
+            repo.AddRange(user, new UserAccount { User = user, AccountId = account.AccountId });
+            return await repo.SaveChangesAsync(default);
+        });
+
+        var list = await client.GetFromJsonAsync<QueryResult<InvoiceItemDto>>("api/org/demo/Invoice");
+        var otherStatement = await client.GetAsync($"api/org/demo/Statement/{other.Statement}");
+
+        Assert.Equal([mine.Invoice2, mine.Invoice1], list!.Items.Select(i => i.InvoiceNumber));
+        Assert.Equal(HttpStatusCode.Forbidden, otherStatement.StatusCode);
+    }
+}
