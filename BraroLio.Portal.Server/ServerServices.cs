@@ -7,6 +7,7 @@ using BraroLio.Portal.Service.FileCreationServices;
 using BraroLio.Portal.Service.OrgDbSettings;
 using BraroLio.Portal.Service.OrgServices.Files;
 using BraroLio.Portal.Service.Resolvers;
+using BraroLio.Stubs.AsyncJobs;
 using BraroLio.Stubs.Messaging;
 
 namespace BraroLio.Portal.Server;
@@ -27,9 +28,10 @@ public static class ServerServices
         services.AddScoped<MasterService>();
         services.AddScoped<IHostResolver, HostResolver>();
         services.AddSingleton<ITemplateService, TemplateService>();
-        services.AddSingleton<IOrgServiceFactory, OrgServiceFactory>();
+        services.AddScoped<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
         services.AddDataServices(config);
+        services.AddAsyncJobs();
         return services;
     }
 }
