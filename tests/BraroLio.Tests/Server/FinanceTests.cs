@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
@@ -124,5 +125,26 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
 
         Assert.Equal([mine.Invoice2, mine.Invoice1], list!.Items.Select(i => i.InvoiceNumber));
         Assert.Equal(HttpStatusCode.Forbidden, otherStatement.StatusCode);
+    }
+
+    [Fact]
+    public async Task AgedDebtReportListsTheBillingSystemsAccountsByDaysOverdue()
+    {
+        var n = Guid.NewGuid().ToString("N")[..8];
+        string[] accounts = [$"B{n}-1", $"B{n}-2"];
+        var today = DateTime.UtcNow.Date;
+        await app.Db(repo => repo.Database.ExecuteSqlAsync($"""
+            INSERT INTO billing.accounts (account_number, account_name, status, balance) VALUES ({accounts[0]}, 'Late', 'Active', 250), ({accounts[1]}, 'Recent', 'Active', 80);
+            INSERT INTO billing.invoices (invoice_number, account_number, issue_date, billed_from, billed_to, due_date, total)
+              VALUES ({"I" + accounts[0]}, {accounts[0]}, {today.AddDays(-50)}, {today.AddDays(-80)}, {today.AddDays(-51)}, {today.AddDays(-40)}, 220),
+                     ({"I" + accounts[1]}, {accounts[1]}, {today.AddDays(-10)}, {today.AddDays(-40)}, {today.AddDays(-11)}, {today.AddDays(-5)}, 80);
+            """));
+        var where = JsonSerializer.Serialize(new ReportAgedDebtQueryDto { DayOverdue = "31-60" });
+
+        var report = await app.Admin().GetFromJsonAsync<QueryResult<ReportItemDto>>(
+            $"api/org/demo/report?ReportName=AgedDebt&PageSize=1000&Where={Uri.EscapeDataString(where)}");
+
+        var row = Assert.Single(report!.Items.Cast<ReportAgedDebtItemDto>(), r => accounts.Contains(r.AccountNumber));
+        Assert.Equal((accounts[0], "I" + accounts[0], 40, 250m), (row.AccountNumber, row.LastInvoiceNumber, row.DaysOverdue, row.AccountBalance));
     }
 }
