@@ -370,7 +370,24 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         };
     }
 
-    public Task<QueryResult<InvoiceItemDto>> ListAsync(InvoiceQueryDto queryRequest) => throw new NotSupportedException();
+    /// <summary>
+    /// The account's invoices, newest first, one page of them.
+    /// </summary>
+    public async Task<QueryResult<InvoiceItemDto>> ListAsync(InvoiceQueryDto queryRequest)
+    {
+        await using var db = system.Open();
+        var account = await FindAsync(db);
+        var invoices = db.Invoices.AsNoTracking().Where(x => x.AccountNumber == account.AccountNumber);
+        var result = new QueryResult<InvoiceItemDto>(queryRequest) { TotalCount = await invoices.CountAsync() };
+        result.Items = (await invoices.OrderByDescending(x => x.IssueDate).Skip(result.Skip()).Take(result.Take()).ToListAsync())
+            .Select(x => new InvoiceItemDto
+            {
+                AccountId = account.AccountId, AccountNumber = account.AccountNumber, SiteCode = account.SiteCode ?? string.Empty,
+                InvoiceNumber = x.InvoiceNumber, IssueDate = x.IssueDate, DueDate = x.DueDate ?? x.IssueDate,
+                PeriodFromDate = x.BilledFrom ?? x.IssueDate, PeriodToDate = x.BilledTo ?? x.IssueDate, Total = x.Total,
+            }).ToList();
+        return result;
+    }
 }
 
 internal class BillingReports(BillingSystemDataService system) : IExternalReport
