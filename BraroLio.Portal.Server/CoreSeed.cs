@@ -8,8 +8,8 @@ namespace BraroLio.Portal.Server;
 /// <summary>
 /// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the setting groups
 /// (one row per enum member, as OrgSetting's foreign keys ask), the system login that seeded settings
-/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore) and their
-/// OrgSettings. Rows that exist already are left as they are.
+/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the label entity types
+/// and resources named in "LabelEntityTypes" and "Resources", and the orgs' OrgSettings. Rows that exist already are left as they are.
 /// </summary>
 public static class CoreSeed
 {
@@ -21,6 +21,14 @@ public static class CoreSeed
         foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
+
+        // The entity types labels are made for, and the resources the pages and routes name.
+        foreach (var type in seed.GetSection("LabelEntityTypes").Get<string[]>() ?? [])
+            if (!repo.LabelEntityTypes.Items.Any(x => x.LabelEntityTypeName == type))
+                repo.LabelEntityTypes.Add(new LabelEntityType { LabelEntityTypeName = type });
+        foreach (var name in seed.GetSection("Resources").Get<string[]>() ?? [])
+            if (!repo.Resources.Items.Any(x => x.ResourceName == name))
+                repo.Resources.Add(new Resource { ResourceName = name });
 
         var loginSeed = seed.GetSection("Login");
         var login = repo.Logins.Items.FirstOrDefault(x => x.UserIdentifier == loginSeed["UserIdentifier"]);
