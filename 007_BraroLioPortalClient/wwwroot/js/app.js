@@ -50,9 +50,10 @@ window.highlightCodeBlock = () => {
 
 // Shows a PDF stream in the iframe with id pdfIframe; without the toolbar the viewer hides it.
 window.displayPdfInIframe = async (streamRef, showToolBar) => {
+    // Read first: the viewer asks as it swaps its skeleton for the frame, which is rendered meanwhile.
+    const buffer = await streamRef.arrayBuffer();
     const frame = document.getElementById("pdfIframe");
     if (!frame) return;
-    const buffer = await streamRef.arrayBuffer();
     const url = URL.createObjectURL(new Blob([buffer], { type: "application/pdf" }));
     frame.src = showToolBar ? url : url + "#toolbar=0";
 };
