@@ -2,6 +2,8 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
@@ -17,7 +19,7 @@ namespace BraroLio.Tests.Server;
 /// </summary>
 public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
 {
-    private record Seeded(string Account, string Invoice1, string Invoice2, string Payment, string Statement, string PdfToken);
+    private record Seeded(string Account, string Invoice1, string Invoice2, string Payment, string Statement);
 
     private Task<Seeded> Seed() => app.Db(async repo =>
     {
@@ -57,14 +59,18 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
             repo.Entry(invoice).Property(i => i.UnAllocatedAmount).CurrentValue = owed;
         }
         await repo.SaveChangesAsync(default);
-        return new Seeded(account.AccountNumber, invoice1.InvoiceNumber, invoice2.InvoiceNumber, payment.PaymentName, statement.StatementNumber!, pdf.DownloadToken);
+        return new Seeded(account.AccountNumber, invoice1.InvoiceNumber, invoice2.InvoiceNumber, payment.PaymentName, statement.StatementNumber!);
     });
 
     [Fact]
-    public async Task InvoicesListByIssueDateAndAnInvoiceOpensWithItsPaymentAndPdfLink()
+    public async Task InvoicesListByIssueDateAndAnInvoiceOpensWithItsPaymentAndPdf()
     {
         var s = await Seed();
         var client = app.Admin();
+        // Nothing here makes the PDFs: the billing system's file is put where its link points, in storage.
+        var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{s.Invoice1}.pdf");
+        Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
+        await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
 
         var list = await client.GetFromJsonAsync<QueryResult<InvoiceItemDto>>(
             $"api/org/demo/Invoice?Search={s.Account}&IssueDateFromDate=2025-03-01&IssueDateToDate=2025-03-31");
@@ -73,7 +79,18 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal([s.Invoice2], list!.Items.Select(i => i.InvoiceNumber));
         Assert.Equal((s.Account, 220m, 120m), (invoice!.AccountNumber, invoice.Total, invoice.Outstanding));
         Assert.Equal(s.Payment, Assert.Single(invoice.Payments).PaymentNumber);
-        Assert.Equal(s.PdfToken, Assert.Single(invoice.Files, f => f.Type == FileLinkType.Download).DownloadToken);
+        var token = Assert.Single(invoice.Files, f => f.Type == FileLinkType.Download).DownloadToken;
+        Assert.Equal("%PDF-1.4 invoice", await client.GetStringAsync($"api/org/demo/file/download/{token}"));
+    }
+
+    [Fact]
+    public async Task AccountFinanceTabListsTheAccountsInvoicesAndPaymentsNewestFirst()
+    {
+        var s = await Seed();
+
+        var transactions = await app.Admin().GetFromJsonAsync<QueryResult<TransactionItemDto>>($"api/org/demo/Account/{s.Account}/transactions");
+
+        Assert.Equal([s.Invoice2, s.Payment, s.Invoice1], transactions!.Items.Select(t => t.TransactionRef));
     }
 
     [Fact]
