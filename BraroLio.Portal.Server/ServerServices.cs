@@ -40,6 +40,7 @@ public static class ServerServices
         services.AddFolderMessaging(config);
         services.AddScoped<ICoreMarketService, CoreMarketService>();
         services.AddTradeFileMarket(config);
+        services.AddDataServices(config);
         services.AddAsyncJobs();
         services.AddScoped<IMeterDataProvider, MeterDataProvider>();
         services.AddSingleton(config.GetSection(AzureStorageProviderOptions.SectionName).Get<AzureStorageProviderOptions>() ?? new AzureStorageProviderOptions());
