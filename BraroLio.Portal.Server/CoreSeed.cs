@@ -23,8 +23,8 @@ public static class CoreSeed
         foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
-        // The progressive-purchasing lookups (one row per enum value), as the nominations', products', agreements'
-        // and PP groups' (trader, customer ...) foreign keys ask.
+        // The progressive-purchasing lookups (one row per enum value), as the nominations' and PP groups' (trader,
+        // customer ...) foreign keys ask; the product/agreement statuses follow below.
         foreach (var type in Enum.GetValues<GroupTypeEnum>())
             if (!repo.Set<GroupType>().Any(x => x.GroupTypeId == type))
                 repo.Add(new GroupType { GroupTypeId = type, Name = type.ToString() });
@@ -34,9 +34,6 @@ public static class CoreSeed
         foreach (var status in Enum.GetValues<NominationLockedStatusEnum>().Distinct())
             if (!repo.Set<NominationLockedStatus>().Any(x => x.Id == status))
                 repo.Add(new NominationLockedStatus { Id = status, Name = status.ToString() });
-        foreach (var status in Enum.GetValues<PPStatusEnum>().Distinct())
-            if (!repo.Set<PPStatus>().Any(x => x.StatusId == status))
-                repo.Add(new PPStatus { StatusId = status, StatusDescription = status.ToString() });
         // The lookup rows the alerts' and the event log's foreign keys ask for, one per enum member.
         foreach (var type in Enum.GetValues<AlertTypeEnum>())
             if (!repo.Set<AlertType>().Any(x => x.AlertTypeId == type))
@@ -50,6 +47,10 @@ public static class CoreSeed
         foreach (var type in Enum.GetValues<EventLogTypeEnum>())
             if (!repo.Set<EventLogType>().Any(x => x.EventLogTypeId == type))
                 repo.Add(new EventLogType { EventLogTypeId = type, EventLogTypeName = type.ToString() });
+        // The progressive-purchasing statuses (products' and periods' foreign keys), one row per enum value.
+        foreach (var status in Enum.GetValues<PPStatusEnum>().Distinct())
+            if (!repo.Set<PPStatus>().Any(x => x.StatusId == status))
+                repo.Add(new PPStatus { StatusId = status, StatusDescription = status.ToString() });
 
         // The resources the routes' permissions name (Seed:Resources); each one's parent is the one
         // named by its path less the last segment ("/org" for "/org/user").
