@@ -7,6 +7,7 @@ using Common.Exceptions;
 using System;
 using Common.Interface;
 using BraroLio.Common.Extensions;
+using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 
 namespace BraroLio.Portal.Client.Service;
@@ -58,7 +59,7 @@ public class PortalOrgInstance : IOrgInstance
     /// Areas that throw NotImplementedException do so as soon as the property is read, not when a
     /// method on the result is called, so even touching these properties fails.
     /// </summary>
-    public IOrgSetting OrgSetting => throw new NotImplementedException();
+    public IOrgSetting OrgSetting => new PortalOrgSettingService(_httpClient, _orgCode);
 
     public IPurchaseSwap PurchaseSwap => new PortalPpPurchaseSwapService(_httpClient, _orgCode);
 
@@ -135,12 +136,12 @@ public class PortalOrgInstance : IOrgInstance
     public IAlert Alert => new PortalAlertService(_httpClient, _orgCode);
 
     /// <summary>
-    /// Organisation-level operations are not supported by this client; all four throw immediately
-    /// without making a request.
+    /// The org's own data and update go to api/org/{org}; delete and search are not supported by
+    /// this client and throw immediately without making a request.
     /// </summary>
-    public Task<OrgDataDto> DataAsync()
+    public async Task<OrgDataDto> DataAsync()
     {
-        throw new NotImplementedException();
+        return await _httpClient.GetAsync<OrgDataDto>($"api/org/{_orgCode}");
     }
 
     public Task DeleteAsync()
@@ -153,8 +154,9 @@ public class PortalOrgInstance : IOrgInstance
         throw new NotImplementedException();
     }
 
-    public Task<OrgDataDto> UpdateAsync(OrgUpdateDto item)
+    public async Task<OrgDataDto> UpdateAsync(OrgUpdateDto item)
     {
-        throw new NotImplementedException();
+        await item.ValidateDto(new OrgUpdateDtoValidator());
+        return await _httpClient.PutAsync<OrgUpdateDto, OrgDataDto>($"api/org/{_orgCode}", item);
     }
 }

@@ -1,3 +1,6 @@
+using Common.Exceptions;
+using FluentValidation;
+using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
@@ -313,9 +316,25 @@ namespace BraroLio.Portal.Service
         {
             get { return new OrgServices.AlertService(_internalContext); }
         }
-        public Task<OrgDataDto> UpdateAsync(OrgUpdateDto item)
+        /// <summary>
+        /// Portal admins only, as creating an org; the new code must not be another org's.
+        /// </summary>
+        public async Task<OrgDataDto> UpdateAsync(OrgUpdateDto item)
         {
-            throw new NotImplementedException();
+            if (!_internalContext.EntityLogin.IsAlsalioAdmin)
+                throw new AlsalioAccessDeniedException();
+            await new OrgUpdateDtoValidator().ValidateAndThrowAsync(item);
+            var orgs = _internalContext.CoreRepo.Orgs.Items;
+            if (await orgs.AnyAsync(x => x.OrgCode == item.OrgCode && x.OrgId != _internalContext.EntityOrg.OrgId))
+                throw new AlsalioArgumentException($"Org code '{item.OrgCode}' already exists");
+
+            var org = await orgs.FirstAsync(x => x.OrgId == _internalContext.EntityOrg.OrgId);
+            org.OrgCode = item.OrgCode;
+            org.OrgName = item.OrgName;
+            _internalContext.CoreRepo.Orgs.Update(org);
+            await _internalContext.CoreRepo.SaveChangesAsync();
+            _internalContext.EntityOrg = org;
+            return await DataAsync();
         }
     }
 }

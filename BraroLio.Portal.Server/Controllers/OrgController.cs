@@ -6,7 +6,8 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Orgs and the signed-in user in one org (003's PortalOrg and PortalUserMeInstance): api/org/...
+/// Orgs, one org's data and settings, and the signed-in user in one org (003's PortalOrg, PortalOrgInstance,
+/// PortalOrgSettingService and PortalUserMeInstance): api/org/...
 /// </summary>
 [ApiController]
 [Authorize]
@@ -46,4 +47,18 @@ public class OrgController : PortalControllerBase
     [HttpGet("info")]
     [AllowAnonymous]
     public MetaData Info() => Portal.Create().Org.Info();
+
+    [HttpGet("{org}")]
+    public Task<OrgDataDto> Data(string org) => Portal.Create(("/core/org", Permission.Read)).Org[org].DataAsync();
+
+    [HttpPut("{org}")]
+    public Task<OrgDataDto> Update(string org, OrgUpdateDto item) => Portal.Create(("/core/org", Permission.Write)).Org[org].UpdateAsync(item);
+
+    /// <summary>
+    /// The settings hold connection strings: only the portal's admins (the org screens' role) list them.
+    /// </summary>
+    [HttpGet("{org}/OrgSetting")]
+    [Authorize(Roles = "AlsalioAdmin")]
+    public Task<QueryResult<OrgSettingItemDto>> Settings(string org, [FromQuery] OrgSettingQueryDto query) =>
+        Portal.Create().Org[org].OrgSetting.ListAsync(query);
 }

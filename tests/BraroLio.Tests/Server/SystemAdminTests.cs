@@ -45,6 +45,21 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task OrgIsUpdatedButNotToATakenCodeAndItsSettingsListed()
+    {
+        var code = "org" + Key();
+        await Portal().Org.CreateAsync(new OrgUpdateDto { OrgCode = code, OrgName = "Acme Energy" });
+
+        await Portal().Org[code].UpdateAsync(new OrgUpdateDto { OrgCode = code + "r", OrgName = "Acme Retail" });
+
+        Assert.Equal("Acme Retail", (await Portal().Org[code + "r"].DataAsync()).OrgName);
+        var taken = await app.Admin().PutAsJsonAsync($"api/org/{code}r", new OrgUpdateDto { OrgCode = "demo", OrgName = "X" });
+        Assert.False(taken.IsSuccessStatusCode);
+        var settings = await Portal().Org["demo"].OrgSetting.ListAsync(new OrgSettingQueryDto());
+        Assert.Contains(settings.Items, x => x.SettingName == "ExternalOrgProvider");
+    }
+
+    [Fact]
     public async Task PortalEventsListThePortalsOwnEvents()
     {
         var key = Key();

@@ -16,6 +16,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Orgs;
 [Layout(typeof(MainLayout))]
 [Route("/Orgs/Orgs")]
 [Authorize]
+[Authorize(Roles = "AlsalioAdmin")]
 public partial class Orgs : MenuPageComponentBase
 {
     private AlsalioGridPageParameters<OrgViewModel> _gridPageParameters = null!;
