@@ -1,3 +1,4 @@
+using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
@@ -8,49 +9,27 @@ using BraroLio.Portal.Service;
 namespace BraroLio.Portal.Server;
 
 /// <summary>
-/// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the setting groups
-/// (one row per enum member, as OrgSetting's foreign keys ask), the progressive-purchasing status lookups, the system login that seeded settings
-/// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the label entity types
+/// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the lookups (one row per
+/// enum value, as the foreign keys ask), the system login that seeded settings are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the label entity types
 /// and resources named in "LabelEntityTypes" and "Resources", and the orgs' OrgSettings. Rows that exist already are left as they are.
 /// </summary>
 public static class CoreSeed
 {
     public static void Apply(CoreRepo repo, IConfigurationSection seed)
     {
-        foreach (var group in Enum.GetValues<SettingGroupType>())
-            if (!repo.Set<SettingGroup>().Any(x => x.SettingGroupId == group))
-                repo.Add(new SettingGroup { SettingGroupId = group, SettingGroupName = group.ToString() });
-        foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
-            if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
-                repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
-        // The progressive-purchasing lookups (one row per enum value), as the nominations' and PP groups' (trader,
-        // customer ...) foreign keys ask; the product/agreement statuses follow below.
-        foreach (var type in Enum.GetValues<GroupTypeEnum>())
-            if (!repo.Set<GroupType>().Any(x => x.GroupTypeId == type))
-                repo.Add(new GroupType { GroupTypeId = type, Name = type.ToString() });
-        foreach (var status in Enum.GetValues<NominationStatusEnum>().Distinct())
-            if (!repo.Set<NominationStatus>().Any(x => x.NominationStatusId == status))
-                repo.Add(new NominationStatus { NominationStatusId = status, NominationStatusName = status.ToString() });
-        foreach (var status in Enum.GetValues<NominationLockedStatusEnum>().Distinct())
-            if (!repo.Set<NominationLockedStatus>().Any(x => x.Id == status))
-                repo.Add(new NominationLockedStatus { Id = status, Name = status.ToString() });
-        // The lookup rows the alerts' and the event log's foreign keys ask for, one per enum member.
-        foreach (var type in Enum.GetValues<AlertTypeEnum>())
-            if (!repo.Set<AlertType>().Any(x => x.AlertTypeId == type))
-                repo.Add(new AlertType { AlertTypeId = type, Name = type.ToString() });
-        foreach (var type in Enum.GetValues<AlertConditionTypeEnum>())
-            if (!repo.Set<AlertConditionType>().Any(x => x.AlertConditionTypeId == type))
-                repo.Add(new AlertConditionType { AlertConditionTypeId = type, Name = type.ToString() });
-        foreach (var type in Enum.GetValues<DeliveryMethodTypeEnum>())
-            if (!repo.Set<DeliveryMethodType>().Any(x => x.DeliveryMethodTypeId == type))
-                repo.Add(new DeliveryMethodType { DeliveryMethodTypeId = type, Name = type.ToString() });
-        foreach (var type in Enum.GetValues<EventLogTypeEnum>())
-            if (!repo.Set<EventLogType>().Any(x => x.EventLogTypeId == type))
-                repo.Add(new EventLogType { EventLogTypeId = type, EventLogTypeName = type.ToString() });
-        // The progressive-purchasing statuses (products' and periods' foreign keys), one row per enum value.
-        foreach (var status in Enum.GetValues<PPStatusEnum>().Distinct())
-            if (!repo.Set<PPStatus>().Any(x => x.StatusId == status))
-                repo.Add(new PPStatus { StatusId = status, StatusDescription = status.ToString() });
+        // The lookups the foreign keys ask for: the setting groups, the progressive-purchasing lookups (PP groups'
+        // types: trader, customer ...; nomination and lock statuses; products' and periods' statuses), the alerts'
+        // and the event log's types.
+        Lookup(repo, x => x.SettingGroupId, (SettingGroupType v) => new SettingGroup { SettingGroupId = v, SettingGroupName = v.ToString() });
+        Lookup(repo, x => x.SettingSubGroupId, (SettingSubGroupType v) => new SettingSubGroup { SettingSubGroupId = v, SettingSubGroupName = v.ToString() });
+        Lookup(repo, x => x.GroupTypeId, (GroupTypeEnum v) => new GroupType { GroupTypeId = v, Name = v.ToString() });
+        Lookup(repo, x => x.NominationStatusId, (NominationStatusEnum v) => new NominationStatus { NominationStatusId = v, NominationStatusName = v.ToString() });
+        Lookup(repo, x => x.Id, (NominationLockedStatusEnum v) => new NominationLockedStatus { Id = v, Name = v.ToString() });
+        Lookup(repo, x => x.StatusId, (PPStatusEnum v) => new PPStatus { StatusId = v, StatusDescription = v.ToString() });
+        Lookup(repo, x => x.AlertTypeId, (AlertTypeEnum v) => new AlertType { AlertTypeId = v, Name = v.ToString() });
+        Lookup(repo, x => x.AlertConditionTypeId, (AlertConditionTypeEnum v) => new AlertConditionType { AlertConditionTypeId = v, Name = v.ToString() });
+        Lookup(repo, x => x.DeliveryMethodTypeId, (DeliveryMethodTypeEnum v) => new DeliveryMethodType { DeliveryMethodTypeId = v, Name = v.ToString() });
+        Lookup(repo, x => x.EventLogTypeId, (EventLogTypeEnum v) => new EventLogType { EventLogTypeId = v, EventLogTypeName = v.ToString() });
 
         // The resources the routes' permissions name (Seed:Resources); each one's parent is the one
         // named by its path less the last segment ("/org" for "/org/user").
@@ -125,5 +104,14 @@ public static class CoreSeed
             });
         }
         repo.SaveChanges();
+    }
+
+    /// <summary>One lookup row per enum value (aliases once) that has none yet.</summary>
+    private static void Lookup<TRow, TEnum>(CoreRepo repo, Expression<Func<TRow, TEnum>> id, Func<TEnum, TRow> row)
+        where TRow : class where TEnum : struct, Enum
+    {
+        var present = repo.Set<TRow>().Select(id).ToList();
+        foreach (var value in Enum.GetValues<TEnum>().Distinct().Except(present))
+            repo.Add(row(value));
     }
 }
