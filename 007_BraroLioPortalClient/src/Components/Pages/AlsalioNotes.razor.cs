@@ -233,7 +233,6 @@ namespace BraroLio.Portal.Client.Components.Pages
             else
             {
                 builder.OpenComponent<AlsalioSecureComponent>(75);
-                builder.AddComponentParameter(76, "Org", OrgCode);
                 builder.AddComponentParameter(77, "Resource", "/org/note");
                 builder.AddComponentParameter(78, "Permission", Permission.Create);
                 builder.AddAttribute(79, "NotPermitted", (RenderFragment)(denied =>
@@ -280,7 +279,6 @@ namespace BraroLio.Portal.Client.Components.Pages
                         if (_selectedNote?.CreatedBy?.ToLower() == LoginUser?.ToLower())
                         {
                             builder.OpenComponent<AlsalioSecureComponent>(92);
-                            builder.AddComponentParameter(93, "Org", OrgCode);
                             builder.AddComponentParameter(94, "Resource", "/org/note");
                             // The edit button is gated by Permission.Create, not a separate update
                             // permission.
@@ -318,7 +316,6 @@ namespace BraroLio.Portal.Client.Components.Pages
                     if (_selectedNote?.CreatedBy?.ToLower() == LoginUser?.ToLower())
                     {
                         builder.OpenComponent<AlsalioSecureComponent>(109);
-                        builder.AddComponentParameter(110, "Org", OrgCode);
                         builder.AddComponentParameter(111, "Resource", "/org/note");
                         builder.AddComponentParameter(112, "Permission", Permission.Delete);
                         builder.AddAttribute(113, "NotPermitted", (RenderFragment)(denied =>
@@ -361,7 +358,6 @@ namespace BraroLio.Portal.Client.Components.Pages
             if (!_editMode && !_newNoteMode)
             {
                 builder.OpenComponent<AlsalioSecureComponent>(126);
-                builder.AddComponentParameter(127, "Org", OrgCode);
                 builder.AddComponentParameter(128, "Resource", "/org/note");
                 builder.AddComponentParameter(129, "Permission", Permission.Read);
                 builder.AddAttribute(130, "NotPermitted", (RenderFragment)(denied =>

@@ -32,11 +32,11 @@ namespace BraroLio.Portal.Client.Pages.Usage
         private AggregationLevel _aggregationLevel;
         private List<ChartViewModel> SingleChartList { get; set; }
         private List<ChartViewModel> ComparisonChartList { get; set; }
-        private ListPageViewModel<SiteViewModel> ListPage { get; set; }
+        private ListPageViewModel<SiteViewModel> ListPage { get; set; } = new();
         private List<string> IdSelected { get; set; }
         private List<string> IdList { get; set; }
         //Input for account/meter nodes
-        private List<AccountNodeViewModel> InitialAccountNodes { get; set; }
+        private List<AccountNodeViewModel> InitialAccountNodes { get; set; } = [];
         private static string[]? _labelString = [];
         private List<LabelItemDtoSample>? _Labels;
         protected override async Task OnInitializedAsync()
@@ -98,7 +98,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
 
             foreach (var id in idList)
             {
-                var loadMeterDataTask = LoadMeterDataAsync("ixnevia", id);
+                var loadMeterDataTask = LoadMeterDataAsync(OrgCode, id);
                 tasks.Add(loadMeterDataTask);
 
 

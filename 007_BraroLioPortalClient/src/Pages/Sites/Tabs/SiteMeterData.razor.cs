@@ -37,7 +37,7 @@ public partial class  SiteMeterData : MenuPageComponentBase
     private readonly string _id = "usage-graph";
     private readonly List<string> _tableHeadings = [];
     private readonly List<List<string>> _tableRows = [];
-    private IEnumerable<string> _selectedMetric = null!;
+    private IEnumerable<string> _selectedMetric = ["Peak Consumption", "OffPeak Consumption", "Shoulder Consumption", "Generation", "Peak DemandKva", "OffPeak DemandKva"];
 
     private List<AlsalioButtonParameter> ButtonParameters { get; set; } = null!;
     
