@@ -50,8 +50,9 @@ internal class BillingSites(BillingSystemDataService system) : IExternalSite
     {
         await using var db = system.Open();
         var query = db.Sites.AsNoTracking();
-        var keys = restrictedKeys?.ToList();
-        if (keys is { Count: > 0 }) query = query.Where(x => keys.Contains(x.SiteCode));
+        // Label members are kept lower-cased; site codes are matched without regard to case.
+        var keys = restrictedKeys?.Select(x => x.ToLower()).ToList();
+        if (keys is { Count: > 0 }) query = query.Where(x => keys.Contains(x.SiteCode.ToLower()));
         if (!string.IsNullOrWhiteSpace(queryRequest.SiteCode)) query = query.Where(x => x.SiteCode == queryRequest.SiteCode);
         if (!string.IsNullOrWhiteSpace(queryRequest.AccountNumber)) query = query.Where(x => x.AccountNumber == queryRequest.AccountNumber);
         if (!string.IsNullOrWhiteSpace(queryRequest.Network)) query = query.Where(x => x.NetworkCode == queryRequest.Network || x.NetworkName == queryRequest.Network);

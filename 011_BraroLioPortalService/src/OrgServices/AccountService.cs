@@ -321,8 +321,8 @@ namespace BraroLio.Portal.Service.OrgServices
 
             if (labelKeys != null)
             {
-                var distinctLabelKeys = labelKeys.Distinct().ToArray();
-                source = source.Where(a => distinctLabelKeys.Contains(a.AccountNumber));
+                var distinctLabelKeys = labelKeys.Select(x => x.ToLower()).Distinct().ToArray();
+                source = source.Where(a => distinctLabelKeys.Contains(a.AccountNumber.ToLower()));
             }
            
 
