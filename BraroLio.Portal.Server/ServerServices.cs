@@ -9,11 +9,14 @@ using BraroLio.Portal.Service.OrgServices.Files;
 using BraroLio.Portal.Service.Resolvers;
 using BraroLio.Stubs.AsyncJobs;
 using BraroLio.Stubs.Messaging;
+using BraroLio.Stubs.CoreMarket;
+using BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 using BraroLio.Stubs.Taldaza;
 using BraroLio.Stubs.Taldaza.Controllers;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Stubs.MarketPrices;
 using BraroLio.Portal.Service.Cache;
+using BraroLio.Stubs.Settlements;
 
 namespace BraroLio.Portal.Server;
 
@@ -35,6 +38,9 @@ public static class ServerServices
         services.AddSingleton<ITemplateService, TemplateService>();
         services.AddScoped<IOrgServiceFactory, OrgServiceFactory>();
         services.AddFolderMessaging(config);
+        services.AddScoped<ICoreMarketService, CoreMarketService>();
+        services.AddTradeFileMarket(config);
+        services.AddDataServices(config);
         services.AddAsyncJobs();
         services.AddScoped<IMeterDataProvider, MeterDataProvider>();
         services.AddSingleton(config.GetSection(AzureStorageProviderOptions.SectionName).Get<AzureStorageProviderOptions>() ?? new AzureStorageProviderOptions());
@@ -49,6 +55,7 @@ public static class ServerServices
         services.AddMemoryCache();
         services.AddSingleton<ICacheManager, CacheManager>();
         services.AddMarketPrices(config);
+        services.AddSettlementsStandIn(config);
         return services;
     }
 }

@@ -24,6 +24,7 @@ public class OrgController : PortalControllerBase
     public Task<UserDataDto> UpdateMe(string org, UserUpdateDto item) => Portal.Create().Org[org].Me.UpdateAsync(item);
 
     [HttpPost("{org}/me/CreateAvatar")]
+    [Produces("application/json")] // the client reads the address as a JSON string, not as text
     public Task<string> CreateAvatar(string org, [FromBody] string encodedByteArray) =>
         Portal.Create().Org[org].Me.CreateAvatar(encodedByteArray);
 
@@ -34,4 +35,15 @@ public class OrgController : PortalControllerBase
     [HttpGet("{org}/me/memberships")]
     public Task<QueryResult<MembershipItemDto>> MyMemberships(string org, [FromQuery] MembershipQueryDto query) =>
         Portal.Create().Org[org].Me.Memberships.MyMembershipListAsync(query);
+
+    [HttpPost]
+    public Task<OrgDataDto> Create(OrgUpdateDto item) => Portal.Create(("/core/org", Permission.Create)).Org.CreateAsync(item);
+
+    [HttpGet("download")]
+    public Task<PortalFileDataDto> DownLoad([FromQuery] OrgQueryDto query, string? format) =>
+        Portal.Create(("/core/org", Permission.Read)).Org.DownLoadAsync(query, format);
+
+    [HttpGet("info")]
+    [AllowAnonymous]
+    public MetaData Info() => Portal.Create().Org.Info();
 }

@@ -36,6 +36,8 @@ window.highlightCodeBlock = () => {
     const escape = s => s.replace(/&/g, "&amp;").replace(/</g, "&lt;").replace(/>/g, "&gt;");
     document.querySelectorAll("code.language-json").forEach(block => {
         let text = block.textContent;
+        // Before the data arrives the block is empty: left to Blazor, which fills it later.
+        if (!text.trim()) return;
         try { text = JSON.stringify(JSON.parse(text), null, 2); } catch { /* not JSON: keep as is */ }
         block.innerHTML = escape(text).replace(
             /("(\\u[a-fA-F0-9]{4}|\\[^u]|[^\\"])*"(\s*:)?|\b(true|false|null)\b|-?\d+(\.\d+)?([eE][+-]?\d+)?)/g,
@@ -50,9 +52,10 @@ window.highlightCodeBlock = () => {
 
 // Shows a PDF stream in the iframe with id pdfIframe; without the toolbar the viewer hides it.
 window.displayPdfInIframe = async (streamRef, showToolBar) => {
+    // Read first: the viewer asks as it swaps its skeleton for the frame, which is rendered meanwhile.
+    const buffer = await streamRef.arrayBuffer();
     const frame = document.getElementById("pdfIframe");
     if (!frame) return;
-    const buffer = await streamRef.arrayBuffer();
     const url = URL.createObjectURL(new Blob([buffer], { type: "application/pdf" }));
     frame.src = showToolBar ? url : url + "#toolbar=0";
 };
