@@ -1,6 +1,7 @@
 using System.Data.Common;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
+using BraroLio.Portal.IdentityService;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Entities.Base;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
@@ -21,8 +22,11 @@ public partial class CoreRepo : DbContext, ICoreRepo
         AppContext.SetSwitch("Npgsql.EnableLegacyTimestampBehavior", true);
     }
 
-    public CoreRepo(DbContextOptions<CoreRepo> options) : base(options)
+    private readonly IIdentityResolver? _identityResolver;
+
+    public CoreRepo(DbContextOptions<CoreRepo> options, IIdentityResolver? identityResolver = null) : base(options)
     {
+        _identityResolver = identityResolver;
     }
 
     private readonly Dictionary<Type, object> _entities = new();
@@ -126,7 +130,8 @@ public partial class CoreRepo : DbContext, ICoreRepo
 
     public new Task SaveChangesAsync() => base.SaveChangesAsync();
 
-    // ICreatedBy: a new record carries its creation time; nothing in the services sets it.
+    // ICreatedBy: a new record carries its creation time and the request's signed-in user (none in a
+    // background job); nothing in the services sets them.
     public override int SaveChanges(bool acceptAllChangesOnSuccess)
     {
         StampCreated();
@@ -141,8 +146,13 @@ public partial class CoreRepo : DbContext, ICoreRepo
 
     private void StampCreated()
     {
-        foreach (var entry in ChangeTracker.Entries<ICreatedBy>().Where(x => x.State == EntityState.Added && x.Entity.CreatedUtc == default))
-            entry.Entity.CreatedUtc = DateTime.UtcNow;
+        var identity = _identityResolver?.Resolve();
+        foreach (var entry in ChangeTracker.Entries<ICreatedBy>().Where(x => x.State == EntityState.Added))
+        {
+            if (entry.Entity.CreatedUtc == default) entry.Entity.CreatedUtc = DateTime.UtcNow;
+            entry.Entity.CreatedBy ??= identity?.UniqueUserId!;
+            entry.Entity.CreatedName ??= (identity?.Name ?? identity?.Email)!;
+        }
     }
 
     public new void SaveChanges() => base.SaveChanges();

@@ -25,7 +25,8 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     private async Task<(string parent, string first, string second)> AccountsAsync()
     {
         var key = Random.Shared.Next(10_000_000, 99_999_999);
-        var (parent, first, second) = ($"1{key}", $"2{key}", $"3{key}");
+        // Account numbers with letters: label members are kept lower-cased.
+        var (parent, first, second) = ($"P{key}", $"A{key}", $"B{key}");
         await app.Db(async repo =>
         {
             var org = await repo.Orgs.Items.SingleAsync(x => x.OrgCode == "demo");
@@ -162,6 +163,24 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal(HttpStatusCode.OK, added.StatusCode);
         Assert.Equal([first, second], listed!.Items.Select(x => x.AccountNumber).Order());
         Assert.All(listed.Items, x => Assert.Equal(name, Assert.Single(x.Labels).LabelName));
+    }
+
+    [Fact]
+    public async Task DocumentAddedToAnAccountRecordsWhoAddedItAndWhen()
+    {
+        var (_, first, _) = await AccountsAsync();
+        using var form = new MultipartFormDataContent
+        {
+            { new StringContent("Alteration"), "DocumentType" },
+            { new StringContent("Meter board photo"), "Description" },
+            { new ByteArrayContent("photo"u8.ToArray()), "files", "board.txt" },
+        };
+
+        var created = await (await app.Admin().PostAsync($"api/org/demo/Account/{first}/documents", form)).Content.ReadFromJsonAsync<AccountDocumentDataDto>();
+
+        Assert.Equal("Ada Admin", created!.CreatedName);
+        Assert.False(string.IsNullOrEmpty(created.CreatedBy));
+        Assert.Equal(DateTime.UtcNow.Date, created.CreatedUtc.Date);
     }
 
     [Fact]
