@@ -181,8 +181,7 @@ namespace BraroLio.Portal.Client.Components.Pages
                 card.AddAttribute(54, "ChildContent", (RenderFragment)(text =>
                 {
                     // When CreatedDateTimeUtc is null, the current UTC time is shown instead.
-                    text.AddContent(55, context?.CreatedDateTimeUtc ?? DateTime.UtcNow);
-                    text.AddContent(56, ".ToAlsalioLocalDateAndTime()");
+                    text.AddContent(55, (context?.CreatedDateTimeUtc ?? DateTime.UtcNow).ToAlsalioLocalDateAndTime());
                 }));
                 card.CloseComponent();
                 card.CloseElement();

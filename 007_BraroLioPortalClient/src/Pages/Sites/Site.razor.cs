@@ -41,7 +41,7 @@ namespace BraroLio.Portal.Client.Pages.Sites
         private MudBlazor.DateRange _dateRange = default!;
         private AggregationLevel _aggregationLevel;
         private PortalSiteTabParameters _portalSiteTabParameters= default!;
-        private readonly string _loginUser = string.Empty;
+        private string _loginUser = string.Empty;
         private string _tabPageUrl = default!;
         private OrgService OrgService { get; set; } = default!;
 
@@ -251,6 +251,8 @@ namespace BraroLio.Portal.Client.Pages.Sites
         private async Task OnSecuredAccessAsync(OrgService orgService)
         {
             OrgService = orgService;
+            // The notes tab offers edit and delete on the signed-in user's own notes (noted by e-mail).
+            _loginUser = orgService.UserDataDto.Email;
             _title = "Site: " + Nmi;
             if (_siteData == null)
             {

@@ -109,6 +109,7 @@ public class AccountGeneral : ComponentBase
             AddLabelValuePair(content, 80, "Billing Address:", AccountData?.SingleLineBillingAddress);
             content.CloseElement();
         }));
+        builder.AddAttribute(6, "RightIcon", EditButton(OnSwitchAccountEditMode));
         builder.CloseComponent();
     }
 
@@ -152,8 +153,22 @@ public class AccountGeneral : ComponentBase
         builder.AddComponentParameter(3, "Title", "Contact Information");
         builder.AddComponentParameter(4, "Style", "background-color: #FAFAFA;padding:4px");
         builder.AddAttribute(5, "ChildContent", (RenderFragment)RenderPrimaryContact);
+        builder.AddAttribute(6, "RightIcon", EditButton(OnSwitchContactEditMode));
         builder.CloseComponent();
     }
+
+    /// <summary>
+    /// The read-only card's header button: it opens the card's editor (the edit card shows the same
+    /// icon disabled).
+    /// </summary>
+    private RenderFragment EditButton(Action<AccountDetailViewModel> onSwitch) => icon =>
+    {
+        icon.OpenComponent<MudIconButton>(0);
+        icon.AddComponentParameter(1, "Icon", EditIcon);
+        icon.AddComponentParameter(2, "Size", Size.Small);
+        icon.AddComponentParameter(3, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => onSwitch(null!)));
+        icon.CloseComponent();
+    };
 
     /// <summary>
     /// Every value tolerates a null _primaryContact, so the card renders with empty values instead
