@@ -304,7 +304,7 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         account.Hazard = updateDto.Hazard;
         if (updateDto.BillingAddressDetail is { } address)
         {
-            account.BillingAddressLine = address.SingleLineAddress;
+            account.BillingAddressLine = StreetLine(address) is { Length: > 0 } line ? line : address.SingleLineAddress;
             account.BillingSuburb = address.SuburbOrPlaceOrLocality;
             account.BillingState = address.State;
             account.BillingPostcode = address.PostCode;
@@ -324,6 +324,14 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         await db.SaveChangesAsync();
         return await DataAsync(db, account);
     }
+
+    /// <summary>
+    /// The street line of an address's parts, e.g. "4/20 Dockside Dr" (the suburb, state and postcode are
+    /// kept in their own columns).
+    /// </summary>
+    private static string StreetLine(AddressUpdateDto a) => string.Join(" ",
+        new[] { (a.FlatOrUnitNumber is { Length: > 0 } unit ? unit + "/" : "") + (a.HouseNumber > 0 ? $"{a.HouseNumber}{a.HouseNumberSuffix}" : ""),
+            a.StreetName, a.StreetType, a.StreetSuffix }.Where(x => !string.IsNullOrWhiteSpace(x)));
 
     private static async Task<AccountDataDto> DataAsync(BillingStore db, BillingAccount account)
     {
