@@ -65,7 +65,7 @@ public class SiteInstanceService : ISiteInstance
                 }).Where(x =>
                 x.labels.LabelEntityTypeName == "Site" &&
                 x.labels.OrgId == _orgId &&
-                x.members.MemberKey == _reference);
+                x.members.MemberKey == _reference.ToLower());
 
 
         // Labels are appended to whatever the site lookup already put in the list, so the result
@@ -115,7 +115,7 @@ public class SiteInstanceService : ISiteInstance
         // Adding a label that is already on the site returns before saving, so repeated calls
         // leave one membership row.
         var labelMemberExists = await _internalContext.CoreRepo.LabelMembers.Items.AnyAsync(x => x.LabelId == labelId &&
-            x.MemberKey == _reference
+            x.MemberKey == _reference.ToLower()
         );
 
         if (labelMemberExists)
@@ -125,7 +125,7 @@ public class SiteInstanceService : ISiteInstance
         var labelMember = new LabelMember
         {
             LabelId = labelId,
-            MemberKey = _reference
+            MemberKey = _reference.ToLower()
         };
         _internalContext.CoreRepo.LabelMembers.Add(labelMember);
 
@@ -145,7 +145,7 @@ public class SiteInstanceService : ISiteInstance
                 (labels, members) => new { labels, members })
             .Where(x =>
                 x.labels.LabelName == labelValue && x.labels.LabelEntityTypeName == "Site" && x.labels.OrgId == _orgId &&
-                x.members.MemberKey == _reference).Select(x => x.members)
+                x.members.MemberKey == _reference.ToLower()).Select(x => x.members)
             .ToListAsync();
 
         foreach (var labelMember in labelMembers) _internalContext.CoreRepo.LabelMembers.Delete(labelMember);

@@ -158,11 +158,13 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
         var created = await client.PostAsJsonAsync("api/org/demo/label/Account", new LabelCreateDto { LabelName = name, LabelDescription = "Key sites", Colour = "#f00" });
         var added = await client.PostAsJsonAsync($"api/org/demo/label/Account/{Uri.EscapeDataString(name)}/AddItems", new[] { first, second });
         var listed = await client.GetFromJsonAsync<QueryResult<AccountItemDto>>($"api/org/demo/account?Labels={Uri.EscapeDataString(name)}");
+        var account = await client.GetFromJsonAsync<AccountDataDto>($"api/org/demo/account/{first}");
 
         Assert.Equal(HttpStatusCode.OK, created.StatusCode);
         Assert.Equal(HttpStatusCode.OK, added.StatusCode);
         Assert.Equal([first, second], listed!.Items.Select(x => x.AccountNumber).Order());
         Assert.All(listed.Items, x => Assert.Equal(name, Assert.Single(x.Labels).LabelName));
+        Assert.Equal(name, Assert.Single(account!.Labels).LabelName);
     }
 
     [Fact]

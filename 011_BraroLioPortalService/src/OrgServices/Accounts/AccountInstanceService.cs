@@ -109,7 +109,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
              .Join(aos.CoreRepo.LabelMembers.Items, labels => labels.LabelId, members => members.LabelId, (labels, members) => new { labels, members })
              .Where(x => x.labels.LabelEntityTypeName == "Account" 
              && x.labels.OrgId == _orgId 
-             && x.members.MemberKey == _accountNumber 
+             && x.members.MemberKey == _accountNumber.ToLower() 
              && x.labels.OwnerUserId == _userId)
              .Select(n => n.labels))
              .ToListAsync()
@@ -284,7 +284,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
         // Adding the same label twice is a no-op rather than a duplicate member.
         bool valueExists = await aos.CoreRepo.LabelMembers.Items
             .AnyAsync(x => x.LabelId == labelId
-                && x.MemberKey == _accountNumber);
+                && x.MemberKey == _accountNumber.ToLower());
 
         if (valueExists)
         {
@@ -294,7 +294,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
         var labelMember = new LabelMember
         {
             LabelId = labelId,
-            MemberKey = _accountNumber
+            MemberKey = _accountNumber.ToLower()
         };
 
         aos.CoreRepo.LabelMembers.Add(labelMember);
@@ -316,7 +316,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
             .Where(x => x.labels.LabelName == labelValue
              && x.labels.LabelEntityTypeName == "Account"
              && x.labels.OrgId == _orgId
-             && x.members.MemberKey== _accountNumber
+             && x.members.MemberKey == _accountNumber.ToLower()
              && x.labels.OwnerUserId == _userId).Select(n => n.members).ToListAsync();
 
         foreach (var label in labels)
