@@ -1,15 +1,15 @@
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
-using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Service;
 
 namespace BraroLio.Portal.Server;
 
 /// <summary>
 /// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the setting groups
-/// (one row per enum member, as OrgSetting's foreign keys ask), the system login that seeded settings
+/// (one row per enum member, as OrgSetting's foreign keys ask), the progressive-purchasing status lookups, the system login that seeded settings
 /// are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the label entity types
 /// and resources named in "LabelEntityTypes" and "Resources", and the orgs' OrgSettings. Rows that exist already are left as they are.
 /// </summary>
@@ -23,6 +23,17 @@ public static class CoreSeed
         foreach (var subGroup in Enum.GetValues<SettingSubGroupType>())
             if (!repo.Set<SettingSubGroup>().Any(x => x.SettingSubGroupId == subGroup))
                 repo.Add(new SettingSubGroup { SettingSubGroupId = subGroup, SettingSubGroupName = subGroup.ToString() });
+        // The progressive-purchasing lookups (one row per enum value), as the nominations' and PP groups' (trader,
+        // customer ...) foreign keys ask; the product/agreement statuses follow below.
+        foreach (var type in Enum.GetValues<GroupTypeEnum>())
+            if (!repo.Set<GroupType>().Any(x => x.GroupTypeId == type))
+                repo.Add(new GroupType { GroupTypeId = type, Name = type.ToString() });
+        foreach (var status in Enum.GetValues<NominationStatusEnum>().Distinct())
+            if (!repo.Set<NominationStatus>().Any(x => x.NominationStatusId == status))
+                repo.Add(new NominationStatus { NominationStatusId = status, NominationStatusName = status.ToString() });
+        foreach (var status in Enum.GetValues<NominationLockedStatusEnum>().Distinct())
+            if (!repo.Set<NominationLockedStatus>().Any(x => x.Id == status))
+                repo.Add(new NominationLockedStatus { Id = status, Name = status.ToString() });
         // The lookup rows the alerts' and the event log's foreign keys ask for, one per enum member.
         foreach (var type in Enum.GetValues<AlertTypeEnum>())
             if (!repo.Set<AlertType>().Any(x => x.AlertTypeId == type))

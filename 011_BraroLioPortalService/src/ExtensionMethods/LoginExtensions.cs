@@ -30,8 +30,10 @@ public static class LoginExtensions
         }
         if (mobileChanged && !string.IsNullOrEmpty(login.Mobile))
         {
-            await internalContext.SMSServiceFactory.Create(orgCode).SendSMS(internalContext, login.Mobile,
-                $"Your verification code is {login.MobileVerificationCode}", orgCode);
+            // SendSMS is the provider's own code check (the buy order's); a message of ours goes as a custom one.
+            await internalContext.SMSServiceFactory.Create(orgCode).SendCustomSmsMessageAsync(
+                await internalContext.OrgSettingFinder.SMSSettingsAsync(orgCode), login.Mobile,
+                $"Your verification code is {login.MobileVerificationCode}");
         }
     }
 }
