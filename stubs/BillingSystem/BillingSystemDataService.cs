@@ -50,8 +50,9 @@ internal class BillingSites(BillingSystemDataService system) : IExternalSite
     {
         await using var db = system.Open();
         var query = db.Sites.AsNoTracking();
-        var keys = restrictedKeys?.ToList();
-        if (keys is { Count: > 0 }) query = query.Where(x => keys.Contains(x.SiteCode));
+        // Label members are kept lower-cased; site codes are matched without regard to case.
+        var keys = restrictedKeys?.Select(x => x.ToLower()).ToList();
+        if (keys is { Count: > 0 }) query = query.Where(x => keys.Contains(x.SiteCode.ToLower()));
         if (!string.IsNullOrWhiteSpace(queryRequest.SiteCode)) query = query.Where(x => x.SiteCode == queryRequest.SiteCode);
         if (!string.IsNullOrWhiteSpace(queryRequest.AccountNumber)) query = query.Where(x => x.AccountNumber == queryRequest.AccountNumber);
         if (!string.IsNullOrWhiteSpace(queryRequest.Network)) query = query.Where(x => x.NetworkCode == queryRequest.Network || x.NetworkName == queryRequest.Network);
@@ -303,7 +304,7 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         account.Hazard = updateDto.Hazard;
         if (updateDto.BillingAddressDetail is { } address)
         {
-            account.BillingAddressLine = address.SingleLineAddress;
+            account.BillingAddressLine = StreetLine(address) is { Length: > 0 } line ? line : address.SingleLineAddress;
             account.BillingSuburb = address.SuburbOrPlaceOrLocality;
             account.BillingState = address.State;
             account.BillingPostcode = address.PostCode;
@@ -323,6 +324,14 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         await db.SaveChangesAsync();
         return await DataAsync(db, account);
     }
+
+    /// <summary>
+    /// The street line of an address's parts, e.g. "4/20 Dockside Dr" (the suburb, state and postcode are
+    /// kept in their own columns).
+    /// </summary>
+    private static string StreetLine(AddressUpdateDto a) => string.Join(" ",
+        new[] { (a.FlatOrUnitNumber is { Length: > 0 } unit ? unit + "/" : "") + (a.HouseNumber > 0 ? $"{a.HouseNumber}{a.HouseNumberSuffix}" : ""),
+            a.StreetName, a.StreetType, a.StreetSuffix }.Where(x => !string.IsNullOrWhiteSpace(x)));
 
     private static async Task<AccountDataDto> DataAsync(BillingStore db, BillingAccount account)
     {

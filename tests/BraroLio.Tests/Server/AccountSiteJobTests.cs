@@ -25,7 +25,8 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     private async Task<(string parent, string first, string second)> AccountsAsync()
     {
         var key = Random.Shared.Next(10_000_000, 99_999_999);
-        var (parent, first, second) = ($"1{key}", $"2{key}", $"3{key}");
+        // Account numbers with letters: label members are kept lower-cased.
+        var (parent, first, second) = ($"P{key}", $"A{key}", $"B{key}");
         await app.Db(async repo =>
         {
             var org = await repo.Orgs.Items.SingleAsync(x => x.OrgCode == "demo");
@@ -157,11 +158,31 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
         var created = await client.PostAsJsonAsync("api/org/demo/label/Account", new LabelCreateDto { LabelName = name, LabelDescription = "Key sites", Colour = "#f00" });
         var added = await client.PostAsJsonAsync($"api/org/demo/label/Account/{Uri.EscapeDataString(name)}/AddItems", new[] { first, second });
         var listed = await client.GetFromJsonAsync<QueryResult<AccountItemDto>>($"api/org/demo/account?Labels={Uri.EscapeDataString(name)}");
+        var account = await client.GetFromJsonAsync<AccountDataDto>($"api/org/demo/account/{first}");
 
         Assert.Equal(HttpStatusCode.OK, created.StatusCode);
         Assert.Equal(HttpStatusCode.OK, added.StatusCode);
         Assert.Equal([first, second], listed!.Items.Select(x => x.AccountNumber).Order());
         Assert.All(listed.Items, x => Assert.Equal(name, Assert.Single(x.Labels).LabelName));
+        Assert.Equal(name, Assert.Single(account!.Labels).LabelName);
+    }
+
+    [Fact]
+    public async Task DocumentAddedToAnAccountRecordsWhoAddedItAndWhen()
+    {
+        var (_, first, _) = await AccountsAsync();
+        using var form = new MultipartFormDataContent
+        {
+            { new StringContent("Alteration"), "DocumentType" },
+            { new StringContent("Meter board photo"), "Description" },
+            { new ByteArrayContent("photo"u8.ToArray()), "files", "board.txt" },
+        };
+
+        var created = await (await app.Admin().PostAsync($"api/org/demo/Account/{first}/documents", form)).Content.ReadFromJsonAsync<AccountDocumentDataDto>();
+
+        Assert.Equal("Ada Admin", created!.CreatedName);
+        Assert.False(string.IsNullOrEmpty(created.CreatedBy));
+        Assert.Equal(DateTime.UtcNow.Date, created.CreatedUtc.Date);
     }
 
     [Fact]
