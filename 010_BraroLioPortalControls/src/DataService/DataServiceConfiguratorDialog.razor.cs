@@ -253,7 +253,7 @@ public class DataServiceConfiguratorDialog : ComponentBase
                         {
                             stack.OpenComponent<MudAutocomplete<string>>(136);
                             stack.AddComponentParameter(137, "Label", "Series");
-                            stack.AddComponentParameter(138, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchSeries));
+                            stack.AddComponentParameter(138, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>((text, token) => SearchSeries(text)));
                             stack.AddComponentParameter(139, "Variant", Variant.Outlined);
                             stack.AddComponentParameter(140, "Margin", Margin.Dense);
                             stack.AddComponentParameter(141, "HelperText", "Enter query series");
@@ -269,7 +269,7 @@ public class DataServiceConfiguratorDialog : ComponentBase
 
                             stack.OpenComponent<MudAutocomplete<string>>(148);
                             stack.AddComponentParameter(149, "Label", "Value");
-                            stack.AddComponentParameter(150, "SearchFunc", new Func<string, Task<IEnumerable<string>>>(SearchValues));
+                            stack.AddComponentParameter(150, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<string>>>((text, token) => SearchValues(text)));
                             stack.AddComponentParameter(151, "Variant", Variant.Outlined);
                             stack.AddComponentParameter(152, "Margin", Margin.Dense);
                             stack.AddComponentParameter(153, "HelperText", "Enter query value");

@@ -208,23 +208,30 @@ namespace BraroLio.Portal.Client.Components.Pages
         private void BuildAccountTree(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudTreeView<AccountTreeItemData>>(0);
-            builder.AddComponentParameter(1, "ServerData", new Func<AccountTreeItemData, Task<HashSet<AccountTreeItemData>>>(LoadServerData));
-            builder.AddComponentParameter(2, "Items", AccountTreeItems);
-            builder.AddComponentParameter(3, "ItemTemplate", (RenderFragment<AccountTreeItemData>)(item => itemBuilder =>
+            builder.AddComponentParameter(1, "ServerData", new Func<AccountTreeItemData?, Task<IReadOnlyCollection<TreeItemData<AccountTreeItemData?>>>>(async node => ToMudItems(await LoadServerData(node!))!));
+            builder.AddComponentParameter(2, "Items", ToMudItems(AccountTreeItems));
+            builder.AddComponentParameter(3, "ItemTemplate", (RenderFragment<TreeItemData<AccountTreeItemData>>)(data => itemBuilder =>
             {
+                var item = data.Value!;
                 itemBuilder.OpenComponent<MudTreeViewItem<AccountTreeItemData>>(0);
                 itemBuilder.AddComponentParameter(1, "Value", item);
-                itemBuilder.AddComponentParameter(2, "Items", item.TreeItems);
+                itemBuilder.AddComponentParameter(2, "Items", ToMudItems(item.TreeItems));
                 itemBuilder.AddComponentParameter(3, "ExpandButtonIconColor", Color.Primary);
                 itemBuilder.AddComponentParameter(4, "CanExpand", item.CanExpand);
                 itemBuilder.AddComponentParameter(5, "Class", "alsalio-tree-item");
-                itemBuilder.AddComponentParameter(6, "Content", (RenderFragment<MudTreeViewItem<AccountTreeItemData>>)(context => contentBuilder =>
+                itemBuilder.AddComponentParameter(6, "BodyContent", (RenderFragment<MudTreeViewItem<AccountTreeItemData>>)(context => contentBuilder =>
                     RenderSiteCheckBox(contentBuilder, 0, item.SiteCode, "margin: 0", labelBuilder =>
                         RenderSiteLabel(labelBuilder, 0, item.AccountNumber, item.SiteCode, item.PhysicalAddress, item.PhysicalAddress != null))));
                 itemBuilder.CloseComponent();
             }));
             builder.CloseComponent();
         }
+
+        /// <summary>
+        /// MudTreeView takes its nodes wrapped in its own item type; the account nodes stay the values.
+        /// </summary>
+        private static IReadOnlyCollection<TreeItemData<AccountTreeItemData?>>? ToMudItems(IEnumerable<AccountTreeItemData>? items) =>
+            items?.Select(i => new TreeItemData<AccountTreeItemData?> { Value = i }).ToList();
 
         private void BuildSiteList(RenderTreeBuilder builder)
         {

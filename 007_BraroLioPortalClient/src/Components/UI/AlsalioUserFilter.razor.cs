@@ -146,7 +146,7 @@ namespace BraroLio.Portal.Client.Components.UI
                             item.AddComponentParameter(12, "Margin", Margin.Dense);
                             item.AddComponentParameter(13, "Dense", true);
                             item.AddComponentParameter(14, "Value", _orgSelected);
-                            item.AddComponentParameter(15, "SearchFunc", new Func<string, Task<IEnumerable<OrgViewModel>>>(SearchOrg));
+                            item.AddComponentParameter(15, "SearchFunc", new Func<string, CancellationToken, Task<IEnumerable<OrgViewModel>>>((text, token) => SearchOrg(text)));
                             // Clearing the text resets the value to null, which reaches
                             // OnSelectedOrgChanged and is reported as a null org code.
                             item.AddComponentParameter(16, "ResetValueOnEmptyText", true);

@@ -853,7 +853,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
         {
             if (ItemList.Count > 0)
             {
-                paperBuilder.OpenComponent<MudList<string>>(87);
+                paperBuilder.OpenComponent<MudList<AlsalioMultiSelectItem<T>>>(87);
                 paperBuilder.AddComponentParameter(89, "ChildContent", (RenderFragment)(listBuilder =>
                 {
                     listBuilder.OpenComponent<MudListSubheader>(90);
@@ -904,7 +904,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
 
     private RenderFragment RenderOptionItem(AlsalioMultiSelectItem<T> item) => builder =>
     {
-        builder.OpenComponent<MudListItem<string>>(111);
+        builder.OpenComponent<MudListItem<AlsalioMultiSelectItem<T>>>(111);
         builder.AddComponentParameter(112, "Value", item);
         builder.AddComponentParameter(113, "ChildContent", (RenderFragment)(listItemBuilder =>
         {

@@ -839,7 +839,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
         {
             if (ItemList.Count > 0)
             {
-                list.OpenComponent<MudList<string>>(0);
+                list.OpenComponent<MudList<AlsalioMultiSelectItem<T>>>(0);
                 list.AddAttribute(2, "ChildContent", (RenderFragment)(options =>
                 {
                     options.OpenComponent<MudListSubheader>(0);
@@ -886,7 +886,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
 
         private RenderFragment RenderOptionItem(AlsalioMultiSelectItem<T> item) => option =>
         {
-            option.OpenComponent<MudListItem<string>>(0);
+            option.OpenComponent<MudListItem<AlsalioMultiSelectItem<T>>>(0);
             option.AddAttribute(1, "Value", (object)item);
             option.AddAttribute(2, "ChildContent", (RenderFragment)(listItem =>
             {

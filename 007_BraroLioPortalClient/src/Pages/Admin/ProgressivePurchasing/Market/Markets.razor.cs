@@ -1019,7 +1019,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 		{
 			foreach (var product in _displayMarket.Products)
 			{
-				builder.OpenComponent<MudChip<string>>(0);
+				builder.OpenComponent<MudChip<Product>>(0);
 				builder.AddAttribute(1, "Color", Color.Primary);
 				builder.AddAttribute(2, "Value", product);
 				builder.AddAttribute(3, "Size", Size.Small);
