@@ -73,6 +73,11 @@ public class DataPoints : IDataPoint
             }
         }
 
+        // The reads' times carry no zone: the range is taken as plain times too, so the buckets made
+        // from it print as the reads' buckets do.
+        dataPointQueryDto.FromDate = DateTime.SpecifyKind(dataPointQueryDto.FromDate.Value, DateTimeKind.Unspecified);
+        dataPointQueryDto.ToDate = DateTime.SpecifyKind(dataPointQueryDto.ToDate.Value, DateTimeKind.Unspecified);
+
         IExternalSiteInstance extInstance = _internalContext.OrgService.Site[_sourceName];
 
         MeterData meterData = await extInstance.GetMeterDataAsync(_meterName, dataPointQueryDto.FromDate.GetValueOrDefault(), dataPointQueryDto.ToDate.GetValueOrDefault());
@@ -89,6 +94,15 @@ public class DataPoints : IDataPoint
             Aggregation = AggregationType.RecentValue,
             DataColumnType = DataColumnType.ReadingDateTime
         });
+
+        // The site and usage pages ask by their channels' names (KwhAll, ImportActiveEnergy ...) and read
+        // the frame by position and by these columns' types: 0 time, 1 consumption, 2 time of use,
+        // 3 demand, 4 quality, 5 generation (negative). Such a request is answered in that layout.
+        if (dataPointQueryDto.Columns.Any(x => x.ColumnType is DataColumnType.KwhAll or DataColumnType.ImportActiveEnergy
+                or DataColumnType.ExportActiveEnergy or DataColumnType.TotalActivePowerCalc or DataColumnType.PeakKwDailyAll
+                or DataColumnType.LoadProfileStatus or DataColumnType.EstimationReason))
+            dataPointQueryDto.Columns = [.. new[] { DataColumnType.Consumption, DataColumnType.Tou, DataColumnType.DemandKva, DataColumnType.Quality, DataColumnType.Generation }
+                .Select(x => new RequestedDataColumn { ColumnType = x })];
 
         foreach (RequestedDataColumn requestedColumn in dataPointQueryDto.Columns)
         {
@@ -154,33 +168,6 @@ public class DataPoints : IDataPoint
                         Aggregation = requestedColumn.Aggregation ?? AggregationType.Max,
                         DataColumnType = requestedColumn.ColumnType,
                         AxisName = "Energy"
-                    });
-                    break;
-                // The channel readings the site and usage pages ask for: energy (kWh) of the import
-                // or export channels, power (kW) from the import energy, the voltage channel and the
-                // read's quality and estimation reason.
-                case DataColumnType.KwhAll:
-                case DataColumnType.ImportActiveEnergy:
-                case DataColumnType.ExportActiveEnergy:
-                case DataColumnType.TotalActivePowerCalc:
-                case DataColumnType.PeakKwDailyAll:
-                case DataColumnType.Voltage:
-                case DataColumnType.CO2Emission:
-                    dataFrame.DataColumns.Add(new DataFrame.DataColumn()
-                    {
-                        Name = IsNullOrWhiteSpace(requestedColumn.Name) ? Enum.GetName(requestedColumn.ColumnType) : requestedColumn.Name,
-                        Aggregation = requestedColumn.Aggregation ?? AggregationType.Sum,
-                        DataColumnType = requestedColumn.ColumnType,
-                        AxisName = requestedColumn.ColumnType == DataColumnType.Voltage ? "Voltage" : "Energy"
-                    });
-                    break;
-                case DataColumnType.LoadProfileStatus:
-                case DataColumnType.EstimationReason:
-                    dataFrame.DataColumns.Add(new DataFrame.DataColumn()
-                    {
-                        Name = IsNullOrWhiteSpace(requestedColumn.Name) ? Enum.GetName(requestedColumn.ColumnType) : requestedColumn.Name,
-                        Aggregation = AggregationType.Custom,
-                        DataColumnType = requestedColumn.ColumnType
                     });
                     break;
                 // A requested ReadingDateTime is ignored because the date column is always added
@@ -284,32 +271,6 @@ public class DataPoints : IDataPoint
                         key += $"[{row[i]}]";
                         break;
 
-                    case DataColumnType.KwhAll:
-                    case DataColumnType.ImportActiveEnergy:
-                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyImport ? res.MeterDataRead.Value : null;
-                        break;
-                    case DataColumnType.ExportActiveEnergy:
-                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyExport ? res.MeterDataRead.Value : null;
-                        break;
-                    case DataColumnType.TotalActivePowerCalc:
-                    case DataColumnType.PeakKwDailyAll:
-                        // The interval's energy spread over the interval: kWh * 60 / minutes.
-                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyImport && res.MeterDataDevice.IntervalMinutes > 0
-                            ? res.MeterDataRead.Value * 60 / res.MeterDataDevice.IntervalMinutes : null;
-                        break;
-                    case DataColumnType.Voltage:
-                        row[i] = res.MeterDataDevice.ChannelType == MeterChannelType.Voltage ? res.MeterDataRead.Value : null;
-                        break;
-                    // The reads carry no emission factor.
-                    case DataColumnType.CO2Emission:
-                        row[i] = null;
-                        break;
-                    case DataColumnType.LoadProfileStatus:
-                        row[i] = (int)res.MeterDataRead.QualityCode;
-                        break;
-                    case DataColumnType.EstimationReason:
-                        row[i] = res.MeterDataRead.Reason;
-                        break;
                     default:
                         throw new NotImplementedException();
                 }
@@ -331,17 +292,23 @@ public class DataPoints : IDataPoint
         List<DateTime> buckets = GetBuckets(dataPointQueryDto.FromDate.Value, dataPointQueryDto.ToDate.Value,
             dataPointQueryDto.AggregationLevel.Value);
 
-        List<DateTime> current = [.. rows.Select(r => r.row[0]).Cast<DateTime>().Distinct()];
+        // With a Tou column the pages read each bucket's peak (0) and off-peak (1) rows by position, so
+        // a bucket gets a filler for each of the two it lacks.
+        int touCol = colWithIndexs.FindIndex(x => x.col.DataColumnType == DataColumnType.Tou);
+        int?[] tous = touCol < 0 ? [null] : [0, 1];
+        string Key(object date, object? tou) => tou is null ? $"[{date:yyyyMMddHHmmss}]" : $"[{date:yyyyMMddHHmmss}][{tou}]";
+        HashSet<string> current = [.. rows.Select(r => Key(r.row[0], touCol < 0 ? null : r.row[touCol]))];
 
-        // Add one empty row for each expected bucket that no reading fell into, so the series has
-        // no gaps. The key holds only the date part, so a filler never joins a group that also
-        // carries a Tou or Channel suffix.
-        foreach (DateTime b in buckets.Where(b => !current.Contains(b)).ToList())
+        // Add one empty row for each expected bucket (and time of use) that no reading fell into, so
+        // the series has no gaps. The key holds only the date and time-of-use parts, so a filler never
+        // joins a group that also carries a Channel suffix.
+        foreach ((DateTime b, int? tou) in buckets.SelectMany(b => tous, (b, tou) => (b, tou)).Where(x => !current.Contains(Key(x.b, x.tou))).ToList())
         {
             object[] row = new object[cols];
             row[dateCol] = b;
-            string col = $"[{b:yyyyMMddHHmmss}]";
-            rows.Add((row, col));
+            if (tou is not null)
+                row[touCol] = tou;
+            rows.Add((row, Key(b, tou)));
         }
 
 

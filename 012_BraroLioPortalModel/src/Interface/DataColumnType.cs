@@ -46,7 +46,6 @@ namespace BraroLio.Portal.Model.Interface
         Quality,
         General,
         Interval,
-        Q_Peak,
         ExportActiveEnergy,
         ImportActiveEnergy,
         TotalActivePowerCalc,
@@ -54,12 +53,8 @@ namespace BraroLio.Portal.Model.Interface
         PeakKwDailyAll,
         EstimationReason,
         KwhAll,
-        Main,
-        GeneralPurposeA,
-        GeneralPurposeD,
 
-        // Other names callers use for the members above. They stand last, in this order, so that a
-        // value prints under its own member name.
+        // Other names callers use for the members above. A value may print under any of its names.
         TotalGeneration = Generation,
         TotalUsage = Consumption,
         Tou = TimeOfUse,
@@ -72,5 +67,9 @@ namespace BraroLio.Portal.Model.Interface
         ReadQuality = Quality,
         QualityCode = Quality,
         RealPowerDemand = DemandKva,
+        Q_Peak = TimeOfUse,
+        Main = Consumption,
+        GeneralPurposeA = Generation,
+        GeneralPurposeD = DemandKva,
     }
 }

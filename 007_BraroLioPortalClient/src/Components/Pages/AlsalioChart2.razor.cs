@@ -118,7 +118,8 @@ namespace BraroLio.Portal.Client.Components.Pages
 
         /// <summary>
         /// The modebar is hidden only once, after the first render, because the chart element with
-        /// ChartId exists in the DOM only from that point.
+        /// ChartId exists in the DOM only from that point. Each later render pushes the values the
+        /// chart has just been handed into the existing Plotly instance.
         /// </summary>
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
@@ -127,16 +128,12 @@ namespace BraroLio.Portal.Client.Components.Pages
                 await JsRuntime.InvokeVoidAsync("elementAddClass", ChartId, ".modebar-container", "{ 'display': 'none' }");
                 StateHasChanged();
             }
+            else if (_chart != null)
+                await _chart.React();
         }
 
-        /// <summary>
-        /// Pushes new parameter values into the existing Plotly instance. On the first call _chart
-        /// is still null and this step is skipped.
-        /// </summary>
         protected override void OnParametersSet()
         {
-            _chart?.React();
-
             StateHasChanged();
             base.OnParametersSet();
         }

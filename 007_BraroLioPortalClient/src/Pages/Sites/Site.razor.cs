@@ -39,7 +39,8 @@ namespace BraroLio.Portal.Client.Pages.Sites
         private List<BreadcrumbItem> Breadcrumbs { get; set; } = default!;
         private SiteConfigData? _siteConfigData = default!;
         private MudBlazor.DateRange _dateRange = default!;
-        private AggregationLevel _aggregationLevel;
+        // Daily until the toolbar picks a level (it offers no Raw, the enum's default).
+        private AggregationLevel _aggregationLevel = AggregationLevel.Daily;
         private PortalSiteTabParameters _portalSiteTabParameters= default!;
         private string _loginUser = string.Empty;
         private string _tabPageUrl = default!;

@@ -29,7 +29,8 @@ namespace BraroLio.Portal.Client.Pages.Usage
     public partial class Usage : MenuPageComponentBase
     {
         private MudBlazor.DateRange _dateRange { get; set; }
-        private AggregationLevel _aggregationLevel;
+        // Daily until the toolbar picks a level (it offers no Raw, the enum's default).
+        private AggregationLevel _aggregationLevel = AggregationLevel.Daily;
         private List<ChartViewModel> SingleChartList { get; set; }
         private List<ChartViewModel> ComparisonChartList { get; set; }
         private ListPageViewModel<SiteViewModel> ListPage { get; set; } = new();

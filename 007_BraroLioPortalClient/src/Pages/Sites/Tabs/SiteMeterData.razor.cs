@@ -122,9 +122,9 @@ public partial class  SiteMeterData : MenuPageComponentBase
         {
             _tableRows.Clear();
             var columnIndex = new List<int>();
-            // ReadTime and TimeOfUse columns are always kept. Any other column is kept when its
-            // type name appears inside some selected metric string. For example, "Main" would
-            // match a selection such as "Main Consumption".
+            // ReadTime and TimeOfUse columns are always kept. Any other column is kept when one of
+            // its type's names appears inside some selected metric string. For example, "Consumption"
+            // (also named Main) matches a selection such as "Peak Consumption".
             for (var columnNo = 0; columnNo < dataFrame.DataColumns.Count; columnNo++)
             {
                 var columnName = dataFrame.DataColumns[columnNo].DataColumnType.ToString();
@@ -132,7 +132,8 @@ public partial class  SiteMeterData : MenuPageComponentBase
                     columnName == DataColumnType.TimeOfUse.ToString())
                 {
                     columnIndex.Add(columnNo);
-                }else if(_selectedMetric.Any(item => item.Contains(columnName)))
+                }else if(_selectedMetric.Any(item => Enum.GetNames<DataColumnType>().Any(name => item.Contains(name) &&
+                             Enum.Parse<DataColumnType>(name) == dataFrame.DataColumns[columnNo].DataColumnType)))
                 {
                     columnIndex.Add(columnNo);
                 }
@@ -266,8 +267,8 @@ public partial class  SiteMeterData : MenuPageComponentBase
             offPeakDemandKvaData.Add(meterData.offPeakDemand);
             
             // A null result becomes a gap in the generation bar for that day rather than a zero.
-            var totalValue = (meterData.peakGeneration is not null && meterData.peakGeneration is not null)
-                ? meterData.peakGeneration + meterData.peakGeneration
+            var totalValue = (meterData.peakGeneration is not null && meterData.offPeakGeneration is not null)
+                ? meterData.peakGeneration + meterData.offPeakGeneration
                 : (double?)null;
             
             generationValues.Add(totalValue);
