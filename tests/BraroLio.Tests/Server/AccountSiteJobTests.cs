@@ -1,10 +1,14 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Text.Json.Nodes;
 using Microsoft.EntityFrameworkCore;
+using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Helpers;
+using BraroLio.Portal.Client.Pages.Usage;
+using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Models;
 using BraroLio.Stubs.BillingSystem;
 
 namespace BraroLio.Tests.Server;
@@ -16,6 +20,14 @@ namespace BraroLio.Tests.Server;
 /// </summary>
 public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
 {
+    private sealed class OneClient(HttpClient client) : IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => client;
+    }
+
+    /// <summary>003's client services over the server, signed in as the admin.</summary>
+    private IService Portal() => new PortalService(new HttpClientService(new OneClient(app.Admin())));
+
     private static readonly DateTime Today = DateTime.Today;
 
     /// <summary>
@@ -115,18 +127,29 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     public async Task SitesListAndASitesMeterDataComeFromTheBillingSystem()
     {
         var (_, first, second) = await AccountsAsync();
+        await app.Db(async repo =>
+        {
+            await using var billing = new BillingStore(repo.Database.GetConnectionString()!);
+            billing.MeterReads.Add(new BillingMeterRead
+            {
+                SiteCode = $"S{first}", MeterSerial = "M1", Channel = "B1", ChannelType = MeterChannelType.ActiveEnergyExport,
+                ReadTime = Today.AddDays(-1).AddHours(12), Value = 0.5m,
+            });
+            return await billing.SaveChangesAsync();
+        });
         var client = app.Admin();
 
         var sites = await client.GetFromJsonAsync<QueryResult<SiteItemDto>>($"api/org/demo/site?Search={first}");
         var site = await client.GetFromJsonAsync<SiteDataDto>($"api/org/demo/site/S{first}");
-        var frame = await (await client.PostAsJsonAsync($"api/org/demo/site/S{first}/meterData",
-            Daily(DataColumnType.ReadTime, DataColumnType.KwhAll, DataColumnType.PeakKwDailyAll))).Content.ReadFromJsonAsync<JsonObject>();
+        // The columns the site page asks for, read as its meter-data tab's chart reads them.
+        var frame = await Portal().Org["demo"].Site[$"S{first}"].MeterData[$"S{first}"].DataPoints.ListAsync(Daily(DataColumnType.ReadTime,
+            DataColumnType.LoadProfileStatus, DataColumnType.PeakKwDailyAll, DataColumnType.EstimationReason, DataColumnType.KwhAll));
 
         Assert.Equal([$"S{first}"], sites!.Items.Select(x => x.SiteCode));
         Assert.Equal(first, site!.AccountNumber);
-        var row = Assert.Single(frame!["data"]!.AsArray())!.AsArray();
-        Assert.Equal(48m, row[1]!.GetValue<decimal>());
-        Assert.Equal(96m, row[2]!.GetValue<decimal>());
+        var day = Assert.Single(MeterDataHelper.GetGroupedMeterData(frame));
+        Assert.Equal((48.0, 1.0, -0.5), (day.peakConsumption + day.offPeakConsumption, Math.Max(day.peakDemand, day.offPeakDemand),
+            day.peakGeneration + day.offPeakGeneration));
     }
 
     [Fact]
@@ -138,14 +161,16 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
         var top = await client.GetFromJsonAsync<TreeQueryResult<AccountNodeDto>>("api/org/demo/account/tree");
         var parentId = top!.Items.Single(x => x.AccountNumber == parent).AccountId;
         var children = await client.GetFromJsonAsync<TreeQueryResult<AccountNodeDto>>($"api/org/demo/account/tree?accountId={parentId}");
-        var usage = new List<JsonObject>();
+        var usage = new List<DataFrame>();
         foreach (var child in children!.Items)
-            usage.Add((await (await client.PostAsJsonAsync($"api/org/demo/site/{child.SiteCode}/meterData",
-                Daily(DataColumnType.ImportActiveEnergy, DataColumnType.ExportActiveEnergy))).Content.ReadFromJsonAsync<JsonObject>())!);
+            usage.Add(await Portal().Org["demo"].Site[child.SiteCode].MeterData[child.SiteCode].DataPoints.ListAsync(Daily(DataColumnType.ExportActiveEnergy,
+                DataColumnType.ImportActiveEnergy, DataColumnType.TotalActivePowerCalc, DataColumnType.Co2, DataColumnType.Voltage1)));
+        // The usage page's comparison charts, consumption first.
+        var consumption = ComparisonChartViewHelper.GetChartList(usage)[0].Data.Cast<Plotly.Blazor.Traces.Bar>();
 
         Assert.True(top.Items.Single(x => x.AccountNumber == parent).IsHasChild);
         Assert.Equal([first, second], children.Items.Select(x => x.AccountNumber));
-        Assert.All(usage, frame => Assert.Equal(48m, frame["data"]![0]![1]!.GetValue<decimal>()));
+        Assert.All(consumption, bar => Assert.Equal(("1", "48"), (bar.X.Count.ToString(), Assert.Single(bar.Y).ToString())));
     }
 
     [Fact]
