@@ -19,10 +19,14 @@ public class EventLogFilter(CoreRepo repo, ILogger<EventLogFilter> log) : IAsync
 {
     public async Task OnActionExecutionAsync(ActionExecutingContext context, ActionExecutionDelegate next)
     {
+        var http = context.HttpContext;
+        if (HttpMethods.IsGet(http.Request.Method) || context.RouteData.Values["org"] is not string org)
+        {
+            await next();
+            return;
+        }
         var payload = JsonSerializer.Serialize(context.ActionArguments);
         var executed = await next();
-        var http = context.HttpContext;
-        if (HttpMethods.IsGet(http.Request.Method) || context.RouteData.Values["org"] is not string org) return;
 
         var status = (executed.Result as IStatusCodeActionResult)?.StatusCode ?? StatusCodes.Status200OK;
         if (executed.Exception is { } error && !executed.ExceptionHandled)
