@@ -11,7 +11,8 @@ namespace BraroLio.Portal.Server;
 
 /// <summary>
 /// The org's event log (what Org[org].Event lists): each change asked of an org through the API (a
-/// POST, PUT or DELETE whose route names an {org}) is written as an audit event (EventLog's own
+/// POST, PUT or DELETE; under the portal's own org, what Core.Event lists, when its route names no
+/// {org}) is written as an audit event (EventLog's own
 /// CreateAuditEventLog): the caller, the area and action, the status code answered (an exception's
 /// as 009's ExceptionHelper maps it) and the action's arguments as the payload.
 /// </summary>
@@ -20,11 +21,12 @@ public class EventLogFilter(CoreRepo repo, ILogger<EventLogFilter> log) : IAsync
     public async Task OnActionExecutionAsync(ActionExecutingContext context, ActionExecutionDelegate next)
     {
         var http = context.HttpContext;
-        if (HttpMethods.IsGet(http.Request.Method) || context.RouteData.Values["org"] is not string org)
+        if (HttpMethods.IsGet(http.Request.Method))
         {
             await next();
             return;
         }
+        var org = context.RouteData.Values["org"] as string ?? Core.CoreOrgCode;
         var payload = JsonSerializer.Serialize(context.ActionArguments);
         var executed = await next();
 

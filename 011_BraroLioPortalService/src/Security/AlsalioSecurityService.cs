@@ -189,6 +189,7 @@ namespace BraroLio.Portal.Service.Security
                 User entity = new User
                 {
                     IsAdmin = true,
+                    IsActive = true,
                     LoginId = login.LoginId,
                     OrgId = org.OrgId,
                     OrgUserName = login.UserName,

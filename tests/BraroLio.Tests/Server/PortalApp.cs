@@ -37,6 +37,7 @@ public class PortalApp : IDisposable
                 $"Host=127.0.0.1;Port=5432;Database=brarolio_test_{Guid.NewGuid():N};Username=brarolio;Password=brarolio");
             b.UseSetting("Storage:RootPath", Path.Combine(Path.GetTempPath(), $"storage-test-{Guid.NewGuid():N}"));
             b.UseSetting("Messaging:Folder", Path.Combine(Path.GetTempPath(), $"messages-test-{Guid.NewGuid():N}"));
+            b.UseSetting("CoreMarket:TradesFile", Path.Combine(Path.GetTempPath(), $"trades-test-{Guid.NewGuid():N}.json"));
             b.ConfigureTestServices(services =>
                 services.Configure<JwtBearerOptions>(JwtBearerDefaults.AuthenticationScheme,
                     o => o.BackchannelHttpHandler = SignIn.Server.CreateHandler()));

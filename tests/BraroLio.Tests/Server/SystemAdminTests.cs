@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Common.Services;
@@ -9,7 +10,9 @@ using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+using BraroLio.Portal.Service;
 using BraroLio.Stubs.AsyncJobs;
+using BraroLio.Stubs.CoreMarket;
 
 namespace BraroLio.Tests.Server;
 
@@ -28,6 +31,11 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
 
     private static string Key() => Guid.NewGuid().ToString("N")[..8];
 
+    /// <summary>The market the price feed reads (ENV), made through the API by the first test that needs it.</summary>
+    private async Task<int> EnvMarket() =>
+        await app.Db(repo => repo.Markets.Items.Where(x => x.MarketCode == "ENV").Select(x => (int?)x.MarketId).FirstOrDefaultAsync())
+        ?? (await Portal().Core.Market.CreateAsync(new MarketDataCreateDto { MarketCode = "ENV", MarketDescription = "Certificates", TimeZoneRegion = "AEST" })).MarketId;
+
     [Fact]
     public async Task OrgIsCreatedAndListedByAdminsOnlyAndItsCodeOnce()
     {
@@ -42,6 +50,29 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
         var byUser = await app.Client($"u{Key()}@example.com", "Una User").PostAsJsonAsync("api/org", new OrgUpdateDto { OrgCode = "x" + code, OrgName = "X" });
         Assert.Equal(HttpStatusCode.Forbidden, byUser.StatusCode);
         Assert.Equal(1, await app.Db(repo => repo.Orgs.Items.CountAsync(x => x.OrgCode.EndsWith(code))));
+    }
+
+    [Fact]
+    public async Task AdminOpensTheOrgItCreated()
+    {
+        var code = "org" + Key();
+        await Portal().Org.CreateAsync(new OrgUpdateDto { OrgCode = code, OrgName = "Acme Energy" });
+
+        var me = await Portal().Org[code].Me.DataAsync();
+
+        Assert.Equal(code, me.OrgCode);
+        Assert.True(me.IsAdmin);
+    }
+
+    [Fact]
+    public async Task PortalChangeIsListedInThePortalEvents()
+    {
+        var code = "org" + Key();
+        await Portal().Org.CreateAsync(new OrgUpdateDto { OrgCode = code, OrgName = "Acme Energy" });
+
+        var latest = (await Portal().Core.Event.ListAsync(new EventQueryDto { Search = "/api/org answered" })).Items[0];
+
+        Assert.Contains(code, (await Portal().Core.Event[latest.EventId].DataAsync()).Payload);
     }
 
     [Fact]
@@ -85,14 +116,14 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
     public async Task MarketProductAndPeriodAreCreatedAndEdited()
     {
         var core = Portal().Core;
-        var market = await core.Market.CreateAsync(new MarketDataCreateDto { MarketCode = "ENV", MarketDescription = "Certificates", TimeZoneRegion = "AEST" });
+        var market = await EnvMarket();
         var edited = await core.Market["ENV"].UpdateAsync(new MarketDataUpdateDto
             { MarketCode = "ENV", MarketDescription = "Environmental certificates", TimeZoneRegion = "AEST" });
         Assert.Equal("Environmental certificates", edited.MarketDescription);
 
         var product = new PpProductUpdateDto
         {
-            MarketId = market.MarketId, Scheme = "LGC", Region = "NSW", Unit = "$/Certificate", DatePeriod = "CY",
+            MarketId = market, Scheme = "LGC", Region = "NSW", Unit = "$/Certificate", DatePeriod = "CY",
             AvailableFrom = new DateOnly(2031, 1, 1), AvailableTo = new DateOnly(2032, 12, 31), TradingStartDate = 300,
             TradingEndDays = 5, ProductStatusEnum = PPStatusEnum.Pending, Active = true,
         };
@@ -106,6 +137,29 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
 
         await core.PpProductPeriod[period.Id].SuspendProductPeriodAsync(true);
         Assert.True((await core.PpProductPeriod[period.Code].DataAsync()).IsSuspended);
+    }
+
+    [Fact]
+    public async Task PeriodOpenForTradingAnswersTheMarketsLastTradePrice()
+    {
+        var core = Portal().Core;
+        var (scheme, year) = ("S" + Key(), DateTime.Today.Year + 1);
+        var market = await EnvMarket();
+        var product = await core.PpProduct.CreateAsync(new PpProductUpdateDto
+        {
+            MarketId = market, Scheme = scheme, Region = "NSW", Unit = "$/Certificate", DatePeriod = "CY",
+            AvailableFrom = new DateOnly(year, 1, 1), AvailableTo = new DateOnly(year, 12, 31), TradingStartDate = 400,
+            TradingEndDays = 5, ProductStatusEnum = PPStatusEnum.Active, Active = true,
+        });
+        var trade = new ProductTradeInfo { ProductCode = scheme + year, LastTradePrice = 41.25m, LastTradeTime = DateTime.UtcNow.AddDays(-2),
+            PpProductScheme = new() { Scheme = scheme, IsCalendarYearProduct = true, Year = year } };
+        await File.WriteAllTextAsync(((TradeFileMarketApi)app.Portal.Services.GetRequiredService<ICoreMarketApi>()).File, JsonSerializer.Serialize(new[] { trade }));
+
+        using (var scope = app.Portal.Services.CreateScope())
+            await scope.ServiceProvider.GetRequiredService<ICoreMarketService>().SaveMarketPricesAsync(null);
+
+        var priced = await core.PpProductPeriod[Assert.Single(product.ProductPeriods).Code!].GetMarketDataAsync();
+        Assert.Equal(41.25m, priced.CurrentPrice.LastPrice);
     }
 
     [Fact]

@@ -129,6 +129,7 @@ public class PpProductPeriodInstanceService :
                 n.HighPrice,
                 n.LowPrice,
                 n.ClosePrice,
+                n.CurrentPrice,
                 n.Volume,
                 n.AskPrice,
                 n.BidPrice,
@@ -143,7 +144,7 @@ public class PpProductPeriodInstanceService :
                 .Select(n => new PpProductPeriodMarketCurrentPriceDto()
                 {
                     AsAt = n.TradingDateTime,
-                    LastPrice = n.ClosePrice,
+                    LastPrice = n.CurrentPrice,
                     OpenPrice = n.OpenPrice,
                     ClosePrice = n.ClosePrice,
                     HighPrice = n.HighPrice,
@@ -164,7 +165,7 @@ public class PpProductPeriodInstanceService :
                 .Select(n => new PpProductPeriodMarketCurrentPriceDto()
                 {
                     AsAt = n.TradingDateTime,
-                    LastPrice = n.ClosePrice,
+                    LastPrice = n.CurrentPrice,
                     OpenPrice = n.OpenPrice,
                     ClosePrice = n.ClosePrice,
                     HighPrice = n.HighPrice,

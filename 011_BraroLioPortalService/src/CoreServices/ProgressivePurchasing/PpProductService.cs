@@ -133,7 +133,7 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
                             TradingStartDate = ts,
                             TradingEndDate = te,
                             IsSuspended = item.IsSuspendedProduct,
-                            Status = General.GetProductStatus(ts, ts),
+                            Status = General.GetProductStatus(ts, te),
                             TtPeriodCode = this.internalContext.PpCommonService.GetTtProductCode(dto.TtProductCode, 
                                 dto.DatePeriod, dateRange.ToDate.ToDateOnly()),
                             CreatedTimeStampUtc = DateTime.UtcNow,
