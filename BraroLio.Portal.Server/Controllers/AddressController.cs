@@ -16,6 +16,6 @@ public class AddressController : PortalControllerBase
     [HttpGet]
     public Task<QueryResult<AddressItemDto>> List([FromQuery] AddressQueryDto query) => Portal.Create().Core.Address.ListAsync(query);
 
-    [HttpGet("{addressTerm}")]
+    [HttpGet("{**addressTerm}")]
     public Task<AddressDataDto> Get(string addressTerm) => Portal.Create().Core.Address.GetAddress(addressTerm);
 }

@@ -291,8 +291,9 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         ?? throw new AlsalioNotFoundException($"Account {accountNumber} not found");
 
     /// <summary>
-    /// Checks the change as the portal's own form does, then writes the account and its primary
-    /// contact (made when the account has none).
+    /// Checks the change as the portal's own form does, then writes the fields the change carries to the
+    /// account and its primary contact (made when the account has none); a null field, or an address with
+    /// no parts, is kept.
     /// </summary>
     public async Task<AccountDataDto> UpdateAsync(AccountUpdateDto updateDto)
     {
@@ -300,10 +301,11 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         if (!check.IsValid) throw new ArgumentException(string.Join(" ", check.Errors.Select(x => x.ErrorMessage)));
         await using var db = system.Open();
         var account = await FindAsync(db);
-        account.SiteNickName = updateDto.SiteNickName;
-        account.AccessDetails = updateDto.AccessDetails;
-        account.Hazard = updateDto.Hazard;
-        if (updateDto.BillingAddressDetail is { } address)
+        account.SiteNickName = updateDto.SiteNickName ?? account.SiteNickName;
+        account.AccessDetails = updateDto.AccessDetails ?? account.AccessDetails;
+        account.Hazard = updateDto.Hazard ?? account.Hazard;
+        if (updateDto.BillingAddressDetail is { } address && new[] { StreetLine(address), address.SingleLineAddress,
+                address.SuburbOrPlaceOrLocality, address.State, address.PostCode }.Any(x => !string.IsNullOrWhiteSpace(x)))
         {
             account.BillingAddressLine = StreetLine(address) is { Length: > 0 } line ? line : address.SingleLineAddress;
             account.BillingSuburb = address.SuburbOrPlaceOrLocality;
@@ -319,8 +321,8 @@ internal class BillingAccountInstance(BillingSystemDataService system, string ac
         if (contact is not null)
         {
             if (updateDto.PrimaryContactEmail is not null) contact.Email = updateDto.PrimaryContactEmail;
-            contact.Phone = updateDto.PhoneNumber;
-            contact.Mobile = updateDto.Mobile;
+            contact.Phone = updateDto.PhoneNumber ?? contact.Phone;
+            contact.Mobile = updateDto.Mobile ?? contact.Mobile;
         }
         await db.SaveChangesAsync();
         return await DataAsync(db, account);

@@ -85,6 +85,16 @@ public class NoteService(InternalContext internalContext) : INote
       query = query.Where(n => n.Note.Title!.ToLower() == queryRequest.Search.ToLower() || n.CreatedByName.ToLower() == queryRequest.Search.ToLower() || n.UpdatedByName.ToLower() == queryRequest.Search.ToLower());
     }
     
+    if(!string.IsNullOrWhiteSpace(queryRequest.EntityType))
+    {
+      query = query.Where(n => n.Note.EntityType == queryRequest.EntityType);
+    }
+
+    if(queryRequest.EntityRefList != null)
+    {
+      query = query.Where(n => queryRequest.EntityRefList.Contains(n.Note.EntityRef));
+    }
+
     if(queryRequest.FromCreatedDate.HasValue)
     {
       query = query.Where(n => n.Note.CreatedDate >= queryRequest.FromCreatedDate);

@@ -124,6 +124,31 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AccountEditOfOneFieldKeepsTheOthersInTheBillingSystem()
+    {
+        var (_, first, _) = await AccountsAsync();
+        var client = app.Admin();
+        await client.PutAsJsonAsync($"api/org/demo/account/{first}", new AccountUpdateDto
+        {
+            AccountNumber = first, SiteNickName = "Depot", PhoneNumber = "0733334444", Mobile = "0412345678", PrimaryContactEmail = null!,
+            BillingAddressDetail = new AddressUpdateDto { HouseNumber = 12, StreetName = "Dock", StreetType = "Rd", SuburbOrPlaceOrLocality = "Pinkenba", State = "QLD", PostCode = "4008" },
+        });
+
+        // As the account editor sends a changed nickname: the other fields null, the address with no parts.
+        var edited = await client.PutAsJsonAsync($"api/org/demo/account/{first}", new AccountUpdateDto
+            { AccountNumber = first, SiteNickName = "Yard", PhoneNumber = null!, Mobile = null!, PrimaryContactEmail = null!, BillingAddressDetail = new() });
+
+        Assert.Equal(HttpStatusCode.OK, edited.StatusCode);
+        var (account, contact) = await app.Db(async repo =>
+        {
+            await using var billing = new BillingStore(repo.Database.GetConnectionString()!);
+            return (await billing.Accounts.SingleAsync(x => x.AccountNumber == first), await billing.Contacts.SingleAsync(x => x.AccountNumber == first));
+        });
+        Assert.Equal(("Yard", "12 Dock Rd", "Pinkenba", "4008"), (account.SiteNickName, account.BillingAddressLine, account.BillingSuburb, account.BillingPostcode));
+        Assert.Equal(("0733334444", "0412345678"), (contact.Phone, contact.Mobile));
+    }
+
+    [Fact]
     public async Task SitesListAndASitesMeterDataComeFromTheBillingSystem()
     {
         var (_, first, second) = await AccountsAsync();
@@ -227,5 +252,21 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal("<p>4321</p>", afterEdit!.HtmlContent);
         Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
         Assert.Empty(listed!.Items);
+    }
+
+    [Fact]
+    public async Task NotesOfTwoSitesAreListedEachWithItsOwnSite()
+    {
+        var (_, first, second) = await AccountsAsync();
+        var client = app.Admin();
+        foreach (var site in new[] { $"S{first}", $"S{second}" })
+            await client.PostAsJsonAsync("api/org/demo/note", new NoteCreateDto { EntityType = "Site", EntityRef = site, Title = $"Access {site}", HtmlContent = "<p>key</p>" });
+
+        // As the site's Notes tab asks: its entity type and its own ref.
+        async Task<string[]> Listed(string site) => (await Portal().Org["demo"].Note.ListAsync(
+            new NoteQueryDto { EntityType = "Site", EntityRefList = [site] })).Items.Select(x => x.EntityRef).ToArray();
+
+        Assert.Equal([$"S{first}"], await Listed($"S{first}"));
+        Assert.Equal([$"S{second}"], await Listed($"S{second}"));
     }
 }

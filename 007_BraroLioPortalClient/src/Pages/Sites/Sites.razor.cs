@@ -333,9 +333,8 @@ public partial class Sites : MenuPageComponentBase
 
         if (filterItems["Life Support"] != null)
         {
-            // "Yes" in the filter maps to LifeSupport = false and the grid shows false as "Yes",
-            // so the filter and the column agree only while both keep this inverted mapping.
-            value.LifeSupport = filterItems["Life Support"] != "Yes";
+            // "Yes" in the filter selects life-support sites, as the grid shows them.
+            value.LifeSupport = filterItems["Life Support"] == "Yes";
         }
 
         if (filterItems["Network"] != null)
