@@ -87,6 +87,12 @@ public class LocalDiskStorageProvider : IStorageProvider
         return new FileRef(Path.GetFileName(path), await File.ReadAllBytesAsync(path, cancellationToken));
     }
 
+    /// <summary>
+    /// The address the host serves the stored file at (under the base URL), each segment escaped.
+    /// </summary>
+    public string GenerateAccessUrl(string container, string blobName) =>
+        $"{_baseUrl}/{string.Join('/', $"{container}/{blobName}".Split('/').Select(Uri.EscapeDataString))}";
+
     public Task<byte[]> ZipFilesAsync(FileRef[] files, CancellationToken cancellationToken = default)
     {
         using var memory = new MemoryStream();
@@ -113,7 +119,6 @@ public class LocalDiskStorageProvider : IStorageProvider
     public Task CreateFileFromStream(string container, string location, string fileName, Stream stream) => throw NotUsed();
     public Task<Dictionary<string, List<string>>> ListTemplates() => throw NotUsed();
     public Task<string> UploadFileFromStream(string location, string fileName, Stream stream) => throw NotUsed();
-    public string GenerateAccessUrl(string container, string blobName) => throw NotUsed();
     public Task<string> WriteTextFile(string container, string path, Stream stream) => throw NotUsed();
     public Task<Stream> WriteStream(PortalFile portalFile) => throw NotUsed();
     public Task<bool> ConfirmFileExists(PortalFile portalFile) => throw NotUsed();

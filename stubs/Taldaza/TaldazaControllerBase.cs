@@ -11,6 +11,7 @@ using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Common.Exceptions;
 using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service;
 
 namespace BraroLio.Stubs.Taldaza;
@@ -25,6 +26,9 @@ namespace BraroLio.Stubs.Taldaza;
 public abstract class TaldazaControllerBase : ControllerBase
 {
     protected TaldazaRepo Repo => HttpContext.RequestServices.GetRequiredService<TaldazaRepo>();
+
+    /// <summary>The portal's storage, where the stand-in keeps its incoming and outgoing files.</summary>
+    protected IStorageProvider Storage => HttpContext.RequestServices.GetRequiredService<IStorageProvider>();
 
     protected async Task<int> OrgId(string org)
     {

@@ -26,6 +26,8 @@ public class AlsalioPortalNavMenu : ComponentBase
         new("Sites", Icons.Material.Filled.LocationOn, "Sites", ResourceName.Org.OrgSite),
         new("Usage", Icons.Material.Filled.ShowChart, "Usage", ResourceName.Org.OrgUsage),
         new("Finance", Icons.Material.Filled.AttachMoney, "Finance", ResourceName.Org.OrgFinance),
+        new("Statements", Icons.Material.Filled.RequestQuote, "Finance/Statements", ResourceName.Org.OrgFinance),
+        new("Payments", Icons.Material.Filled.Payment, "Finance/Payments", ResourceName.Org.OrgFinance),
         new("Labels", Icons.Material.Filled.Label, "Labels/Account", ResourceName.Org.OrgLabel),
         new("Reports", Icons.Material.Filled.Assessment, "Report/AgedDebt", ResourceName.Org.OrgReport),
         new("Users", Icons.Material.Filled.Person, "Users", ResourceName.Org.OrgUser),
@@ -34,7 +36,15 @@ public class AlsalioPortalNavMenu : ComponentBase
         new("Events", Icons.Material.Filled.EventNote, "Events", ResourceName.Org.OrgEvent),
         new("Progressive purchasing", Icons.Material.Filled.ShoppingCart, "ProgressivePurchase/Home", ResourceName.Org.OrgPpHome),
         new("Taldaza", Icons.Material.Filled.ReceiptLong, "TALDAZA/Home", ResourceName.Org.TALDAZA),
+        new("Taldaza distributors", Icons.Material.Filled.ElectricalServices, "Taldaza/Distributors", ResourceName.Org.TaldazaDistributor),
+        new("Taldaza files", Icons.Material.Filled.UploadFile, "Taldaza/Files", ResourceName.Org.TALDAZA),
+        new("Taldaza invoices", Icons.Material.Filled.Receipt, "Taldaza/Invoices", ResourceName.Org.TaldazaInvoice),
+        new("Taldaza disputes", Icons.Material.Filled.Gavel, "Taldaza/Disputes", ResourceName.Org.TaldazaDispute),
+        new("Taldaza remittance", Icons.Material.Filled.Payments, "Taldaza/RemittanceSummary", ResourceName.Org.TaldazaRemittance),
+        new("Taldaza reconciliation", Icons.Material.Filled.CompareArrows, "Taldaza/Reconciliation", ResourceName.Org.TALDAZA),
         new("Settlements", Icons.Material.Filled.Balance, "settlements", ResourceName.Org.OrgSettlements),
+        new("Settlement exports", Icons.Material.Filled.FileDownload, "settlements/Exports", ResourceName.Org.OrgSettlementExport),
+        new("Settlement contracts", Icons.Material.Filled.Description, "settlements/Contracts", ResourceName.Org.OrgSettlements),
     ];
 
     /// <summary>Portal administration screens, shown to a portal administrator only.</summary>

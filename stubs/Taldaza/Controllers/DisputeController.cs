@@ -1,5 +1,8 @@
 // STAND-IN (Taldaza back end, see TaldazaRepo.cs): disputes of invoice line items, as 004's IDispute
 // calls them.
+using System.Globalization;
+using System.Text;
+using CsvHelper;
 using FluentValidation;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
@@ -129,14 +132,15 @@ public class DisputeController : TaldazaControllerBase
     }
 
     /// <summary>
-    /// A dispute for each line, with the line's amounts; a status not given is NEW.
+    /// A dispute for each line, with the line's amounts; a status not given is NEW, and a new dispute
+    /// is sent to its distributor at once (see Send).
     /// </summary>
     private async Task<List<DisputeDetail>> Raise(string org, List<int> lineIds, string reasonCode, string? comment, eDisputeDetailStatus status)
     {
         var orgId = await OrgId(org);
         if (!await Repo.DisputeCodes.AnyAsync(c => c.Code == reasonCode))
             throw new ArgumentException($"Unknown dispute reason {reasonCode}");
-        var lines = await Repo.LineItems.Include(l => l.Invoice)
+        var lines = await Repo.LineItems.Include(l => l.Invoice).ThenInclude(i => i.InvoiceFile).ThenInclude(f => f.Distributor)
             .Where(l => l.OrgId == orgId && lineIds.Contains(l.InvoiceLineId)).ToListAsync();
         var missing = lineIds.Except(lines.Select(l => l.InvoiceLineId)).ToList();
         if (missing.Count > 0)
@@ -163,7 +167,27 @@ public class DisputeController : TaldazaControllerBase
         }).ToList();
         Repo.DisputeDetails.AddRange(disputes);
         await Settle(lines.Select(l => l.InvoiceId));
+        await Send(org, disputes.Where(d => d.StatusCode == eDisputeDetailStatus.NEW).ToList());
         return disputes;
+    }
+
+    /// <summary>
+    /// What the back end does with new disputes, in its plainest form: one CSV of them per distributor
+    /// among its outgoing files (container "taldaza", "{org}/outgoing"), then each marked SENT (Raised).
+    /// </summary>
+    private async Task Send(string org, List<DisputeDetail> disputes)
+    {
+        foreach (var sent in disputes.GroupBy(d => d.InvoiceLine.Invoice.InvoiceFile.Distributor.DistributorCode))
+        {
+            using var text = new StringWriter();
+            using (var csv = new CsvWriter(text, CultureInfo.InvariantCulture))
+                csv.WriteRecords(sent.Select(d => new { d.DisputeDetailId, d.InvoiceLine.Invoice.InvoiceNumber, d.InvoiceLine.Invoice.Nmi,
+                    d.InvoiceLine.LineIdentifier, d.ReasonCode, d.ReasonComment, d.AmountExclGst, d.GstAmount, d.AmountIncGst }));
+            await Storage.UploadBytesAsync("taldaza", $"{org}/outgoing/Disputes_{sent.Key}_{DateTime.UtcNow:yyyyMMddHHmmssfff}.csv", Encoding.UTF8.GetBytes(text.ToString()));
+            foreach (var dispute in sent)
+                dispute.StatusCode = eDisputeDetailStatus.SENT;
+        }
+        await Repo.SaveChangesAsync();
     }
 
     /// <summary>

@@ -15,7 +15,8 @@ public class FileController : TaldazaControllerBase
 {
     /// <summary>
     /// Reads the uploaded CSV (base64) into an invoice file with its invoices and lines, kept under a
-    /// file record of the org. An invoice already loaded (same number and NMI) refuses the file.
+    /// file record of the org, and stores the file (container "taldaza", "{org}/incoming"). An invoice
+    /// already loaded (same number and NMI) refuses the file.
     /// </summary>
     [HttpPost("upload")]
     public async Task<TaldazaFileDataDto> Upload(string org, TaldazaFileUploadDto upload)
@@ -50,7 +51,7 @@ public class FileController : TaldazaControllerBase
         var now = DateTime.UtcNow;
         var file = new TaldazaFile
         {
-            FileName = upload.FileName!,
+            FileName = Path.GetFileName(upload.FileName!),
             Container = "taldaza",
             FileLocation = $"{org}/incoming",
             IsError = false,
@@ -64,6 +65,7 @@ public class FileController : TaldazaControllerBase
         invoiceFile.ProcessedAtUtc = now;
         invoiceFile.OrgId = orgId;
         file.InvoiceFiles.Add(invoiceFile);
+        await Storage.UploadBytesAsync(file.Container, $"{file.FileLocation}/{file.FileName}", Convert.FromBase64String(upload.FileData!));
         Repo.Files.Add(file);
         await Repo.SaveChangesAsync();
         return (TaldazaFileDataDto)file;
@@ -78,6 +80,7 @@ public class FileController : TaldazaControllerBase
             .Include(f => f.InvoiceFiles).ThenInclude(f => f.InvoiceSummaries)
             .AsNoTracking().ToListAsync();
         var items = TaldazaFileItemDto.Select(files.AsQueryable()).ToList();
+        items.ForEach(f => f.DownloadUrl = Storage.GenerateAccessUrl(f.Container, $"{f.FileLocation}/{f.FileName}"));
         return Page(items.Where(f =>
             (query.FileIds.Count == 0 || query.FileIds.Contains(f.FileId))
             && (string.IsNullOrEmpty(query.FileName) || f.FileName == query.FileName)

@@ -54,8 +54,9 @@ public class InvoiceSummaryController : TaldazaControllerBase
     }
 
     /// <summary>
-    /// Per distributor: the invoices still to pay, the next due date, the amount due (incl. GST, less
-    /// what is remitted) and the amount in dispute.
+    /// Per distributor (named by its code, which the home page's card links the invoice list by): the
+    /// invoices still to pay, the next due date, the amount due (incl. GST, less what is remitted) and
+    /// the amount in dispute.
     /// </summary>
     [HttpGet("orgsummary")]
     public async Task<List<OrgInvoiceDistributorSummaryDto>> OrgSummary(string org)
@@ -68,7 +69,7 @@ public class InvoiceSummaryController : TaldazaControllerBase
             var due = invoices.Where(i => i.InvoiceFile.DistributorId == d.DistributorId && IsDue(i)).ToList();
             return new OrgInvoiceDistributorSummaryDto
             {
-                DistributorName = d.Name ?? d.DistributorCode ?? string.Empty,
+                DistributorName = d.DistributorCode ?? d.Name ?? string.Empty,
                 InvoicesDue = due.Count,
                 NextDueDate = due.Min(i => i.DueDate),
                 DueAmount = due.Sum(i => i.AmountInclGst - i.RemittanceAmountInclGst),

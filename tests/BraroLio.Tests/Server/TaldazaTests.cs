@@ -4,9 +4,11 @@ using System.Text;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Common.Services;
 using BraroLio.Taldaza.ClientService;
+using BraroLio.Taldaza.FrontEnd.Pages.HomePage.ViewModels;
 using BraroLio.Taldaza.SharedModel;
 using BraroLio.Taldaza.SharedModel.Dto;
 using BraroLio.Taldaza.SharedModel.Enums;
+using BraroLio.Taldaza.SharedModel.Models;
 
 namespace BraroLio.Tests.Server;
 
@@ -77,13 +79,26 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
         var file = (await taldaza.TaldazaFile.ListAsync(new TaldazaFileQueryDto { Search = invoice[..8] })).Items.Single();
         var invoices = await taldaza.InvoiceSummary.ListAsync(new InvoiceSummaryQueryDto { Distributor = distributor.DistributorCode });
         var detail = await taldaza.InvoiceSummary[invoice].DataAsync();
-        var home = (await taldaza.InvoiceSummary.GetOrgInvoiceSummary()).Single(s => s.DistributorName == distributor.Name);
+        var home = (await taldaza.InvoiceSummary.GetOrgInvoiceSummary()).Single(s => s.DistributorName == distributor.DistributorCode);
 
         Assert.Equal(("INVOICE", 2), (file.FileType, file.InvoiceRecordCount));
         Assert.Equal(2, invoices.TotalCount);
         Assert.Equal((nmi, distributor.DistributorCode, 165.00m), (detail.Nmi, detail.DistributorCode, detail.AmountInclGst));
         Assert.Equal(["KWH", "DAY"], detail.LineItems.Select(l => l.Uom));
         Assert.Equal((2, 253.00m, new DateOnly(2026, 12, 5)), (home.InvoicesDue, home.DueAmount, home.NextDueDate));
+    }
+
+    [Fact]
+    public async Task HomeCardLinksToItsDistributorsInvoices()
+    {
+        var taldaza = Taldaza();
+        var (distributor, _, _) = await Loaded(taldaza);
+        var summaries = (await taldaza.InvoiceSummary.GetOrgInvoiceSummary()).Select(s => new DistributorSummary { DistributorName = s.DistributorName }).ToList();
+
+        var link = new HomeViewModel("demo", summaries).DistributorDetails.Select(c => c.Url).Single(u => u.EndsWith("/" + distributor.DistributorCode));
+        var invoices = await taldaza.InvoiceSummary.ListAsync(new InvoiceSummaryQueryDto { Distributor = link.Split('/')[^1] });
+
+        Assert.Equal(2, invoices.TotalCount);
     }
 
     [Fact]
@@ -113,6 +128,22 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal((55.00m, code), (summary.DisputeAmountIncGst, summary.ReasonCodes));
         Assert.Equal(eDisputeDetailStatus.REJECTED, after.StatusCode);
         Assert.Equal(0m, (await taldaza.InvoiceSummary[invoice].DataAsync()).DisputeAmountInclGst);
+    }
+
+    [Fact]
+    public async Task RaisedDisputeIsSentAndCanBeCancelled()
+    {
+        var taldaza = Taldaza();
+        var (_, invoice, _) = await Loaded(taldaza);
+        var data = await taldaza.InvoiceSummary[invoice].DataAsync();
+        var query = new DisputeDetailQueryDto { InvoiceId = data.InvoiceSummaryId };
+
+        await taldaza.Dispute.CreateAsync(new DisputeDetailBulkCreateDto { InvoiceLineItemIds = data.LineItems.Select(l => l.InvoiceLineId).ToList(), ReasonCode = "RATE" });
+        var raised = (await taldaza.Dispute.ListAsync(query)).Items;
+        await taldaza.Dispute.DeleteDisputes(raised.Select(d => d.DisputeDetailId).ToList());
+
+        Assert.Equal([eDisputeDetailStatus.Raised, eDisputeDetailStatus.Raised], raised.Select(d => d.StatusCode));
+        Assert.Empty((await taldaza.Dispute.ListAsync(query)).Items);
     }
 
     [Fact]

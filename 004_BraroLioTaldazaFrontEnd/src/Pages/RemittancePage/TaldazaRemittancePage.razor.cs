@@ -94,9 +94,10 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
             Console.WriteLine("OnSelectedItemsChanged");
             if (isSelected) { _selectedLineItems.Add(remittanceDetail); } else { _selectedLineItems.Remove(remittanceDetail); }
             // Commit shows only while at least one selected row is uncommitted; an empty selection
-            // hides it. The cancel flag is never set here, so selection changes alone do not show
-            // the Cancel button.
+            // hides it. Cancel shows only while every selected row is uncommitted and neither
+            // cancelled nor committed, as OnCancelRemittance checks.
             _isCommitEnabled = _selectedLineItems?.Any(x => !x.IsComitted) == true;
+            _isDeleteCommitEnabled = _selectedLineItems.Count > 0 && !_selectedLineItems.Any(x => x.IsComitted || x.Status is eRemittanceSummaryStatus.Cancelled or eRemittanceSummaryStatus.Committed);
         }
         private async Task<GridData<RemittanceDetailSummaryItemDto>> LoadTaldazaRemittanceDetailData(GridState<RemittanceDetailSummaryItemDto> state)
         {
