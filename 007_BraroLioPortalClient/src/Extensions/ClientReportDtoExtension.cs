@@ -14,8 +14,8 @@ namespace BraroLio.Portal.Client.Extensions;
 public static class ClientReportDtoExtension
 {
     /// <summary>
-    /// With no table state, everything is fetched in one page of up to 999999 rows, for example for
-    /// an export. The report name is always set.
+    /// With no table state, everything is fetched in one page of up to 1000 rows (the query
+    /// validator's limit), for example for an export. The report name is always set.
     /// </summary>
     private static ReportQueryDto ToReportQueryDto(this List<AlsalioGridPageFilterItemViewModel> filterItems, string reportName, TableState? state = null)
     {
@@ -32,7 +32,7 @@ public static class ClientReportDtoExtension
             : new ReportQueryDto
             {
                 PageNum = 1,
-                PageSize = 999999,
+                PageSize = 1000,
                 OrderBy = string.Empty,
                 ReportName = reportName
             };
@@ -88,6 +88,7 @@ public static class ClientReportDtoExtension
         {
             AccountNumber = reportItemDto.AccountNumber ?? string.Empty,
             SiteCode = reportItemDto.SiteCode ?? string.Empty,
+            SupplyAddress = reportItemDto.SupplyAddress ?? string.Empty,
             AccountName = reportItemDto.AccountName ?? string.Empty,
             State = reportItemDto.State ?? string.Empty,
             AccountBalance = reportItemDto.AccountBalance ?? 0 ,

@@ -88,6 +88,20 @@ public class FileRequestTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task DetailedUsageRequestOfTheDataTabReachesItsProviderAndCompletesWithoutIntervalMeterData()
+    {
+        var account = await AccountWithReadsAsync();
+        var request = new DetailUsageDownloadModel { FromDate = Day1, ToDate = Day1.AddDays(1), ResolutionSize = 30, Values = "Consumption (E)" };
+
+        var created = await Demo.Account.GetDetailUsageCsv(new() { AccountNumber = account.AccountNumber!, Request = request });
+        var done = await WhenDoneAsync(() => Demo.Account.GetFileRequestById(new() { AccountNumber = account.AccountNumber!, FileDownloadRequestId = created.FileDownloadRequestId }));
+
+        // The provider estimates a minute a month; its one monthly part reads IntervalMeterData (SQL Server, not here).
+        Assert.Equal((true, 60), (created.ValidRequest, created.TimeEstimatedSeconds));
+        Assert.Equal((FileDownloadStatus.Completed, $"DetailUsage_{account.AccountNumber}_20250301_20250302.csv"), (done.Status, done.FileName));
+    }
+
+    [Fact]
     public async Task AccountRequestWithAnEmptyDateRangeIsRefusedAndNeverWorked()
     {
         var account = await AccountWithReadsAsync();

@@ -9,6 +9,10 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Stubs.SignIn;
+using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Extensions;
+using BraroLio.Portal.Client.Service;
+using BraroLio.Portal.Client.ViewModel.General;
 
 namespace BraroLio.Tests.Server;
 
@@ -163,5 +167,26 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
 
         var row = Assert.Single(report!.Items.Cast<ReportAgedDebtItemDto>(), r => accounts.Contains(r.AccountNumber));
         Assert.Equal((accounts[0], "I" + accounts[0], 40, 250m), (row.AccountNumber, row.LastInvoiceNumber, row.DaysOverdue, row.AccountBalance));
+    }
+
+    private sealed class OneClient(HttpClient client) : IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => client;
+    }
+
+    [Fact]
+    public async Task AgedDebtDownloadQueryPassesTheClientsValidationAndGetsTheRowsWithTheirSupplyAddress()
+    {
+        var account = $"D{Guid.NewGuid():N}"[..9];
+        await app.Db(repo => repo.Database.ExecuteSqlAsync($"""
+            INSERT INTO billing.accounts (account_number, account_name, status, balance, site_address, site_suburb, site_state, site_postcode)
+              VALUES ({account}, 'Depot', 'Active', 75, '12 Dock Rd', 'Pinkenba', 'QLD', '4008')
+            """));
+        var reports = new PortalService(new HttpClientService(new OneClient(app.Admin()))).Org["demo"].Report;
+
+        var report = await reports.ListAsync(new List<AlsalioGridPageFilterItemViewModel>().ToAgedDebtQueryDto("AgedDebt"));
+
+        var row = report.Items.Cast<ReportAgedDebtItemDto>().Single(r => r.AccountNumber == account).ToAgedDebtReportViewModel();
+        Assert.Equal(("Depot", "12 Dock Rd, Pinkenba, QLD 4008"), (row.AccountName, row.SupplyAddress));
     }
 }

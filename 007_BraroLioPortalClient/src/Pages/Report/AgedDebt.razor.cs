@@ -285,7 +285,7 @@ namespace BraroLio.Portal.Client.Pages.Report
 
         private string GetInvoiceUrl(AgedDebtReportViewModel agedDebtReport)
         {
-            return $"/Org/{OrgCode}/Account/{agedDebtReport.AccountNumber}/Invoices/{agedDebtReport.InvoiceNumber}";
+            return $"/Org/{OrgCode}/Finance/Invoice/{agedDebtReport.InvoiceNumber}";
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ public class AlsalioFileDownloadRequest : ComponentBase
 
     [Parameter] public string AccountNumber { get; set; }
 
-    private DateRangeWithText _dateRangeWithText;
+    private DateRangeWithText _dateRangeWithText = new();
     private IntervalWithText _intervalWithText;
     private int _minimumInterval;
     private Timer _timer;

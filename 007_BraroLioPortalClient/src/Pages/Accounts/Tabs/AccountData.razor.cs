@@ -140,7 +140,7 @@ public class AccountData : AlsalioControlComponentBase
                     builder.OpenComponent(0, typeof(AlsalioFileDownloadRequest));
                     builder.AddAttribute(1, "AccountNumber", AccountDetail?.AccountNumber);
                     builder.AddAttribute(2, "DateRangeWithInterval", true);
-                    builder.AddAttribute(3, "RequestType", FileRequestType.CsvWithHeaderRecords);
+                    builder.AddAttribute(3, "RequestType", FileRequestType.DetailUsageDataCSV);
                     // The column list is passed as one comma-separated string; the same string
                     // appears in the administrator Detailed Usage dialog, so a column change has
                     // to be made in both places.
