@@ -11,7 +11,7 @@ namespace BraroLio.Portal.Server;
 /// <summary>
 /// Seeds what the portal needs before anyone signs in, from the "Seed" settings: the lookups (one row per
 /// enum value, as the foreign keys ask), the system login that seeded settings are recorded against, the orgs (the "core" org is the portal's own, IsPortalCore), the label entity types
-/// and resources named in "LabelEntityTypes" and "Resources", and the orgs' OrgSettings. Rows that exist already are left as they are.
+/// and resources named in "LabelEntityTypes" and "Resources", the orgs' OrgSettings, and an org's resources turned on. Rows that exist already are left as they are.
 /// </summary>
 public static class CoreSeed
 {
@@ -34,7 +34,8 @@ public static class CoreSeed
         // The resources the routes' permissions name (Seed:Resources); each one's parent is the one
         // named by its path less the last segment ("/org" for "/org/user").
         var resources = repo.Set<Resource>();
-        foreach (var name in (seed.GetSection("Resources").Get<string[]>() ?? []).OrderBy(x => x.Length))
+        var seedResources = seed.GetSection("Resources").Get<string[]>() ?? [];
+        foreach (var name in seedResources.OrderBy(x => x.Length))
         {
             if (resources.Any(x => x.ResourceName == name)) continue;
             var parentName = name[..name.LastIndexOf('/')];
@@ -102,6 +103,17 @@ public static class CoreSeed
                 UpdatedById = login.LoginId,
                 UpdatedAt = DateTime.UtcNow,
             });
+        }
+
+        // An org seeded with "ResourcesActive" has the seeded /org resources turned on, as a portal admin does
+        // on its Resources screen (members are checked against its active resources only); rows that exist stay.
+        foreach (var orgSeed in seed.GetSection("Orgs").GetChildren().Where(x => x.GetValue<bool>("ResourcesActive")))
+        {
+            var org = repo.Orgs.Items.First(x => x.OrgCode == orgSeed["OrgCode"]);
+            var present = repo.OrgResources.Items.Where(o => o.OrgId == org.OrgId).Select(o => o.ResourceId).ToList();
+            foreach (var id in resources.Where(r => r.ResourceName.StartsWith("/org") && seedResources.Contains(r.ResourceName))
+                         .Select(r => r.ResourceId).ToList().Except(present))
+                repo.OrgResources.Add(new OrgResource { OrgId = org.OrgId, ResourceId = id, IsActive = true });
         }
         repo.SaveChanges();
     }

@@ -29,6 +29,7 @@ public class AlsalioPortalNavMenu : ComponentBase
         new("Labels", Icons.Material.Filled.Label, "Labels/Account", ResourceName.Org.OrgLabel),
         new("Reports", Icons.Material.Filled.Assessment, "Report/AgedDebt", ResourceName.Org.OrgReport),
         new("Users", Icons.Material.Filled.Person, "Users", ResourceName.Org.OrgUser),
+        new("Invitations", Icons.Material.Filled.MailOutline, "Invitations", ResourceName.Org.OrgInvitation),
         new("Groups", Icons.Material.Filled.Group, "Groups", ResourceName.Org.OrgGroup),
         new("Resources", Icons.Material.Filled.Security, "Resources", ResourceName.Org.OrgParent),
         new("Events", Icons.Material.Filled.EventNote, "Events", ResourceName.Org.OrgEvent),

@@ -4,11 +4,15 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Common.Enums;
 using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Extensions;
+using BraroLio.Portal.Client.ViewModel.General;
+using BraroLio.Portal.ClientSecurityService;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Stubs.Messaging;
+using MudBlazor;
 
 namespace BraroLio.Tests.Server;
 
@@ -79,6 +83,30 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AnInvitationToTwoEmailsIsListedOnTheInvitationsScreenAsTwoPendingRows()
+    {
+        var tag = Unique("inv");
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org];
+        var group = await admin.Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Sales") });
+        var sent = await admin.Invitation.CreateAsync(new InvitationCreateDto
+        {
+            EmailAddressList = [$"{tag}a@example.com", $"{tag}b@example.com"], Role = UserRole.Admin, Groups = [group.GroupName],
+        });
+
+        // The screen's query: its search box and the grid's first page, unsorted.
+        var search = new List<AlsalioGridPageFilterItemViewModel> { new() { Type = "search", Values = [tag] } };
+        var listed = await admin.Invitation.ListAsync(search.ToInvitationQueryDto(new TableState { Page = 0, PageSize = 10 }));
+        var rows = listed.Items.Select(i => i.ToInvitationViewModel()).ToList();
+        var detail = (await admin.Invitation[rows[0].Token].DataAsync()).ToInvitationDetailViewModel();
+
+        Assert.Single(sent.AdditionalInvitations);
+        Assert.Equal([$"{tag}b@example.com", $"{tag}a@example.com"], rows.Select(r => r.Email));
+        Assert.All(rows, r => Assert.Equal((InvitationStatus.Pending, UserRole.Admin), (r.Status, r.Role)));
+        Assert.Equal([group.GroupName], detail.Groups);
+        Assert.StartsWith("Expires on ", detail.StatusHelperText);
+    }
+
+    [Fact]
     public async Task InvitationToAMalformedEmailIsRefusedAndNothingIsSent()
     {
         var response = await app.Admin().PostAsJsonAsync($"api/org/{Org}/invitation",
@@ -126,6 +154,28 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Contains(grants.Items, g => g.GrantId == grant.GrantId && g.ResourceName == "/org/user");
         Assert.NotNull(await member.User.ListAsync(new UserQueryDto()));
         Assert.Null(await member.Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Mine") }));
+    }
+
+    [Fact]
+    public async Task AGrantsAccessChangedOnTheGroupScreenReachesTheMembersPermissions()
+    {
+        var email = $"{Unique("fay")}@example.com";
+        var (member, _, group) = await Member(app, email);
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org];
+        var grant = await admin.Group[group.GroupId].Grants
+            .CreateAsync(new GrantUpdateDto { ResourceName = "/org/user", Permission = Permission.None, GroupId = group.GroupId });
+        // What the client's OrgService checks: the org's active resources the member sees, and its groups' grants.
+        async Task<bool> Allowed() =>
+            (await member.Org[Org].Resource.ListAsync()).Items.Any(r => r.ResourceName == "/org/user")
+            && new ClientSecurityService().GetSecurityInfo(await member.Org[Org].Me.DataAsync()).ValidateResource("/org/user", Permission.Read, true);
+        var before = await Allowed();
+
+        // The group screen's "Read only" as its form commits it.
+        await admin.Grant[grant.GrantId].UpdateAsync(new GrantUpdateDto { Permission = Permission.Read });
+
+        Assert.False(before);
+        Assert.True(await Allowed());
+        Assert.NotNull(await member.Org[Org].User.ListAsync(new UserQueryDto()));
     }
 
     [Fact]
