@@ -6,6 +6,9 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Entities.Base;
 using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Entities.Settlement;
+using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+using BraroLio.Common.Extensions;
 
 namespace BraroLio.Portal.Service;
 
@@ -131,17 +134,50 @@ public partial class CoreRepo : DbContext, ICoreRepo
     public new Task SaveChangesAsync() => base.SaveChangesAsync();
 
     // ICreatedBy: a new record carries its creation time and the request's signed-in user (none in a
-    // background job); nothing in the services sets them.
+    // background job); nothing in the services sets them. IAuditable: each added or changed entity
+    // writes its audit entry, made after the save so that a new entity's key is known.
     public override int SaveChanges(bool acceptAllChangesOnSuccess)
     {
         StampCreated();
-        return base.SaveChanges(acceptAllChangesOnSuccess);
+        var audits = AuditEntries();
+        var count = base.SaveChanges(acceptAllChangesOnSuccess);
+        if (audits.Count == 0) return count;
+        Events.AddRange(audits.Select(x => x.Entity.CreateAuditLog(x.Entry)).ToArray());
+        return count + base.SaveChanges(acceptAllChangesOnSuccess);
     }
 
-    public override Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
+    public override async Task<int> SaveChangesAsync(bool acceptAllChangesOnSuccess, CancellationToken cancellationToken = default)
     {
         StampCreated();
-        return base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
+        var audits = AuditEntries();
+        var count = await base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
+        if (audits.Count == 0) return count;
+        Events.AddRange(audits.Select(x => x.Entity.CreateAuditLog(x.Entry)).ToArray());
+        return count + await base.SaveChangesAsync(acceptAllChangesOnSuccess, cancellationToken);
+    }
+
+    /// <summary>
+    /// The added or modified IAuditable entities, each with its change: the entity's name, the state's
+    /// name as the action, the request's user and the changed properties (a new entity's all but a generated key) as a
+    /// JSON list of ValueChanged.
+    /// </summary>
+    private List<(IAuditable Entity, Model.Models.EntityEntryModel Entry)> AuditEntries()
+    {
+        var user = _identityResolver?.Resolve()?.Email ?? string.Empty;
+        return ChangeTracker.Entries<IAuditable>().Where(x => x.State is EntityState.Added or EntityState.Modified)
+            .Select(x => (x.Entity, new Model.Models.EntityEntryModel
+            {
+                EntityName = x.Metadata.ClrType.Name,
+                Action = x.State.ToString(),
+                CreatedBy = user,
+                Properties = x.Properties.Where(p => x.State == EntityState.Added ? !p.IsTemporary : p.IsModified)
+                    .Select(p => new ValueChanged
+                    {
+                        PropertyName = p.Metadata.Name,
+                        OriginalValue = x.State == EntityState.Added ? null : p.OriginalValue?.ToString(),
+                        CurrentValue = p.CurrentValue?.ToString(),
+                    }).ToList().ToJson(),
+            })).ToList();
     }
 
     private void StampCreated()

@@ -1,4 +1,12 @@
 using System.Net.Http.Json;
+using System.Security.Claims;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Caching.Memory;
+using MudBlazor;
+using MudBlazor.Services;
+using BraroLio.Common.Services;
+using BraroLio.Portal.Controls.General;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -168,6 +176,66 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
 
         Assert.Equal(NominationStatusEnum.FinalOfferSubmitted, answered.NominationStatusId);
         Assert.True(answered.NominationOfferItems.Single().Accepted);
+    }
+
+    [Fact]
+    public async Task BuyOrderDialogRefusesAVolumeOffTheAgreementsIncrement()
+    {
+        var contract = await Agreement("VOL");
+        var period = contract.PurchaseContractPeriods[0];
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        ctx.Services.AddSingleton(sp => new AlsalioPortalService(new TenantConfig(), sp.GetRequiredService<NavigationManager>(),
+            new BraroLio.Portal.Client.Service.PortalService(new HttpClientService(new Clients(_admin))),
+            new MemoryCache(new MemoryCacheOptions()), new BraroLio.Portal.ClientSecurityService.ClientSecurityService()));
+        var portal = ctx.Services.GetRequiredService<AlsalioPortalService>();
+        var me = await Read<UserDataDto>(_admin.GetAsync(Org + "me"));
+        var cut = ctx.Render<CascadingValue<Task<OrgService>>>(p => p
+            .Add(c => c.Value, Task.FromResult(new OrgService("demo", me, portal, new ClaimsPrincipal(), new())))
+            .AddChildContent<MudDialogProvider>());
+        await cut.InvokeAsync(() => ctx.Services.GetRequiredService<IDialogService>().ShowAsync<BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards.BuyPurchaseOrderDialog>("Buy", new DialogParameters
+        {
+            ["PurchaseContractPeriodId"] = period.PurchaseContractPeriodId, ["PurchaseContractCode"] = contract.ContractNumber,
+            ["OrgCode"] = "demo", ["ProductPeriodCode"] = period.ProductPeriod.Code, ["RelatedNominationNumber"] = "",
+        }));
+
+        AngleSharp.Dom.IElement Volume() => cut.FindAll(".mud-input-control")
+            .Single(e => e.QuerySelector("label")?.TextContent.StartsWith("Volume(MW)") == true).QuerySelector("input")!;
+        cut.WaitForAssertion(() => Volume());
+        Volume().Change("7");
+
+        cut.WaitForAssertion(() => Assert.Contains("not in the increment", cut.Markup));
+        Volume().Change("20");
+        cut.WaitForAssertion(() => Assert.DoesNotContain("not in the increment", cut.Markup));
+    }
+
+    private class Clients(HttpClient client) : IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => client;
+    }
+
+    [Fact]
+    public async Task NominationHistoryShowsEachStatusMoveAndTheOfferEvent()
+    {
+        var contract = await Agreement("HIS");
+        var nomination = await Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(Org + "ContractNomination", new ContractNominationCreateDto
+        {
+            PurchaseContractPeriodId = contract.PurchaseContractPeriods[0].PurchaseContractPeriodId, NominationVolume = 50,
+            NominationPrice = 101, NominationStatusId = NominationStatusEnum.Submitted, Source = "Portal",
+            NominationDate = DateTime.UtcNow, ExpiryDateTime = DateTime.UtcNow,
+        }));
+        foreach (var status in new[] { NominationStatusEnum.Acknowledged, NominationStatusEnum.ReviewInProgress })
+            (await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
+                new UpdateNominationStatusDto { NominationNumber = nomination.NominationNumber, NewStatus = status })).EnsureSuccessStatusCode();
+        await Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(Org + $"ContractNomination/{nomination.NominationNumber}/NominationOffer",
+            new[] { new NominationOfferItemDto { OfferVolume = 40, OfferPrice = 102 } }));
+
+        var read = await Read<ContractNominationDataDto>(_admin.GetAsync(Org + $"ContractNomination/{nomination.NominationNumber}"));
+
+        Assert.Equal(["Nomination Status is updated", "Counter Offer has been submitted", "Nomination Status is updated",
+            "Nomination Status is updated", "Nomination Created"], read.Histories.Select(h => h.Messsage));
+        Assert.All(read.Histories, h => Assert.Equal(PortalApp.AdminEmail, h.User));
     }
 
     [Fact]

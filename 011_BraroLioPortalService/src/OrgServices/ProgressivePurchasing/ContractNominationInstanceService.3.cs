@@ -91,6 +91,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                 };
 
                 internalContext.CoreRepo.NominationOffers.Add(nominationOffer);
+                internalContext.CoreRepo.Events.Add(AdditionalEventLog(contractNomination.ContractNominationId, "Counter Offer has been submitted"));
             }
 
             // The offers are saved before the status update, and the update runs as a separate

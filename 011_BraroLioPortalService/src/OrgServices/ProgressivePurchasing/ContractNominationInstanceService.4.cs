@@ -37,6 +37,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             offer.AcceptedVolume = item.AcceptedVolume;
             offer.OfferPrice = item.OfferPrice;
             offer.OfferVolume = item.OfferVolume;
+            internalContext.CoreRepo.Events.Add(AdditionalEventLog(offer.ContractNominationId, "Counter Offer has been updated"));
             await internalContext.CoreRepo.SaveChangesAsync();
             return await DataAsync();
         }
@@ -60,6 +61,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                 throw new AlsalioArgumentException("Item not found");
             }
             deleteOffer.IsDeleted = true;
+            internalContext.CoreRepo.Events.Add(AdditionalEventLog(deleteOffer.ContractNominationId, "Counter Offer has been deleted"));
             await internalContext.CoreRepo.SaveChangesAsync();
             var nominationId = deleteOffer.ContractNominationId;
             var isDeemedAcceptanceOffersexists = await internalContext.CoreRepo.NominationOffers.Items.AnyAsync(x => x.ContractNominationId == nominationId && !x.IsDeleted);

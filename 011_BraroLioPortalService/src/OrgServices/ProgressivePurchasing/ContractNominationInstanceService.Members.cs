@@ -10,26 +10,11 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
 
 /// <summary>
-/// The fields and constructor of the main file (kept out: it is written against another nomination
-/// model), and the instance members over the pieces .2 to .5, which work on this model.
+/// The members the main file has only for the first nomination model: the nomination's data on this
+/// model, and the interface members over the pieces .2 to .5.
 /// </summary>
 public partial class ContractNominationInstanceService
 {
-    InternalContext internalContext;
-    string nominationNumber;
-    IContractNominationStatusUpdateService statusUpdateService;
-    IAsyncService asyncService;
-    readonly IVolumeWeightedAvgPriceService _priceService;
-
-    public ContractNominationInstanceService(InternalContext internalContext, string nominationNumber, IContractNominationStatusUpdateService statusUpdateService, IAsyncService asyncService)
-    {
-        this.internalContext = internalContext;
-        this.nominationNumber = nominationNumber;
-        this.statusUpdateService = statusUpdateService;
-        this.asyncService = asyncService;
-        _priceService = this.internalContext.VolumeWeightedAvgPriceService;
-    }
-
     public async Task<ContractNominationDataDto> DataAsync()
     {
         var n = await internalContext.CoreRepo.ContractNominations.Items.AsNoTracking()
@@ -79,6 +64,8 @@ public partial class ContractNominationInstanceService
             SubmittedBy = n.CreatedByLogin?.Name,
             NominationStatusName = n.NominationStatusId.GetDescription(),
             AssigneeId = n.AssigneeId,
+            ChildNominations = await GetChildNominationsAsync(n.ContractNominationId),
+            Histories = (await GetNominationHistoryAsync(n.ContractNominationId))!,
             // An offer answered by UpdateNominationOfferPricesAsync carries AcceptedUtc; only an
             // Accepted status counts as accepted.
             NominationOfferItems = n.NominationOffer.Where(o => !o.IsDeleted).OrderBy(o => o.OfferId).Select(o => new NominationOfferItemDto
@@ -100,10 +87,6 @@ public partial class ContractNominationInstanceService
         };
     }
 
-    public Task<ContractNominationDataDto> UpdateAsync(ContractNominationUpdateDto item) => throw new NotImplementedException();
-
-    public Task DeleteAsync() => throw new NotImplementedException();
-
     public Task<ContractNominationDataDto> AssignTraderAsync(AssignTraderRequestDto dto) => UpdateAssigneeAsync(dto);
 
     public Task<ContractNominationDataDto> CreateNominationOfferAsync(List<NominationOfferItemDto> offerItems) => AddNewOfferAsync(offerItems);
@@ -111,33 +94,6 @@ public partial class ContractNominationInstanceService
     public Task<ContractNominationDataDto> UpdateNominationOfferItemAsync(NominationOfferItemDto item) => CounterOfferUpdatePartialAcceptanceAsync(item);
 
     public Task<ContractNominationDataDto> AcceptNominationOfferAsync(List<NominationOfferItemDto> offerItems) => UpdateNominationOfferPricesAsync(offerItems);
-
-    /// <summary>
-    /// Sets each offer's assignee and response deadline from its item. A change of assignee is read
-    /// from the first item and the first offer only, and then starts the notification.
-    /// </summary>
-    public async Task<ContractNominationDataDto> UpdateNominationOfferAsync(List<NominationOfferItemDto> offerItems)
-    {
-        var (contractNominationId, nominationOffers) = await ValidateOfferInputFormOrThrow(offerItems);
-
-        var assignedUserChange = offerItems.First().AssigneeId != null && nominationOffers.First().AssigneeId != offerItems.First().AssigneeId;
-
-        foreach (var nominationOffer in nominationOffers)
-        {
-            var newOffer = offerItems.First(o => o.OfferId == nominationOffer.OfferId);
-            nominationOffer.ExtendResponseDateTime = newOffer.ExtendResponseDateTime;
-            nominationOffer.AssigneeId = newOffer.AssigneeId;
-        }
-
-        await internalContext.CoreRepo.SaveChangesAsync();
-
-        if (assignedUserChange)
-        {
-            await asyncService.StartNominationNotificationProcessAsync(contractNominationId, 0, false);
-        }
-
-        return await DataAsync();
-    }
 
     /// <summary>
     /// True when the user belongs to a PP trader group.

@@ -24,6 +24,8 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         this.asyncService = asyncService;
         _priceService = this.internalContext.VolumeWeightedAvgPriceService;
     }
+    // Written for the first nomination model (offer relations, requestor, jurisdiction), not built: DataAsync is built in ContractNominationInstanceService.Members.cs (this model's fields).
+#if FIRST_NOMINATION_MODEL
     public async Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> DataAsync()
     {
         var nomination = internalContext.CoreRepo.ContractNominations.Items
@@ -76,6 +78,7 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         };
         return data;
     }
+#endif
 
     private async Task<List<Model.Interface.ProgressivePurchasing.ChildNominationDto>> GetChildNominationsAsync(int nominationId)
     {
@@ -101,6 +104,8 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         return lst;
     }
 
+    // Written for the first nomination model (offer relations, requestor, jurisdiction), not built: offers are created by AddNewOfferAsync (.3), updated and deleted in .4.
+#if FIRST_NOMINATION_MODEL
     public async Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> CreateNominationOfferAsync(List<Model.Interface.ProgressivePurchasing.NominationOfferItemDto> offerItems)
     {
         // Every item is attached to the nomination of the first item, even if later items carry a
@@ -188,10 +193,11 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
 
         return confirm;
     }
+#endif
 
     public async Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> UpdateNominationOfferAsync(List<Model.Interface.ProgressivePurchasing.NominationOfferItemDto> offerItems)
     {
-        var (contractNominationId, nominationOffers) = await ValidateOfferItemsAsync(offerItems);
+        var (contractNominationId, nominationOffers) = await ValidateOfferInputFormOrThrow(offerItems);
 
         // A change of assignee is detected only from the first item and the first matched offer,
         // and only when the request names an assignee. Clearing the assignee to null is never
@@ -228,7 +234,7 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
     private Model.Entities.EventLog AdditionalEventLog(int nominationId, string message) => new Model.Entities.EventLog
     {
         ReferenceId = Guid.NewGuid(),
-        EventLogTypeId = Model.Enums.EventLogTypeEnum.Update,
+        EventLogTypeId = Model.Enums.EventLogTypeEnum.Audit,
         EventName = EntityState.Modified.ToString(),
         Entity = "NominationOffer",
         LoginUser = internalContext.EntityLogin.Email,
@@ -244,7 +250,7 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         // Offer events share ObjectTypeId with nomination events. AdditionalEventLog stores the
         // nomination id there, so both kinds turn up in this one history.
         var histories = await internalContext.CoreRepo.Events.Items.AsNoTracking()
-        .Where(x => (x.Entity == "ContractNomination" || x.Entity == "NominationOffer") && x.ObjectTypeId == nominationtId && x.EventLogTypeId == Model.Enums.EventLogTypeEnum.Update)
+        .Where(x => (x.Entity == "ContractNomination" || x.Entity == "NominationOffer") && x.ObjectTypeId == nominationtId && x.EventLogTypeId == Model.Enums.EventLogTypeEnum.Audit)
         .OrderByDescending(x => x.TimeStamp).ToListAsync();
 
         if (histories.Count == 0) { return new List<Model.Interface.ProgressivePurchasing.HistoryDto?>(); }
@@ -291,6 +297,8 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         return string.Empty;
     }
 
+    // Written for the first nomination model (offer relations, requestor, jurisdiction), not built: the trader is assigned by UpdateAssigneeAsync and offers accepted by UpdateNominationOfferPricesAsync (.2), checked by ValidateOfferInputFormOrThrow (.5).
+#if FIRST_NOMINATION_MODEL
     public async Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> AssignTraderAsync(Model.Interface.ProgressivePurchasing.AssignTraderRequestDto dto)
     {
         var contractNomination = internalContext.CoreRepo.ContractNominations.Items
@@ -413,6 +421,7 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
 
         return (offerItems.First().ContractNominationId, nominationOffers);
     }
+#endif
 
     /// <summary>
     /// Walks the RelatedNominationId links recursively through the list given. When decendant is
@@ -447,6 +456,8 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         return filteredRecords;
     }
 
+    // The first nomination model's role and Company-group checks, used only by the members above that are not built.
+#if FIRST_NOMINATION_MODEL
     bool IsAbleToDelete(Model.Entities.ProgressivePurchasing.NominationOffer? nominationOffer)
     {
         var userRoles = roleRepository.RoleMap.GetRolesbyUserId(internalContext.EntityLogin.UserId);
@@ -482,6 +493,7 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
             => internalContext.CoreRepo.Groups.Items
                .Where(x => x.GroupTypeId == GroupTypeEnum.Company)
                .Any(x => x.Memberships.Any(x => x.UserId == userId));
+#endif
 
     public Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> UpdateAsync(Model.Interface.ProgressivePurchasing.ContractNominationUpdateDto item) => throw new NotImplementedException();
     public Task DeleteAsync() => throw new NotImplementedException();

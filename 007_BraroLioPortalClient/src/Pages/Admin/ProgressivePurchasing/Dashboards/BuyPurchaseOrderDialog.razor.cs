@@ -210,7 +210,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 
 		// A ten-character number with no "+" gets a country prefix before the SMS is sent. Numbers
 		// that already contain "+" are sent as they are.
-		if (toMobileNumber.Trim().Length == 10 && !toMobileNumber.Contains("+")) toMobileNumber = "++61" + toMobileNumber.Trim();
+		if (toMobileNumber.Trim().Length == 10 && !toMobileNumber.Contains("+")) toMobileNumber = "+61" + toMobileNumber.Trim();
 
 		// Only when the send succeeds is the code entry dialog shown. Otherwise the error path
 		// below ends the submit.
@@ -280,7 +280,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 	/// the per-nomination maximum, and must be a multiple of the contract increment. For example,
 	/// with an increment of 5, a volume of 12 leaves 12 % 5 = 2 and is rejected.
 	/// </summary>
-	private string? ValidateVolume(decimal? volume)
+	private string? ValidateVolume(int? volume)
 	{
 		if (volume <= 0) { return $"Volume should be greater than 0"; }
 
@@ -309,7 +309,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 	/// <summary>
 	/// Only enforces the either-or rule for EC products. For other products it always returns null.
 	/// </summary>
-	private string? ValidateEcRequestedVolume(decimal? volume)
+	private string? ValidateEcRequestedVolume(int? volume)
 	{
 		if (IsECProductType && volume == null && selectedPPOrderDetails.VolumePercentage == null)
 		{
@@ -735,7 +735,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 									field.AddComponentParameter(185, "Margin", Margin.Dense);
 									field.AddComponentParameter(186, "Required", true);
 									field.AddComponentParameter(187, "RequiredError", "Volume is Required");
-									field.AddComponentParameter(188, "Validation", new Func<decimal?, string?>(ValidateVolume));
+									field.AddComponentParameter(188, "Validation", new Func<int?, string?>(ValidateVolume));
 									field.AddComponentParameter(189, "Value", selectedPPOrderDetails.Volume);
 									field.AddComponentParameter(190, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => selectedPPOrderDetails.Volume = value));
 									field.CloseComponent();
@@ -818,7 +818,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 									field.AddComponentParameter(239, "Format", "F0");
 									field.AddComponentParameter(240, "Min", (int?)0);
 									field.AddComponentParameter(241, "Margin", Margin.Dense);
-									field.AddComponentParameter(242, "Validation", new Func<decimal?, string?>(ValidateEcRequestedVolume));
+									field.AddComponentParameter(242, "Validation", new Func<int?, string?>(ValidateEcRequestedVolume));
 									field.AddComponentParameter(243, "Value", selectedPPOrderDetails.Volume);
 									field.AddComponentParameter(244, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => selectedPPOrderDetails.Volume = value));
 									field.CloseComponent();
@@ -908,7 +908,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 										field.AddComponentParameter(296, "Margin", Margin.Dense);
 										field.AddComponentParameter(297, "Required", true);
 										field.AddComponentParameter(298, "RequiredError", "Volume voluntary is required");
-										field.AddComponentParameter(299, "Validation", new Func<decimal?, string?>(ValidateVolume));
+										field.AddComponentParameter(299, "Validation", new Func<int?, string?>(ValidateVolume));
 										field.AddComponentParameter(300, "Value", selectedPPOrderDetails.VoluntaryVolume);
 										field.AddComponentParameter(301, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => selectedPPOrderDetails.VoluntaryVolume = value));
 										field.CloseComponent();
