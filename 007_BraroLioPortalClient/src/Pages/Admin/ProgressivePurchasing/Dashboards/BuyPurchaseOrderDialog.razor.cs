@@ -928,7 +928,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 										field.AddComponentParameter(312, "Margin", Margin.Dense);
 										field.AddComponentParameter(313, "Required", true);
 										field.AddComponentParameter(314, "RequiredError", "Voluntary price is required");
-										field.AddComponentParameter(315, "Validation", new Func<decimal, string?>(ValidatePrice));
+										field.AddComponentParameter(315, "Validation", new Func<decimal?, string?>(price => ValidatePrice(price ?? 0)));
 										field.AddComponentParameter(316, "Value", selectedPPOrderDetails.VoluntaryPrice);
 										field.AddComponentParameter(317, "ValueChanged", EventCallback.Factory.Create<decimal?>(this, value => selectedPPOrderDetails.VoluntaryPrice = value));
 										field.CloseComponent();
