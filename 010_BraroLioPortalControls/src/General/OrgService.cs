@@ -28,6 +28,7 @@ public class OrgService(
         {
             return false;
         }
+        resource = resource.Trim().ToLower(); // as the server looks resources up: names are stored lower-cased
         if (! clientSecurityService.GetSecurityInfo(UserDataDto).IsAlsalioAdmin)
         {
             var resources = await GetResources();

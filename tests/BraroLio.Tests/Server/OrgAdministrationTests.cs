@@ -1,6 +1,8 @@
 using System.Net.Http.Json;
+using System.Security.Claims;
 using System.Text.RegularExpressions;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Common.Enums;
 using BraroLio.Common.Services;
@@ -8,7 +10,9 @@ using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.ClientSecurityService;
 using BraroLio.Portal.Client.Service;
+using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Constants;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Stubs.Messaging;
@@ -176,6 +180,20 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.False(before);
         Assert.True(await Allowed());
         Assert.NotNull(await member.Org[Org].User.ListAsync(new UserQueryDto()));
+    }
+
+    [Fact]
+    public async Task AMemberGrantedTaldazaDisputesIsAllowedThemByTheNameTheMenuChecks()
+    {
+        var email = $"{Unique("gus")}@example.com";
+        var (member, _, group) = await Member(app, email);
+        await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Group[group.GroupId].Grants.CreateAsync(new GrantUpdateDto
+            { ResourceName = "/org/taldaza/invoice/taldazadispute", Permission = Permission.Read, GroupId = group.GroupId });
+        var security = new ClientSecurityService();
+        var orgService = new OrgService(Org, await member.Org[Org].Me.DataAsync(), new AlsalioPortalService(new TenantConfig(), null!,
+            member, new MemoryCache(new MemoryCacheOptions()), security), new ClaimsPrincipal(), security);
+
+        Assert.True(await orgService.AllowedAccess(ResourceName.Org.TaldazaDispute, Permission.Read));
     }
 
     [Fact]
