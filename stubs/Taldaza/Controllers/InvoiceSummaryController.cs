@@ -41,16 +41,19 @@ public class InvoiceSummaryController : TaldazaControllerBase
 
     /// <summary>
     /// One invoice by its invoice number (or unique invoice number), else by its id, with its lines,
-    /// their disputes and its remittances.
+    /// their disputes, its remittances and, as its related file, the stored file it came from.
     /// </summary>
     [HttpGet("{id}")]
     public async Task<InvoiceSummaryDataDto> Data(string org, string id)
     {
-        var invoices = Invoices(await OrgId(org));
+        var invoices = Invoices(await OrgId(org)).Include(i => i.InvoiceFile.File);
         var invoice = await invoices.FirstOrDefaultAsync(i => i.InvoiceNumber == id || i.UniqueInvoiceNumber == id)
                       ?? (int.TryParse(id, out var invoiceId) ? await invoices.FirstOrDefaultAsync(i => i.InvoiceSummaryId == invoiceId) : null)
                       ?? throw new AlsalioNotFoundException($"Invoice {id} not found");
-        return (InvoiceSummaryDataDto)invoice;
+        var data = (InvoiceSummaryDataDto)invoice;
+        data.RelatedFiles = TaldazaFileItemDto.Select(new[] { invoice.InvoiceFile.File }.AsQueryable()).ToList();
+        data.RelatedFiles.ForEach(f => f.DownloadUrl = Storage.GenerateAccessUrl(f.Container, $"{f.FileLocation}/{f.FileName}"));
+        return data;
     }
 
     /// <summary>

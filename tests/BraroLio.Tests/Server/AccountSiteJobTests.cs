@@ -7,6 +7,7 @@ using BraroLio.Portal.Client.Pages.Usage;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
+using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models;
 using BraroLio.Stubs.BillingSystem;
@@ -121,6 +122,25 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
             return await billing.Accounts.SingleAsync(x => x.AccountNumber == first);
         });
         Assert.Equal("Depot", stored.SiteNickName);
+    }
+
+    [Fact]
+    public async Task AccountAnswersItsPrimaryContactForTheContactCard()
+    {
+        var (_, first, _) = await AccountsAsync();
+        await app.Db(async repo =>
+        {
+            var account = await repo.Accounts.Items.SingleAsync(x => x.AccountNumber == first);
+            repo.ContactLinks.Add(new ContactLink { AccountId = account.AccountId, ContactType = ContactType.PrimaryContact,
+                Contact = new Contact { FirstName = "Dana", Landline = "0733334444", Mobile = "0412345678", Email = "dana@example.com" } });
+            await repo.SaveChangesAsync();
+            return 0;
+        });
+
+        var contacts = (await Portal().Org["demo"].Account[first].DataAsync()).Contacts;
+
+        var contact = Assert.Single(contacts, x => x.ContactType == ContactType.PrimaryContact);
+        Assert.Equal(("0733334444", "0412345678", "dana@example.com"), (contact.Landline, contact.Mobile, contact.Email));
     }
 
     [Fact]

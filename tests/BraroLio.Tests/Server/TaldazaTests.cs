@@ -85,6 +85,7 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal(2, invoices.TotalCount);
         Assert.Equal((nmi, distributor.DistributorCode, 165.00m), (detail.Nmi, detail.DistributorCode, detail.AmountInclGst));
         Assert.Equal(["KWH", "DAY"], detail.LineItems.Select(l => l.Uom));
+        Assert.Equal([(file.FileId, file.DownloadUrl)], detail.RelatedFiles.Select(f => (f.FileId, f.DownloadUrl)));
         Assert.Equal((2, 253.00m, new DateOnly(2026, 12, 5)), (home.InvoicesDue, home.DueAmount, home.NextDueDate));
     }
 

@@ -146,6 +146,11 @@ public class AccountData : AlsalioControlComponentBase
                     // to be made in both places.
                     builder.AddAttribute(4, "Values", "SiteCode,Meter,Period,Consumption (E),Generation (B),Leading kvarh (Q),Lagging kvarh (K),NetEnergy,DemandkW,DemandkVA,Pf,Quality");
                     builder.AddAttribute(5, "IsShowReCreateToggle", false);
+                    // The range and the interval the request starts with (the date dialog shows that interval).
+                    builder.AddAttribute(6, "FromDate", DateTime.Today.AddMonths(-1));
+                    builder.AddAttribute(7, "ToDate", DateTime.Today.AddDays(-1));
+                    builder.AddAttribute(8, "IntervalPeriod", Common.Enums.DateTimePeriods.Minute);
+                    builder.AddAttribute(9, "Interval", 30);
                     builder.CloseComponent();
                 }
             },

@@ -34,7 +34,8 @@ public class AccountGeneral : ComponentBase
     [Parameter] public EventCallback<string> ChangeAccount { get; set; }
         
     private string _singleLineAddress = "";
-    private ContactDataDto? _primaryContact = new ContactDataDto();
+    // The shown account's first PrimaryContact (null when none), so a saved account's contact shows at once.
+    private ContactDataDto? _primaryContact => AccountData?.Contacts?.FirstOrDefault(item => item.ContactType == ContactType.PrimaryContact);
 
     private bool _accountEditMode;
 
@@ -303,13 +304,11 @@ public class AccountGeneral : ComponentBase
 
     /// <summary>
     /// Runs on every parameter update, so a new AccountData from the parent replaces any locally
-    /// saved copy. _primaryContact is the first contact typed PrimaryContact. It is null when there
-    /// is none or when Contacts is null.
+    /// saved copy.
     /// </summary>
     protected override void OnParametersSet()
     {
         _singleLineAddress = AccountData?.BillingAddressDetail.SingleLineAddress ?? "";
-        _primaryContact = AccountData?.Contacts?.FirstOrDefault(item => item.ContactType == ContactType.PrimaryContact);
 
         base.OnParametersSet();
     }
