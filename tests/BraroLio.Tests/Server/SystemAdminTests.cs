@@ -160,6 +160,7 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
 
         var priced = await core.PpProductPeriod[Assert.Single(product.ProductPeriods).Code!].GetMarketDataAsync();
         Assert.Equal(41.25m, priced.CurrentPrice.LastPrice);
+        Assert.Equal(41.25, Assert.Single((await core.PpProduct[product.ProductId].DataAsync()).ProductPeriods).LatestClosingPrice);
     }
 
     [Fact]

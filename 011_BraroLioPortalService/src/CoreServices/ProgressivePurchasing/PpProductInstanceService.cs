@@ -66,6 +66,8 @@ public class PpProductInstanceService : IPpProductInstance
                     IsSuspended = period.IsSuspended,
                     LastDateToTrade = period.TradingEndDate,
                     Name = period.PeriodName,
+                    LatestClosingPrice = (double)(_internalContext.CoreRepo.ProductPriceHistory.Items.Where(h => h.ProductPeriodId == period.ProductPeriodId)
+                        .OrderByDescending(h => h.TradingDateTime).Select(h => (decimal?)h.CurrentPrice).FirstOrDefault() ?? 0),
                     Status = General.GetProductStatus(period.TradingStartDate,period.TradingEndDate),
                     Period = new DateRange(period.PeriodStartDate.ToDateTime(), period.PeriodEndDate.ToDateTime())
                 });

@@ -423,13 +423,13 @@ public class BuyPurchaseOrderDialog : ComponentBase
 		void AddPriceWarningMessage(List<WarningMessage> warningList)
 		{
 			var priceWarningMessage = string.Empty;
-			// A zero close price skips the check, which also avoids dividing by zero.
-			if (_marketData.CurrentPrice.ClosePrice != 0)
+			// A zero last trade price (no trade yet) skips the check, which also avoids dividing by zero.
+			if (_marketData.CurrentPrice.LastPrice != 0)
 			{
-				// Price as a percentage of the last close. A price of 95 against a close of 100
-				// gives 95 and no warning. A price of 80 gives 80 and a warning. The band is 90 to
+				// Price as a percentage of the last trade price. A price of 95 against a last price of
+				// 100 gives 95 and no warning. A price of 80 gives 80 and a warning. The band is 90 to
 				// 110 inclusive.
-				var priceOfCurrentPriceInPercentage = (selectedPPOrderDetails.Price * 100) / _marketData.CurrentPrice.ClosePrice;
+				var priceOfCurrentPriceInPercentage = (selectedPPOrderDetails.Price * 100) / _marketData.CurrentPrice.LastPrice;
 				if (priceOfCurrentPriceInPercentage < 90 || priceOfCurrentPriceInPercentage > 110)
 				{
 					priceWarningMessage = "Price you have entered is 10% above or below market price";
