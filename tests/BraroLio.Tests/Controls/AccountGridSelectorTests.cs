@@ -32,6 +32,10 @@ public class AccountGridSelectorTests
             .Add(c => c.Value, Task.FromResult(org))
             .AddChildContent<AlsalioAccountGridSelector>());
 
+        // The user types once the first load is over: its account request, and the search field's reset
+        // 200 ms after the first render.
+        cut.WaitForAssertion(() => Assert.Contains(calls, c => c.Args?.FirstOrDefault() is AccountQueryDto), TimeSpan.FromSeconds(10));
+        await Task.Delay(300);
         cut.FindAll("input")[0].Change("north");
         cut.FindAll("button").First(b => b.TextContent.Contains("Search accounts")).Click();
 
@@ -41,7 +45,7 @@ public class AccountGridSelectorTests
             Assert.Equal("north", query.Search);
             Assert.Equal(1, query.PageNum);
             Assert.Empty(query.Labels ?? []);
-        });
+        }, TimeSpan.FromSeconds(10));
     }
 }
 

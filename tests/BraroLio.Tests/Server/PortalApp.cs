@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Portal.Service;
 using BraroLio.Stubs.SignIn;
+using Npgsql;
 
 namespace BraroLio.Tests.Server;
 
@@ -23,6 +24,8 @@ public class PortalApp : IDisposable
     public WebApplicationFactory<BraroLio.Stubs.SignIn.Program> SignIn { get; }
     public WebApplicationFactory<global::Program> Portal { get; }
 
+    private readonly string _database = $"brarolio_test_{Guid.NewGuid():N}";
+
     public PortalApp()
     {
         SignIn = new WebApplicationFactory<BraroLio.Stubs.SignIn.Program>().WithWebHostBuilder(b =>
@@ -34,7 +37,7 @@ public class PortalApp : IDisposable
         {
             b.UseSetting("Auth0:Authority", Authority);
             b.UseSetting("ConnectionStrings:Core",
-                $"Host=127.0.0.1;Port=5432;Database=brarolio_test_{Guid.NewGuid():N};Username=brarolio;Password=brarolio");
+                $"Host=127.0.0.1;Port=5432;Database={_database};Username=brarolio;Password=brarolio");
             b.UseSetting("Storage:RootPath", Path.Combine(Path.GetTempPath(), $"storage-test-{Guid.NewGuid():N}"));
             b.UseSetting("Messaging:Folder", Path.Combine(Path.GetTempPath(), $"messages-test-{Guid.NewGuid():N}"));
             b.UseSetting("CoreMarket:TradesFile", Path.Combine(Path.GetTempPath(), $"trades-test-{Guid.NewGuid():N}.json"));
@@ -69,9 +72,12 @@ public class PortalApp : IDisposable
 
     public void Dispose()
     {
-        using (var scope = Portal.Services.CreateScope())
-            scope.ServiceProvider.GetRequiredService<CoreRepo>().Database.EnsureDeleted();
         Portal.Dispose();
         SignIn.Dispose();
+        // Dropped once the server and its background services are gone; FORCE ends connections still open.
+        using var db = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Database=postgres;Username=brarolio;Password=brarolio");
+        db.Open();
+        using var drop = new NpgsqlCommand($"DROP DATABASE IF EXISTS \"{_database}\" WITH (FORCE)", db);
+        drop.ExecuteNonQuery();
     }
 }
