@@ -115,6 +115,8 @@ namespace BraroLio.Portal.Client.Extensions
         /// <returns></returns>
         public static AccountDetailViewModel ToAccountDetailViewModel(this AccountDataDto accountDataDto)
         {
+            // The contact editor starts from the primary contact that the contact card shows.
+            var primaryContact = accountDataDto.Contacts?.FirstOrDefault(x => x.ContactType == ContactType.PrimaryContact);
             return new AccountDetailViewModel
             {
                 AccountId = accountDataDto.AccountId,
@@ -137,6 +139,9 @@ namespace BraroLio.Portal.Client.Extensions
                 SupplyAddress = accountDataDto.SiteSingleLineAddress,
                 Path = accountDataDto.Path,
                 Contacts = accountDataDto.Contacts,
+                PhoneNumber = primaryContact?.Landline,
+                Mobile = primaryContact?.Mobile,
+                PrimaryContactEmail = primaryContact?.Email,
             };
         }
 

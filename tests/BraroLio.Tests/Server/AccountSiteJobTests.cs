@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.Helpers;
 using BraroLio.Portal.Client.Pages.Usage;
 using BraroLio.Portal.Client.Service;
@@ -125,7 +126,7 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
-    public async Task AccountAnswersItsPrimaryContactForTheContactCard()
+    public async Task AccountAnswersItsPrimaryContactForTheContactCardAndItsEditor()
     {
         var (_, first, _) = await AccountsAsync();
         await app.Db(async repo =>
@@ -137,10 +138,11 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
             return 0;
         });
 
-        var contacts = (await Portal().Org["demo"].Account[first].DataAsync()).Contacts;
+        var account = (await Portal().Org["demo"].Account[first].DataAsync()).ToAccountDetailViewModel();
 
-        var contact = Assert.Single(contacts, x => x.ContactType == ContactType.PrimaryContact);
+        var contact = Assert.Single(account.Contacts, x => x.ContactType == ContactType.PrimaryContact);
         Assert.Equal(("0733334444", "0412345678", "dana@example.com"), (contact.Landline, contact.Mobile, contact.Email));
+        Assert.Equal(("0733334444", "0412345678", "dana@example.com"), (account.PhoneNumber, account.Mobile, account.PrimaryContactEmail));
     }
 
     [Fact]

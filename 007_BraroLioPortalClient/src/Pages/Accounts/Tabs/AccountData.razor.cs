@@ -346,7 +346,7 @@ public class AccountData : AlsalioControlComponentBase
                             { "EnableDateSelection", true },
                             { "FromDate", DateTime.Today.AddMonths(-1)},
                             { "ToDate", DateTime.Today.AddDays(-1)},
-                            { "IntervalPeriod", Common.Enums.DateTimePeriods.Month},
+                            { "IntervalPeriod", Common.Enums.DateTimePeriods.Minute},
                             { "Interval", 30},
                         };
                         this.Dialog?.Show<DataServiceGeneralCsvDialog>("Detailed Usage", dataViewParameters, dialogOptions);  
