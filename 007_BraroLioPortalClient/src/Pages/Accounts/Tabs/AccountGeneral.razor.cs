@@ -263,7 +263,7 @@ public class AccountGeneral : ComponentBase
     }
 
     /// <summary>
-    /// The editor passes a model when it has saved data and null when the user simply cancels.
+    /// The editor passes the saved model, or on a cancel the copy it started from (null only toggles).
     /// Either way the flag toggles, so this handler both enters and leaves edit mode.
     /// </summary>
     private void OnSwitchAccountEditMode(AccountDetailViewModel accountData)
