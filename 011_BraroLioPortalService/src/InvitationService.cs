@@ -362,7 +362,7 @@ internal class InvitationService : IInvitation
 			}
 		}
 
-		if (invite.Role == UserRole.User)
+		if (invite.Role == UserRole.User || invite.Role == UserRole.Customer)
 		{
 			var resource = await _internalContext.CoreRepo.Resources.Items 
 				.FirstOrDefaultAsync(x=>x.ResourceName == "/org/account");

@@ -23,9 +23,11 @@ public class LabelController : PortalControllerBase
     [HttpPost]
     public Task<LabelDataDto> Create(string org, string type, LabelCreateDto item) => Labels(org, type, Permission.Create).CreateAsync(item);
 
+    // The caller's own labels (011 lists no one else's), as the accounts, sites and usage pages ask them of
+    // whoever opens them; the label resource guards the changes and the labels screens.
     [HttpGet]
     public Task<QueryResult<LabelItemDto>> List(string org, string type, [FromQuery] LabelQueryDto query) =>
-        Labels(org, type, Permission.Read).ListAsync(query);
+        Portal.Create().Org[org].Label[type].ListAsync(query);
 
     [HttpGet("download")]
     public Task<PortalFileDataDto> Download(string org, string type, [FromQuery] LabelQueryDto query, string? format) =>

@@ -57,15 +57,27 @@ namespace BraroLio.Portal.Service.OrgServices
             throw new NotImplementedException();
         }
 
-        public Task<TreeQueryResult<AccountNodeDto>> HierarchyAllAsync(string accountIdOrNumber)
+        public async Task<TreeQueryResult<AccountNodeDto>> HierarchyAllAsync(string accountIdOrNumber)
         {
-            return aos.OrgService.Account.HierarchyAllAsync(accountIdOrNumber);
+            return await VisibleAsync(await aos.OrgService.Account.HierarchyAllAsync(accountIdOrNumber));
         }
 
         /// <summary>
-        /// The file requests of one account, as its account instance hands them out.
+        /// The billing system's tree as the caller may see it: a member (not owner or admin) only the
+        /// accounts of its accounts list.
         /// </summary>
-        private AccountInstanceFileDownloadRequestService FileRequests(string accountNumber) => new(accountNumber, aos);
+        private async Task<TreeQueryResult<AccountNodeDto>> VisibleAsync(TreeQueryResult<AccountNodeDto> tree)
+        {
+            if (aos.IsUserAdminOrOwner) return tree;
+            var visible = await _accountQuery.Select(x => x.AccountNumber).ToListAsync();
+            tree.Items = tree.Items.Where(x => visible.Contains(x.AccountNumber)).ToList();
+            return tree;
+        }
+
+        /// <summary>
+        /// The file requests of one account, as its account instance hands them out (once the caller may view it).
+        /// </summary>
+        private IFileDownloadRequest FileRequests(string accountNumber) => this[accountNumber].FileDownloadRequest;
 
         public Task<FileDownloadRequestDataDto> CreateFileRequestAsync(
             FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto> payloadRequest)
@@ -104,7 +116,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public async Task<TreeQueryResult<AccountNodeDto>> HierarchyAsync(AccountQueryByHierarchyDto queryRequest)
         {
-            return await aos.OrgService.Account.HierarchyAsync(queryRequest?.AccountId);
+            return await VisibleAsync(await aos.OrgService.Account.HierarchyAsync(queryRequest?.AccountId));
         }
 
         public MetaData Info()
@@ -410,7 +422,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public Task<Stream> DownloadFileRequest(string downloadToken)
         {
-            return FileRequests(string.Empty).DownloadFileRequest(downloadToken);
+            return new AccountInstanceFileDownloadRequestService(string.Empty, aos).DownloadFileRequest(downloadToken);
         }
         
         private static IEnumerable<string> AddPartial(IEnumerable<string>? labelKeysQuery, IEnumerable<string>? partialLabelKeysQuery)

@@ -1,4 +1,6 @@
 using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Json;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -59,6 +61,20 @@ public class FileRequestTests(PortalApp app) : IClassFixture<PortalApp>
             result = await status();
         }
         return result;
+    }
+
+    [Fact]
+    public async Task AMemberRequestsTheFilesOfItsOwnAccountOnly()
+    {
+        var (mine, other) = (await AccountWithReadsAsync(), await AccountWithReadsAsync());
+        var member = await OrgAdministrationTests.MemberOf(app, mine.AccountNumber!, "/org/usage");
+        var request = new FileDownloadRequestCreateDto { FromDate = Day1, ToDate = Day1.AddDays(1), ValidateOnly = true };
+
+        var own = await member.PostAsJsonAsync($"api/org/demo/Account/{mine.AccountNumber}/FileDownLoadRequest/Nem12", request);
+        var others = await member.PostAsJsonAsync($"api/org/demo/Account/{other.AccountNumber}/FileDownLoadRequest/Nem12", request);
+
+        Assert.Equal(HttpStatusCode.OK, own.StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, others.StatusCode);
     }
 
     [Fact]

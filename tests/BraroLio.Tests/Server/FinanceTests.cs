@@ -8,6 +8,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Models.FileRequests;
 using BraroLio.Stubs.SignIn;
 using BraroLio.Common.Services;
 using BraroLio.Portal.Client.Extensions;
@@ -146,6 +147,32 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
 
         Assert.Equal([mine.Invoice2, mine.Invoice1], list!.Items.Select(i => i.InvoiceNumber));
         Assert.Equal(HttpStatusCode.Forbidden, otherStatement.StatusCode);
+    }
+
+    [Fact]
+    public async Task AMemberDownloadsTheInvoicesItSeesFromTheInvoicesScreenAndIsRefusedOthers()
+    {
+        var (mine, other) = (await Seed(), await Seed());
+        var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{mine.Invoice1}.pdf");
+        Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
+        await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
+        var member = await OrgAdministrationTests.MemberOf(app, mine.Account, "/org/finance");
+        // As the invoices screen asks for the selected rows' PDFs.
+        Task<HttpResponseMessage> Ask(string invoice) => member.PostAsJsonAsync("api/org/demo/FileDownloadRequest/transactions/download", new TransactionRequestDownloadDto
+            { DownloadType = FileLinkType.Download, Items = [new() { TransactionNumber = invoice, TransactionType = AccountFinanceType.Invoice }] });
+
+        var refused = await Ask(other.Invoice1);
+        var asked = await (await Ask(mine.Invoice1)).Content.ReadFromJsonAsync<TransactionResponseDownloadDto>();
+        var status = await member.GetFromJsonAsync<FileRequestStatusModel>($"api/org/demo/FileDownloadRequest/{asked!.FileRequestId}");
+        for (var i = 0; i < 100 && status!.DownloadToken is null; i++)
+        {
+            await Task.Delay(200);
+            status = await member.GetFromJsonAsync<FileRequestStatusModel>($"api/org/demo/FileDownloadRequest/{asked.FileRequestId}");
+        }
+        var file = await member.GetAsync($"api/org/demo/file/download/{status!.DownloadToken}");
+
+        Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, file.StatusCode);
     }
 
     [Fact]

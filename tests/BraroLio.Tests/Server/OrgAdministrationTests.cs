@@ -61,6 +61,22 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         return (member, user.UserId, group);
     }
 
+    /// <summary>A member (not the org's owner or admin) given the account, in a group reading the resources: its client.</summary>
+    internal static async Task<HttpClient> MemberOf(PortalApp app, string account, params string[] resources)
+    {
+        var email = $"{Unique("mo")}@example.com";
+        var (_, userId, group) = await Member(app, email);
+        foreach (var resource in resources)
+            await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Group[group.GroupId].Grants
+                .CreateAsync(new GrantUpdateDto { ResourceName = resource, Permission = Permission.Read, GroupId = group.GroupId });
+        await app.Db(async repo =>
+        {
+            repo.UserAccounts.Add(new UserAccount { UserId = userId, AccountId = (await repo.Accounts.Items.SingleAsync(x => x.AccountNumber == account)).AccountId });
+            return await repo.SaveChangesAsync(default);
+        });
+        return app.Client(email, "Mo Member");
+    }
+
     [Fact]
     public async Task InviteeOpensTheMailedLinkSignsInAndAcceptsIntoTheInvitedGroup()
     {
@@ -84,6 +100,32 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal(email, user.Email);
         Assert.Contains(memberships.Items, m => m.GroupId == group.GroupId);
         Assert.False((await invitee.IsValidInviteCode(Org, token)).Valid);
+    }
+
+    [Fact]
+    public async Task ACustomerInviteeSeesTheAccountsItWasInvitedTo()
+    {
+        var (code, number, email) = (Unique("C"), Unique("A"), $"{Unique("cara")}@example.com");
+        await app.Db(async repo =>
+        {
+            var org = await repo.Orgs.Items.SingleAsync(x => x.OrgCode == Org);
+            repo.Accounts.Add(new Account { OrgId = org.OrgId, AccountNumber = number, Path = number, Active = true, AccountStatus = "Active",
+                Customer = new Customer { OrgId = org.OrgId, CustomerCode = code, Active = true } });
+            return await repo.SaveChangesAsync(default);
+        });
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org];
+        var group = await admin.Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Customers") });
+        await admin.Group[group.GroupId].Grants.CreateAsync(new GrantUpdateDto { ResourceName = "/org/account", Permission = Permission.Read, GroupId = group.GroupId });
+        await admin.Invitation.CreateAsync(new InvitationCreateDto
+        {
+            EmailAddressList = [email], Role = UserRole.Customer, Groups = [group.GroupName], Customers = [code], Accounts = [number],
+        });
+        var customer = Api(app, email, "Cara Customer");
+        await customer.AcceptInvite(Org, Link(Mail(app, Org, email)).Split('/').Last());
+
+        var accounts = await customer.Org[Org].Account.ListAsync(new AccountQueryDto());
+
+        Assert.Equal([number], accounts.Items.Select(x => x.AccountNumber));
     }
 
     [Fact]
