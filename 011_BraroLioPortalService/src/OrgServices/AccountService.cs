@@ -57,21 +57,9 @@ namespace BraroLio.Portal.Service.OrgServices
             throw new NotImplementedException();
         }
 
-        public async Task<TreeQueryResult<AccountNodeDto>> HierarchyAllAsync(string accountIdOrNumber)
+        public Task<TreeQueryResult<AccountNodeDto>> HierarchyAllAsync(string accountIdOrNumber)
         {
-            return await VisibleAsync(await aos.OrgService.Account.HierarchyAllAsync(accountIdOrNumber));
-        }
-
-        /// <summary>
-        /// The billing system's tree as the caller may see it: a member (not owner or admin) only the
-        /// accounts of its accounts list.
-        /// </summary>
-        private async Task<TreeQueryResult<AccountNodeDto>> VisibleAsync(TreeQueryResult<AccountNodeDto> tree)
-        {
-            if (aos.IsUserAdminOrOwner) return tree;
-            var visible = await _accountQuery.Select(x => x.AccountNumber).ToListAsync();
-            tree.Items = tree.Items.Where(x => visible.Contains(x.AccountNumber)).ToList();
-            return tree;
+            return aos.OrgService.Account.HierarchyAllAsync(accountIdOrNumber);
         }
 
         /// <summary>
@@ -116,7 +104,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public async Task<TreeQueryResult<AccountNodeDto>> HierarchyAsync(AccountQueryByHierarchyDto queryRequest)
         {
-            return await VisibleAsync(await aos.OrgService.Account.HierarchyAsync(queryRequest?.AccountId));
+            return await aos.OrgService.Account.HierarchyAsync(queryRequest?.AccountId);
         }
 
         public MetaData Info()

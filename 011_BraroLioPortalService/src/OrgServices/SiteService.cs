@@ -4,31 +4,20 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using Microsoft.EntityFrameworkCore;
-using BraroLio.Portal.Service.OrgServices.Base;
 
 namespace BraroLio.Portal.Service.OrgServices;
 
-public class SiteService : AccountCustomerBaseService, ISite, IEntity<ISiteInstance, SiteDataDto, SiteUpdateDto, SiteQueryDto, SiteItemDto>
+public class SiteService : ISite, IEntity<ISiteInstance, SiteDataDto, SiteUpdateDto, SiteQueryDto, SiteItemDto>
 {
     private readonly InternalContext _internalContext;
 
-    internal SiteService(InternalContext internalContext) : base(internalContext)
+    internal SiteService(InternalContext internalContext)
     {
         _internalContext = internalContext;
     }
 
-    public ISiteInstance this[string name]
-    {
-        get
-        {
-            // A member (not owner or admin) reaches a site through its account, which it must be able to view.
-            if (!aos.IsUserAdminOrOwner)
-                IsUserAbleToViewAccount(aos.CoreRepo.Accounts.Items.FirstOrDefault(x => x.OrgId == aos.EntityOrg.OrgId && x.SiteCode == name)!, name);
-            return new SiteInstanceService(name, _internalContext);
-        }
-    }
-
-    public ISiteInstance this[int id] => this[id.ToString()];
+    public ISiteInstance this[string name] => new SiteInstanceService(name, _internalContext);
+    public ISiteInstance this[int id] => new SiteInstanceService(id.ToString(), _internalContext);
 
     public async Task<QueryResult<SiteItemDto>> ListAsync(SiteQueryDto? queryRequest)
     {
@@ -85,17 +74,6 @@ public class SiteService : AccountCustomerBaseService, ISite, IEntity<ISiteInsta
             }
         }
         
-        // A member lists only the sites of the accounts it may view, as its accounts list shows them.
-        if (!aos.IsUserAdminOrOwner)
-        {
-            var accountNumbers = (await GetListAccountAssignToUserAsync()).SelectMany(x => x.Value).ToList();
-            var siteCodes = await aos.CoreRepo.Accounts.Items.Where(x => x.OrgId == aos.EntityOrg.OrgId && accountNumbers.Contains(x.AccountNumber) && x.SiteCode != null)
-                .Select(x => x.SiteCode!.ToLower()).ToArrayAsync();
-            labelKeysQuery = labelKeysQuery.Length == 0 ? siteCodes : [.. labelKeysQuery.Intersect(siteCodes)];
-            if (labelKeysQuery.Length == 0)
-                return new QueryResult<SiteItemDto> { PageSize = queryRequest.PageSize, PageNum = 1, TotalCount = 0 };
-        }
-
         var dtos = await _internalContext.OrgService.Site.ListAsync(queryRequest, labelKeysQuery);
         if(dtos.Items.Any())
         {

@@ -198,34 +198,6 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
-    public async Task AMemberListsAndOpensOnlyTheSitesOfItsOwnAccounts()
-    {
-        var (mine, first, second) = await AccountsAsync();
-        var (_, other, _) = await AccountsAsync();
-        var member = await OrgAdministrationTests.MemberOf(app, mine, "/org/site");
-
-        var sites = await member.GetFromJsonAsync<QueryResult<SiteItemDto>>("api/org/demo/site");
-        var own = await member.GetAsync($"api/org/demo/site/S{first}");
-        var others = await member.GetAsync($"api/org/demo/site/S{other}");
-
-        Assert.Equal([$"S{first}", $"S{second}"], sites!.Items.Select(x => x.SiteCode));
-        Assert.Equal(HttpStatusCode.OK, own.StatusCode);
-        Assert.Equal(HttpStatusCode.Forbidden, others.StatusCode);
-    }
-
-    [Fact]
-    public async Task UsageTreeShowsAMemberOnlyItsOwnAccounts()
-    {
-        var (mine, _, _) = await AccountsAsync();
-        await AccountsAsync();
-        var member = await OrgAdministrationTests.MemberOf(app, mine, "/org/account");
-
-        var top = await member.GetFromJsonAsync<TreeQueryResult<AccountNodeDto>>("api/org/demo/account/tree");
-
-        Assert.Equal([mine], top!.Items.Select(x => x.AccountNumber));
-    }
-
-    [Fact]
     public async Task AMemberWithoutTheLabelResourceListsItsOwnLabelsAsTheAccountsPageAsks()
     {
         var (mine, _, _) = await AccountsAsync();

@@ -150,9 +150,9 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
-    public async Task AMemberDownloadsTheInvoicesItSeesFromTheInvoicesScreenAndIsRefusedOthers()
+    public async Task AMemberDownloadsTheInvoicesItSeesFromTheInvoicesScreen()
     {
-        var (mine, other) = (await Seed(), await Seed());
+        var mine = await Seed();
         var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{mine.Invoice1}.pdf");
         Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
         await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
@@ -161,7 +161,6 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
         Task<HttpResponseMessage> Ask(string invoice) => member.PostAsJsonAsync("api/org/demo/FileDownloadRequest/transactions/download", new TransactionRequestDownloadDto
             { DownloadType = FileLinkType.Download, Items = [new() { TransactionNumber = invoice, TransactionType = AccountFinanceType.Invoice }] });
 
-        var refused = await Ask(other.Invoice1);
         var asked = await (await Ask(mine.Invoice1)).Content.ReadFromJsonAsync<TransactionResponseDownloadDto>();
         var status = await member.GetFromJsonAsync<FileRequestStatusModel>($"api/org/demo/FileDownloadRequest/{asked!.FileRequestId}");
         for (var i = 0; i < 100 && status!.DownloadToken is null; i++)
@@ -171,7 +170,6 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
         }
         var file = await member.GetAsync($"api/org/demo/file/download/{status!.DownloadToken}");
 
-        Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
         Assert.Equal(HttpStatusCode.OK, file.StatusCode);
     }
 

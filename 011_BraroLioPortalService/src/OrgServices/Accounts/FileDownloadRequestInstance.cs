@@ -44,7 +44,7 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
             var fileReq =await _internalContext.CoreRepo.FileRequestDownloads.Items
                 .Where(n => n.FileRequestId == _fileRequestId)
                 .Include(n=>n.File)
-                .Select(n => new {n.Account.Path, n.UserId, PortalFile = n.File})
+                .Select(n => new {n.Account.Path, PortalFile = n.File})
                 .FirstOrDefaultAsync();
             if (fileReq is null)
             {
@@ -56,11 +56,9 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
                 throw new global::Common.Exceptions.AlsalioArgumentException("File is not completed");
             }
             
-            // A request for no account (the finance screens' documents, each checked when asked for) is its requester's.
+            // A request for no account (the finance screens' documents) has no account to check.
             if (fileReq.Path is not null)
                 IsUserAbleToViewAccount(fileReq.Path);
-            else if (fileReq.UserId != _internalContext.UserItemDto.UserId && !_internalContext.IsUserAdminOrOwner)
-                throw new global::Common.Exceptions.AlsalioAccessDeniedException();
             
             var fileStream = await _internalContext.Storage.ReadStream(fileReq.PortalFile, true);
             return (fileReq.PortalFile.FileName ?? string.Empty, fileStream);

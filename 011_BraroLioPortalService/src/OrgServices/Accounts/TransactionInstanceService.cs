@@ -10,18 +10,17 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
-using BraroLio.Portal.Service.OrgServices.Base;
 
 namespace BraroLio.Portal.Service.OrgServices.Accounts
 {
-    public class TransactionInstanceService: AccountCustomerBaseService,
+    public class TransactionInstanceService:
         ITransaction
 
     {
         private InternalContext _internalContext;
         private string _accountNumber;
 
-        public TransactionInstanceService(InternalContext internalContext, string accountNumber = null) : base(internalContext)
+        public TransactionInstanceService(InternalContext internalContext, string accountNumber = null)
         {
             _internalContext = internalContext;
             _accountNumber = accountNumber;
@@ -42,18 +41,6 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
 
         public async Task<TransactionResponseDownloadDto> DownloadAsync(TransactionRequestDownloadDto request)
         {
-            // A member (not owner or admin) asks only for the documents of the accounts it may view.
-            if (!_internalContext.IsUserAdminOrOwner)
-            {
-                string[] Numbers(AccountFinanceType type) => request.Items.Where(n => n.TransactionType == type).Select(n => n.TransactionNumber).ToArray();
-                var (orgId, invoices, statements, payments) = (_internalContext.EntityOrg.OrgId, Numbers(AccountFinanceType.Invoice), Numbers(AccountFinanceType.Statement), Numbers(AccountFinanceType.Payment));
-                var paths = await _internalContext.CoreRepo.Invoices.Items.Where(n => n.OrgId == orgId && invoices.Contains(n.InvoiceNumber)).Select(n => n.Account.Path)
-                    .Concat(_internalContext.CoreRepo.Statements.Items.Where(n => n.OrgId == orgId && statements.Contains(n.StatementNumber)).Select(n => n.Account.Path))
-                    .Concat(_internalContext.CoreRepo.Payments.Items.Where(n => n.OrgId == orgId && payments.Contains(n.PaymentRef)).Select(n => n.Account.Path))
-                    .ToListAsync();
-                paths.ForEach(IsUserAbleToViewAccount);
-            }
-
             int? accountId = null;
             if (!string.IsNullOrWhiteSpace(_accountNumber))
             {
