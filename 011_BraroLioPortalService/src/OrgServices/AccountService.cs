@@ -63,9 +63,9 @@ namespace BraroLio.Portal.Service.OrgServices
         }
 
         /// <summary>
-        /// The file requests of one account, as its account instance hands them out.
+        /// The file requests of one account, as its account instance hands them out (once the caller may view it).
         /// </summary>
-        private AccountInstanceFileDownloadRequestService FileRequests(string accountNumber) => new(accountNumber, aos);
+        private IFileDownloadRequest FileRequests(string accountNumber) => this[accountNumber].FileDownloadRequest;
 
         public Task<FileDownloadRequestDataDto> CreateFileRequestAsync(
             FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto> payloadRequest)
@@ -410,7 +410,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public Task<Stream> DownloadFileRequest(string downloadToken)
         {
-            return FileRequests(string.Empty).DownloadFileRequest(downloadToken);
+            return new AccountInstanceFileDownloadRequestService(string.Empty, aos).DownloadFileRequest(downloadToken);
         }
         
         private static IEnumerable<string> AddPartial(IEnumerable<string>? labelKeysQuery, IEnumerable<string>? partialLabelKeysQuery)

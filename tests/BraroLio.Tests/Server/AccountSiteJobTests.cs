@@ -200,6 +200,19 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AMemberWithoutTheLabelResourceListsItsOwnLabelsAsTheAccountsPageAsks()
+    {
+        var (mine, _, _) = await AccountsAsync();
+        var member = await OrgAdministrationTests.MemberOf(app, mine, "/org/account");
+
+        var labels = await member.GetAsync("api/org/demo/label/Account?PageNum=1&PageSize=1000");
+        var created = await member.PostAsJsonAsync("api/org/demo/label/Account", new LabelCreateDto { LabelName = "Mine", LabelDescription = "Mine", Colour = "#f00" });
+
+        Assert.Equal(HttpStatusCode.OK, labels.StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, created.StatusCode);
+    }
+
+    [Fact]
     public async Task UsageComparesTwoSitesUnderTheAccountTree()
     {
         var (parent, first, second) = await AccountsAsync();

@@ -56,7 +56,9 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
                 throw new global::Common.Exceptions.AlsalioArgumentException("File is not completed");
             }
             
-            IsUserAbleToViewAccount(fileReq.Path);
+            // A request for no account (the finance screens' documents) has no account to check.
+            if (fileReq.Path is not null)
+                IsUserAbleToViewAccount(fileReq.Path);
             
             var fileStream = await _internalContext.Storage.ReadStream(fileReq.PortalFile, true);
             return (fileReq.PortalFile.FileName ?? string.Empty, fileStream);
