@@ -16,9 +16,9 @@ namespace BraroLio.Portal.Client.Shared;
 [Authorize]
 public class AlsalioPortalNavMenu : ComponentBase
 {
-    private sealed record MenuEntry(string Title, string Icon, string Path, string Resource);
+    private sealed record MenuEntry(string Title, string Icon, string Path, string Resource, Permission Permission = Permission.Read);
 
-    /// <summary>Organisation screens: path under /Org/{org}/ and the resource read access is checked on.</summary>
+    /// <summary>Organisation screens: path under /Org/{org}/, and the resource and permission their page checks.</summary>
     private static readonly MenuEntry[] OrgEntries =
     [
         new("Home", Icons.Material.Filled.Home, "Home", ResourceName.Org.OrgHome),
@@ -27,14 +27,14 @@ public class AlsalioPortalNavMenu : ComponentBase
         new("Usage", Icons.Material.Filled.ShowChart, "Usage", ResourceName.Org.OrgUsage),
         new("Finance", Icons.Material.Filled.AttachMoney, "Finance", ResourceName.Org.OrgFinance),
         new("Statements", Icons.Material.Filled.RequestQuote, "Finance/Statements", ResourceName.Org.OrgFinance),
-        new("Payments", Icons.Material.Filled.Payment, "Finance/Payments", ResourceName.Org.OrgFinance),
+        new("Payments", Icons.Material.Filled.Payment, "Finance/Payments", ResourceName.Org.OrgFinance, Permission.ReadWrite),
         new("Labels", Icons.Material.Filled.Label, "Labels/Account", ResourceName.Org.OrgLabel),
         new("Reports", Icons.Material.Filled.Assessment, "Report/AgedDebt", ResourceName.Org.OrgReport),
         new("Users", Icons.Material.Filled.Person, "Users", ResourceName.Org.OrgUser),
         new("Invitations", Icons.Material.Filled.MailOutline, "Invitations", ResourceName.Org.OrgInvitation),
         new("Groups", Icons.Material.Filled.Group, "Groups", ResourceName.Org.OrgGroup),
         new("Resources", Icons.Material.Filled.Security, "Resources", ResourceName.Org.OrgParent),
-        new("Events", Icons.Material.Filled.EventNote, "Events", ResourceName.Org.OrgEvent),
+        new("Events", Icons.Material.Filled.EventNote, "Events", ResourceName.Core.CoreEvent),
         new("Progressive purchasing", Icons.Material.Filled.ShoppingCart, "ProgressivePurchase/Home", ResourceName.Org.OrgPpHome),
         new("Taldaza", Icons.Material.Filled.ReceiptLong, "TALDAZA/Home", ResourceName.Org.TALDAZA),
         new("Taldaza distributors", Icons.Material.Filled.ElectricalServices, "Taldaza/Distributors", ResourceName.Org.TaldazaDistributor),
@@ -76,7 +76,7 @@ public class AlsalioPortalNavMenu : ComponentBase
         {
             foreach (var entry in OrgEntries)
             {
-                if (await orgService.AllowedAccess(entry.Resource, Permission.Read))
+                if (await orgService.AllowedAccess(entry.Resource, entry.Permission))
                     links.Add(entry);
             }
         }
