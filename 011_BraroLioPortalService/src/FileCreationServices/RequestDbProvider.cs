@@ -305,7 +305,7 @@ namespace BraroLio.Portal.Service.FileCreationServices
                 .Include(n => n.FileLinks)
                 .ThenInclude(n => n.File)
                 .ThenInclude(n => n.User)
-                .Where(n => paymentNumbers.Contains(n.PaymentRef) && n.PaymentStatus != FinancialStatuses.Removed && n.OrgId == orgId)
+                .Where(n => paymentNumbers.Contains(n.PaymentName) && n.PaymentStatus != FinancialStatuses.Removed && n.OrgId == orgId)
                 .Select(n => new PaymentDataDto
                 {
                     PaymentRef = n.PaymentRef,

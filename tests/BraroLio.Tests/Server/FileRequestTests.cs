@@ -52,7 +52,7 @@ public class FileRequestTests(PortalApp app) : IClassFixture<PortalApp>
         return account;
     });
 
-    private static async Task<FileRequestStatusModel> WhenDoneAsync(Func<Task<FileRequestStatusModel>> status)
+    internal static async Task<FileRequestStatusModel> WhenDoneAsync(Func<Task<FileRequestStatusModel>> status)
     {
         var result = await status();
         for (var i = 0; i < 100 && FileDownloadStatusExtensions.PendingList.Contains(result.Status); i++)

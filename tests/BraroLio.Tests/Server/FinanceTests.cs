@@ -174,6 +174,22 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AccountFinanceDownloadFindsAPaymentByTheReferenceItsListShows()
+    {
+        var s = await Seed();
+        var admin = app.Admin();
+        // As the account's finance grid asks for a selected payment: by its listed TransactionRef (the payment's name).
+        var asked = await (await admin.PostAsJsonAsync($"api/org/demo/Account/{s.Account}/transactions/download", new TransactionRequestDownloadDto
+            { DownloadType = FileLinkType.Download, Items = [new() { TransactionNumber = s.Payment, TransactionType = AccountFinanceType.Payment }] }))
+            .Content.ReadFromJsonAsync<TransactionResponseDownloadDto>();
+
+        var done = await FileRequestTests.WhenDoneAsync(async () =>
+            (await admin.GetFromJsonAsync<FileRequestStatusModel>($"api/org/demo/FileDownloadRequest/{asked!.FileRequestId}"))!);
+
+        Assert.Equal(FileDownloadStatus.Completed, done.Status);
+    }
+
+    [Fact]
     public async Task AgedDebtReportListsTheBillingSystemsAccountsByDaysOverdue()
     {
         var n = Guid.NewGuid().ToString("N")[..8];
