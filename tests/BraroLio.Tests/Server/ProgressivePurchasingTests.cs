@@ -94,6 +94,15 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
         return contract;
     }
 
+    /// <summary>A nomination of 50 at 101 on the agreement's first tranche, submitted as the buy order sends it.</summary>
+    private Task<ContractNominationDataDto> Nomination(PurchaseContractDataDto contract) =>
+        Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(Org + "ContractNomination", new ContractNominationCreateDto
+        {
+            PurchaseContractPeriodId = contract.PurchaseContractPeriods[0].PurchaseContractPeriodId, NominationVolume = 50,
+            NominationPrice = 101, NominationStatusId = NominationStatusEnum.Submitted, ProductType = contract.PurchaseContractProductType,
+            Source = "Portal", NominationDate = DateTime.UtcNow, ExpiryDateTime = DateTime.UtcNow,
+        }));
+
     [Fact]
     public async Task AgreementIsCreatedWithATrancheForEachProductPeriodInItsDates()
     {
@@ -155,12 +164,7 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
         Assert.False(await Read<bool>(_admin.PostAsJsonAsync(Org + "ContractNomination/sendsms", sms with { content = wrong })));
         Assert.True(await Read<bool>(_admin.PostAsJsonAsync(Org + "ContractNomination/sendsms", sms with { content = code })));
 
-        var nomination = await Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(Org + "ContractNomination", new ContractNominationCreateDto
-        {
-            PurchaseContractPeriodId = contract.PurchaseContractPeriods[0].PurchaseContractPeriodId, NominationVolume = 50,
-            NominationPrice = 101, NominationStatusId = NominationStatusEnum.Submitted, ProductType = contract.PurchaseContractProductType,
-            Source = "Portal", NominationDate = DateTime.UtcNow, ExpiryDateTime = DateTime.UtcNow,
-        }));
+        var nomination = await Nomination(contract);
         var list = await Read<QueryResult<ContractNominationItemDto>>(_admin.GetAsync(Org + "ContractNomination?PageNum=1&PageSize=10"));
         Assert.Contains(list.Items, n => n.NominationNumber == nomination.NominationNumber && n.NominationStatus == NominationStatusEnum.Submitted);
 
@@ -219,12 +223,7 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
     public async Task NominationHistoryShowsEachStatusMoveAndTheOfferEvent()
     {
         var contract = await Agreement("HIS");
-        var nomination = await Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(Org + "ContractNomination", new ContractNominationCreateDto
-        {
-            PurchaseContractPeriodId = contract.PurchaseContractPeriods[0].PurchaseContractPeriodId, NominationVolume = 50,
-            NominationPrice = 101, NominationStatusId = NominationStatusEnum.Submitted, Source = "Portal",
-            NominationDate = DateTime.UtcNow, ExpiryDateTime = DateTime.UtcNow,
-        }));
+        var nomination = await Nomination(contract);
         foreach (var status in new[] { NominationStatusEnum.Acknowledged, NominationStatusEnum.ReviewInProgress })
             (await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
                 new UpdateNominationStatusDto { NominationNumber = nomination.NominationNumber, NewStatus = status })).EnsureSuccessStatusCode();
@@ -242,12 +241,7 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
     public async Task NominationStatusMovesOutsideTheScreensStepsAreRefused()
     {
         var contract = await Agreement("STS");
-        var nomination = await Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(Org + "ContractNomination", new ContractNominationCreateDto
-        {
-            PurchaseContractPeriodId = contract.PurchaseContractPeriods[0].PurchaseContractPeriodId, NominationVolume = 50,
-            NominationPrice = 101, NominationStatusId = NominationStatusEnum.Submitted, Source = "Portal",
-            NominationDate = DateTime.UtcNow, ExpiryDateTime = DateTime.UtcNow,
-        }));
+        var nomination = await Nomination(contract);
 
         var skip = await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
             new UpdateNominationStatusDto { NominationNumber = nomination.NominationNumber, NewStatus = NominationStatusEnum.Accepted });
