@@ -55,6 +55,12 @@ public class PpProductInstanceService : IPpProductInstance
         var productPeriods = _productQuery.FirstOrDefault()?.ProductPeriods;
         if (productPeriods != null && product != null)
         {
+            // Each period's latest traded price (the market feed's CurrentPrice), read in one query.
+            var periodIds = productPeriods.Select(p => p.ProductPeriodId).ToList();
+            var latestPrices = await _internalContext.CoreRepo.ProductPriceHistory.Items.Where(h => periodIds.Contains(h.ProductPeriodId))
+                .GroupBy(h => h.ProductPeriodId)
+                .Select(g => new { g.Key, g.OrderByDescending(h => h.TradingDateTime).First().CurrentPrice })
+                .ToDictionaryAsync(x => x.Key, x => x.CurrentPrice);
             foreach (var period in productPeriods)
             {
                 product.ProductPeriods.Add(new PpProductPeriodDataDto
@@ -66,8 +72,7 @@ public class PpProductInstanceService : IPpProductInstance
                     IsSuspended = period.IsSuspended,
                     LastDateToTrade = period.TradingEndDate,
                     Name = period.PeriodName,
-                    LatestClosingPrice = (double)(_internalContext.CoreRepo.ProductPriceHistory.Items.Where(h => h.ProductPeriodId == period.ProductPeriodId)
-                        .OrderByDescending(h => h.TradingDateTime).Select(h => (decimal?)h.CurrentPrice).FirstOrDefault() ?? 0),
+                    LatestClosingPrice = (double)latestPrices.GetValueOrDefault(period.ProductPeriodId),
                     Status = General.GetProductStatus(period.TradingStartDate,period.TradingEndDate),
                     Period = new DateRange(period.PeriodStartDate.ToDateTime(), period.PeriodEndDate.ToDateTime())
                 });
