@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using Common.Exceptions;
 using FluentValidation;
@@ -62,13 +63,19 @@ public class OrgService : IOrg
 
   public async Task<QueryResult<OrgItemDto>> ListAsync(OrgQueryDto queryRequest)
   {
-    var orgResult = await _orgs.Select(x => new OrgItemDto
+    var result = new QueryResult<OrgItemDto>(queryRequest);
+    var filtered = _orgs.Select(x => new OrgItemDto
     {
       OrgId = x.OrgId,
       OrgCode = x.OrgCode,
       OrgName = x.OrgName
-    }).ToListAsync();
-    return QueryResult<OrgItemDto>.Success(orgResult);
+    });
+    if (!string.IsNullOrWhiteSpace(queryRequest.Search))
+      filtered = filtered.Where(x => x.OrgCode.Contains(queryRequest.Search) || x.OrgName.Contains(queryRequest.Search));
+    result.TotalCount = await filtered.CountAsync();
+    var ordered = string.IsNullOrWhiteSpace(queryRequest.OrderBy) ? filtered.OrderBy(x => x.OrgCode) : filtered.OrderBy(queryRequest.OrderBy);
+    result.Items = await ordered.Skip(result.Skip()).Take(result.Take()).ToListAsync();
+    return result;
   }
 
   public Task<QueryResult<OrgItemDto>> ListAsync()

@@ -53,6 +53,19 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task OrgListIsNarrowedByItsSearchOnCodeOrNameAndCountsEveryMatch()
+    {
+        var key = Key();
+        await Portal().Org.CreateAsync(new OrgUpdateDto { OrgCode = "a" + key, OrgName = "Acme Energy" });
+        await Portal().Org.CreateAsync(new OrgUpdateDto { OrgCode = "org" + Key(), OrgName = "Beta " + key });
+
+        var page = await Portal().Org.ListAsync(new OrgQueryDto { Search = key, PageSize = 1 });
+
+        Assert.Equal(2, page.TotalCount);
+        Assert.Equal("a" + key, Assert.Single(page.Items).OrgCode);
+    }
+
+    [Fact]
     public async Task AdminOpensTheOrgItCreated()
     {
         var code = "org" + Key();
@@ -132,6 +145,7 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
 
         product.TradingEndDays = 10;
         var updated = await core.PpProduct[created.ProductId].UpdateAsync(product);
+        Assert.Equal(["LGC-CY2031", "LGC-CY2032"], updated.ProductPeriods.Select(x => x.Code).Order());
         var period = updated.ProductPeriods.OrderBy(x => x.Period.FromDate).First();
         Assert.Equal(new DateOnly(2031, 12, 21), period.LastDateToTrade);
 

@@ -174,7 +174,7 @@ public class PpProductInstanceService : IPpProductInstance
                     {
                         ProductId = productId,
                         CreatedTimeStampUtc = DateTime.UtcNow,
-                        PeriodCode = $"{item.Region}-{day}",
+                        PeriodCode = dto.MarketCode == "ENV" ? $"{item.Scheme}-{day}" : $"{item.Region}-{day}",
                         PeriodName = $"{product.DatePeriod}{date.FromDate.Year} Energy",
                         PeriodStartDate = date.FromDate.ToDateOnly(),
                         PeriodEndDate = date.ToDate.ToDateOnly(),

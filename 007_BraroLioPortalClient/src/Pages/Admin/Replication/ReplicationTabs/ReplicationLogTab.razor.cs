@@ -38,12 +38,12 @@ public class ReplicationLogTab : MenuPageComponentBase, IDisposable
 
         // Day-month-two-digit-year with a 24-hour clock, in local time.
         lastTimeLogUpdated = DateTime.Now.ToString("dd-MM-yy HH:mm:ss");
-        lastLogEntry = logItems.Count > 0 ? logItems.Max(x => x.Id) : 0;
 
         foreach (var log in res.Items)
         {
             logItems.Add((LogViewModel)log);
         }
+        lastLogEntry = logItems.Count > 0 ? logItems.Max(x => x.Id) : 0;
     }
 
     private async Task FireTimer(object stateInfo)

@@ -34,6 +34,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
         private OrgService? _orgService = null;
         private bool _nodeSummaryLoading = false;
         private bool _activitySummaryLoading = false;
+        private Task? _activitySummaryLoad;
 
         /// <summary>
         /// ClientConfig must be cascaded before first render, because this getter dereferences it
@@ -75,11 +76,12 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
                 // we need do a StateHasChanged() to refresh the UI when we get asynchronous data
                 StateHasChanged();
             }
-            // The activity summary loads after the node summary finishes, never in parallel, so
-            // its spinner can outlast the node chart's.
+            // The activity summary loads after the node summary finishes, so its spinner can outlast
+            // the node chart's. The node summary's StateHasChanged runs this method again while the
+            // load is under way: both calls await the one load, so its rows are added once.
             if (_activitySummaryLoading)
             {
-                await GetActivitySummary();
+                await (_activitySummaryLoad ??= GetActivitySummary());
                 _activitySummaryLoading = false;
                 // we need do a StateHasChanged() to refresh the UI when we get asynchronous data
                 StateHasChanged();
