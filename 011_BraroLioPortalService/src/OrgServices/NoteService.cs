@@ -122,7 +122,7 @@ public class NoteService(InternalContext internalContext) : INote
         OrgId = n.Note.Org!.OrgId,
         OrgCode = n.Note.Org.OrgCode,
         OrgName = n.Note.Org.OrgName
-    }).OrderBy(n =>n.CreatedDate).Skip(result.Skip()).Take(result.Take());
+    }).OrderByDescending(n =>n.CreatedDate).Skip(result.Skip()).Take(result.Take());
 
     result.Items = await resultQuery.ToListAsync();
 

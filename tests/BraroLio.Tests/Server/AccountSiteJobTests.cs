@@ -290,6 +290,20 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task NotesOfAnAccountAreListedNewestFirst()
+    {
+        var (_, first, _) = await AccountsAsync();
+        var client = app.Admin();
+        foreach (var title in new[] { "Older", "Newer" })
+            await client.PostAsJsonAsync("api/org/demo/note", new NoteCreateDto { EntityType = "Account", EntityRef = first, Title = title, HtmlContent = "<p>x</p>" });
+
+        // The Notes tab offers edit and delete on the list's first note, as the newest.
+        var listed = await client.GetFromJsonAsync<QueryResult<NoteItemDto>>($"api/org/demo/note?EntityType=Account&EntityRefList={first}");
+
+        Assert.Equal(["Newer", "Older"], listed!.Items.Select(x => x.Title).ToArray());
+    }
+
+    [Fact]
     public async Task NotesOfTwoSitesAreListedEachWithItsOwnSite()
     {
         var (_, first, second) = await AccountsAsync();

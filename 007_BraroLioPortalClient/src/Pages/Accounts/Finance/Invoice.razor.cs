@@ -108,7 +108,7 @@ public class Invoice : ComponentBase
                                     // formatted.
                                     _invoiceGeneralInfo.Add($"Payment {i}  ",
                                         ($"Payment {payment.PaymentId}   {payment.PaymentDate.ToAlsalioLocalDate()}   {payment.Amount}",
-                                            _orgService.Url($"/Payments/{payment.PaymentNumber}")));
+                                            _orgService.Url($"/Finance/Payment/{payment.PaymentNumber}")));
 
                                     i++;
                                 }
