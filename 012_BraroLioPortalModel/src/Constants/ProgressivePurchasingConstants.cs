@@ -60,7 +60,8 @@ public class ProgressivePurchasingConstants
     /// Gets the nomination statuses that are considered purchased.
     /// </summary>
     public static readonly NominationStatusEnum[] PurchasedNominationStatus = [
-        NominationStatusEnum.Accepted, NominationStatusEnum.PartiallyAccepted, NominationStatusEnum.AcceptedCounterOfferMade
+        NominationStatusEnum.Accepted, NominationStatusEnum.PartiallyAccepted, NominationStatusEnum.AcceptedCounterOfferMade,
+        NominationStatusEnum.Approved
     ];
 
     /// <summary>

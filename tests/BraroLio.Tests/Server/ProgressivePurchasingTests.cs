@@ -127,6 +127,27 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
     }
 
     [Fact]
+    public async Task ApprovedNominationIsPurchasedAndSubmittedOnePendingInTheAgreementAndDashboard()
+    {
+        var contract = await Agreement("APR");
+        var approved = await Nomination(contract);
+        foreach (var status in new[] { NominationStatusEnum.Acknowledged, NominationStatusEnum.Accepted, NominationStatusEnum.Approved })
+            (await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
+                new UpdateNominationStatusDto { NominationNumber = approved.NominationNumber, NewStatus = status })).EnsureSuccessStatusCode();
+        await Nomination(contract);
+        var id = contract.PurchaseContractPeriods[0].PurchaseContractPeriodId;
+
+        var read = await Read<PurchaseContractDataDto>(_admin.GetAsync(Org + $"PurchaseContract/{contract.ContractNumber}"));
+        var dashboard = (await Read<QueryResult<PpDashboardItemDto>>(_admin.GetAsync(Org + "Dashboard?GroupName=APR"))).Items.Single();
+
+        var first = read.PurchaseContractPeriods.Single(p => p.PurchaseContractPeriodId == id);
+        var other = read.PurchaseContractPeriods.Single(p => p.PurchaseContractPeriodId != id);
+        Assert.Equal((50d, 50d), (first.PurchasedVolume, first.PendingVolume));
+        Assert.Equal((0d, 0d), (other.PurchasedVolume, other.PendingVolume));
+        Assert.Equal(50, dashboard.PurchaseContract!.PurchaseContractPeriods.Single(p => p.PurchaseContractPeriodId == id).PurchasedVolume);
+    }
+
+    [Fact]
     public async Task PurchaseGroupListsTheTwoUsersAddedToIt()
     {
         var (_, customerId) = await Market("GRP");

@@ -73,6 +73,10 @@ public class PurchaseContractInstanceService : IPurchaseContractInstance
             foreach (var period in purchaseContract.PurchaseContractPeriods)
             {
                 var purchaseContractPeriodDto = (PurchaseContractPeriodDataDto)period;
+                purchaseContractPeriodDto.PurchasedVolume =
+                    await _internalContext.PpCommonService.CalculatePurchasedVolumeAsync(period.PurchaseContractPeriodId);
+                purchaseContractPeriodDto.PendingVolume =
+                    await _internalContext.PpCommonService.CalculatePendingVolumeAsync(period.PurchaseContractPeriodId);
                 var productPeriod = period.ProductPeriod;
                 purchaseContractPeriodDto.ProductPeriod = new PpProductPeriodDataDto()
                 {

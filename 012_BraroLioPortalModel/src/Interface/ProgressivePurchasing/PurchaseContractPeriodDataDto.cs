@@ -72,8 +72,6 @@ namespace BraroLio.Portal.Model.Interface.ProgressivePurchasing
                 VolumeIncrement = source.VolumeIncrement,
                 CreatedDateTimeUtc = source.CreatedDateTimeUtc,
                 ModifiedTimeStampUtc = source.ModifiedTimeStampUtc,
-                PurchasedVolume = (int)(source.Volume * 0.2),
-                PendingVolume = (int)(source.Volume * 0.3),
                 PeakFactor = source.PeakFactor,
                 ShoulderFactor = source.ShoulderFactor,
                 OffPeakFactor = source.OffPeakFactor,
