@@ -5,6 +5,7 @@ using BraroLio.Common.Extensions;
 using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Taldaza.SharedModel.Exceptions;
 
 namespace BraroLio.Taldaza.ClientService;
 
@@ -40,7 +41,7 @@ public abstract class TaldazaClientEntityService<TInstance, TData, TCreate, TQue
     public virtual async Task<TData> CreateAsync(TCreate item)
     {
         if (CreateValidator != null) await ValidationHelper.ValidateDto(item, CreateValidator);
-        return await HttpClient.PostAsync<TCreate, TData>(Api, item);
+        return await HttpClient.PostAsync<TCreate, TData>(Api, item).OrRefused();
     }
 
     public async Task<QueryResult<TItem>> ListAsync()
@@ -125,11 +126,21 @@ public abstract class TaldazaClientEntityInstanceService<TData, TUpdate> : IEnti
     public virtual async Task<TData> UpdateAsync(TUpdate item)
     {
         if (UpdateValidator != null) await ValidationHelper.ValidateDto(item, UpdateValidator);
-        return await HttpClient.PutAsync<TUpdate, TData>(Api, item);
+        return await HttpClient.PutAsync<TUpdate, TData>(Api, item).OrRefused();
     }
 
     public virtual async Task DeleteAsync()
     {
         await HttpClient.DeleteAsync(Api);
     }
+}
+
+/// <summary>
+/// IHttpClientService answers null when the server refuses a request; a create or update throws
+/// then, so the page's catch shows the refusal instead of taking null for the record.
+/// </summary>
+internal static class TaldazaClientAnswer
+{
+    public static async Task<T> OrRefused<T>(this Task<T> answer) =>
+        await answer ?? throw new BraroLioTaldazaInvalidOperation("The Taldaza service refused the request.");
 }

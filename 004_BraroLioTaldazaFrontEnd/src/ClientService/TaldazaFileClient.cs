@@ -26,7 +26,7 @@ public class TaldazaFileClient(IHttpClientService httpClient, string orgCode)
     public async Task<TaldazaFileDataDto> CreateAsync(TaldazaFileUploadDto uploadDto)
     {
         await ValidationHelper.ValidateDto(uploadDto, new TaldazaFileUploadDtoValidator());
-        return await HttpClient.PostAsync<TaldazaFileUploadDto, TaldazaFileDataDto>(Api + "/upload", uploadDto);
+        return await HttpClient.PostAsync<TaldazaFileUploadDto, TaldazaFileDataDto>(Api + "/upload", uploadDto).OrRefused();
     }
 
     public async Task<bool> ProcessTaldazaFile(string taldazaFileName)

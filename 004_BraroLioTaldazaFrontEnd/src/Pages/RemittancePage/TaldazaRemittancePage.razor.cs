@@ -152,9 +152,10 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
         }
         private async Task OnRemittanceIssued()
         {
-            // The selection is cleared before reloading because reloaded rows are new objects that
-            // the set would no longer match.
+            // The selection is cleared and both flags reset before reloading because reloaded rows
+            // are new objects that the set would no longer match.
             _selectedLineItems.Clear();
+            _isCommitEnabled = _isDeleteCommitEnabled = false;
             await this._dataGrid.ReloadServerData();
         }
         private async Task OnClearFilters()
@@ -181,10 +182,9 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
                     return;
                 }
 
-                // All selected ids go in one bulk call. The selection is kept after the reload, so
-                // the set still holds the old row objects.
+                // All selected ids go in one bulk call; the selection is cleared on the reload.
                 await _taldazaService.RemittanceDetailSummary.CancelBulkRemittance(_selectedLineItems.Select(x => x.RemittanceSummaryId).ToList());
-                await this._dataGrid.ReloadServerData();
+                await OnRemittanceIssued();
             }
             catch(Exception ex)
             {
@@ -215,7 +215,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
                 // Same validation and bulk call as cancel; the grid reloads only when the call
                 // succeeds.
                 await _taldazaService.RemittanceDetailSummary.CommitBulkRemittance(_selectedLineItems.Select(x =>  x.RemittanceSummaryId).ToList());
-                await this._dataGrid.ReloadServerData();
+                await OnRemittanceIssued();
             }
             catch (Exception ex)
             {

@@ -97,7 +97,7 @@ namespace BraroLio.Settlements.FrontEnd.Pages.HomeComponents
             try
             {
                 string link  = await this.SettlementService.Export.DownloadExportDetailFile(ParticipantCode, item.ExportDetailId);
-                this._nav.NavigateTo(link, false, false);
+                this._nav.NavigateTo(link, true, false);
             }
             catch(Exception ex)
             {
