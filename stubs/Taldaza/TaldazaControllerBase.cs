@@ -13,6 +13,8 @@ using BraroLio.Common.Extensions;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Service;
+using BraroLio.Taldaza.SharedModel.Dto;
+using BraroLio.Taldaza.SharedModel.Models;
 
 namespace BraroLio.Stubs.Taldaza;
 
@@ -29,6 +31,14 @@ public abstract class TaldazaControllerBase : ControllerBase
 
     /// <summary>The portal's storage, where the stand-in keeps its incoming and outgoing files.</summary>
     protected IStorageProvider Storage => HttpContext.RequestServices.GetRequiredService<IStorageProvider>();
+
+    /// <summary>The files' list items, each with the address its stored file is downloaded from.</summary>
+    protected List<TaldazaFileItemDto> FileItems(IEnumerable<TaldazaFile> files)
+    {
+        var items = TaldazaFileItemDto.Select(files.AsQueryable()).ToList();
+        items.ForEach(f => f.DownloadUrl = Storage.GenerateAccessUrl(f.Container, $"{f.FileLocation}/{f.FileName}"));
+        return items;
+    }
 
     protected async Task<int> OrgId(string org)
     {

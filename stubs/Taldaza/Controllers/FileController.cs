@@ -79,8 +79,7 @@ public class FileController : TaldazaControllerBase
         var files = await Repo.Files.Where(f => f.OrgId == orgId)
             .Include(f => f.InvoiceFiles).ThenInclude(f => f.InvoiceSummaries)
             .AsNoTracking().ToListAsync();
-        var items = TaldazaFileItemDto.Select(files.AsQueryable()).ToList();
-        items.ForEach(f => f.DownloadUrl = Storage.GenerateAccessUrl(f.Container, $"{f.FileLocation}/{f.FileName}"));
+        var items = FileItems(files);
         return Page(items.Where(f =>
             (query.FileIds.Count == 0 || query.FileIds.Contains(f.FileId))
             && (string.IsNullOrEmpty(query.FileName) || f.FileName == query.FileName)

@@ -51,8 +51,7 @@ public class InvoiceSummaryController : TaldazaControllerBase
                       ?? (int.TryParse(id, out var invoiceId) ? await invoices.FirstOrDefaultAsync(i => i.InvoiceSummaryId == invoiceId) : null)
                       ?? throw new AlsalioNotFoundException($"Invoice {id} not found");
         var data = (InvoiceSummaryDataDto)invoice;
-        data.RelatedFiles = TaldazaFileItemDto.Select(new[] { invoice.InvoiceFile.File }.AsQueryable()).ToList();
-        data.RelatedFiles.ForEach(f => f.DownloadUrl = Storage.GenerateAccessUrl(f.Container, $"{f.FileLocation}/{f.FileName}"));
+        data.RelatedFiles = FileItems([invoice.InvoiceFile.File]);
         return data;
     }
 

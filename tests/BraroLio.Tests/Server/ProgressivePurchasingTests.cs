@@ -103,6 +103,14 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
             Source = "Portal", NominationDate = DateTime.UtcNow, ExpiryDateTime = DateTime.UtcNow,
         }));
 
+    /// <summary>Moves the nomination through each status in turn, as the trader's and customer's screens do.</summary>
+    private async Task Move(ContractNominationDataDto nomination, params NominationStatusEnum[] statuses)
+    {
+        foreach (var status in statuses)
+            (await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
+                new UpdateNominationStatusDto { NominationNumber = nomination.NominationNumber, NewStatus = status })).EnsureSuccessStatusCode();
+    }
+
     [Fact]
     public async Task AgreementIsCreatedWithATrancheForEachProductPeriodInItsDates()
     {
@@ -131,9 +139,7 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
     {
         var contract = await Agreement("APR");
         var approved = await Nomination(contract);
-        foreach (var status in new[] { NominationStatusEnum.Acknowledged, NominationStatusEnum.Accepted, NominationStatusEnum.Approved })
-            (await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
-                new UpdateNominationStatusDto { NominationNumber = approved.NominationNumber, NewStatus = status })).EnsureSuccessStatusCode();
+        await Move(approved, NominationStatusEnum.Acknowledged, NominationStatusEnum.Accepted, NominationStatusEnum.Approved);
         await Nomination(contract);
         var id = contract.PurchaseContractPeriods[0].PurchaseContractPeriodId;
 
@@ -190,9 +196,7 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
         Assert.Contains(list.Items, n => n.NominationNumber == nomination.NominationNumber && n.NominationStatus == NominationStatusEnum.Submitted);
 
         var url = Org + $"ContractNomination/{nomination.NominationNumber}";
-        foreach (var status in new[] { NominationStatusEnum.Acknowledged, NominationStatusEnum.ReviewInProgress })
-            (await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
-                new UpdateNominationStatusDto { NominationNumber = nomination.NominationNumber, NewStatus = status })).EnsureSuccessStatusCode();
+        await Move(nomination, NominationStatusEnum.Acknowledged, NominationStatusEnum.ReviewInProgress);
         var offered = await Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(url + "/NominationOffer",
             new[] { new NominationOfferItemDto { OfferVolume = 40, OfferPrice = 102 } }));
         Assert.Equal(NominationStatusEnum.SubmittedCounterOfferMade, offered.NominationStatusId);
@@ -245,9 +249,7 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
     {
         var contract = await Agreement("HIS");
         var nomination = await Nomination(contract);
-        foreach (var status in new[] { NominationStatusEnum.Acknowledged, NominationStatusEnum.ReviewInProgress })
-            (await _admin.PutAsJsonAsync(Org + "ContractNomination/update-status",
-                new UpdateNominationStatusDto { NominationNumber = nomination.NominationNumber, NewStatus = status })).EnsureSuccessStatusCode();
+        await Move(nomination, NominationStatusEnum.Acknowledged, NominationStatusEnum.ReviewInProgress);
         await Read<ContractNominationDataDto>(_admin.PostAsJsonAsync(Org + $"ContractNomination/{nomination.NominationNumber}/NominationOffer",
             new[] { new NominationOfferItemDto { OfferVolume = 40, OfferPrice = 102 } }));
 
