@@ -69,6 +69,10 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.DisputePage
         }
         private async Task LoadDisputes()
         {
+            // The reloaded rows are new objects that the selection would no longer match, so the
+            // selection is cleared and both button flags reset before each load.
+            _selectedLineItems.Clear();
+            _isActionEnabled = _isCancelEnabled = false;
             try
             {
                 // Always fetches by InvoiceSummaryId. The loaded rows overwrite
