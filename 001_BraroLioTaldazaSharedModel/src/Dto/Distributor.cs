@@ -19,8 +19,8 @@ namespace BraroLio.Taldaza.SharedModel.Dto
         public eTaldazaJurisdictionCode? JurisdictionId { get; set; }
 
         /// <summary>
-        /// AllowOutboundTransaction and TransactionPreApprovalRequired are not copied, so both stay
-        /// false on the result whatever the entity holds.
+        /// AllowOutboundTransaction and TransactionPreApprovalRequired are copied from the entity;
+        /// a null AllowOutboundTransaction maps to false.
         /// </summary>
         public static explicit operator DistributorDataDto(Models.Distributor v)
         {
@@ -32,6 +32,8 @@ namespace BraroLio.Taldaza.SharedModel.Dto
                 JurisdictionId = v.JurisdictionId,
                 Name = v.Name,
                 Abn = v.Abn,
+                AllowOutboundTransaction = v.AllowOutboundTransaction == true,
+                TransactionPreApprovalRequired = v.TransactionPreApprovalRequired,
             };
         }
     }

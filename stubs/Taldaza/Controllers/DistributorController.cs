@@ -27,7 +27,7 @@ public class DistributorController : TaldazaControllerBase
     }
 
     [HttpGet("{id}")]
-    public async Task<DistributorDataDto> Data(string org, string id) => Data(await Find(org, id));
+    public async Task<DistributorDataDto> Data(string org, string id) => (DistributorDataDto)await Find(org, id);
 
     [HttpPost]
     public async Task<DistributorDataDto> Create(string org, DistributorCreateDto item)
@@ -40,7 +40,7 @@ public class DistributorController : TaldazaControllerBase
         item.ApplyTo(distributor, orgId);
         Repo.Distributors.Add(distributor);
         await Repo.SaveChangesAsync();
-        return Data(distributor);
+        return (DistributorDataDto)distributor;
     }
 
     [HttpPut("{id}")]
@@ -51,18 +51,7 @@ public class DistributorController : TaldazaControllerBase
         await new DistributorUpdateDtoValidator().ValidateAndThrowAsync(item);
         item.ApplyTo(distributor);
         await Repo.SaveChangesAsync();
-        return Data(distributor);
-    }
-
-    /// <summary>
-    /// 001's cast leaves the two flags out; the screen edits them, so they are answered too.
-    /// </summary>
-    private static DistributorDataDto Data(Distributor distributor)
-    {
-        var data = (DistributorDataDto)distributor;
-        data.AllowOutboundTransaction = distributor.AllowOutboundTransaction ?? false;
-        data.TransactionPreApprovalRequired = distributor.TransactionPreApprovalRequired;
-        return data;
+        return (DistributorDataDto)distributor;
     }
 
     /// <summary>

@@ -71,6 +71,18 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task ADistributorsTransactionFlagsAreAnsweredAsStored()
+    {
+        var taldaza = Taldaza();
+        var created = await taldaza.Distributor.CreateAsync(new DistributorCreateDto
+            { DistributorCode = "GAMMA", Name = "Gamma", Abn = "33333333333", Description = "G", JurisdictionId = eTaldazaJurisdictionCode.NSW,
+              AllowOutboundTransaction = true, TransactionPreApprovalRequired = true });
+
+        var data = await taldaza.Distributor[created.DistributorId].DataAsync();
+        Assert.Equal((true, true), (data.AllowOutboundTransaction, data.TransactionPreApprovalRequired));
+    }
+
+    [Fact]
     public async Task UploadedFileBecomesInvoicesShownOnTheHomeTheListAndTheDetail()
     {
         var taldaza = Taldaza();
