@@ -42,7 +42,6 @@ namespace BraroLio.Taldaza.SharedModel.Dto
                 IsDispute = v.IsDispute,
                 PeriodStart = v.PeriodStart,
                 PeriodEnd = v.PeriodEnd,
-                InvoiceSummaryStatusId = (eTaldazaInvoiceStatus)Enum.Parse(typeof(eTaldazaInvoiceStatus), v.InvoiceSummaryStatusId.Value.ToString()),
                 ChargeStatus = v.ChargeStatus,
                 IsCredit = v.IsCredit,
                 RemittanceAmountExclGst = v.RemittanceAmountExclGst,
@@ -80,6 +79,11 @@ namespace BraroLio.Taldaza.SharedModel.Dto
                 }).ToList()
             };
 
+            // A null status keeps the property's default.
+            if (v.InvoiceSummaryStatusId.HasValue)
+            {
+                dto.InvoiceSummaryStatusId = (eTaldazaInvoiceStatus)Enum.Parse(typeof(eTaldazaInvoiceStatus), v.InvoiceSummaryStatusId.Value.ToString());
+            }
             // Needs InvoiceFile.Distributor loaded whenever InvoiceFile is present, or the
             // dereference throws.
             if (v.InvoiceFile != null)
