@@ -133,8 +133,8 @@ namespace BraroLio.Taldaza.SharedModel.Dto
                     IsError = v.IsError ?? false,
                     Reason = v.Reason,
                     InvoiceFileIds = v.InvoiceFiles.Select(x => x.InvoiceFileId).ToList(),
-                    DisputeNotificationFileIds = v.DisputeNotificationFiles.Where(x => x.DisputeDetails != null).Select(x => x.DisputeFileId).ToList(),
-                    DisputeNotificationAdviceFileIds = v.DisputeNotificationFiles.Where(x => x.DisputeUpdateAdvices != null).Select(x => x.DisputeFileId).ToList(),
+                    DisputeNotificationFileIds = v.DisputeNotificationFiles.Where(x => x.DisputeDetails.Any()).Select(x => x.DisputeFileId).ToList(),
+                    DisputeNotificationAdviceFileIds = v.DisputeNotificationFiles.Where(x => x.DisputeUpdateAdvices.Any()).Select(x => x.DisputeFileId).ToList(),
                     RemittanceFileIds = v.RemittanceFiles.Select(x => x.RemittanceFileId).ToList(),
 
                     InvoiceRecordCount = v.InvoiceFiles.SelectMany(x => x.InvoiceSummaries.Select(y => y.InvoiceSummaryId)).Count(),
