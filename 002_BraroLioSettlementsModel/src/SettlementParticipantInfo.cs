@@ -43,9 +43,8 @@ public class SettlementParticipantInfo
     if (!Processed)
       return ProcessStatus.NotCompleted;
 
-    // The status check passes the MWh difference and percentage to a rule named in dollars,
-    // whereas ExceedsThreshold uses dollar figures.
-    if (settlementOptions.ExceedsThreshold(DiffMwh, PercentageDiff))
+    // The status check passes the dollar difference and percentage, as ExceedsThreshold does.
+    if (settlementOptions.ExceedsThreshold(DiffDollars, PercentageDiffDollars))
     {
       if (Authorised)
         return ProcessStatus.ExceedsAuthorised;
