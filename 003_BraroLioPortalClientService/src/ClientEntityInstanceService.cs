@@ -44,7 +44,7 @@ namespace BraroLio.Portal.Client.Service
         /// <summary>
         /// The name is path-encoded so spaces or slashes in it cannot split or change the route.
         /// </summary>
-        public virtual string Api => $"api/org/{OrgCode}/{EntityName}/{HttpUtility.UrlPathEncode(Name)}";
+        public virtual string Api => $"api/org/{OrgCode}/{EntityName}/{Uri.EscapeDataString(Name).Replace(".", "%2E")}";
 
         public virtual async Task<TDataDto> DataAsync()
         {

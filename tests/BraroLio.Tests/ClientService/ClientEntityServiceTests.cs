@@ -25,6 +25,16 @@ public class ClientEntityServiceTests
         ], http.Urls);
     }
 
+    [Fact]
+    public async Task A_name_with_a_slash_stays_one_segment_of_the_instance_route()
+    {
+        var http = new RecordingHttpClient();
+
+        await new PortalReport(http, "ORG")["Sales/2024"].DeleteAsync();
+
+        Assert.Equal(["api/org/ORG/report/Sales%2F2024"], http.Urls);
+    }
+
     [Theory]
     [InlineData(true, 0, 10)]
     [InlineData(true, 1, 1001)]
