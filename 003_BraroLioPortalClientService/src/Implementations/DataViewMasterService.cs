@@ -22,8 +22,8 @@ public partial class DataViewMasterService
         ConfigInitial= CopyConfig(config);
         StaticDataService = staticDataService;
         RemoteDataService = remoteDataService;
-        // The Queries list in the config must not be null, or this throws. Unlike ReloadQueries,
-        // Account and Accounts are not copied here.
+        // The Queries list in the config must not be null, or this throws. As in ReloadQueries,
+        // Account and Accounts are copied here.
         Queries = config.Queries!.Select((n) => new DataViewQuery(this)
         {
             Name = n.Name,
@@ -33,6 +33,8 @@ public partial class DataViewMasterService
             Categories = n.Categories,
             Id = n.Id,
             Status = DataViewQueryStatus.Ready,
+            Account = n.Account,
+            Accounts = n.Accounts,
             UseParentDateRange = n.UseParentDateRange,
             SelfDateRange = new DateRangeWithText(n.SelfFromDate, n.SelfToDate)
         }).ToList();
