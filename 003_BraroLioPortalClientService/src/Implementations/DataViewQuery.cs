@@ -238,9 +238,19 @@ namespace BraroLio.Portal.Client.Service.Implementations
             OnStatusChanged?.Invoke();
             var watch = System.Diagnostics.Stopwatch.StartNew();
             var queryParameter = GetQueryArgs();
-            // If GetData throws, Status stays Executing and DurationMs and Rows keep their earlier
+            // If GetData throws, Status becomes Error and DurationMs and Rows keep their earlier
             // values.
-            Data = await Parent.RemoteDataService.GetData(Parent.Org, DataSource, queryParameter, Accounts);
+            try
+            {
+                Data = await Parent.RemoteDataService.GetData(Parent.Org, DataSource, queryParameter, Accounts);
+            }
+            catch (Exception ex)
+            {
+                ErrorText = ex.Message;
+                Status = DataViewQueryStatus.Error;
+                OnStatusChanged?.Invoke();
+                throw;
+            }
             watch.Stop();
             // Measures the whole round trip, including any client-side column analysis done in
             // GetData.
@@ -339,7 +349,7 @@ namespace BraroLio.Portal.Client.Service.Implementations
                 if (!string.IsNullOrWhiteSpace(Name) && !string.IsNullOrWhiteSpace(DataSource))
                 {
                     // Status is set before the definition is added; AddDefaultQueryDefinition
-                    // changes Id, so setters run before this point wrote under the old Id.
+                    // changes Id and carries over values set before this point.
                     Status = DataViewQueryStatus.Ready;
                     // Only create default query definition when both name and data source are set.
                     AddDefaultQueryDefinition();
@@ -352,15 +362,15 @@ namespace BraroLio.Portal.Client.Service.Implementations
         }
 
         /// <summary>
-        /// Always gives this query a new Id, but adds a definition only if no configured query has
-        /// the same name; otherwise Id points at no definition.
+        /// Adds a definition with a new Id only if no configured query has the same name; otherwise
+        /// this query takes the Id of the existing definition.
         /// </summary>
         private void AddDefaultQueryDefinition()
         {
             // 新增一个默认 Query Definition
             string queryId = Guid.NewGuid().ToString();
-            Id = queryId;
             var existingQueryDefinition = Parent.Config.Queries.FirstOrDefault(q => q.Name == Name);
+            Id = existingQueryDefinition?.Id ?? queryId;
             if (existingQueryDefinition == null)
             {
                 var queryDef = new DataViewConfiguration.QueryDefinition(
@@ -389,6 +399,12 @@ namespace BraroLio.Portal.Client.Service.Implementations
                     Id = queryId
                 };
                 DataViewConfigHelper.AddQueryDefinition(Parent.Config, queryDef);
+                if (!string.IsNullOrWhiteSpace(_values))
+                    DataViewConfigHelper.UpdateQueryProperty(Parent.Config, Id, nameof(Values), _values);
+                if (!string.IsNullOrWhiteSpace(_series))
+                    DataViewConfigHelper.UpdateQueryProperty(Parent.Config, Id, nameof(Series), _series);
+                if (_accounts != null)
+                    DataViewConfigHelper.UpdateQueryProperty(Parent.Config, Id, nameof(Accounts), _accounts);
             }
         }
         /// <summary>
