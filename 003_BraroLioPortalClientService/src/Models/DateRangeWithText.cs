@@ -809,12 +809,11 @@ namespace BraroLio.Portal.Client.Service.Models
             // A Sunday.
             var baseDate = new DateTime(2024, 5, 5, 0, 0, 0, DateTimeKind.Local);
 
-            // For dates before the anchor the cast truncates toward zero, so week numbers there do
-            // not follow the Sunday boundary.
-            var targetWeek = (int)(DateTime.Today - baseDate).TotalDays / 7;
+            // Week numbers are floored so dates before the anchor also follow the Sunday boundary.
+            var targetWeek = (int)Math.Floor((DateTime.Today - baseDate).TotalDays / 7);
 
-            var fromDateWeek = (int)(_fromDate - baseDate).TotalDays / 7;
-            var toDateWeek = (int)(_toDate - baseDate).TotalDays / 7;
+            var fromDateWeek = (int)Math.Floor((_fromDate - baseDate).TotalDays / 7);
+            var toDateWeek = (int)Math.Floor((_toDate - baseDate).TotalDays / 7);
 
             var fromWeekDiff = (fromDateWeek - targetWeek);
             var toWeekDiff = (toDateWeek - targetWeek);
