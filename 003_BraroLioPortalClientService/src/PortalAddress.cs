@@ -27,7 +27,7 @@ internal class PortalAddress : IAddress
 
     public async Task<AddressDataDto> GetAddress(string addressTerm)
     {
-        // The address term is inserted unencoded into the path.
-        return await _httpClient.GetAsync<AddressDataDto>($"/api/core/Address/{addressTerm}");
+        // The address term is encoded; its slashes stay, as the route's catch-all takes them.
+        return await _httpClient.GetAsync<AddressDataDto>($"/api/core/Address/{Uri.EscapeDataString(addressTerm).Replace("%2F", "/")}");
     }
 }
