@@ -37,13 +37,13 @@ public static class TaldazaFileHelper
 
             // Skips the header row and drops blank lines. Every remaining row must have at least
             // 22 comma-separated fields in export column order; a missing field or an unparsable
-            // number throws. Fields containing commas are not supported, because the split takes
-            // no account of quoting.
+            // number throws. Fields containing commas must be enclosed in double quotes, with any
+            // double quote inside such a field written twice.
             var models = result
                 .Skip(1)
                 .Select(x => x.TrimEnd('\n').TrimEnd('\r'))
                 .Where(x => !string.IsNullOrEmpty(x))
-                .Select(x => x.Split(','))
+                .Select(x => SplitCsvLine(x))
                 .Select(x => new TaldazaReconReviewModel
                 {
                     Invoice = x[0].Trim(),
@@ -89,6 +89,51 @@ public static class TaldazaFileHelper
             Console.WriteLine(e);
             throw new BraroLioTaldazaFileContentError("Failed to upload file. Please try again.");
         }
+    }
+
+    private static string[] SplitCsvLine(string line)
+    {
+        var fields = new List<string>();
+        var field = new StringBuilder();
+        var inQuotes = false;
+        for (var i = 0; i < line.Length; i++)
+        {
+            var c = line[i];
+            if (inQuotes)
+            {
+                if (c == '"')
+                {
+                    if (i + 1 < line.Length && line[i + 1] == '"')
+                    {
+                        field.Append('"');
+                        i++;
+                    }
+                    else
+                    {
+                        inQuotes = false;
+                    }
+                }
+                else
+                {
+                    field.Append(c);
+                }
+            }
+            else if (c == '"' && field.Length == 0)
+            {
+                inQuotes = true;
+            }
+            else if (c == ',')
+            {
+                fields.Add(field.ToString());
+                field.Clear();
+            }
+            else
+            {
+                field.Append(c);
+            }
+        }
+        fields.Add(field.ToString());
+        return fields.ToArray();
     }
 
     /// <summary>
