@@ -226,10 +226,13 @@ public class DistributorPage : ComponentBase
         else
             _taldazaService = ServiceFactory.CreateService(OrgCode);
         
-        // Resetting the DTO alone does not reset _model, so values typed earlier stay on the form
-        // when switching to a new record.
+        // The DTO and _model are both reset, so values from an earlier record do not stay on the
+        // form when switching to a new record.
         if(DistributorId == 0)
+        {
             _distributor = new DistributorDataDto();
+            _model = new DistributorFormModel();
+        }
         else  
             await LoadDistributor();
         await base.OnParametersSetAsync();
