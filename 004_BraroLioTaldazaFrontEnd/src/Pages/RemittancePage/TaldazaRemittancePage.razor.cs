@@ -188,12 +188,8 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
             }
             catch(Exception ex)
             {
-                // Only AlsalioException sets a message; any other exception is swallowed and the
-                // page shows nothing.
-                if(ex is AlsalioException) 
-                {
-                    this._pageLoadError = "Failed to commit remittance :" + ex.Message;
-                }
+                // Every failure, whatever its type, is shown with its message.
+                this._pageLoadError = "Failed to cancel remittance :" + ex.Message;
             }
            
         }
@@ -219,10 +215,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.RemittancePage
             }
             catch (Exception ex)
             {
-                if (ex is AlsalioException)
-                {
-                    this._pageLoadError = "Failed to commit remittance :" + ex.Message;
-                }
+                this._pageLoadError = "Failed to commit remittance :" + ex.Message;
             }
 
         }
