@@ -72,6 +72,10 @@ public partial class Case
                             Billed = i.Billed ?? 0
                         }).ToList();
                 }
+                else
+                {
+                    CaseHierarchyData.ComparisonTable = [];
+                }
             }
 
             public void OnSortOrderChanged(int option)
