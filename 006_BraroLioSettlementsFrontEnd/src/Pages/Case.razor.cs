@@ -32,6 +32,8 @@ public partial class Case: ComponentBase
         private int _participantId;
         private string _errorMessage = string.Empty;
         private bool _isDataLoaded;
+        private string? _loadedParticipantCode;
+        private int _loadedSettlementCase;
 
         protected override void OnParametersSet()
         {
@@ -45,13 +47,15 @@ public partial class Case: ComponentBase
             await base.OnInitializedAsync();
             SettlementService = await SettlementClient.GetSettlementService();
 
-            if (!_isDataLoaded)
+            if (!_isDataLoaded || _loadedSettlementCase != SettlementCase || _loadedParticipantCode != ParticipantCode)
             {
                 try
                 {
                     var data = await SettlementService!.GetCaseAsync(ParticipantCode!, SettlementCase);
                     await LoadCaseModel(data);
                     _isDataLoaded = true;
+                    _loadedParticipantCode = ParticipantCode;
+                    _loadedSettlementCase = SettlementCase;
                 } catch (System.Exception)
                 {
                     _errorMessage = "Error loading Case data. Please try again later.";
@@ -471,8 +475,10 @@ public partial class Case: ComponentBase
             {
                 var model = await SettlementService!.UpdateCaseAsync(updateDto);
                 await LoadCaseModel(model);
+                _errorMessage = string.Empty;
             } catch (Exception)
             {
+                _errorMessage = "Error updating Case data. Please try again later.";
             }
         }
     }
