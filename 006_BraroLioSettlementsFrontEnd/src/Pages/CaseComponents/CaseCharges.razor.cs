@@ -39,9 +39,8 @@ public partial class CaseCharges
     protected override void OnParametersSet()
     {
         base.OnParametersSet();
-        // Rebuilds the non-energy list on every parameter update whatever _showAll holds.
-        _charges = Charges.Where(x => x.ChargeGroupNumber < _energyChargeGroupNumber).OrderBy(
-           x => x.ChargeGroupNumber).ToList();
+        // Rebuilds the list on every parameter update according to _showAll.
+        OnShowAllChanged(_showAll);
     }
     private void OnShowAllChanged(bool obj)
     {
