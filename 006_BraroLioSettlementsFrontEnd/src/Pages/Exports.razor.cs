@@ -173,7 +173,7 @@ namespace BraroLio.Settlements.FrontEnd.Pages
         private async Task LoadExportFiles(string participantCode)
         {
             int year;
-            if (!int.TryParse(Year, out year))
+            if (!int.TryParse(_selectedYear, out year))
             {
                 year = DateTime.Now.Year;
             
