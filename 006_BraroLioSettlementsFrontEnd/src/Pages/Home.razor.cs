@@ -78,6 +78,7 @@ namespace BraroLio.Settlements.FrontEnd.Pages
             SettlementService = await SettlementClient.GetSettlementService();
             try
             {
+                _errorMessage = string.Empty;
                 _participantList = await SettlementService.ParticipantCodes();
                 _orgOptions      = await SettlementService.GetOrgOptions();
 
