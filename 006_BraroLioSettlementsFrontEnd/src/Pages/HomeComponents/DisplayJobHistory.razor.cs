@@ -51,10 +51,11 @@ public partial class DisplayJobHistory
         // The sequence is sorted and copied to a list before the first await. Replay stops at the
         // first event whose InstanceId differs from the first item's, so any events after it are
         // never shown.
+        var mgr = _mgr;
         foreach (var item in History.OrderBy(x => x.HistoryDetail.SequenceNumber).ToList())
         {
             VHistoryAllDto hist = item.HistoryDetail;
-            if (hist.InstanceId != _mgr.Instance)
+            if (!ReferenceEquals(mgr, _mgr) || hist.InstanceId != _mgr.Instance)
                 return;
 
             Console.WriteLine($"DisplayJobHistory {hist.InstanceId} {hist.SequenceNumber} {hist.EventType} {hist.Name}");
