@@ -79,6 +79,7 @@ namespace BraroLio.Settlements.FrontEnd.Pages.HomeComponents
                 pager.OpenComponent<MudDataGridPager<ExportDetail>>(25);
                 pager.CloseComponent();
             }));
+            builder.AddAttribute(26, "RowsPerPage", _pageSize);
             builder.CloseComponent();
             builder.CloseElement();
         }
@@ -115,8 +116,9 @@ namespace BraroLio.Settlements.FrontEnd.Pages.HomeComponents
 
             try
             {
-                // Asks for page _page, which starts at 1; the page number in the grid state is not
-                // passed to the request.
+                // Asks for page _page, which starts at 1; the page number in the grid state starts
+                // at 0.
+                _page = state.Page + 1;
                 var result = await this.SettlementService.Export.ExportDetails(new BraroLio.Settlements.FrontEnd.SharedModel.PageRequest<ExportDetailRequest>
                 {
                     IsPaged = true,
