@@ -84,7 +84,7 @@ public class AlsalioGridFilter : ComponentBase
 
         // The trailing cell takes the rest of the 12-column row, e.g. Width 3 gives xs 9. It is
         // hidden with d-none unless BreakLine is set; when shown, it pushes the next filter onto a
-        // new row. Its sequence numbers start at 78 so they never collide with the 6–76 range used
+        // new row. Its sequence numbers start at 78 so they never collide with the 6–77 range used
         // inside BuildFilterControl.
         builder.OpenComponent<MudItem>(78);
         builder.AddComponentParameter(79, "xs", 12 - Width);
@@ -175,8 +175,8 @@ public class AlsalioGridFilter : ComponentBase
                 builder.AddAttribute(46, "ChildContent", (RenderFragment)(paper =>
                 {
                     paper.OpenComponent<MudRadioGroup<string>>(47);
-                    // The radio group is given no ValueChanged callback, so a radio choice never
-                    // reaches ValuesChanged. Its value can only be read through GetControlValue.
+                    // The radio group reports a choice through ValuesChanged; its value can also be
+                    // read through GetControlValue.
                     paper.AddAttribute(48, "ChildContent", (RenderFragment)(group =>
                     {
                         group.OpenComponent<Virtualize<string>>(49);
@@ -192,6 +192,7 @@ public class AlsalioGridFilter : ComponentBase
                         }));
                         group.CloseComponent();
                     }));
+                    paper.AddComponentParameter(77, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValuesChanged));
                     // The capture sits on the paper builder after the group's ChildContent and
                     // before CloseComponent, so it targets the radio group, not the paper.
                     paper.AddComponentReferenceCapture(58, value => _filterRadioItemRef = (MudRadioGroup<string>)value);
