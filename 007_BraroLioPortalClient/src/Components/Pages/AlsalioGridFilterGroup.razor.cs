@@ -201,8 +201,11 @@ namespace BraroLio.Portal.Client.Components.Pages
     /// </summary>
     private async Task OnValueChange(AlsalioGridFilterItem item, string value)
     {
-      // Throws if the item has no ValuesChanged handler assigned.
-      await item.ValuesChanged(value);
+      // Items without a ValuesChanged handler skip straight to the shared update.
+      if (item.ValuesChanged != null)
+      {
+        await item.ValuesChanged(value);
+      }
 
       if (!string.IsNullOrWhiteSpace(item.Label))
       {
