@@ -90,7 +90,7 @@ namespace BraroLio.Portal.Client.Components.Pages
         private bool IsChildContentVisible(T item)
         {
             Console.WriteLine("IsChildContentVisible");
-            var property = typeof(T).GetProperty(ChildContentShowParam);
+            var property = typeof(T).GetProperty(ChildContentShowParam ?? string.Empty);
             if (property != null )
             {
                 var value = property.GetValue(item, null);
