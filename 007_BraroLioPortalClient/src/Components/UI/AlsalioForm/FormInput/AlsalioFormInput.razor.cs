@@ -62,8 +62,9 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioForm.FormInput
             builder.AddMultipleAttributes(14, InputAttributes);
             builder.AddAttribute(15, "Required", IsMandatory);
             builder.AddAttribute(16, "Validation", Validation);
-            // MaxLength defaults to 0 and is always passed to the text field.
-            builder.AddAttribute(17, "MaxLength", MaxLength);
+            // MaxLength defaults to 0 and is passed to the text field only when set.
+            if (MaxLength > 0)
+                builder.AddAttribute(17, "MaxLength", MaxLength);
             builder.AddAttribute(18, "Style", "max-width:500px");
             builder.AddAttribute(19, "Class", "mb-4");
             builder.AddAttribute(20, "Value", BindingValue);
