@@ -155,7 +155,10 @@ public class AlsalioMultiSelect<T> : ComponentBase
         // restarts the search debounce and may split on a separator.
         if (args.Code == "Enter" || args.Code == "NumpadEnter")
         {
-            await AddTextInputItemsOnAction();
+            if (string.IsNullOrEmpty(_searchText?.Trim()) == false)
+            {
+                await AddTextInputItemsOnAction();
+            }
         }
         else if (args.Code == "Escape")
         {
@@ -404,8 +407,13 @@ public class AlsalioMultiSelect<T> : ComponentBase
             SelectedItems.RemoveAt(SelectedItems.IndexOf(item));
             // Rebuild the list to refresh the list
             SelectedItems = new List<AlsalioMultiSelectItem<T>>().Concat(SelectedItems).ToList();
-            SetErrorState(ValidateSelectedList().GetAwaiter().GetResult());
+            _ = ValidateAndSetErrorStateAsync();
         }
+    }
+
+    private async Task ValidateAndSetErrorStateAsync()
+    {
+        SetErrorState(await ValidateSelectedList());
     }
 
     /// <summary>
@@ -446,7 +454,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
                 .Concat(SelectedItems)
                 .ToList();
 
-            SetErrorState(ValidateSelectedList().GetAwaiter().GetResult());
+            SetErrorState(await ValidateSelectedList());
 
             // Raised only after an add. Removal does not raise it.
             await OnSelectedValueChanged.InvokeAsync();
