@@ -194,7 +194,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
                     // Create a new debounce timer
                     _searchDebounceTimer = new System.Threading.Timer(async _ =>
                     {
-                        await FetchOptionListDataAsync();
+                        await InvokeAsync(FetchOptionListDataAsync);
                     }, null, TimeSpan.FromMilliseconds(500), System.Threading.Timeout.InfiniteTimeSpan);
                 }
                 // Separator keys only split input when several free-typed values are allowed. The
@@ -407,10 +407,13 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
                 // reference, recomputes SelectedValues and raises SelectedValuesChanged; removing
                 // in place alone would not.
                 SelectedItems = new List<AlsalioMultiSelectItem<T>>().Concat(SelectedItems).ToList();
-                // Validation and the change callback are run synchronously by blocking on the
-                // tasks, because this public method is void.
-                SetErrorState(ValidateSelectedList().GetAwaiter().GetResult());
-                OnSelectedValueChanged.InvokeAsync().GetAwaiter().GetResult();
+                // Validation and the change callback run on the dispatcher without being awaited,
+                // because this public method is void.
+                _ = InvokeAsync(async () =>
+                {
+                    SetErrorState(await ValidateSelectedList());
+                    await OnSelectedValueChanged.InvokeAsync();
+                });
             }
         }
 
@@ -440,7 +443,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
                 // The new item goes first, so chips show most recent first. A fresh list is built
                 // so the setter detects a change and propagates the values.
                 SelectedItems = new List<AlsalioMultiSelectItem<T>> { listItem }.Concat(SelectedItems).ToList();
-                SetErrorState(ValidateSelectedList().GetAwaiter().GetResult());
+                SetErrorState(await ValidateSelectedList());
                 await OnSelectedValueChanged.InvokeAsync();
             }
         }
@@ -587,8 +590,8 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
 
         /// <summary>
         /// Rebuilds all chips from the bound values using ItemToKey and ItemToString, which throw
-        /// if missing once any value is bound. Validity flags and extra data from earlier items are
-        /// not carried over.
+        /// if missing once any value is bound. The validity flag and message of an existing chip for
+        /// an equal value are carried over; its extra data is not.
         /// </summary>
         private void HandleSetSelectedValues(List<T> value)
         {
@@ -610,7 +613,9 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
             {
                 Key = GetItemKeyIdentifier(x),
                 Name = GetItemStringIdentifier(x),
-                Item = x
+                Item = x,
+                IsValid = _selectedItems?.FirstOrDefault(it => Equals(it.Item, x))?.IsValid ?? true,
+                ValidationMessage = _selectedItems?.FirstOrDefault(it => Equals(it.Item, x))?.ValidationMessage
             }).ToList();
 
             // Not awaited; the parent's handler runs without this method waiting for it.
