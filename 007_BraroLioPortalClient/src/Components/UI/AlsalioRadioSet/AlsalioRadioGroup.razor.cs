@@ -21,9 +21,9 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioRadioSet
             get { return _selectedOption; }
             set
             {
-                // Skips setting and notifying when the value equals the current one; a null value
-                // is always assigned and always raises SelectedOptionChanged.
-                if (value is not null && (value.Equals(_selectedOption)))
+                // Skips setting and notifying when the value equals the current one; this includes
+                // a null value when the current one is also null.
+                if (EqualityComparer<T>.Default.Equals(value!, _selectedOption))
                     return;
                 _selectedOption = value;
                 // The callback is raised from the setter, so it also fires when the parent sets
