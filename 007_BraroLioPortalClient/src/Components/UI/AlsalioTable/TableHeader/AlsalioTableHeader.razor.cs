@@ -39,10 +39,12 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioTable.TableHeader
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
-            // ForEach with an async lambda does not wait for the permission checks, so
-            // HasPermission may still be false on the first render and buttons appear only after a
-            // later render.
-            Parameters.ToolItems.ForEach(async n => n.HasPermission = await HasPermission(n.Permission));
+            // Each permission check is awaited in turn, so the component renders again with the
+            // permitted buttons once initialisation completes.
+            foreach (var n in Parameters.ToolItems)
+            {
+                n.HasPermission = await HasPermission(n.Permission);
+            }
         }
 
         /// <summary>
