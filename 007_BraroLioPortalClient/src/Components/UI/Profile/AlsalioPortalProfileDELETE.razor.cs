@@ -70,7 +70,17 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
             {
                 if (ExistingUser is not null)
                 {
-                    User = ExistingUser;
+                    User ??= new();
+                    User.UserName = ExistingUser.UserName;
+                    User.Email = ExistingUser.Email;
+                    User.GivenName = ExistingUser.GivenName;
+                    User.Name = ExistingUser.Name;
+                    User.FamilyName = ExistingUser.FamilyName;
+                    User.Mobile = ExistingUser.Mobile;
+                    User.Locale = ExistingUser.Locale;
+                    User.Language = ExistingUser.Language;
+                    User.PictureUrl = ExistingUser.PictureUrl;
+                    User.ImageData = ExistingUser.ImageData;
                     StateHasChanged();
                 }
                 return;
@@ -134,14 +144,19 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                     imageFile = await imageFile.RequestImageFileAsync(imageFile.ContentType, 640, 640);
                 }
 
-                // The buffer is sized from the possibly resized file. A single ReadAsync call is
-                // not guaranteed to fill it, so a short read leaves trailing zero bytes in the
-                // image data.
+                // The buffer is sized from the possibly resized file. The stream is read until
+                // the buffer is full or the stream ends.
                 var buffer = new byte[imageFile.Size];
                 // A file over 512000 bytes makes OpenReadStream throw, so this bound must stay
                 // above any size that can reach this point.
-                await imageFile.OpenReadStream(maxAllowedSize: 512000)
-                    .ReadAsync(buffer);
+                using var stream = imageFile.OpenReadStream(maxAllowedSize: 512000);
+                var totalRead = 0;
+                while (totalRead < buffer.Length)
+                {
+                    var read = await stream.ReadAsync(buffer, totalRead, buffer.Length - totalRead);
+                    if (read == 0) { break; }
+                    totalRead += read;
+                }
 
                 var imageData = Convert.ToBase64String(buffer);
 
