@@ -126,6 +126,8 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                 OrgName = currOrg.OrgName,
                 OrgUserId = currOrg.OrgUserId,
                 OrgUserName = currOrg.OrgUserName,
+                UserId = currOrg.UserId,
+                IsActive = currOrg.IsActive,
                 IsSelectedOrg = active ?? false
             };
 
@@ -219,7 +221,7 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
             var currOrg = OrgList.FirstOrDefault(or => or.OrgId == selectedOrg.OrgId);
 
             var ind = OrgList.IndexOf(currOrg);
-            // The copy keeps the organisation's selected state from IsActive and keeps IsActive as
+            // The copy keeps the organisation's selected state and keeps IsActive as
             // it was. Only the role flags are set below.
             var org = new LoginOrgUser
             {
@@ -228,7 +230,8 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                 OrgName = currOrg.OrgName,
                 OrgUserId = currOrg.OrgUserId,
                 OrgUserName = currOrg.OrgUserName,
-                IsSelectedOrg = currOrg.IsActive,
+                UserId = currOrg.UserId,
+                IsSelectedOrg = currOrg.IsSelectedOrg,
                 IsActive = currOrg.IsActive
             };
 
