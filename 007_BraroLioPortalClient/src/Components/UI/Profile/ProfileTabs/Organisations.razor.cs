@@ -44,10 +44,10 @@ public class Organisations : MenuPageComponentBase
     private PortalProfileDetailParameters PortalDetailParameters { get; set; } = null!;
 
     /// <summary>
-    /// Declared async void, so the framework does not await the org list load and the first render
-    /// can happen before it finishes; exceptions from it are not observed by the caller.
+    /// Builds the detail parameters; the org list load runs in OnInitializedAsync, which the
+    /// framework awaits, so exceptions from it are observed by the caller.
     /// </summary>
-    protected override async void OnInitialized()
+    protected override void OnInitialized()
     {
         // Built once per component instance, so these callbacks are bound to this component for
         // its lifetime.
@@ -60,6 +60,11 @@ public class Organisations : MenuPageComponentBase
             CreateOrDeleteUser = CreateOrDeleteUser,
             UpdateUserRole = UpdateUserRole
         };
+    }
+
+    protected override async Task OnInitializedAsync()
+    {
+        await base.OnInitializedAsync();
 
         // Asks the parent to load the org list only when none was passed in and the parent
         // supplied a loader.
