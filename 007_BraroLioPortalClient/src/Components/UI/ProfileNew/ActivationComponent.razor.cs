@@ -170,6 +170,7 @@ public class ActivationComponent:ComponentBase
             // afterwards, so the message stays until the component is rebuilt.
             _statusChangeError = true;
             _isLoading = false;
+            StateHasChanged();
         }
     }
 
