@@ -114,6 +114,7 @@ public partial class CommonAlertAddDialog
     {
         _purchaseGroupItem = newPurchaseGroupItem;
         _ppTranch = null;
+        _alertCreateDto.ProductPeriodId = default;
         _userGroups.Clear();
         _alertModel.UserGroups.Clear();
         _alertCreateDto.PurchaseGroupId = newPurchaseGroupItem.PurchaseGroupId;
