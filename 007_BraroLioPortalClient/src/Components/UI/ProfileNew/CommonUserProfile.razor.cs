@@ -311,8 +311,7 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                 stack.AddComponentParameter(122, "Text", "Save");
                 stack.AddComponentParameter(123, "Color", Color.Primary);
                 stack.AddComponentParameter(124, "OnClick", new Func<Task<bool>>(OnSave));
-                // This runs a full form validation on every render so the Save button reflects the
-                // current field state.
+                // The Save button reflects the form's most recent validation state.
                 stack.AddComponentParameter(125, "Disabled", IsSaveDisabled());
                 stack.AddComponentParameter(126, "Success", "Saved successfully");
                 stack.AddComponentReferenceCapture(127, value => saveButtonRef = (AlsalioProcessButton)value);
@@ -482,15 +481,16 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
 
             // Only when a different login is loaded is the stored mobile split into country code
             // and number. Doing this again on the same profile would split a number that has
-            // already been split.
+            // already been split, so a profile whose country code is already set (split by an
+            // earlier instance, e.g. before a tab switch) is not split again.
             if (_profileId != DisplayUser.LoginId)
             {
-                SetMobileCountryCode(DisplayUser);
+                if (string.IsNullOrEmpty(DisplayUser.CountryCode)) SetMobileCountryCode(DisplayUser);
                 saveButtonRef?.ResetButton();
                 _profileId = DisplayUser.LoginId;
             }
 
-            if (!ContentType.Equals("Profile"))
+            if (ContentType != ProfileContentType.MyProfile)
                 screenSize = 12;
             
             // Editing another user requires Edit permission on "/org/user". Your own profile and a
@@ -503,6 +503,7 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
             {
                 _canEditProfile = true;
             }
+            _validationRules.CanEditProfile = _canEditProfile;
         }
 
         private void OnFirstNameChanged(string value)
@@ -593,8 +594,6 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
 
         private bool IsSaveDisabled()
         {
-            _mainForm.Validate().GetAwaiter().GetResult();
-
             return !_canEditProfile || !_mainForm.IsValid;
         }
 
@@ -625,9 +624,9 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
 
             // Joins the country code to the mobile with spaces removed. For example, "+61" and
             // "0412 345 678" become "+610412345678", 13 characters, which is the length
-            // SetMobileCountryCode splits on. When both the code and the number are empty, the
-            // mobile is left as it is.
-            DisplayUser.Mobile = string.IsNullOrEmpty(DisplayUser.Mobile) && string.IsNullOrEmpty(DisplayUser.CountryCode) ? DisplayUser.Mobile : DisplayUser.CountryCode + DisplayUser.Mobile?.Replace(" ", "");
+            // SetMobileCountryCode splits on. When the number is empty, the mobile is left as it
+            // is.
+            DisplayUser.Mobile = string.IsNullOrEmpty(DisplayUser.Mobile) ? DisplayUser.Mobile : DisplayUser.CountryCode + DisplayUser.Mobile?.Replace(" ", "");
 
             var response = new UserDisplay();
             // Editing your own login through the User view still goes through the Me endpoint, and
@@ -778,15 +777,15 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
         private bool _processingRandomRobot;
         private AlsalioException _saveFileExceptionControl = null!;
         /// <summary>
-        /// This field is static, so its value is shared by every instance of this component. It is
-        /// also read by LoginModelValidator.ValidateValue.
+        /// Its value is copied to this instance's LoginModelValidator, which reads it in
+        /// ValidateValue.
         /// </summary>
-        private static bool _canEditProfile;
+        private bool _canEditProfile;
         private AlsalioProcessButton? saveButtonRef;
         /// <summary>
-        /// Static, so it records the last login loaded by any instance of this component.
+        /// Records the last login loaded by this instance of the component.
         /// </summary>
-        private static int _profileId;
+        private int _profileId;
         private bool _defaultHomeReadOnly;
 
         /// <summary>
@@ -933,6 +932,8 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
         /// </summary>
         public class LoginModelValidator : AbstractValidator<UserDisplay>
         {
+            public bool CanEditProfile { get; set; }
+
             public LoginModelValidator()
             {
                 RuleFor(x => x.FirstName).NotEmpty().MaximumLength(128);
@@ -957,7 +958,7 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                     return Array.Empty<string>();
                 // Without edit rights no messages are shown, so a read-only form stays free of
                 // errors.
-                return !_canEditProfile ? Enumerable.Empty<string>() : result.Errors.Select(e => e.ErrorMessage);
+                return !CanEditProfile ? Enumerable.Empty<string>() : result.Errors.Select(e => e.ErrorMessage);
             };
         }
     }
