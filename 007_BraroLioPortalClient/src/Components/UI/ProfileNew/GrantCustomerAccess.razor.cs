@@ -33,16 +33,16 @@ public partial class GrantCustomerAccess : ComponentBase
 
 
     /// <summary>
-    /// Static, so this list is shared by every instance of the component; it is replaced on each
+    /// Held per component instance; it is replaced on each
     /// fetch.
     /// </summary>
-    public static List<UserAccountItemDto> UserAccountList { get; set; } = new List<UserAccountItemDto>();
+    public List<UserAccountItemDto> UserAccountList { get; set; } = new List<UserAccountItemDto>();
     public List<CustomerAccountItem> _selectedAccounts = new List<CustomerAccountItem>();
     /// <summary>
-    /// Static and bound to the grid; SetUserAccountList clears and refills this same instance
+    /// Bound to the grid; SetUserAccountList clears and refills this same instance
     /// rather than assigning a new list.
     /// </summary>
-    public static List<CustomerAccountItem> CustomerAccountGrantList { get; set; } = new List<CustomerAccountItem>();
+    public List<CustomerAccountItem> CustomerAccountGrantList { get; set; } = new List<CustomerAccountItem>();
 
     private string _errorMessage = string.Empty;
     private string _titleAddButton = "Add Customer & Accounts";
@@ -66,10 +66,10 @@ public partial class GrantCustomerAccess : ComponentBase
     };
     private AccountItemViewModel[] _accountList = null!;
     /// <summary>
-    /// Static record of whose accounts are currently loaded; it is compared in OnParametersSetAsync
+    /// Per-instance record of whose accounts are currently loaded; it is compared in OnParametersSetAsync
     /// to decide whether to refetch.
     /// </summary>
-    public static int UserId { get; set; }
+    public int UserId { get; set; }
     private AlsalioFilterGroup _alsalioFilterGroupRef = null!;
     public UserQueryDto _userQuery = new UserQueryDto
     {
@@ -122,7 +122,7 @@ public partial class GrantCustomerAccess : ComponentBase
                };
            }).ToArray();
         }
-        // The list is fetched only when the displayed user differs from the static UserId, so
+        // The list is fetched only when the displayed user differs from the loaded UserId, so
         // showing the same user again reuses the rows already held instead of calling the API.
         if (DisplayUser.UserId != UserId)
         {
