@@ -188,8 +188,8 @@ namespace BraroLio.Portal.Client.Extensions
         /// <returns></returns>
         public static Controls.ViewModels.Finance.TransactionViewModel ToTransactionViewModel(this TransactionItemDto transactionItemDto)
         {
-            // DueDate is read with .Value, so a transaction whose DueDate is null throws
-            // InvalidOperationException here.
+            // A transaction whose DueDate is null (e.g. a statement with no due date) keeps a null
+            // due date.
             return new Controls.ViewModels.Finance.TransactionViewModel
             {
                 Date = transactionItemDto.Date,
@@ -199,7 +199,7 @@ namespace BraroLio.Portal.Client.Extensions
                 Amount = transactionItemDto.Amount,
                 Outstanding = transactionItemDto.Outstanding,
                 Id = transactionItemDto.Id.ToString(),
-                DueDate = transactionItemDto.DueDate.Value,
+                DueDate = transactionItemDto.DueDate,
                 Status = transactionItemDto.Status
             };
         }

@@ -99,6 +99,26 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AccountFinanceTabShowsAParentAccountsStatementWithNoDueDate()
+    {
+        var s = await Seed();
+        var statement = await app.Db(async repo =>
+        {
+            var account = await repo.Accounts.Items.SingleAsync(a => a.AccountNumber == s.Account);
+            repo.Add(new Account { OrgId = account.OrgId, AccountNumber = $"{s.Account}-1", Path = $"{account.Path}{s.Account}-1/", Active = true,
+                ParentAccountId = account.AccountId, CustomerId = account.CustomerId });
+            repo.Add(new Statement { OrgId = account.OrgId, Account = account, StatementNumber = $"{s.Statement}-2", IssueDate = new DateTime(2025, 4, 5), StatementStatus = FinancialStatuses.Posted });
+            await repo.SaveChangesAsync(default);
+            return $"{s.Statement}-2";
+        });
+
+        var transactions = await app.Admin().GetFromJsonAsync<QueryResult<TransactionItemDto>>($"api/org/demo/Account/{s.Account}/transactions");
+
+        // As the tab turns the rows into the grid's.
+        Assert.Null(transactions!.Items.Select(t => t.ToTransactionViewModel()).Single(t => t.TransactionRef == statement).DueDate);
+    }
+
+    [Fact]
     public async Task StatementsListAndAStatementOpensWithWhatItsInvoicesStillOwe()
     {
         var s = await Seed();
