@@ -66,7 +66,7 @@ public static class DateTimeExtension
         // "3/6/2024". Without AdjustToUniversal the parsed value is converted to local time, so
         // its Kind is Local rather than Utc.
         var date = DateTime.ParseExact(dateString, "dd/MM/yyyy",
-            CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+            CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 
         return date;
     }
