@@ -47,17 +47,12 @@ public static class ErrorHandlingExtensions
     }
     
     /// <summary>
-    /// This fragment adds an attribute and closes an element without opening one, so it relies on
-    /// an element already being open in the builder.
+    /// This fragment opens a styled element, adds the message to it and closes it again.
     /// </summary>
     public static RenderFragment SuccessSnackBar(string message) => builder =>
     {
-        builder.AddAttribute(1, "style",
-            new Dictionary<string, object>
-            {
-                ["background-color"] = "palegreen",
-                ["color"] = "#333333"
-            });
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "style", "background-color: palegreen; color: #333333");
         builder.AddContent(2, message);
         builder.CloseElement();
     };
