@@ -72,6 +72,7 @@ public class Accounts : MenuPageComponentBase
         PageNum = 1,
         PageSize = 1000
     };
+    private AccountQueryDto? _stagedQuery;
 
     protected override void OnParametersSet()
     {
@@ -138,7 +139,7 @@ public class Accounts : MenuPageComponentBase
         // Changing a filter only stages the query and doesn't fetch anything. Accounts load when
         // Search accounts is clicked. Each change rebuilds the query, so it starts again at page 1
         // with a page size of 1000.
-        _accountQuery = ToAccountQueryDto(values);
+        _stagedQuery = ToAccountQueryDto(values);
         await Task.CompletedTask;
     }
 
@@ -197,11 +198,19 @@ public class Accounts : MenuPageComponentBase
         _loading = true;
         // A new search always starts from the first page. The selection is cleared and the grid is
         // reset because the selected items belong to the list being replaced.
+        _accountQuery = _stagedQuery ?? _accountQuery;
         _accountQuery.PageNum = 1;
-        _accountItems = await GetAccountItems();
+        try
+        {
+            _accountItems = await GetAccountItems();
+            _accountSelected.Clear();
+            _alsalioDataGrid.OnResetClick();
+        }
+        catch (Exception e)
+        {
+            DisplayError(e.Message);
+        }
         _loading = false;
-        _accountSelected.Clear();
-        _alsalioDataGrid.OnResetClick();
         StateHasChanged();
     }
     
@@ -211,8 +220,15 @@ public class Accounts : MenuPageComponentBase
         // Asks for the page after the last one the server reported, and appends the results to the
         // loaded items. The selection is left as it is.
         _accountQuery.PageNum = _currentPage + 1;
-        var accountItems = await GetAccountItems();
-        _accountItems = _accountItems.Concat(accountItems).ToList();
+        try
+        {
+            var accountItems = await GetAccountItems();
+            _accountItems = _accountItems.Concat(accountItems).ToList();
+        }
+        catch (Exception e)
+        {
+            DisplayError(e.Message);
+        }
         _loading = false;
         StateHasChanged();
     }
