@@ -20,7 +20,7 @@ using BraroLio.Portal.Model.Models.FileRequests;
 namespace BraroLio.Portal.Client.Pages.Accounts.DataContent;
 
 [Authorize]
-public class AlsalioFileDownloadRequest : ComponentBase
+public class AlsalioFileDownloadRequest : ComponentBase, IDisposable
 {
     /// <summary>
     /// Static, so one estimate string is shared by every instance of this component in the app, not
@@ -316,18 +316,21 @@ public class AlsalioFileDownloadRequest : ComponentBase
         // server calls.
         _timer = new Timer(async _ =>
         {
-            if (_currentStep == 2)
+            // The timer callback runs outside the renderer's context, so the poll and the
+            // re-render have to be marshalled through InvokeAsync.
+            await InvokeAsync(() =>
             {
-                if (_currentJobId.HasValue)
+                if (_currentStep == 2)
                 {
-                    // This is not awaited. If a fetch takes longer than the 2 s tick, the next
-                    // tick can start another fetch before the first one has finished.
-                    GetFileRequestById(_currentJobId.Value);
+                    if (_currentJobId.HasValue)
+                    {
+                        // This is not awaited. If a fetch takes longer than the 2 s tick, the next
+                        // tick can start another fetch before the first one has finished.
+                        GetFileRequestById(_currentJobId.Value);
+                    }
                 }
-            }
-            // The timer callback runs outside the renderer's context, so the re-render has to be
-            // marshalled through InvokeAsync.
-            await InvokeAsync(StateHasChanged);
+                StateHasChanged();
+            });
         }, null, 0, 2000);
     }
 
@@ -519,18 +522,28 @@ public class AlsalioFileDownloadRequest : ComponentBase
         // unchanged.
         if (_currentJobId != null)
         {
-            await _orgService?.Api.Account.CancelFileRequestById(new FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto>()
+            try
             {
-                AccountNumber = AccountNumber,
-                FileDownloadRequestId = _currentJobId.Value,
-                OrgId = orgId ?? 0,
-                UserId = userId ?? 0
-            });
+                await _orgService?.Api.Account.CancelFileRequestById(new FileDownloadRequestCreateExtendedDto<FileDownloadRequestCreateDto>()
+                {
+                    AccountNumber = AccountNumber,
+                    FileDownloadRequestId = _currentJobId.Value,
+                    OrgId = orgId ?? 0,
+                    UserId = userId ?? 0
+                });
 
-            await GetFileRequestStatusList();
-            // The form is shown again only after the cancel call and the list refresh have both
-            // completed.
-            _currentStep = 1;
+                await GetFileRequestStatusList();
+                // On success, the form is shown again only after the cancel call and the list
+                // refresh have both completed.
+                _currentStep = 1;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e);
+                _errorMessage = "Oops! Something went wrong. Please try again later.";
+                _currentStep = 1;
+            }
+            StateHasChanged();
         }
     }
 
@@ -584,6 +597,11 @@ public class AlsalioFileDownloadRequest : ComponentBase
     private async Task CopyUrl(string url)
     {
         await ClipboardService?.CopyToClipboard(url)!;
+    }
+
+    public void Dispose()
+    {
+        _timer?.Dispose();
     }
 
     /// <summary>
