@@ -301,11 +301,27 @@ public class DailyMeterDataDemo : ComponentBase
             DrawGraph(_data);
         }
 
-        // Only the consumption chart is refreshed explicitly. It is null until the first render
-        // has captured it.
+        // Each chart is given its new data and refreshed explicitly. A chart is null until the
+        // first render has captured it.
         if (_chartConsumption != null)
         {
+            _chartConsumption.Data = _chartConsumptionData;
             await _chartConsumption.React();
+        }
+        if (_chartGeneration != null)
+        {
+            _chartGeneration.Data = _chartGenerationData;
+            await _chartGeneration.React();
+        }
+        if (_chartDemand != null)
+        {
+            _chartDemand.Data = _chartDemandData;
+            await _chartDemand.React();
+        }
+        if (_chartHeatMap != null)
+        {
+            _chartHeatMap.Data = _chartHeatMapData;
+            await _chartHeatMap.React();
         }
     }
 
