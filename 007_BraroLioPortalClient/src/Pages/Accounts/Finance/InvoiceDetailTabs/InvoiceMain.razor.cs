@@ -26,7 +26,7 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Finance.InvoiceDetailTabs
 
         /// <summary>
         /// async void does not hold up the first render. _orgService may still be null on the first
-        /// render, and the error path is taken then.
+        /// render, and the load then awaits the provider itself.
         /// </summary>
         protected override async void OnInitialized()
         {
@@ -41,6 +41,8 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Finance.InvoiceDetailTabs
             // stream or the error text.
             if (firstRender)
             {
+                if (_orgService == null && OrgServiceProvider != null)
+                    _orgService = await OrgServiceProvider;
                 if (_orgService != null && InvoiceData != null)
                 {
                     var invoiceId = InvoiceData["InvoiceNumber"].Item1;
