@@ -29,7 +29,7 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Finance.StatementDetailTabs
 
         /// <summary>
         /// async void returns to the framework at the first await. _orgService may still be null
-        /// when the first OnAfterRenderAsync runs, and that path shows the fetch error.
+        /// when the first OnAfterRenderAsync runs, and that path awaits the provider itself.
         /// </summary>
         protected override async void OnInitialized()
         {
@@ -44,6 +44,8 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Finance.StatementDetailTabs
             // StateHasChanged then redraws the viewer with the stream or the error.
             if (firstRender)
             {
+                if (_orgService == null && OrgServiceProvider != null)
+                    _orgService = await OrgServiceProvider;
                 if (_orgService != null && StatementData != null)
                 {
                     // The statement is fetched again to get its file list, because the dictionary
