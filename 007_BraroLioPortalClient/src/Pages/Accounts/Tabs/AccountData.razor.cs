@@ -86,8 +86,7 @@ public class AccountData : AlsalioControlComponentBase
         // _orgService.UserDataDto, so items must not be built before this assignment.
         _orgService = await this.OrgServiceProvider;
         // An account counts as a child (sub-site) account only when its SiteCode is non-empty;
-        // this flag is computed once here and is not refreshed if AccountDetail later changes to
-        // an account with a different SiteCode.
+        // this flag is also recomputed in OnParametersSet whenever AccountDetail changes.
         this._isChildAccount = !string.IsNullOrEmpty(this.AccountDetail?.SiteCode);
     }
 
@@ -100,6 +99,8 @@ public class AccountData : AlsalioControlComponentBase
         {
             return;
         }
+
+        this._isChildAccount = !string.IsNullOrEmpty(this.AccountDetail?.SiteCode);
 
         // The list is rebuilt from scratch on every parameter set, so items added below never
         // accumulate across re-renders; the order here is the order the selector receives them.
