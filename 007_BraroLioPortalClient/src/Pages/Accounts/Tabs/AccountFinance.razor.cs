@@ -158,7 +158,7 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Tabs
             {
                 if (OrgService is not null)
                 {
-                    PortalFileLinkItemDto? downloadFileItem = new();
+                    PortalFileLinkItemDto? downloadFileItem = null;
                     switch (_transactionType)
                     {
                         case AccountFinanceType.Invoice:
