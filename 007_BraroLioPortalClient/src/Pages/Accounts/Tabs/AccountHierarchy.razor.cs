@@ -251,12 +251,18 @@ public partial class AccountHierarchy : ComponentBase
     /// </summary>
     private async void GetMonthlyConsumptions(string accountNumber)
     {
+        var requestId = ++_monthlyRequestId;
         _isLoading = true;
         ResetGraphVariables();
         
-
+        try
+        {
 		var stub = await OrgService.Api.Account[accountNumber].Data["MonthlyTotalsByTou"]
             .Execute(new Dictionary<string, string>());
+        if (requestId != _monthlyRequestId)
+        {
+            return;
+        }
         var data = (MonthlyConsumptionsChartData)stub;
 
         _monthlyTimeList = data.MonthlyTimeList;
@@ -284,6 +290,17 @@ public partial class AccountHierarchy : ComponentBase
 
         _isLoading = false;
         StateHasChanged();
+        }
+        catch (Exception)
+        {
+            if (requestId != _monthlyRequestId)
+            {
+                return;
+            }
+            ResetGraphVariables();
+            _isLoading = false;
+            StateHasChanged();
+        }
     }
 
     private void ResetGraphVariables()
@@ -299,6 +316,7 @@ public partial class AccountHierarchy : ComponentBase
 
 
     private bool _searchDisabled = true;
+    private int _monthlyRequestId;
 
     private class TreeItemData
     {
