@@ -58,6 +58,12 @@ public class EventDetails : MenuPageComponentBase
         StateHasChanged();
     }
 
+    protected override async Task OnParametersSetAsync()
+    {
+        await LoadDetails();
+        await base.OnParametersSetAsync();
+    }
+
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         // Breadcrumbs are built only on later renders. The first render passes null to the
@@ -84,6 +90,9 @@ public class EventDetails : MenuPageComponentBase
             // Skips the fetch when the view model already holds this event. Pass force to reload
             // anyway.
             if (!force && _eventDetailDataView.EventId == EventId) return;
+
+            _dataDictionary.Clear();
+            _errorMessage = string.Empty;
 
             try
             {
@@ -215,6 +224,9 @@ public class EventDetails : MenuPageComponentBase
                                 else
                                 {
                                     __builder7.OpenElement(43, "code");
+                                    // Keyed by event, so a new event gets a new element: the highlighting
+                                    // replaces the element's content, which Blazor then no longer updates.
+                                    __builder7.SetKey(_eventDetailDataView.EventId);
                                     // The language-json class is the marker the highlight function
                                     // uses to format the payload as JSON.
                                     __builder7.AddAttribute(44, "class", "language-json");
