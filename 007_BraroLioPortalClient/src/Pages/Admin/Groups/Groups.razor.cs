@@ -239,6 +239,7 @@ public class Groups : ComponentBase
         catch (Exception ex)
         {
             _DetailLoadingException = ex;
+            _current = new SelectedGroupModel(model);
         }
 
         StateHasChanged();
@@ -252,8 +253,7 @@ public class Groups : ComponentBase
             PageSize = 1000
         });
 
-        // When the API returns no items, the old _groups and _loading are left unchanged, so a
-        // list that was already loaded stays on screen.
+        // When the API returns no items, the list, the selection and the tabs are cleared.
         if (list.Items.Any())
         {
             _groups.Clear();
@@ -286,6 +286,9 @@ public class Groups : ComponentBase
                         _loading = false;
                         return;
                     }
+
+                    await this.GetDetail(_selected);
+                    _current = new SelectedGroupModel(_selected);
                 }
                 else
                 {
@@ -306,6 +309,15 @@ public class Groups : ComponentBase
                 _groups.Clear();
 
             _loading = false;
+        }
+        else
+        {
+            _groups.Clear();
+            _selected = null;
+            _current = new SelectedGroupModel();
+            TabViews = [];
+            _loading = false;
+            StateHasChanged();
         }
     }
 
@@ -388,9 +400,12 @@ public class Groups : ComponentBase
         // The saved values are restored from the list entry whose id matches _current. A group
         // that is missing from _groups makes gr null.
         var gr = _groups.FirstOrDefault(gr => gr.Id == this._current.GroupId);
-        this._current.GroupName = gr!.Source.GroupName;
-        this._current.GroupDescription = gr.Source.GroupDescription;
-        this._current.GroupType = gr.Source.GroupType;
+        if (gr != null)
+        {
+            this._current.GroupName = gr.Source.GroupName;
+            this._current.GroupDescription = gr.Source.GroupDescription;
+            this._current.GroupType = gr.Source.GroupType;
+        }
         this.OnSwitchEditMode();
         return Task.FromResult(true);
     }
@@ -407,6 +422,7 @@ public class Groups : ComponentBase
         if (await this.DialogService.ConfirmDelete())
         {
             this._inProgress = true;
+            this._groupDeleteError = false;
             this.StateHasChanged();
 
             try
@@ -421,9 +437,10 @@ public class Groups : ComponentBase
             }
             catch (Exception)
             {
-                // On failure _inProgress stays true, so the list and buttons remain disabled, and
-                // the error flag is never cleared.
+                // On failure the error flag is set and the list and buttons are enabled again.
                 this._groupDeleteError = true;
+                this._inProgress = false;
+                this.StateHasChanged();
                 return;
             }
         }
@@ -498,6 +515,7 @@ public class Groups : ComponentBase
         // _current is rebuilt from _selected, which discards any unsaved edits held on _current.
         _current = new SelectedGroupModel(_selected!);
         _current.UserList = await GetUsersList(_userQuery);
+        _selected!.UserList = _current.UserList;
         RenderTabView();
         StateHasChanged();                
     }
