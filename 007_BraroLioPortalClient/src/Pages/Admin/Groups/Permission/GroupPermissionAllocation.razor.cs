@@ -102,7 +102,7 @@ public class GroupPermissionAllocation : MenuPageComponentBase
                 {
                     Color = Color.Info,
                     Name = ToolButtonAddNewGrants,
-                    ToolTip = "Add Resources to Group " + GroupData1.GroupName,
+                    ToolTip = "Add Resources to Group " + GroupData1?.GroupName,
                     Icon = @"<path d=""M0 0h24v24H0z"" fill=""none""/><path d=""M19 13h-6v6h-2v-6H5v-2h6V5h2v6h6v2z""/>",
                     Permission = new AlsalioPermissionParameter
                     {
@@ -398,7 +398,7 @@ public class GroupPermissionAllocation : MenuPageComponentBase
         {
             {"GroupId", GroupId},
             {"OrgCode", AlsalioPortalService.OrgCode},
-            {"GroupName", GroupData1.GroupName},
+            {"GroupName", GroupData1?.GroupName},
             {"ExistingGrantIds", Grants.Select(us => us.GrantId).ToList()},
         }, new DialogOptions()
         {
