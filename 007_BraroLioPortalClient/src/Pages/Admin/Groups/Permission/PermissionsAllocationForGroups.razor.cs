@@ -58,6 +58,8 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
 
         private List<GrantItemDto> _existingGrants = new List<GrantItemDto>();
 
+        private bool _grantsLoaded = false;
+
         /// <summary>
         /// Static, so the value is shared by every instance of this component in the app. It holds
         /// the group whose grants were last loaded, and OnParametersSetAsync compares against it to
@@ -116,15 +118,17 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
             if (GroupData!.GroupId == 0)
             {
                 GrantsList.Clear();
+                GroupId = 0;
                 return;
             }
-            // The list is fetched only when the selected group changes. Other parameter updates,
-            // such as CanEditGroup, reuse the list already loaded.
-            if (GroupData.GroupId != GroupId)
+            // The list is fetched only when the selected group changes or this instance has not
+            // loaded it yet. Other parameter updates, such as CanEditGroup, reuse the list already loaded.
+            if (GroupData.GroupId != GroupId || !_grantsLoaded)
             {
                 _loading = true;
                 GrantsList.Clear();
                 GrantsList = await GetGrantListDataAsync(_grantQuery);
+                _grantsLoaded = true;
                 _loading = false;
             }
 
