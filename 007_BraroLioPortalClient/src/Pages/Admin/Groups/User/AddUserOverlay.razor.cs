@@ -100,7 +100,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                     
                     _userCounter += 1000;
                 }
-                while (_userCounter > ExistingUserIds.Count);
+                while (_userCounter <= ExistingUserIds.Count);
                 
                 // Set only after the loop finishes, so an exception thrown inside the loop leaves
                 // it false and the next request loads again.
