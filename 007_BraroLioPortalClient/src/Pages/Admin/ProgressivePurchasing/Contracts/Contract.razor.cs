@@ -131,6 +131,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
                 catch (Exception e)
                 {
                     Console.WriteLine(e.Message);
+                    ErrorMessage = "Unable to load agreement " + ContractNumber + ": " + e.Message;
                 }
             }
         }
