@@ -204,10 +204,10 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
             // All three permission checks are re-run each time parameters are set. Retail margin
             // read access decides whether the field is shown, and write access decides whether it
             // is editable.
-            _readAccessToRetailMargin = await _orgService.AllowedAccess("/org/pp/retailmargin", Permission.Read, true);
-            _writeAccessToRetailMargin = await _orgService.AllowedAccess("/org/pp/retailmargin", Permission.Write, true);
+            _readAccessToRetailMargin = _orgService is not null && await _orgService.AllowedAccess("/org/pp/retailmargin", Permission.Read, true);
+            _writeAccessToRetailMargin = _orgService is not null && await _orgService.AllowedAccess("/org/pp/retailmargin", Permission.Write, true);
             // This flag drives the ReadOnly state of the whole form and of the product selector.
-            _canEditAgreement = await _orgService.AllowedAccess("/org/pp/agreements", Permission.Write, true);
+            _canEditAgreement = _orgService is not null && await _orgService.AllowedAccess("/org/pp/agreements", Permission.Write, true);
         }
 
         private void OnSubmitTimeChanged(TimeSpan? newTime)
