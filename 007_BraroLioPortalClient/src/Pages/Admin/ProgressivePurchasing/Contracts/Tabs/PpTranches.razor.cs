@@ -107,8 +107,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
 
         private void SetUpContractPeriodList()
         {
-            // Factors are shown rounded to 2 places here, but to 4 after a save. A factor like
-            // 1.2345 therefore shows as 1.23 until it is edited.
+            // Factors are rounded to 4 places here, the same as after a save.
             _contractPeriods = [.. SelectedContract.PurchaseContractPeriods.Select(c => new ContractPeriodModel
             {
                 ContractPeriodCode = c.ProductPeriod.Code,
@@ -123,9 +122,9 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
                 IsSuspended = !c.Active,
                 PurchaseSwapContractList = c.PurchaseSwaps,
                 SelectedContractList = c.PurchaseSwaps?.Select(s => s.SwapContractId).ToList(),
-                Peak = Math.Round(c.PeakFactor,2),
-                OffPeak = Math.Round(c.OffPeakFactor,2),
-                Shoulder = Math.Round(c.ShoulderFactor,2),
+                Peak = Math.Round(c.PeakFactor,4),
+                OffPeak = Math.Round(c.OffPeakFactor,4),
+                Shoulder = Math.Round(c.ShoulderFactor,4),
                 ForceNominationDate = c.ProductPeriod.ForceNominationDate,
                 AnnualConsumption = c.AnnualConsumption,
                 MandatoryPercentage = c.MandatoryPercentage
@@ -214,7 +213,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
                 catch (Exception e)
                 {
                     ResetItem(item);
-                    SnackBar.Add(e.InnerException?.Message, Severity.Error);
+                    SnackBar.Add(e.InnerException?.Message ?? e.Message, Severity.Error);
                 }
             }
 
@@ -224,9 +223,9 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
             var missingSwaps = _itemBeforeEdit.PurchaseSwapContractList?.Where(x => item.SelectedContractList != null && !item.SelectedContractList.Contains(x.SwapContractId))
                 .Select(x => x.PurchaseSwapId).ToList();
 
-            // An empty list still reaches the permission check. Without delete access, the error
-            // is shown and the row is reset even when nothing would be deleted.
-            if (missingSwaps != null)
+            // An empty list skips the permission check, so nothing is reported or reset when
+            // nothing would be deleted.
+            if (missingSwaps != null && missingSwaps.Count > 0)
             {
 
                 if(await OrgService.AllowedAccess("/org/pp/purchaseContractPeriod/purchaseSwap", Permission.Delete))
@@ -248,7 +247,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
                             // A failure resets the row but does not stop the loop, so the
                             // remaining deletes and the inserts below still run.
                             ResetItem(item);
-                            SnackBar.Add(e.InnerException?.Message, Severity.Error);
+                            SnackBar.Add(e.InnerException?.Message ?? e.Message, Severity.Error);
                         }
                     }
                 }
@@ -282,7 +281,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
                     catch (Exception e)
                     {
                         ResetItem(item);
-                        SnackBar.Add(e.InnerException?.Message, Severity.Error);
+                        SnackBar.Add(e.InnerException?.Message ?? e.Message, Severity.Error);
                     }
                 }
                 // The reload runs once after all inserts, even when some of them failed.
@@ -309,9 +308,9 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
             }
             var updateDto = new PurchaseContractEnvironmentCertificatePeriodUpdateDto();
 
-            // The mandatory percentage is only sent when annual consumption changed. A row is
+            // Both values are sent when annual consumption or mandatory percentage changed. A row is
             // reported as unchanged otherwise, even if other fields differ.
-            if (_itemBeforeEdit.AnnualConsumption != item.AnnualConsumption)
+            if (_itemBeforeEdit.AnnualConsumption != item.AnnualConsumption || _itemBeforeEdit.MandatoryPercentage != item.MandatoryPercentage)
             {
                 hasChanges = true;
                 updateDto.AnnualConsumption = item.AnnualConsumption!.Value;
@@ -330,7 +329,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
                 catch (Exception e)
                 {
                     ResetItem(item);
-                    SnackBar.Add(e.InnerException?.Message, Severity.Error);
+                    SnackBar.Add(e.InnerException?.Message ?? e.Message, Severity.Error);
                 }
                 finally
                 {
