@@ -942,9 +942,12 @@ public class ProductDetailsForm : ComponentBase
                         continue;
 
                     select.OpenComponent<MudSelectItem<int?>>(254);
-                    // End years before the chosen start year are disabled. When no start year has
-                    // been chosen, the lifted comparison is false and every year stays selectable.
-                    select.AddComponentParameter(255, "Disabled", year < SelectedStartYear);
+                    // End years before the chosen start year are disabled, and for Financial periods
+                    // the start year itself is disabled too, since its 30 June precedes 1 July. When
+                    // no start year has been chosen, the lifted comparisons are false and every year
+                    // stays selectable.
+                    select.AddComponentParameter(255, "Disabled", year < SelectedStartYear
+                        || (SelectedProduct?.Period == ProductPeriodEnum.Financial && year == SelectedStartYear));
                     select.AddComponentParameter(256, "Value", (int?)year);
                     select.AddAttribute(257, "ChildContent", (RenderFragment)(option => option.AddContent(258, year)));
                     select.CloseComponent();
