@@ -1,10 +1,14 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Common.Services;
 using BraroLio.Portal.Client.Service;
+using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
@@ -13,6 +17,7 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Service;
 using BraroLio.Stubs.AsyncJobs;
 using BraroLio.Stubs.CoreMarket;
+using MudBlazor.Services;
 
 namespace BraroLio.Tests.Server;
 
@@ -151,6 +156,29 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
 
         await core.PpProductPeriod[period.Id].SuspendProductPeriodAsync(true);
         Assert.True((await core.PpProductPeriod[period.Code].DataAsync()).IsSuspended);
+    }
+
+    [Fact]
+    public async Task ProductSavedOnItsPageKeepsItsIcon()
+    {
+        var product = await Portal().Core.PpProduct.CreateAsync(new PpProductUpdateDto
+        {
+            MarketId = await EnvMarket(), Scheme = "S" + Key(), Region = "NSW", Unit = "$/Certificate", DatePeriod = "CY",
+            AvailableFrom = new DateOnly(2033, 1, 1), AvailableTo = new DateOnly(2033, 12, 31), TradingStartDate = 300,
+            TradingEndDays = 5, ProductStatusEnum = PPStatusEnum.Pending, Active = true, IconUrl = "/img/lgc.png",
+        });
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        ctx.Services.AddSingleton(sp => new AlsalioPortalService(new TenantConfig(), sp.GetRequiredService<NavigationManager>(), Portal(),
+            new MemoryCache(new MemoryCacheOptions()), new BraroLio.Portal.ClientSecurityService.ClientSecurityService()));
+        var cut = ctx.Render<BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Products.Products>(p => p.Add(c => c.ProductId, (int?)product.ProductId));
+
+        cut.WaitForAssertion(() => cut.FindAll("button").Single(b => b.TextContent.Trim() == "Save"), TimeSpan.FromSeconds(10));
+        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Save").Click();
+        cut.WaitForAssertion(() => Assert.Contains("Saved", cut.Markup), TimeSpan.FromSeconds(10));
+
+        Assert.Equal("/img/lgc.png", (await Portal().Core.PpProduct[product.ProductId].DataAsync()).IconUrl);
     }
 
     [Fact]

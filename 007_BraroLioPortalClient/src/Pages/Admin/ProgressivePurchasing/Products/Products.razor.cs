@@ -452,6 +452,7 @@ public class Products : AlsalioControlComponentBase
                 DaysToTradingEnd = model.Detail.TradingEndDays,
                 IsActive = model.Detail.Active,
                 Status = model.Detail.ProductStatus,
+                Icon = model.Detail.IconUrl,
                 ProductPeriods = model.Detail.ProductPeriods
             };
             StateHasChanged();
@@ -489,11 +490,14 @@ public class Products : AlsalioControlComponentBase
         if (_current != null)
         {
             var response = await PortalService.Api.Core.PpProduct[_current.ProductId].UpdateAsync(productToUpdate);
-            // The model is built from the response using the selection held before the list
-            // reload. The reload then refreshes the names and dates shown in the list.
+            // The model is built from the response. The reload then refreshes the names and dates
+            // shown in the list, and the selection moves to the reloaded entry.
             _current = ConvertToSelectedPpProductModel(response, _selectedValue);
             _previousSelectedValue = _selectedValue;
             await GetProductList();
+            _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId) ?? _selectedValue;
+            _current.SelectedItem = _selectedValue;
+            _previousSelectedValue = _selectedValue;
             StateHasChanged();
             return _current;
         }
@@ -510,6 +514,9 @@ public class Products : AlsalioControlComponentBase
             _current = ConvertToSelectedPpProductModel(response, _selectedValue);
             _previousSelectedValue = _selectedValue;
             await GetProductList();
+            _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId) ?? _selectedValue;
+            _current.SelectedItem = _selectedValue;
+            _previousSelectedValue = _selectedValue;
             StateHasChanged();
         }
         return _current;
