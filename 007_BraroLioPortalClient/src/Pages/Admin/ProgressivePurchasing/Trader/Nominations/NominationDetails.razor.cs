@@ -48,6 +48,7 @@ public class NominationDetails : ComponentBase
     private bool _showHistory;
     private UserItemDto? _selectedCustomerForOffer;
     private DateTime? _extendResponseDateTime;
+    private string? _loadedNominationNumber;
 
     /// <summary>
     /// Gets or sets the org code for the organization.
@@ -231,6 +232,18 @@ public class NominationDetails : ComponentBase
             await _orgService.AllowedAccess("/org/pp/comments", Permission.Write, true);
         _showHistory =
             await _orgService.AllowedAccess("/org/pp/history", Permission.Read, true);
+        if (_loadedNominationNumber is not null && _loadedNominationNumber != NominationNumber)
+        {
+            _breadCrumbs = new List<BreadcrumbItem>
+            {
+                new("Home", _navManager?.GetOrgUrl("/Home")),
+                new("Nominations", _navManager?.GetOrgUrl("/Trader/Nominations")),
+                new(NominationNumber, null, true)
+            };
+            _selectedAssignee = new UserItemDto();
+            _assigneeErrorMessage = string.Empty;
+            await GetDataAsync();
+        }
         StateHasChanged();
     }
 
@@ -306,6 +319,7 @@ public class NominationDetails : ComponentBase
     {
             _loading = true;
             StateHasChanged();
+            _loadedNominationNumber = NominationNumber;
             _nominationDto = await _orgService.Api.ContractNomination[NominationNumber]
                 .DataAsync();
 
