@@ -351,33 +351,49 @@ public partial class Nominations : ComponentBase
     private async void OnLookupNominations()
     {
         _loading = true;
-        // A new search always restarts at page 1 and replaces the current rows instead of
-        // appending to them.
-        _queryDto.PageNum = 1;
+        try
+        {
+            // A new search always restarts at page 1 and replaces the current rows instead of
+            // appending to them.
+            _queryDto.PageNum = 1;
 
-        BuildQueryDto();
-        _contractNominations = await GetContractNominations();
+            BuildQueryDto();
+            _contractNominations = await GetContractNominations();
 
-        _loading = false;
-        _alsalioDataGrid.OnResetClick();
-        StateHasChanged();
+            _alsalioDataGrid.OnResetClick();
+        }
+        catch (Exception)
+        {
+        }
+        finally
+        {
+            _loading = false;
+            StateHasChanged();
+        }
     }
 
     private async void OnLoadMoreNominations()
     {
         _loading = true;
-
-        // The next page number comes from the last page the server returned, not from
-        // _queryDto.PageNum. The filters stay those of the last Search, because BuildQueryDto is
-        // not called here.
-        _queryDto.PageNum = _currentPage + 1;
-        var nextPage = await GetContractNominations();
-        // Rows from the new page are appended, so the count in the toolbar grows with each Load
-        // more.
-        _contractNominations = _contractNominations.Concat(nextPage).ToList();
-
-        _loading = false;
-        StateHasChanged();
+        try
+        {
+            // The next page number comes from the last page the server returned, not from
+            // _queryDto.PageNum. The filters stay those of the last Search, because BuildQueryDto is
+            // not called here.
+            _queryDto.PageNum = _currentPage + 1;
+            var nextPage = await GetContractNominations();
+            // Rows from the new page are appended, so the count in the toolbar grows with each Load
+            // more.
+            _contractNominations = _contractNominations.Concat(nextPage).ToList();
+        }
+        catch (Exception)
+        {
+        }
+        finally
+        {
+            _loading = false;
+            StateHasChanged();
+        }
     }
     
     private ContractNominationViewModel ToViewModel(ContractNominationItemDto itemDto)
