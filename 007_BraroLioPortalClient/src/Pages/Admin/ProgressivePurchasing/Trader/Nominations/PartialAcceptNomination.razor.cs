@@ -441,7 +441,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
             // The item's own volume is added back so it can be re-entered without failing the
             // maximum check. A remainder of 20 plus an item of 30 allows up to 50 while editing.
             // Cancel or a save recomputes the maximum from the total.
-            _maxVolume = _maxVolume + acceptedQuantity.Volume;
+            _maxVolume = (int)RequestedVolume - _totalAcceptedVolume + acceptedQuantity.Volume;
             _updateButtonRef?.ResetButton();
         }
 
@@ -492,9 +492,11 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                 // unchanged.
                 if (!result) return;
 
+                var deleted = false;
                 try
                 {
                     var response = await _orgService.Api.ContractNomination[NominationNumber].DeleteNominationOfferAsync(acceptedQuantity.AcceptanceId);
+                    deleted = response;
                     if (response)
                     {
                         // After a successful delete, the nomination is fetched again and passed to
@@ -510,6 +512,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                 {
                     Snackbar.ShowSnackBar("Item deletion failed. " + ex.Message, Severity.Error);
                 }
+                if (!deleted) return;
             }
 
             _partiallyAcceptedQuantities.RemoveAll(p => p.Index == indexToDelete);
