@@ -43,6 +43,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
 
         private bool _fetchedData = false;
         private bool _isFirstLoad = true;
+        private bool _queryChanged;
 
 
         protected override async Task OnInitializedAsync()
@@ -102,6 +103,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
         /// </summary>
         private async void OnLookupActivities()
         {
+            _queryChanged = false;
             _loading = true;
             _ActivityQuery.PageNum = 1;
             activities.Clear();
@@ -145,6 +147,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
         private async Task FilterValuesChanged(Dictionary<string, string> values)
         {
             _ActivityQuery = ToActivityQueryDto(values);
+            _queryChanged = true;
 
             await Task.CompletedTask;
         }
@@ -158,6 +161,12 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
 
         private async void OnLoadMoreActivities()
         {
+            // After a filter change the rows no longer match the query, so start again from page 1.
+            if (_queryChanged)
+            {
+                OnLookupActivities();
+                return;
+            }
             _loading = true;
             // The next page is based on the page number the server last returned, not on a local
             // counter.
