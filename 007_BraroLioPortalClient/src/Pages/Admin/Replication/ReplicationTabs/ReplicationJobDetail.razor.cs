@@ -168,16 +168,26 @@ public partial class ReplicationJobDetail : IDisposable
         }
         try
         {
-            var details = await PortalService.Api.Core.AsyncJob.GetJobInstanceDetail(jobDetails.InstanceId);
-            jobDetails = details;
-            CreateChildItems();
-            await InvokeAsync(StateHasChanged);
-            // Polling stops by itself once the job is no longer running.
-            if (!jobDetails.IsRunning && timer != null)
+            var instanceId = jobDetails.InstanceId;
+            var currentTimer = timer;
+            var details = await PortalService.Api.Core.AsyncJob.GetJobInstanceDetail(instanceId);
+            await InvokeAsync(async () =>
             {
-                await timer.DisposeAsync();
-                timer = null;
-            }
+                // A tick that belongs to a job or timer that has since been replaced is dropped.
+                if (timer != currentTimer || jobDetails?.InstanceId != instanceId)
+                {
+                    return;
+                }
+                jobDetails = details;
+                CreateChildItems();
+                StateHasChanged();
+                // Polling stops by itself once the job is no longer running.
+                if (!jobDetails.IsRunning && timer != null)
+                {
+                    await timer.DisposeAsync();
+                    timer = null;
+                }
+            });
         }
         catch (Exception)
         {
