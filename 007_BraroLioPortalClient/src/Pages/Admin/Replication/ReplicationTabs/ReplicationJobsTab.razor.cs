@@ -62,7 +62,7 @@ public class ReplicationJobsTab: ComponentBase
 
         Console.WriteLine("Mrthod hit");
 
-        // The list is replaced rather than appended, so each load shows only the requested page.
+        // The first load replaces the list; later pages are appended by Load more.
         jobInstances = await GetJobInstanceItems();
         _loading = false;
         StateHasChanged();
@@ -82,7 +82,7 @@ public class ReplicationJobsTab: ComponentBase
             _currentPage = queryResult.PageNum;
             // Load more is shown whenever the current page isn't the last one; with 2500 runs at
             // 1000 per page, page 1 of 3 shows it and page 3 of 3 hides it.
-            _showLoadMore = !(_totalPage == _currentPage);
+            _showLoadMore = _totalPage > _currentPage;
             foreach (var item in queryResult.Items)
             {
                 jobInstanceList.Add((ReplicationJobInstancesViewModel)item);
@@ -260,6 +260,23 @@ public class ReplicationJobsTab: ComponentBase
             columns.CloseComponent();
         }));
         builder.CloseComponent();
+
+        if (_showLoadMore)
+        {
+            builder.OpenComponent<MudButton>(52);
+            builder.AddComponentParameter(53, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, LoadMore));
+            builder.AddAttribute(54, "ChildContent", (RenderFragment)(b => b.AddContent(55, "Load more")));
+            builder.CloseComponent();
+        }
+    }
+
+    private async Task LoadMore()
+    {
+        ((QueryRequest)_jobInstancesQuery).PageNum = _currentPage + 1;
+        var more = await GetJobInstanceItems();
+        jobInstances = jobInstances.Concat(more).ToList();
+        _loading = false;
+        StateHasChanged();
     }
 
     /// <summary>
