@@ -85,7 +85,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
             {
                 _selectedItem = found;
                 StateHasChanged();
-                await NodeSelected(found);
+                await RefreshData(found.Id);
             }
         }
 
@@ -98,7 +98,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
             {
                 _selectedItem = found;
                 StateHasChanged();
-                await NodeSelected(found);
+                await RefreshData(found.Id);
             }
         }
 
