@@ -105,10 +105,11 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
             query.PageSize = 1000; // Fetch a large number of items for summary
 
             var response = await fetcher.GetReplicationJobNodeSummary(query);
+            nodeSummary.Clear();
             foreach (var item in response.Items)
             {
-                // Each call appends to nodeSummary without clearing it, so a second load while the
-                // component stays alive would list the same rows twice.
+                // Each call replaces the contents of nodeSummary, so a second load while the
+                // component stays alive lists each row once.
                 nodeSummary.Add((ReplicationNodeSummaryViewModel)item);
             }
         }
