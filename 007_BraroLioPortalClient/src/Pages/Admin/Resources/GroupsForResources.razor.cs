@@ -395,6 +395,7 @@ public class GroupsForResources : ComponentBase
         }
         catch (Exception e)
         {
+            _isSuccess = false;
             _errorMessage = "Error while adding this group to the selected resource";
         }
 
@@ -427,6 +428,7 @@ public class GroupsForResources : ComponentBase
             }
             catch (Exception e)
             {
+                _isSuccess = false;
                 _errorMessage = "Error while deleting this user from the selected group";
             }
 
