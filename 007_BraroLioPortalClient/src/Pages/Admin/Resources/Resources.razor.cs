@@ -165,9 +165,9 @@ public partial class Resources : ComponentBase
     /// </summary>
     private HashSet<TreeItemData> TrimTree(HashSet<TreeItemData> result, TreeItemData parent, string search)
     {
-        // This assumes ResourceName is set on every node in the tree; a null name would throw
-        // here, while the tree builder passes "" only for the title.
-        if (parent.Source.ResourceName.Contains(search, StringComparison.OrdinalIgnoreCase))
+        // A node whose ResourceName is null is treated as having an empty name, matching the
+        // "" the tree builder passes for the title.
+        if ((parent.Source.ResourceName ?? "").Contains(search, StringComparison.OrdinalIgnoreCase))
         {
             parent.IsExpanded = true;
             result.Add(parent);
@@ -176,7 +176,7 @@ public partial class Resources : ComponentBase
         {
             foreach (var child in parent.TreeItems)
             {
-                if (child.Source.ResourceName.Contains(search, StringComparison.OrdinalIgnoreCase))
+                if ((child.Source.ResourceName ?? "").Contains(search, StringComparison.OrdinalIgnoreCase))
                 {
                     result.Add(child);
                 }
