@@ -185,7 +185,7 @@ namespace BraroLio.Portal.Client.Pages.Home
                     if (_selectedCustomer is not null && !string.IsNullOrEmpty(_selectedCustomer.CustomerCode))
                     {
                         await GetAccountsForCustomer(CustomerCode);
-                        if (_accountList.Length > 0)
+                        if (_accountList?.Length > 0)
                         {
                             // If the account number is not in the list, the fallback is an empty
                             // view model, so the selected account is never null.
