@@ -56,9 +56,10 @@ public class Index : ComponentBase
         // on the login result.
         var login = await AlsalioPortalService.LoginAsync(auth.User, false);
         if (_navigationInProgress) return;
-        // The invitation step may start a navigation, yet org navigation below still runs
-        // afterwards.
+        // The invitation step may start a navigation, in which case org navigation below is
+        // skipped.
         await HandleInvitationAsync(login);
+        if (_navigationInProgress) return;
 
         if (login.Orgs.Count > 0)
         {
@@ -88,12 +89,14 @@ public class Index : ComponentBase
         var orgCode = SessionStorage?.GetItemAsString("OrgCode") ?? string.Empty;
         if (!string.IsNullOrEmpty(orgCode) && !string.IsNullOrEmpty(invitationToken))
         {
+            _navigationInProgress = true;
             NavigationExtensions.NavigateInvitationAccept(AlsalioPortalService.Navigation().Manager, orgCode, invitationToken);
         }
         else if(!string.IsNullOrEmpty(login.InvitationLink))
         {
             // A full reload is forced so the invitation link is loaded fresh rather than routed
             // inside the running app.
+            _navigationInProgress = NavManager != null;
             NavManager?.NavigateTo(login.InvitationLink, forceLoad: true);
         }
         await Task.CompletedTask;
