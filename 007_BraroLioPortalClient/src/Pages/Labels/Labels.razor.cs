@@ -263,8 +263,8 @@ public partial class Labels : ComponentBase
     private Task GoToEntityWithLabelQuery(string labelName)
     {
         // Opens the entity list filtered by this label, e.g. "/Org/ABC/Account?Labels=Urgent"; the
-        // name is inserted as given.
-        NavManager?.NavigateTo($"/Org/{OrgCode}/{EntityType}?Labels={labelName}");
+        // name is escaped as a query string value.
+        NavManager?.NavigateTo($"/Org/{OrgCode}/{EntityType}?Labels={Uri.EscapeDataString(labelName)}");
         return Task.CompletedTask;
     }
 }
