@@ -310,8 +310,16 @@ public partial class Sites : MenuPageComponentBase
 
     private async void OnLookupSites()
     {
-        _siteItems = await GetSiteItems();
-        StateHasChanged();
+        try
+        {
+            _siteItems = await GetSiteItems();
+            StateHasChanged();
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e);
+            SnackBar.ShowSnackBar("Failed to load the sites", MudBlazor.Severity.Error);
+        }
     }
     
     /// <summary>
