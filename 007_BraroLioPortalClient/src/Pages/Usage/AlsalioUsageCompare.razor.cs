@@ -50,9 +50,9 @@ public partial class AlsalioUsageCompare : ComponentBase
     #region PRIVATE METHODS
     private void OnChangeViewMode(bool isSingleView)
     {
-        // Stores the inverse of the toolbar's flag, so a true value from the toolbar shows the
-        // comparison grid, not the single one.
-        _isSingleView = !isSingleView;
+        // Stores the toolbar's flag, so a true value from the toolbar shows the
+        // single charts, not the comparison grid.
+        _isSingleView = isSingleView;
         StateHasChanged();
     }
 
