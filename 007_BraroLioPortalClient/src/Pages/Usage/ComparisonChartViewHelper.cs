@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using Plotly.Blazor;
 using Plotly.Blazor.ConfigLib;
@@ -553,7 +554,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
                              }
 
                              return 0.0;
-                         }).ToString())
+                         }).ToString(CultureInfo.InvariantCulture))
                          .RootElement).ToArray())
             {
                 demandvalues.Add(group);
@@ -582,10 +583,9 @@ namespace BraroLio.Portal.Client.Pages.Usage
 
                              return 0;
                          });
-                         // The sum is formatted with the current culture before it is parsed as
-                         // JSON, so a culture that writes a decimal comma produces text that
-                         // JsonDocument rejects.
-                         return JsonDocument.Parse(groupSum.ToString()
+                         // The sum is formatted with the invariant culture before it is parsed as
+                         // JSON, so the text is always a valid JSON number.
+                         return JsonDocument.Parse(groupSum.ToString(CultureInfo.InvariantCulture)
                              ).RootElement;
                      })
                          .ToArray())
