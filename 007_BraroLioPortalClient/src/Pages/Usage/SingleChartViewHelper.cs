@@ -66,13 +66,16 @@ namespace BraroLio.Portal.Client.Pages.Usage
                         case "2":
                             totalUsageShoulder.Add(item[1]);
                             break;
-                        // A row with no recognised segment still gets an x slot, with nulls in the
-                        // peak and off-peak series so they stay aligned with x. The shoulder,
-                        // generation and demand series get no entry here.
+                        // A row with no recognised segment still gets an x slot, with nulls in
+                        // every series so they stay aligned with x.
                         default:
                             x.Add(item[0]);
                             totalUsagePeak.Add(null);
                             totalUsageOffPeak.Add(null);
+                            totalUsageShoulder.Add(null);
+                            generationTotal.Add(null);
+                            peakDemand.Add(null);
+                            offPeakDemand.Add(null);
                             break;
                     }
             }
