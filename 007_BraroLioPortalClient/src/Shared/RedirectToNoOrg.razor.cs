@@ -289,7 +289,7 @@ public class RedirectToNoOrg : ComponentBase
             this.ErrorMessage = "Failed to accept the invitation.";
         if (!string.IsNullOrEmpty(this.ErrorMessage))
         {
-            ErrorMessage = "";
+            return;
         }
         // Drops the stored "OrgCode" and "InvitationToken" entries before leaving, so a later
         // visit does not pick them up again.
