@@ -52,8 +52,8 @@ public partial class RedirectToSignup : AppPageComponentBase
         catch (Exception ex)
         {
             NavManager?.NavigateErrorPage(ex.Message);
-            // Rethrown after the error page navigation, so the failure still reaches the caller.
-            throw;
+            // The error page navigation reports the failure; the exception is not rethrown.
+            return;
         }
     }
 }
