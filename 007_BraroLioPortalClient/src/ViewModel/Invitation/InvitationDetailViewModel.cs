@@ -53,7 +53,6 @@ public class InvitationDetailViewModel
     /// </summary>
     public bool IsRejected { get; set; }
 
-    [JsonConverter(typeof(JsonStringEnumConverter))]
     public string StatusHelperText { get; set; } = string.Empty;
 
     /// <summary>
