@@ -323,10 +323,9 @@ namespace BraroLio.MarketIntegration
         private static List<StandingDataMeters> DiscoGetStandingDataMeters(XmlDocument doc)
         {
             var results = new List<StandingDataMeters>();
-            // Selects only Meter elements with no RegisterConfiguration child. A meter that
-            // carries registers is not returned as a meter record; its registers are read by
-            // DiscoGetStandingDataRegisters.
-            var rowNodes = doc.SelectNodes("//NMIStandingData/MeterRegister/Meter[not(RegisterConfiguration)]");
+            // Selects every Meter element, with or without a RegisterConfiguration child. A
+            // meter's registers are read separately by DiscoGetStandingDataRegisters.
+            var rowNodes = doc.SelectNodes("//NMIStandingData/MeterRegister/Meter");
 
             if (rowNodes is null)
             {

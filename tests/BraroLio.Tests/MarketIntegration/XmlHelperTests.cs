@@ -50,8 +50,8 @@ public class XmlHelperTests
         Assert.Equal(new[] { "LNSP", "FRMP" }, data.StandingDataRoles.Select(r => r.Role));
         Assert.All(data.StandingDataRoles, r => Assert.Equal("6001234567", r.Nmi));
         Assert.Equal("E1", Assert.Single(data.StandingDataDataStreams).Suffix);
-        // A meter that carries registers is read as registers only.
-        Assert.Equal("M1", Assert.Single(data.StandingDataMeters).SerialNumber);
+        // A meter that carries registers is read as a meter too.
+        Assert.Equal(new[] { "M1", "M2" }, data.StandingDataMeters.Select(m => m.SerialNumber));
         var register = Assert.Single(data.StandingDataMeterRegisters);
         Assert.Equal("M2", register.SerialNumber);
         Assert.Equal("6001234567", register.Nmi);
