@@ -85,12 +85,13 @@ namespace BraroLio.Common.Services
         }
 
         /// <summary>
-        /// The stream is returned whatever the status, so an error body can be read as file
-        /// content.
+        /// The stream is returned only on a success status; otherwise default is returned.
         /// </summary>
         public async Task<Stream> GetStreamAsync(string url)
         {
             HttpResponseMessage response = await _httpClient.GetAsync(url);
+            if (!response.IsSuccessStatusCode)
+                return default;
             if (response.Headers.TryGetValues("Content-Disposition", out var contentDispositionValues))
             {
                 var contentDispositionHeaderValues = contentDispositionValues
