@@ -90,7 +90,7 @@ namespace Common.Models
               );
                     break;
                 default:
-                    Message = ex.Message;
+                    Message = "Unexpected Error occurred";
                     StatusCode = HttpStatusCode.InternalServerError;
                     Title = "Unexpected Error";
                     break;
