@@ -135,10 +135,10 @@ namespace BraroLio.Portal.Controls
             builder.AddComponentParameter(9, "Fixed", false);
             builder.AddComponentParameter(10, "Anchor", Anchor.Right);
             builder.AddComponentParameter(11, "Elevation", 0);
-            // Mini variant with Open bound to _drawerOpen, so the drawer is shown and hidden only
+            // Persistent variant with Open bound to _drawerOpen, so the drawer is shown and hidden only
             // through this flag. OpenChanged keeps the flag in step when MudDrawer changes its own
             // state.
-            builder.AddComponentParameter(12, "Variant", DrawerVariant.Mini);
+            builder.AddComponentParameter(12, "Variant", DrawerVariant.Persistent);
             builder.AddComponentParameter(13, "Open", _drawerOpen);
             builder.AddComponentParameter(14, "OpenChanged", EventCallback.Factory.Create<bool>(this, value => { _drawerOpen = value; }));
             builder.AddAttribute(15, "ChildContent", (RenderFragment)(drawerBuilder =>
