@@ -11,8 +11,8 @@ namespace BraroLio.Portal.Controls
         private string _style = string.Empty;
 
         /// <summary>
-        /// Style is built once in OnInitialized, so later changes to Style, FontWeight or
-        /// ThemeColor are not reflected in _style.
+        /// Style is rebuilt in OnParametersSet, so later changes to Style, FontWeight or
+        /// ThemeColor are reflected in _style.
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -77,7 +77,7 @@ namespace BraroLio.Portal.Controls
         /// then color, each ending in ";". For example, Style "margin:0" with Bold gives
         /// "margin:0;font-weight:700;".
         /// </summary>
-        protected override void OnInitialized()
+        protected override void OnParametersSet()
         {
             _style = PrefixStyle(Style);
             if (FontWeight != null)
@@ -90,7 +90,7 @@ namespace BraroLio.Portal.Controls
                 var color = $"color:{ThemeColor};";
                 _style += color;
             }
-            base.OnInitialized();
+            base.OnParametersSet();
         }
 
         /// <summary>
