@@ -100,6 +100,12 @@ namespace BraroLio.Portal.Controls
 
         private List<TransactionViewModel> FilteredItems { get; set; } = new List<TransactionViewModel>();
 
+        protected override void OnParametersSet()
+        {
+            base.OnParametersSet();
+            FilteredItems = ApplyFilter();
+        }
+
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             // The sequence numbers are fixed per call site so the renderer can match frames
@@ -108,8 +114,8 @@ namespace BraroLio.Portal.Controls
             builder.OpenComponent<AlsalioDataGrid<TransactionViewModel>>(0);
             builder.AddComponentParameter(1, "Loading", Loading);
             // The grid gets FilteredItems only while at least one flag is set, and gets Items
-            // otherwise. FilteredItems is recomputed only when a filter is set or cleared, not
-            // when Items changes. Any new filter flag must be added to this condition and to
+            // otherwise. FilteredItems is recomputed when a filter is set or cleared and when
+            // parameters change. Any new filter flag must be added to this condition and to
             // ApplyFilter.
             builder.AddComponentParameter(2, "Items",
                 _dateFilterApplied || _amountFilterApplied || _dueDateFilterApplied || _outStandingFilterApplied || _typeFilterApplied
@@ -278,11 +284,12 @@ namespace BraroLio.Portal.Controls
 
         private void BuildColumns(RenderTreeBuilder builder)
         {
-            builder.OpenComponent<PropertyColumn<TransactionViewModel, string>>(0);
-            // This column's value is the formatted text, so sorting and filtering on it work on
-            // strings such as "05-Mar-2024", not on dates.
-            builder.AddComponentParameter(1, "Property", (Expression<Func<TransactionViewModel, string>>)(x => x.Date.ToString("dd-MMM-yyyy")));
+            builder.OpenComponent<PropertyColumn<TransactionViewModel, DateTime>>(0);
+            // This column's value is the date itself, so sorting and filtering work on dates,
+            // while Format shows text such as "05-Mar-2024".
+            builder.AddComponentParameter(1, "Property", (Expression<Func<TransactionViewModel, DateTime>>)(x => x.Date));
             builder.AddComponentParameter(2, "Title", "Date");
+            builder.AddComponentParameter(33, "Format", "dd-MMM-yyyy");
             builder.CloseComponent();
 
             builder.OpenComponent<TemplateColumn<TransactionViewModel>>(3);

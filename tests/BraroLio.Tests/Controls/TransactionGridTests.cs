@@ -2,6 +2,7 @@ using Bunit;
 using MudBlazor;
 using MudBlazor.Services;
 using BraroLio.Portal.Controls;
+using BraroLio.Portal.Controls.ViewModels.Finance;
 
 namespace BraroLio.Tests.Controls;
 
@@ -22,5 +23,25 @@ public class TransactionGridTests
         popovers.WaitForAssertion(() => popovers.FindAll(".mud-list-item").First(i => i.TextContent.Contains("Amount")).Click());
 
         dialogs.WaitForAssertion(() => Assert.Contains("Enter Range", dialogs.Markup));
+    }
+
+    [Fact]
+    public async Task DateColumn_Sort_OrdersRowsByDate()
+    {
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        ctx.Render<MudPopoverProvider>();
+        List<TransactionViewModel> items =
+        [
+            new() { Date = new DateTime(2024, 3, 5), Description = "March invoice" },
+            new() { Date = new DateTime(2024, 2, 10), Description = "February invoice" },
+        ];
+        var cut = ctx.Render<AlsalioTransactionGrid>(p => p.Add(g => g.Items, items).Add(g => g.OrgCode, "demo"));
+
+        cut.FindAll("th").First(h => h.TextContent.Trim() == "Date").QuerySelector(".sortable-column-header")!.Click();
+
+        cut.WaitForAssertion(() => Assert.Equal(["10-Feb-2024", "05-Mar-2024"],
+            cut.FindAll("tbody td").Select(td => td.TextContent.Trim()).Where(text => text.EndsWith("-2024"))));
     }
 }
