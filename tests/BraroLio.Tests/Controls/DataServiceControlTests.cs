@@ -2,9 +2,12 @@ using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Primitives;
 using MudBlazor.Services;
+using Plotly.Blazor.Traces;
+using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.Service.Interfaces;
 using BraroLio.Portal.Controls.DataService;
 using BraroLio.Portal.Model.Constants;
+using BraroLio.Portal.Model.Models.DataServices;
 
 namespace BraroLio.Tests.Controls;
 
@@ -31,5 +34,26 @@ public class DataServiceControlTests
         var queries = sent.Select(call => ((IEnumerable<KeyValuePair<string, StringValues>>)call.Args![2]!).ToDictionary(a => a.Key, a => a.Value.ToString())).ToList();
         Assert.All(queries, query => Assert.Equal("ACC-1", query["account"]));
         Assert.Equal(["Consumption (E)", "Generation (B)"], queries.Select(query => query["values"]).Order());
+    }
+
+    [Fact]
+    public void The_heat_map_shows_each_day_on_the_row_of_its_date()
+    {
+        var result = new DataResult
+        {
+            Columns = [new("ReadDateTime"), new("Series"), new("Consumption (E)")],
+            Data =
+            [
+                [new DateTime(2024, 1, 1, 0, 0, 0), "E1", 10],
+                [new DateTime(2024, 1, 1, 1, 0, 0), "E1", 10],
+                [new DateTime(2024, 1, 2, 0, 0, 0), "E1", 50],
+                [new DateTime(2024, 1, 2, 1, 0, 0), "E1", 50],
+            ],
+        };
+
+        var heatMap = (HeatMap)result.GetHeatMap().traces.Single();
+
+        Assert.Equal(["2024-01-01", "2024-01-02"], heatMap.Y);
+        Assert.Equal([10m, 50m], heatMap.Z.Cast<List<object>>().Select(row => (decimal)row[0]));
     }
 }

@@ -433,9 +433,9 @@ public static class PlotlyExtensions
                         }
                         //Transpose and roll to 3 decimals
                         var z= new List<object>();
-                        // Rows are emitted from the last y name to the first, while X and Y keep
+                        // Rows are emitted in y name order, while X and Y keep
                         // their original order.
-                        for (int y = yNames.Length - 1; y >= 0; y--)
+                        for (int y = 0; y < yNames.Length; y++)
                         {
                             var zLine = new List<object>();
                             for (int x = 0; x < xNames.Length; x++)
@@ -521,7 +521,7 @@ public static class PlotlyExtensions
                     }
                     //Transpose and roll to 3 decimals
                     var z= new List<object>();
-                    for (int y = yNames.Length - 1; y >= 0; y--)
+                    for (int y = 0; y < yNames.Length; y++)
                     {
                         var zLine = new List<object>();
                         for (int x = 0; x < xNames.Length; x++)
@@ -679,8 +679,8 @@ public static class PlotlyExtensions
         var traceName = dataResult.Columns[2].Name ?? "";
         //Transpose and roll to 3 decimals
         var z= new List<object>();
-        // Rows are built from the last y name to the first, and empty cells are null.
-        for (int y = yNames.Length - 1; y >= 0; y--)
+        // Rows are built in y name order, and empty cells are null.
+        for (int y = 0; y < yNames.Length; y++)
         {
             var zLine = new List<object>();
             for (int x = 0; x < xNames.Length; x++)
