@@ -30,10 +30,9 @@ namespace BraroLio.Portal.Controls.Dashboard
         private string _searchString = string.Empty;
         private int _maxLevel = 0;
         /// <summary>
-        /// Static, so the last recorded account number is shared by every AccountSelector instance,
-        /// and Reset clears it for all of them.
+        /// The last account number recorded by this AccountSelector instance; Reset clears it.
         /// </summary>
-        private static string _selectedAccount = string.Empty;
+        private string _selectedAccount = string.Empty;
         private Dictionary<int, int> _fontWeightMapping = new Dictionary<int, int>();
         
         protected override async Task OnParametersSetAsync()
