@@ -478,8 +478,8 @@ namespace BraroLio.Portal.Controls.Dashboard
             _dailyFinalValues = result.Final;
             _dailyLastYearValues = result.LastYear;
 
-            // Sums every daily series, including last year's values, into one total per day. Each
-            // non-null series must be at least as long as the time list.
+            // Sums every daily series, excluding last year's comparison values, into one total per
+            // day. Each non-null series must be at least as long as the time list.
             _dailyTotalConsumptions = [];
             for (int i = 0; i < _dailyTimeList?.Count; i++)
             {
@@ -488,8 +488,7 @@ namespace BraroLio.Portal.Controls.Dashboard
                                 (_dailyProjectedValues != null ? _dailyProjectedValues[i] : decimal.Zero) +
                                 (_dailySubstitutedValues != null ? _dailySubstitutedValues[i] : decimal.Zero) +
                                 (_dailyMissingValues != null ? _dailyMissingValues[i] : decimal.Zero) +
-                                (_dailyFinalValues != null ? _dailyFinalValues[i] : decimal.Zero) +
-                                (_dailyLastYearValues != null ? _dailyLastYearValues[i] : decimal.Zero);
+                                (_dailyFinalValues != null ? _dailyFinalValues[i] : decimal.Zero);
                 _dailyTotalConsumptions.Add(total);
             }
 
@@ -603,7 +602,7 @@ namespace BraroLio.Portal.Controls.Dashboard
 
         /// <summary>
         /// Picking a customer reloads its accounts and selects the first one. When the customer has
-        /// no accounts, the previous SelectedAccount is kept.
+        /// no accounts, the selected account is cleared.
         /// </summary>
         private async Task SelectedCustomerChanged(CustomerItem selectedListItem)
         {
@@ -613,6 +612,10 @@ namespace BraroLio.Portal.Controls.Dashboard
             {
                 SelectedAccount = AccountList[0];
                 await SelectedAccountChanged(AccountList[0]);
+            }
+            else
+            {
+                SelectedAccount = new();
             }
         }
 
