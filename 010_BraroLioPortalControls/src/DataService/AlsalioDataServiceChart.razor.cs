@@ -59,7 +59,7 @@ namespace BraroLio.Portal.Controls.DataService
         private PlotlyChart _chart;
         private bool _error;
         private bool _isLoading;
-        private static IList<ITrace> _existingData;
+        private IList<ITrace> _existingData;
 
         /// <summary>
         /// The paper wraps all chart content; the style block is emitted after it with sequence
