@@ -96,6 +96,22 @@ public class AlsalioEmptyGraph : ComponentBase
         GenerateGraph();
     }
 
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        await base.OnAfterRenderAsync(firstRender);
+        if (firstRender)
+        {
+            _pendingReact = false;
+            return;
+        }
+
+        if (_pendingReact && _emptyChart != null)
+        {
+            _pendingReact = false;
+            await _emptyChart.React();
+        }
+    }
+
     private void GenerateGraph()
     {
         // Only the two ends of the range are plotted, e.g. a range of 1 to 31 Jan gives two bars,
@@ -113,7 +129,7 @@ public class AlsalioEmptyGraph : ComponentBase
             }
         };
         SetLayout();
-        _emptyChart.React();
+        _pendingReact = true;
         StateHasChanged();
     }
 
@@ -147,4 +163,5 @@ public class AlsalioEmptyGraph : ComponentBase
 
     private IList<ITrace> EmptyData { get; set; } = new List<ITrace>();
     private PlotlyChart? _emptyChart = new PlotlyChart();
+    private bool _pendingReact;
 }
