@@ -442,7 +442,7 @@ namespace BraroLio.Portal.Controls.DataService
                 {
                     case "Year":
                         ClientDataService.ToDate = DateTime.Today.EndOfPreviousMonth();
-                        ClientDataService.FromDate = ClientDataService.ToDate.Value.SOM().AddYears(-1);
+                        ClientDataService.FromDate = ClientDataService.ToDate.Value.SOM().AddMonths(-11);
                         compareFromDate = ClientDataService.FromDate.Value.AddYears(-1);
                         compareToDate = ClientDataService.ToDate.Value.AddYears(-1);
                         break;
@@ -603,7 +603,7 @@ namespace BraroLio.Portal.Controls.DataService
                 {
                     case "Year":
                         ClientDataService.ToDate = DateTime.Today.EndOfPreviousMonth();
-                        ClientDataService.FromDate = ClientDataService.ToDate.Value.SOM().AddYears(-1);
+                        ClientDataService.FromDate = ClientDataService.ToDate.Value.SOM().AddMonths(-11);
                         break;
 
                     case "Month":
@@ -742,7 +742,7 @@ namespace BraroLio.Portal.Controls.DataService
                 {
                     case "Year":
                         ClientDataService.ToDate = DateTime.Today.EndOfPreviousMonth();
-                        ClientDataService.FromDate = ClientDataService.ToDate.Value.SOM().AddYears(-1);
+                        ClientDataService.FromDate = ClientDataService.ToDate.Value.SOM().AddMonths(-11);
                         break;
 
                     case "Month":
@@ -796,6 +796,7 @@ namespace BraroLio.Portal.Controls.DataService
                 // Series may be empty, which is the "None" option. Grouping is sent only on this
                 // path.
                 ClientDataService.Series = _series;
+                DataResult2 = null;
                 ClientDataService.Values = string.Join(",", _measures);
                 ClientDataService.Tou = _tou;
                 ClientDataService.TimeZone = _timeZone;
