@@ -157,10 +157,10 @@ namespace BraroLio.Portal.Controls.DataService
             _minimumInterval = config.MinimumInterval;
             
             // When DefaultCompareConfigType matches no Name in AvailableCompareConfig,
-            // FirstOrDefault returns null and no configuration is selected.
-            _selectedCompareConfig = DataViewMaster.Config.DefaultCompareConfigType is not null
+            // the first available configuration is selected.
+            _selectedCompareConfig = (DataViewMaster.Config.DefaultCompareConfigType is not null
                 ? AvailableCompareConfig.FirstOrDefault(item=> item.Name == DataViewMaster.Config.DefaultCompareConfigType)
-                : AvailableCompareConfig.FirstOrDefault();
+                : null) ?? AvailableCompareConfig.FirstOrDefault();
             
             // GetAvailableDisplayType lists Compare first, so Compare is the starting display
             // type.
@@ -295,7 +295,7 @@ namespace BraroLio.Portal.Controls.DataService
                 // The +1 counts both end days. For example, an overlap from 2024-01-10 to
                 // 2024-01-12 gives 2 days of span + 1 = 3 days.
                 _numberOfOverlapDays = (_overlapEndDate - _overlapStartDate).TotalDays + 1;
-                _dateRangeOverlapError = false;
+                _dateRangeOverlapError = true;
             }
             else
             {
