@@ -474,11 +474,11 @@ public class DataServiceConfiguratorDialog : ComponentBase
     {
         get
         {
-            // The select also calls this for its empty value, and ds.Title would then throw on
-            // null when nothing is selected yet.
+            // The select also calls this for its empty value, so a null item gives a null title
+            // when nothing is selected yet.
             return ds =>
             {
-                return ds.Title;
+                return ds?.Title;
             };
         }
     }
