@@ -190,6 +190,7 @@ public class DataServiceGeneralCsvDialog : ComponentBase
         {
             // A new result per load, so rows from an earlier range are never appended to.
             _dataResult = new DataResult();
+            ErrorMessage = null;
             ClientDataService.Account = AccountNumber;
             ClientDataService.Values = Values;
             if (EnableDateSelection)
