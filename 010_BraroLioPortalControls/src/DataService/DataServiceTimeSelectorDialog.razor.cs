@@ -304,6 +304,8 @@ namespace BraroLio.Portal.Controls.DataService;
                     {
                         isRangeNotValid = false;
                         _range = new DateRangeWithText(_dateRange.Start.Value, _dateRange.End.Value);
+                        GetDateTimeSelectionResult(DateTimeSelectorType, _range.GetPreciseMonth());
+                        selectedInterval = "auto";
                     }
                     else
                     {
