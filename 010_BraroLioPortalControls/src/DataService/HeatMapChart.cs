@@ -77,9 +77,9 @@ namespace BraroLio.Portal.Controls.DataService
                     // Each chart gets a one-element array holding only its own trace.
                     __builder.AddComponentParameter(5, "Data", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<IList<ITrace>>(new[] { _data[i] }));
                     __builder.AddComponentParameter(6, "style", _graphHeight);
-                    // Every chart gets the same ChartId, so the element ids repeat whenever there
-                    // is more than one trace.
-                    __builder.AddComponentParameter(7, "Id", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(this.ChartId));
+                    // The first chart keeps ChartId; later charts append their index so the element
+                    // ids stay distinct.
+                    __builder.AddComponentParameter(7, "Id", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(i == 0 ? this.ChartId : $"{this.ChartId}_{i}"));
                     __builder.AddComponentParameter(8, "Config", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Plotly.Blazor.Config>(this._config));
                     __builder.AddComponentParameter(9, "ConfigChanged", global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Microsoft.AspNetCore.Components.EventCallback<global::Plotly.Blazor.Config>>(global::Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Plotly.Blazor.Config>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => _config = __value, _config))));
                     // All charts share the same layout and config objects, so they all carry the
