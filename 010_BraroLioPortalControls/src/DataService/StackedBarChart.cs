@@ -75,7 +75,7 @@ public class StackedBarChart : ComponentBase
         // With no result, the field defaults stay in place: an empty layout and no traces.
         if (DataResult is not null)
         {
-        // The colours follow the dark palette, and the layout's bar mode is set to Group.
+        // The colours follow the dark palette, and the layout's bar mode is set to Stack.
         _layout = new Layout
         {
             Title = new Plotly.Blazor.LayoutLib.Title {
@@ -91,7 +91,7 @@ public class StackedBarChart : ComponentBase
                     }
                 }
             ],
-            BarMode = Plotly.Blazor.LayoutLib.BarModeEnum.Group
+            BarMode = Plotly.Blazor.LayoutLib.BarModeEnum.Stack
         };
 
        // The traces come from the stacked bar extension on DataResult.
