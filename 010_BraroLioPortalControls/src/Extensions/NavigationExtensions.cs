@@ -307,9 +307,9 @@ public static class NavigationExtensions
         }
         else
         {
-            // This template adds its own slash, so a DefaultHome of "/home" produces
-            // "/org/x//home".
-            navigation.NavigateTo($"/org/{newOrg}/{DefaultHome}", hard);
+            // DefaultHome may carry its own leading slash, so "/home" and "home" both produce
+            // "/org/x/home".
+            navigation.NavigateTo($"/org/{newOrg}/{DefaultHome.TrimStart('/')}", hard);
         }
     }
 
