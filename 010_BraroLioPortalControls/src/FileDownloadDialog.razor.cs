@@ -145,9 +145,20 @@ public class FileDownloadDialog : AlsalioControlComponentBase
         };
 
         _downloadValidating = true;
-        var response = await _orgService?.Api.FileDownloadRequest.DownloadAsync(requestBody);
-        _estimateTimeSec = response.EstimatedTimeInSeconds;
-        _downloadValidating = false;
+        try
+        {
+            var response = await _orgService?.Api.FileDownloadRequest.DownloadAsync(requestBody);
+            _estimateTimeSec = response.EstimatedTimeInSeconds;
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine(e);
+            _errorMessage = "Oops! Something went wrong. Please try again later.";
+        }
+        finally
+        {
+            _downloadValidating = false;
+        }
     }
 
     private async void OnSubmitDownload(FileLinkType type)
@@ -210,7 +221,7 @@ public class FileDownloadDialog : AlsalioControlComponentBase
             _currentStep = 1;
         }
 
-        StateHasChanged();
+        await InvokeAsync(StateHasChanged);
     }
 
     private async void OnCancel()
