@@ -30,9 +30,9 @@ namespace BraroLio.Portal.Controls
             // divides by zero and the previous value is kept.
             if (TotalFileNumber != null && RemainingFileNumber != null && TotalFileNumber != 0)
             {
-                // Remaining share of the total, rounded to a whole number, for example 1 of 3
-                // gives 33.
-                _progressValue = (int)Math.Round((double)RemainingFileNumber.Value / TotalFileNumber.Value * 100);
+                // Completed share of the total, rounded to a whole number, for example 1 remaining
+                // of 3 gives 67.
+                _progressValue = (int)Math.Round((double)(TotalFileNumber.Value - RemainingFileNumber.Value) / TotalFileNumber.Value * 100);
             }
             base.OnParametersSet();
         }
