@@ -211,11 +211,11 @@ namespace BraroLio.Portal.Controls
             Console.WriteLine("RemainingTime : " + RemainingTime);
             if (TotalFileNumber != null && RemainingFileNumber != null && TotalFileNumber != 0)
             {
-                // Rounded to the nearest whole percent of remaining over total files; for example
-                // 3 remaining of 12 gives 25. It runs only when both counts are set and the total
+                // Rounded to the nearest whole percent of completed over total files; for example
+                // 3 remaining of 12 gives 75. It runs only when both counts are set and the total
                 // is non-zero, so a zero total never divides, and otherwise the last computed
                 // value stays in place.
-                _progressValue = (int)Math.Round((double)RemainingFileNumber.Value / TotalFileNumber.Value * 100);
+                _progressValue = (int)Math.Round((double)(TotalFileNumber.Value - RemainingFileNumber.Value) / TotalFileNumber.Value * 100);
             }
 
             base.OnParametersSet();
