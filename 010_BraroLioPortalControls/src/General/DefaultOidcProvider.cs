@@ -47,10 +47,10 @@ public class DefaultOidcProvider
         var auth0Org = clientConfig.Auth0Org;
         var auth0Connection = clientConfig.Auth0Connection;
 
-        if (!String.IsNullOrEmpty(auth0Org))
-            AdditionalProviderParameters?.Add("organization", auth0Org);
+        if (!String.IsNullOrEmpty(auth0Org) && AdditionalProviderParameters != null)
+            AdditionalProviderParameters["organization"] = auth0Org;
 
-        if (!String.IsNullOrEmpty(auth0Connection))
-            AdditionalProviderParameters?.Add("connection", auth0Connection);
+        if (!String.IsNullOrEmpty(auth0Connection) && AdditionalProviderParameters != null)
+            AdditionalProviderParameters["connection"] = auth0Connection;
     }
 }
