@@ -31,10 +31,9 @@ public partial class AlsalioAccountGridSelector
     #region Fields
 
     /// <summary>
-    /// Static so the static SearchLabel can read it. All instances share it, and each first render
-    /// overwrites it with that instance's label names.
+    /// Read by SearchLabel. Each instance fills it on first render with its own label names.
     /// </summary>
-    private static string[] _labelString = Array.Empty<string>();
+    private string[] _labelString = Array.Empty<string>();
     private string ErrorMessage { get; set; } = string.Empty;
     private OrgService _orgService;
 
@@ -77,7 +76,6 @@ public partial class AlsalioAccountGridSelector
                 await Task.CompletedTask;
             },
             GridStyle = "position:relative; top: -28px",
-            SearchMethod = SearchLabel,
             Width = 6
         }
     };
@@ -119,6 +117,8 @@ public partial class AlsalioAccountGridSelector
     protected override async Task OnInitializedAsync()
     {
         await base.OnInitializedAsync();
+
+        FilterItems[1].SearchMethod = SearchLabel;
 
         if (OrgServiceProvider == null)
         {
@@ -179,7 +179,13 @@ public partial class AlsalioAccountGridSelector
         }
         // A filter change only rebuilds the query. Accounts are fetched again only when "Search
         // accounts" is pressed.
-        _accountQuery = ToAccountQueryDto(values);
+        var accountQuery = ToAccountQueryDto(values);
+        // "Load more" pages the rows already shown, so it is hidden once the filter really changes.
+        if ((accountQuery.Search ?? "") != (_accountQuery?.Search ?? "") || (accountQuery.Labels?.FirstOrDefault() ?? "") != (_accountQuery?.Labels?.FirstOrDefault() ?? ""))
+        {
+            _showLoadMore = false;
+        }
+        _accountQuery = accountQuery;
         Console.WriteLine("_accountQuery values:");
         Console.WriteLine("Search: " + _accountQuery.Search);
         Console.WriteLine("Labels: " + _accountQuery.Labels?.ToString());
@@ -325,7 +331,7 @@ public partial class AlsalioAccountGridSelector
 
     private string GetAccountUrl(AccountSelectItemViewModel account) => $"/Org/{OrgCode}/Account/{account.AccountNumber}/General";
 
-    private static async Task<IEnumerable<string>> SearchLabel(string value)
+    private async Task<IEnumerable<string>> SearchLabel(string value)
     {
         // The combo-tags search expects a Task, so this awaits briefly even though the lookup runs
         // in memory.
@@ -441,6 +447,7 @@ public partial class AlsalioAccountGridSelector
         // The chip text is the account number shown in the selected-accounts list.
         AccountsSelected.Remove(chip.Text);
         AccountsSelectedChanged.InvokeAsync(AccountsSelected);
+        UpdateSelectedAccounts();
     }
 
     private void OnClearAll()

@@ -8,6 +8,7 @@ using MudBlazor;
 using MudBlazor.Services;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
+using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
 using Security = BraroLio.Portal.ClientSecurityService.ClientSecurityService;
 
@@ -47,22 +48,53 @@ public class AccountGridSelectorTests
             Assert.Empty(query.Labels ?? []);
         }, TimeSpan.FromSeconds(10));
     }
+
+    [Fact]
+    public async Task A_changed_search_hides_load_more_of_the_shown_accounts()
+    {
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        var calls = new List<(string Method, object?[]? Args)>();
+        // One account of two: a second page is there to load.
+        var api = ApiRecorder.Create<IService>(calls, type => type == typeof(QueryResult<AccountItemDto>)
+            ? new QueryResult<AccountItemDto> { PageNum = 1, PageSize = 1, TotalCount = 2, Items = [new AccountItemDto { AccountNumber = "A1" }] }
+            : null);
+        var portal = new AlsalioPortalService(new TenantConfig(), ctx.Services.GetRequiredService<NavigationManager>(),
+            api, new MemoryCache(new MemoryCacheOptions()), new Security());
+        var org = new OrgService("ORG", new UserDataDto(), portal, new ClaimsPrincipal(), new Security());
+
+        ctx.Render<MudPopoverProvider>();
+        var cut = ctx.Render<CascadingValue<Task<OrgService>>>(p => p
+            .Add(c => c.Value, Task.FromResult(org))
+            .AddChildContent<AlsalioAccountGridSelector>(s => s.Add(g => g.InitialSearch, "south")));
+
+        cut.WaitForAssertion(() => Assert.Contains("Load more", cut.Markup), TimeSpan.FromSeconds(10));
+        await Task.Delay(300);
+        Assert.Contains("Load more", cut.Markup);
+        cut.FindAll("input")[0].Change("north");
+
+        // Page two of "north" would be added to the rows of "south": the user searches again first.
+        cut.WaitForAssertion(() => Assert.DoesNotContain("Load more", cut.Markup), TimeSpan.FromSeconds(10));
+    }
 }
 
 /// <summary>
 /// Test fake of the portal API: records every call; interfaces answer with further recorders,
-/// tasks with an empty result.
+/// tasks with the given answer for their result type, else an empty result.
 /// </summary>
 public class ApiRecorder : DispatchProxy
 {
     private List<(string Method, object?[]? Args)> _calls = [];
+    private Func<Type, object?>? _answer;
 
-    public static T Create<T>(List<(string, object?[]?)> calls) => (T)Create(typeof(T), calls);
+    public static T Create<T>(List<(string, object?[]?)> calls, Func<Type, object?>? answer = null) => (T)Create(typeof(T), calls, answer);
 
-    private static object Create(Type type, List<(string, object?[]?)> calls)
+    private static object Create(Type type, List<(string, object?[]?)> calls, Func<Type, object?>? answer)
     {
         var proxy = (ApiRecorder)DispatchProxy.Create(type, typeof(ApiRecorder));
         proxy._calls = calls;
+        proxy._answer = answer;
         return proxy;
     }
 
@@ -73,13 +105,13 @@ public class ApiRecorder : DispatchProxy
         if (type == typeof(Task)) return Task.CompletedTask;
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Task<>))
         {
-            var result = Empty(type.GetGenericArguments()[0]);
+            var result = _answer?.Invoke(type.GetGenericArguments()[0]) ?? Empty(type.GetGenericArguments()[0]);
             return typeof(Task).GetMethod(nameof(Task.FromResult))!.MakeGenericMethod(type.GetGenericArguments()[0]).Invoke(null, [result]);
         }
         return Empty(type);
     }
 
     private object? Empty(Type type) =>
-        type.IsInterface ? Create(type, _calls)
+        type.IsInterface ? Create(type, _calls, _answer)
         : type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : null;
 }
