@@ -124,6 +124,7 @@ public class AlsalioFileUpload : ComponentBase
                     toolBar.AddComponentParameter(43, "Disabled", !_fileNames.Any());
                     toolBar.AddComponentParameter(44, "Variant", Variant.Filled);
                     toolBar.AddAttribute(45, "ChildContent", (RenderFragment)(text => text.AddContent(46, "Upload")));
+                    toolBar.AddComponentParameter(47, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, OnUploadFiles));
                     toolBar.CloseComponent();
 
                     toolBar.OpenComponent<MudButton>(48);
