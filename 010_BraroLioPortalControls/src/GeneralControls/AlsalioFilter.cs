@@ -404,7 +404,7 @@ public class AlsalioFilter : ComponentBase
         if (_filterInputItemRef != null)
         {
             _filterInputItemRef.SetText(text);
-            Console.WriteLine("_filterInputItemRef.SetText(text):  " + text);
+            Console.WriteLine("_filterInputItemRef.SetText(text)");
         }
 
         return Task.CompletedTask;
