@@ -134,9 +134,6 @@ public class AlsalioFilterGroup : ComponentBase
         }
 
         await OnValueChange(item, value);
-        // The item's own callback runs a second time here, since OnValueChange has already invoked
-        // it.
-        await item.ValuesChanged.Invoke(value);
     }
 
     /// <summary>
@@ -152,8 +149,12 @@ public class AlsalioFilterGroup : ComponentBase
 
         foreach (var item in FilterItems)
         {
-            // Assumes every item has a label; a null label throws here.
-            _filterValues[item.Label!] = null;
+            // Unlabelled filters have no entry in the value map, so only their controls are cleared.
+            if (!string.IsNullOrWhiteSpace(item.Label))
+            {
+                _filterValues![item.Label!] = null;
+            }
+
             item.Ref?.ClearFilterItem();
         }
     }
