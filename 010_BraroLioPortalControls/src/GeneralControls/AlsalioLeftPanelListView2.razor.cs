@@ -32,9 +32,10 @@ public partial class AlsalioLeftPanelListView2 : ComponentBase
     protected override async Task OnParametersSetAsync()
     {
         await base.OnParametersSetAsync();
-        // Resets the view to the full list, so any active search filter is dropped whenever the
-        // parent re-renders with new parameters.
+        // Rebuilds the view from the current Items and reapplies any active search filter whenever
+        // the parent re-renders with new parameters.
         _items = Items ?? new List<PanelListItem>();
+        SearchTextChanged(_searchTextInternal ?? string.Empty);
     }
 
     private PanelListItem? _selectedItem;
