@@ -79,9 +79,17 @@ namespace BraroLio.Portal.Controls.GeneralControls
                 }
                 if (!string.IsNullOrEmpty(_fileDownloadToken))
                 {
-                    // This call sits outside the try block, so an exception while fetching the
-                    // stream escapes OnInitializedAsync.
-                    _stream = await _orgService.Api.PortalFile[_fileDownloadToken].DownloadFileRequest();
+                    // An exception while fetching the stream is reported through _error.
+                    try
+                    {
+                        _stream = await _orgService.Api.PortalFile[_fileDownloadToken].DownloadFileRequest();
+                    }
+                    catch (Exception ex)
+                    {
+                        _error = "Sorry, Error fetching data. Reason, " + ex.Message;
+                        StateHasChanged();
+                        return;
+                    }
                     _error = "";
                     if (_stream == null)
                     {
