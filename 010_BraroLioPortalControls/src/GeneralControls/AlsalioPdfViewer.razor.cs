@@ -53,20 +53,23 @@ namespace BraroLio.Portal.Controls.GeneralControls
 			{
 
 				_loading = false;
-				// The stream is sent to JS only when the reference changes. This matters because
-				// OnParametersSetAsync runs on every parent render and a stream can only be read
-				// once.
-				if (Stream != null && Stream != _previousStream)
-				{
-					_previousStream = Stream; // Set the new stream as processed
-					var fileStream = new DotNetStreamReference(Stream);
-					// The iframe must already be in the DOM when this runs. If this is the first
-					// render that shows the iframe, the JS call may come before the frame exists.
-					await JsRuntime.InvokeVoidAsync("displayPdfInIframe", fileStream, ShowToolBar);
-
-				}
 			}
 			await base.OnParametersSetAsync();
+		}
+
+		protected override async Task OnAfterRenderAsync(bool firstRender)
+		{
+			// The stream is sent to JS only when the reference changes. This matters because
+			// the component renders on every parent render and a stream can only be read
+			// once. It is sent after rendering, once the iframe is in the DOM.
+			if (!_loading && string.IsNullOrEmpty(ErrorMessage) && Stream != null && Stream != _previousStream)
+			{
+				_previousStream = Stream; // Set the new stream as processed
+				var fileStream = new DotNetStreamReference(Stream);
+				await JsRuntime.InvokeVoidAsync("displayPdfInIframe", fileStream, ShowToolBar);
+
+			}
+			await base.OnAfterRenderAsync(firstRender);
 		}
 
 		protected override void BuildRenderTree(RenderTreeBuilder builder)
