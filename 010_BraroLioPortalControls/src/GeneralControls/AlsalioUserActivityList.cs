@@ -31,9 +31,16 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         private void OnOpenEditArea(CommentViewModel item)
         {
-            // A row switched back here keeps whatever text it currently holds. Only the row being
-            // closed through OnCloseEditArea gets its backup restored.
-            ItemList.ForEach(it => it.State = CommentStateType.ReadOnly);
+            // A row still in Editable when switched back here gets its backup restored, the same as a
+            // row closed through OnCloseEditArea.
+            ItemList.ForEach(it =>
+            {
+                if (it.State is CommentStateType.Editable)
+                {
+                    it.Text = _backupContent;
+                }
+                it.State = CommentStateType.ReadOnly;
+            });
             // Taken before the state changes, so the backup is the text as it stood when editing
             // began.
             _backupContent = item.Text;
