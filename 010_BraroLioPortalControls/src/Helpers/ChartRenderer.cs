@@ -75,7 +75,7 @@ namespace BraroLio.Portal.Controls.Helpers
             }
 
             layout.PaperBgColor = ChartTheme?.BgColor;
-            layout.PlotBgColor = ChartTheme?.FontColor;
+            layout.PlotBgColor = ChartTheme?.BgColor;
             layout.Font = new Plotly.Blazor.LayoutLib.Font
             { Color = ChartTheme?.FontColor };
 
