@@ -112,7 +112,7 @@ namespace BraroLio.Portal.Controls.Helpers
 
         string _traceHoverTemplate = string.Empty;
         string TraceId = string.Empty;
-        static List<object> dateList = new List<object>();
+        List<object> dateList = new List<object>();
         internal List<ITrace> Traces = new List<ITrace>();
 
         public SubPlot(ChartRenderer parent, PlotChartType chartType)
@@ -411,7 +411,7 @@ namespace BraroLio.Portal.Controls.Helpers
             layout.YAxis ??= new List<LayoutLibYAxis>();
             // Padding to YAxisNum lets the code below index YAxis[YAxisNum - 1] without a bounds
             // check.
-            while (layout.YAxis.Count < YAxisNum) { layout.YAxis.Add(new LayoutLibYAxis()); layout.YAxis[YAxisNum - 1].Overlaying = YAxisOverlaying; layout.YAxis[YAxisNum - 1].Side = GetYAxisSide(YAxisSide); layout.YAxis[YAxisNum - 1].Anchor = YAxisAnchor; }
+            while (layout.YAxis.Count < YAxisNum) { layout.YAxis.Add(new LayoutLibYAxis()); if (layout.YAxis.Count == YAxisNum) { layout.YAxis[YAxisNum - 1].Overlaying = YAxisOverlaying; layout.YAxis[YAxisNum - 1].Side = GetYAxisSide(YAxisSide); layout.YAxis[YAxisNum - 1].Anchor = YAxisAnchor; } }
             // A title already on the axis, set by an earlier subplot, is kept.
             if (XAxisTitle != null) { if (layout.XAxis[XAxisNum - 1].Title == null) { layout.XAxis[XAxisNum - 1].Title = new(){ Text = XAxisTitle, }; } }
             if (YAxisTitle != null) { if (layout.YAxis[YAxisNum - 1].Title == null) { layout.YAxis[YAxisNum - 1].Title = new() { Text = YAxisTitle }; } }
@@ -420,7 +420,7 @@ namespace BraroLio.Portal.Controls.Helpers
                 // A category axis is used for monthly data, or for daily data covering fewer than
                 // 7 days. Every data date then gets its own tick with an explicit label, with no
                 // gaps between dates. Other date data uses a true date axis.
-                if (_DataViewConfig.Interval.ToLower().Contains("month") || (_DataViewConfig.Interval.ToLower().Contains("day") && _DataViewConfig.DurationInDays < 7))
+                if (!string.IsNullOrEmpty(_DataViewConfig.Interval) && (_DataViewConfig.Interval.ToLower().Contains("month") || (_DataViewConfig.Interval.ToLower().Contains("day") && _DataViewConfig.DurationInDays < 7)))
                 {
                     layout.XAxis[XAxisNum - 1].Type = Plotly.Blazor.LayoutLib.XAxisLib.TypeEnum.Category;
 
@@ -434,14 +434,14 @@ namespace BraroLio.Portal.Controls.Helpers
                     }
                     var g = DataResult.Data.GroupBy(x => x[readDateTimeIndex]).ToList();
                     string _chartTitle = _DataViewConfig.Display?.Title?.ToLower() ?? "";
-                    // dateList is static, so it is shared by every SubPlot. It is rebuilt for each
-                    // chart unless the title contains "compare". In that case dates from earlier
-                    // subplots are kept and new ones appended, so compared charts share one
-                    // category axis.
+                    // dateList is rebuilt for each chart. When the title contains "compare", dates
+                    // already on this x axis from earlier subplots are kept and new ones appended,
+                    // so compared charts share one category axis.
                     if (!_chartTitle.Contains("compare") || (_chartTitle.Contains("compare") && dateList.Count == 0))
                     {
                         dateList = new List<object>();
                     }
+                    if (_chartTitle.Contains("compare") && dateList.Count == 0 && layout.XAxis[XAxisNum - 1].TickVals != null) { dateList.AddRange(layout.XAxis[XAxisNum - 1].TickVals); }
                     foreach (var gvalue in g)
                     {
                         // Null keys and dates already in the list are skipped, so each tick value
@@ -541,7 +541,7 @@ namespace BraroLio.Portal.Controls.Helpers
                 }
 
             }
-            else if (YRangeset)
+            if (YRangeset)
             {
                 // YRangeset guarantees both bounds were set together, so GetValueOrDefault does
                 // not fall back to zero here.
@@ -563,15 +563,15 @@ namespace BraroLio.Portal.Controls.Helpers
                             var max = GetMaxValue();
                             yvalue = max.Item1;
                             // For minute intervals the label keeps the time of day from Item3.
-                            // Otherwise only the date of Item2 is shown, which requires Item2 to
-                            // convert to DateTime.
-                            string xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item3 : Convert.ToDateTime(max.Item2).ToString("dd MMM yyyy");
+                            // Otherwise only the date of Item2 is shown; an Item2 that is not a
+                            // date is shown as it is.
+                            string xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item3 : DateLabel(max.Item2);
                             linedesc = xLocation;
                             break;
                         case LineTypes.Minimum:
                             var min = GetMinValue();
                             yvalue = min.Item1;
-                            string xLocationMin = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item3 : Convert.ToDateTime(min.Item2).ToString("dd MMM yyyy");
+                            string xLocationMin = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item3 : DateLabel(min.Item2);
                             linedesc = xLocationMin;
                             break;
                         default:
@@ -626,13 +626,13 @@ namespace BraroLio.Portal.Controls.Helpers
                             // For minute intervals the raw x value is used, so the line sits
                             // exactly on that point. Otherwise a "dd MMM yyyy" string is used,
                             // which lands on a date axis at midnight of that day.
-                            yvalue = max.Item1; xvalue = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item2 : Convert.ToDateTime(max.Item2).ToString("dd MMM yyyy");
-                            xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item3 : Convert.ToDateTime(max.Item2).ToString("dd MMM yyyy");
+                            yvalue = max.Item1; xvalue = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item2 : DateLabel(max.Item2);
+                            xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? max.Item3 : DateLabel(max.Item2);
                             break;
                         case LineTypes.Minimum:
                             var min = GetMinValue();
-                            yvalue = min.Item1; xvalue = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item2 : Convert.ToDateTime(min.Item2).ToString("dd MMM yyyy");
-                            xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item3 : Convert.ToDateTime(min.Item2).ToString("dd MMM yyyy");
+                            yvalue = min.Item1; xvalue = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item2 : DateLabel(min.Item2);
+                            xLocation = _DataViewConfig.Interval.ToLower().Contains("minutes") ? min.Item3 : DateLabel(min.Item2);
                             break;
                         default:
                             yvalue = 0; break;
@@ -691,7 +691,7 @@ namespace BraroLio.Portal.Controls.Helpers
 
                 foreach (var result in results)
                 {
-                    var allResults = results.SelectMany(n => n).ToList();
+                    var allResults = result.ToList();
                     string traceName;
 
                     if (ShowTraceId && !string.IsNullOrEmpty(result.Key))
@@ -709,7 +709,7 @@ namespace BraroLio.Portal.Controls.Helpers
 
                     var x = rows.Select(x => x.X).ToList();
                     var y = rows.Select(x => x.Y).ToList();
-                    // Every trace receives all rows as custom data, not only its own group's rows.
+                    // Each trace receives only its own group's rows as custom data.
                     CreateTrace(traceName, x, y, allResults);
                 }
             }
@@ -731,6 +731,12 @@ namespace BraroLio.Portal.Controls.Helpers
                 // "Value" when that is null.
                 CreateTrace(traceName, x, y, DataResult.Data.ToList());
             }
+        }
+
+        private static string DateLabel(object x)
+        {
+            if (x is DateTime d) { return d.ToString("dd MMM yyyy"); }
+            return DateTime.TryParse(x?.ToString(), out var parsed) ? parsed.ToString("dd MMM yyyy") : x?.ToString() ?? string.Empty;
         }
 
         private (decimal, object, string) GetMaxValue()
