@@ -13,10 +13,11 @@ namespace BraroLio.Portal.Controls.Replication
     /// Scrolling log panel that loads one page of entries on start and can poll for newer entries
     /// once a second while live refresh is on.
     /// </summary>
-    public class LogSummary : ComponentBase
+    public class LogSummary : ComponentBase, IAsyncDisposable
     {
         private bool logLive;
         private Timer? timer = null;
+        private readonly SemaphoreSlim pollLock = new SemaphoreSlim(1, 1);
         private string lastTimeLogUpdated;
         /// <summary>
         /// Highest entry Id held so far; polling asks only for entries after this Id, and it is 0
@@ -69,9 +70,29 @@ namespace BraroLio.Portal.Controls.Replication
         private void EnableLogAutoRefresh()
         {
             logLive = true;
-            // Polls every 1000 ms starting 1000 ms after enabling. The callback is async void in
-            // effect, so a slow fetch can overlap the next tick.
-            timer = new Timer(async stateInfo => await FireTimer(stateInfo), new AutoResetEvent(false), 1000, 1000);
+            // Polls every 1000 ms starting 1000 ms after enabling. A tick that arrives while a
+            // fetch or reload is still running is skipped.
+            timer = new Timer(async stateInfo =>
+            {
+                if (!pollLock.Wait(0)) { return; }
+                try
+                {
+                    await InvokeAsync(() => FireTimer(stateInfo));
+                }
+                catch (Exception ex)
+                {
+                    await DispatchExceptionAsync(ex);
+                }
+                finally
+                {
+                    pollLock.Release();
+                }
+            }, new AutoResetEvent(false), 1000, 1000);
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            await DisableLogAutoRefresh();
         }
 
         /// <summary>
@@ -89,8 +110,8 @@ namespace BraroLio.Portal.Controls.Replication
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread, so list changes and re-rendering go through InvokeAsync
-        /// onto the renderer's context.
+        /// Started from a thread-pool timer through InvokeAsync, so it runs on the renderer's
+        /// context.
         /// </summary>
         private async Task FireTimer(object? stateInfo)
         {
@@ -118,15 +139,23 @@ namespace BraroLio.Portal.Controls.Replication
 
         private async Task RefreshLog(MouseEventArgs x)
         {
-            // A fresh query drops LastRequestedId, so the reload fetches the first page again
-            // rather than only newer entries.
-            logQuery = new LogDataQueryDto() { PageSize = 100 };
-            // Cleared before reloading because GetLogItems appends and would otherwise duplicate
-            // entries.
-            logEntries.Clear();
-            await GetLogItems();
-            lastLogEntry = logEntries.Count > 0 ? logEntries.Max(a => a.Id) : 0;
-            lastTimeLogUpdated = DateTime.Now.ToString("dd-MM-yy HH:mm:ss");
+            await pollLock.WaitAsync();
+            try
+            {
+                // A fresh query drops LastRequestedId, so the reload fetches the first page again
+                // rather than only newer entries.
+                logQuery = new LogDataQueryDto() { PageSize = 100 };
+                // Cleared before reloading because GetLogItems appends and would otherwise duplicate
+                // entries.
+                logEntries.Clear();
+                await GetLogItems();
+                lastLogEntry = logEntries.Count > 0 ? logEntries.Max(a => a.Id) : 0;
+                lastTimeLogUpdated = DateTime.Now.ToString("dd-MM-yy HH:mm:ss");
+            }
+            finally
+            {
+                pollLock.Release();
+            }
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
