@@ -162,7 +162,7 @@ public class LoginService : ILogin
 
         if (!string.IsNullOrWhiteSpace(query.Role)) result = result.Where(login => login.Role == query.Role);
         if (query.IsAlsalioAdmin != null) result = result.Where(login => login.IsAlsalioAdmin == query.IsAlsalioAdmin.GetValueOrDefault());
-        if (query.IsAlsalioOwner != null) result = result.Where(login => login.IsAlsalioAdmin == query.IsAlsalioOwner.GetValueOrDefault());
+        if (query.IsAlsalioOwner != null) result = result.Where(login => login.IsAlsalioOwner == query.IsAlsalioOwner.GetValueOrDefault());
         if (query.LoginStatus?.Count > 0) result = result.Where(login => query.LoginStatus.Contains(login.Status));
         if (!string.IsNullOrWhiteSpace(query.Search))
             result = result.Where(login =>
