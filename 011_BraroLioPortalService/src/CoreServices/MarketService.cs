@@ -171,6 +171,7 @@ namespace BraroLio.Portal.Service.CoreServices
                     ExtendedDailyPriceSupport = data.ExtendedDailyPriceSupport ?? false,
                     MarketDepthSupport = data.MarketDepthSupport ?? false,
                     ConnectorType = data.ConnectorType,
+                    TimeZoneRegion = data.TimeZoneRegion,
                     Products = data.Products.Select(x => new Model.Entities.ProgressivePurchasing.Product
                     {
                         ProductId = x.ProductId,
@@ -277,7 +278,7 @@ namespace BraroLio.Portal.Service.CoreServices
             // another market is moved to this one.
             foreach (var code in item.ProductCodes)
             {
-                var product = await _internalContext.CoreRepo.Products.Items.Where(i => i.ProductCode.Equals(code, StringComparison.OrdinalIgnoreCase)).FirstOrDefaultAsync();
+                var product = await _internalContext.CoreRepo.Products.Items.Where(i => i.ProductCode.ToLower() == code.ToLower()).FirstOrDefaultAsync();
                 if (product != null)
                 {
                     product.MarketId = marketId;
