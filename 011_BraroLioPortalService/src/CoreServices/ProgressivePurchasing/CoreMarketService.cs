@@ -170,7 +170,7 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
                         var items = values.ToList();
                         return new
                         {
-                            SelectedValue = items.Count == 1 ? items[0] : items.First(x => x.PpProductScheme.IsCalendarYearProduct)
+                            SelectedValue = items.Count == 1 ? items[0] : items.FirstOrDefault(x => x.PpProductScheme.IsCalendarYearProduct) ?? items[0]
                         };
                     })
                 .Select(x => x.SelectedValue)
