@@ -20,7 +20,7 @@ public class PpProductInstanceService : IPpProductInstance
     public PpProductInstanceService(InternalContext internalContext, string productCode)
     {
         _internalContext = internalContext;
-        _productQuery = internalContext.CoreRepo.Products.Items.Where(n => n.ProductCode == productCode);
+        _productQuery = internalContext.CoreRepo.Products.Items.Include(c=>c.ProductPeriods).Where(n => n.ProductCode == productCode);
     }
     
     public PpProductInstanceService(InternalContext internalContext, int productId)
@@ -191,7 +191,7 @@ public class PpProductInstanceService : IPpProductInstance
             }
         }
         
-        var result2 = await DataAsync();
+        var result2 = await new PpProductInstanceService(_internalContext, productId).DataAsync();
         return result2;
     }
 
