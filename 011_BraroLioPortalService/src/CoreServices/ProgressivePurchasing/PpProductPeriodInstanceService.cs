@@ -101,7 +101,7 @@ public class PpProductPeriodInstanceService :
         return await _internalContext.CoreRepo
             .ProductMarketDepthOpenTrades
             .Items
-            .Where(n => n.ProductMarketDeptPriceHistory.ProductMarketDeptPriceHistoryId == productPeriodId)
+            .Where(n => n.ProductMarketDeptPriceHistory.ProductPeriodId == productPeriodId)
             .OrderByDescending(n => n.ProductMarketDeptPriceHistory.AsAtDateTimeUtc)
             .Select(n => new PpProductPeriodMarketTradeDeptInformationDto()
             {
@@ -210,6 +210,7 @@ public class PpProductPeriodInstanceService :
             Code = entity.PeriodCode,
             Name = entity.PeriodName,
             FirstDateToTrade = entity.TradingStartDate,
+            LastDateToTrade = entity.TradingEndDate,
             IsSuspended = entity.IsSuspended,
             Status = General.GetProductStatus(entity.PeriodStartDate, entity.PeriodEndDate),
             Period = new DateRange(entity.PeriodStartDate.ToDateTime(), entity.PeriodEndDate.ToDateTime())
