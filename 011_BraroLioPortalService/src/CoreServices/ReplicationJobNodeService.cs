@@ -267,7 +267,7 @@ namespace BraroLio.Portal.Service.CoreServices
                 EntityKey = x.EntityName,// this is returned for entity list update to work in ui api methods
                 Message = x.ErrorMessage ?? string.Empty,
                 Time = x.LastTimeCheckedUtc
-            })
+            }).ToList()
             .AsQueryable();
 
             var filtered = ApplyTopNodeFilter(filterList, queryRequest);
