@@ -57,7 +57,7 @@ namespace BraroLio.Portal.Service.CoreServices
                     LastTimeCheckedUtc = x.LastTimeCheckedUtc,
                     LastIntKey = x.LastIntKey,
                     LastTimestamp = x.LastTimestamp,
-                    ReplicationLogs = x.ReplicationLogs
+                    ReplicationLogs = x.ReplicationLogs.OrderByDescending(y => y.ReplicationLogId).Take(30)
                         .Select(y => new ReplicationJobDataDto.LogEntry(y.ReplicationLogId, y.CreatedUtc.ConvertUtcToAest(), y.LogLevel, y.LogMessage)).ToList(),
                     ChildNodes = x.InverseParentReplicationJobNode.Select(y => new ReplicationJobDataDto.ChildNode
                     {
