@@ -125,7 +125,7 @@ namespace BraroLio.Portal.Service.DataServices
             new (ColBilledNetwork){ IsValue=true},
             new (ColBilledOther){ IsValue=true},
             new (ColBilledFromDate){ IsValue=true ,Type=DataParameterType.DATE},
-            new (ColBilledToDate){ IsValue=true},
+            new (ColBilledToDate){ IsValue=true ,Type=DataParameterType.DATE},
             new (ColBilledInvoiceMonth){ IsValue=true},
         };
 
