@@ -185,7 +185,7 @@ public abstract class DataService
     protected List<string> CategoryList()
     {
         // Categories are split on commas and spaces, so "a,b c" yields three names.
-        return string.IsNullOrWhiteSpace( Category ) ? [] : Category?.Split( new[] { ',', ' ' } ).ToList() ?? [];
+        return string.IsNullOrWhiteSpace( Category ) ? [] : Category?.Split( new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries ).ToList() ?? [];
     }
 
     protected bool HasCategory()
@@ -201,7 +201,7 @@ public abstract class DataService
 
     protected List<string> SeriesList()
     {
-        return string.IsNullOrWhiteSpace( Series ) ? [] : Series?.Split( new[] { ',', ' ' } ).ToList() ?? [];
+        return string.IsNullOrWhiteSpace( Series ) ? [] : Series?.Split( new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries ).ToList() ?? [];
     }
 
     protected bool HasSeries()
