@@ -85,8 +85,8 @@ namespace BraroLio.Portal.Service.DataServices
             if (userInfo.IsAdmin || userInfo.IsOwner) return new SecurityResponse(true);
             var resource = tss.GetResource(request.Resource);
             tss.ValidateResourceAccess(userInfo, resource, Model.Permission.Read);
-            // These are the accounts linked directly to the user. Any account whose Path contains
-            // one of these numbers counts as reachable below it.
+            // These are the accounts linked directly to the user. Any account whose Path holds one
+            // of these numbers as a segment counts as reachable below it.
             var targetAccountNumbers = _coreRepo.Accounts.Items
                 .Include(n => n.UserAccounts)
                 .Where(n => n.UserAccounts.Any(m => m.UserId == userInfo.UserId)).Select(n => n.AccountNumber).ToHashSet();
@@ -97,10 +97,10 @@ namespace BraroLio.Portal.Service.DataServices
 
             if (request.AccountList.Any())
             {
-                // This runs one query per linked account. Every account whose Path contains that
-                // number is gathered and then merged into a single set.
+                // This runs one query per linked account. Every account whose Path holds that
+                // number as a segment is gathered and then merged into a single set.
                 var UAccounts =
-                    targetAccountNumbers.Select(x => _coreRepo.Accounts.Items.Where(a => a.Path.Contains(x))
+                    targetAccountNumbers.Select(x => _coreRepo.Accounts.Items.Where(a => a.AccountNumber == x || a.Path.StartsWith(x + '/') || a.Path.Contains('/' + x + '/'))
                             .Select(z => new { AccountNumber = z.AccountNumber, CustomerId = z.CustomerId })
                             .ToList())
                         .SelectMany(z => z)
@@ -124,9 +124,8 @@ namespace BraroLio.Portal.Service.DataServices
             if (string.IsNullOrWhiteSpace(Path))
                 return new SecurityResponse(false);
 
-            // Substring matching means a linked number that appears anywhere in the Path grants
-            // access.
-            if (targetAccountNumbers.Any(Path.Contains)) return new SecurityResponse(true);
+            // A linked number grants access only when it appears in the Path as a whole segment.
+            if (Path.Split('/').Any(targetAccountNumbers.Contains)) return new SecurityResponse(true);
 
             return new SecurityResponse(false);
         }
