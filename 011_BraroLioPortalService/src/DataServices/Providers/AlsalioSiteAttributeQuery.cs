@@ -249,7 +249,7 @@ with A as (
 select s.d , s.siteCode  , max( r.FromDate ) as ResetDate
 from #sList s 
 inner join  [finance].[RatchetHistoryItems] r  on r.site = s.siteCode 
-            and s.d between r.FromDate and r.ToDate  
+            and r.FromDate <= s.d
             and r.RatchetName= s.NetworkDemandRatchet 
             and r.reset = 1 
             and r.toDate > s.RatchetFirstDate
@@ -473,7 +473,7 @@ where [#sList].NetworkDemandRegister is not  null ;
                     sb.AppendLine(
                         ",  ( select top 1 [Value] ");
 
-                    if (ResolutionPeriod.Equals("Day"))
+                    if (ResolutionPeriod == DateTimePeriods.Day)
                     {
                         sb.AppendLine("/ ( dateDiff( day , x.[from] , x.[to] ) + 1 ) ");
                     }
@@ -593,18 +593,18 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
             }
             foreach (var column in ValueParameters)
             {
-                // The timeOfMax variable keeps only the last demand column seen. That column's
-                // time is what gets added to GROUP BY.
+                // The timeOfMax variable collects the time column of every demand column seen.
+                // Those times are what get added to GROUP BY.
                 if (column.Type == DataParameterType.String || column.Type == DataParameterType.Long)
                     switch (column.Name)
                     {
                         case "BilledActualDemandKVA":
-                            timeOfMax = "TimeOfMaxKVA";
+                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKVA";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKVA ");
                             break;
 
                         case "BilledActualDemandKw":
-                            timeOfMax = "TimeOfMaxKW";
+                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKW";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKW ");
                             break;
 
@@ -620,12 +620,12 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
                     switch (column.Name)
                     {
                         case "BilledActualDemandKVA":
-                            timeOfMax = "TimeOfMaxKVA";
+                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKVA";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKVA ");
                             break;
 
                         case "BilledActualDemandKw":
-                            timeOfMax = "TimeOfMaxKW";
+                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKW";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKW ");
                             break;
 
@@ -660,7 +660,7 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
             }
             else
             {
-                sb.AppendLine($" group by r.StartDate , r.[SiteAccount] order by r.StartDate, r.[SiteAccount] {(!string.IsNullOrWhiteSpace(timeOfMax) ? ", " + timeOfMax : string.Empty)}");
+                sb.AppendLine($" group by r.StartDate , r.[SiteAccount] {(!string.IsNullOrWhiteSpace(timeOfMax) ? ", " + timeOfMax : string.Empty)} order by r.StartDate, r.[SiteAccount]");
             }
 
             this.SqlStatement = sb.ToString();
@@ -684,12 +684,12 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
                 switch (column.Name)
                 {
                     case "BilledActualDemandKVA":
-                        timeOfMax = "TimeOfMaxKVA";
+                        timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKVA";
                         sb.AppendLine($@",  MAX(r.[{column.ColName}]) as [{column.ColName}], TimeOfMaxKVA ");
                         break;
 
                     case "BilledActualDemandKw":
-                        timeOfMax = "TimeOfMaxKW";
+                        timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKW";
                         sb.AppendLine($@",  MAX(r.[{column.ColName}]) as [{column.ColName}], TimeOfMaxKW ");
                         break;
 
