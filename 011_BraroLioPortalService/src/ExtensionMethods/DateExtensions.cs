@@ -53,8 +53,8 @@ namespace BraroLio.Portal.Service.ExtensionMethods
         {
             return timeZoneRegions switch
             {
-                TimeZoneRegions.NT => "Cen. Australia Standard Time",
-                TimeZoneRegions.SA => "AUS Central Standard Time",
+                TimeZoneRegions.NT => "AUS Central Standard Time",
+                TimeZoneRegions.SA => "Cen. Australia Standard Time",
                 TimeZoneRegions.NSW => "AUS Eastern Standard Time",
                 TimeZoneRegions.QLD => "E. Australia Standard Time",
                 TimeZoneRegions.WA => "W. Australia Standard Time",
