@@ -280,8 +280,8 @@ public class DetailUsageMeterDataProvider : FileRequestProvider
             return payload;
         }
 
-        // Query dates come from the deserialized user request, not from the child's own monthly
-        // FromDate and ToDate.
+        // Query dates come from the child's own monthly FromDate and ToDate, falling back to the
+        // deserialized user request when they are not set.
         var query = ProcessQuery(request, downloadInfo);
 
         var dataService = Parent.Dependencies.DataServiceRegister.Service(request.Org.OrgCode, "IntervalMeterData", query);
@@ -300,8 +300,8 @@ public class DetailUsageMeterDataProvider : FileRequestProvider
         return new()
         {
             { "Account", request.Account.AccountNumber },
-            { "FromDate", model.FromDate.ToString("yyyy-MM-dd")},
-            { "ToDate", model.ToDate.ToString("yyyy-MM-dd")},
+            { "FromDate", (request.FromDate ?? model.FromDate).ToString("yyyy-MM-dd")},
+            { "ToDate", (request.ToDate ?? model.ToDate).ToString("yyyy-MM-dd")},
             { "Period", model.ResolutionPeriod.ToString() },
             { "Size", model.ResolutionSize.ToString() },
             { "Values", model.Values },
