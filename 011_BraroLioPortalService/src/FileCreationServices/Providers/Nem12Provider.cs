@@ -39,11 +39,11 @@ internal class Nem12Provider : BaseNem1213Provider
 
         // Prefill complete list of dates
         var remove = new List<DateTime>();
-        // Template of every calendar day from the first of the FromDate month to the last day of
-        // the ToDate month. For example, 15 Mar to 10 May gives 1 Mar to 31 May. Any day left in
-        // this list after removal marks the file incomplete.
-        for (var d = new DateTime(request.FromDate.Value.Year, request.FromDate.Value.Month, 1);
-             d <= (new DateTime(request.ToDate.Value.Year, request.ToDate.Value.Month, 1)).AddMonths(1).AddDays(-1);
+        // Template of every calendar day from the FromDate to the ToDate. For example, 15 Mar to
+        // 10 May gives 15 Mar to 10 May. Any day left in this list after removal marks the file
+        // incomplete.
+        for (var d = request.FromDate.Value.Date;
+             d <= request.ToDate.Value.Date;
              d = d.AddDays(1)) remove.Add(d);
 
         // Only MTR reads inside the requested dates are used, sorted by date. If none match, the
