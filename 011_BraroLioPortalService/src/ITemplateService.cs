@@ -307,13 +307,13 @@ namespace BraroLio.Portal.Service
             {
                 var culture = CultureInfo.CurrentCulture;
 
-                // A Price alert value is cast to int, so any fraction is dropped: 87.9 becomes
-                // "87". A Volume alert is formatted with "C2". Any other alert type gives an empty
+                // A Volume alert value is cast to int, so any fraction is dropped: 87.9 becomes
+                // "87". A Price alert is formatted with "C2". Any other alert type gives an empty
                 // value.
                 var alertValue = alert.AlertTypeId switch
                 {
-                    AlertTypeEnum.Price => ((int)alert.AlertValue).ToString(),
-                    AlertTypeEnum.Volume => alert.AlertValue.ToCurrency("C2"),
+                    AlertTypeEnum.Price => alert.AlertValue.ToCurrency("C2"),
+                    AlertTypeEnum.Volume => ((int)alert.AlertValue).ToString(),
                     _ => "",
                 };
                 var x = new AlertNotificationTemplate()
