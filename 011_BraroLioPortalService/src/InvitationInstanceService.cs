@@ -111,6 +111,8 @@ namespace BraroLio.Portal.Service
         /// <returns></returns>
         public async Task ResendInvitationAsync()
         {
+            _internalContext.ValidatePermissions();
+
             var entity = await _invitations.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Invitation not found");
             var hostResolver = _internalContext.GetService<IHostResolver>();
             var token = General.GenerateRandomString(_internalContext.Settings.Invitation.TokenLength);
@@ -128,6 +130,8 @@ namespace BraroLio.Portal.Service
         /// <returns></returns>
         public async Task CancelInvitationAsync()
         {
+            _internalContext.ValidatePermissions();
+
             var entity = await _invitations.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Invitation not found");
             entity.IsRejected = true;
             await _internalContext.CoreRepo.SaveChangesAsync();

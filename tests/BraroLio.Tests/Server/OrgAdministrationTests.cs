@@ -163,6 +163,26 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AMemberWithoutTheInvitationResourceCanNeitherCancelNorResendAnInvitation()
+    {
+        var (email, memberEmail) = ($"{Unique("ivy")}@example.com", $"{Unique("jo")}@example.com");
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org];
+        var group = await admin.Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Sales") });
+        await admin.Invitation.CreateAsync(new InvitationCreateDto { EmailAddressList = [email], Role = UserRole.User, Groups = [group.GroupName] });
+        var token = Link(Mail(app, Org, email)).Split('/').Last();
+        await Member(app, memberEmail);
+        var member = app.Client(memberEmail, "Jo Member");
+
+        var cancelled = await member.DeleteAsync($"api/org/{Org}/invitation/{token}/cancel");
+        var resent = await member.PostAsync($"api/org/{Org}/invitation/{token}/resend", null);
+
+        Assert.False(cancelled.IsSuccessStatusCode);
+        Assert.False(resent.IsSuccessStatusCode);
+        var stored = await app.Db(repo => repo.Invitations.Items.SingleAsync(x => x.Email == email));
+        Assert.Equal((token, false), (stored.Token, stored.IsRejected));
+    }
+
+    [Fact]
     public async Task UsersListDetailAndAGroupMembershipAddedAndTakenAway()
     {
         var email = $"{Unique("cy")}@example.com";
