@@ -29,7 +29,7 @@ public class InvoiceDataProvider : IInvoiceDataProvider
         var invoices = await _repo.Invoices.Items
             .Include(i => i.InvoiceLineItemInvoices)
             .Where(i => i.SiteRef == nmi && i.InvoiceStatus == BraroLio.Portal.Model.Entities.FinancialStatuses.Posted)
-            .Where(i => i.PeriodFromDate >= fromDate || i.PeriodToDate <= toDate)
+            .Where(i => i.PeriodFromDate <= toDate && i.PeriodToDate >= fromDate)
             .ToListAsync();
 
         if (invoices.Count == 0)
