@@ -182,8 +182,8 @@ namespace BraroLio.Portal.Service.OrgDbSettings
                      })
                      .ToListAsync()
                      )
-                     // Group By SettingGroup and SettingName
-                     .GroupBy(x => new { x.SettingGroup, x.SettingName })
+                     // Group By SettingGroup, SettingSubGroup and SettingName
+                     .GroupBy(x => new { x.SettingGroup, x.SettingSubGroup, x.SettingName })
                      // Select the first item that is not from core if avaliable
                      .Select(x => {
                          // Ordered by OrgSettingId before grouping, so within a group the lowest
@@ -193,7 +193,7 @@ namespace BraroLio.Portal.Service.OrgDbSettings
                          // Return single item or item that is not from core
                          return values.Count == 1
                              ? values.First()
-                             : values.First(o => !o.IsCoreOrg);
+                             : values.FirstOrDefault(o => !o.IsCoreOrg) ?? values.First();
                      }
                      )
                      .ToList(),
