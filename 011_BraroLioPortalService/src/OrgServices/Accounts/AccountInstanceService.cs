@@ -136,11 +136,10 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
             return new AccountHierarchyDto();
         }
 
-        // Prefix match on the root number, so another root whose number starts with the same
-        // digits is loaded too; the null-parent filter below picks whichever root comes first.
+        // Loads the root itself and every account whose path lies under it, within this org only.
         var allAccounts = await coreRepo.Accounts.Items
                                 .AsNoTracking()
-                                .Where(x => x.Path.StartsWith(rootAccountNumber))
+                                .Where(x => x.OrgId == _orgId && (x.Path == rootAccountNumber || x.Path.StartsWith(rootAccountNumber + "/")))
                                 .ToListAsync();
 
         // Every loaded account gets its full subtree built before the root is chosen, so work
@@ -159,7 +158,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
 
     /// <summary>
     /// Recursively collects the children of one account. A cycle in the parent links would recurse
-    /// without end. Child nodes carry no account name.
+    /// without end.
     /// </summary>
     private static List<AccountHierarchyDto> GetTree(List<Account> accounts, int accountId)
     {
@@ -173,6 +172,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
         {
             AccountId = x.AccountId,
             AccountNumber = x.AccountNumber,
+            AccountName = x.AccountName,
             ParentAccountId = x.ParentAccountId,
             PhysicalAddress = x.SingleLineAddress,
             SiteCode = x.SiteCode,
@@ -221,9 +221,9 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
             + (groupedUsageData.FirstOrDefault(n => n.RegisterChannelKey == "B")?.Value ?? 0m)) * 1.0m;
 
 
-        // Days since 1 January UTC, so on 1 January itself this divides by zero; the decimal
-        // division then throws instead of yielding infinity.
-        var usageAverage = readTotal / (DateTime.UtcNow - startOfYearDate).Days;
+        // Days since 1 January UTC, counted as at least one so 1 January itself does not divide
+        // by zero.
+        var usageAverage = readTotal / Math.Max(1, (DateTime.UtcNow - startOfYearDate).Days);
 
         // A negative average only arises when negative reads outweigh positive ones; the
         // contracted figure set earlier is overwritten in both branches.
