@@ -110,6 +110,7 @@ public class AlertService : IAlert
             where x.UserLoginId == _internalContext.EntityLogin!.LoginId
             select new AlertDataDto
             {
+                AlertId = x.Id,
                 CreatedDate = x.CreatedUtc,
                 AlertType = x.AlertTypeId.ToString(),
                 DeliveryMethod = x.DeliveryMethodTypeId.ToString(),
