@@ -121,10 +121,10 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
             foreach (var parent in parents)
             {
                 var tcr = parents.Where(n => n.AccountId != parent.AccountId).ToList();
-                // A parent whose Path starts with another parent's Path lies beneath it, so it is
-                // dropped from the roots and appears only inside that ancestor's subtree. Path is
-                // assumed to hold the ancestor chain as a prefix.
-                rm.AddRange(tcr.Where(n => n.Path.StartsWith(parent.Path)));
+                // A parent whose Path starts with another parent's Path at a segment boundary lies
+                // beneath it, so it is dropped from the roots and appears only inside that
+                // ancestor's subtree. Path is assumed to hold the ancestor chain as a prefix.
+                rm.AddRange(tcr.Where(n => IsUnderPath(n.Path, parent.Path)));
             }
 
             rm.ForEach(n => parents.Remove(n));
@@ -152,6 +152,13 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
         {
             Items = r
         };
+    }
+
+    private static bool IsUnderPath(string path, string ancestorPath)
+    {
+        if (!path.StartsWith(ancestorPath)) return false;
+        if (path.Length == ancestorPath.Length || ancestorPath.Length == 0) return true;
+        return ancestorPath[^1] == '/' || path[ancestorPath.Length] == '/';
     }
 
     /// <summary>
