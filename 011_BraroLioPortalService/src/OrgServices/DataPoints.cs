@@ -368,9 +368,8 @@ public class DataPoints : IDataPoint
                         break;
 
                     case AggregationType.DistinctCount:
-                        // This is a hash of the sum of the value hashes, not a count of distinct
-                        // values. Equal values are not deduplicated.
-                        newRow[i] = group.Select(x => x.row[i]).Where(x => x != null).Select(x => x.GetHashCode()).Sum().GetHashCode();
+                        // This counts the distinct non-null values in the group.
+                        newRow[i] = group.Select(x => x.row[i]).Where(x => x != null).Distinct().Count();
                         break;
 
                     default:
