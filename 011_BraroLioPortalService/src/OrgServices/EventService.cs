@@ -61,9 +61,9 @@ internal class EventService : IEvent
         var userServiceDto = _internalContext.UserItemDto;
         var login = _internalContext.EntityLogin;
 
-        // Asking for another user's events needs full permissions; asking for your own, or
-        // everyone's, only needs an active user and login.
-        if (!string.IsNullOrEmpty(queryRequest.UserIdentifier) &&
+        // Asking for another user's events, or everyone's, needs full permissions; asking for
+        // your own only needs an active user and login.
+        if (string.IsNullOrEmpty(queryRequest.UserIdentifier) ||
             !login.UserIdentifier.Equals(queryRequest.UserIdentifier, StringComparison.OrdinalIgnoreCase))
         {
             _internalContext.ValidatePermissions(); // User without permissions cannot see other users events

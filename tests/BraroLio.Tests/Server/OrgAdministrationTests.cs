@@ -283,4 +283,15 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Contains($"POST /api/org/{Org}/group", detail.Description);
         Assert.Contains(events.Items, e => e.LoginUser == "Eve" && e.Level == "Error" && e.Description.EndsWith($"answered {(int)refused.StatusCode}"));
     }
+
+    [Fact]
+    public async Task AMemberWithoutTheEventResourceCannotListEveryonesEvents()
+    {
+        var email = $"{Unique("kay")}@example.com";
+        await Member(app, email);
+
+        var listed = await app.Client(email, "Kay Member").GetAsync($"api/org/{Org}/event");
+
+        Assert.False(listed.IsSuccessStatusCode);
+    }
 }
