@@ -19,7 +19,7 @@ public class GrantService : Model.Interface.IGrant, IEntity<IGrantInstance, Gran
         _internalContext = internalContext;
         if (internalContext.UserItemDto.IsAdmin)
         {
-            _grantList = _internalContext.CoreRepo.Grants.Items.AsNoTracking().Where(predicate);
+            _grantList = _internalContext.CoreRepo.Grants.Items.AsNoTracking().Where(x => x.OrgId == _internalContext.EntityOrg.OrgId).Where(predicate);
         }
         else
         {
