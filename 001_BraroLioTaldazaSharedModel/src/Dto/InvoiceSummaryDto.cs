@@ -40,7 +40,7 @@ public class InvoiceSummaryItemDto : InvoiceSummaryBaseDto
             AmountInclGst = v.AmountInclGst,
             PeriodStart = v.PeriodStart,
             PeriodEnd = v.PeriodEnd,
-            InvoiceSummaryStatusId = (eTaldazaInvoiceStatus)v.InvoiceSummaryStatusId,
+            InvoiceSummaryStatusId = v.InvoiceSummaryStatusId ?? default,
             ChargeStatus = v.ChargeStatus,
             InvoiceFile = (InvoiceFileItemDto)v.InvoiceFile,
             DistributorCode = v.InvoiceFile.Distributor.DistributorCode ?? string.Empty,
