@@ -72,9 +72,9 @@ public class SettlementWeekDetails
 
     public bool ExceedsThreshold(SettlementOptionModel settlementOptions)
     {
-        // Only the MWh difference and its percentage are checked; the dollar figures are not
-        // passed.
-        return settlementOptions.ExceedsThreshold(DiffMwh, PercentageDiff);
+        // The dollar difference and its percentage are checked, as the rule's limits are in
+        // dollars.
+        return settlementOptions.ExceedsThreshold(DiffDollars, PercentageDiffDollars);
     }
 
     /// <summary>
