@@ -114,7 +114,7 @@ public abstract class TaldazaClientEntityInstanceService<TData, TUpdate> : IEnti
     /// <summary>
     /// The name is path-encoded so spaces or slashes in it cannot split or change the route.
     /// </summary>
-    public virtual string Api => $"api/org/{OrgCode}/taldaza/{EntityName}/{HttpUtility.UrlPathEncode(Name)}";
+    public virtual string Api => $"api/org/{OrgCode}/taldaza/{EntityName}/{Uri.EscapeDataString(Name).Replace(".", "%2E")}";
 
     protected virtual IValidator<TUpdate>? UpdateValidator => null;
 
