@@ -102,6 +102,7 @@ namespace BraroLio.Settlements.FrontEnd.Pages
             // framework instead of setting _errorMessage.
             try
             {
+                _errorMessage = string.Empty;
                 // Load the participant codes
                 _participantList = await SettlementService!.ParticipantCodes();
 
