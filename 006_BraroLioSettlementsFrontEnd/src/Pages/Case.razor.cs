@@ -51,6 +51,7 @@ public partial class Case: ComponentBase
             {
                 try
                 {
+                    _errorMessage = string.Empty;
                     var data = await SettlementService!.GetCaseAsync(ParticipantCode!, SettlementCase);
                     await LoadCaseModel(data);
                     _isDataLoaded = true;
