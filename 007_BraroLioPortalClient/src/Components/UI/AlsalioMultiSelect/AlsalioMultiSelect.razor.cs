@@ -175,7 +175,7 @@ public class AlsalioMultiSelect<T> : ComponentBase
                 // Each key disposes the pending timer, so one fetch runs 500 ms after the last key
                 // instead of one per key. The timer fires once and does not repeat.
                 _searchDebounceTimer?.Dispose();
-                _searchDebounceTimer = new Timer(async state => await FetchOptionListDataAsync(), null,
+                _searchDebounceTimer = new Timer(async state => await InvokeAsync(FetchOptionListDataAsync), null,
                     TimeSpan.FromMilliseconds(500), Timeout.InfiniteTimeSpan);
             }
 
