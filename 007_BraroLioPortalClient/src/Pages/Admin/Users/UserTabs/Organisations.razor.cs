@@ -55,7 +55,7 @@ public class Organisations:MenuPageComponentBase
     /// Reuses the parent's loaders for the org list and profile info, so reloads go through the
     /// parent.
     /// </summary>
-    protected override async void OnInitialized()
+    protected override async Task OnInitializedAsync()
     {
         _portalDetailParameters = new PortalProfileDetailParameters
         {
@@ -76,6 +76,7 @@ public class Organisations:MenuPageComponentBase
         {
             if (PortalDetailParametersFromParent?.SetProfileOrgList != null) await PortalDetailParametersFromParent.SetProfileOrgList.Invoke(); 
         }
+        await base.OnInitializedAsync();
     }
 
     #endregion
