@@ -51,7 +51,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Logins.LoginTabs
         /// </summary>
         PortalProfileDetailParameters? PortalDetailParameters;
 
-        protected override async void OnInitialized()
+        protected override async Task OnInitializedAsync()
         {
       
             // The child component gets callbacks bound to this component, so its role and
@@ -79,6 +79,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Logins.LoginTabs
                     await PortalDetailParametersFromParent.SetProfileOrgList();
                 }
             }
+            await base.OnInitializedAsync();
         }
 
         public async Task CreateOrDeleteUser(bool isActive, UserViewModel userToCreate)
