@@ -311,7 +311,7 @@ public class ReplicationActivityService : IReplicationActivity {
              });
 
 
-        IQueryable<ReplicationFailedNodesDto> reduceList = failedNodes.AsQueryable();
+        IQueryable<ReplicationFailedNodesDto> reduceList = failedNodes.ToList().AsQueryable();
 
         IQueryable<ReplicationFailedNodesDto> filtered = ApplyTopNodeFilter(reduceList, queryRequest);
 

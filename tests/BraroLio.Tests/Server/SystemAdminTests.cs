@@ -230,6 +230,7 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Contains((await core.ReplicationJobNode.GetReplicationJobNodeSummary(new ReplicationSummaryQueryDto())).Items,
             x => x.OrgCode == "demo" && x.TypeName == "Customer" && x.StatusName == "Failed");
         Assert.Contains((await core.ReplicationJobNode.GetReplicationTopNodes(new ReplicationTopNodesQueryDto())).Items, x => x.EntityKey == key);
+        Assert.Contains((await core.ReplicationJobNode.GetReplicationTopNodes(new ReplicationTopNodesQueryDto { Type = "Node" })).Items, x => x.EntityKey == key);
         Assert.Contains("tbl" + key, (await core.ReplicationActivityNode.ListAsync(new ReplicationActivityDataQueryDto())).Items.Select(x => x.RemoteTableName));
         var newer = await core.ReplicationLog.ListAsync(new LogDataQueryDto { LastRequestedId = firstLog, Search = key });
         Assert.Equal($"{key} failed", Assert.Single(newer.Items).Message);
