@@ -30,6 +30,12 @@ public partial class OrgEventDetails : MenuPageComponentBase
         StateHasChanged();
     }
 
+    protected override async Task OnParametersSetAsync()
+    {
+        await LoadDetails();
+        await base.OnParametersSetAsync();
+    }
+
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         if (!firstRender)
