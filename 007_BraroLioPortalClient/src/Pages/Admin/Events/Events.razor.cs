@@ -28,6 +28,7 @@ public class Events : MenuPageComponentBase
     private int _totalPage;
     private int _currentPage;
     private bool _showLoadMore;
+    private bool _queryChanged;
     private List<EventViewModel> _items = new List<EventViewModel>();
     private bool _isFirstLoad = true;
     private string _selectedEventNumber = string.Empty;
@@ -124,6 +125,7 @@ public class Events : MenuPageComponentBase
         // ToQueryDto indexes the dictionary directly, so values must not be null and must contain
         // all three label keys, otherwise a KeyNotFoundException is thrown.
         _query = ToQueryDto(values!);
+        _queryChanged = true;
         StateHasChanged();
         await Task.CompletedTask;
     }
@@ -180,6 +182,7 @@ public class Events : MenuPageComponentBase
     /// </summary>
     private async void OnLookupItems()
     {
+        _queryChanged = false;
         _loading = true;
         // A new search resets to page 1 and replaces the list rather than appending to it.
         _query.PageNum = 1;
@@ -233,6 +236,12 @@ public class Events : MenuPageComponentBase
     /// </summary>
     private async void OnLoadMore()
     {
+        // After a filter change the rows no longer match the query, so start again from page 1.
+        if (_queryChanged)
+        {
+            OnLookupItems();
+            return;
+        }
         _loading = true;
         // If the fetch fails, _currentPage is not advanced, so clicking again retries the same
         // page.
