@@ -46,6 +46,7 @@ public class Contracts : ComponentBase
     private int _totalPage;
     private int _currentPage;
     private bool _showLoadMore = false;
+    private bool _queryChanged;
     [Parameter] public required string OrgCode { get; set; } = string.Empty;
     [Inject] private AlsalioPortalService PortalService { get; set; }
     private bool _loading = false;
@@ -241,6 +242,7 @@ public class Contracts : ComponentBase
         // A filter change only rebuilds the query and fetches nothing; results refresh when Search
         // Agreements is clicked. The rebuilt query starts again at page 1 with page size 1000.
         _contractQuery = ToContractsQueryDto(values);
+        _queryChanged = true;
         await Task.CompletedTask;
     }
 
@@ -293,6 +295,7 @@ public class Contracts : ComponentBase
     /// </summary>
     private async void OnLookupContracts()
     {
+        _queryChanged = false;
 
         _loading = true;
 
@@ -310,6 +313,12 @@ public class Contracts : ComponentBase
 
     private async void OnLoadMoreContracts()
     {
+        // After a filter change the rows no longer match the query, so start again from page 1.
+        if (_queryChanged)
+        {
+            OnLookupContracts();
+            return;
+        }
         _loading = true;
 
         // The next page is taken from the PageNum of the last response, not from the query, so it
