@@ -36,6 +36,7 @@ public class Payments : MenuPageComponentBase
     private int _totalPage;
     private int _currentPage;
     private bool _showLoadMore;
+    private bool _queryChanged;
     private bool _fetchedData;
     /// <summary>
     /// Every search starts from page 1 with up to 1000 rows per page. FilterValuesChanged replaces
@@ -309,6 +310,7 @@ public class Payments : MenuPageComponentBase
         // A filter change only rebuilds the query. Nothing is fetched until the search button is
         // pressed. Because ToQueryDto builds a new query, the page always goes back to 1.
         _query = ToQueryDto(values);
+        _queryChanged = true;
         await Task.CompletedTask;
     }
 
@@ -355,6 +357,7 @@ public class Payments : MenuPageComponentBase
     /// </summary>
     private async void OnLookupItems()
     {
+        _queryChanged = false;
         _loading = true;
         _query.PageNum = 1;
         _items = await GetGridItems();
@@ -364,6 +367,12 @@ public class Payments : MenuPageComponentBase
 
     private async void OnLoadMore()
     {
+        // After a filter change the rows no longer match the query, so start again from page 1.
+        if (_queryChanged)
+        {
+            OnLookupItems();
+            return;
+        }
         _loading = true;
         // This asks for the page after the last one the server returned. The new rows are
         // appended, so the earlier pages stay visible.
