@@ -39,6 +39,7 @@ namespace BraroLio.Portal.Client.Pages.Finance.Statements
         private int _totalPage;
         private int _currentPage;
         private bool _showLoadMore;
+        private bool _queryChanged;
         private bool _fetchedData = false;
         private StatementQueryDto _query = new()
         {
@@ -191,6 +192,7 @@ namespace BraroLio.Portal.Client.Pages.Finance.Statements
 
         private async void OnLookupItems()
         {
+            _queryChanged = false;
             _loading = true;
             _query.PageNum = 1;
             _items = await GetGridItems();
@@ -202,6 +204,12 @@ namespace BraroLio.Portal.Client.Pages.Finance.Statements
 
         private async void OnLoadMore()
         {
+            // After a filter change the rows no longer match the query, so start again from page 1.
+            if (_queryChanged)
+            {
+                OnLookupItems();
+                return;
+            }
             _loading = true;
             // The page number comes from the last response, not the last request. The rest of
             // _query, including the active filters, is reused, so the next page matches the list
@@ -254,6 +262,7 @@ namespace BraroLio.Portal.Client.Pages.Finance.Statements
             // Search statements or Load more is clicked. The new query also starts again at page
             // 1.
             _query = ToQueryDto(values);
+            _queryChanged = true;
 
             await Task.CompletedTask;
         }
