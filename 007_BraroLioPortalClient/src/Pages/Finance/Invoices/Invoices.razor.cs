@@ -135,6 +135,7 @@ public partial class Invoices: MenuPageComponentBase
         // Only the query is rebuilt here; nothing is fetched until the search button calls
         // OnLookupItems. The rebuilt query starts again at page 1.
         _query = ToQueryDto(values);
+        _queryChanged = true;
         await Task.CompletedTask;
     }
     private static InvoiceQueryDto ToQueryDto(Dictionary<string,string> filterItems)
@@ -186,6 +187,7 @@ public partial class Invoices: MenuPageComponentBase
     /// </summary>
     private async void OnLookupItems()
     {
+        _queryChanged = false;
         _loading = true;
         _query.PageNum = 1;
         _items = await GetGridItems();
@@ -197,6 +199,12 @@ public partial class Invoices: MenuPageComponentBase
 
     private async void OnLoadMore()
     {
+        // After a filter change the rows no longer match the query, so start again from page 1.
+        if (_queryChanged)
+        {
+            OnLookupItems();
+            return;
+        }
         _loading = true;
         // The next page comes from the last page the server returned, not from _query.PageNum, and
         // the rows are appended to the current list without clearing the selection.
@@ -209,6 +217,7 @@ public partial class Invoices: MenuPageComponentBase
     private int _totalPage = 0;
     private int _currentPage = 0;
     private bool _showLoadMore = false;
+    private bool _queryChanged;
     private async Task<List<InvoiceViewModel>> GetGridItems()
     {
         var outputItems = new List<InvoiceViewModel>();
