@@ -15,7 +15,7 @@ namespace BraroLio.Portal.Controls;
 /// Three-step dialog: 1 validates and submits the request, 2 shows progress and allows cancel, 3
 /// shows the finished files. _currentStep selects which child renders.
 /// </summary>
-public class FileDownloadDialog : AlsalioControlComponentBase
+public class FileDownloadDialog : AlsalioControlComponentBase, IDisposable
 {
     private int _currentStep = 1;
     private string _errorMessage = string.Empty;
@@ -130,6 +130,11 @@ public class FileDownloadDialog : AlsalioControlComponentBase
     private void Cancel()
     {
         MudDialog.Cancel();
+    }
+
+    public void Dispose()
+    {
+        _timer?.Dispose();
     }
 
     private async Task OnValidateCallBack(FileLinkType type)
