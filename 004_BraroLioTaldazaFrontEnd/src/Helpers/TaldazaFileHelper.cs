@@ -1,6 +1,9 @@
 using Microsoft.JSInterop;
 using Microsoft.AspNetCore.Components.Forms;
+using System.Globalization;
 using System.Text;
+using CsvHelper;
+using CsvHelper.Configuration;
 using BraroLio.Taldaza.FrontEnd.Pages.ReconPageComponents;
 using BraroLio.Taldaza.SharedModel.Exceptions;
 using BraroLio.Portal.Model.Models.DataServices;
@@ -91,49 +94,13 @@ public static class TaldazaFileHelper
         }
     }
 
+    /// <summary>
+    /// Splits one line as the export's CsvHelper writer (DataResult.ExportToCsvString) quotes it.
+    /// </summary>
     private static string[] SplitCsvLine(string line)
     {
-        var fields = new List<string>();
-        var field = new StringBuilder();
-        var inQuotes = false;
-        for (var i = 0; i < line.Length; i++)
-        {
-            var c = line[i];
-            if (inQuotes)
-            {
-                if (c == '"')
-                {
-                    if (i + 1 < line.Length && line[i + 1] == '"')
-                    {
-                        field.Append('"');
-                        i++;
-                    }
-                    else
-                    {
-                        inQuotes = false;
-                    }
-                }
-                else
-                {
-                    field.Append(c);
-                }
-            }
-            else if (c == '"' && field.Length == 0)
-            {
-                inQuotes = true;
-            }
-            else if (c == ',')
-            {
-                fields.Add(field.ToString());
-                field.Clear();
-            }
-            else
-            {
-                field.Append(c);
-            }
-        }
-        fields.Add(field.ToString());
-        return fields.ToArray();
+        using var parser = new CsvParser(new StringReader(line), new CsvConfiguration(CultureInfo.InvariantCulture) { BadDataFound = null });
+        return parser.Read() ? parser.Record! : [];
     }
 
     /// <summary>
