@@ -303,25 +303,14 @@ public class DailyMeterDataDemo : ComponentBase
 
         // Each chart is given its new data and refreshed explicitly. A chart is null until the
         // first render has captured it.
-        if (_chartConsumption != null)
+        foreach (var (chart, data) in new[] { (_chartConsumption, _chartConsumptionData), (_chartGeneration, _chartGenerationData),
+                     (_chartDemand, _chartDemandData), (_chartHeatMap, _chartHeatMapData) })
         {
-            _chartConsumption.Data = _chartConsumptionData;
-            await _chartConsumption.React();
-        }
-        if (_chartGeneration != null)
-        {
-            _chartGeneration.Data = _chartGenerationData;
-            await _chartGeneration.React();
-        }
-        if (_chartDemand != null)
-        {
-            _chartDemand.Data = _chartDemandData;
-            await _chartDemand.React();
-        }
-        if (_chartHeatMap != null)
-        {
-            _chartHeatMap.Data = _chartHeatMapData;
-            await _chartHeatMap.React();
+            if (chart != null)
+            {
+                chart.Data = data;
+                await chart.React();
+            }
         }
     }
 

@@ -490,13 +490,11 @@ public class Products : AlsalioControlComponentBase
         if (_current != null)
         {
             var response = await PortalService.Api.Core.PpProduct[_current.ProductId].UpdateAsync(productToUpdate);
-            // The model is built from the response. The reload then refreshes the names and dates
-            // shown in the list, and the selection moves to the reloaded entry.
-            _current = ConvertToSelectedPpProductModel(response, _selectedValue);
-            _previousSelectedValue = _selectedValue;
+            // The reload refreshes the names and dates shown in the list; the model is then built
+            // from the response around the reloaded entry, so the selection moves to it.
             await GetProductList();
             _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId) ?? _selectedValue;
-            _current.SelectedItem = _selectedValue;
+            _current = ConvertToSelectedPpProductModel(response, _selectedValue);
             _previousSelectedValue = _selectedValue;
             StateHasChanged();
             return _current;
@@ -511,11 +509,9 @@ public class Products : AlsalioControlComponentBase
             // isSuspend is passed straight to the API. The response updates IsActive, which drives
             // the Suspended badge.
             var response = await PortalService.Api.Core.PpProduct[_current.ProductId].SuspendProductAsync(isSuspend);
-            _current = ConvertToSelectedPpProductModel(response, _selectedValue);
-            _previousSelectedValue = _selectedValue;
             await GetProductList();
             _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId) ?? _selectedValue;
-            _current.SelectedItem = _selectedValue;
+            _current = ConvertToSelectedPpProductModel(response, _selectedValue);
             _previousSelectedValue = _selectedValue;
             StateHasChanged();
         }
