@@ -20,18 +20,8 @@ public class AccountGridSelectorTests
     public async Task Search_accounts_sends_the_typed_search_as_the_account_query()
     {
         await using var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddMudServices();
         var calls = new List<(string Method, object?[]? Args)>();
-        var api = ApiRecorder.Create<IService>(calls);
-        var portal = new AlsalioPortalService(new TenantConfig(), ctx.Services.GetRequiredService<NavigationManager>(),
-            api, new MemoryCache(new MemoryCacheOptions()), new Security());
-        var org = new OrgService("ORG", new UserDataDto(), portal, new ClaimsPrincipal(), new Security());
-
-        ctx.Render<MudPopoverProvider>();
-        var cut = ctx.Render<CascadingValue<Task<OrgService>>>(p => p
-            .Add(c => c.Value, Task.FromResult(org))
-            .AddChildContent<AlsalioAccountGridSelector>());
+        var cut = RenderSelector(ctx, ApiRecorder.Create<IService>(calls));
 
         // The user types once the first load is over: its account request, and the search field's reset
         // 200 ms after the first render.
@@ -53,21 +43,11 @@ public class AccountGridSelectorTests
     public async Task A_changed_search_hides_load_more_of_the_shown_accounts()
     {
         await using var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.Services.AddMudServices();
-        var calls = new List<(string Method, object?[]? Args)>();
         // One account of two: a second page is there to load.
-        var api = ApiRecorder.Create<IService>(calls, type => type == typeof(QueryResult<AccountItemDto>)
+        var api = ApiRecorder.Create<IService>([], type => type == typeof(QueryResult<AccountItemDto>)
             ? new QueryResult<AccountItemDto> { PageNum = 1, PageSize = 1, TotalCount = 2, Items = [new AccountItemDto { AccountNumber = "A1" }] }
             : null);
-        var portal = new AlsalioPortalService(new TenantConfig(), ctx.Services.GetRequiredService<NavigationManager>(),
-            api, new MemoryCache(new MemoryCacheOptions()), new Security());
-        var org = new OrgService("ORG", new UserDataDto(), portal, new ClaimsPrincipal(), new Security());
-
-        ctx.Render<MudPopoverProvider>();
-        var cut = ctx.Render<CascadingValue<Task<OrgService>>>(p => p
-            .Add(c => c.Value, Task.FromResult(org))
-            .AddChildContent<AlsalioAccountGridSelector>(s => s.Add(g => g.InitialSearch, "south")));
+        var cut = RenderSelector(ctx, api, s => s.Add(g => g.InitialSearch, "south"));
 
         cut.WaitForAssertion(() => Assert.Contains("Load more", cut.Markup), TimeSpan.FromSeconds(10));
         await Task.Delay(300);
@@ -76,6 +56,22 @@ public class AccountGridSelectorTests
 
         // Page two of "north" would be added to the rows of "south": the user searches again first.
         cut.WaitForAssertion(() => Assert.DoesNotContain("Load more", cut.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    /// <summary>The selector inside the org service cascade the portal's pages give it, over the given API.</summary>
+    private static IRenderedComponent<CascadingValue<Task<OrgService>>> RenderSelector(BunitContext ctx, IService api,
+        Action<ComponentParameterCollectionBuilder<AlsalioAccountGridSelector>>? parameters = null)
+    {
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        var portal = new AlsalioPortalService(new TenantConfig(), ctx.Services.GetRequiredService<NavigationManager>(),
+            api, new MemoryCache(new MemoryCacheOptions()), new Security());
+        var org = new OrgService("ORG", new UserDataDto(), portal, new ClaimsPrincipal(), new Security());
+
+        ctx.Render<MudPopoverProvider>();
+        return ctx.Render<CascadingValue<Task<OrgService>>>(p => p
+            .Add(c => c.Value, Task.FromResult(org))
+            .AddChildContent(parameters ?? (_ => { })));
     }
 }
 
