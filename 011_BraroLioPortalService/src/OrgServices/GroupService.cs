@@ -80,7 +80,7 @@ namespace BraroLio.Portal.Service.OrgServices
       );
 
       // check group name exists
-      if (await _groupList.AnyAsync(group => group.GroupName == item.GroupName))
+      if (await _internalContext.CoreRepo.Groups.Items.AnyAsync(group => group.OrgId == _internalContext.EntityOrg.OrgId && group.GroupName == item.GroupName))
       {
         throw new AlsalioArgumentException("Group name already exists");
       }
