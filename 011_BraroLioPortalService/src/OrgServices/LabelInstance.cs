@@ -122,10 +122,10 @@ namespace BraroLio.Portal.Service.OrgServices
         {
             new LabelUpdateDtoValidator().ValidateAndThrow(item);
             await LabelService.ValidateTypeName(_internalContext.CoreRepo.LabelEntityTypes.Items, _labelEntityType);
-            // The new name is checked before the label is loaded, so an update that keeps the
-            // current name fails as a duplicate.
-            await LabelService.ValidateLabelName(_labelList, item.LabelName);
             var label = await _queryable.FirstOrDefaultAsync();
+            // The new name is checked against the other labels, so an update that keeps the
+            // current name is allowed.
+            await LabelService.ValidateLabelName(label == null ? _labelList : _labelList.Where(x => x.LabelId != label.LabelId), item.LabelName);
             // A missing label is created rather than reported, using the update's name or this
             // instance's name, and black as the colour.
             if (label == null)

@@ -253,6 +253,22 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task LabelUpdatedWithItsOwnNameTakesTheNewDescription()
+    {
+        var (_, first, _) = await AccountsAsync();
+        var client = app.Admin();
+        var name = $"Own {first}";
+        await client.PostAsJsonAsync("api/org/demo/label/Account", new LabelCreateDto { LabelName = name, LabelDescription = "Old", Colour = "#f00" });
+
+        var updated = await client.PutAsJsonAsync($"api/org/demo/label/Account/{Uri.EscapeDataString(name)}",
+            new LabelUpdateDto { LabelName = name, LabelDescription = "New", Colour = "#f00" });
+        var label = await client.GetFromJsonAsync<LabelDataDto>($"api/org/demo/label/Account/{Uri.EscapeDataString(name)}");
+
+        Assert.Equal(HttpStatusCode.OK, updated.StatusCode);
+        Assert.Equal("New", label!.LabelDescription);
+    }
+
+    [Fact]
     public async Task DocumentAddedToAnAccountRecordsWhoAddedItAndWhen()
     {
         var (_, first, _) = await AccountsAsync();
