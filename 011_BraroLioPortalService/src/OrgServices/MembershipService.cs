@@ -60,8 +60,13 @@ public class MembershipService : IMembership
 
         _internalContext.ValidatePermissions();
 
+        var seen = new HashSet<(object?, object?)>();
         foreach (var itemDto in items)
         {
+            if (!seen.Add((itemDto.UserId ?? (object?)itemDto.OrgUserName, itemDto.GroupId ?? (object?)itemDto.GroupName)))
+            {
+                throw new AlsalioArgumentException("Membership already exists");
+            }
             await ValidateAndCreateAsync(itemDto);
         }
 

@@ -205,6 +205,19 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task ABulkAddNamingTheSameUserAndGroupTwiceIsRefusedAndAddsNoMembership()
+    {
+        var (_, userId, _) = await Member(app, $"{Unique("bo")}@example.com");
+        var support = await Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Support") });
+        var twice = new MembershipUpdateDto { GroupId = support.GroupId, UserId = userId };
+
+        var added = await app.Admin().PostAsJsonAsync($"api/org/{Org}/Membership/bulk", new[] { twice, twice });
+
+        Assert.False(added.IsSuccessStatusCode);
+        Assert.Equal(0, await app.Db(repo => repo.Memberships.Items.CountAsync(x => x.GroupId == support.GroupId)));
+    }
+
+    [Fact]
     public async Task AGroupGrantedReadOnUsersLetsItsMembersListThemAndNoMore()
     {
         var email = $"{Unique("di")}@example.com";
