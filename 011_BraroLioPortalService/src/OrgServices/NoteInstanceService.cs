@@ -86,6 +86,10 @@ public class NoteInstanceService : INoteInstance
   public async Task DeleteAsync()
   {
     var entity = await _queryable.FirstOrDefaultAsync() ?? throw new AlsalioInvalidReferenceException("Note not found");
+    if (entity.CreatedByUniqueIdentifier != _internalContext.EntityLogin.UserIdentifier)
+    {
+      throw new AlsalioAccessDeniedException();
+    }
     entity.DeletedBy = _internalContext.EntityLogin.Email;
     entity.DeletedDate = DateTime.UtcNow;
     await _internalContext.CoreRepo.SaveChangesAsync();

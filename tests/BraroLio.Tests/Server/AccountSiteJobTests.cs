@@ -306,6 +306,25 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task ANoteIsNotDeletedByAMemberWhoDidNotWriteIt()
+    {
+        var (_, first, _) = await AccountsAsync();
+        var email = $"nd{Guid.NewGuid():N}"[..20] + "@example.com";
+        var (_, _, group) = await OrgAdministrationTests.Member(app, email);
+        var noteResource = await app.Db(repo => repo.Resources.Items.Where(x => x.ResourceName == "/org/note").Select(x => x.ResourceId).SingleAsync());
+        await OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin").Org["demo"].Group[group.GroupId].Grants
+            .CreateAsync(new GrantUpdateDto { ResourceId = noteResource, Permission = Permission.Crud, GroupId = group.GroupId });
+        var created = await (await app.Admin().PostAsJsonAsync("api/org/demo/note", new NoteCreateDto
+            { EntityType = "Account", EntityRef = first, Title = "Gate code", HtmlContent = "<p>1234</p>" })).Content.ReadFromJsonAsync<NoteDataDto>();
+
+        var deleted = await app.Client(email, "Nia Member").DeleteAsync($"api/org/demo/note/{created!.Id}");
+        var kept = await app.Admin().GetFromJsonAsync<NoteDataDto>($"api/org/demo/note/{created.Id}");
+
+        Assert.Equal(HttpStatusCode.Forbidden, deleted.StatusCode);
+        Assert.Equal("Gate code", kept!.Title);
+    }
+
+    [Fact]
     public async Task NotesOfAnAccountAreListedNewestFirst()
     {
         var (_, first, _) = await AccountsAsync();
