@@ -102,7 +102,8 @@ public class NoteService(InternalContext internalContext) : INote
 
     if(queryRequest.ToCreatedDate.HasValue)
     {
-      query = query.Where(n => n.Note.CreatedDate <= queryRequest.ToCreatedDate);
+      var toCreatedDateExclusive = queryRequest.ToCreatedDate.Value.Date.AddDays(1);
+      query = query.Where(n => n.Note.CreatedDate < toCreatedDateExclusive);
     }
     
     result.TotalCount = await query.CountAsync();
