@@ -79,6 +79,7 @@ internal class PortalFileService : IPortalFile
 
     _internalContext.ValidatePermissions();
     await new PortalFileDownLoadQueryValidator().ValidateAndThrowAsync(queryRequest);
+    var search = (queryRequest.Search ?? string.Empty).ToLower();
     var query = _portalFileList.Select(n => new PortalFileItemDto
     {
       FileId = n.FileId,
@@ -89,7 +90,7 @@ internal class PortalFileService : IPortalFile
       OrgId = n.OrgId,
       UserId = n.UserId,
       OrgUserName = n.User.OrgUserName
-    }).Where(n => (!string.IsNullOrWhiteSpace(n.OrgUserName) && n.OrgUserName.ToLower().Contains(queryRequest.Search.ToLower())) || (!string.IsNullOrWhiteSpace(n.FileName) && n.FileName.ToLower().Contains(queryRequest.Search.ToLower())));
+    }).Where(n => search == "" || (!string.IsNullOrWhiteSpace(n.OrgUserName) && n.OrgUserName.ToLower().Contains(search)) || (!string.IsNullOrWhiteSpace(n.FileName) && n.FileName.ToLower().Contains(search)));
 
     if (!queryRequest.NoCount)
       result.TotalCount = await query.GetCountAsync();
