@@ -161,12 +161,12 @@ public class ContractNominationService(InternalContext internalContext) : IContr
         var aestDate = utcDate.ConvertUtcToAest();
         var aestTimeZone = TimeZoneInfo.FindSystemTimeZoneById("AUS Eastern Standard Time");
 
-        var expiredNominations = await nominations
+        var expiredNominations = (await nominations.ToListAsync())
             .Where(x => TimeZoneInfo.ConvertTime(x.CreatedTimeStampUtc, TimeZoneInfo.Utc, aestTimeZone) <
                         new DateTime(aestDate.ToDateOnly(), (x.PurchaseContractPeriod.PurchaseContract.ResponseTime ?? new TimeOnly())))
             .Where(x => new DateTime(aestDate.ToDateOnly(), (x.PurchaseContractPeriod.PurchaseContract.ResponseTime ?? new TimeOnly())) <=
                         aestDate)
-            .ToListAsync();
+            .ToList();
 
         var newNominationStatus = NominationStatusEnum.Expired;
         foreach (var item in expiredNominations)
