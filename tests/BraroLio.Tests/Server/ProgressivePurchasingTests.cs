@@ -122,6 +122,19 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
     }
 
     [Fact]
+    public async Task AgreementMovedToAnotherProductTakesThatProductsTranches()
+    {
+        var contract = await Agreement("MOV");
+        var (other, _) = await Market("MVB");
+        var me = await Read<UserDataDto>(_admin.GetAsync(Org + "me"));
+
+        var updated = await Read<PurchaseContractDataDto>(_admin.PutAsJsonAsync(Org + $"PurchaseContract/{contract.ContractNumber}",
+            new PurchaseContractUpdateDto { Products = [new PpProductItemDto { ProductId = other }], UpdatedBy = me.LoginId }));
+
+        Assert.Equal(["MVB-0", "MVB-3"], updated.PurchaseContractPeriods.Select(p => p.ProductPeriod.Code).Order());
+    }
+
+    [Fact]
     public async Task DashboardShowsTheGroupsActiveAgreementWithItsTranchesAndPrices()
     {
         var contract = await Agreement("DSH");

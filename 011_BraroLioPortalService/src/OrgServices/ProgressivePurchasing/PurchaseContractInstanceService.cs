@@ -106,12 +106,10 @@ public class PurchaseContractInstanceService : IPurchaseContractInstance
         }
         catch (Exception ex)
         {
-            // Any failure while mapping is written to the console and swallowed, and the caller
-            // then gets an empty DTO rather than an exception.
+            // Any failure while mapping is written to the console and then rethrown to the caller.
             Console.WriteLine(ex.Message);
+            throw;
         }
-
-        return new PurchaseContractDataDto();
     }
 
     public async Task<PurchaseContractDataDto> UpdateAsync(PurchaseContractUpdateDto item)
@@ -127,6 +125,7 @@ public class PurchaseContractInstanceService : IPurchaseContractInstance
         var productIds = item.Products.Select(x => x.ProductId);
         products = await _internalContext.CoreRepo.Products.Items
             .Include(x => x.ProductPeriods)
+            .Include(x => x.Market)
             .Where(p => productIds.Contains(p.ProductId))
             .ToListAsync();
     
