@@ -63,7 +63,7 @@ internal class PurchaseGroupInstanceService : IPurchaseGroupInstance
                     ResponseTime = item.ResponseTime,
                     ForceNominationDays = item.ForceNominationDays,
                     MaxNominations = item.MaxNominations,
-                    ProductName = item.Products.First().ProductName
+                    ProductName = item.Products.FirstOrDefault()?.ProductName
                 };
             }).ToList()
         };
