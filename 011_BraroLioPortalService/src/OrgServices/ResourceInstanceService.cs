@@ -19,6 +19,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public async Task UpdateOrgResourceAsync(bool isActive)
         {
+            _internalContext.ValidatePermissions();
             var orgResource = await _internalContext.CoreRepo.OrgResources.Items.Where(n =>
                 n.OrgId == _internalContext.EntityOrg.OrgId &&
                 n.ResourceId == _resourceId).FirstOrDefaultAsync();

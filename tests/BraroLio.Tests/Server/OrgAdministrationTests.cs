@@ -282,6 +282,19 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AMemberWithoutTheResourceResourceCannotSwitchAnOrgResourceOff()
+    {
+        var email = $"{Unique("ivy")}@example.com";
+        await Member(app, email);
+        var report = await app.Db(repo => repo.Resources.Items.Where(x => x.ResourceName == "/org/report").Select(x => x.ResourceId).SingleAsync());
+
+        var switched = await app.Client(email, "Ivy Member").PutAsJsonAsync($"api/org/{Org}/Resource/status", new ResourceStatusDto { ResourceId = report, IsActive = false });
+
+        Assert.False(switched.IsSuccessStatusCode);
+        Assert.True(await app.Db(repo => repo.OrgResources.Items.AnyAsync(x => x.ResourceId == report && x.Org.OrgCode == Org && x.IsActive)));
+    }
+
+    [Fact]
     public async Task OrgEventsListTheChangesMadeInTheOrgWithTheStatusAnswered()
     {
         var admin = Api(app, PortalApp.AdminEmail, "Ada Admin");
