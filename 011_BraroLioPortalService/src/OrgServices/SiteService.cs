@@ -39,6 +39,7 @@ public class SiteService : ISite, IEntity<ISiteInstance, SiteDataDto, SiteUpdate
                     var partialLabelKeysQuery = (await _internalContext.CoreRepo.LabelMembers.Items
                         .Include(i => i.Label)
                         .Where(i => i.Label.LabelEntityTypeName == "Site" &&
+                                    i.Label.OrgId == _internalContext.EntityOrg.OrgId &&
                                     i.Label.LabelName.Equals(labels[0]))
                         .Select(x => x.MemberKey)
                         .ToListAsync());
@@ -51,6 +52,7 @@ public class SiteService : ISite, IEntity<ISiteInstance, SiteDataDto, SiteUpdate
                     var partialLabelKeysQuery = (await _internalContext.CoreRepo.LabelMembers.Items
                         .Include(i => i.Label)
                         .Where(i => i.Label.LabelEntityTypeName == "Site" &&
+                                    i.Label.OrgId == _internalContext.EntityOrg.OrgId &&
                                     labels.Contains(i.Label.LabelName))
                         .Select(x => x.MemberKey)
                         .ToListAsync());
