@@ -19,13 +19,8 @@ public class OrgSettingBase
         {
             ArgumentNullException.ThrowIfNull(orgcode, nameof(orgcode));
             orgcode = orgcode.ToLower().Trim();
-            // Lock-free read first; a miss falls through to the locked insert.
-            if (_lookup.TryGetValue(orgcode, out var setting))
-            {
-                return setting;
-            }
-
-            // Checked again inside the lock so two threads missing at once add only one entry.
+            // Read and added under one lock, so a read never runs while another thread adds an
+            // entry, and two threads missing at once add only one entry.
             lock (_lookup)
             {
                 if (!_lookup.ContainsKey(orgcode))
@@ -43,10 +38,8 @@ public class OrgSettingBase
                             PortalBaseUrl = Default.PortalBaseUrl.Replace("{OrgName}", orgcode)
                         });
                 }
+                return _lookup[orgcode];
             }
-            // Reads the dictionary outside the lock, so it can run at the same time as another
-            // thread adds an entry.
-            return _lookup[orgcode];
         }
 
     }
