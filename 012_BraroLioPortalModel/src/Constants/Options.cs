@@ -25,9 +25,9 @@ public class Options
     /// </summary>
     public const string CodenameValidation = "[a-zA-z_]+[a-zA-z0-9]*";
     /// <summary>
-    /// Accepts "#" followed by exactly 3 or 8 hex digits, so "#FFF" passes and "#FFFFFF" does not.
+    /// Accepts "#" followed by exactly 3, 6 or 8 hex digits, so "#FFF" and "#FFFFFF" both pass.
     /// </summary>
-    public const string ColourCodeValidation = "^#([A-Fa-f0-9]{8}|[A-Fa-f0-9]{3})$";
+    public const string ColourCodeValidation = "^#([A-Fa-f0-9]{8}|[A-Fa-f0-9]{6}|[A-Fa-f0-9]{3})$";
     public const string LabelNameValidation = "^[A-Za-z0-9_.\\- ]*$";
 
     public static class FormatType
