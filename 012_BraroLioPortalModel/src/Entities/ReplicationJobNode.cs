@@ -7,12 +7,12 @@ public class ReplicationJobNode
 {
     /// <summary>
     /// Builds an instance name from the id and the current UTC time, e.g. id 42 gives
-    /// "RPL#0000042t" followed by 16 time digits.
+    /// "RPL-0000042t" followed by 16 time digits.
     /// </summary>
     public static string GetAzureDurableInstanceName(int i)
     {
         // date : "o" <== It is not compatible with the restriction [a-zA-Z0-9-]{1,50}. in entry
-        return $"RPL#{i:0000000}t{DateTime.UtcNow:yyMMddHHmmssffff}";
+        return $"RPL-{i:0000000}t{DateTime.UtcNow:yyMMddHHmmssffff}";
     }
 
     /// <summary>
