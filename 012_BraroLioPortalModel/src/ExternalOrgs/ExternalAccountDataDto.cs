@@ -200,7 +200,7 @@ namespace BraroLio.Portal.Model.ExternalOrgs
                         return true;
                     }
 
-                    return false;
+                    return !IsClosed;
                 }
                 else if (ChildAccountCount > 0)
                 {
