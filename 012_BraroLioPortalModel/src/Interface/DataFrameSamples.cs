@@ -10,6 +10,10 @@ public static class DataFrameSamples
         };
 
         df.DataColumns.Add(new DataFrame.DataColumn { Name = "ReadingDate" });
+        df.DataColumns.Add(new DataFrame.DataColumn { Name = "MeterType" });
+        df.DataColumns.Add(new DataFrame.DataColumn { Name = "Entry" });
+        df.DataColumns.Add(new DataFrame.DataColumn { Name = "Export" });
+        df.DataColumns.Add(new DataFrame.DataColumn { Name = "Net" });
 
         // Both totals start at 100 and accumulate across days, so each row depends on all earlier
         // rows.
@@ -17,7 +21,7 @@ public static class DataFrameSamples
         decimal export = 100;
 
         // Each generated year always covers 2023, whatever the current date, and yields 365 rows
-        // with the ReadingDate column as the only one declared.
+        // with one value for each declared column.
         for (DateOnly date = new DateOnly(2023, 1, 1); date <= new DateOnly(2023, 12, 31); date = date.AddDays(1))
         {
             System.Random random = new();
