@@ -1,4 +1,5 @@
 using FluentValidation;
+using System.Text.Json;
 using System.Text.Json.Serialization;
 using BraroLio.Common;
 using BraroLio.Common.Enums;
@@ -163,8 +164,19 @@ public class LoginQueryDto : QueryRequest
 
     public string Mobile { get; set; }
 
-    [JsonConverter(typeof(JsonStringEnumConverter))]
+    [JsonConverter(typeof(LoginStatusListConverter))]
     public System.Collections.Generic.List<LoginStatus> LoginStatus { get; set; }
+
+    private sealed class LoginStatusListConverter : JsonConverter<System.Collections.Generic.List<LoginStatus>>
+    {
+        private static readonly JsonSerializerOptions EnumOptions = new() { Converters = { new JsonStringEnumConverter() } };
+
+        public override System.Collections.Generic.List<LoginStatus> Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
+            => JsonSerializer.Deserialize<System.Collections.Generic.List<LoginStatus>>(ref reader, EnumOptions);
+
+        public override void Write(Utf8JsonWriter writer, System.Collections.Generic.List<LoginStatus> value, JsonSerializerOptions options)
+            => JsonSerializer.Serialize(writer, value, EnumOptions);
+    }
 
     public System.Collections.Generic.List<UserRole> Roles { get; set; }
 
