@@ -9,9 +9,9 @@ namespace BraroLio.Portal.Model.Interface.ProgressivePurchasing
         public int ProductId { get; set; }
         public string? Code { get; set; }
         /// <summary>
-        /// A new period reports 95.7 until something sets a price.
+        /// A new period reports 0 until something sets a price.
         /// </summary>
-        public double LatestClosingPrice { get; set; } = 95.7;
+        public double LatestClosingPrice { get; set; }
         public DateRange Period { get; set; }
         public DateOnly FirstDateToTrade { get; set; }
         public DateOnly LastDateToTrade { get; set; }
