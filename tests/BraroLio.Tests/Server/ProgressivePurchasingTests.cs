@@ -310,4 +310,16 @@ public class ProgressivePurchasingTests(PortalApp app) : IClassFixture<PortalApp
 
         Assert.Equal("SWP-NSW", swaps.Items.Single().ContractName);
     }
+
+    [Fact]
+    public async Task AgreementUpdateLeavingTheIncrementOutKeepsIt()
+    {
+        var contract = await Agreement("INC");
+        var me = await Read<UserDataDto>(_admin.GetAsync(Org + "me"));
+
+        var updated = await Read<PurchaseContractDataDto>(_admin.PutAsJsonAsync(Org + $"PurchaseContract/{contract.ContractNumber}",
+            new PurchaseContractUpdateDto { Products = contract.Products.Select(p => new PpProductItemDto { ProductId = p.ProductId }).ToList(), RetailMargin = 3, UpdatedBy = me.LoginId }));
+
+        Assert.Equal((3m, 10), (updated.RetailMargin, updated.VolumeIncrement));
+    }
 }

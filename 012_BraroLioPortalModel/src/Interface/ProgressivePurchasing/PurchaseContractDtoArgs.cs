@@ -82,9 +82,9 @@ namespace BraroLio.Portal.Model.Interface.ProgressivePurchasing
             entity.RetailMargin = RetailMargin ?? entity.RetailMargin;
             entity.MaxNominations = MaxNominations ?? entity.MaxNominations;
             entity.MaxVolumePerNomination = MaxVolumePerNomination ?? entity.MaxVolumePerNomination;
-            // Assigned without a fallback, so leaving VolumeIncrement out clears the stored
+            // Leaving VolumeIncrement out keeps the stored
             // increment.
-            entity.VolumeIncrement = VolumeIncrement;
+            entity.VolumeIncrement = VolumeIncrement ?? entity.VolumeIncrement;
 
             // The modifier and time are always set, even when no other field changed.
             entity.ModifiedByLoginId = UpdatedBy;
