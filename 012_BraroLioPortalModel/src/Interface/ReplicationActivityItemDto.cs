@@ -90,7 +90,7 @@ public class ReplicationActivityItemDto
             ReplicationJobNodeId = v.ParentReplicationJobNodeId,
             OrgCode = v.ParentReplicationJobNode.Org.OrgCode,
             ParentReplicationJobNodeId = v.ParentReplicationJobNodeId,
-            ParentNodeType = v.ReplicationNodeTypeId,
+            ParentNodeType = v.ParentReplicationJobNode.ReplicationNodeTypeId,
             ParentEntityType = v.LocalEntityTypeId,
             ParentEntityName = v.ParentReplicationJobNode.EntityName,
             ReplicationNodeType = v.ReplicationNodeTypeId,

@@ -232,6 +232,8 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Contains((await core.ReplicationJobNode.GetReplicationTopNodes(new ReplicationTopNodesQueryDto())).Items, x => x.EntityKey == key);
         Assert.Contains((await core.ReplicationJobNode.GetReplicationTopNodes(new ReplicationTopNodesQueryDto { Type = "Node" })).Items, x => x.EntityKey == key);
         Assert.Contains("tbl" + key, (await core.ReplicationActivityNode.ListAsync(new ReplicationActivityDataQueryDto())).Items.Select(x => x.RemoteTableName));
+        Assert.Equal(ReplicationNodeTypes.Customer,
+            (await core.ReplicationActivityNode.ListAsync(new ReplicationActivityDataQueryDto())).Items.Single(x => x.RemoteKey == key).ParentNodeType);
         var newer = await core.ReplicationLog.ListAsync(new LogDataQueryDto { LastRequestedId = firstLog, Search = key });
         Assert.Equal($"{key} failed", Assert.Single(newer.Items).Message);
 
