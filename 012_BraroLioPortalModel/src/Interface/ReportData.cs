@@ -9,6 +9,7 @@ namespace BraroLio.Portal.Model.Interface;
 
 // use polymorphic serialisation to allow for different report types
 [JsonDerivedType(typeof(ReportAgedDebtItemDto), "ReportAgedDebtItemDto")]
+[JsonDerivedType(typeof(ReportSampleItemDto), "ReportSampleItemDto")]
 
 public abstract class ReportItemDto
 {
@@ -87,7 +88,7 @@ public class ReportAgedDebtItemDto : ReportItemDto
 }
 
 /// <summary>
-/// Has no JsonDerivedType entry on the base class, unlike ReportAgedDebtItemDto.
+/// Has a JsonDerivedType entry on the base class, like ReportAgedDebtItemDto.
 /// </summary>
 public class ReportSampleItemDto : ReportItemDto
 {
