@@ -194,10 +194,12 @@ namespace BraroLio.Portal.Model.Interface
                 entity.Login.Name = Name;
             }
 
-            // Runs unconditionally: a null Mobile clears the stored number, and verification is
-            // reset on every update.
-            entity.Login.Mobile = Mobile;
-            entity.Login.MobileVerified = false;
+            // Changing the mobile clears MobileVerified; a null or identical number leaves it alone.
+            if (Mobile != null && entity.Login.Mobile != Mobile)
+            {
+                entity.Login.Mobile = Mobile;
+                entity.Login.MobileVerified = false;
+            }
         }
 
         /// <summary>

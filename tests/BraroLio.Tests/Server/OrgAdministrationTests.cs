@@ -205,6 +205,19 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task ARoleChangedOnTheUsersScreenKeepsTheUsersMobile()
+    {
+        var (member, userId, _) = await Member(app, $"{Unique("mb")}@example.com");
+        await member.Me.UpdateMeAsync(new LoginUpdateDto { Mobile = "+61 400 000 002" });
+        var users = Api(app, PortalApp.AdminEmail, "Ada Admin").Org[Org].User;
+
+        // What the Organisations tab sends on a role change.
+        var changed = await users[userId].UpdateAsync(new UserUpdateDto { IsActive = true, IsAdmin = true, IsOwner = false });
+
+        Assert.Equal("+61 400 000 002", changed.Mobile);
+    }
+
+    [Fact]
     public async Task ABulkAddNamingTheSameUserAndGroupTwiceIsRefusedAndAddsNoMembership()
     {
         var (_, userId, _) = await Member(app, $"{Unique("bo")}@example.com");
