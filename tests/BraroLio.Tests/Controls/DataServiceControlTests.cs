@@ -55,5 +55,13 @@ public class DataServiceControlTests
 
         Assert.Equal(["2024-01-01", "2024-01-02"], heatMap.Y);
         Assert.Equal([10m, 50m], heatMap.Z.Cast<List<object>>().Select(row => (decimal)row[0]));
+
+        // The same days given as text, in the form the data service writes its dates.
+        var fromText = new DataResult
+        {
+            Columns = [new("ReadDateTime"), new("Series"), new("Consumption (E)")],
+            Data = result.Data.Select(row => new object?[] { ((DateTime)row[0]!).ToString("yyyy-MM-dd HH:mm:ss"), row[1], row[2] }).ToList(),
+        };
+        Assert.Equal(heatMap.Y, ((HeatMap)fromText.GetHeatMap().traces.Single()).Y);
     }
 }

@@ -199,7 +199,7 @@ public class DataResult
             throw new InvalidOperationException("Column is not a date column");
         }
 
-        // Nulls and values in neither accepted text pattern are dropped, so the array can be
+        // Nulls and values that do not parse as dates are dropped, so the array can be
         // shorter than Data and holds each date once, ascending.
         return Data
                 .Select(x => DataString2DateTime(DataObj2String(x[col])))
@@ -307,6 +307,11 @@ public class DataResult
                 {
                     return dt;
                 }
+            }
+
+            if (DateTime.TryParse(value, CultureInfo.InvariantCulture, out var parsed))
+            {
+                return parsed;
             }
 
             return default(DateTime?);
