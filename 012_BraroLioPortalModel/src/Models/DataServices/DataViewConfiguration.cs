@@ -66,12 +66,14 @@ namespace BraroLio.Portal.Model.Models.DataServices
 
 			foreach (QueryDefinition query in this.Queries)
 			{
-				if (!accountGroupMap.ContainsKey(query.Account))
+				string accountKey = query.Account ?? string.Empty;
+
+				if (!accountGroupMap.ContainsKey(accountKey))
 				{
-					accountGroupMap[query.Account] = groupCounter++;
+					accountGroupMap[accountKey] = groupCounter++;
 				}
 
-				query.GroupNumber = accountGroupMap[query.Account];
+				query.GroupNumber = accountGroupMap[accountKey];
 			}
 		}
 
