@@ -25,7 +25,7 @@ public class IntervalMeterDataRead : MeterDataRead
       return this;
     }
 
-    if (IntervalStart > d )
+    if (IntervalStart >= d.AddDays(1))
     {
       return new IntervalMeterDataRead() { IntervalMinutes = this.IntervalMinutes, IntervalStart = d };
     }
@@ -46,7 +46,7 @@ public class IntervalMeterDataRead : MeterDataRead
 
     // Offset into Values, in whole intervals, from IntervalStart to midnight of the requested day.
     var start = (int)d.Subtract(IntervalStart).TotalMinutes / IntervalMinutes;
-    for (var i = start; i < start + read.Length && i < Values.Length; i++)
+    for (var i = Math.Max(start, 0); i < start + read.Length && i < Values.Length; i++)
     {
       read[i - start] = Values[i];
     }
