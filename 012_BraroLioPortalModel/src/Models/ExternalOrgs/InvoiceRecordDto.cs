@@ -22,11 +22,11 @@ public class InvoiceRecordDto
   public DateTime PeriodFromDate { get; set; }
   public DateTime PeriodToDate { get; set; }
   /// <summary>
-  /// Counts only amounts not yet due. On and after the due date the balance moves to Overdue, and
-  /// negative or credit balances give 0.
+  /// Counts only amounts not yet overdue. Once the balance counts as Overdue it is no longer
+  /// counted here, and negative or credit balances give 0.
   /// </summary>
   public decimal UnPaidAmount =>
-    IsVoided || UnAllocatedAmount < decimal.Zero || DueDate <= DateTime.UtcNow
+    IsVoided || UnAllocatedAmount < decimal.Zero || DueDate < (DateTime.UtcNow.AddHours(12)).Date
       ? 0M
       : UnAllocatedAmount > 0M
         ? UnAllocatedAmount
