@@ -17,7 +17,7 @@ public class StatementRecordDto
     /// </summary>
     public decimal UnPaidAmount => UnAllocatedAmount < 0
                 ? 0
-                : (DueDate > DateTime.UtcNow.AddHours(12).Date ? UnAllocatedAmount : 0); // do not show time
+                : (DueDate >= DateTime.UtcNow.AddHours(12).Date ? UnAllocatedAmount : 0); // do not show time
     public decimal Overdue => UnAllocatedAmount < 0
                 ? 0
                 : (DueDate < DateTime.UtcNow.AddHours(12).Date ? UnAllocatedAmount : 0);// do not show time
