@@ -111,7 +111,9 @@ public class QueryStringBuilder : IEnumerable<KeyValuePair<string, string>>
     /// <inheritdoc />
     public override bool Equals(object obj)
     {
-        return ToQueryString().Equals(obj);
+        return obj is QueryStringBuilder other
+            ? ToQueryString().Equals(other.ToQueryString())
+            : ToQueryString().Equals(obj);
     }
 
     public void TryAddQuery(string key, string value)
