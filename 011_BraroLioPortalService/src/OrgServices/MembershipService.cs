@@ -60,14 +60,14 @@ public class MembershipService : IMembership
 
         _internalContext.ValidatePermissions();
 
-        var seen = new HashSet<(object?, object?)>();
+        var seen = new HashSet<(int?, int?)>();
         foreach (var itemDto in items)
         {
-            if (!seen.Add((itemDto.UserId ?? (object?)itemDto.OrgUserName, itemDto.GroupId ?? (object?)itemDto.GroupName)))
+            var membership = await ValidateAndCreateAsync(itemDto);
+            if (!seen.Add((membership.User?.UserId, membership.Group?.GroupId)))
             {
                 throw new AlsalioArgumentException("Membership already exists");
             }
-            await ValidateAndCreateAsync(itemDto);
         }
 
         await _internalContext.CoreRepo.SaveChangesAsync();
