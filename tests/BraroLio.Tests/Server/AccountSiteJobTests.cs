@@ -309,7 +309,7 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     public async Task ANoteIsNotDeletedByAMemberWhoDidNotWriteIt()
     {
         var (_, first, _) = await AccountsAsync();
-        var email = $"nd{Guid.NewGuid():N}"[..20] + "@example.com";
+        var email = $"{OrgAdministrationTests.Unique("nd")}@example.com";
         var (_, _, group) = await OrgAdministrationTests.Member(app, email);
         var noteResource = await app.Db(repo => repo.Resources.Items.Where(x => x.ResourceName == "/org/note").Select(x => x.ResourceId).SingleAsync());
         await OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin").Org["demo"].Group[group.GroupId].Grants

@@ -45,7 +45,7 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
 
     internal static string Link(string mail) => Regex.Match(mail, "href=\"([^\"]+)\"").Groups[1].Value;
 
-    private static string Unique(string name) => $"{name}{Guid.NewGuid():N}"[..20];
+    internal static string Unique(string name) => $"{name}{Guid.NewGuid():N}"[..20];
 
     /// <summary>Invites the e-mail into a new group and accepts as that e-mail: its client, user id and group.</summary>
     internal static async Task<(PortalService Api, int UserId, GroupDataDto Group)> Member(PortalApp app, string email)
