@@ -6,7 +6,7 @@ using BraroLio.Portal.Service.DataServices.Providers;
 namespace BraroLio.Portal.Server;
 
 /// <summary>
-/// 011's data services for one request (api/org/{org}/data/..., and the file requests that read
+/// Portal.Service's data services for one request (api/org/{org}/data/..., and the file requests that read
 /// interval data): a DataServiceRegister over the portal's account lookup (PortalDataProvider, setting
 /// ConnectionStrings:PortalData) with the providers the client asks for by name, each on its own
 /// connection string (ConnectionStrings:IntervalMeterData, SiteAttributes, SettlementData, LifeSupport)

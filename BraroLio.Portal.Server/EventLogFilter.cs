@@ -14,7 +14,7 @@ namespace BraroLio.Portal.Server;
 /// POST, PUT or DELETE; under the portal's own org, what Core.Event lists, when its route names no
 /// {org}) is written as an audit event (EventLog's own
 /// CreateAuditEventLog): the caller, the area and action, the status code answered (an exception's
-/// as 009's ExceptionHelper maps it) and the action's arguments as the payload.
+/// as BraroLio.Common's ExceptionHelper maps it) and the action's arguments as the payload.
 /// </summary>
 public class EventLogFilter(CoreRepo repo, ILogger<EventLogFilter> log) : IAsyncActionFilter
 {

@@ -10,7 +10,7 @@ using BraroLio.Portal.Service.OrgServices.Files;
 namespace BraroLio.Portal.Server;
 
 /// <summary>
-/// Builds 011's Service for one request: the caller's identity, the permissions the route asks for,
+/// Builds Portal.Service's Service for one request: the caller's identity, the permissions the route asks for,
 /// and the request's scoped services.
 /// </summary>
 public class PortalServiceFactory(IServiceProvider services, IIdentityResolver identityResolver, ILogger<Service.Service> log)

@@ -11,8 +11,8 @@ using BraroLio.Portal.Model.Interface.ExternalData;
 using BraroLio.Stubs.AddressLookup;
 using BraroLio.Stubs.MarketPrices;
 
-// The portal's host: serves the WebAssembly client (007) and answers its api/... routes through
-// 011's Service, over PostgreSQL, for callers signed in by the OIDC authority (setting Auth0:Authority).
+// The portal's host: serves the WebAssembly client (Portal.Client) and answers its api/... routes through
+// Portal.Service's Service, over PostgreSQL, for callers signed in by the OIDC authority (setting Auth0:Authority).
 var builder = WebApplication.CreateBuilder(args);
 var config = builder.Configuration;
 
@@ -37,7 +37,7 @@ builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
         o.TokenValidationParameters.ValidateAudience = !string.IsNullOrEmpty(config["Auth0:Audience"]);
     });
 builder.Services.AddAuthorization();
-// The DTOs declare optional text as non-nullable strings and 011 validates them itself (FluentValidation).
+// The DTOs declare optional text as non-nullable strings and Portal.Service validates them itself (FluentValidation).
 builder.Services.AddControllers(o => o.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true);
 
 var app = builder.Build();
@@ -52,7 +52,7 @@ using (var scope = app.Services.CreateScope())
     ((MarketPricesDb)scope.ServiceProvider.GetRequiredService<IEmms>()).EnsureCreated();
 }
 
-// Exceptions become the status codes and error model 009's ExceptionHelper maps.
+// Exceptions become the status codes and error model BraroLio.Common's ExceptionHelper maps.
 app.UseExceptionHandler(error => error.Run(async context =>
 {
     var model = ExceptionHelper.GetError(context);

@@ -23,7 +23,7 @@ namespace BraroLio.Portal.Server;
 public static class ServerServices
 {
     /// <summary>
-    /// What 011's Service takes from the container besides the Azure and security services
+    /// What Portal.Service's Service takes from the container besides the Azure and security services
     /// (AddCoreServices) and the date/business-day services (AddPortalService).
     /// </summary>
     public static IServiceCollection AddPortalServer(this IServiceCollection services, IConfiguration config)
@@ -45,7 +45,7 @@ public static class ServerServices
         services.AddScoped<IMeterDataProvider, MeterDataProvider>();
         services.AddSingleton(config.GetSection(AzureStorageProviderOptions.SectionName).Get<AzureStorageProviderOptions>() ?? new AzureStorageProviderOptions());
         services.AddTaldaza(config);
-        // 011's billing invoice data: its EF queries read the portal's database; its SQL Server
+        // Portal.Service's billing invoice data: its EF queries read the portal's database; its SQL Server
         // statements (the time series) run on the SQL Server named by ConnectionStrings:Billing.
         services.AddScoped<IInvoiceDataProvider>(sp => new InvoiceDataProvider(sp.GetRequiredService<ICoreRepo>()));
         services.AddKeyedScoped(ReconciliationController.SqlServerBilling, (_, _) =>

@@ -8,7 +8,7 @@ using BraroLio.Portal.Model.Models.FileRequests;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's accounts (003's PortalAccountService, PortalAccountInstance, PortalAccountData and
+/// An org's accounts (Portal.Client.Service's PortalAccountService, PortalAccountInstance, PortalAccountData and
 /// PortalAccountTransactionService, with the account's file requests): api/org/{org}/account/...
 /// </summary>
 [ApiController]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An account's documents (003's PortalAccountDocumentService: list, upload, the chosen documents'
+/// An account's documents (Portal.Client.Service's PortalAccountDocumentService: list, upload, the chosen documents'
 /// files as one zip), under the documents tab's resource: api/org/{org}/Account/{account}/documents.
 /// </summary>
 [ApiController]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The address lookup (003's PortalAddress): api/core/Address/...
+/// The address lookup (Portal.Client.Service's PortalAddress): api/core/Address/...
 /// </summary>
 [ApiController]
 [Authorize]

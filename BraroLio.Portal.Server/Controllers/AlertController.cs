@@ -6,8 +6,8 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The signed-in login's alerts in an org (003's PortalAlertService and PortalAlertInstanceService):
-/// api/org/{org}/alert/... 011 checks no permission on alerts.
+/// The signed-in login's alerts in an org (Portal.Client.Service's PortalAlertService and PortalAlertInstanceService):
+/// api/org/{org}/alert/... Portal.Service checks no permission on alerts.
 /// </summary>
 [ApiController]
 [Authorize]

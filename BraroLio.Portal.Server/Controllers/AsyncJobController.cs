@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Models.Replications;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Background (async) job instances (003's PortalAsyncJob, IService.Core.AsyncJob): api/core/AsyncJob/...
+/// Background (async) job instances (Portal.Client.Service's PortalAsyncJob, IService.Core.AsyncJob): api/core/AsyncJob/...
 /// </summary>
 [ApiController]
 [Authorize]

@@ -7,9 +7,9 @@ using SmsRequest = BraroLio.Portal.Client.Service.PortalService.SmsRequest;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Buy orders (nominations) and their offers (003's PortalContractNominationService and
-/// PortalContractNominationInstanceService), and the buy order's SMS code (003's PortalService.SendSMS):
-/// api/org/{org}/ContractNomination. 011 checks no resource on these members.
+/// Buy orders (nominations) and their offers (Portal.Client.Service's PortalContractNominationService and
+/// PortalContractNominationInstanceService), and the buy order's SMS code (Portal.Client.Service's PortalService.SendSMS):
+/// api/org/{org}/ContractNomination. Portal.Service checks no resource on these members.
 /// </summary>
 [ApiController]
 [Authorize]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The portal's events (003's PortalCoreEventsOrg for "core", PortalCoreEvents and PortalEventInstanceService,
+/// The portal's events (Portal.Client.Service's PortalCoreEventsOrg for "core", PortalCoreEvents and PortalEventInstanceService,
 /// IService.Core.Event): api/core/event/...; Core.Event[id] is OrgEventController's api/org/core/Event/{id}.
 /// </summary>
 [ApiController]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's customers (003's PortalCustomerService and PortalCustomerInstanceService): api/org/{org}/customer/...
+/// An org's customers (Portal.Client.Service's PortalCustomerService and PortalCustomerInstanceService): api/org/{org}/customer/...
 /// </summary>
 [ApiController]
 [Authorize]

@@ -7,7 +7,7 @@ using BraroLio.Portal.Service.DataServices;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The data services (003's ClientDataService and RemoteDataService, not IService):
+/// The data services (Portal.Client.Service's ClientDataService and RemoteDataService, not IService):
 /// api/org/{org}/data/{provider}/ with the request's query string as the provider's parameters.
 /// A provider's own failures (and refusals of its security check) come back in the result's Notes;
 /// a name that is not registered is refused.

@@ -7,7 +7,7 @@ using BraroLio.Portal.Model.Models.FileRequests;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The org's file requests (003's PortalFileDownloadRequestService: the list, a bulk transaction download,
+/// The org's file requests (Portal.Client.Service's PortalFileDownloadRequestService: the list, a bulk transaction download,
 /// its status and cancel), under the finance pages' resource: api/org/{org}/FileDownloadRequest.
 /// </summary>
 [ApiController]

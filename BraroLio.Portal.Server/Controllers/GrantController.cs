@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's grants of resources to groups (003's PortalGrantsService and PortalGrantInstanceService,
+/// An org's grants of resources to groups (Portal.Client.Service's PortalGrantsService and PortalGrantInstanceService,
 /// which the group and resource pages call to change or take back one grant): api/org/{org}/Grant/...,
 /// on resource "/org/group" as the group pages ask.
 /// </summary>

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's groups with their grants, memberships and users (003's PortalGroupService,
+/// An org's groups with their grants, memberships and users (Portal.Client.Service's PortalGroupService,
 /// PortalGroupInstanceService, PortalGroupGrantService, PortalGroupMembershipService,
 /// PortalGroupUserService): api/org/{org}/Group/..., on resource "/org/group". A group is named by its
 /// id or its name.

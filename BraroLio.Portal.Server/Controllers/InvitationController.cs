@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Invitations to an org (003's PortalInvitationService, PortalInvitationInstanceService, and
+/// Invitations to an org (Portal.Client.Service's PortalInvitationService, PortalInvitationInstanceService, and
 /// PortalService's accept, reject and validate): api/org/{org}/Invitation/..., on resource
 /// "/org/invitation". The invitee accepts, rejects and validates with no permission in the org yet;
 /// the validations are asked before sign-in.

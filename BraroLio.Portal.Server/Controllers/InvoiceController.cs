@@ -6,9 +6,9 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Invoices of an org and of one account (003's PortalInvoiceService, PortalInvoiceInstanceService,
+/// Invoices of an org and of one account (Portal.Client.Service's PortalInvoiceService, PortalInvoiceInstanceService,
 /// PortalAccountInvoiceService and PortalAccountInvoiceInstanceService): api/org/{org}/invoice...
-/// 011 checks the caller's access to the invoice's account itself.
+/// Portal.Service checks the caller's access to the invoice's account itself.
 /// </summary>
 [ApiController]
 [Authorize]
@@ -75,7 +75,7 @@ public class InvoiceController : PortalControllerBase
     [AllowAnonymous]
     public MetaData AccountInfo(string org, string account) => AccountInvoices(org, account).Info();
 
-    // 003 names this GET (answering the invoice) DeleteAsync; a GET reads, so it reads the invoice.
+    // Portal.Client.Service names this GET (answering the invoice) DeleteAsync; a GET reads, so it reads the invoice.
     [HttpGet("Account/{account}/Invoice/{invoiceNumber}")]
     public Task<InvoiceDataDto> AccountGet(string org, string account, string invoiceNumber) =>
         AccountInvoices(org, account)[invoiceNumber].DataAsync();

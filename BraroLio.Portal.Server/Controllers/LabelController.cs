@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's labels of one entity type (003's PortalLabelService and PortalLabelInstance):
+/// An org's labels of one entity type (Portal.Client.Service's PortalLabelService and PortalLabelInstance):
 /// api/org/{org}/label/{type}/...
 /// </summary>
 [ApiController]
@@ -23,7 +23,7 @@ public class LabelController : PortalControllerBase
     [HttpPost]
     public Task<LabelDataDto> Create(string org, string type, LabelCreateDto item) => Labels(org, type, Permission.Create).CreateAsync(item);
 
-    // The caller's own labels (011 lists no one else's), as the accounts, sites and usage pages ask them of
+    // The caller's own labels (Portal.Service lists no one else's), as the accounts, sites and usage pages ask them of
     // whoever opens them; the label resource guards the changes and the labels screens.
     [HttpGet]
     public Task<QueryResult<LabelItemDto>> List(string org, string type, [FromQuery] LabelQueryDto query) =>

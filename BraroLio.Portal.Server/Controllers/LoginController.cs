@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The portal's logins (003's PortalLogin and PortalLoginInstanceService, IService.Core.Login): api/core/login/...
+/// The portal's logins (Portal.Client.Service's PortalLogin and PortalLoginInstanceService, IService.Core.Login): api/core/login/...
 /// </summary>
 [ApiController]
 [Authorize]

@@ -7,7 +7,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The market's current wholesale prices (003's PortalWholeSalePriceService and
+/// The market's current wholesale prices (Portal.Client.Service's PortalWholeSalePriceService and
 /// PortalWholeSalePriceInstanceService): api/market/currentprices and api/org/{org}/wholesaleprice/...
 /// </summary>
 [ApiController]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Markets (003's PortalMarket and PortalMarketInstanceService, IService.Core.Market): api/core/market/...
+/// Markets (Portal.Client.Service's PortalMarket and PortalMarketInstanceService, IService.Core.Market): api/core/market/...
 /// </summary>
 [ApiController]
 [Authorize]

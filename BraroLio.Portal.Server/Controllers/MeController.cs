@@ -5,7 +5,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The signed-in login (003's PortalMe): api/me.
+/// The signed-in login (Portal.Client.Service's PortalMe): api/me.
 /// </summary>
 [ApiController]
 [Authorize]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's group memberships (003's PortalMembershipService, MembershipInstance, and the create of
+/// An org's group memberships (Portal.Client.Service's PortalMembershipService, MembershipInstance, and the create of
 /// PortalUserInstanceMemberships and PortalGroupMembershipService's bulk create): api/org/{org}/Membership/...,
 /// on resource "/org/group" as the group pages ask.
 /// </summary>

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's notes (003's PortalNoteService and NoteInstance; PortalNoteInstance asks the same routes):
+/// An org's notes (Portal.Client.Service's PortalNoteService and NoteInstance; PortalNoteInstance asks the same routes):
 /// api/org/{org}/note/...
 /// </summary>
 [ApiController]

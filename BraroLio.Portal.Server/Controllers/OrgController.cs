@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Orgs, one org's data and settings, and the signed-in user in one org (003's PortalOrg, PortalOrgInstance,
+/// Orgs, one org's data and settings, and the signed-in user in one org (Portal.Client.Service's PortalOrg, PortalOrgInstance,
 /// PortalOrgSettingService and PortalUserMeInstance): api/org/...
 /// </summary>
 [ApiController]

@@ -6,9 +6,9 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// One org's event log (003's PortalCoreEventsOrg and PortalEventOrgInstanceService for an org code):
+/// One org's event log (Portal.Client.Service's PortalCoreEventsOrg and PortalEventOrgInstanceService for an org code):
 /// api/org/{org}/Event/..., on resource "/core/event" as the events pages ask. A user's own events
-/// need no permission (011 checks it only for another user's).
+/// need no permission (Portal.Service checks it only for another user's).
 /// </summary>
 [ApiController]
 [Authorize]

@@ -6,8 +6,8 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Payments of an org (003's PortalPaymentService and PortalPaymentInstanceService): api/org/{org}/payment...
-/// 011 limits the payments to the caller's accounts itself.
+/// Payments of an org (Portal.Client.Service's PortalPaymentService and PortalPaymentInstanceService): api/org/{org}/payment...
+/// Portal.Service limits the payments to the caller's accounts itself.
 /// </summary>
 [ApiController]
 [Authorize]

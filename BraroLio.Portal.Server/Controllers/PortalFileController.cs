@@ -6,7 +6,7 @@ using BraroLio.Portal.Model;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// A file by its download token (003's PortalFileInstanceService and PortalFileDownloadRequestService
+/// A file by its download token (Portal.Client.Service's PortalFileInstanceService and PortalFileDownloadRequestService
 /// .DownloadFileRequest, one route): api/org/{org}/file/download/{token}.
 /// </summary>
 [ApiController]

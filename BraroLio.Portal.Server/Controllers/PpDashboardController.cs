@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The progressive-purchasing dashboard (003's PortalPpDashboard): api/org/{org}/Dashboard.
+/// The progressive-purchasing dashboard (Portal.Client.Service's PortalPpDashboard): api/org/{org}/Dashboard.
 /// </summary>
 [ApiController]
 [Authorize]

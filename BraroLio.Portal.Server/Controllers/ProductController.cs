@@ -7,7 +7,7 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Progressive-purchasing products and their periods (003's PortalPpProduct, PortalPpProductInstanceService,
+/// Progressive-purchasing products and their periods (Portal.Client.Service's PortalPpProduct, PortalPpProductInstanceService,
 /// PortalProductPeriodService and PortalProductPeriodInstanceService, IService.Core.PpProduct/PpProductPeriod).
 /// </summary>
 [ApiController]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Agreements (003's PortalPpContractService and PortalPpContractInstanceService):
+/// Agreements (Portal.Client.Service's PortalPpContractService and PortalPpContractInstanceService):
 /// api/org/{org}/PurchaseContract, under the agreements page's resource.
 /// </summary>
 [ApiController]

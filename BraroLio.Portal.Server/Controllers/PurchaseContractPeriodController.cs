@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An agreement's tranches (003's PortalPpContractPeriodInstanceService): api/org/{org}/PurchaseContractPeriod/{id},
+/// An agreement's tranches (Portal.Client.Service's PortalPpContractPeriodInstanceService): api/org/{org}/PurchaseContractPeriod/{id},
 /// under the tranches tab's resource.
 /// </summary>
 [ApiController]

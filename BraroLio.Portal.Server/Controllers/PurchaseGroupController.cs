@@ -7,7 +7,7 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Purchase groups and their users (003's PortalPurchaseGroupService, PortalPurchaseGroupInstanceService and
+/// Purchase groups and their users (Portal.Client.Service's PortalPurchaseGroupService, PortalPurchaseGroupInstanceService and
 /// PortalPurchaseGroupUserService, whose base routes are the group routes): api/org/{org}/PurchaseGroup,
 /// under the purchase groups page's resource. A group is named by id or, failing that, by name.
 /// </summary>

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Purchase swaps of a tranche (003's PortalPpPurchaseSwapService and PortalPpPurchaseSwapInstanceService):
+/// Purchase swaps of a tranche (Portal.Client.Service's PortalPpPurchaseSwapService and PortalPpPurchaseSwapInstanceService):
 /// api/org/{org}/PurchaseSwap, under the tranches tab's swap resource.
 /// </summary>
 [ApiController]

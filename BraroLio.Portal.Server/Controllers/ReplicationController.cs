@@ -6,8 +6,8 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Replication monitoring (003's PortalReplicationJob, PortalReplicationJobInstance, PortalReplicationActivity and
-/// PortalReplicationLog, IService.Core.ReplicationJobNode/ReplicationActivityNode/ReplicationLog); 003 reaches
+/// Replication monitoring (Portal.Client.Service's PortalReplicationJob, PortalReplicationJobInstance, PortalReplicationActivity and
+/// PortalReplicationLog, IService.Core.ReplicationJobNode/ReplicationActivityNode/ReplicationLog); Portal.Client.Service reaches
 /// some of them under the org "core".
 /// </summary>
 [ApiController]

@@ -6,9 +6,9 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Reports of an org (003's PortalReport and PortalReportInstance): api/org/{org}/report...
-/// 011 answers them from the org's billing system. 011's IReport has no create, download or info
-/// member, so 003's inherited POST report, report/download and report/info have nothing to call.
+/// Reports of an org (Portal.Client.Service's PortalReport and PortalReportInstance): api/org/{org}/report...
+/// Portal.Service answers them from the org's billing system. Portal.Service's IReport has no create, download or info
+/// member, so Portal.Client.Service's inherited POST report, report/download and report/info have nothing to call.
 /// </summary>
 [ApiController]
 [Authorize]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The resources as one org sees them, and their grants (003's PortalResource,
+/// The resources as one org sees them, and their grants (Portal.Client.Service's PortalResource,
 /// PortalResourceInstanceService, PortalResourceGrantService): api/org/{org}/Resource/..., on resource
 /// "/org/resource". A resource is named by its id or its name.
 /// </summary>

@@ -10,8 +10,8 @@ using BraroLio.Stubs.Settlements;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The Settlements contracts list (006's SettlementSwapContractsClient.ListAsync): the org's contracts
-/// from 011 (Org[org].SwapContract), with the settlement service's details of each (the stand-in's store).
+/// The Settlements contracts list (Settlements.FrontEnd's SettlementSwapContractsClient.ListAsync): the org's contracts
+/// from Portal.Service (Org[org].SwapContract), with the settlement service's details of each (the stand-in's store).
 /// The service's sync routes are the stand-in's (stubs/Settlements).
 /// </summary>
 [ApiController]

@@ -7,7 +7,7 @@ using BraroLio.Portal.Model.Models;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's sites and their meter data (003's PortalSiteService, PortalSiteInstance, PortalSiteMeterData
+/// An org's sites and their meter data (Portal.Client.Service's PortalSiteService, PortalSiteInstance, PortalSiteMeterData
 /// and PortalDataPoints): api/org/{org}/site/... and api/org/{org}/meterdata/...
 /// </summary>
 [ApiController]

@@ -6,8 +6,8 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// Statements of an org (003's PortalStatementService and PortalStatementInstanceService):
-/// api/org/{org}/statement... 011 limits the statements to the caller's accounts itself.
+/// Statements of an org (Portal.Client.Service's PortalStatementService and PortalStatementInstanceService):
+/// api/org/{org}/statement... Portal.Service limits the statements to the caller's accounts itself.
 /// </summary>
 [ApiController]
 [Authorize]

@@ -6,7 +6,7 @@ using static BraroLio.Portal.Model.Interface.ProgressivePurchasing.ISwapContract
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The contracts a tranche can be swapped against (003's PortalPpSwapContractService): api/org/{org}/SwapContract,
+/// The contracts a tranche can be swapped against (Portal.Client.Service's PortalPpSwapContractService): api/org/{org}/SwapContract,
 /// under the tranches tab's swap resource.
 /// </summary>
 [ApiController]

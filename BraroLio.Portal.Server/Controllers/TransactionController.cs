@@ -6,10 +6,10 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The org's transactions (003's PortalTransactionService, IService.Org[org].Transactions):
+/// The org's transactions (Portal.Client.Service's PortalTransactionService, IService.Org[org].Transactions):
 /// api/org/{org}/FileDownloadRequest/transactions... Its POST .../download is the same route as
 /// PortalFileDownloadRequestService.DownloadAsync and is served once, by the file-request controller
-/// (011's Org[org].FileDownloadRequest.DownloadAsync hands it to the same TransactionInstanceService).
+/// (Portal.Service's Org[org].FileDownloadRequest.DownloadAsync hands it to the same TransactionInstanceService).
 /// </summary>
 [ApiController]
 [Authorize]

@@ -6,7 +6,7 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// The accounts an org's users are given access to (003's PortalUserAccountService and
+/// The accounts an org's users are given access to (Portal.Client.Service's PortalUserAccountService and
 /// PortalUserAccountInstanceService): api/org/{org}/UserAccount/..., on resource "/org/user" as the
 /// customer access tab asks.
 /// </summary>

@@ -7,7 +7,7 @@ using BraroLio.Portal.Model.Models.Users;
 namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
-/// An org's users, their groups, memberships and accounts (003's PortalUser, PortalUserInstance,
+/// An org's users, their groups, memberships and accounts (Portal.Client.Service's PortalUser, PortalUserInstance,
 /// PortalUserInstanceGroups, PortalUserInstanceMemberships): api/org/{org}/User/..., on resource "/org/user".
 /// </summary>
 [ApiController]

@@ -156,7 +156,7 @@ internal class BillingSiteInstance(BillingSystemDataService system, string siteC
                 UnitOfMeasure = MeterDataUnit.kWh,
                 OriginalUnitOfMeasure = MeterDataUnit.kWh,
                 ReadType = MeterReadType.IntervalMeterRead,
-                // Energy exported is handed negative: 011 tells consumption from generation by the sign.
+                // Energy exported is handed negative: Portal.Service tells consumption from generation by the sign.
                 Reads = g.Select(x => new MeterDataRead { ReadDateTime = x.ReadTime, Value = x.ChannelType == MeterChannelType.ActiveEnergyExport ? -x.Value : x.Value, QualityCode = x.Quality }).ToArray(),
             }).ToArray()
         };

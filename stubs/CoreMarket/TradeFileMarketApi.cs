@@ -5,7 +5,7 @@
 //   [{ "ProductCode": "LGC2025", "ProductName": "LGC Cal 2025", "LastTradePrice": 45.5, "LastTradeVolume": 100,
 //      "LastTradeTime": "2025-06-02T03:00:00Z", "BestBidPrice": 45, "BestOfferPrice": 46,
 //      "PpProductScheme": { "Scheme": "LGC", "IsCalendarYearProduct": true, "Year": 2025 } }]
-// Every CoreMarket:RefreshMinutes (default 5) the feed runs 011's ICoreMarketService.SaveMarketPricesAsync.
+// Every CoreMarket:RefreshMinutes (default 5) the feed runs Portal.Service's ICoreMarketService.SaveMarketPricesAsync.
 using System.Text.Json;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;

@@ -11,7 +11,7 @@ namespace BraroLio.Stubs.Settlements;
 
 /// <summary>
 /// The checks the stand-in runs. The AEMO (market) figures of a case are compared with its billed
-/// figures through 002's ComparisonHelper; a volume passes within the tolerance's percentage, the
+/// figures through Settlements.Model's ComparisonHelper; a volume passes within the tolerance's percentage, the
 /// dollars unless they exceed its threshold. A check code it does not know gets "notaplic".
 /// </summary>
 public static class CaseChecks

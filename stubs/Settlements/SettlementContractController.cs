@@ -1,6 +1,6 @@
 // STAND-IN (market settlement service): contract sync. The service holds the org's contracts (its
 // Contracts table); a sync writes them into the portal's own contract list (Settlement.Contracts,
-// CoreRepo.Contracts), which contract/query lists through 011's SwapContractService.
+// CoreRepo.Contracts), which contract/query lists through Portal.Service's SwapContractService.
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Entities.Settlement;

@@ -20,7 +20,7 @@ public class SettlementController(SettlementStore store, IStorageProvider storag
         Store.Participants.Where(x => x.OrgCode == org).OrderBy(x => x.ParticipantCode).Select(x => x.ParticipantCode!).ToListAsync();
 
     /// <summary>
-    /// The org's row, or 002's SettlementOptions defaults when it has none.
+    /// The org's row, or Settlements.Model's SettlementOptions defaults when it has none.
     /// </summary>
     [HttpGet("options")]
     public async Task<OrgOption> Options(string org)
@@ -287,7 +287,7 @@ public class SettlementController(SettlementStore store, IStorageProvider storag
 
     /// <summary>
     /// Changes the given fields of the case; an authorisation is checked as the case page checks it
-    /// (005's CaseUpdateDtoValidator with the case's run status).
+    /// (Settlements.FrontEnd.SharedModel's CaseUpdateDtoValidator with the case's run status).
     /// </summary>
     [HttpPut("case")]
     public async Task<CaseDataDto> Update(string org)

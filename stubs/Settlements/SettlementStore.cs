@@ -1,4 +1,4 @@
-// STAND-IN: replaces the market settlement service that the Settlements screens (006) reach through
+// STAND-IN: replaces the market settlement service that the Settlements screens (Settlements.FrontEnd) reach through
 // SettlementWebClient at api/org/{org}/settlement. Its store is a schema of its own ("market_settlement")
 // in the server's PostgreSQL database, made at start; no screen creates participants, cases, charges,
 // finance rows or exports, so a person fills those tables (see the README). It answers only the

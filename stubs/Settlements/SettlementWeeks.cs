@@ -1,4 +1,4 @@
-// STAND-IN (market settlement service): the settlement calendar, computed with 002's helpers.
+// STAND-IN (market settlement service): the settlement calendar, computed with Settlements.Model's helpers.
 using BraroLio.Settlements.FrontEnd.SharedModel;
 using BraroLio.Settlements.Model.Entities;
 using BraroLio.Settlements.Model.Helpers;
@@ -23,7 +23,7 @@ public static class SettlementWeeks
 
     /// <summary>
     /// The week with its statement dates, the participant's cases held for it, the current case's
-    /// figures and, as its system comment, the next version due (002's SettlementCalendarHelper).
+    /// figures and, as its system comment, the next version due (Settlements.Model's SettlementCalendarHelper).
     /// </summary>
     public static CalendarItem Week(Participant participant, int year, int weekNo, List<CaseDataDto> cases)
     {

@@ -1,4 +1,4 @@
-// STAND-IN (Taldaza back end, see TaldazaRepo.cs): reads a network-invoice CSV through 001's row
+// STAND-IN (Taldaza back end, see TaldazaRepo.cs): reads a network-invoice CSV through Taldaza.SharedModel's row
 // parsers (TaldazaDtoExtensions) and create DTOs into an invoice file of invoice summaries and line items.
 using System.Globalization;
 using BraroLio.Taldaza.SharedModel.Consts;

@@ -20,7 +20,7 @@ namespace BraroLio.Stubs.Taldaza;
 
 /// <summary>
 /// Base of the controllers under api/org/{org}/taldaza: the store, the org's id (the portal org of
-/// that code), answers with enums as names, and paging of a query as 004's grids ask for it.
+/// that code), answers with enums as names, and paging of a query as Taldaza.FrontEnd's grids ask for it.
 /// </summary>
 [ApiController]
 [Authorize]
@@ -73,7 +73,7 @@ public abstract class TaldazaControllerBase : ControllerBase
 }
 
 /// <summary>
-/// Writes the answers as 004's client reads them: web names, enums as their names.
+/// Writes the answers as Taldaza.FrontEnd's client reads them: web names, enums as their names.
 /// </summary>
 public class TaldazaJsonAttribute : ResultFilterAttribute
 {

@@ -1,7 +1,7 @@
 // STAND-IN: replaces the Taldaza back end (network-invoice handling), a separate service that cannot be
-// had here. It keeps 001's records (distributors, files, invoice summaries and line items, disputes,
+// had here. It keeps Taldaza.SharedModel's records (distributors, files, invoice summaries and line items, disputes,
 // remittances) in the schema "taldaza" of the server's own PostgreSQL database, created at start, one
-// org apart from another by the portal org's id; its controllers answer 004's routes under
+// org apart from another by the portal org's id; its controllers answer Taldaza.FrontEnd's routes under
 // api/org/{org}/taldaza. The dispute codes it ships are its reference data.
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
@@ -30,7 +30,7 @@ public static class TaldazaServiceCollectionExtensions
 }
 
 /// <summary>
-/// 001's model in the schema "taldaza". What the stand-in does not keep (acknowledgements, notification,
+/// Taldaza.SharedModel's model in the schema "taldaza". What the stand-in does not keep (acknowledgements, notification,
 /// outstanding and remittance files, check lists, stored reconciliation results) is left out of it.
 /// </summary>
 public class TaldazaRepo(DbContextOptions<TaldazaRepo> options) : DbContext(options)

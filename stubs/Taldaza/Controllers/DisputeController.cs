@@ -1,4 +1,4 @@
-// STAND-IN (Taldaza back end, see TaldazaRepo.cs): disputes of invoice line items, as 004's IDispute
+// STAND-IN (Taldaza back end, see TaldazaRepo.cs): disputes of invoice line items, as Taldaza.FrontEnd's IDispute
 // calls them.
 using System.Globalization;
 using System.Text;
@@ -230,7 +230,7 @@ public class DisputeController : TaldazaControllerBase
     }
 
     /// <summary>
-    /// 001's item cast, with the line's invoice, rate and tariff codes it leaves out.
+    /// Taldaza.SharedModel's item cast, with the line's invoice, rate and tariff codes it leaves out.
     /// </summary>
     private static DisputeDetailItemDto Item(DisputeDetail dispute)
     {

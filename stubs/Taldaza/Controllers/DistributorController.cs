@@ -1,4 +1,4 @@
-// STAND-IN (Taldaza back end, see TaldazaRepo.cs): distributors, as 004's IDistributor calls them.
+// STAND-IN (Taldaza back end, see TaldazaRepo.cs): distributors, as Taldaza.FrontEnd's IDistributor calls them.
 using FluentValidation;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;

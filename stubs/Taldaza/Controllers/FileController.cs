@@ -1,4 +1,4 @@
-// STAND-IN (Taldaza back end, see TaldazaRepo.cs): network-invoice files, as 004's ITaldazaFile calls them.
+// STAND-IN (Taldaza back end, see TaldazaRepo.cs): network-invoice files, as Taldaza.FrontEnd's ITaldazaFile calls them.
 using System.Text;
 using FluentValidation;
 using Microsoft.AspNetCore.Mvc;

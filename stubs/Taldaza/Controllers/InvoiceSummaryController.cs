@@ -1,4 +1,4 @@
-// STAND-IN (Taldaza back end, see TaldazaRepo.cs): invoice summaries, as 004's IInvoiceSummary calls them.
+// STAND-IN (Taldaza back end, see TaldazaRepo.cs): invoice summaries, as Taldaza.FrontEnd's IInvoiceSummary calls them.
 using FluentValidation;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;

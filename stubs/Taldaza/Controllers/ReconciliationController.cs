@@ -1,5 +1,5 @@
 // STAND-IN (Taldaza back end, see TaldazaRepo.cs): reconciliation of the stored Taldaza lines against
-// the billing invoice lines that 011's InvoiceDataProvider reads, as 004's IReconciliationResult calls it.
+// the billing invoice lines that Portal.Service's InvoiceDataProvider reads, as Taldaza.FrontEnd's IReconciliationResult calls it.
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -131,7 +131,7 @@ public class ReconciliationController : TaldazaControllerBase
     /// NMI, invoice and due date, period, MDP) against the billing lines of its NMI whose period
     /// overlaps the line's: those of the same tariff reconcile it by total (Tariff), else by quantity
     /// (Qty), else by rate (Rate); without one of its tariff, a billing line of the same total
-    /// (within 001's threshold) reconciles it (Total); otherwise it stays unreconciled. Diff is the
+    /// (within Taldaza.SharedModel's threshold) reconciles it (Total); otherwise it stays unreconciled. Diff is the
     /// line's amount less the billed total (excl. GST). Then the query's result filters.
     /// </summary>
     private async Task<List<LineResult>> Reconcile(int orgId, ReconciliationResultQueryDto query)

@@ -1,5 +1,5 @@
 // STAND-IN (Taldaza back end, see TaldazaRepo.cs): remittances (payments to a distributor for its
-// invoices), as 004's ITaldazaRemittanceDetailSummary calls them.
+// invoices), as Taldaza.FrontEnd's ITaldazaRemittanceDetailSummary calls them.
 using FluentValidation;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;

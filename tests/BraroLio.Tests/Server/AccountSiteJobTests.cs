@@ -27,7 +27,7 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
         public HttpClient CreateClient(string name) => client;
     }
 
-    /// <summary>003's client services over the server, signed in as the admin.</summary>
+    /// <summary>Portal.Client.Service's client services over the server, signed in as the admin.</summary>
     private IService Portal() => new PortalService(new HttpClientService(new OneClient(app.Admin())));
 
     private static readonly DateTime Today = DateTime.Today;

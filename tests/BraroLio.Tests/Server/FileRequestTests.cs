@@ -14,8 +14,8 @@ using BraroLio.Portal.Model.Models.FileRequests;
 namespace BraroLio.Tests.Server;
 
 /// <summary>
-/// File requests as the portal's screens make them (003's client over the real server): the server's
-/// job stand-in works each request through 011's MasterService while the client watches its status.
+/// File requests as the portal's screens make them (Portal.Client.Service's client over the real server): the server's
+/// job stand-in works each request through Portal.Service's MasterService while the client watches its status.
 /// </summary>
 public class FileRequestTests(PortalApp app) : IClassFixture<PortalApp>
 {

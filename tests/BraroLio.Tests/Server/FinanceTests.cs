@@ -57,7 +57,7 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
         };
         statement.StatementItems.AddRange(new[] { invoice1, invoice2 }.Select(i => new StatementItem { Invoice = i, InvoiceNumber = i.InvoiceNumber }));
         repo.AddRange(account, invoice1, invoice2, payment, statement);
-        // Totals and what is still owed are the billing system's figures (private setters in 012).
+        // Totals and what is still owed are the billing system's figures (private setters in Portal.Model).
         foreach (var (invoice, total, owed) in new[] { (invoice1, 220m, 120m), (invoice2, 130m, 130m) })
         {
             repo.Entry(invoice).Property(i => i.Total).CurrentValue = total;

@@ -21,14 +21,14 @@ using MudBlazor;
 namespace BraroLio.Tests.Server;
 
 /// <summary>
-/// Onboarding and org administration as the client (003's PortalService) asks them of the real server
+/// Onboarding and org administration as the client (Portal.Client.Service's PortalService) asks them of the real server
 /// (<see cref="PortalApp"/>): invitations, users, groups, grants, resources and the org's events.
 /// </summary>
 public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
 {
     private const string Org = "demo";
 
-    /// <summary>003's client service over the server, signed in as the e-mail (anonymous calls unsigned).</summary>
+    /// <summary>Portal.Client.Service's client service over the server, signed in as the e-mail (anonymous calls unsigned).</summary>
     internal static PortalService Api(PortalApp app, string email, string name) =>
         new(new HttpClientService(new Clients(app.Client(email, name), app.Portal.CreateClient())));
 

@@ -13,7 +13,7 @@ namespace BraroLio.Tests.Server;
 /// <summary>
 /// The start as joined, for the server tests: the sign-in stand-in signs the token, the real server (on a
 /// PostgreSQL database of its own, made at start and dropped after; ./start.sh --db brings PostgreSQL up)
-/// validates it against the stand-in's keys and answers through 011. Only <see cref="AdminEmail"/> signs in
+/// validates it against the stand-in's keys and answers through Portal.Service. Only <see cref="AdminEmail"/> signs in
 /// with the AlsalioAdmin role (on a fresh database: the demo org's owner).
 /// </summary>
 public class PortalApp : IDisposable

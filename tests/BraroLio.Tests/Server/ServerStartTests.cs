@@ -7,7 +7,7 @@ using BraroLio.Stubs.SignIn;
 namespace BraroLio.Tests.Server;
 
 /// <summary>
-/// The start as joined (<see cref="PortalApp"/>): a signed-in request reaches 011, an unsigned one is refused.
+/// The start as joined (<see cref="PortalApp"/>): a signed-in request reaches Portal.Service, an unsigned one is refused.
 /// </summary>
 public class ServerStartTests(PortalApp app) : IClassFixture<PortalApp>
 {

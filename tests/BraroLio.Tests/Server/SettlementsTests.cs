@@ -14,7 +14,7 @@ using ExportDetailRow = BraroLio.Settlements.Model.Entities.ExportDetail;
 namespace BraroLio.Tests.Server;
 
 /// <summary>
-/// The Settlements screens' calls, made by 006's SettlementWebClient (org IXNEVIA, as the client
+/// The Settlements screens' calls, made by Settlements.FrontEnd's SettlementWebClient (org IXNEVIA, as the client
 /// builds it) over the server, answered by the settlement stand-in from rows put in its store.
 /// </summary>
 public class SettlementsTests(PortalApp app) : IClassFixture<PortalApp>

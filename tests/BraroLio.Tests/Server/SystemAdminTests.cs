@@ -22,7 +22,7 @@ using MudBlazor.Services;
 namespace BraroLio.Tests.Server;
 
 /// <summary>
-/// The system administration jobs as 007's admin screens run them: 003's client services over the server,
+/// The system administration jobs as Portal.Client's admin screens run them: Portal.Client.Service's client services over the server,
 /// signed in as the portal admin.
 /// </summary>
 public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>

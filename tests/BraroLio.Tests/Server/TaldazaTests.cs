@@ -13,7 +13,7 @@ using BraroLio.Taldaza.SharedModel.Models;
 namespace BraroLio.Tests.Server;
 
 /// <summary>
-/// The Taldaza jobs as 004's screens run them: its client services over the signed-in server, answered by
+/// The Taldaza jobs as Taldaza.FrontEnd's screens run them: its client services over the signed-in server, answered by
 /// the Taldaza stand-in.
 /// </summary>
 public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
