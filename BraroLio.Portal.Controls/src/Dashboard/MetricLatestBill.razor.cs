@@ -45,8 +45,8 @@ public class MetricLatestBill : AlsalioControlComponentBase
                     __builder4.OpenComponent<AlsalioText>(9);
                     __builder4.AddComponentParameter(10, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Bold));
                     __builder4.AddComponentParameter(11, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                    __builder4.AddComponentParameter(12, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.subtitle2);
-                    __builder4.AddComponentParameter(13, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
+                    __builder4.AddComponentParameter(12, "Typo", MudBlazor.Typo.subtitle2);
+                    __builder4.AddComponentParameter(13, "Align", MudBlazor.Align.Center);
                     __builder4.AddAttribute(14, "ChildContent", (RenderFragment)(__builder5 =>
                     {
                         __builder5.AddContent(15, Title);
@@ -65,7 +65,7 @@ public class MetricLatestBill : AlsalioControlComponentBase
                         {
                             __builder5.OpenComponent<MudBlazor.MudProgressCircular>(20);
                             __builder5.AddComponentParameter(21, "Style", "color:white");
-                            __builder5.AddComponentParameter(22, "Size", (MudBlazor.Size)(object)MudBlazor.Size.Small);
+                            __builder5.AddComponentParameter(22, "Size", MudBlazor.Size.Small);
                             __builder5.AddComponentParameter(23, "Indeterminate", (bool)true);
                             __builder5.CloseComponent();
                         }
@@ -74,8 +74,8 @@ public class MetricLatestBill : AlsalioControlComponentBase
                             __builder5.OpenComponent<AlsalioText>(24);
                             __builder5.AddComponentParameter(25, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Medium));
                             __builder5.AddComponentParameter(26, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                            __builder5.AddComponentParameter(27, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h3);
-                            __builder5.AddComponentParameter(28, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
+                            __builder5.AddComponentParameter(27, "Typo", MudBlazor.Typo.h3);
+                            __builder5.AddComponentParameter(28, "Align", MudBlazor.Align.Center);
                             __builder5.AddAttribute(29, "ChildContent", (RenderFragment)(__builder6 =>
                             {
                                 __builder6.AddContent(30, "Not applicable");
@@ -87,8 +87,8 @@ public class MetricLatestBill : AlsalioControlComponentBase
                             __builder5.OpenComponent<AlsalioText>(31);
                             __builder5.AddComponentParameter(32, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Medium));
                             __builder5.AddComponentParameter(33, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                            __builder5.AddComponentParameter(34, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h3);
-                            __builder5.AddComponentParameter(35, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
+                            __builder5.AddComponentParameter(34, "Typo", MudBlazor.Typo.h3);
+                            __builder5.AddComponentParameter(35, "Align", MudBlazor.Align.Center);
                             __builder5.AddAttribute(36, "ChildContent", (RenderFragment)(__builder6 =>
                             {
                                 __builder6.AddContent(37, "$");
@@ -111,7 +111,7 @@ public class MetricLatestBill : AlsalioControlComponentBase
                                 __builder5.OpenComponent<AlsalioText>(39);
                                 __builder5.AddComponentParameter(40, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Light));
                                 __builder5.AddComponentParameter(41, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                                __builder5.AddComponentParameter(42, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.body2);
+                                __builder5.AddComponentParameter(42, "Typo", MudBlazor.Typo.body2);
                                 __builder5.AddAttribute(43, "ChildContent", (RenderFragment)(__builder6 =>
                                 {
                                     __builder6.AddContent(44, arrow);

@@ -45,7 +45,7 @@ public class Rrp : AlsalioControlComponentBase
             {
                 __builder3.OpenComponent<MudBlazor.MudTooltip>(6);
                 __builder3.AddComponentParameter(7, "Text", "Wholesale market price");
-                __builder3.AddComponentParameter(8, "Placement", (MudBlazor.Placement)(object)MudBlazor.Placement.End);
+                __builder3.AddComponentParameter(8, "Placement", MudBlazor.Placement.End);
                 __builder3.AddComponentParameter(9, "Arrow", (bool)true);
                 __builder3.AddAttribute(10, "ChildContent", (RenderFragment)(__builder4 =>
                 {
@@ -56,8 +56,8 @@ public class Rrp : AlsalioControlComponentBase
                         __builder5.OpenComponent<AlsalioText>(14);
                         __builder5.AddComponentParameter(15, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Bold));
                         __builder5.AddComponentParameter(16, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                        __builder5.AddComponentParameter(17, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h6);
-                        __builder5.AddComponentParameter(18, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
+                        __builder5.AddComponentParameter(17, "Typo", MudBlazor.Typo.h6);
+                        __builder5.AddComponentParameter(18, "Align", MudBlazor.Align.Center);
                         __builder5.AddAttribute(19, "ChildContent", (RenderFragment)(__builder6 =>
                         {
                             __builder6.AddContent(20, State);
@@ -71,8 +71,8 @@ public class Rrp : AlsalioControlComponentBase
                             __builder5.OpenComponent<AlsalioText>(21);
                             __builder5.AddComponentParameter(22, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Medium));
                             __builder5.AddComponentParameter(23, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                            __builder5.AddComponentParameter(24, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h4);
-                            __builder5.AddComponentParameter(25, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
+                            __builder5.AddComponentParameter(24, "Typo", MudBlazor.Typo.h4);
+                            __builder5.AddComponentParameter(25, "Align", MudBlazor.Align.Center);
                             __builder5.AddAttribute(26, "ChildContent", (RenderFragment)(__builder6 =>
                             {
                                 // The minus sign goes before the currency symbol: -12.5 renders as
@@ -84,8 +84,8 @@ public class Rrp : AlsalioControlComponentBase
                             __builder5.OpenComponent<AlsalioText>(29);
                             __builder5.AddComponentParameter(30, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Bold));
                             __builder5.AddComponentParameter(31, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                            __builder5.AddComponentParameter(32, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.body2);
-                            __builder5.AddComponentParameter(33, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
+                            __builder5.AddComponentParameter(32, "Typo", MudBlazor.Typo.body2);
+                            __builder5.AddComponentParameter(33, "Align", MudBlazor.Align.Center);
                             __builder5.AddAttribute(34, "ChildContent", (RenderFragment)(__builder6 =>
                             {
                                 // 12-hour clock with AM/PM; the label " AEST" is appended verbatim
@@ -101,8 +101,8 @@ public class Rrp : AlsalioControlComponentBase
                             __builder5.OpenComponent<AlsalioText>(37);
                             __builder5.AddComponentParameter(38, "FontWeight", (BraroLio.Portal.Model.Enums.TextFontWeight?)(BraroLio.Portal.Model.Enums.TextFontWeight.Medium));
                             __builder5.AddComponentParameter(39, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
-                            __builder5.AddComponentParameter(40, "Typo", (MudBlazor.Typo)(object)MudBlazor.Typo.h4);
-                            __builder5.AddComponentParameter(41, "Align", (MudBlazor.Align)(object)MudBlazor.Align.Center);
+                            __builder5.AddComponentParameter(40, "Typo", MudBlazor.Typo.h4);
+                            __builder5.AddComponentParameter(41, "Align", MudBlazor.Align.Center);
                             __builder5.AddAttribute(42, "ChildContent", (RenderFragment)(__builder6 =>
                             {
                                 __builder6.AddContent(43, "Not available");

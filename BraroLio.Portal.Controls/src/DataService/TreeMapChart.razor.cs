@@ -32,11 +32,11 @@ namespace BraroLio.Portal.Controls.DataService
                 __builder.AddComponentParameter(3, "Config", _config);
                 // Two-way bindings: when the chart raises a change, the new value is written back
                 // into this component's field.
-                __builder.AddComponentParameter(4, "ConfigChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateInferred<Config>((object)this, __value => this._config = __value, this._config));
+                __builder.AddComponentParameter(4, "ConfigChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateInferred<Config>(this, __value => this._config = __value, this._config));
                 __builder.AddComponentParameter(5, "Layout", _layout);
-                __builder.AddComponentParameter(6, "LayoutChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateInferred<Layout>((object)this, __value => this._layout = __value, this._layout));
+                __builder.AddComponentParameter(6, "LayoutChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateInferred<Layout>(this, __value => this._layout = __value, this._layout));
                 __builder.AddComponentParameter(7, "Data", _data);
-                __builder.AddComponentParameter(8, "DataChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateInferred<IList<ITrace>>((object)this, __value => this._data = __value, this._data));
+                __builder.AddComponentParameter(8, "DataChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateInferred<IList<ITrace>>(this, __value => this._data = __value, this._data));
                 // Keeps a reference to the rendered chart after each render; it stays null until
                 // the first render completes.
                 __builder.AddComponentReferenceCapture(9, __value => this._chart = (PlotlyChart)__value);

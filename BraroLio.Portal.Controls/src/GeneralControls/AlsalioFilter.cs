@@ -48,7 +48,7 @@ public class AlsalioFilter : ComponentBase
                     __builder2.AddComponentParameter(7, "Margin", Margin.Dense);
                     __builder2.AddComponentParameter(8, "Label", Label);
                     __builder2.AddComponentParameter(9, "Variant", Variant.Outlined);
-                    __builder2.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<string>((object)this, OnValuesChanged));
+                    __builder2.AddComponentParameter(10, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValuesChanged));
                     // The reference is only assigned once the component has rendered, which is why
                     // every public method below checks for null first.
                     __builder2.AddComponentReferenceCapture(11, (__value) => { _filterInputItemRef = (MudTextField<string>)__value; });
@@ -61,7 +61,7 @@ public class AlsalioFilter : ComponentBase
                     __builder2.AddComponentParameter(14, "Label", Label);
                     __builder2.AddComponentParameter(15, "Variant", Variant.Outlined);
                     __builder2.AddComponentParameter(16, "InputType", InputType.Password);
-                    __builder2.AddComponentParameter(17, "ValueChanged", EventCallback.Factory.Create<string>((object)this, OnValuesChanged));
+                    __builder2.AddComponentParameter(17, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValuesChanged));
                     __builder2.AddComponentReferenceCapture(18, (__value) => { _filterInputItemRef = (MudTextField<string>)__value; });
                     __builder2.CloseComponent();
                     break;
@@ -76,7 +76,7 @@ public class AlsalioFilter : ComponentBase
                         __builder2.AddComponentParameter(21, "Label", Label);
                         __builder2.AddComponentParameter(22, "Variant", Variant.Outlined);
                         __builder2.AddComponentParameter(23, "AnchorOrigin", Origin.BottomCenter);
-                        __builder2.AddComponentParameter(24, "ValueChanged", EventCallback.Factory.Create<string>((object)this, OnValuesChanged));
+                        __builder2.AddComponentParameter(24, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValuesChanged));
                         __builder2.AddAttribute(25, "ChildContent", (RenderFragment)((__builder3) =>
                         {
                             // The empty first item lets the user pick "no value" and so remove
@@ -105,7 +105,7 @@ public class AlsalioFilter : ComponentBase
                         __builder2.AddComponentParameter(39, "Label", Label);
                         __builder2.AddComponentParameter(40, "Variant", Variant.Outlined);
                         __builder2.AddComponentParameter(41, "AnchorOrigin", Origin.BottomCenter);
-                        __builder2.AddComponentParameter(42, "ValueChanged", EventCallback.Factory.Create<string>((object)this, OnValuesChanged));
+                        __builder2.AddComponentParameter(42, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValuesChanged));
                         __builder2.AddAttribute(43, "ChildContent", (RenderFragment)((__builder3) =>
                         {
                             // Same blank "no value" entry as the keyed branch, here followed by
@@ -133,7 +133,7 @@ public class AlsalioFilter : ComponentBase
                     __builder2.AddComponentParameter(56, "Label", Label);
                     __builder2.AddComponentParameter(57, "Variant", Variant.Outlined);
                     __builder2.AddComponentParameter(58, "AnchorOrigin", Origin.BottomCenter);
-                    __builder2.AddComponentParameter(59, "ValueChanged", EventCallback.Factory.Create<string>((object)this, OnValuesChanged));
+                    __builder2.AddComponentParameter(59, "ValueChanged", EventCallback.Factory.Create<string>(this, OnValuesChanged));
                     __builder2.AddAttribute(60, "ChildContent", (RenderFragment)((__builder3) =>
                     {
                         // Unlike single select, there is no blank entry here; clearing is done by
@@ -184,7 +184,7 @@ public class AlsalioFilter : ComponentBase
                     __builder2.AddComponentParameter(86, "Label", Label);
                     __builder2.AddComponentParameter(87, "Variant", Variant.Outlined);
                     __builder2.AddComponentParameter(88, "AnchorOrigin", Origin.BottomCenter);
-                    __builder2.AddComponentParameter(89, "DateChanged", EventCallback.Factory.Create<DateTime?>((object)this, OnDateChanged));
+                    __builder2.AddComponentParameter(89, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, OnDateChanged));
                     // A null DateParameter leaves both bounds null, meaning the picker has no
                     // limits.
                     __builder2.AddComponentParameter(90, "MinDate", DateParameter?.MinDate);
@@ -202,7 +202,7 @@ public class AlsalioFilter : ComponentBase
                     // The last range received is passed back in, so the picker keeps showing it
                     // across re-renders of this component.
                     __builder2.AddComponentParameter(98, "DateRange", DateRange);
-                    __builder2.AddComponentParameter(99, "DateRangeChanged", EventCallback.Factory.Create<DateRange>((object)this, OnDateRangeChanged));
+                    __builder2.AddComponentParameter(99, "DateRangeChanged", EventCallback.Factory.Create<DateRange>(this, OnDateRangeChanged));
                     __builder2.AddComponentParameter(100, "MinDate", DateParameter?.MinDate);
                     __builder2.AddComponentParameter(101, "MaxDate", DateParameter?.MaxDate);
                     __builder2.AddComponentReferenceCapture(102, (__value) => { _filterDateRangeItemRef = (MudDateRangePicker)__value; });
@@ -218,7 +218,7 @@ public class AlsalioFilter : ComponentBase
                     __builder2.AddComponentParameter(108, "Variant", Variant.Outlined);
                     // The selected items are passed to the host through the same string callback
                     // as the text inputs.
-                    __builder2.AddComponentParameter(109, "SelectedItemsChanged", EventCallback.Factory.Create<string>((object)this, OnValuesChanged));
+                    __builder2.AddComponentParameter(109, "SelectedItemsChanged", EventCallback.Factory.Create<string>(this, OnValuesChanged));
                     __builder2.AddComponentReferenceCapture(110, (__value) => { _alsalioMultiAutoCompleteRef = (AlsalioMultiAutoComplete<string>)__value; });
                     __builder2.CloseComponent();
 

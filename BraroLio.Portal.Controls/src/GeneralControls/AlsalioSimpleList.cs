@@ -92,12 +92,12 @@ namespace BraroLio.Portal.Controls.GeneralControls
         protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
         {
             __builder.OpenComponent<MudBlazor.MudList<TItem>>(0);
-            __builder.AddComponentParameter(1, "ReadOnly", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!Clickable));
-            __builder.AddComponentParameter(2, "Disabled", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disable));
-            __builder.AddComponentParameter(3, "SelectedValue", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TItem>(SelectedValue));
+            __builder.AddComponentParameter(1, "ReadOnly", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(!Clickable));
+            __builder.AddComponentParameter(2, "Disabled", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disable));
+            __builder.AddComponentParameter(3, "SelectedValue", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TItem>(SelectedValue));
             // The selection is routed through OnSelectedChanged rather than bound straight to the
             // parent, so the loading flag and selected id are set first.
-            __builder.AddComponentParameter(4, "SelectedValueChanged", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<TItem>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TItem>(this, value => OnSelectedChanged(value))));
+            __builder.AddComponentParameter(4, "SelectedValueChanged", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<TItem>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<TItem>(this, value => OnSelectedChanged(value))));
             __builder.AddAttribute(5, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
             {
                 
@@ -107,7 +107,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                     // The load-more line is emitted before the items, so it sits at the top of the
                     // list.
                     __builder2.OpenComponent<AlsalioText>(6);
-                    __builder2.AddComponentParameter(7, "Class", (object)"pa-2 pb-5");
+                    __builder2.AddComponentParameter(7, "Class", "pa-2 pb-5");
 
                     __builder2.AddAttribute(8, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                     {
@@ -115,10 +115,10 @@ namespace BraroLio.Portal.Controls.GeneralControls
                         __builder3.AddContent(10, " ");
                         __builder3.OpenComponent<MudLink>(11);
                         __builder3.AddComponentParameter(12, "Style", "margin: 2px 0 0 10px");
-                        __builder3.AddComponentParameter(13, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
+                        __builder3.AddComponentParameter(13, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
                         // The returned task is discarded rather than awaited, so this component
                         // re-renders without waiting for the parent's load to finish.
-                        __builder3.AddComponentParameter(14, "OnClick", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, ((Action)(() => OnLoadMore.InvokeAsync())))));
+                        __builder3.AddComponentParameter(14, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<MouseEventArgs>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<MouseEventArgs>(this, ((Action)(() => OnLoadMore.InvokeAsync())))));
                         __builder3.AddAttribute(15, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                         {
                             __builder4.AddContent(16, "Load more");
@@ -136,11 +136,11 @@ namespace BraroLio.Portal.Controls.GeneralControls
                     // Null-conditional calls let Avatar and AvatarClass be omitted; the list item
                     // then receives null.
                     __builder2.AddComponentParameter(18, "AvatarContent", ListItemAvatar.Render(Avatar?.Invoke(item), AvatarClass?.Invoke(item)));
-                    __builder2.AddComponentParameter(20, "Text", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(ItemText(item)));
+                    __builder2.AddComponentParameter(20, "Text", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>(ItemText(item)));
 
                     // Value is the item itself, which is what comes back through
                     // OnSelectedChanged.
-                    __builder2.AddComponentParameter(21, "Value", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TItem>(item));
+                    __builder2.AddComponentParameter(21, "Value", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<TItem>(item));
 
                     __builder2.AddAttribute(22, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
                     {
@@ -149,7 +149,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                         // The two MudItem columns take sm 11 and sm 1, which together fill the
                         // 12-column grid. The spinner therefore gets the narrow right-hand slot.
                         __builder3.OpenComponent<MudBlazor.MudItem>(25);
-                        __builder3.AddComponentParameter(26, "sm", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(11));
+                        __builder3.AddComponentParameter(26, "sm", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(11));
                         __builder3.AddComponentParameter(27, "Style", "display:flex; align-items:center; gap:1rem;");
                         __builder3.AddAttribute(28, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                         {
@@ -158,12 +158,12 @@ namespace BraroLio.Portal.Controls.GeneralControls
                                 __builder4.AddContent(29, AvatarTemplate(item));
                             }
                             __builder4.OpenComponent<MudBlazor.MudStack>(30);
-                            __builder4.AddComponentParameter(31, "Spacing", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(0));
+                            __builder4.AddComponentParameter(31, "Spacing", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(0));
 
                             __builder4.AddAttribute(32, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
                             {
                                 __builder5.OpenComponent<MudBlazor.MudText>(33);
-                                __builder5.AddComponentParameter(34, "Typo", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.subtitle2));
+                                __builder5.AddComponentParameter(34, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.subtitle2));
                                 __builder5.AddAttribute(35, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) =>
                                 {
                                     __builder6.AddContent(36, Title(item));
@@ -171,7 +171,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                                 __builder5.CloseComponent();
                                 __builder5.AddMarkupContent(37, "\r\n                        ");
                                 __builder5.OpenComponent<MudBlazor.MudText>(38);
-                                __builder5.AddComponentParameter(39, "Typo", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body2));
+                                __builder5.AddComponentParameter(39, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.body2));
                                 __builder5.AddAttribute(40, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder6) =>
                                 {
                                     __builder6.AddContent(41, SubText(item));
@@ -185,7 +185,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                         __builder3.CloseComponent();
                         __builder3.AddMarkupContent(42, "\r\n                ");
                         __builder3.OpenComponent<MudBlazor.MudItem>(43);
-                        __builder3.AddComponentParameter(44, "sm", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(1));
+                        __builder3.AddComponentParameter(44, "sm", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<int>(1));
                         __builder3.AddComponentParameter(45, "Style", "display:flex; align-items:center");
                         __builder3.AddAttribute(46, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
                         {
@@ -195,9 +195,9 @@ namespace BraroLio.Portal.Controls.GeneralControls
                             if (_isLoading && ItemId != null && _selectedId.Equals(ItemId(item)))
                             {
                                 __builder4.OpenComponent<MudBlazor.MudProgressCircular>(47);
-                                __builder4.AddComponentParameter(48, "Color", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
-                                __builder4.AddComponentParameter(49, "Size", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Small));
-                                __builder4.AddComponentParameter(50, "Indeterminate", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
+                                __builder4.AddComponentParameter(48, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
+                                __builder4.AddComponentParameter(49, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Small));
+                                __builder4.AddComponentParameter(50, "Indeterminate", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(true));
                                 __builder4.CloseComponent();
                             }
                         }));
