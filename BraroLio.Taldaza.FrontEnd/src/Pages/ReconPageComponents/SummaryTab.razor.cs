@@ -49,11 +49,11 @@ public class SummaryTab : ComponentBase
     );
     
     /// <summary>
-    /// These titles are also the keys of sortMap in GenerayQuery. Renaming a title changes which
+    /// These titles are also the keys of sortMap in GenerateQuery. Renaming a title changes which
     /// sort keys get translated to server field names.
     /// </summary>
     private string _sortableDiffTotalColumnName = "Diff Amount";
-    private string _sortableDiffQtylColumnName = "Diff Qty";
+    private string _sortableDiffQtyColumnName = "Diff Qty";
 
     /// <summary>
     /// This runs on every parameter set. It rebuilds the service for OrgCode and resets the
@@ -104,7 +104,7 @@ public class SummaryTab : ComponentBase
                 _selectedDistributor = Distributors.FirstOrDefault()?.DistributorCode ?? string.Empty;
             }
 
-            var query = GenerayQuery(state);
+            var query = GenerateQuery(state);
 
             var queryResponse = await _taldazaService.ReconciliationResult.ListGroupedNmiAsync(query);
                 
@@ -128,14 +128,14 @@ public class SummaryTab : ComponentBase
         return new GridData<ReconResultsNmiDto>();
     }
 
-    private ReconciliationResultQueryDto GenerayQuery(GridState<ReconResultsNmiDto> state)
+    private ReconciliationResultQueryDto GenerateQuery(GridState<ReconResultsNmiDto> state)
     {
         // Maps grid sort keys to server field names. A sort key not found here is passed through
         // unchanged.
         var sortMap = new Dictionary<string, string>
         {
             { _sortableDiffTotalColumnName, "DiffTotal" },
-            { _sortableDiffQtylColumnName, "DiffQuantity" }
+            { _sortableDiffQtyColumnName, "DiffQuantity" }
         };
         
         // For example, sorting Diff Amount descending and then Diff Qty ascending gives "DiffTotal
@@ -360,7 +360,7 @@ public class SummaryTab : ComponentBase
         AddPropertyColumn(builder, 122, x => x.TaldazaQuantity, "Taldaza Qty", false, "N3");
         // Quantities use three decimal places, while the amount columns use the currency format of
         // CurrencyHelper.Culture.
-        AddPropertyColumn(builder, 128, x => x.DiffQuantity, _sortableDiffQtylColumnName, true, "N3");
+        AddPropertyColumn(builder, 128, x => x.DiffQuantity, _sortableDiffQtyColumnName, true, "N3");
 
         AddPropertyColumn(builder, 134, x => x.BilledEnergy, "Billed Energy", false, "C");
         AddPropertyColumn(builder, 140, x => x.TaldazaEnergy, "Taldaza Energy", false, "C");
