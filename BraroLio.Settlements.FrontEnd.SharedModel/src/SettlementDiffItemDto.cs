@@ -88,11 +88,11 @@ public class SettlementDiffItemDto
             // work out diff percentage against the average of the values
 
             //[0 .. 1]
-            var intResult = Math.Round(Math.Abs(mm - bb) / (Math.Abs(mm + bb) / 2), 4);
-            if (intResult < 0) return 0;
-            if (intResult > 1) return 1;
+            var percent = Math.Round(Math.Abs(mm - bb) / (Math.Abs(mm + bb) / 2), 4);
+            if (percent < 0) return 0;
+            if (percent > 1) return 1;
 
-            return intResult;
+            return percent;
         }
     }
 

@@ -24,57 +24,57 @@ public static class SettlementDateHelper
         var inputMonth = workingDate.Month;
         var inputYear = workingDate.Year;
 
-        DateOnly secondSaturday = workingDate;
-        DateOnly firstDayOfMonth = new DateOnly(inputYear, inputMonth, 1);
+        DateOnly lastSaturday = workingDate;
+        DateOnly day = new DateOnly(inputYear, inputMonth, 1);
         // A Saturday whose following Saturday falls in the next month is the last Saturday of the
         // month. For example, in a month ending on a Wednesday the 31st, the last Saturday is the
         // 27th.
-        while (firstDayOfMonth.Month == inputMonth)
+        while (day.Month == inputMonth)
         {
-            if (firstDayOfMonth.DayOfWeek == DayOfWeek.Saturday)
+            if (day.DayOfWeek == DayOfWeek.Saturday)
             {
-                var sunday = firstDayOfMonth.AddDays(7);
-                if (sunday.Month != inputMonth)
+                var nextSaturday = day.AddDays(7);
+                if (nextSaturday.Month != inputMonth)
                 {
-                    secondSaturday = firstDayOfMonth;
+                    lastSaturday = day;
                     break;
                 }
             }
-            firstDayOfMonth = firstDayOfMonth.AddDays(1);
+            day = day.AddDays(1);
         }
 
         // The comparison is strict, so a date falling on the last Saturday itself resolves to the
         // previous month's last Saturday.
-        if (workingDate > secondSaturday)
+        if (workingDate > lastSaturday)
         {
-            return secondSaturday;
+            return lastSaturday;
         }
 
         // AddMonths(-1) moves January back into December of the previous year.
         var previousMonth = workingDate.AddMonths(-1);
         var previousMonthNo = previousMonth.Month;
         var previousYear = previousMonth.Year;
-        firstDayOfMonth = new DateOnly(previousYear, previousMonthNo, 1);
-        while (firstDayOfMonth.Month == previousMonthNo)
+        day = new DateOnly(previousYear, previousMonthNo, 1);
+        while (day.Month == previousMonthNo)
         {
-            if (firstDayOfMonth.DayOfWeek == DayOfWeek.Saturday)
+            if (day.DayOfWeek == DayOfWeek.Saturday)
             {
-                var sunday = firstDayOfMonth.AddDays(7);
-                if (sunday.Month != previousMonthNo)
+                var nextSaturday = day.AddDays(7);
+                if (nextSaturday.Month != previousMonthNo)
                 {
-                    return firstDayOfMonth;
+                    return day;
                 }
             }
-            firstDayOfMonth = firstDayOfMonth.AddDays(1);
+            day = day.AddDays(1);
         }
 
         // Every month has a last Saturday, so this point is reached only if both searches fail;
         // the error is logged when a logger is given and then thrown.
-        var _errorMessage = $"Unable to determine settlement month end date for the given date {workingDate}";
+        var errorMessage = $"Unable to determine settlement month end date for the given date {workingDate}";
         if (logger != null)
         {
-            logger.LogError(_errorMessage);
+            logger.LogError(errorMessage);
         }
-        throw new Exception(_errorMessage);
+        throw new Exception(errorMessage);
     }
 }

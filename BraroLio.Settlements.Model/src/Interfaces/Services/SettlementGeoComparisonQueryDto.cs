@@ -56,18 +56,18 @@ public class SettlementRegionComparisonQueryDtoValidator : AbstractValidator<Set
     {
         if (fromValue.HasValue)
         {
-            int? toVale = null;
+            int? toValue = null;
             if (fromValue == query.YearFrom)
             {
-                toVale = query.YearTo;
+                toValue = query.YearTo;
             }
             else if(fromValue == query.WeekFrom)
             {
-                toVale = query.WeekTo;
+                toValue = query.WeekTo;
             }
 
             // A missing upper bound always passes.
-            return !toVale.HasValue || toVale.Value >= fromValue.Value;
+            return !toValue.HasValue || toValue.Value >= fromValue.Value;
         }
         return true;
     }
