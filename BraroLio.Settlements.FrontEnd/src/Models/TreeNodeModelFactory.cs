@@ -28,7 +28,7 @@ namespace BraroLio.Settlements.FrontEnd.Models
         /// </summary>
         public TreeNodeModel CreateRegionTreeNodes(List<ISettlementComparisonNode> regions, int selectedOrder)
         {
-            var hashSet = new TreeNodeModel();
+            var root = new TreeNodeModel();
             // selectedOrder is cast straight to OrderByOption; values without a named option sort
             // alphabetically.
             foreach (ISettlementComparisonNode item in TreeNodeModel.OrderBy(regions, (OrderByOption)selectedOrder))
@@ -39,10 +39,10 @@ namespace BraroLio.Settlements.FrontEnd.Models
                     Region = item.NodeValue
                 };
                 treeNodeModel.Children = CreateAreaTreeNodes(item.NodeValue, item.Children, selectedOrder);
-                hashSet.Children.Add(treeNodeModel);
+                root.Children.Add(treeNodeModel);
             }
 
-            return hashSet;
+            return root;
         }
 
         public HashSet<TreeNodeModel> CreateAreaTreeNodes(string region, List<ISettlementComparisonNode> areas, int selectedOrder)
@@ -112,7 +112,7 @@ namespace BraroLio.Settlements.FrontEnd.Models
             HashSet<TreeNodeModel> hashSet = new HashSet<TreeNodeModel>();
             foreach (ISettlementComparisonNode item in TreeNodeModel.OrderBy(meterTypes, (OrderByOption)selectedOrder))
             {
-                TreeNodeModel item2 = new TreeNodeModel
+                TreeNodeModel treeNodeModel = new TreeNodeModel
                 {
                     Data = item,
                     Region = region,
@@ -121,7 +121,7 @@ namespace BraroLio.Settlements.FrontEnd.Models
                     Mdp = mdp,
                     MeterType = item.NodeValue
                 };
-                hashSet.Add(item2);
+                hashSet.Add(treeNodeModel);
             }
 
             return hashSet;

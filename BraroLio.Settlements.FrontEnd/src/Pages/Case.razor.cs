@@ -393,9 +393,9 @@ public partial class Case: ComponentBase
 
             if (SettlementService != null)
             {
-                var uploadedFile = await SettlementService.GetCaseUploadedFiles(ParticipantCode!, SettlementCase);
+                var uploadedFiles = await SettlementService.GetCaseUploadedFiles(ParticipantCode!, SettlementCase);
 
-                var finStatementFile = uploadedFile.Where(x => x.FileType == (int)UploadFileType.SettlementFinanceSummary)
+                var finStatementFile = uploadedFiles.Where(x => x.FileType == (int)UploadFileType.SettlementFinanceSummary)
                     .MaxBy(x => x.UploadDate);
                 if (finStatementFile != null)
                 {
@@ -408,7 +408,7 @@ public partial class Case: ComponentBase
                     });
                 }
 
-                foreach (var file in uploadedFile.Where(x => x.FileType != (int)UploadFileType.SettlementFinanceSummary))
+                foreach (var file in uploadedFiles.Where(x => x.FileType != (int)UploadFileType.SettlementFinanceSummary))
                 {
                     uploadedFileList.Add(new UploadFileModel
                     {

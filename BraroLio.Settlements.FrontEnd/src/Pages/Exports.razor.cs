@@ -55,11 +55,11 @@ namespace BraroLio.Settlements.FrontEnd.Pages
         private string _selectedYear = string.Empty;
         private int SelectedYearInt()
         {
-            int testingInt;
+            int year;
             // Only 1 to 9998 pass. Empty, non-numeric or out-of-range text gives 0.
-            if (int.TryParse(_selectedYear, out testingInt)&& testingInt>0 && testingInt<9999)
+            if (int.TryParse(_selectedYear, out year)&& year>0 && year<9999)
             {
-                return testingInt;
+                return year;
             }
             else
             {

@@ -532,13 +532,11 @@ namespace BraroLio.Settlements.FrontEnd.Pages
             /// </summary>
             /// <param name="orgCode"></param>
             /// <param name="participantCode"></param>
-            /// <param name="SettlementWeek"></param>
+            /// <param name="settlementCase"></param>
             /// <returns></returns>
-            public static string GetCaseHref(string orgCode, string participantCode, int SettlementWeek) 
+            public static string GetCaseHref(string orgCode, string participantCode, int settlementCase) 
             {
-                // The last segment is the settlement case number, even though the parameter is
-                // named SettlementWeek.
-                return $"/org/{orgCode}/settlements/case/{participantCode}/{SettlementWeek}";
+                return $"/org/{orgCode}/settlements/case/{participantCode}/{settlementCase}";
             }
 
             /// <summary>

@@ -42,9 +42,9 @@ public partial class CaseCharges
         // Rebuilds the list on every parameter update according to _showAll.
         OnShowAllChanged(_showAll);
     }
-    private void OnShowAllChanged(bool obj)
+    private void OnShowAllChanged(bool showAll)
     {
-        _showAll = obj;
+        _showAll = showAll;
         if (_showAll)
         {
             // OrderBy is stable, so charges within a group keep their incoming order.

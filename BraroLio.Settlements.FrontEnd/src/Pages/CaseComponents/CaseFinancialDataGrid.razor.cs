@@ -98,13 +98,13 @@ public class CaseFinancialDataGrid : ComponentBase
     };
 
     /// <summary>
-    /// isSelected is true for summary rows. It makes the cell bold, and the caller's alignment is
+    /// isSummary is true for summary rows. It makes the cell bold, and the caller's alignment is
     /// appended before the weight.
     /// </summary>
-    private string GetCellStyle(string color, bool isSelected = false, string? allignment = null)
+    private string GetCellStyle(string color, bool isSummary = false, string? alignment = null)
     {
-        var fontWeightBold = isSelected ? "font-weight:bold;" : string.Empty;
-        return $"background-color:{color};border-color:#8c8c8c;max-width:250px;{allignment}{fontWeightBold}";
+        var fontWeightBold = isSummary ? "font-weight:bold;" : string.Empty;
+        return $"background-color:{color};border-color:#8c8c8c;max-width:250px;{alignment}{fontWeightBold}";
     }
        
     /// <summary>

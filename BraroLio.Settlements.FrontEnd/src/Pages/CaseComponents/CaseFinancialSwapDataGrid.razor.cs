@@ -81,22 +81,22 @@ public class CaseFinancialSwapDataGrid : ComponentBase
     Func<CaseFinanceDetailItemDto, string> _invoiceDetailsSectionStyleFunc => x =>
         GetCellStyle(x.IsSummary ? _invoiceDetailSummaryColor : _invoiceDetailColor, x.IsSummary);
     Func<CaseFinanceDetailItemDto, string> _mainSectionStyleFunc => x =>
-        GetCellStyle(x.IsSummary ? _mainSummaryColor : _mainColor, x.IsSummary, allignment: "text-align: right;");
+        GetCellStyle(x.IsSummary ? _mainSummaryColor : _mainColor, x.IsSummary, alignment: "text-align: right;");
     Func<CaseFinanceDetailItemDto, string> _revSectionStyleFunc => x =>
-        GetCellStyle(x.IsSummary ? _revSummaryColor : _revColor, x.IsSummary, allignment: "text-align: right;");
+        GetCellStyle(x.IsSummary ? _revSummaryColor : _revColor, x.IsSummary, alignment: "text-align: right;");
     Func<CaseFinanceDetailItemDto, string> _diffSectionStyleFunc => x =>
-        GetCellStyle(x.IsSummary ? _diffSummaryColor : _diffColor, x.IsSummary, allignment: "text-align: right;");
+        GetCellStyle(x.IsSummary ? _diffSummaryColor : _diffColor, x.IsSummary, alignment: "text-align: right;");
 
 
 
     /// <summary>
-    /// Summary rows pass true for isSelected, so they render bold. The alignment string is added as
+    /// Summary rows pass true for isSummary, so they render bold. The alignment string is added as
     /// given, so it must be a complete CSS declaration ending in ";".
     /// </summary>
-    private string GetCellStyle(string color, bool isSelected = false, string? allignment = null)
+    private string GetCellStyle(string color, bool isSummary = false, string? alignment = null)
     {
-        string weight = isSelected ? "font-weight:bold;" : string.Empty;
-        return ($"background-color:{color};border-color:#8c8c8c;max-width:250px;{allignment}{weight}");
+        string weight = isSummary ? "font-weight:bold;" : string.Empty;
+        return ($"background-color:{color};border-color:#8c8c8c;max-width:250px;{alignment}{weight}");
     }
 
     void ShowTotalChanged(bool state)

@@ -67,7 +67,7 @@ public partial class DisplayJobHistory
                     break;
 
                 case "OrchestratorCompleted":
-                    _mgr.OrgCompleted(hist.Timestamp.ToLocalTime());
+                    _mgr.OrcCompleted(hist.Timestamp.ToLocalTime());
                     break;
 
                 case "ExecutionStarted":
@@ -81,10 +81,10 @@ public partial class DisplayJobHistory
                 case "EventRaised":
                 case "EventSent":
                     // Payloads that are blank or fail to parse as a LogEntry are dropped.
-                    var l = LogEntry.FromJson(hist.Payload);
-                    if (l == null)
+                    var logEntry = LogEntry.FromJson(hist.Payload);
+                    if (logEntry == null)
                         break;
-                    _mgr.LogEntries.Add(l);
+                    _mgr.LogEntries.Add(logEntry);
                     break;
 
                 case "SubOrchestrationInstanceCreated":
@@ -246,7 +246,7 @@ public partial class DisplayJobHistory
             // This counts each orchestrator start event in the replay.
             OrchestrationExecutionCount++;
         }
-        public void OrgCompleted(DateTime time)
+        public void OrcCompleted(DateTime time)
         {
             LastUpdated = time;
             OrchestrationActive = false;
