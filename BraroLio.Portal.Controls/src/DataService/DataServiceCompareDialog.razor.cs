@@ -340,8 +340,7 @@ namespace BraroLio.Portal.Controls.DataService
         
         private Func<CompareConfiguration, string> SelectCompareConfigConverter => (item =>
         {
-            var res = item.Title;
-            return res;
+            return item.Title;
         });
         
         private void OnCompareConfigSelected(CompareConfiguration item)
@@ -375,8 +374,7 @@ namespace BraroLio.Portal.Controls.DataService
         
         private Func<DisplayTypeConfiguration, string> SelectDisplayTypeConverter => (item =>
         {
-            var res = item.Title;
-            return res;
+            return item.Title;
         });
 
         /// <summary>

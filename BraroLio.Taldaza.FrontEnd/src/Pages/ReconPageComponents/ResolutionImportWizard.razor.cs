@@ -99,8 +99,7 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.ReconPageComponents
         {
             // The stream is built with UTF8Encoding.UTF8.GetBytes, which writes no byte-order
             // mark. For example, "a,b" becomes 3 bytes.
-            MemoryStream stream = new MemoryStream(UTF8Encoding.UTF8.GetBytes(csv));
-            return stream;
+            return new MemoryStream(UTF8Encoding.UTF8.GetBytes(csv));
         }
 
         /// <summary>
