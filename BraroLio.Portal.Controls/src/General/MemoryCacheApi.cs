@@ -12,6 +12,7 @@ using BraroLio.Portal.ClientSecurityService;
 using System.Threading;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Controls.General;
 
@@ -86,11 +87,11 @@ public class MemoryCacheApi(
     }
     public async Task<QueryResult<UserItemDto>> GetNonAdminUsers(string org)
     {
-        return await GetFromCache(Key("Portal", "NonAdminUsers", org), async () => await _apiService.Org[org].User.ListAsync(new UserQueryDto { PageSize = 1000, IsAdmin = false }));
+        return await GetFromCache(Key("Portal", "NonAdminUsers", org), async () => await _apiService.Org[org].User.ListAsync(new UserQueryDto { PageSize = Options.MaxPageSize, IsAdmin = false }));
     }
     public async Task<QueryResult<UserItemDto>> GetUsers(string org)
     {
-        return await GetFromCache(Key("Portal", "Users", org), async () => await _apiService.Org[org].User.ListAsync(new UserQueryDto { PageSize = 1000 }));
+        return await GetFromCache(Key("Portal", "Users", org), async () => await _apiService.Org[org].User.ListAsync(new UserQueryDto { PageSize = Options.MaxPageSize }));
     }
 
     public async Task<QueryResult<GroupItemDto>> GetGroups(LoginDataDto login, int orgId, string org)

@@ -20,6 +20,7 @@ using System.Text.Json;
 using BraroLio.Portal.Model.Models.Label;
 using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model;
+using BraroLio.Portal.Model.Constants;
 using BraroLio.Common.Extensions;
 
 namespace BraroLio.Portal.Controls.GeneralControls;
@@ -132,7 +133,7 @@ public partial class AlsalioAccountGridSelector
         _accountQuery = new AccountQueryDto
         {
             PageNum = 1,
-            PageSize = 1000,
+            PageSize = Options.MaxPageSize,
             Search = InitialSearch,
             IsChildAccountOnly = IsChildAccountOnly
         };
@@ -204,7 +205,7 @@ public partial class AlsalioAccountGridSelector
         var accountQuery = new AccountQueryDto
         {
             PageNum = 1,
-            PageSize = 1000,
+            PageSize = Options.MaxPageSize,
             IsChildAccountOnly = IsChildAccountOnly
         };
         // The indexer throws KeyNotFoundException if the filter group does not supply both the
