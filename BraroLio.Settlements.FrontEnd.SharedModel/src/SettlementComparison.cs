@@ -129,7 +129,7 @@ public static class ComparisonHelper
         }
 
         List<SettlementDiffItemDto> settlementDiffItemDtoList = new List<SettlementDiffItemDto>();
-        settlementDiffItemDtoList.Add(new SettlementDiffItemDto() { ItemType = ComparisonItemType.Sites, Billed = (decimal?)compare.BillingSites, Market = (decimal?)compare.MarketSites, Label = "Sites", Format = "#,##0", AltFactor = 1M });
+        settlementDiffItemDtoList.Add(new SettlementDiffItemDto() { ItemType = ComparisonItemType.Sites, Billed = compare.BillingSites, Market = compare.MarketSites, Label = "Sites", Format = "#,##0", AltFactor = 1M });
         settlementDiffItemDtoList.Add(new SettlementDiffItemDto() { ItemType = ComparisonItemType.Metered, Billed = compare.BillingGrossMwh, Market = compare.MarketGrossMwh, Label = "Metered (inc DLF)", Unit = "MWh", AltFactor = 1000M, AltUnit = "kWh" });
         // The RM21 and RM16 rows compare the same billed gross volume against different market
         // levels.

@@ -13,7 +13,7 @@ public class SettlementParticipantInfo
   /// Totals under 0.1 MWh give 0 percent, which avoids dividing by zero. Example: total 10 and
   /// billed 9 give 10.0.
   /// </summary>
-  public decimal PercentageDiff => Math.Round(Math.Abs(TotalMwh) < (decimal)0.1
+  public decimal PercentageDiff => Math.Round(Math.Abs(TotalMwh) < 0.1m
     ? 0
     : Math.Abs(TotalMwh - BilledMwh) / Math.Abs(TotalMwh) * 100, 1);
   public decimal DiffMwh => TotalMwh - BilledMwh;

@@ -116,7 +116,7 @@ public class SettlementWeekDetails
 
     static string StatusText(SettlementRunStatus s)
     {
-        string status = s switch
+        return s switch
         {
             SettlementRunStatus.Prelim => "Preliminary",
             SettlementRunStatus.Final => "Final",
@@ -125,7 +125,6 @@ public class SettlementWeekDetails
             SettlementRunStatus.Estimate => "Estimated",
             _ => "N/A"
         };
-        return status;
     }
     public string ReportStatusText => StatusText(ReportedStatus);
     
@@ -137,7 +136,7 @@ public class SettlementWeekDetails
     public SettlementRunStatus NextStatus()
     {
         // Anything not listed, including None, is treated as due for Prelim next.
-        SettlementRunStatus res = ReportedStatus switch
+        return ReportedStatus switch
         {
             SettlementRunStatus.Prelim => SettlementRunStatus.Final,
             SettlementRunStatus.Final => SettlementRunStatus.Rev1,
@@ -146,7 +145,6 @@ public class SettlementWeekDetails
             SettlementRunStatus.Estimate => SettlementRunStatus.Prelim,
             _ => SettlementRunStatus.Prelim
         };
-        return res;
     }
 
     public DateTime? NextStatusDue()

@@ -114,7 +114,7 @@ namespace BraroLio.Settlements.FrontEnd.Pages
                 {
                     // Only years in the three-entry list built in OnInitialized are accepted, so
                     // in 2025 a path year of 2020 selects "2025" instead.
-                    if (_yearList.Contains(Year.ToString()))
+                    if (_yearList.Contains(Year))
                     {
                         _selectedYear = yearInt.ToString();
                     }

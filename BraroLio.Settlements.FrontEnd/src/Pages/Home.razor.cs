@@ -303,8 +303,7 @@ namespace BraroLio.Settlements.FrontEnd.Pages
                              // A case is any calendar row that already has a case number for this
                              // statement type.
                              var info = GetCaseInfo(item.Entry, item.EntryType, OrgCode);            
-                             var i = info.SettlementCase;
-                             if (i != null) //if there is a case then it goes into the Recent list
+                             if (info.SettlementCase != null) //if there is a case then it goes into the Recent list
                              {
                                  // Recent keeps the four latest dated entries that have a case.
                                  // Because the loop runs in ascending date order, removing index 0

@@ -27,7 +27,6 @@ public partial class SwapContracts : ComponentBase
     protected override void OnInitialized()
     {
         base.OnInitialized();
-        var year = DateTime.Now.Year;
     }
 
     protected override async Task OnParametersSetAsync()

@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using MudBlazor;
-using System.Globalization;
 using System.Linq.Expressions;
 using BraroLio.Settlements.FrontEnd.Helpers;
 using BraroLio.Settlements.FrontEnd.SharedModel;
@@ -144,12 +143,11 @@ public class CaseFinancialSwapDataGrid : ComponentBase
     private decimal GetCalculatedIndex(bool isLastRow, int currentRow, decimal suffix)
     {
         // Gives a decimal position relative to currentRow. With currentRow 4 and suffix 0.5, a
-        // last row gets 5.5 and any other row gets 4.5. The int goes through a current-culture
-        // string and back, so both must use the same culture.
+        // last row gets 5.5 and any other row gets 4.5.
         return isLastRow ?
-            decimal.Parse(currentRow.ToString(CultureInfo.CurrentCulture)) +
+            currentRow +
                  decimal.One  + suffix :
-                 decimal.Parse(currentRow.ToString(CultureInfo.CurrentCulture)) + suffix;
+                 currentRow + suffix;
     }
 
     /// <summary>

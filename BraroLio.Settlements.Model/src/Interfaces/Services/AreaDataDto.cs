@@ -50,12 +50,11 @@ namespace BraroLio.Settlements.Model.Interfaces.Services
         /// </summary>
         public static explicit operator AreaDataDto(Entities.Area v)
         {
-            var Result = new AreaDataDto()
+            return new AreaDataDto()
             {
                 AreaCode = v.AreaCode,
                 Geo = v.Geo,
             };
-            return Result;
         }
 
 

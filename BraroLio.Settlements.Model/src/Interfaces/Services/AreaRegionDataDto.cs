@@ -10,12 +10,11 @@ namespace BraroLio.Settlements.Model.Interfaces.Services
         /// </summary>
         public static explicit operator AreaRegionDataDto(Entities.AreaRegion v)
         {
-            var Result = new AreaRegionDataDto()
+            return new AreaRegionDataDto()
             {
                 Area = v.Area,
                 Region = v.Region,
             };
-            return Result;
         }
 
         public string Area { get; set; } = string.Empty;

@@ -14,13 +14,12 @@ namespace BraroLio.Settlements.Model.Interfaces.Services
         /// </summary>
         public static explicit operator CaseDataDto(Case v)
         {
-            var Result = new CaseDataDto()
+            return new CaseDataDto()
             {
                 CaseId = v.CaseId,
                 ParticipantId = v.ParticipantId,
                 SettlementCase = v.SettlementCase,
             };
-            return Result;
         }
 
 
