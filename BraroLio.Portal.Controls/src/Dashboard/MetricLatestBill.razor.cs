@@ -31,7 +31,7 @@ public class MetricLatestBill : AlsalioControlComponentBase
         // Sequence numbers are fixed per source position so the diff algorithm can match frames
         // between renders; keep each unique and never reuse one across branches.
         __builder.OpenComponent<Metric>(0);
-        __builder.AddComponentParameter(1, "Width", (int)Width);
+        __builder.AddComponentParameter(1, "Width", Width);
         __builder.AddAttribute(2, "ChildContent", (RenderFragment)(__builder2 =>
         {
             __builder2.OpenComponent<MudBlazor.MudCard>(3);
@@ -66,7 +66,7 @@ public class MetricLatestBill : AlsalioControlComponentBase
                             __builder5.OpenComponent<MudBlazor.MudProgressCircular>(20);
                             __builder5.AddComponentParameter(21, "Style", "color:white");
                             __builder5.AddComponentParameter(22, "Size", MudBlazor.Size.Small);
-                            __builder5.AddComponentParameter(23, "Indeterminate", (bool)true);
+                            __builder5.AddComponentParameter(23, "Indeterminate", true);
                             __builder5.CloseComponent();
                         }
                         else if (LatestBill == null)

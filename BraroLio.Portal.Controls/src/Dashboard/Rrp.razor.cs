@@ -46,7 +46,7 @@ public class Rrp : AlsalioControlComponentBase
                 __builder3.OpenComponent<MudBlazor.MudTooltip>(6);
                 __builder3.AddComponentParameter(7, "Text", "Wholesale market price");
                 __builder3.AddComponentParameter(8, "Placement", MudBlazor.Placement.End);
-                __builder3.AddComponentParameter(9, "Arrow", (bool)true);
+                __builder3.AddComponentParameter(9, "Arrow", true);
                 __builder3.AddAttribute(10, "ChildContent", (RenderFragment)(__builder4 =>
                 {
                     __builder4.OpenComponent<MudBlazor.MudCardContent>(11);

@@ -16,9 +16,9 @@ public class MonthlyConsumptionChart : AlsalioControlComponentBase
     protected override void BuildRenderTree(RenderTreeBuilder __builder)
     {
         __builder.OpenComponent<AlsalioGridItem>(0);
-        __builder.AddAttribute(1, "xs", (int)(12));
-        __builder.AddAttribute(2, "sm", (int)(12));
-        __builder.AddAttribute(3, "md", (int)(Md));
+        __builder.AddAttribute(1, "xs", 12);
+        __builder.AddAttribute(2, "sm", 12);
+        __builder.AddAttribute(3, "md", Md);
         __builder.AddAttribute(4, "ChildContent", (RenderFragment)((__builder2) =>
         {
             __builder2.OpenComponent<AlsalioBarChart>(5);
