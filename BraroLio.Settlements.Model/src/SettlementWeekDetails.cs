@@ -109,7 +109,7 @@ public class SettlementWeekDetails
         {
             // Status values of 255 or more are replaced by the status due by date, so the report
             // still shows an expected run.
-            if ((int)Status >= 255) return StatusDue;
+            if (Status >= SettlementRunStatus.None) return StatusDue;
             return Status;
         }
     }

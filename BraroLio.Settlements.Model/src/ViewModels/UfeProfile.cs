@@ -15,7 +15,7 @@ namespace BraroLio.Settlements.Model.ViewModels
         /// </summary>
         public string KeyValue (int caseId)
         {
-            return $"{"UfeProfile"}-{caseId}-{LocalAreaId}";
+            return $"{nameof(UfeProfile)}-{caseId}-{LocalAreaId}";
         }
         
     }

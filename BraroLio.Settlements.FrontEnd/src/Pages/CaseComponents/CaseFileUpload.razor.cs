@@ -229,8 +229,7 @@ public class CaseFileUpload : ComponentBase
             // access.
             When(x => x.File != null, () =>
             {
-                // 10 * 1024 * 1024 is 10,485,760 bytes, the same limit as MaxFileSize.
-                RuleFor(x => x.File.Size).LessThanOrEqualTo(10 * 1024 * 1024).WithMessage("The maximum file size is 10 MB");
+                RuleFor(x => x.File.Size).LessThanOrEqualTo(MaxFileSize).WithMessage("The maximum file size is 10 MB");
             });
         }
 
