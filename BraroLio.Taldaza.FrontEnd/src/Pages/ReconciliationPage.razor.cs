@@ -117,9 +117,9 @@ public class ReconciliationPage : ComponentBase
 
         var distributor = _distributors.FirstOrDefault(d => d.DistributorCode == code);
         
-        // A distributor whose Type converts to 200 is labelled MDP in the chart title and the
+        // A distributor whose Type is MeterDataProvider is labelled MDP in the chart title and the
         // first series name. Any other value, or a code not in the list, falls back to Taldaza.
-        return distributor != null && (int)distributor.Type == 200;
+        return distributor != null && distributor.Type == eTaldazaParticipantType.MeterDataProvider;
     }
 
     private async Task LoadDataAsync()
