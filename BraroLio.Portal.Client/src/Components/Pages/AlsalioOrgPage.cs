@@ -37,7 +37,7 @@ public class AlsalioOrgPage : MenuPageComponentBase
         __builder.AddAttribute(2, "Authorized", (global::Microsoft.AspNetCore.Components.RenderFragment<global::Microsoft.AspNetCore.Components.Authorization.AuthenticationState>)((context) => (__builder2) => {
             __builder2.OpenComponent(3, typeof(global::MudBlazor.MudContainer));
             // MaxWidth.False lets the container span the full page width.
-            __builder2.AddComponentParameter(4, "MaxWidth", (object)(global::MudBlazor.MaxWidth.False));
+            __builder2.AddComponentParameter(4, "MaxWidth", global::MudBlazor.MaxWidth.False);
             __builder2.AddAttribute(5, "ChildContent", (global::Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                 // A page with no child content renders an empty container.
                 if (this.ChildContent != null)

@@ -18,11 +18,11 @@ namespace BraroLio.Portal.Client.Components.Pages
             __builder.OpenComponent<MudBlazor.MudPaper>(0);
             // Frames the content as a full-width paper with small padding and a bottom margin, so
             // stacked panels stay apart.
-            __builder.AddComponentParameter(1, "Class", (object)"mud-width-full pa-2  mb-6");
+            __builder.AddComponentParameter(1, "Class", "mud-width-full pa-2  mb-6");
             __builder.AddAttribute(2, "ChildContent", (RenderFragment)((__builder2) =>
             {
                 __builder2.OpenComponent<MudBlazor.MudText>(3);
-                __builder2.AddComponentParameter(4, "Typo", (object)MudBlazor.Typo.h6);
+                __builder2.AddComponentParameter(4, "Typo", MudBlazor.Typo.h6);
                 // The heading is the Text parameter in bold at h6 size; an empty Text still
                 // renders an empty heading.
                 __builder2.AddAttribute(5, "ChildContent", (RenderFragment)((__builder) =>
@@ -36,8 +36,8 @@ namespace BraroLio.Portal.Client.Components.Pages
                 // The full-width divider with bottom padding separates the heading from the
                 // caller's content.
                 __builder2.OpenComponent<MudBlazor.MudDivider>(9);
-                __builder2.AddComponentParameter(10, "Class", (object)"pb-3");
-                __builder2.AddComponentParameter(11, "DividerType", (object)MudBlazor.DividerType.FullWidth);
+                __builder2.AddComponentParameter(10, "Class", "pb-3");
+                __builder2.AddComponentParameter(11, "DividerType", MudBlazor.DividerType.FullWidth);
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(12, "\r\n    ");
                 // Caller content goes after the divider, inside the same paper; a null

@@ -892,7 +892,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
         private RenderFragment RenderOptionItem(AlsalioMultiSelectItem<T> item) => option =>
         {
             option.OpenComponent<MudListItem<AlsalioMultiSelectItem<T>>>(0);
-            option.AddAttribute(1, "Value", (object)item);
+            option.AddAttribute(1, "Value", item);
             option.AddAttribute(2, "ChildContent", (RenderFragment)(listItem =>
             {
                 listItem.OpenComponent<MudCheckBox<bool>>(0);

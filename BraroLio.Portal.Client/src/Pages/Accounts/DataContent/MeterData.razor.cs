@@ -261,7 +261,7 @@ public partial class MeterData
             double total = 2 * eValue; // 60 /30
 
             // scale up to Kwk
-            double kwKvalue = 2 * Math.Sqrt(Math.Pow(eValue, (double)2) + Math.Pow(qValue, (double)2)); // 60 / 30 
+            double kwKvalue = 2 * Math.Sqrt(Math.Pow(eValue, 2) + Math.Pow(qValue, 2)); // 60 / 30 
 
             kwh[i] = (decimal)Math.Round(total, 1);
             kwk[i] = (decimal)Math.Round(kwKvalue, 1);

@@ -178,7 +178,7 @@ public partial class PurchaseGroups
                 Component = builder =>
                 {
                     builder.OpenComponent(0, typeof(Contracts.PurchaseGroupsContract));
-                    builder.AddAttribute(1, "PurchaseContractList", (object) (_current.ContractList ?? new List<PurchaseContractDataDto>()));
+                    builder.AddAttribute(1, "PurchaseContractList", _current.ContractList ?? new List<PurchaseContractDataDto>());
                     builder.AddAttribute(2, "PurchaseGroup", _current.PurchaseGroupName ?? string.Empty);
                     builder.AddAttribute(3, "OrgCode", OrgCode);
                     builder.AddAttribute(3, "IsNewGroup", _isAdding);

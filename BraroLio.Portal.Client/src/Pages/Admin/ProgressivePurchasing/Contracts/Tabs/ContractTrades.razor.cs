@@ -14,7 +14,7 @@ public class ContractTrades : ComponentBase
         __builder.OpenComponent<MudBlazor.MudGrid>(0);
         // The sequence numbers 0 to 3 must stay fixed per call site, because Blazor diffs render
         // trees by them.
-        __builder.AddComponentParameter(1, "Justify", (object)Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Justify>(global::MudBlazor.Justify.FlexStart));
+        __builder.AddComponentParameter(1, "Justify", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<MudBlazor.Justify>(global::MudBlazor.Justify.FlexStart));
         __builder.AddAttribute(2, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.OpenComponent<MudBlazor.MudItem>(3);
             __builder2.CloseComponent();
