@@ -55,10 +55,10 @@ public static class ClientReportDtoExtension
         
         // A missing filter gives null through the ?. operator, and so does a filter whose text is
         // blank.
-        var accBalFilter = filterItems.FirstOrDefault(n => n.Type == "accountbalance")?.ToSingleLine();
-        var overOver     = filterItems.FirstOrDefault(n => n.Type == "overdue")?.ToSingleLine();
-        var fromDate     = filterItems.FirstOrDefault(n => n.Type == "invoiceBilledFrom")?.ToSingleLine();
-        var toDate       = filterItems.FirstOrDefault(n => n.Type == "invoiceBilledTo")?.ToSingleLine();
+        var accBalFilter = filterItems.FirstOrDefault(n => n.Type == AgedDebt.AccountBalanceNameFilter)?.ToSingleLine();
+        var overOver     = filterItems.FirstOrDefault(n => n.Type == AgedDebt.OverDueNameFilter)?.ToSingleLine();
+        var fromDate     = filterItems.FirstOrDefault(n => n.Type == AgedDebt.InvoiceBilledFromFilter)?.ToSingleLine();
+        var toDate       = filterItems.FirstOrDefault(n => n.Type == AgedDebt.InvoiceBilledToFilter)?.ToSingleLine();
 
         ReportAgedDebtQueryDto reportAgedDebtQueryDto = new()
         {

@@ -199,7 +199,7 @@ public class Contracts : ComponentBase
                 Label = _periodFilterKey,
                 ValuesChanged = _ => Task.CompletedTask,
                 DataList = AvailableDatePeriod,
-                GridStyle = "padding:12px 12px 0 12px",
+                GridStyle = FilterGridStyle,
                 Width = 3
             },
             new()
@@ -208,7 +208,7 @@ public class Contracts : ComponentBase
                 Label = _productFilterKey,
                 ValuesChanged = _ => Task.CompletedTask,
                 DataList = ProductList?.Select(p => p.ProductCode).ToList() ?? [],
-                GridStyle = "padding:12px 12px 0 12px",
+                GridStyle = FilterGridStyle,
                 Width = 3
             },
             new()
@@ -221,7 +221,7 @@ public class Contracts : ComponentBase
                     .Select(s => s.ToString())
                     .Where(it => it != "Null")
                     .ToList(),
-                GridStyle = "padding:12px 12px 0 12px",
+                GridStyle = FilterGridStyle,
                 Width = 3
             },
             new()
@@ -230,7 +230,7 @@ public class Contracts : ComponentBase
                 Label = _ppGroupFilterKey,
                 ValuesChanged = _ => Task.CompletedTask,
                 DataList = PurchaseGroupList.Select(g => g.PurchaseGroupName).ToList(),
-                GridStyle = "padding:12px 12px 0 12px",
+                GridStyle = FilterGridStyle,
                 Width = 3
             }
         };
