@@ -82,12 +82,12 @@ namespace BraroLio.Portal.Client.Components
             var newOrgCode = AlsalioPortalService.OrgCode;
             var orgService = await AlsalioPortalService.OrgAsync(AuthenticationState.User, newOrgCode, false);
             // Keeps the organisation-specific user data for derived pages.
-            deb = orgService.UserDataDto;
+            OrgUserData = orgService.UserDataDto;
             await base.OnInitializedAsync();
         }
 
         protected BraroLio.Portal.Model.Interface.LoginDataDto LoginData;
-        protected BraroLio.Portal.Model.Interface.UserDataDto deb;
+        protected BraroLio.Portal.Model.Interface.UserDataDto OrgUserData;
 
         /// <summary>
         /// Checks if the user belongs to the org

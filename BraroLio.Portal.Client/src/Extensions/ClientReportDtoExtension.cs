@@ -56,15 +56,15 @@ public static class ClientReportDtoExtension
         // A missing filter gives null through the ?. operator, and so does a filter whose text is
         // blank.
         var accBalFilter = filterItems.FirstOrDefault(n => n.Type == AgedDebt.AccountBalanceNameFilter)?.ToSingleLine();
-        var overOver     = filterItems.FirstOrDefault(n => n.Type == AgedDebt.OverDueNameFilter)?.ToSingleLine();
+        var overdue      = filterItems.FirstOrDefault(n => n.Type == AgedDebt.OverDueNameFilter)?.ToSingleLine();
         var fromDate     = filterItems.FirstOrDefault(n => n.Type == AgedDebt.InvoiceBilledFromFilter)?.ToSingleLine();
         var toDate       = filterItems.FirstOrDefault(n => n.Type == AgedDebt.InvoiceBilledToFilter)?.ToSingleLine();
 
         ReportAgedDebtQueryDto reportAgedDebtQueryDto = new()
         {
-            DayOverdue = string.IsNullOrWhiteSpace(overOver) 
+            DayOverdue = string.IsNullOrWhiteSpace(overdue) 
                 ? null 
-                : AgedDebt.OverDues.GetValueOrDefault(overOver) is var rangeValue 
+                : AgedDebt.OverDues.GetValueOrDefault(overdue) is var rangeValue 
                     ? $"{rangeValue.Item1}-{rangeValue.Item2}" 
                     : null,
             AccountBalance = string.IsNullOrWhiteSpace(accBalFilter) ? null : AgedDebt.AccountBalanceFilter.GetValueOrDefault(accBalFilter),

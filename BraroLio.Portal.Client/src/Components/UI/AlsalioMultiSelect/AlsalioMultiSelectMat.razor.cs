@@ -120,7 +120,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
         public bool _isOptionListOpen = false;
         private System.Threading.Timer _searchDebounceTimer;
         private bool _errorStatus;
-        private MudPaper _mudPapppper;
+        private MudPaper _mudPaper;
         #endregion fields
 
         #region Methods
@@ -726,7 +726,7 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
                 content.CloseComponent();
                 content.CloseElement();
             }));
-            builder.AddComponentReferenceCapture(7, reference => _mudPapppper = (MudPaper)reference);
+            builder.AddComponentReferenceCapture(7, reference => _mudPaper = (MudPaper)reference);
             builder.CloseComponent();
 
             builder.OpenElement(8, "label");

@@ -692,10 +692,10 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                 string? content = Convert.ToBase64String(buffer);
                 if (content is null) throw new Exception("File could not be converted");
 
-                var di = await _orgService.Api.Me.CreateAvatar(content);
-                if (!string.IsNullOrWhiteSpace(di))
+                var avatarUrl = await _orgService.Api.Me.CreateAvatar(content);
+                if (!string.IsNullOrWhiteSpace(avatarUrl))
                 {
-                    DisplayUser.ImageUrl = di;
+                    DisplayUser.ImageUrl = avatarUrl;
                     _imageUrlUpdated = true;
                 }
                 else

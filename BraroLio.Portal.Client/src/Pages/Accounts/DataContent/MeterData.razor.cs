@@ -432,14 +432,14 @@ public partial class MeterData
             stream.Add(list);
         }
 
-        var aaa = new HeatMap
+        var heatMap = new HeatMap
         {
             X = timeOfDay.Cast<object>().ToList(),
             Y = dayOfWeek.Cast<object>().ToList(),
             Z = stream.Cast<object>().ToList(),
         };
 
-        _chartHeatMapData.Add(aaa);
+        _chartHeatMapData.Add(heatMap);
     }
     void Do3d()
     {
@@ -513,14 +513,14 @@ public partial class MeterData
 
         // Enumerable.Reverse is used on the array, which returns a reversed sequence and leaves
         // timeOfDay unchanged.
-        var aaa = new Surface
+        var surface = new Surface
         {
             X = timeOfDay.Reverse().Cast<object>().ToList(),
             Y = dayOfWeek.Cast<object>().ToList(),
             Z = stream.Cast<object>().ToList(),
         };
 
-        _chart3DData.Add(aaa);
+        _chart3DData.Add(surface);
     }
     void DoProfileChart()
     {

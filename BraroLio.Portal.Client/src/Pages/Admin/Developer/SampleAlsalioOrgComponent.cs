@@ -179,9 +179,9 @@ namespace BraroLio.Portal.Client.Pages.Admin.Developer
 
             if (ClientSecurity is not null)
             {
-                if (ClientSecurity is not null && deb is not null)
+                if (ClientSecurity is not null && OrgUserData is not null)
                 {
-                    var info = ClientSecurity.GetSecurityInfo(deb);
+                    var info = ClientSecurity.GetSecurityInfo(OrgUserData);
                     // A null security info gives an empty list, so the list below renders with no
                     // items instead of failing. The list is rebuilt every time parameters are set.
                     _permissions = info?.Permissions.ToList() ?? new();

@@ -17,10 +17,10 @@ public partial class SampleNormalUser : MenuPageComponentBase
         await base.OnParametersSetAsync();
         // Set after the base call, so this fixed organisation wins over anything the base assigns.
         this.OrgCode = "ixnevia";
-        // With no _crs the list keeps its last value, empty at first.
-        if( this.deb != null) 
+        // With no OrgUserData the list keeps its last value, empty at first.
+        if( this.OrgUserData != null) 
         {
-            var crsPerms = this.ClientSecurity.GetSecurityInfo(this.deb);
+            var crsPerms = this.ClientSecurity.GetSecurityInfo(this.OrgUserData);
 
             // A null security info gives an empty list, so the page never holds a null list.
             _permissions = crsPerms?.Permissions.ToList() ??
