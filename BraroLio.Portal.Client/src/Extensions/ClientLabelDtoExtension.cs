@@ -42,24 +42,22 @@ public static class ClientLabelDtoExtension
     /// </summary>
     public static LabelUpdateDto ToLabelUpdateDto(this LabelViewModel labelViewModel)
     {
-        LabelUpdateDto labelUpdateDto = new LabelUpdateDto()
+        return new LabelUpdateDto()
         {
             LabelDescription = labelViewModel.LabelDescription,
             LabelName = labelViewModel.LabelName,
             Colour = labelViewModel.Colour
         };
-        return labelUpdateDto;
     }
     
     public static LabelViewModel ToLabelViewModel(this LabelItemDto labelItemDto)
     {
         // The item's LabelColor becomes the screen model's Colour.
-        LabelViewModel labelViewModel = new LabelViewModel()
+        return new LabelViewModel()
         {
             LabelName = labelItemDto.LabelName,
             LabelDescription = labelItemDto.LabelDescription,
             Colour = labelItemDto.LabelColor
         };
-        return labelViewModel;
     }
 }

@@ -65,9 +65,7 @@ public static class DateTimeExtension
         // ParseExact throws a FormatException for any text not in exactly dd/MM/yyyy, e.g.
         // "3/6/2024". Without AdjustToUniversal the parsed value is converted to local time, so
         // its Kind is Local rather than Utc.
-        var date = DateTime.ParseExact(dateString, "dd/MM/yyyy",
+        return DateTime.ParseExact(dateString, "dd/MM/yyyy",
             CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
-
-        return date;
     }
 }

@@ -651,8 +651,7 @@ namespace BraroLio.Portal.Client.Components.Pages
                 EntityType = EntityType,
                 EntityRefList = new List<string>() { EntityRef }
             };
-            var result = await PortalService?.Org[OrgCode].Note.ListAsync(queryDto);
-            return result;
+            return await PortalService?.Org[OrgCode].Note.ListAsync(queryDto);
         }
     }
 }

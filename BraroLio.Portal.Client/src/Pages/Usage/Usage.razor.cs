@@ -194,9 +194,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
                         }
                     }
             };
-            var dataFrames = await PortalService?.Org[orgCode].Site[nmi].MeterData[nmi].DataPoints.ListAsync(dataPointQueryDto);
-
-            return dataFrames;
+            return await PortalService?.Org[orgCode].Site[nmi].MeterData[nmi].DataPoints.ListAsync(dataPointQueryDto);
         }
         private async Task DownloadGridDataAsync(ChartViewModel chartViewmodel)
         {

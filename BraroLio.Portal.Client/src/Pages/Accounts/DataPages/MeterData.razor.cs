@@ -811,8 +811,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
     private string CompressData(RawMeterReadData data2)
     {
         string json = JsonSerializer.Serialize(data2);
-        var p = Convert.ToBase64String(Compress(System.Text.Encoding.UTF8.GetBytes(json)));
-        return p;
+        return Convert.ToBase64String(Compress(System.Text.Encoding.UTF8.GetBytes(json)));
     }
 
 
