@@ -243,15 +243,15 @@ public partial class MeterData
             return;
         var fromDate = _data.FromDate;
         var toDate = _data.ToDate;
-        var kwVal = 30;
+        var intervalMinutes = 30;
         // The buckets must be 30 minutes wide to match the factor of 2 used below.
-        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, kwVal);
+        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, intervalMinutes);
         var eSeries = _data.Values.Where(x => x.ReadType == RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var qSeries = _data.Values.Where(x => x.ReadType == RawReadDirection.Reactive && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var e = ts.AddSeries("E", eSeries).Values;
         var q = ts.AddSeries("Q", qSeries).Values;
         var kwh = new decimal[ts.Points];
-        var kwk = new decimal[ts.Points];
+        var kva = new decimal[ts.Points];
         for (int i = 0; i < ts.Points; i++)
         {
             double eValue = (double)e[i];
@@ -260,15 +260,15 @@ public partial class MeterData
             // Scale up to Kwh
             double total = 2 * eValue; // 60 /30
 
-            // scale up to Kwk
-            double kwKvalue = 2 * Math.Sqrt(Math.Pow(eValue, 2) + Math.Pow(qValue, 2)); // 60 / 30 
+            // scale up to kVA
+            double kvaValue = 2 * Math.Sqrt(Math.Pow(eValue, 2) + Math.Pow(qValue, 2)); // 60 / 30 
 
             kwh[i] = (decimal)Math.Round(total, 1);
-            kwk[i] = (decimal)Math.Round(kwKvalue, 1);
+            kva[i] = (decimal)Math.Round(kvaValue, 1);
         }
 
         ts.AddSeries("KW", kwh);
-        ts.AddSeries("KVA", kwk);
+        ts.AddSeries("KVA", kva);
 
         Console.WriteLine($"kw  {ts.Set["KW"].Values.Max()}");
 
@@ -361,14 +361,14 @@ public partial class MeterData
             return;
         var fromDate = _data.FromDate;
         var toDate = _data.ToDate;
-        var kwVal = 30;
+        var intervalMinutes = 30;
 
         _chartHeatMapLayout.Title = new Title
         {
             Text = $"HeatMap for Account {_data.Account} {_data.FromDate:dd-MMM-yyyy} to {_data.ToDate:dd-MMM-yyyy}",
         };
 
-        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, kwVal);
+        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, intervalMinutes);
 
         // There is no sign filter here, so exported readings lower the net value that is averaged.
         var allSeries = _data.Values.Where(x => x.ReadType == RawReadDirection.Consumption).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
@@ -447,14 +447,14 @@ public partial class MeterData
             return;
         var fromDate = _data.FromDate;
         var toDate = _data.ToDate;
-        var kwVal = 30;
+        var intervalMinutes = 30;
 
         _chartHeatMapLayout.Title = new Title
         {
             Text = $"HeatMap for Account {_data.Account} {_data.FromDate:dd-MMM-yyyy} to {_data.ToDate:dd-MMM-yyyy}",
         };
 
-        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, kwVal);
+        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, intervalMinutes);
 
         var allSeries = _data.Values.Where(x => x.ReadType == RawReadDirection.Consumption).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
 
@@ -528,14 +528,14 @@ public partial class MeterData
             return;
         var fromDate = _data.FromDate;
         var toDate = _data.ToDate;
-        var kwVal = 30;
+        var intervalMinutes = 30;
 
         _chartProfileLayout.Title = new Title
         {
             Text = $"Profile for Account {_data.Account} {_data.FromDate:dd-MMM-yyyy} to {_data.ToDate:dd-MMM-yyyy}",
         };
 
-        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, kwVal);
+        var ts = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, intervalMinutes);
 
         var allSeries = _data.Values.Where(x => x.ReadType == RawReadDirection.Consumption).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
 
@@ -551,7 +551,7 @@ public partial class MeterData
             // The group key is midnight, which is always a bucket key, so IndexOf finds where the
             // day starts.
             var startInterval = Array.IndexOf(labels, month);
-            // Taking 48 values means one whole day only when kwVal is 30.
+            // Taking 48 values means one whole day only when intervalMinutes is 30.
             var valuesForDay = s.Skip(startInterval).Take(48).ToArray();
 
 
