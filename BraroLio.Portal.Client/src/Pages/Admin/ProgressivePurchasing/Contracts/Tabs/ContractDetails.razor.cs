@@ -345,7 +345,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
                  Key = x.ProductId.ToString(),
                  Item = x,
                  Name = x.ProductCode,
-                 AdditionalData1 = (string)$"{x.AvailableFrom}-{x.AvailableTo}"
+                 AdditionalData1 = $"{x.AvailableFrom}-{x.AvailableTo}"
              }).ToList();
         }
     }
