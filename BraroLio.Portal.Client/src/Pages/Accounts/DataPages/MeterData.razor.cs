@@ -284,11 +284,11 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
         var series = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, interval);
         // Only positive values with ReadType 0 count as consumption. Negative values are export
         // and are shown on the generation chart.
-        var peak = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Peak && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var offpeak = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.OffPeak && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var shoulder = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Shoulder && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var flat = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Flat && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
-        var control = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Controlled && x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var peak = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Peak && x.ReadType == RawMeterReadData.RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var offpeak = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.OffPeak && x.ReadType == RawMeterReadData.RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var shoulder = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Shoulder && x.ReadType == RawMeterReadData.RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var flat = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Flat && x.ReadType == RawMeterReadData.RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var control = _data.Values.Where(x => x.TouCode == RawMeterReadData.RawReadTou.Controlled && x.ReadType == RawMeterReadData.RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         series.AddSeries("PK", peak);
         series.AddSeries("OP", offpeak);
         series.AddSeries("SH", shoulder);
@@ -405,7 +405,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
         var series = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, interval);
         // Export arrives as negative values; flipping the sign charts generation as a positive
         // area above zero.
-        var gen = _data.Values.Where(x => x.ReadType == 0 && x.ReadValue < 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, -1 * x.ReadValue));
+        var gen = _data.Values.Where(x => x.ReadType == RawMeterReadData.RawReadDirection.Consumption && x.ReadValue < 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, -1 * x.ReadValue));
         series.AddSeries("GEN", gen);
         this._chartGenerationLayout.YAxis = new List<YAxis> {
                 new YAxis
@@ -456,7 +456,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
         var series = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, demandInterval);
         // All positive reads with ReadType 0 are summed regardless of TOU code, so demand covers
         // total import. Negative (exported) values are left out.
-        var e = _data.Values.Where(x => x.ReadType == 0 && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var e = _data.Values.Where(x => x.ReadType == RawMeterReadData.RawReadDirection.Consumption && x.ReadValue > 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var enetDem = series.AddSeries("E", e);
         // ReadType 1 feeds Q, the second component of kVA. Only positive values are used, as for
         // E.
@@ -588,7 +588,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
             Text = $"HeatMap for Account {_data.Account} {_data.FromDate:dd-MMM-yyyy} to {_data.ToDate:dd-MMM-yyyy}"
         };
         var series = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, heatMapIntervalMins);
-        var values = _data.Values.Where(x => x.ReadType == 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var values = _data.Values.Where(x => x.ReadType == RawMeterReadData.RawReadDirection.Consumption).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var net = series.AddSeries("NET", values);
 
         // Matrices of 48 half-hour slots by 7 days, indexed by DayOfWeek with Sunday as 0. The
@@ -664,7 +664,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
             Text = $"HeatMap for Account {_data.Account} {_data.FromDate:dd-MMM-yyyy} to {_data.ToDate:dd-MMM-yyyy}"
         };
         var series = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, heatMapIntervalMins);
-        var values = _data.Values.Where(x => x.ReadType == 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var values = _data.Values.Where(x => x.ReadType == RawMeterReadData.RawReadDirection.Consumption).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var net = series.AddSeries("NET", values);
 
         var accumulated = new decimal[48, 7];
@@ -732,7 +732,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
             Text = $"Profile for Account {_data.Account} {_data.FromDate:dd-MMM-yyyy} to {_data.ToDate:dd-MMM-yyyy}"
         };
         var series = new TimeSeries(fromDate, toDate, TimeSeries.TimeSeriesUnit.Minute, heatMapIntervalMins);
-        var values = _data.Values.Where(x => x.ReadType == 0).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
+        var values = _data.Values.Where(x => x.ReadType == RawMeterReadData.RawReadDirection.Consumption).Select(x => new TimeSeries.SimpleIntervalValues(x.ReadDateTime, x.Interval, x.ReadValue));
         var net = series.AddSeries("NET", values);
         var netvals = net.Values;
         var cats = series.Categories;
@@ -757,7 +757,7 @@ public class MeterData : Microsoft.AspNetCore.Components.ComponentBase
 
             // Sunday traces go on x3, Saturday on x2 and weekdays on x, so each group can be laid
             // out on its own x-axis.
-            string x = (int)g.Key.DayOfWeek == 0 ? "x3" : g.Key.DayOfWeek == DayOfWeek.Saturday ? "x2" : "x";
+            string x = g.Key.DayOfWeek == DayOfWeek.Sunday ? "x3" : g.Key.DayOfWeek == DayOfWeek.Saturday ? "x2" : "x";
             string y = "Y";
             var trace = new Scatter()
             {
