@@ -404,7 +404,7 @@ namespace BraroLio.MarketIntegration
 
 		private static StandingDataMaster ProcessMasterRow(XmlElement row)
         {
-            var item = new StandingDataMaster
+            return new StandingDataMaster
             {
                 Nmi = GetValueString(row, "NMI")?? string.Empty,
                 JurisdictionCode = GetValueString(row, "JurisdictionCode"),
@@ -468,12 +468,11 @@ namespace BraroLio.MarketIntegration
                 HouseNumberToSuffix2 = GetValueString(row, "Address/StructuredAddress/House[2]/HouseNumberToSuffix"),
                 ToDate = GetValueDate(row, "ToDate") ?? new DateTime(9999, 12, 31)
             };
-            return item;
         }
 
         private static StandingDataRoles ProcessRolesRow(XmlElement row)
         {
-            var item =  new StandingDataRoles
+            return new StandingDataRoles
             {
                 Nmi = GetValueString(row, "NMI") ?? string.Empty,
                 Party = GetValueString(row, "Party") ?? string.Empty,
@@ -485,12 +484,11 @@ namespace BraroLio.MarketIntegration
                 FromDate = GetValueDate(row, "FromDate") ?? new DateTime(1999, 12, 31),
                 ToDate = GetValueDate(row, "ToDate") ?? new DateTime(9999, 12, 31)
             };
-            return item;
         }
 
         private static StandingDataDataStreams ProcessDataStreamsRow(XmlElement row)
         {
-            var item = new StandingDataDataStreams
+            return new StandingDataDataStreams
             {
                 Nmi = GetValueString(row, "NMI") ?? string.Empty,
                 Suffix = GetValueString(row, "Suffix") ?? string.Empty,
@@ -505,12 +503,11 @@ namespace BraroLio.MarketIntegration
                 FromDate = GetValueDate(row, "FromDate") ?? new DateTime(1999, 12, 31),
                 ToDate = GetValueDate(row, "ToDate") ?? new DateTime(9999, 12, 31)
             };
-            return item;
         }
 
         private static StandingDataMeters ProcessMetersRow(XmlElement row)
         {
-            var item = new StandingDataMeters
+            return new StandingDataMeters
 			{
 				Nmi = GetValueString(row, "NMI") ?? string.Empty,
 				SerialNumber = GetValueString(row, "SerialNumber") ?? string.Empty,
@@ -574,12 +571,11 @@ namespace BraroLio.MarketIntegration
 				TestResult = GetValueString(row, "TestResult"),
 				ToDate = GetValueDate(row, "ToDate") ?? new DateTime(9999, 12, 31)
             };
-            return item;
         }
 
         private static StandingDataMeterRegisters ProcessRegistersRow(XmlElement row)
         {
-            var item = new StandingDataMeterRegisters
+            return new StandingDataMeterRegisters
 			{
 				Nmi = GetValueString(row, "NMI") ?? string.Empty,
 				SerialNumber = GetValueString(row, "SerialNumber") ?? string.Empty,
@@ -603,7 +599,6 @@ namespace BraroLio.MarketIntegration
 				FromDate = GetValueDate(row, "FromDate") ?? new DateTime(1999, 12, 31),
 				ToDate = GetValueDate(row, "ToDate") ?? new DateTime(9999, 12, 31)
             };
-            return item;
         }
 		private static string GetValueString(XmlElement row, string xpath)
 		{

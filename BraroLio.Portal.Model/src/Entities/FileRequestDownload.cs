@@ -101,7 +101,7 @@ public class FileRequestDownload
     /// </summary>
     public static explicit operator FileDownloadRequestDataDto(FileRequestDownload x)
     {
-        var ret = new FileDownloadRequestDataDto
+        return new FileDownloadRequestDataDto
         {
             FileDownloadRequestId = x.FileRequestId,
             AccountNumber = x.Account?.AccountNumber ?? string.Empty,
@@ -121,6 +121,5 @@ public class FileRequestDownload
                 ErrorMessage = x.ErrorMessage,
             },
         };
-        return ret;
     }
 }

@@ -53,7 +53,7 @@ public class PurchaseContractDataDto
         // ProductName and PpGroupId come from separate sources; ProductName,
         // PurchaseContractProductType and PurchaseContractPeriods are not set, so they keep their
         // defaults of empty text, the enum default and an empty list.
-        var dto = new PurchaseContractDataDto
+        return new PurchaseContractDataDto
         {
             ContractNumber = source.ContractNumber,
             Products = source.Products.Select(PpProductDataDto).ToList(),
@@ -82,9 +82,6 @@ public class PurchaseContractDataDto
             PricePerCertificate = source.PricePerCertificate,
             MandatoryPercentage = source.MandatoryPercentage
         };
-
-        return dto;
-
 
         // Local mapper for each product; it leaves IconUrl unset and ProductPeriods empty.
         PpProductDataDto PpProductDataDto(Product product) =>

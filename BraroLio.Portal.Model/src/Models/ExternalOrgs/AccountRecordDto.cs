@@ -114,7 +114,6 @@ public class AccountRecordDto
         // overdue children. Each child is checked the same way against its own subtree, so
         // TotalBalance is recomputed at every level.
         if (TotalBalance() <= 0) return 0;
-        var overdue = BalanceOverDue + Children.Sum(x => x.TotalOverDue());
-        return overdue;
+        return BalanceOverDue + Children.Sum(x => x.TotalOverDue());
     }
 }

@@ -18,31 +18,29 @@ public static class HttpClientExtensions
 
         // Base fields are written first under fixed names; subclass properties follow through
         // reflection.
-        var queryRequestBase = (QueryRequest)queryRequest;
+        if (queryRequest.NoCount)
+            httpParams.Add("NoCount", queryRequest.NoCount.ToString());
 
-        if (queryRequestBase.NoCount)
-            httpParams.Add("NoCount", queryRequestBase.NoCount.ToString());
+        if (queryRequest.CountOnly)
+            httpParams.Add("CountOnly", queryRequest.CountOnly.ToString());
 
-        if (queryRequestBase.CountOnly)
-            httpParams.Add("CountOnly", queryRequestBase.CountOnly.ToString());
+        if (queryRequest.IsDescending)
+            httpParams.Add("IsDescending", queryRequest.IsDescending.ToString());
 
-        if (queryRequestBase.IsDescending)
-            httpParams.Add("IsDescending", queryRequestBase.IsDescending.ToString());
+        if (!string.IsNullOrWhiteSpace(queryRequest.Where))
+            httpParams.Add("Where", queryRequest.Where);
 
-        if (!string.IsNullOrWhiteSpace(queryRequestBase.Where))
-            httpParams.Add("Where", queryRequestBase.Where);
+        if (!string.IsNullOrWhiteSpace(queryRequest.Search))
+            httpParams.Add("Search", queryRequest.Search);
 
-        if (!string.IsNullOrWhiteSpace(queryRequestBase.Search))
-            httpParams.Add("Search", queryRequestBase.Search);
+        if (!string.IsNullOrWhiteSpace(queryRequest.OrderBy))
+            httpParams.Add("OrderBy", queryRequest.OrderBy);
 
-        if (!string.IsNullOrWhiteSpace(queryRequestBase.OrderBy))
-            httpParams.Add("OrderBy", queryRequestBase.OrderBy);
+        if (queryRequest.PageNum > 0)
+            httpParams.Add("PageNum", queryRequest.PageNum.ToString());
 
-        if (queryRequestBase.PageNum > 0)
-            httpParams.Add("PageNum", queryRequestBase.PageNum.ToString());
-
-        if (queryRequestBase.PageSize > 0)
-            httpParams.Add("PageSize", queryRequestBase.PageSize.ToString());
+        if (queryRequest.PageSize > 0)
+            httpParams.Add("PageSize", queryRequest.PageSize.ToString());
 
         // Names of the base properties, so the reflection loop below skips them and sends each
         // field once.
