@@ -50,7 +50,7 @@ public class QueryRequest
     public void SetDownload()
     {
         _isDownload = true;
-        _pageSize = 1000000;
+        _pageSize = Constants.Options.MaxDownloadSize;
         _pageNum = 1;
         NoCount = true;
         CountOnly = false;
@@ -77,7 +77,7 @@ public class QueryRequestValidator<T> : AbstractValidator<T> where T : QueryRequ
         // Normal queries allow 1 to 1000 rows per page.
         RuleFor(e => e.PageNum).GreaterThanOrEqualTo(1);
         RuleFor(e => e.PageSize).GreaterThanOrEqualTo(1);
-        RuleFor(e => e.PageSize).LessThanOrEqualTo(1000);
+        RuleFor(e => e.PageSize).LessThanOrEqualTo(Constants.Options.MaxPageSize);
     }
 }
 
@@ -88,6 +88,6 @@ public class DownloadQueryRequestValidator<T> : AbstractValidator<T> where T : Q
         // Downloads must start on page 1 and allow up to 1,000,000 rows, matching SetDownload.
         RuleFor(e => e.PageNum).Equal(1);
         RuleFor(e => e.PageSize).GreaterThanOrEqualTo(1);
-        RuleFor(e => e.PageSize).LessThanOrEqualTo(1000000);
+        RuleFor(e => e.PageSize).LessThanOrEqualTo(Constants.Options.MaxDownloadSize);
     }
 }
