@@ -91,7 +91,7 @@ namespace BraroLio.MarketIntegration
         {
             // Needs an NMI of at least 10 characters, or Substring throws. Only the first 10 go
             // into the message, and the checksum is passed separately.
-            return XmlTemplates.ElectrcityProvideMeterRequestData(nmi.Substring(0, 10), GetNmiChecksum(nmi), fromDate, toDate, role);
+            return XmlTemplates.ElectricityProvideMeterRequestData(nmi.Substring(0, 10), GetNmiChecksum(nmi), fromDate, toDate, role);
         }
 
         public static string GetMdmtLevel3SettlementReconciliationReportParameter(string nmi, int settlementCase)

@@ -81,14 +81,14 @@ public class QueryStringBuilder : IEnumerable<KeyValuePair<string, string>>
 
         for (int i = 0; i < _params.Count; i++)
         {
-            var paramater = _params[i];
+            var parameter = _params[i];
 
             builder.Append(first ? "?" : "&");
             first = false;
 
-            builder.Append(UrlEncoder.Default.Encode(paramater.Key));
+            builder.Append(UrlEncoder.Default.Encode(parameter.Key));
             builder.Append("=");
-            builder.Append(UrlEncoder.Default.Encode(paramater.Value));
+            builder.Append(UrlEncoder.Default.Encode(parameter.Value));
         }
 
         return builder.ToString();

@@ -11,7 +11,7 @@ public static class XmlTemplates
     /// Builds the missing-meter-data notification body; fromDate and toDate are written as date
     /// only (yyyy-MM-dd), so any time part is dropped.
     /// </summary>
-    public static string ElectrcityProvideMeterRequestData(
+    public static string ElectricityProvideMeterRequestData(
         string nmi,
         char checksum,
         DateTime fromDate,

@@ -20,9 +20,9 @@ public class Account
     /// argument, when given, is placed before the address lines.
     /// </summary>
     public string GetFullAddress(string? address, string? address2, string? address3, string? subUrb, string? state,
-        string? postCode, string? BillngAddresses = null)
+        string? postCode, string? billingAddressee = null)
     {
-        var streetAddressComponents = new[] { BillngAddresses, address, address2, address3 }
+        var streetAddressComponents = new[] { billingAddressee, address, address2, address3 }
             .Where(x => !string.IsNullOrEmpty(x));
 
         var streetAddress = string.Join(", ", streetAddressComponents.ToArray());

@@ -296,7 +296,7 @@ public class AccountUpdateDtoValidator : AbstractValidator<AccountUpdateDto>
         When(x => x.PrimaryContactEmail != null, () =>
         {
             RuleFor(x => x.PrimaryContactEmail)
-                .NotEmpty().Must(x => IsValidEmailAddressList(x ?? string.Empty))
+                .NotEmpty().Must(x => IsValidEmail(x ?? string.Empty))
                 .WithMessage("Email address is invalid");
         });
 
@@ -315,7 +315,7 @@ public class AccountUpdateDtoValidator : AbstractValidator<AccountUpdateDto>
     /// Despite the name, the whole string is passed to a single-address check, so a list is
     /// accepted only if that check accepts it.
     /// </summary>
-    public static bool IsValidEmailAddressList(string email)
+    public static bool IsValidEmail(string email)
     {
         if (string.IsNullOrEmpty(email))
         {

@@ -15,7 +15,7 @@ public class InvitationCreateValidator : AbstractValidator<InvitationCreateDto>
     {
         RuleFor(x => x.EmailAddressList).NotEmpty().WithMessage("Email selection is mandatory").Must(IsValidEmailAddressList).WithMessage("One or more email addresses are invalid");
         // SuperAdmin is the only role that may be invited without groups.
-        RuleFor(x => x.Groups).NotEmpty().WithMessage("Group selection is mandatory").Must(IsValidGroupListList).WithMessage("One or more group are invalid").When(x => x.Role != UserRole.SuperAdmin);
+        RuleFor(x => x.Groups).NotEmpty().WithMessage("Group selection is mandatory").Must(IsValidGroupList).WithMessage("One or more group are invalid").When(x => x.Role != UserRole.SuperAdmin);
         RuleFor(x => x.Customers).NotEmpty().WithMessage("Customer selection is mandatory").Must(IsValidCustomerList).WithMessage("One or more customer are invalid").When(x => x.Role == UserRole.Customer);
         // Accounts are only checked once at least one customer is chosen. Without that, a customer
         // invite with no customers would report two errors for one gap.
@@ -38,7 +38,7 @@ public class InvitationCreateValidator : AbstractValidator<InvitationCreateDto>
 
         return false;
     }
-    private static bool IsValidGroupListList(List<string> groups)
+    private static bool IsValidGroupList(List<string> groups)
     {
         if (groups == null || groups.Count <= 0)
         {

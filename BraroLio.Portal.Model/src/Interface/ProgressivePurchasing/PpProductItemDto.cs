@@ -35,9 +35,9 @@ namespace BraroLio.Portal.Model.Interface.ProgressivePurchasing
         /// <summary>
         /// True only for EnvironmentCertificate; every other product type returns false.
         /// </summary>
-        public static bool IsECProductType(PurchaseContractProductTypeEnum producType)
+        public static bool IsECProductType(PurchaseContractProductTypeEnum productType)
         {
-            return producType == PurchaseContractProductTypeEnum.EnvironmentCertificate;
+            return productType == PurchaseContractProductTypeEnum.EnvironmentCertificate;
         }
     }
 }
