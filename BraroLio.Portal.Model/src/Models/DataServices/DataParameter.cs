@@ -66,9 +66,7 @@ public record DataParameter(string Name)
             // replaced by the default for the type.
             if (_format == null)
             {
-                // The underlying value 0 of the type enum is read as the date-time case here, so
-                // the timestamp pattern depends on that member order.
-                if (Type == 0)
+                if (Type == Enums.DataParameterType.DateTime)
                 {
                     _format = "yyyy-MM-dd HH:mm:ss";
                 }
