@@ -7,7 +7,7 @@ using BraroLio.Portal.Model.Enums;
 
 namespace BraroLio.Portal.Model.Entities;
 /// <summary>
-/// The type's name does not match its file name, so it is found by searching for the name.
+/// A document filed against an account, with any files attached to it.
 /// </summary>
 public class AccountDocument(): ICreatedBy, IOrgEntity
 {
