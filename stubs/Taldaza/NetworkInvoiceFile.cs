@@ -113,7 +113,7 @@ public static class NetworkInvoiceFile
             var mdpItem = (InvoiceLineItem)new InvoiceLineItemCreateDto
             {
                 LineIdentifier = mdp.LineIdentifier,
-                RecordTypeId = 541,
+                RecordTypeId = (int)eTaldazaRecordType._541_Mdp_Charge,
                 OldInvoiceNumber = mdp.OldInvoiceNumber,
                 TransactionDate = Date(mdp.TransactionDate),
                 AdjustmentIndicator = mdp.AdjustmentIndicator,
