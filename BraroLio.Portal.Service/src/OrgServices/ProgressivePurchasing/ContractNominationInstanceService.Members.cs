@@ -11,7 +11,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
 
 /// <summary>
 /// The members the main file has only for the first nomination model: the nomination's data on this
-/// model, and the interface members over the pieces .2 to .5.
+/// model, and the interface members over the methods of the other pieces (AcceptAndAssign, NewOffers, OfferUpdateAndDelete).
 /// </summary>
 public partial class ContractNominationInstanceService
 {

@@ -104,7 +104,7 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         return lst;
     }
 
-    // Written for the first nomination model (offer relations, requestor, jurisdiction), not built: offers are created by AddNewOfferAsync (.3), updated and deleted in .4.
+    // Written for the first nomination model (offer relations, requestor, jurisdiction), not built: offers are created by AddNewOfferAsync (.NewOffers), updated and deleted in .OfferUpdateAndDelete.
 #if FIRST_NOMINATION_MODEL
     public async Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> CreateNominationOfferAsync(List<Model.Interface.ProgressivePurchasing.NominationOfferItemDto> offerItems)
     {
@@ -297,7 +297,7 @@ public partial class ContractNominationInstanceService : Model.Interface.Progres
         return string.Empty;
     }
 
-    // Written for the first nomination model (offer relations, requestor, jurisdiction), not built: the trader is assigned by UpdateAssigneeAsync and offers accepted by UpdateNominationOfferPricesAsync (.2), checked by ValidateOfferInputFormOrThrow (.5).
+    // Written for the first nomination model (offer relations, requestor, jurisdiction), not built: the trader is assigned by UpdateAssigneeAsync and offers accepted by UpdateNominationOfferPricesAsync (.AcceptAndAssign), checked by ValidateOfferInputFormOrThrow (.OfferValidation).
 #if FIRST_NOMINATION_MODEL
     public async Task<Model.Interface.ProgressivePurchasing.ContractNominationDataDto> AssignTraderAsync(Model.Interface.ProgressivePurchasing.AssignTraderRequestDto dto)
     {
