@@ -22,7 +22,7 @@ public class PaymentServiceInstance : AccountCustomerBaseService, IPaymentInstan
         {
             // Only builds the query; it runs when DataAsync is awaited. A null or empty name
             // leaves it null, so DataAsync reports not found.
-            payment = aos.CoreRepo.Payments.Items
+            payment = _internalContext.CoreRepo.Payments.Items
                 .Include(x => x.Account)
                 .Include(i => i.Org)
                 .Where(x => x.PaymentName == paymentName &&

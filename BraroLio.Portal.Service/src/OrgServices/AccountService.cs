@@ -21,21 +21,21 @@ namespace BraroLio.Portal.Service.OrgServices
         internal AccountService(InternalContext internalContext) : base(internalContext)
         {
             
-            _userId = aos.UserItemDto.UserId;
+            _userId = _internalContext.UserItemDto.UserId;
             if (internalContext.UserItemDto.IsAdmin || internalContext.UserItemDto.IsOwner)
             {
-                _accountQuery = aos.CoreRepo.Accounts.Items.Where(x => x.OrgId == aos.EntityOrg.OrgId && x.AccountStatus!="Cancelled").AsQueryable();
+                _accountQuery = _internalContext.CoreRepo.Accounts.Items.Where(x => x.OrgId == _internalContext.EntityOrg.OrgId && x.AccountStatus!="Cancelled").AsQueryable();
             }
             else
             {
                 var accountNumbers = GetListAccountAssignToUserAsync().Result.Select(x => x.Value).SelectMany(z => z).ToHashSet();
-                _accountQuery = aos.CoreRepo.Accounts.Items
-                    .Where(x => x.OrgId == aos.EntityOrg.OrgId && accountNumbers.Contains(x.AccountNumber)&& x.AccountStatus != "Cancelled").AsQueryable();
+                _accountQuery = _internalContext.CoreRepo.Accounts.Items
+                    .Where(x => x.OrgId == _internalContext.EntityOrg.OrgId && accountNumbers.Contains(x.AccountNumber)&& x.AccountStatus != "Cancelled").AsQueryable();
             }
         }
-        public IAccountInstance this[string name] => new AccountInstanceService(name, aos);
+        public IAccountInstance this[string name] => new AccountInstanceService(name, _internalContext);
 
-        public IAccountInstance this[int id] => new AccountInstanceService(id.ToString(), aos);
+        public IAccountInstance this[int id] => new AccountInstanceService(id.ToString(), _internalContext);
 
         public Task<AccountDataDto> CreateAsync(AccountUpdateDto item)
         {
@@ -59,7 +59,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public Task<TreeQueryResult<AccountNodeDto>> HierarchyAllAsync(string accountIdOrNumber)
         {
-            return aos.OrgService.Account.HierarchyAllAsync(accountIdOrNumber);
+            return _internalContext.OrgService.Account.HierarchyAllAsync(accountIdOrNumber);
         }
 
         /// <summary>
@@ -99,12 +99,12 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public async Task<TreeQueryResult<AccountNodeDto>> HierarchyAsync()
         {
-            return await aos.OrgService.Account.HierarchyAsync();
+            return await _internalContext.OrgService.Account.HierarchyAsync();
         }
 
         public async Task<TreeQueryResult<AccountNodeDto>> HierarchyAsync(AccountQueryByHierarchyDto queryRequest)
         {
-            return await aos.OrgService.Account.HierarchyAsync(queryRequest?.AccountId);
+            return await _internalContext.OrgService.Account.HierarchyAsync(queryRequest?.AccountId);
         }
 
         public MetaData Info()
@@ -117,16 +117,16 @@ namespace BraroLio.Portal.Service.OrgServices
             queryRequest ??= new AccountQueryDto();
             await new AccountQueryDtoValidator().ValidateAndThrowAsync(queryRequest);
             
-            if (!aos.IsUserAdminOrOwner)
+            if (!_internalContext.IsUserAdminOrOwner)
             {
-                var accounts = await aos.CoreRepo.Accounts.Items
-                    .Where(n => n.UserAccounts.Any(m => m.UserId == aos.UserItemDto.UserId)
-                    && n.AccountStatus != "Cancelled" && n.OrgId == aos.EntityOrg.OrgId)
+                var accounts = await _internalContext.CoreRepo.Accounts.Items
+                    .Where(n => n.UserAccounts.Any(m => m.UserId == _internalContext.UserItemDto.UserId)
+                    && n.AccountStatus != "Cancelled" && n.OrgId == _internalContext.EntityOrg.OrgId)
                     .Select(n => n.AccountId).ToListAsync();
 
 
 
-                var accountnumbers = await aos.CoreRepo.Accounts.Items
+                var accountnumbers = await _internalContext.CoreRepo.Accounts.Items
                     .Where(x => accounts.Contains(x.AccountId))
                     .Select(x => x.AccountNumber).ToListAsync();
 
@@ -134,7 +134,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
                 var result = accountnumbers.Select(x =>
                 {
-                    return aos.CoreRepo.Accounts.Items
+                    return _internalContext.CoreRepo.Accounts.Items
                         .Where(a => a.Path.Contains(x))
                         .Select(z => new { z.AccountId, z.AccountNumber, z.SiteCode }).ToList();
                 }).SelectMany(z => z).DistinctBy(n => n.AccountId).ToHashSet();
@@ -151,10 +151,10 @@ namespace BraroLio.Portal.Service.OrgServices
 
             }
 
-            if (aos.IsUserAdminOrOwner && queryRequest.IsChildAccountOnly)
+            if (_internalContext.IsUserAdminOrOwner && queryRequest.IsChildAccountOnly)
             {
-                queryRequest.AccountNumbers = aos.CoreRepo.Accounts.Items
-                                    .Where(x => x.OrgId == aos.EntityOrg.OrgId
+                queryRequest.AccountNumbers = _internalContext.CoreRepo.Accounts.Items
+                                    .Where(x => x.OrgId == _internalContext.EntityOrg.OrgId
                                                && !string.IsNullOrWhiteSpace(x.SiteCode) && x.AccountStatus !="Cancelled"
                                                )
                                     .Select(x => x.AccountNumber)
@@ -300,7 +300,7 @@ namespace BraroLio.Portal.Service.OrgServices
                 switch (labels.Length)
                 {
                     case > 1:
-                        var labelKeysQuery = aos.CoreRepo.LabelMembers.Items
+                        var labelKeysQuery = _internalContext.CoreRepo.LabelMembers.Items
                             .Include(i => i.Label).Where(i => i.Label.LabelEntityTypeName == "Account" &&
                                                               i.Label.OwnerUserId == _userId &&
                                                               labels.Contains(i.Label.LabelName))
@@ -308,7 +308,7 @@ namespace BraroLio.Portal.Service.OrgServices
                         labelKeys = AddPartial(labelKeys, await labelKeysQuery);
                         break;
                     case 1:
-                        var labelKeysQuery2 = aos.CoreRepo.LabelMembers.Items
+                        var labelKeysQuery2 = _internalContext.CoreRepo.LabelMembers.Items
                             .Include(i => i.Label).Where(i => i.Label.LabelEntityTypeName == "Account" &&
                                                               i.Label.OwnerUserId == _userId &&
                                                               i.Label.LabelName.Equals(labels[0]))
@@ -345,14 +345,14 @@ namespace BraroLio.Portal.Service.OrgServices
 
         private async Task<List<LabelEntityItemDto>> GetLabelForSiteChunks(IEnumerable<string> chunks)
         {
-            return await aos.CoreRepo.Labels.Items
+            return await _internalContext.CoreRepo.Labels.Items
                 .Include(x => x.OwnerUser)
                 .ThenInclude(x => x.Login)
-                .Join(aos.CoreRepo.LabelMembers.Items, label => label.LabelId, member => member.LabelId,
+                .Join(_internalContext.CoreRepo.LabelMembers.Items, label => label.LabelId, member => member.LabelId,
                     (label, member) => new { label, member })
                 .Where(x => x.label.LabelEntityTypeName == "Account" &&
                             x.label.OwnerUserId == _userId &&
-                            x.label.OrgId == aos.EntityOrg.OrgId && chunks.Contains(x.member.MemberKey.ToLower()))
+                            x.label.OrgId == _internalContext.EntityOrg.OrgId && chunks.Contains(x.member.MemberKey.ToLower()))
                 .Select(i => new LabelEntityItemDto()
                 {
                     MemberKey = i.member.MemberKey.ToLower(),
@@ -410,7 +410,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         public Task<Stream> DownloadFileRequest(string downloadToken)
         {
-            return new AccountInstanceFileDownloadRequestService(string.Empty, aos).DownloadFileRequest(downloadToken);
+            return new AccountInstanceFileDownloadRequestService(string.Empty, _internalContext).DownloadFileRequest(downloadToken);
         }
         
         private static IEnumerable<string> AddPartial(IEnumerable<string>? labelKeysQuery, IEnumerable<string>? partialLabelKeysQuery)

@@ -16,7 +16,7 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
         internalContext)
     {
         // The filtered Include loads only non-cancelled accounts into Customer.Accounts.
-        _customers = aos.CoreRepo.Customers.Items
+        _customers = _internalContext.CoreRepo.Customers.Items
             .Include(x => x.Accounts.Where(n => n.AccountStatus != "Cancelled"))
             .Where(x => x.CustomerId == customerId);
 
@@ -28,7 +28,7 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
         internalContext)
     {
         _customerCode = customerCode;
-        _customers = aos.CoreRepo.Customers.Items
+        _customers = _internalContext.CoreRepo.Customers.Items
             .Include(x => x.Accounts.Where(n => n.AccountStatus != "Cancelled"))
             .Where(x => x.CustomerCode == customerCode);
     }
@@ -64,13 +64,13 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
 
     public async Task<QueryResult<CustomerAccountDto>> GetAccountByCustomerCodeAsync()
     {
-        aos.ValidatePermissions();
+        _internalContext.ValidatePermissions();
 
         var customer = await _customers.FirstOrDefaultAsync();
         // Runs before any null check, since customer is null when the code does not match.
         IsUserAbleToViewCustomer(customer, _customerCode);
-        var isOwner = aos.UserItemDto.IsOwner;
-        var isAdmin = aos.UserItemDto.IsAdmin;
+        var isOwner = _internalContext.UserItemDto.IsOwner;
+        var isAdmin = _internalContext.UserItemDto.IsAdmin;
 
         var accounts = new List<Account>();
         var result = new List<CustomerAccountDto>();
@@ -86,8 +86,8 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
         }
         else
         {
-            var userAccount = aos.CoreRepo.UserAccounts.Items
-                .Where(n => n.UserId == aos.UserItemDto.UserId)
+            var userAccount = _internalContext.CoreRepo.UserAccounts.Items
+                .Where(n => n.UserId == _internalContext.UserItemDto.UserId)
                 .Select(x => x.AccountId).ToList();
 
             Dictionary<int, HashSet<string>>? customerAccount =
@@ -100,7 +100,7 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
 
             // This query repeats the "Cancelled" filter because it reads Accounts directly, not
             // through the filtered Include on _customers.
-            accounts = await aos.CoreRepo.Accounts.Items.Where(x =>
+            accounts = await _internalContext.CoreRepo.Accounts.Items.Where(x =>
                     x.CustomerId == customer.CustomerId && 
                     x.AccountStatus != "Cancelled" &&
                      accountsNumbers.Contains(x.AccountNumber))

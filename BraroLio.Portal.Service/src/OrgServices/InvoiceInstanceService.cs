@@ -31,7 +31,7 @@ namespace BraroLio.Portal.Service.OrgServices
             // invoice of another organisation is never returned. Only the newest note by creation
             // date is kept, and Notes is null when the invoice has none. Only allocations that
             // carry a payment id count as payments.
-            var query = await aos.CoreRepo.Invoices.Items.Where(n => n.InvoiceNumber == this._invoiceNumber && n.Org.OrgCode == this.aos.EntityOrg.OrgCode).Select(n => new InvoiceDataDto()
+            var query = await _internalContext.CoreRepo.Invoices.Items.Where(n => n.InvoiceNumber == this._invoiceNumber && n.Org.OrgCode == this._internalContext.EntityOrg.OrgCode).Select(n => new InvoiceDataDto()
             {
                 AccountNumber = n.Account.AccountNumber,
                 InvoiceNumber =  n.InvoiceNumber,
@@ -98,7 +98,7 @@ namespace BraroLio.Portal.Service.OrgServices
             {
                 // The account is looked up within the current organisation, and only its path is
                 // read for the view check.
-                string accountPath = await aos.CoreRepo.Accounts.Items.Where(n => n.AccountNumber == accountNumber && n.Org.OrgCode == this.aos.EntityOrg.OrgCode)
+                string accountPath = await _internalContext.CoreRepo.Accounts.Items.Where(n => n.AccountNumber == accountNumber && n.Org.OrgCode == this._internalContext.EntityOrg.OrgCode)
                     .Select(n => n.Path).FirstOrDefaultAsync();
 
                 // An account that is missing or has a blank path is treated as not found.
@@ -108,7 +108,7 @@ namespace BraroLio.Portal.Service.OrgServices
                 }
 
                 // The view check is skipped only when the user is both admin and owner.
-                if (!this.aos.UserItemDto.IsAdmin || !this.aos.UserItemDto.IsOwner)
+                if (!this._internalContext.UserItemDto.IsAdmin || !this._internalContext.UserItemDto.IsOwner)
                     this.IsUserAbleToViewAccount( accountPath);
             }
         }

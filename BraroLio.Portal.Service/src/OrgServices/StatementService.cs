@@ -27,7 +27,7 @@ public class StatementService : AccountCustomerBaseService, IStatement
     }
     //IEntity
     #region
-    public IStatementInstance this[string stateNumber] => new StatementServiceInstance(stateNumber, aos);
+    public IStatementInstance this[string stateNumber] => new StatementServiceInstance(stateNumber, _internalContext);
 
     public IStatementInstance this[int id] => throw new NotImplementedException();
 
@@ -162,7 +162,7 @@ public class StatementService : AccountCustomerBaseService, IStatement
 
     private IQueryable<StatementDataDto> GetStatements()
     {
-        var data = aos.CoreRepo.Statements.Items.AsNoTracking().Where(s => s.OrgId == aos.EntityOrg.OrgId);
+        var data = _internalContext.CoreRepo.Statements.Items.AsNoTracking().Where(s => s.OrgId == _internalContext.EntityOrg.OrgId);
 
         // Sums per statement over its invoices' unallocated amounts. Overdue counts only invoices
         // whose due date is before the current time when the query runs. For example, 100 past due

@@ -40,7 +40,7 @@ public class StatementServiceInstance : AccountCustomerBaseService, IStatementIn
 
             // Admins and owners see any statement in the organisation. Other users see only
             // statements for accounts assigned to them.
-            if (aos.UserItemDto.IsAdmin || aos.UserItemDto.IsOwner || accountsId.Any(x => x.Equals(statementData.AccountNumber)))
+            if (_internalContext.UserItemDto.IsAdmin || _internalContext.UserItemDto.IsOwner || accountsId.Any(x => x.Equals(statementData.AccountNumber)))
                 return statementData;
             throw new AlsalioAccessDeniedException();
         }
@@ -68,9 +68,9 @@ public class StatementServiceInstance : AccountCustomerBaseService, IStatementIn
     /// </summary>
     private IQueryable<StatementDataDto> GetStatement(string stateNumber)
     {
-        var stateData = aos.CoreRepo.Statements.Items
+        var stateData = _internalContext.CoreRepo.Statements.Items
             .AsNoTracking()
-            .Where(s => s.OrgId == aos.EntityOrg.OrgId && s.StatementNumber == stateNumber)
+            .Where(s => s.OrgId == _internalContext.EntityOrg.OrgId && s.StatementNumber == stateNumber)
             .SelectMany(s => s.StatementItems.Select(st => new
             {
                 s.StatementId,
@@ -85,7 +85,7 @@ public class StatementServiceInstance : AccountCustomerBaseService, IStatementIn
                 OverDue = g.Sum(x => x.DueDate < DateTime.Now ? x.UnAllocatedAmount : 0)
             });
 
-        var statements = aos.CoreRepo.Statements.Items
+        var statements = _internalContext.CoreRepo.Statements.Items
             .Include(n => n.Account).ThenInclude(n => n.FileLinks).ThenInclude(u => u.File)
             .Where(x => x.StatementNumber == stateNumber)
             .Select(x => new

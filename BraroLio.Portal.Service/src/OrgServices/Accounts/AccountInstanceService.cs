@@ -26,23 +26,23 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
     private readonly int _userId;
 
 
-    public ILabel AccountLabel => new LabelService(aos, "Account");
+    public ILabel AccountLabel => new LabelService(_internalContext, "Account");
 
     internal AccountInstanceService(string accountNumber, InternalContext internalContext) : base(internalContext)
     {
         _accountNumber = accountNumber;
-        _userId = aos!.UserItemDto.UserId;
-        _orgId = aos!.EntityOrg.OrgId;
+        _userId = _internalContext!.UserItemDto.UserId;
+        _orgId = _internalContext!.EntityOrg.OrgId;
 
         // The query is deferred; each FirstOrDefault runs it afresh. Cancelled accounts are
         // treated as absent.
-        _accounts = aos.CoreRepo.Accounts.Items
+        _accounts = _internalContext.CoreRepo.Accounts.Items
                .Include(x => x.ContactLinks)
                .ThenInclude(x => x.Contact)
                .Include(x => x.ParentAccount)
                .Include(x => x.Customer)
                .ThenInclude(x => x.UserCustomers)
-               .Where(x => x.AccountNumber == _accountNumber && x.OrgId == aos.EntityOrg.OrgId && x.AccountStatus != "Cancelled");
+               .Where(x => x.AccountNumber == _accountNumber && x.OrgId == _internalContext.EntityOrg.OrgId && x.AccountStatus != "Cancelled");
 
         // Checked once on construction and again in each data method, since the query is re-run
         // every time.
@@ -52,11 +52,11 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
         siteCode = _accounts.FirstOrDefault()?.SiteCode ?? "";
     }
 
-    public IDataFactory Data => new AccountDataFactoryService(aos, _accountNumber);
+    public IDataFactory Data => new AccountDataFactoryService(_internalContext, _accountNumber);
 
     public IAccountInstance Parent => throw new NotImplementedException();
 
-    public ISiteInstance Site => new SiteInstanceService(siteCode, aos);
+    public ISiteInstance Site => new SiteInstanceService(siteCode, _internalContext);
 
     public IAccount Accounts => throw new NotImplementedException();
 
@@ -66,13 +66,13 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
 
     public IStatement Statements => throw new NotImplementedException();
 
-    public IInvoice Invoices => new AccountInstanceInvoiceService(_accountNumber, aos);
+    public IInvoice Invoices => new AccountInstanceInvoiceService(_accountNumber, _internalContext);
 
     public IAccountProduct AccountProducts => throw new NotImplementedException();
 
-    public IAccountDocument Documents => new AccountDocumentService(aos, _orgId, _accountNumber);
+    public IAccountDocument Documents => new AccountDocumentService(_internalContext, _orgId, _accountNumber);
 
-    public ITransaction Transactions => new TransactionInstanceService(aos, _accountNumber);
+    public ITransaction Transactions => new TransactionInstanceService(_internalContext, _accountNumber);
 
     public IProduct Products => throw new NotImplementedException();
 
@@ -88,7 +88,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
 
     public IBillingInstance Billing => throw new NotImplementedException();
 
-    public IFileDownloadRequest FileDownloadRequest => new AccountInstanceFileDownloadRequestService(_accountNumber, aos);
+    public IFileDownloadRequest FileDownloadRequest => new AccountInstanceFileDownloadRequestService(_accountNumber, _internalContext);
 
     public Task DeleteAsync()
     {
@@ -103,10 +103,10 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
          // Only labels owned by the current user in this org are returned, so two users see
          // different labels on the same account.
          resp.Labels.AddRange(
-         await LabelItemDto.Select(aos.CoreRepo.Labels.Items
+         await LabelItemDto.Select(_internalContext.CoreRepo.Labels.Items
              .Include(x => x.OwnerUser)
              .ThenInclude(x => x.Login)
-             .Join(aos.CoreRepo.LabelMembers.Items, labels => labels.LabelId, members => members.LabelId, (labels, members) => new { labels, members })
+             .Join(_internalContext.CoreRepo.LabelMembers.Items, labels => labels.LabelId, members => members.LabelId, (labels, members) => new { labels, members })
              .Where(x => x.labels.LabelEntityTypeName == "Account" 
              && x.labels.OrgId == _orgId 
              && x.members.MemberKey == _accountNumber.ToLower() 
@@ -120,7 +120,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
 
     public async Task<AccountHierarchyDto> AccountHierarchyAsync()
     {
-        var coreRepo = aos.CoreRepo;
+        var coreRepo = _internalContext.CoreRepo;
 
         var item = await _accounts.FirstOrDefaultAsync();
 
@@ -199,11 +199,11 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
 
         // Only reads whose quality is flagged as actual feed the projection, so estimated reads
         // never inflate it.
-        var actualReadQualityIds = await aos.CoreRepo.MeterDataQualities.Items.Where(n => n.IsActual).Select(n => n.MeterDataQualityId).ToListAsync();
+        var actualReadQualityIds = await _internalContext.CoreRepo.MeterDataQualities.Items.Where(n => n.IsActual).Select(n => n.MeterDataQualityId).ToListAsync();
 
         var startOfYearDate = DateTime.UtcNow.StartOfYear();
 
-        var usageData = aos.CoreRepo.MeterReads.Items
+        var usageData = _internalContext.CoreRepo.MeterReads.Items
             .Where(n => n.AccountId == account.AccountId && n.ReadDate >= startOfYearDate && actualReadQualityIds.Contains((byte)n.ReadQuality))
             .Select(n => new { RegisterChannel = n.Channel, Value = n.ReadValue });
 
@@ -245,19 +245,19 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
     public Task<AccountDataDto> UpdateAsync(AccountUpdateDto item)
     {
         // Delegates to the org-level account service, which does its own lookup and checks.
-        return aos.OrgService.Account[_accountNumber].UpdateAsync(item);
+        return _internalContext.OrgService.Account[_accountNumber].UpdateAsync(item);
     }
 
     async Task ILabelSupportedEntityInstance<AccountDataDto>.AddLabel(LabelItemDto labelDto)
     {
-        if (!aos.OrgService.CanViewAccount(_accountNumber))
+        if (!_internalContext.OrgService.CanViewAccount(_accountNumber))
         {
             throw new AlsalioAccessDeniedException();
         }
 
         // Labels are matched by name per user and org; an unknown name creates a new label with
         // the name doubling as description.
-        var existingLabel = await aos.CoreRepo.Labels.Items.FirstOrDefaultAsync(x => x.LabelName == labelDto.LabelName
+        var existingLabel = await _internalContext.CoreRepo.Labels.Items.FirstOrDefaultAsync(x => x.LabelName == labelDto.LabelName
             && x.LabelEntityTypeName == "Account"
             && x.OwnerUserId == _userId
             && x.OrgId == _orgId);
@@ -282,7 +282,7 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
         }
 
         // Adding the same label twice is a no-op rather than a duplicate member.
-        bool valueExists = await aos.CoreRepo.LabelMembers.Items
+        bool valueExists = await _internalContext.CoreRepo.LabelMembers.Items
             .AnyAsync(x => x.LabelId == labelId
                 && x.MemberKey == _accountNumber.ToLower());
 
@@ -297,22 +297,22 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
             MemberKey = _accountNumber.ToLower()
         };
 
-        aos.CoreRepo.LabelMembers.Add(labelMember);
+        _internalContext.CoreRepo.LabelMembers.Add(labelMember);
 
-        await aos.CoreRepo.SaveChangesAsync();
+        await _internalContext.CoreRepo.SaveChangesAsync();
     }
 
     async Task ILabelSupportedEntityInstance<AccountDataDto>.DeleteLabel(string labelValue)
     {
-        if (!aos.OrgService.CanViewAccount(_accountNumber))
+        if (!_internalContext.OrgService.CanViewAccount(_accountNumber))
         {
             throw new AlsalioAccessDeniedException();
         }
 
         // Removes this account's membership from every matching label of the user, but keeps the
         // labels themselves.
-        var labels = await aos.CoreRepo.Labels.Items
-            .Join(aos.CoreRepo.LabelMembers.Items, labels => labels.LabelId, members => members.LabelId, (labels, members) => new { labels, members })
+        var labels = await _internalContext.CoreRepo.Labels.Items
+            .Join(_internalContext.CoreRepo.LabelMembers.Items, labels => labels.LabelId, members => members.LabelId, (labels, members) => new { labels, members })
             .Where(x => x.labels.LabelName == labelValue
              && x.labels.LabelEntityTypeName == "Account"
              && x.labels.OrgId == _orgId
@@ -321,10 +321,10 @@ public class AccountInstanceService : AccountCustomerBaseService, IAccountInstan
 
         foreach (var label in labels)
         {
-            aos.CoreRepo.LabelMembers.Delete(label);
+            _internalContext.CoreRepo.LabelMembers.Delete(label);
         }
 
-        await aos.CoreRepo.SaveChangesAsync();
+        await _internalContext.CoreRepo.SaveChangesAsync();
     }
 
     public async Task<DiagramDto> GetDiagram(string requestType)

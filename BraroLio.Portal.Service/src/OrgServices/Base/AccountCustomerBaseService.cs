@@ -7,16 +7,16 @@ namespace BraroLio.Portal.Service.OrgServices.Base;
 
 public abstract class AccountCustomerBaseService(InternalContext internalContext)
 {
-    protected readonly InternalContext aos = internalContext;
+    protected readonly InternalContext _internalContext = internalContext;
 
     public async Task<Dictionary<int, HashSet<string>>> GetListAccountAssignToUserAsync()
     {
         // Cancelled accounts are left out, so their subtrees are not listed.
-        var accounts = await aos.CoreRepo.Accounts.Items.Where(n => n.UserAccounts.Any(m => m.UserId == aos.UserItemDto.UserId) && n.AccountStatus != "Cancelled").Select(n => n.AccountId).ToListAsync();
-        var accountNumbers = await aos.CoreRepo.Accounts.Items.Where(x => accounts.Contains(x.AccountId)).Select(x => x.AccountNumber).ToListAsync();
+        var accounts = await _internalContext.CoreRepo.Accounts.Items.Where(n => n.UserAccounts.Any(m => m.UserId == _internalContext.UserItemDto.UserId) && n.AccountStatus != "Cancelled").Select(n => n.AccountId).ToListAsync();
+        var accountNumbers = await _internalContext.CoreRepo.Accounts.Items.Where(x => accounts.Contains(x.AccountId)).Select(x => x.AccountNumber).ToListAsync();
         // Matches the account itself or any account whose path has it as a full segment. The added
         // slashes stop "12" from matching "123". One query runs per assigned account number.
-        return accountNumbers.Select(x => aos.CoreRepo.Accounts.Items.Where(a => a.AccountNumber.Equals(x) || a.Path.StartsWith(x + '/') || a.Path.Contains('/' + x + '/')).Select(a => new { a.AccountNumber, a.CustomerId }).ToList())
+        return accountNumbers.Select(x => _internalContext.CoreRepo.Accounts.Items.Where(a => a.AccountNumber.Equals(x) || a.Path.StartsWith(x + '/') || a.Path.Contains('/' + x + '/')).Select(a => new { a.AccountNumber, a.CustomerId }).ToList())
             .SelectMany(x => x)
             .GroupBy(x => x.CustomerId)
             .ToDictionary(x => x.Key, x => x.Select(i => i.AccountNumber).ToHashSet());
@@ -28,10 +28,10 @@ public abstract class AccountCustomerBaseService(InternalContext internalContext
             throw new AlsalioNotFoundException($"Could not find customer {customerCode}");
 
         // Owner and Admin can view everything
-        if (aos.UserItemDto.IsAdmin || aos.UserItemDto.IsOwner) return;
+        if (_internalContext.UserItemDto.IsAdmin || _internalContext.UserItemDto.IsOwner) return;
 
         // Loads every customer id assigned to the user and only then checks membership.
-        if (!aos.CoreRepo.UserCustomers.Items.Where(n => n.UserId == aos.UserItemDto.UserId)
+        if (!_internalContext.CoreRepo.UserCustomers.Items.Where(n => n.UserId == _internalContext.UserItemDto.UserId)
                 .Select(x => x.CustomerId)
                 .ToHashSet()
                 .Contains(customer.CustomerId))
@@ -50,9 +50,9 @@ public abstract class AccountCustomerBaseService(InternalContext internalContext
     public void IsUserAbleToViewAccount(string accountPath)
     {
         // Owner and Admin can view everything
-        if (aos.UserItemDto.IsAdmin || aos.UserItemDto.IsOwner) return;
+        if (_internalContext.UserItemDto.IsAdmin || _internalContext.UserItemDto.IsOwner) return;
 
-        var assignedAccountNumbers = aos.CoreRepo.Accounts.Items.Where(n => n.UserAccounts.Any(m => m.UserId == aos.UserItemDto.UserId))
+        var assignedAccountNumbers = _internalContext.CoreRepo.Accounts.Items.Where(n => n.UserAccounts.Any(m => m.UserId == _internalContext.UserItemDto.UserId))
             .Select(n => n.AccountNumber)
             .ToHashSet();
 

@@ -9,18 +9,18 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
     /// </summary>
     public partial class PurchaseContractPeriodService : IPurchaseContractPeriod
     {
-        private readonly InternalContext aop;
+        private readonly InternalContext _internalContext;
 
         public PurchaseContractPeriodService(InternalContext internalContext)
         {
-            aop = internalContext;
+            _internalContext = internalContext;
         }
         /// <summary>
         /// Each access builds a new instance bound to this id and the shared context; nothing is
         /// cached between lookups.
         /// </summary>
-        public IPurchaseContractPeriodInstance this[int id] => new PurchaseContractPeriodInstanceService(id, aop);
-        public IPurchaseContractPeriodInstance this[string name] => new PurchaseContractPeriodInstanceService(name, aop);
+        public IPurchaseContractPeriodInstance this[int id] => new PurchaseContractPeriodInstanceService(id, _internalContext);
+        public IPurchaseContractPeriodInstance this[string name] => new PurchaseContractPeriodInstanceService(name, _internalContext);
         public Task<PurchaseContractPeriodDataDto> CreateAsync(PurchaseContractPeriodUpdateDto item) => throw new NotImplementedException();
         public Task<QueryResult<PurchaseContractPeriodItemDto>> ListAsync() => throw new NotImplementedException();
         public Task<QueryResult<PurchaseContractPeriodItemDto>> ListAsync(PurchaseContractPeriodQueryDto queryRequest) => throw new NotImplementedException();
