@@ -74,17 +74,17 @@ namespace BraroLio.Portal.Service.DataServices
 
         public SecurityResponse OrgSecurityProvider(SecurityRequest request)
         {
-            AlsalioSecurityService tss = new AlsalioSecurityService(_coreRepo);
-            var login = tss.GetLogin(_identityResolver.Resolve());
-            var org = tss.GetOrg(login, request.OrgCode);
-            var userInfo = tss.GetUser(login, org);
+            AlsalioSecurityService securityService = new AlsalioSecurityService(_coreRepo);
+            var login = securityService.GetLogin(_identityResolver.Resolve());
+            var org = securityService.GetOrg(login, request.OrgCode);
+            var userInfo = securityService.GetUser(login, org);
             // An inactive user or login is refused before the admin and owner shortcut can grant
             // access.
             if (!userInfo.IsActive || login.Status != Model.Entities.LoginStatus.Active)
                 return new SecurityResponse(false);
             if (userInfo.IsAdmin || userInfo.IsOwner) return new SecurityResponse(true);
-            var resource = tss.GetResource(request.Resource);
-            tss.ValidateResourceAccess(userInfo, resource, Model.Permission.Read);
+            var resource = securityService.GetResource(request.Resource);
+            securityService.ValidateResourceAccess(userInfo, resource, Model.Permission.Read);
             // These are the accounts linked directly to the user. Any account whose Path holds one
             // of these numbers as a segment counts as reachable below it.
             var targetAccountNumbers = _coreRepo.Accounts.Items

@@ -14,7 +14,7 @@ namespace BraroLio.Portal.Service.DataServices
     /// </summary>
     public class SettlementDataService : IDataServiceProvider
     {
-        private string api;
+        private string _cnString;
 
         /// <summary>
         /// These strings are the column names exposed to callers and listed in Parameters, so
@@ -79,7 +79,7 @@ namespace BraroLio.Portal.Service.DataServices
 
         public SettlementDataService(string cnString)
         {
-            api = cnString;
+            _cnString = cnString;
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace BraroLio.Portal.Service.DataServices
         /// </summary>
         public string Name => "SettlementData";
 
-        public string CnString => api;
+        public string CnString => _cnString;
 
         public bool AuthRequired => false;
 

@@ -53,15 +53,15 @@ namespace BraroLio.Portal.Service.FileCreationServices
 
                     await Dependencies.Database.SaveFileRequest(requestEntity, isSaveChildRequest: true);
 
-                    var orderId = await Dependencies.JobSystem.CreateJobAsync(requestEntity.FileRequestId);
+                    var orchestrationId = await Dependencies.JobSystem.CreateJobAsync(requestEntity.FileRequestId);
                     // A null or empty job id means no job was made; the exception leaves the
                     // request saved with no OrchestrationId.
-                    if (string.IsNullOrEmpty(orderId))
+                    if (string.IsNullOrEmpty(orchestrationId))
                     {
                         throw new Exception($"Failed to create a JobRequest with FileRequestId ; {requestEntity.FileRequestId}");
                     }
 
-                    requestEntity.OrchestrationId = orderId;
+                    requestEntity.OrchestrationId = orchestrationId;
                 }
 
                 // This second save stores the OrchestrationId, or saves a Completed entity for the

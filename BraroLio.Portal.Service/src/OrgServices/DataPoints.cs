@@ -236,13 +236,13 @@ public class DataPoints : IDataPoint
                         break;
 
                     case DataColumnType.Generation:
-                        decimal? valKva = null;
+                        decimal? generation = null;
                         if (res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyImport || res.MeterDataDevice.ChannelType == MeterChannelType.ActiveEnergyExport)
                         {
                             if ((res.MeterDataRead).Value < 0)
-                                valKva = (res.MeterDataRead).Value;
+                                generation = (res.MeterDataRead).Value;
                         }
-                        row[i] = valKva;
+                        row[i] = generation;
                         break;
 
                     case DataColumnType.Quality:

@@ -77,11 +77,11 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
             // a previously stored complete archive, never a partial one.
             result.Name = ParentName(requestPayload.RequestType, account.AccountNumber!, request.FromDate, request.ToDate, true);
 
-            // Despite its name, NoCache is true when the cache may be used: the caller did not set
+            // useCache is true when the cache may be used: the caller did not set
             // NoCache and the provider supports caching. A true value here means a cache lookup
             // happens and the time estimate comes from GetEstimatedTime.
-            var NoCache = !requestPayload.Request.NoCache && this.CacheSupported;
-            if (NoCache)
+            var useCache = !requestPayload.Request.NoCache && this.CacheSupported;
+            if (useCache)
             {
                 var file = await this.Parent!.Dependencies.Database.GetFile(result.Name);
                 if (file != null)
@@ -100,7 +100,7 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
             // sites × 60 = 300 seconds.
             var sites = (await this.Parent!.Dependencies.Database.GetChildrenByHierarchy(result)).Where(x => x.ActualStartDate <= request.ToDate && x.ActualEndDate >= request.FromDate).ToList();
 
-            result.TimeEstimatedSeconds = NoCache == true ? await this.GetEstimatedTime(result) : sites.Count * this.EstimatedTimeForNewFile;
+            result.TimeEstimatedSeconds = useCache == true ? await this.GetEstimatedTime(result) : sites.Count * this.EstimatedTimeForNewFile;
 
             if (CreateRequestsInValidateStage == true)
             {

@@ -47,8 +47,8 @@ public class DetailUsageMeterDataProvider : FileRequestProvider
         result.AdditionalInformation = JsonSerializer.Serialize(request);
         result.NumberOfParallel = 1;
 
-        var prov = GetDateTimeRange(request.FromDate, request.ToDate);
-        var count = prov.Count;
+        var monthRanges = GetDateTimeRange(request.FromDate, request.ToDate);
+        var count = monthRanges.Count;
 
         // Estimates time per monthly piece, 60 seconds each. For example, a range covering three
         // calendar months estimates 180 seconds.
@@ -66,8 +66,8 @@ public class DetailUsageMeterDataProvider : FileRequestProvider
         // children instead of querying data.
         request.ZippedContainer = true; // Return result as zip file
 
-        var prov = GetDateTimeRange(request.FromDate.Value, request.ToDate.Value);
-        foreach (var range in prov)
+        var monthRanges = GetDateTimeRange(request.FromDate.Value, request.ToDate.Value);
+        foreach (var range in monthRanges)
         {
             var childRequest = new FileRequestDownload
             {

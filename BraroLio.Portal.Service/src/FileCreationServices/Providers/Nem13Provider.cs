@@ -61,7 +61,7 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
                 var configString = string.Join(sep, channels.ToArray());
                 // Distinct on the anonymous type compares every property by value. Reads that
                 // match in every output field become a single row.
-                var removeOnComplete = metersForDay.Select(x => new
+                var dayRecords = metersForDay.Select(x => new
                 {
                     RecordIndicator = 250,
                     NMI = x.SiteCode.ToUpper(),
@@ -87,20 +87,20 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
                     UpdateDateTime = timeStamp,
                     MsatsLoadTime = timeStamp
                 }).Distinct().ToList();
-                foreach (var dataRecord in removeOnComplete)
+                foreach (var dataRecord in dayRecords)
                 {
                     // Searches all fetched reads, not just the filtered range, for the read that
                     // supplied the previous value. It must be on the previous read's day and have
                     // the same serial, register, channel and an index equal to the previous index.
-                    var metrXXXX = mtrData.Where(x => x.IndexReadingDateTime.GetValueOrDefault().Date == dataRecord.PrevIndexReadingDateTime.GetValueOrDefault().Date && x.SerialNumber == dataRecord.SerialNumber && x.RegisterId == dataRecord.RegisterId && x.Channel == dataRecord.NMISuffix && x.ReadTypeEnum == MeterRead_ReadType.Interval && x.Index.GetValueOrDefault() == dataRecord.PrevIndexValue).FirstOrDefault();
+                    var previousRead = mtrData.Where(x => x.IndexReadingDateTime.GetValueOrDefault().Date == dataRecord.PrevIndexReadingDateTime.GetValueOrDefault().Date && x.SerialNumber == dataRecord.SerialNumber && x.RegisterId == dataRecord.RegisterId && x.Channel == dataRecord.NMISuffix && x.ReadTypeEnum == MeterRead_ReadType.Interval && x.Index.GetValueOrDefault() == dataRecord.PrevIndexValue).FirstOrDefault();
                     string meterPreviousDataQualityMethod = dataRecord.PreviousQualityMethod;
                     int meterPreviousReadingReasonCode = dataRecord.PreviousReasonCode;
                     // When no earlier read is found, the defaults "A" and 0 from the record are
                     // written.
-                    if (metrXXXX != null)
+                    if (previousRead != null)
                     {
-                        meterPreviousDataQualityMethod = MakeQuality(metrXXXX.ReadQuality, metrXXXX.ReadMethod);
-                        meterPreviousReadingReasonCode = metrXXXX.ReadReason;
+                        meterPreviousDataQualityMethod = MakeQuality(previousRead.ReadQuality, previousRead.ReadMethod);
+                        meterPreviousReadingReasonCode = previousRead.ReadReason;
                     }
                     // Any current read whose quality method is not "A" marks the whole file
                     // partial.
