@@ -41,7 +41,7 @@ namespace BraroLio.Portal.Service
                 if (orgs.Count > 0)
                 {
 
-                    foreach (var org in orgs.Select(org => new User
+                    foreach (var user in orgs.Select(org => new User
                     {
                         IsOwner = true,
                         IsAdmin = true,
@@ -54,8 +54,8 @@ namespace BraroLio.Portal.Service
                     {
                         // Adding to login.Users makes the new links appear in the returned data
                         // without reloading the login.
-                        login.Users.Add(org);
-                        _internalContext.CoreRepo.Users.Add(org);
+                        login.Users.Add(user);
+                        _internalContext.CoreRepo.Users.Add(user);
                     }
                     await _internalContext.CoreRepo.SaveChangesAsync();
                 }

@@ -65,7 +65,7 @@ namespace BraroLio.Portal.Service
                 PageSize = queryRequest.PageSize,
                 PageNum = queryRequest.PageNum
             };
-            var reservationsList = _paymentQuery.Select(a => new PaymentItemDto
+            var payments = _paymentQuery.Select(a => new PaymentItemDto
             {
                 TransactionDate = a.TransactionDateUtc,
                 Description = a.PaymentDescription,
@@ -77,9 +77,9 @@ namespace BraroLio.Portal.Service
                 PaymentName = a.PaymentName,
                 Status = a.PaymentStatus
             }).AsQueryable();
-            if (!reservationsList.Any()) return queryResult;
+            if (!payments.Any()) return queryResult;
 
-            var filtered = await ApplyFilter(reservationsList, queryRequest);
+            var filtered = await ApplyFilter(payments, queryRequest);
             if (!queryRequest.NoCount) queryResult.TotalCount = await filtered.CountAsync();
             if (queryRequest.CountOnly)
             {

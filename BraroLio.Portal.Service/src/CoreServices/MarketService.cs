@@ -14,7 +14,7 @@ namespace BraroLio.Portal.Service.CoreServices
     {
         private readonly InternalContext _internalContext;
         private readonly string _marketCode;
-        private readonly Model.Entities.ProgressivePurchasing.Market? _marketList;
+        private readonly Model.Entities.ProgressivePurchasing.Market? _market;
 
         internal MarketInstanceService(string marketCode, InternalContext internalContext)
         {
@@ -24,7 +24,7 @@ namespace BraroLio.Portal.Service.CoreServices
             // The market is loaded once, with products and calendar days, when the instance is
             // created; later reads and updates work on this snapshot and see no rows changed
             // elsewhere since.
-            _marketList = _internalContext.CoreRepo.Markets.Items
+            _market = _internalContext.CoreRepo.Markets.Items
                 .Include(x => x.Products)
                 .Include(x => x.Calendars)
                 .ThenInclude(x => x.CalendarDays)
@@ -38,40 +38,40 @@ namespace BraroLio.Portal.Service.CoreServices
         /// </summary>
         public Task<MarketDataDto> DataAsync()
         {
-            if (_marketList == null)
+            if (_market == null)
             {
                 throw new Exception("Market not found");
             }
 
             MarketDataDto existingData = new MarketDataDto
             {
-                MarketId = _marketList.MarketId,
-                MarketCode = _marketList.MarketCode,
-                MarketDescription = _marketList.MarketDescription,
-                Products = _marketList.Products.Select(x => new Model.Entities.ProgressivePurchasing.Product
+                MarketId = _market.MarketId,
+                MarketCode = _market.MarketCode,
+                MarketDescription = _market.MarketDescription,
+                Products = _market.Products.Select(x => new Model.Entities.ProgressivePurchasing.Product
                 {
                     ProductId = x.ProductId,
                     ProductName = x.ProductName,
                     AvailableFrom = x.AvailableFrom,
                     AvailableTo = x.AvailableTo
                 }).ToList(),
-                CalendarId = _marketList.CalendarId,
+                CalendarId = _market.CalendarId,
                 Calendar = new Model.Entities.Calendar()
                 {
-                    CalendarId = _marketList.Calendars.CalendarId,
-                    CalendarName = _marketList.Calendars.CalendarName,
-                    CalendarDays = _marketList.Calendars.CalendarDays.Select(cd => new Model.Entities.CalendarDay()
+                    CalendarId = _market.Calendars.CalendarId,
+                    CalendarName = _market.Calendars.CalendarName,
+                    CalendarDays = _market.Calendars.CalendarDays.Select(cd => new Model.Entities.CalendarDay()
                     {
                         CalendarDayId = cd.CalendarDayId,
                         CalendarDate = cd.CalendarDate,
                         Tag = cd.Tag
                     }).ToList()
                 },
-                IconUrl = _marketList.IconUrl,
-                ExtendedDailyPriceSupport = _marketList.ExtendedDailyPriceSupport ?? false,
-                MarketDepthSupport = _marketList.MarketDepthSupport ?? false,
-                ConnectorType = _marketList.ConnectorType,
-                TimeZoneRegion = _marketList.TimeZoneRegion
+                IconUrl = _market.IconUrl,
+                ExtendedDailyPriceSupport = _market.ExtendedDailyPriceSupport ?? false,
+                MarketDepthSupport = _market.MarketDepthSupport ?? false,
+                ConnectorType = _market.ConnectorType,
+                TimeZoneRegion = _market.TimeZoneRegion
             };
 
             return Task.FromResult(existingData);
@@ -84,7 +84,7 @@ namespace BraroLio.Portal.Service.CoreServices
 
         public async Task<MarketDataDto> UpdateAsync(MarketDataUpdateDto item)
         {
-            var existingData = _marketList;
+            var existingData = _market;
 
             if (existingData == null)
             {

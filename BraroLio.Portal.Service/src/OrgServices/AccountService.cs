@@ -161,7 +161,7 @@ namespace BraroLio.Portal.Service.OrgServices
                                     .ToHashSet();
             }
 
-            var mediaResult = new QueryResult<AccountItemDto>()
+            var queryResult = new QueryResult<AccountItemDto>()
             {
                 PageSize = queryRequest.PageSize,
                 PageNum = queryRequest.PageNum
@@ -194,22 +194,22 @@ namespace BraroLio.Portal.Service.OrgServices
 
             if (!queryRequest.NoCount)
             {
-                mediaResult.TotalCount = await query.CountAsync();
+                queryResult.TotalCount = await query.CountAsync();
             }
 
             if (queryRequest.CountOnly)
             {
-                return mediaResult;
+                return queryResult;
             }
 
             query = ApplySort(query, queryRequest);
-            query = query.Skip(mediaResult.Skip()).Take(mediaResult.Take());
+            query = query.Skip(queryResult.Skip()).Take(queryResult.Take());
 
-            mediaResult.Items = await query.ToListAsync();
+            queryResult.Items = await query.ToListAsync();
 
-            await Addlabels(mediaResult);
+            await Addlabels(queryResult);
 
-            return mediaResult;
+            return queryResult;
         }
 
         private async Task<IQueryable<AccountItemDto>> ApplyFilter(IQueryable<AccountItemDto> source, AccountQueryDto query)

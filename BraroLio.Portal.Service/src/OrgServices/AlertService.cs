@@ -106,7 +106,7 @@ public class AlertService : IAlert
     public async Task<QueryResult<AlertItemDto>> ListAsync(AlertQueryDto alertQueryDto)
     {
         var res = new AlertItemDto();
-        var userLogins = await (from x in _internalContext!.CoreRepo.Alerts.Items.AsNoTracking()
+        var alerts = await (from x in _internalContext!.CoreRepo.Alerts.Items.AsNoTracking()
             where x.UserLoginId == _internalContext.EntityLogin!.LoginId
             select new AlertDataDto
             {
@@ -117,7 +117,7 @@ public class AlertService : IAlert
                 PpGroup = x.PurchaseGroup.PurchaseGroupName
             }).OrderByDescending(x => x.CreatedDate).ToListAsync();
 
-        res.Alerts = userLogins;
+        res.Alerts = alerts;
         return new QueryResult<AlertItemDto>
         {
             Items = new List<AlertItemDto>

@@ -120,11 +120,11 @@ public class CustomerInstanceService : AccountCustomerBaseService, ICustomerInst
             var rm = new List<CustomerAccountDto>();
             foreach (var parent in parents)
             {
-                var tcr = parents.Where(n => n.AccountId != parent.AccountId).ToList();
+                var otherParents = parents.Where(n => n.AccountId != parent.AccountId).ToList();
                 // A parent whose Path starts with another parent's Path at a segment boundary lies
                 // beneath it, so it is dropped from the roots and appears only inside that
                 // ancestor's subtree. Path is assumed to hold the ancestor chain as a prefix.
-                rm.AddRange(tcr.Where(n => IsUnderPath(n.Path, parent.Path)));
+                rm.AddRange(otherParents.Where(n => IsUnderPath(n.Path, parent.Path)));
             }
 
             rm.ForEach(n => parents.Remove(n));

@@ -44,38 +44,38 @@ public class NoteInstanceService : INoteInstance
     entity.UpdatedDate = DateTime.UtcNow;
     entity.UpdatedBy = _internalContext.EntityLogin.Email;
     entity.UpdatedByUniqueIdentifier = _internalContext.EntityLogin.UserIdentifier;
-    var numChanges = false;
+    var hasChanges = false;
     if (item.NoteType.HasValue)
     {
-      numChanges = true;
+      hasChanges = true;
       entity.NoteType = item.NoteType.Value;
     }
     if (!string.IsNullOrEmpty(item.EntityType))
     {
-      numChanges = true;
+      hasChanges = true;
       entity.EntityType = item.EntityType;
     }
     if (!string.IsNullOrEmpty(item.HtmlContent))
     {
-      numChanges = true;
+      hasChanges = true;
       entity.HtmlContent = item.HtmlContent;
     }
     if (!string.IsNullOrEmpty(item.EntityRef))
     {
-      numChanges = true;
+      hasChanges = true;
       entity.EntityRef = item.EntityRef;
     }
     if (!string.IsNullOrEmpty(item.ExternalRef))
     {
-      numChanges = true;
+      hasChanges = true;
       entity.ExternalRef = item.ExternalRef;
     }
     if (!string.IsNullOrEmpty(item.Title))
     {
-      numChanges = true;
+      hasChanges = true;
       entity.Title = item.Title;
     }
-    if (!numChanges)
+    if (!hasChanges)
     {
       throw new AlsalioArgumentException("No changes found");
     }

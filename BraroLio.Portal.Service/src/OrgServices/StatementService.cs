@@ -27,7 +27,7 @@ public class StatementService : AccountCustomerBaseService, IStatement
     }
     //IEntity
     #region
-    public IStatementInstance this[string stateNumber] => new StatementServiceInstance(stateNumber, _internalContext);
+    public IStatementInstance this[string statementNumber] => new StatementServiceInstance(statementNumber, _internalContext);
 
     public IStatementInstance this[int id] => throw new NotImplementedException();
 

@@ -14,9 +14,9 @@ public class StatementServiceInstance : AccountCustomerBaseService, IStatementIn
     /// <summary>
     /// Only composes the query, so constructing the instance reads nothing from the database.
     /// </summary>
-    public StatementServiceInstance(string stateNumber, InternalContext internalContext) : base(internalContext)
+    public StatementServiceInstance(string statementNumber, InternalContext internalContext) : base(internalContext)
     {
-        _statement = GetStatement(stateNumber);
+        _statement = GetStatement(statementNumber);
     }
 
     public IInvoice Invoices => throw new NotImplementedException();
@@ -66,11 +66,11 @@ public class StatementServiceInstance : AccountCustomerBaseService, IStatementIn
     /// Builds a deferred query and nothing runs until DataAsync awaits it. A statement with no
     /// items forms no group, so the join drops it and DataAsync reports it as not found.
     /// </summary>
-    private IQueryable<StatementDataDto> GetStatement(string stateNumber)
+    private IQueryable<StatementDataDto> GetStatement(string statementNumber)
     {
         var stateData = _internalContext.CoreRepo.Statements.Items
             .AsNoTracking()
-            .Where(s => s.OrgId == _internalContext.EntityOrg.OrgId && s.StatementNumber == stateNumber)
+            .Where(s => s.OrgId == _internalContext.EntityOrg.OrgId && s.StatementNumber == statementNumber)
             .SelectMany(s => s.StatementItems.Select(st => new
             {
                 s.StatementId,
@@ -87,7 +87,7 @@ public class StatementServiceInstance : AccountCustomerBaseService, IStatementIn
 
         var statements = _internalContext.CoreRepo.Statements.Items
             .Include(n => n.Account).ThenInclude(n => n.FileLinks).ThenInclude(u => u.File)
-            .Where(x => x.StatementNumber == stateNumber)
+            .Where(x => x.StatementNumber == statementNumber)
             .Select(x => new
             {
                 x.StatementId,

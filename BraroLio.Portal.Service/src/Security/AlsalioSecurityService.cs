@@ -104,8 +104,8 @@ namespace BraroLio.Portal.Service.Security
                 if(string.IsNullOrWhiteSpace(login.UserName) && !string.IsNullOrWhiteSpace(identity.UserName))
                 {
                     // The identity's user name is adopted only if no other login already uses it.
-                    var logins = coreRepo.Logins.Items.Any(x => x.UserName == identity.UserName);
-                    if (!logins)
+                    var userNameTaken = coreRepo.Logins.Items.Any(x => x.UserName == identity.UserName);
+                    if (!userNameTaken)
                     {
                         login.UserName = identity.UserName;
                     }

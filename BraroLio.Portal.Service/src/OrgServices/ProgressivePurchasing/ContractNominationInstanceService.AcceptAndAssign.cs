@@ -53,12 +53,12 @@ public partial class ContractNominationInstanceService
         await statusUpdateService.UpdateNominationStatusAsync(newStatus);
 
         // No matching period means the average is left as it was and the method carries on.
-        var contractNomination = await internalContext.CoreRepo.PurchaseContractPeriods.Items.Where(x => x.ContractNominations.Any(n => n.NominationNumber == nominationNumber)).FirstOrDefaultAsync();
-        if (contractNomination != null)
+        var contractPeriod = await internalContext.CoreRepo.PurchaseContractPeriods.Items.Where(x => x.ContractNominations.Any(n => n.NominationNumber == nominationNumber)).FirstOrDefaultAsync();
+        if (contractPeriod != null)
         {
             // Recomputed for the whole period the nomination belongs to, since accepting or
             // rejecting one nomination's prices changes that period's average.
-            contractNomination.VolumeWeightedAvgPrice = await _priceService.CalculateVolumeWeightedAveragePriceAsync(contractNomination.PurchaseContractPeriodId);
+            contractPeriod.VolumeWeightedAvgPrice = await _priceService.CalculateVolumeWeightedAveragePriceAsync(contractPeriod.PurchaseContractPeriodId);
             await internalContext.CoreRepo.SaveChangesAsync();
         }
 

@@ -190,7 +190,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                     n.ProductPeriod.PeriodName
                 }).FirstOrDefaultAsync();
 
-            var purchasedVolumeSum = await _context.CoreRepo.ContractNominations.Items
+            var approvedNominations = await _context.CoreRepo.ContractNominations.Items
                 .Where(n =>
                     n.PurchaseContractPeriodId == nomination.PurchaseContractPeriodId &&
                     n.NominationStatusId == NominationStatusEnum.Approved)
@@ -202,21 +202,21 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                     Email = n.TraderLogin.Email
                 }).ToListAsync();
 
-            var volume = purchasedVolumeSum.Sum(n => n.PurchasedVolume);
+            var volume = approvedNominations.Sum(n => n.PurchasedVolume);
             // Runs only when approved nominations cover the period volume. For example, approved
             // volumes of 60 and 40 on a period of 100 trigger the email.
             if (volume >= purchaseContractPeriodDetails.Volume)
             {
                 // calculating avg pricing
-                var weightedSum = purchasedVolumeSum.Sum(n => (n.PurchasedPrice ?? 0) * (n.PurchasedVolume ?? 0));
+                var weightedSum = approvedNominations.Sum(n => (n.PurchasedPrice ?? 0) * (n.PurchasedVolume ?? 0));
                 // A null purchased volume counts as 1 in the divisor but 0 in the weighted sum.
                 // For example, prices 10 and 20 with volumes 3 and 1 give (30 + 20) / 4 = 12.5.
-                var totalQuantity = purchasedVolumeSum.Sum(n => n.PurchasedVolume ?? 1);
+                var totalQuantity = approvedNominations.Sum(n => n.PurchasedVolume ?? 1);
                 var average = weightedSum / totalQuantity;
 
                 // send email
 
-                var finalRate = purchasedVolumeSum.Average(n => n.PurchasedPrice ?? 0);
+                var finalRate = approvedNominations.Average(n => n.PurchasedPrice ?? 0);
 
 
                 var model = new ITemplateService.PpTranchFullVolumeTemplate()
@@ -231,7 +231,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                 var emailService = _context.EmailServiceFactory.Create(_context.EntityOrg.OrgCode);
 
                 // Traders without an email are skipped, and repeated addresses are sent once.
-                var emailTos = purchasedVolumeSum.Where(n => !string.IsNullOrWhiteSpace(n.Email)).Select(n => new EmailAddress(n.Email, "")).Distinct().ToList();
+                var emailTos = approvedNominations.Where(n => !string.IsNullOrWhiteSpace(n.Email)).Select(n => new EmailAddress(n.Email, "")).Distinct().ToList();
                 await emailService.SendEmail(_context.Settings.Org[_context.EntityOrg.OrgCode].FromEmail,
                                        emailTos,
                                        _context.Settings.Org[_context.EntityOrg.OrgCode].PpTranchFullVolume,

@@ -137,9 +137,9 @@ internal class PurchaseContractService : IPurchaseContract
             _internalContext.CoreRepo.PurchaseContractPeriods.AddRange(contractPeriods.ToArray());
             await _internalContext.CoreRepo.SaveChangesAsync();
         }
-        catch (Exception add)
+        catch (Exception ex)
         {
-            Console.WriteLine(add.Message);
+            Console.WriteLine(ex.Message);
             throw new AlsalioArgumentException("Error while creating the purchase contract");
         }
 
