@@ -108,7 +108,7 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
                 })
 
                 .Union(_internalContext.CoreRepo.Payments.Items.Include(n=>n.Account)
-                .Where(n => n.Account.AccountNumber == _accountNumber && n.OrgId == _internalContext.EntityOrg.OrgId && (int)n.PaymentStatus != 2)
+                .Where(n => n.Account.AccountNumber == _accountNumber && n.OrgId == _internalContext.EntityOrg.OrgId && n.PaymentStatus != FinancialStatuses.Removed)
                 .Select(n => new TransactionItemDto
                 {
                     Id = n.PaymentId,

@@ -113,7 +113,7 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
                                                            },
                                                            IsProductPeriodSuspended = p.ProductPeriod.IsSuspended,
                                                            IsEnvironmentalProduct = p.ProductPeriod.Product.Market.IsEnvironmentalMarket,
-                                                           ContractNominations = p.ContractNominations.Where(n => (NominationStatusEnum)n.NominationStatusId == NominationStatusEnum.Recommendation).Select(n => new ContractNominationDto
+                                                           ContractNominations = p.ContractNominations.Where(n => n.NominationStatusId == NominationStatusEnum.Recommendation).Select(n => new ContractNominationDto
                                                            {
                                                                NominationNumber = n.NominationNumber ?? string.Empty,
                                                                ProductPeriodId = p.ProductPeriodId,
