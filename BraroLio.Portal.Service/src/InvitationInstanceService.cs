@@ -46,11 +46,10 @@ namespace BraroLio.Portal.Service
         {
             _internalContext.ValidatePermissions();
 
-            var invitationEntity = await _invitations
+            var entity = await _invitations
                 .Include(x => x.Org)
                 .Include(x => x.User)
-                .ThenInclude(x => x.Login).FirstOrDefaultAsync();
-            var entity = invitationEntity ?? throw new AlsalioNotFoundException("Invitation not found");
+                .ThenInclude(x => x.Login).FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Invitation not found");
             var customers = entity.Customers.AsUniqueListNoSpace();
             var accounts = entity.Accounts.AsUniqueListNoSpace();
             var customerEntities = await _internalContext.CoreRepo.Customers.Items.Where(n => customers.Contains(n.CustomerCode))

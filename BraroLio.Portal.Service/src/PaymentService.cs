@@ -49,12 +49,11 @@ namespace BraroLio.Portal.Service
 
         public MetaData Info()
         {
-            var data = new MetaData
+            return new MetaData
             {
                 EntityName = "Payment",
                 FileFormats = []
             };
-            return data;
         }
 
         public async Task<QueryResult<PaymentItemDto>> ListAsync(PaymentQueryDto? queryRequest)

@@ -274,13 +274,11 @@ public class ReplicationActivityService : IReplicationActivity {
     {
         _internalContext.ValidatePermissions();
 
-        List<string> list = await _replicationActivityNodes
+        return await _replicationActivityNodes
             .Where(x => x.RemoteTableName != null)
             .Select(x => x.RemoteTableName!)
             .Distinct()
             .ToListAsync();
-
-        return list;
     }
 
 

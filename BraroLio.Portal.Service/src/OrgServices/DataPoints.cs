@@ -246,8 +246,7 @@ public class DataPoints : IDataPoint
                         break;
 
                     case DataColumnType.Quality:
-                        int qualityCodeVal = (int)res.MeterDataRead.QualityCode;
-                        row[i] = qualityCodeVal;
+                        row[i] = (int)res.MeterDataRead.QualityCode;
                         break;
 
                     case DataColumnType.Tou:

@@ -136,8 +136,7 @@ namespace BraroLio.Portal.Service.OrgServices
                     LabelDescription = item.LabelDescription ?? item.LabelName ?? _labelName,
                     Colour = "#000000"
                 };
-                var result = await new LabelService(_internalContext, _labelEntityType).CreateAsync(createItem);
-                return result;
+                return await new LabelService(_internalContext, _labelEntityType).CreateAsync(createItem);
             }
             item.ApplyTo(label);
             // The modification time is set here in UTC and not taken from the DTO.
@@ -149,8 +148,7 @@ namespace BraroLio.Portal.Service.OrgServices
 
         private async Task<Label> GetLabelAsync()
         {
-            var label = await _queryable.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Label not found");
-            return label;
+            return await _queryable.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Label not found");
         }
     }
 }

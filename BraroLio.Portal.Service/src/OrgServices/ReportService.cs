@@ -26,7 +26,6 @@ public class ReportService : IReport
 	/// </summary>
 	public async Task<QueryResult<ReportItemDto>> ListAsync(ReportQueryDto queryRequest)
 	{
-		var reports = await _internalContext.OrgService.Report.ListAsync(queryRequest);
-		return reports;
+		return await _internalContext.OrgService.Report.ListAsync(queryRequest);
 	}
 }

@@ -191,8 +191,7 @@ public class PpProductInstanceService : IPpProductInstance
             }
         }
         
-        var result2 = await new PpProductInstanceService(_internalContext, productId).DataAsync();
-        return result2;
+        return await new PpProductInstanceService(_internalContext, productId).DataAsync();
     }
 
     public async Task DeleteAsync()

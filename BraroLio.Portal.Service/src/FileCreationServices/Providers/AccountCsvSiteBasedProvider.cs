@@ -115,8 +115,7 @@ namespace BraroLio.Portal.Service.FileCreationServices.Providers
 
         private async Task<Account> GetAccount(int accountId)
         {
-            var account = await this.Parent!.Dependencies.Database.GetAccount(accountId, AllChildren) ?? throw new ArgumentException($"Account {accountId} not found");
-            return account;
+            return await this.Parent!.Dependencies.Database.GetAccount(accountId, AllChildren) ?? throw new ArgumentException($"Account {accountId} not found");
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace BraroLio.Portal.Service.OrgServices.Data
             // The series lists are parallel: index i of every list belongs to the month at index i
             // of MonthlyTimeList. Months with no readings are absent rather than zero, and list
             // order follows the order groups first appear in the query results.
-            var returnAccountMeterDataMetrics = new MonthlyConsumptionsChartData
+            return new MonthlyConsumptionsChartData
             {
                 MonthlyTimeList = groupedlist.Select(x => DateTime.Parse(x.CategoryDateTime)).ToList(),
                 MonthlyGenerationConsumptions = groupedlist.Select(x => x.Generation).ToList(),
@@ -90,8 +90,6 @@ namespace BraroLio.Portal.Service.OrgServices.Data
                 MonthlyControlledLoadConsumptions = groupedlist.Select(x => x.ControlledLoad).ToList(),
                 MonthlyOtherConsumptions = groupedlist.Select(x => x.Other).ToList(),
             };
-
-            return returnAccountMeterDataMetrics;
         }
 
 

@@ -50,9 +50,7 @@ public class
     {
         _internalContext.ValidatePermissions();
 
-        var purchaseContractPeriod = await _purchaseContractPeriod.FirstOrDefaultAsync();
-
-        var entity = purchaseContractPeriod ??
+        var entity = await _purchaseContractPeriod.FirstOrDefaultAsync() ??
                      throw new BraroLio.Common.Exceptions.AlsalioNotFoundException("PP Tranche Not Found");
         
         PurchaseContractPeriodDataDto response = (PurchaseContractPeriodDataDto)entity;

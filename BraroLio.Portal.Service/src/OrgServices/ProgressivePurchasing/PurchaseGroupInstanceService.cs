@@ -46,7 +46,7 @@ internal class PurchaseGroupInstanceService : IPurchaseGroupInstance
 
         var entity = await _purchaseGroups.FirstOrDefaultAsync() ?? throw new AlsalioNotFoundException("Purchase Group Not Found");
 
-        var purchaseGroupDataDto = new PurchaseGroupDataDto(entity)
+        return new PurchaseGroupDataDto(entity)
         {
             ContractList = entity.PurchaseContracts.Select((item) =>
             {
@@ -67,7 +67,6 @@ internal class PurchaseGroupInstanceService : IPurchaseGroupInstance
                 };
             }).ToList()
         };
-        return purchaseGroupDataDto;
     }
 
     public async Task<PurchaseGroupDataDto> UpdateAsync(PurchaseGroupUpdateDto item)
