@@ -90,8 +90,8 @@ namespace BraroLio.Portal.Service.OrgServices
         public async Task DeleteAsync()
         {
             _internalContext.ValidatePermissions();
-            var orgRes = await _resources.FirstAsync();
-            _internalContext.CoreRepo.Resources.Delete(orgRes);
+            var resource = await _resources.FirstAsync();
+            _internalContext.CoreRepo.Resources.Delete(resource);
             await _internalContext.CoreRepo.SaveChangesAsync();
         }
 

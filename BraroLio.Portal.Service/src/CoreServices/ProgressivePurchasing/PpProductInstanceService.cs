@@ -101,17 +101,17 @@ public class PpProductInstanceService : IPpProductInstance
         if (product.PurchaseContracts.IsNullOrEmpty() == false)
             throw new Exception("Product is linked to purchase contract");
 
-        var dto = await _internalContext.CoreRepo.Markets.Items.Select(n =>
+        var market = await _internalContext.CoreRepo.Markets.Items.Select(n =>
                 new { n.MarketCode, n.MarketId })
             .FirstOrDefaultAsync(n => n.MarketId == item.MarketId);
         
-        if (dto == null)
+        if (market == null)
             throw new AlsalioArgumentException("Market is not exist");
 
         string productCode = $"{item.Region}{item.DatePeriod}";
         var name = $"{item.Region}{item.DatePeriod} Energy";
         
-        if (dto.MarketCode == "ENV")
+        if (market.MarketCode == "ENV")
         {
             productCode = $"{item.Scheme}{item.DatePeriod}";
             name = $"{item.Scheme}{item.DatePeriod} Environmental Certificate";
@@ -174,7 +174,7 @@ public class PpProductInstanceService : IPpProductInstance
                     {
                         ProductId = productId,
                         CreatedTimeStampUtc = DateTime.UtcNow,
-                        PeriodCode = dto.MarketCode == "ENV" ? $"{item.Scheme}-{day}" : $"{item.Region}-{day}",
+                        PeriodCode = market.MarketCode == "ENV" ? $"{item.Scheme}-{day}" : $"{item.Region}-{day}",
                         PeriodName = $"{product.DatePeriod}{date.FromDate.Year} Energy",
                         PeriodStartDate = date.FromDate.ToDateOnly(),
                         PeriodEndDate = date.ToDate.ToDateOnly(),

@@ -79,7 +79,7 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
                 throw new AlsalioArgumentException("There is an existing product for same region, period and the duration.");
             }
 
-            var dto = new Product()
+            var product = new Product()
             {
                 Region = item.Region,
                 Scheme = item.Scheme,
@@ -98,19 +98,19 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
                 TtProductCode = this.internalContext.PpCommonService.GetTtProductName(item.Region),
             };
 
-            internalContext.CoreRepo.Products.Add(dto);
+            internalContext.CoreRepo.Products.Add(product);
             // Saving here assigns the generated ProductId, which every period row built below
             // needs as its foreign key.
             await internalContext.CoreRepo.SaveChangesAsync();
 
-            var productId = dto.ProductId;
+            var productId = product.ProductId;
 
 
-            if (dto != null)
+            if (product != null)
             {
-                var dateRanges = General.GetDateRanges(dto, item);
-                var tradingStartDate = dto.TradingStartDate;
-                var tradingEndDate = dto.TradingEndDays;
+                var dateRanges = General.GetDateRanges(product, item);
+                var tradingStartDate = product.TradingStartDate;
+                var tradingEndDate = product.TradingEndDays;
 
                 if (dateRanges.Count > 0)
                 {
@@ -127,15 +127,15 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
                         {
                             ProductId = productId,
                             PeriodName =
-                                $"{dto.DatePeriod}{dateRange.FromDate.Year} Energy",
+                                $"{product.DatePeriod}{dateRange.FromDate.Year} Energy",
                             PeriodStartDate = dateRange.FromDate.ToDateOnly(),
                             PeriodEndDate = dateRange.ToDate.ToDateOnly(),
                             TradingStartDate = ts,
                             TradingEndDate = te,
                             IsSuspended = item.IsSuspendedProduct,
                             Status = General.GetProductStatus(ts, te),
-                            TtPeriodCode = this.internalContext.PpCommonService.GetTtProductCode(dto.TtProductCode, 
-                                dto.DatePeriod, dateRange.ToDate.ToDateOnly()),
+                            TtPeriodCode = this.internalContext.PpCommonService.GetTtProductCode(product.TtProductCode, 
+                                product.DatePeriod, dateRange.ToDate.ToDateOnly()),
                             CreatedTimeStampUtc = DateTime.UtcNow,
                             PeriodCode = marketResult.MarketCode == "ENV" ? $"{item.Scheme}-{key}" : $"{item.Region}-{key}"
                         };

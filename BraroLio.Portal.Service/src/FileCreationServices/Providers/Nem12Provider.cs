@@ -38,13 +38,13 @@ internal class Nem12Provider : BaseNem1213Provider
         var complete = true;
 
         // Prefill complete list of dates
-        var remove = new List<DateTime>();
+        var missingDays = new List<DateTime>();
         // Template of every calendar day from the FromDate to the ToDate. For example, 15 Mar to
         // 10 May gives 15 Mar to 10 May. Any day left in this list after removal marks the file
         // incomplete.
         for (var d = request.FromDate.Value.Date;
              d <= request.ToDate.Value.Date;
-             d = d.AddDays(1)) remove.Add(d);
+             d = d.AddDays(1)) missingDays.Add(d);
 
         // Only MTR reads inside the requested dates are used, sorted by date. If none match, the
         // result is empty content with complete still true.
@@ -55,10 +55,10 @@ internal class Nem12Provider : BaseNem1213Provider
         if (periodFileData.Any())
         {
             // Remove all dates containing period data
-            foreach (var dt in periodFileData.Select(x => x.ReadDate.Date).Distinct()) remove.Remove(dt);
+            foreach (var dt in periodFileData.Select(x => x.ReadDate.Date).Distinct()) missingDays.Remove(dt);
 
             // If all templated dates are not in the period file data then the process marks all templated missing dates as estimated '2'
-            if (remove.Count != 0) complete = false;
+            if (missingDays.Count != 0) complete = false;
 
             var builder = new StringBuilder();
             builder.AppendLine(

@@ -64,8 +64,8 @@ namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing
             internalContext.CoreRepo.Events.Add(AdditionalEventLog(deleteOffer.ContractNominationId, "Counter Offer has been deleted"));
             await internalContext.CoreRepo.SaveChangesAsync();
             var nominationId = deleteOffer.ContractNominationId;
-            var isDeemedAcceptanceOffersexists = await internalContext.CoreRepo.NominationOffers.Items.AnyAsync(x => x.ContractNominationId == nominationId && !x.IsDeleted);
-            if (!isDeemedAcceptanceOffersexists)
+            var anyOfferLeft = await internalContext.CoreRepo.NominationOffers.Items.AnyAsync(x => x.ContractNominationId == nominationId && !x.IsDeleted);
+            if (!anyOfferLeft)
             {
                 await statusUpdateService.UpdateNominationStatusAsync(new UpdateNominationStatusDto { NominationNumber = nominationNumber, NewStatus = NominationStatusEnum.Draft });
             }
