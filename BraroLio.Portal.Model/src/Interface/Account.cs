@@ -312,8 +312,8 @@ public class AccountUpdateDtoValidator : AbstractValidator<AccountUpdateDto>
     }
 
     /// <summary>
-    /// Despite the name, the whole string is passed to a single-address check, so a list is
-    /// accepted only if that check accepts it.
+    /// The whole string is passed to a single-address check, so a list is accepted only if that
+    /// check accepts it.
     /// </summary>
     public static bool IsValidEmail(string email)
     {
