@@ -8,6 +8,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using MudBlazor;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Extensions;
 
@@ -32,7 +33,7 @@ public static class ClientReportDtoExtension
             : new ReportQueryDto
             {
                 PageNum = 1,
-                PageSize = 1000,
+                PageSize = Options.MaxPageSize,
                 OrderBy = string.Empty,
                 ReportName = reportName
             };

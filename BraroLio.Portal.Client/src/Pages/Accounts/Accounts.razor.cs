@@ -22,6 +22,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models.Label;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Accounts;
 
@@ -70,7 +71,7 @@ public class Accounts : MenuPageComponentBase
     private AccountQueryDto _accountQuery = new()
     {
         PageNum = 1,
-        PageSize = 1000
+        PageSize = Options.MaxPageSize
     };
     private AccountQueryDto? _stagedQuery;
 
@@ -148,7 +149,7 @@ public class Accounts : MenuPageComponentBase
         var accountQueryDto = new AccountQueryDto()
         {
             PageNum = 1,
-            PageSize = 1000,
+            PageSize = Options.MaxPageSize,
         };
 
         // These keys must match the Label text of the entries in FilterItems.

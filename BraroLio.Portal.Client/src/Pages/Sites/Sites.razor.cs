@@ -21,6 +21,7 @@ using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Models.Label;
+using BraroLio.Portal.Model.Constants;
 
 
 namespace BraroLio.Portal.Client.Pages.Sites;
@@ -230,7 +231,7 @@ public partial class Sites : MenuPageComponentBase
     private SiteQueryDto _siteQuery = new()
     {
         PageNum = 1,
-        PageSize = 1000,
+        PageSize = Options.MaxPageSize,
     };
 
     private List<AlsalioGridFilterItem> FilterItems { get; set; } = new()
@@ -331,7 +332,7 @@ public partial class Sites : MenuPageComponentBase
         var value = new SiteQueryDto()
         {
             PageNum = 1,
-            PageSize = 1000,
+            PageSize = Options.MaxPageSize,
         };
 
         if (filterItems["Search"] != null)

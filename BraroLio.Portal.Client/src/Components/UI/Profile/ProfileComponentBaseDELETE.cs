@@ -8,6 +8,7 @@ using BraroLio.Portal.Client.ViewModel.Org;
 using BraroLio.Portal.ClientSecurityService;
 using BraroLio.Portal.Model.Interface;
 using static BraroLio.Portal.Model.Interface.LoginDataDto;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Components.UI.Profile
 {
@@ -332,7 +333,7 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
                                 // Admins get every group in the org, capped by a page size of
                                 // 1000; other users get only their own groups.
                                 var groups = orgService.UserDataDto.IsAdmin || orgService.UserDataDto.IsSystemAdmin ? 
-                                    await PortalService.Org[org.OrgCode].Group.ListAsync(  new GroupQueryDto { PageSize = 1000 }) : 
+                                    await PortalService.Org[org.OrgCode].Group.ListAsync(  new GroupQueryDto { PageSize = Options.MaxPageSize }) : 
                                     await PortalService.Org[org.OrgCode].Me.Groups.ListAsync();
                                 if (groups.Items.Count > 0)
                                     myGroups.AddRange(groups.Items);
@@ -475,7 +476,7 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
             {
                 var result =
                     await PortalService.Org[orgCode].User[userId].Memberships.ListAsync(
-                        new MembershipQueryDto { PageSize = 1000 }
+                        new MembershipQueryDto { PageSize = Options.MaxPageSize }
                     );
                 if (result.Items is { Count: > 0 })
                     return result.Items

@@ -17,6 +17,7 @@ using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Components.UI.ProfileNew;
 
@@ -179,7 +180,7 @@ public class CommonEventDataGrid : ComponentBase
     private EventQueryDto _eventQuery = new EventQueryDto
     {
         PageNum = 1,
-        PageSize = 1000
+        PageSize = Options.MaxPageSize
     };
     private List<AlsalioFilterItem> FilterItems { get; set; } = new List<AlsalioFilterItem>
     {
@@ -214,7 +215,7 @@ public class CommonEventDataGrid : ComponentBase
         var query = new EventQueryDto
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
         // The indexer throws KeyNotFoundException when the filter group sends no "Search" entry. A
         // null value leaves Search unset, while an empty string is passed through.

@@ -15,6 +15,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using General = BraroLio.Portal.Controls.General;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Components.UI.ProfileNew;
 
@@ -74,12 +75,12 @@ public partial class GrantCustomerAccess : ComponentBase
     public UserQueryDto _userQuery = new UserQueryDto
     {
         PageNum = 1,
-        PageSize = 1000,
+        PageSize = Options.MaxPageSize,
     };
     public UserAccountQueryDto _userAccountQuery = new UserAccountQueryDto
     {
         PageNum = 1,
-        PageSize = 1000,
+        PageSize = Options.MaxPageSize,
     };
     private bool _loading = false;
 
@@ -216,7 +217,7 @@ public partial class GrantCustomerAccess : ComponentBase
         var query = new UserAccountQueryDto
         {
             PageNum = 1,
-            PageSize = 1000,
+            PageSize = Options.MaxPageSize,
         };
         // The key "Search" is the Label of the single filter item defined above. A null value
         // leaves Search unset on the query.
@@ -233,7 +234,7 @@ public partial class GrantCustomerAccess : ComponentBase
         var query = new UserQueryDto
         {
             PageNum = 1,
-            PageSize = 1000,
+            PageSize = Options.MaxPageSize,
         };
         var search = filterItems["Search"];
         if (search != null)

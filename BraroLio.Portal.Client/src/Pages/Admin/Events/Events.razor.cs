@@ -14,6 +14,7 @@ using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Events;
 
@@ -64,7 +65,7 @@ public class Events : MenuPageComponentBase
     /// change PageNum, so filter text, level and dates persist across pages until the filters
     /// change again.
     /// </summary>
-    private EventQueryDto _query = new EventQueryDto() { PageNum = 1, PageSize = 1000 };
+    private EventQueryDto _query = new EventQueryDto() { PageNum = 1, PageSize = Options.MaxPageSize };
 
     /// <summary>
     /// The filter group reports values keyed by these Label strings; ToQueryDto looks up "Search",
@@ -139,7 +140,7 @@ public class Events : MenuPageComponentBase
         var queryDto = new EventQueryDto()
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
         var searchItem = filterItems["Search"];
 

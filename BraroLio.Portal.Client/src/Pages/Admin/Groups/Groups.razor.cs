@@ -23,6 +23,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using PortalPermission = BraroLio.Portal.Model.Permission;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups;
 
@@ -250,7 +251,7 @@ public class Groups : ComponentBase
         // A single page of up to 1000 groups is requested; groups beyond that are never listed.
         var list = await this._orgService!.Api.Group.ListAsync(new GroupQueryDto()
         {
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         });
 
         // When the API returns no items, the list, the selection and the tabs are cleared.
@@ -821,7 +822,7 @@ public class Groups : ComponentBase
     public UserQueryDto _userQuery = new()
     {
         PageNum = 1,
-        PageSize = 1000
+        PageSize = Options.MaxPageSize
     };
 
     /// <summary>

@@ -14,6 +14,7 @@ using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Logins
 {
@@ -261,7 +262,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Logins
         public EventQueryDto _eventQuery = new EventQueryDto
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
     }
 }

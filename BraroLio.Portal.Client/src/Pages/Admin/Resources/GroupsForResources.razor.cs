@@ -17,6 +17,7 @@ using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Resources;
 
@@ -335,7 +336,7 @@ public class GroupsForResources : ComponentBase
         var queryDto = new GrantQueryDto
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
         
 
@@ -389,7 +390,7 @@ public class GroupsForResources : ComponentBase
             var updatedGrantList = await OnFetchGrants(new GrantQueryDto
             {
                 PageNum = 1,
-                PageSize = 1000
+                PageSize = Options.MaxPageSize
             });
             GroupGrantList = updatedGrantList;
         }
@@ -422,7 +423,7 @@ public class GroupsForResources : ComponentBase
                 var updatedGrantList = await OnFetchGrants(new GrantQueryDto
                 {
                     PageNum = 1,
-                    PageSize = 1000
+                    PageSize = Options.MaxPageSize
                 });
                 GroupGrantList = updatedGrantList;
             }

@@ -4,6 +4,7 @@ using BraroLio.Portal.Model.Interface;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Resources;
 
@@ -32,7 +33,7 @@ public partial class Resources : ComponentBase
     public GrantQueryDto?  _grantQuery = new GrantQueryDto
     {
         PageNum = 1,
-        PageSize = 1000
+        PageSize = Options.MaxPageSize
     };
 
     [CascadingParameter]

@@ -16,6 +16,7 @@ using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Controls.ViewModels.Finance;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Finance.Invoices;
 
@@ -41,7 +42,7 @@ public partial class Invoices: MenuPageComponentBase
     /// <summary>
     /// A page size of 1000 keeps the number of Load more round trips low.
     /// </summary>
-    private InvoiceQueryDto _query = new(){PageNum = 1, PageSize = 1000};
+    private InvoiceQueryDto _query = new(){PageNum = 1, PageSize = Options.MaxPageSize};
     private AlsalioFilterGroup _alsalioFilterGroupRef;
     /// <summary>
     /// Each Label doubles as the dictionary key that ToQueryDto reads, so renaming a label must be
@@ -143,7 +144,7 @@ public partial class Invoices: MenuPageComponentBase
         var queryDto = new InvoiceQueryDto
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
         // The indexer throws KeyNotFoundException if the filter group leaves out any of these
         // labels, so they must match the Label values in FilterItems exactly.

@@ -19,6 +19,7 @@ using BraroLio.Portal.Client.Components;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.Shared;
 using BraroLio.Portal.Controls.General;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Finance.Payments;
 
@@ -42,7 +43,7 @@ public class Payments : MenuPageComponentBase
     /// Every search starts from page 1 with up to 1000 rows per page. FilterValuesChanged replaces
     /// this object entirely, so the page number set here lasts only until the first filter change.
     /// </summary>
-    private PaymentQueryDto _query = new() { PageNum = 1, PageSize = 1000 };
+    private PaymentQueryDto _query = new() { PageNum = 1, PageSize = Options.MaxPageSize };
 
     /// <summary>
     /// The labels are the dictionary keys that ToQueryDto reads. The ValuesChanged callbacks only
@@ -316,7 +317,7 @@ public class Payments : MenuPageComponentBase
 
     private PaymentQueryDto ToQueryDto(Dictionary<string, string> filterItems)
     {
-        var queryDto = new PaymentQueryDto { PageNum = 1, PageSize = 1000 };
+        var queryDto = new PaymentQueryDto { PageNum = 1, PageSize = Options.MaxPageSize };
         // The indexer throws KeyNotFoundException if a key is absent. These keys must match the
         // Label values in FilterItems exactly.
         string search = filterItems["Search"];

@@ -17,6 +17,7 @@ using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Controls.ViewModels.Finance;
 using BraroLio.Portal.Client.Shared;
 using BraroLio.Portal.Client.Components;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Finance.Statements
 {
@@ -44,7 +45,7 @@ namespace BraroLio.Portal.Client.Pages.Finance.Statements
         private StatementQueryDto _query = new()
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
 
         private List<AlsalioFilterItem> FilterItems { get; set; } = new()
@@ -149,7 +150,7 @@ namespace BraroLio.Portal.Client.Pages.Finance.Statements
 
         private StatementQueryDto ToQueryDto(Dictionary<string, string> filterItems)
         {
-            StatementQueryDto statementQueryDto = new() { PageNum = 1, PageSize = 1000 };
+            StatementQueryDto statementQueryDto = new() { PageNum = 1, PageSize = Options.MaxPageSize };
             // The indexer throws KeyNotFoundException if a key is missing, so these keys must
             // match the filter Labels exactly.
             var search = filterItems["Search"];

@@ -16,6 +16,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using static BraroLio.Portal.Client.Pages.Admin.Groups.Groups;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
 {
@@ -76,7 +77,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
 
         private string _titleButtonAdd = "Add Permission";
 
-        public GrantQueryDto _grantQuery = new GrantQueryDto() { PageNum = 1, PageSize = 1000 };
+        public GrantQueryDto _grantQuery = new GrantQueryDto() { PageNum = 1, PageSize = Options.MaxPageSize };
 
         private DialogOptions _editDialogOptions = new DialogOptions() { FullWidth = true };
 
@@ -153,7 +154,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
         {
             // PageSize 1000 is meant to bring back all of a group's grants in one call; the grid
             // then pages them on the client, 10 rows at a time.
-            var result = new GrantQueryDto() { PageNum = 1, PageSize = 1000 };
+            var result = new GrantQueryDto() { PageNum = 1, PageSize = Options.MaxPageSize };
 
             // The indexer throws KeyNotFoundException if the filter group sends no "Search" key,
             // so the key must match the Label of the filter item.

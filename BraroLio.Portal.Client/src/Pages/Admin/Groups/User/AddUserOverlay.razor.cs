@@ -14,6 +14,7 @@ using BraroLio.Portal.Client.Service.Helpers;
 using BraroLio.Portal.Client.ViewModel.User;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
 {
@@ -87,7 +88,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                     var result = await _orgService.Api.Group[GroupId].Users.ListAsync(new UserQueryDto()
                     {
                         PageNum = ExistingUserIds.Count / 1000 + 1,
-                        PageSize = 1000
+                        PageSize = Options.MaxPageSize
                     });
 
                     if (result?.Items is not null)

@@ -13,6 +13,7 @@ using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.User;
 
@@ -44,7 +45,7 @@ public class AddUserToGroupOverlay : ComponentBase
     /// With a page size of 1000, a single page holds the whole result, so users past the first 1000
     /// are not listed.
     /// </summary>
-    public UserQueryDto _userQuery = new() { PageNum = 1, PageSize = 1000 };
+    public UserQueryDto _userQuery = new() { PageNum = 1, PageSize = Options.MaxPageSize };
 
     private List<AlsalioFilterItem> FilterItems { get; set; } = new()
 {
@@ -160,7 +161,7 @@ public class AddUserToGroupOverlay : ComponentBase
         var filterItem = new UserQueryDto()
         {
             PageNum = 1,
-            PageSize = 1000,
+            PageSize = Options.MaxPageSize,
             IsAdmin = false
         };
         var Search = filterItems["Search"];

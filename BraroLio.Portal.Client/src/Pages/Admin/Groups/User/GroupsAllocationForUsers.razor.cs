@@ -10,6 +10,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using static BraroLio.Portal.Client.Pages.Admin.Groups.Groups;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
 {
@@ -32,7 +33,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
         private bool _isSuccess;
         private string _title = "Add User";
         private string _errorMessage = string.Empty;
-        public UserQueryDto _userQuery = new UserQueryDto { PageNum = 1, PageSize = 1000 };
+        public UserQueryDto _userQuery = new UserQueryDto { PageNum = 1, PageSize = Options.MaxPageSize };
         private AlsalioFilterGroup _alsalioFilterGroupRef;
         private bool _loading;
         private List<AlsalioFilterItem> FilterItems { get; set; } = new List<AlsalioFilterItem>()
@@ -78,7 +79,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
         {
             // PageSize 1000 on page 1 fetches the whole member list in one call, which the grid
             // then pages at 10 rows.
-            var userQuery = new UserQueryDto { PageNum = 1, PageSize = 1000 };
+            var userQuery = new UserQueryDto { PageNum = 1, PageSize = Options.MaxPageSize };
 
             // Throws if the dictionary lacks a "Search" key; a null value leaves Search unset.
             var search = filterItems["Search"];

@@ -19,6 +19,7 @@ using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using AlsalioDataGrid = BraroLio.Portal.Controls.AlsalioDataGrid<BraroLio.Portal.Client.ViewModel.Contract.ContractViewModel>;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts;
 
@@ -42,7 +43,7 @@ public class Contracts : ComponentBase
     /// <summary>
     /// The first page size is 1000, the same value a rebuilt query uses.
     /// </summary>
-    private PurchaseContractQueryDto _contractQuery = new() { PageNum = 1, PageSize = 1000 };
+    private PurchaseContractQueryDto _contractQuery = new() { PageNum = 1, PageSize = Options.MaxPageSize };
     private int _totalPage;
     private int _currentPage;
     private bool _showLoadMore = false;
@@ -251,7 +252,7 @@ public class Contracts : ComponentBase
         var query = new PurchaseContractQueryDto
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
 
         if (filterItems.TryGetValue(_periodFilterKey, out var period) && !string.IsNullOrEmpty(period))

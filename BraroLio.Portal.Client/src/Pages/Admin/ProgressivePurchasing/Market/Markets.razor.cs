@@ -23,6 +23,7 @@ using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
@@ -168,7 +169,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 				_current = currentMarket;
 
 			// One request fetches up to 1000 markets. Later pages come through OnLoadMoreMarkets.
-			var results = await  PortalService.Api.Core.Market.ListAsync( new MarketDataQueryDto{PageSize = 1000});
+			var results = await  PortalService.Api.Core.Market.ListAsync( new MarketDataQueryDto{PageSize = Options.MaxPageSize});
 			_totalPage = results.TotalPages;
 			_currentPage = results.PageNum;
 
@@ -275,7 +276,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 			var orgparams = new MarketDataQueryDto
 			{
 				PageNum = _currentPage + 1,
-				PageSize = 1000
+				PageSize = Options.MaxPageSize
 			};
 
 			var nextPage = await GetMarketsListFromApi(orgparams);

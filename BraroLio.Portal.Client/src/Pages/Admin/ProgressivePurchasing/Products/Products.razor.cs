@@ -16,6 +16,7 @@ using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Common.Extensions;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Products;
 
@@ -385,7 +386,7 @@ public class Products : AlsalioControlComponentBase
         // through "load more" then covers only any remainder.
         var productQuery = new PpProductQueryDto
         {
-            PageSize = 1000  // Set this to a value that is large enough to fetch all the data
+            PageSize = Options.MaxPageSize  // Set this to a value that is large enough to fetch all the data
         };
         var queryResult = await PortalService.Api.Core.PpProduct.ListAsync(productQuery);
         _totalPage = queryResult.TotalPages;
@@ -581,7 +582,7 @@ public class Products : AlsalioControlComponentBase
         var productQuery = new PpProductQueryDto
         {
             PageNum = _currentPage + 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
         
         var moreProducts = await GetProductListFromApi(productQuery);

@@ -9,6 +9,7 @@ using BraroLio.Portal.Controls.Extensions;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using Permission = BraroLio.Portal.Model.Permission;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.PurchaseGroups;
 
@@ -219,7 +220,7 @@ public partial class PurchaseGroups
     {
         // Only one page of up to 1000 groups is fetched, so any groups beyond that are not listed
         // or searchable.
-        var result = await _orgService!.Api.PurchaseGroup.ListAsync(new PurchaseGroupQueryDto { PageSize = 1000 });
+        var result = await _orgService!.Api.PurchaseGroup.ListAsync(new PurchaseGroupQueryDto { PageSize = Options.MaxPageSize });
         if (result is null || result.Items.Count == 0)
             return new List<PurchaseGroupModel>();
 

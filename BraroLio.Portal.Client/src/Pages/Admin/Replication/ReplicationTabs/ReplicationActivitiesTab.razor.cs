@@ -13,6 +13,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using MudBlazor;
 using System.Linq.Expressions;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
 {
@@ -29,7 +30,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
         /// <summary>
         /// Each request asks for up to 1000 rows per page.
         /// </summary>
-        private ReplicationActivityDataQueryDto _ActivityQuery = new() { PageSize = 1000 };
+        private ReplicationActivityDataQueryDto _ActivityQuery = new() { PageSize = Options.MaxPageSize };
 
         private bool _showLoadMore;
 
@@ -307,7 +308,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
             var returnValue = new ReplicationActivityDataQueryDto
             {
                 PageNum = 1,
-                PageSize = 1000,
+                PageSize = Options.MaxPageSize,
             };
 
             if (filterItems["Org"] is not null)

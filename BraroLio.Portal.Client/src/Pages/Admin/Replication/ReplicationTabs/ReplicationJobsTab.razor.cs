@@ -13,6 +13,7 @@ using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.ViewModels.Replication;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs;
 
@@ -38,7 +39,7 @@ public class ReplicationJobsTab: ComponentBase
     /// </summary>
     private ReplicationJobInstanceDataQueryDto _jobInstancesQuery = new ReplicationJobInstanceDataQueryDto()
     {
-        PageSize = 1000,
+        PageSize = Options.MaxPageSize,
     };
     private List<ReplicationJobInstancesViewModel> jobInstances = new();
     private int _totalPage;

@@ -11,6 +11,7 @@ using BraroLio.Portal.Controls.Replication;
 using BraroLio.Portal.Controls.ViewModels.Replication;
 using BraroLio.Portal.Model.Interface;
 using Microsoft.AspNetCore.Authorization;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
 {
@@ -102,7 +103,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
 
             var query = new ReplicationSummaryQueryDto();
             // One page of up to 1000 rows; anything beyond is not shown in the grid or chart.
-            query.PageSize = 1000; // Fetch a large number of items for summary
+            query.PageSize = Options.MaxPageSize; // Fetch a large number of items for summary
 
             var response = await fetcher.GetReplicationJobNodeSummary(query);
             nodeSummary.Clear();
@@ -119,7 +120,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs
             var fetcher = PortalService.Api.Core.ReplicationActivityNode;
 
             var query = new ReplicationSummaryQueryDto();
-            query.PageSize = 1000; // Fetch a large number of items for summary
+            query.PageSize = Options.MaxPageSize; // Fetch a large number of items for summary
 
             var response = await fetcher.GetReplicationActivitySummary(query);
             foreach (var item in response.Items)

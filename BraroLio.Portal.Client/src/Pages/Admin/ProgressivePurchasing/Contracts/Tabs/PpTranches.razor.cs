@@ -11,6 +11,7 @@ using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using static BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tabs.PpTranches;
 using ISwapContract = BraroLio.Portal.Model.Interface.ProgressivePurchasing.ISwapContract;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tabs
 {
@@ -40,7 +41,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tab
         private readonly ISwapContract.SwapContractQueryDto _swapContractQuery = new()
         {
             PageNum = 1,
-            PageSize = 1000
+            PageSize = Options.MaxPageSize
         };
 
         private bool _loading = false;

@@ -12,6 +12,7 @@ using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Client.Components.UI;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.PurchaseGroups.Users;
 
@@ -55,7 +56,7 @@ public class PurchaseGroupUserAddDialog : ComponentBase
         await base.OnInitializedAsync();
         // One page of up to 1000 users is asked for; the grid then pages these locally, 10 rows at
         // a time.
-        _userQuery = new UserQueryDto { PageNum = 1, PageSize = 1000 };
+        _userQuery = new UserQueryDto { PageNum = 1, PageSize = Options.MaxPageSize };
         _filterItems = new List<AlsalioFilterItem>(1)
         {
             new()
@@ -234,7 +235,7 @@ public class PurchaseGroupUserAddDialog : ComponentBase
     {
         // A fresh query replaces the old one on each filter change, so only the search text
         // carries over and the paging always restarts at page 1 with 1000 rows.
-        var userQueryDto = new UserQueryDto { PageNum = 1, PageSize = 1000 };
+        var userQueryDto = new UserQueryDto { PageNum = 1, PageSize = Options.MaxPageSize };
 
         if (filterItems["Search"] is not null)
             userQueryDto.Search = filterItems["Search"];

@@ -14,6 +14,7 @@ using BraroLio.Portal.Controls.ViewModels;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.PurchaseGroups.Users;
 
@@ -51,7 +52,7 @@ public class PurchaseGroupUsers() : ComponentBase {
         if(_orgService is null){ return; }
         // PageNum 1 with PageSize 1000 fetches everything in one call; the grid then pages locally
         // at 10 rows, so members past the first 1000 are not listed.
-        _userQuery = new UserQueryDto() { PageNum = 1, PageSize = 1000 };
+        _userQuery = new UserQueryDto() { PageNum = 1, PageSize = Options.MaxPageSize };
         _filterItems = new List<AlsalioFilterItem>(1)
         {
             new() {
@@ -125,7 +126,7 @@ public class PurchaseGroupUsers() : ComponentBase {
     /// Always returns PageNum 1 and PageSize 1000, matching the initial query.
     /// </summary>
     private UserQueryDto ToUserQueryDto(Dictionary<string, string> filterItems){
-        var entity = new UserQueryDto {PageNum = 1, PageSize = 1000};
+        var entity = new UserQueryDto {PageNum = 1, PageSize = Options.MaxPageSize};
 
         // Indexes the dictionary directly, so the "Search" key must be present; the filter item
         // label "Search" supplies that key.
