@@ -114,11 +114,11 @@ namespace BraroLio.Portal.Model.Interface
         {
             // Runs only when a name is supplied. NotEmpty then rejects an empty or whitespace
             // name, so a field cannot be blanked through an update.
-            RuleFor(x => x.LabelName).NotEmpty().MaximumLength(25).Matches(@"^[A-Za-z0-9_.\- ]*$").WithMessage("Please Remove Brackets, Parentheses, Punctuation, and Any Extra Spaces at the Start or End.").When(x => x.LabelName != null);
+            RuleFor(x => x.LabelName).NotEmpty().MaximumLength(25).Matches(Constants.Options.LabelNameValidation).WithMessage("Please Remove Brackets, Parentheses, Punctuation, and Any Extra Spaces at the Start or End.").When(x => x.LabelName != null);
             RuleFor(x => x.LabelDescription).NotEmpty().MaximumLength(100).When(x => x.LabelDescription != null);
             // Accepts # followed by 3, 6 or 8 hex digits, for example #abc, #112233 or #11223344.
             // MaximumLength(9) matches the 8-digit form.
-            RuleFor(x => x.Colour).NotEmpty().MaximumLength(9).Matches("^#([A-Fa-f0-9]{8}|[A-Fa-f0-9]{6}|[A-Fa-f0-9]{3})$").When(x => x.Colour != null);
+            RuleFor(x => x.Colour).NotEmpty().MaximumLength(9).Matches(Constants.Options.ColourCodeValidation).When(x => x.Colour != null);
         }
             /// <summary>
             /// Same single-property check as the invitation validator.
@@ -141,11 +141,11 @@ namespace BraroLio.Portal.Model.Interface
     {
         public LabelCreateDtoValidator()
         {
-            RuleFor(x => x.LabelName).NotEmpty().MaximumLength(25).Matches(@"^[A-Za-z0-9_.\- ]*$").WithMessage("Please Remove Brackets, Parentheses, Punctuation, and Any Extra Spaces at the Start or End.");
+            RuleFor(x => x.LabelName).NotEmpty().MaximumLength(25).Matches(Constants.Options.LabelNameValidation).WithMessage("Please Remove Brackets, Parentheses, Punctuation, and Any Extra Spaces at the Start or End.");
             RuleFor(x => x.LabelDescription).NotEmpty().MaximumLength(100);
             // Colour is optional on create. An empty value skips the rule, and ApplyTo then keeps
             // the entity's existing colour.
-            RuleFor(x => x.Colour).NotEmpty().MaximumLength(9).Matches("^#([A-Fa-f0-9]{8}|[A-Fa-f0-9]{6}|[A-Fa-f0-9]{3})$").When(x => !string.IsNullOrEmpty(x.Colour));
+            RuleFor(x => x.Colour).NotEmpty().MaximumLength(9).Matches(Constants.Options.ColourCodeValidation).When(x => !string.IsNullOrEmpty(x.Colour));
 
         }
 

@@ -12,7 +12,7 @@ namespace BraroLio.Portal.Model.Interface
 			// length is limited to 25.
 			RuleFor(x => x.LabelName).NotEmpty()
 			   .MaximumLength(25)
-			   .Matches(@"^[A-Za-z0-9_.\- ]*$")
+			   .Matches(Constants.Options.LabelNameValidation)
 				.WithMessage("Please Remove Brackets, Parentheses, Punctuation, and Any Extra Spaces at the Start or End.");
 		}
 		/// <summary>

@@ -15,13 +15,13 @@ public class ResourceUpdateDtoValidator : AbstractValidator<ResourceUpdateDto>
         RuleFor(x=>x.ResourceName)
             .NotEmpty()
             .MaximumLength(255)
-            .Matches(@"^\/([a-z][a-z0-9]*)(\/(([a-z][a-z0-9]*)|(\{[a-z]+\})))*")
+            .Matches(Constants.Options.ResourceNameValidation)
             .When(x=>x.ResourceName !=null);
         // This rule is identical to the one above, so every failure is reported twice.
         RuleFor(x=>x.ResourceName)
             .NotEmpty()
             .MaximumLength(255)
-            .Matches(@"^\/([a-z][a-z0-9]*)(\/(([a-z][a-z0-9]*)|(\{[a-z]+\})))*")
+            .Matches(Constants.Options.ResourceNameValidation)
             .When(x=>x.ResourceName !=null);
 
     }
