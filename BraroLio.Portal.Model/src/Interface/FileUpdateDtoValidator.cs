@@ -10,7 +10,7 @@ namespace BraroLio.Portal.Model.Interface
 	{
 		public FileUpdateDtoValidator()
 		{
-			RuleFor(x => x.OrgUserName).NotEmpty().MaximumLength(50).Matches("[a-zA-z_]+[a-zA-z0-9]*")
+			RuleFor(x => x.OrgUserName).NotEmpty().MaximumLength(50).Matches(Constants.Options.CodenameValidation)
 				.When(x => x.OrgUserName != null);
 
 			// OrgUserName must be null whenever OrgUserId is given, so a request may name the user
@@ -18,7 +18,7 @@ namespace BraroLio.Portal.Model.Interface
 			RuleFor(x => x.OrgUserName).Null().When(x => x.OrgUserId != null)
 				.WithMessage("You cannot specify both OrgUserId and OrgUserName");
 
-			RuleFor(x => x.OrgUserId).NotEmpty().MaximumLength(50).Matches("[a-zA-z_]+[a-zA-z0-9]*")
+			RuleFor(x => x.OrgUserId).NotEmpty().MaximumLength(50).Matches(Constants.Options.CodenameValidation)
 				.When(x => x.OrgUserId != null);
 
 			RuleFor(x => x.FileName).NotEmpty().MaximumLength(255).When(x => x.FileName != null);

@@ -31,7 +31,7 @@ namespace BraroLio.Portal.Model.Interface
 			RuleFor(x => x.GroupName)
 				.NotEmpty()
 				.MaximumLength(50)
-				.Matches("[a-zA-z_]+[a-zA-z0-9]*")
+				.Matches(Constants.Options.CodenameValidation)
 				.When(x => x.GroupName is not null);
 		
 			// A null ResourceName skips every rule; an empty string fails NotEmpty, which already
@@ -40,7 +40,7 @@ namespace BraroLio.Portal.Model.Interface
 				.NotEmpty()
 				.MinimumLength(1)
 				.MaximumLength(255)
-					.Matches("[a-zA-z_]+[a-zA-z0-9]*")
+					.Matches(Constants.Options.CodenameValidation)
 					.When(x => x.ResourceName is not null);
 		}
 	}

@@ -51,8 +51,8 @@ public class MembershipUpdateDtoValidator : AbstractValidator<MembershipUpdateDt
     {
         // Matches is not anchored, so any string containing one matching character passes.
         // MaximumLength of 50 is the real bound.
-        RuleFor(x => x.GroupName).NotEmpty().MaximumLength(50).Matches("[a-zA-z_]+[a-zA-z0-9]*").When(x => x.GroupName != null);
-        RuleFor(x => x.OrgUserName).NotEmpty().MaximumLength(50).Matches("[a-zA-z_]+[a-zA-z0-9]*").When(x => x.OrgUserName != null);
+        RuleFor(x => x.GroupName).NotEmpty().MaximumLength(50).Matches(Constants.Options.CodenameValidation).When(x => x.GroupName != null);
+        RuleFor(x => x.OrgUserName).NotEmpty().MaximumLength(50).Matches(Constants.Options.CodenameValidation).When(x => x.OrgUserName != null);
         // UserId must be positive when it is supplied. GroupId has no rule here.
         RuleFor(x => x.UserId).NotNull().Must(x => x.HasValue && x.Value > 0).When(x => x.UserId.HasValue);
     }

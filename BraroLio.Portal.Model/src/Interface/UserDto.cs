@@ -256,7 +256,7 @@ namespace BraroLio.Portal.Model.Interface
                 .NotEmpty()
                 .MaximumLength(128)
                 .MinimumLength(10)
-                .Matches("[a-zA-z_]+[a-zA-z0-9]*")
+                .Matches(Constants.Options.CodenameValidation)
                 .When(x => x.UserName != null)
                 .WithMessage("Invalid User Name");
 
