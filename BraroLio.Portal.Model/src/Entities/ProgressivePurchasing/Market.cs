@@ -41,7 +41,7 @@ public class Market
     /// This property is computed only, so EF Core does not map it. The comparison is case-sensitive
     /// and gives false when MarketCode is null.
     /// </summary>
-    public bool IsEnvironmentalMarket => MarketCode == "ENV";
+    public bool IsEnvironmentalMarket => MarketCode == Constants.ProgressivePurchasingConstants.ECMarketCode;
 
     [InverseProperty(nameof(Product.Market))]
     public virtual ICollection<Product> Products { get; set; } = new List<Product>();
