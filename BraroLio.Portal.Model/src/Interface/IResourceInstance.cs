@@ -26,7 +26,6 @@ namespace BraroLio.Portal.Model.Interface
         /// To stop and get resource updated. SP sp_UpdateOrgResource run when this updates.
         /// It will stop resource and set pausereason to me provided .
         /// We need to do this because at present we can not pause the resource when import the resource 
-        /// see T129 bug No:815.
         /// </summary>
         /// <param name="isActive"></param>
         /// <returns></returns>
