@@ -270,21 +270,21 @@ public class RedirectToNoOrg : ComponentBase
         ErrorMessage = string.Empty;
         // A preset OrgCode takes precedence. Otherwise the code of the first selected organization
         // is used, which is null when nothing is selected.
-        string invCode = string.IsNullOrEmpty(OrgCode) ? SelectOrg?.SelectedValues.FirstOrDefault()?.OrgCode! : OrgCode;
+        string orgCode = string.IsNullOrEmpty(OrgCode) ? SelectOrg?.SelectedValues.FirstOrDefault()?.OrgCode! : OrgCode;
         // Both the organization and the invitation code are required. The method returns here
         // before any service call is made.
-        if (string.IsNullOrEmpty(invCode) || string.IsNullOrEmpty(this._invitationCode))
+        if (string.IsNullOrEmpty(orgCode) || string.IsNullOrEmpty(this._invitationCode))
         {
             ErrorMessage = "Please select organization or input invitation code to continue.";
             return;
         }
-        var validationDto = await PortalService?.IsValidInviteCode(invCode, this._invitationCode);
+        var validationDto = await PortalService?.IsValidInviteCode(orgCode, this._invitationCode);
         // An invalid code stops the flow with the service's own message before AcceptInvite is
         // ever called.
         ErrorMessage = validationDto.Valid ? string.Empty : validationDto.ErrorMessage;
         if (!string.IsNullOrEmpty(ErrorMessage))
             return;
-        var userDataDto = await PortalService!.AcceptInvite(invCode, this._invitationCode);
+        var userDataDto = await PortalService!.AcceptInvite(orgCode, this._invitationCode);
         if (userDataDto is null || userDataDto.UserId <= 0)
             this.ErrorMessage = "Failed to accept the invitation.";
         if (!string.IsNullOrEmpty(this.ErrorMessage))
@@ -294,6 +294,6 @@ public class RedirectToNoOrg : ComponentBase
         // Drops the stored "OrgCode" and "InvitationToken" entries before leaving, so a later
         // visit does not pick them up again.
         SessionStorage?.RemoveItems(new[] { "OrgCode", "InvitationToken" });
-        NavManager?.NavigateToOrg(invCode,true);
+        NavManager?.NavigateToOrg(orgCode,true);
     }
 }

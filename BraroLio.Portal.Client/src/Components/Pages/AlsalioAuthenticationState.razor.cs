@@ -101,13 +101,13 @@ public class AlsalioAuthenticationState : ComponentBase,IDisposable
 
     private void NavManager_LocationChanged(object sender, LocationChangedEventArgs e)
     {
-        var  selectedOrgId = AlsalioPortalService.OrgCode;
+        var  selectedOrgCode = AlsalioPortalService.OrgCode;
         // The organisation only switches when the selected code is non-empty, differs from the
         // current one and is not "unknown" (in any letter case).
-        if ((selectedOrgId != _orgCode) && (!String.IsNullOrEmpty(selectedOrgId)) &&
-            (!selectedOrgId.Equals("unknown", StringComparison.OrdinalIgnoreCase)))
+        if ((selectedOrgCode != _orgCode) && (!String.IsNullOrEmpty(selectedOrgCode)) &&
+            (!selectedOrgCode.Equals("unknown", StringComparison.OrdinalIgnoreCase)))
         {
-            _orgCode = selectedOrgId;
+            _orgCode = selectedOrgCode;
             Console.WriteLine("GetOrgService [" +_orgCode + "] - OrgChange  ");
             _orgServiceProvider = GetOrgService();
             // The event comes from the navigation manager, so a new render has to be requested

@@ -252,8 +252,8 @@ public class AlsalioMultiGraphToolbar : ComponentBase
             return false;
         }
         
-        var date = dateRange.Start - dateRange.End;
-        var difference = date?.Days;
+        var span = dateRange.Start - dateRange.End;
+        var difference = span?.Days;
 
         // Start minus End is negative for a normal range, so Abs makes the ratio direction-free;
         // e.g. a 400-day span over 365 gives about 1.10, which exceeds 1 and counts as too long,

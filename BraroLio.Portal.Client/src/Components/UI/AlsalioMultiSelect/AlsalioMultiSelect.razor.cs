@@ -432,9 +432,9 @@ public class AlsalioMultiSelect<T> : ComponentBase
             return;
         }
 
-        // True when no selected item shares the Name, so the name reads opposite to its meaning.
-        var hasSameItem = SelectedItems.All(it => !string.Equals(it.Name, listItem.Name, StringComparison.CurrentCultureIgnoreCase));
-        if (hasSameItem)
+        // True when no selected item shares the Name.
+        var isNewItem = SelectedItems.All(it => !string.Equals(it.Name, listItem.Name, StringComparison.CurrentCultureIgnoreCase));
+        if (isNewItem)
         {
             // Validate the item
             var validationResult = ValidateItem(listItem);
