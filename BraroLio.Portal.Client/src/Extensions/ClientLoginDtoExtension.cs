@@ -64,7 +64,7 @@ public static class ClientLoginDtoExtension
     public static UserViewModel ToUserViewModel(this LoginItemDto loginItemDto)
     {
         // This overload maps Orgs to Orgs. It carries no admin or owner flags.
-        var user = new UserViewModel
+        return new UserViewModel
         {
         Name = loginItemDto.Name,
             FirstName = loginItemDto.GivenName,
@@ -80,8 +80,6 @@ public static class ClientLoginDtoExtension
             LoginId = loginItemDto.LoginId,
             DefaultHome = loginItemDto.DefaultHome
     };
-
-        return user;
     }
     
     /// <summary>
@@ -90,7 +88,7 @@ public static class ClientLoginDtoExtension
     /// </summary>
     public static UserViewModel ToUserViewModel(this LoginDataDto loginDataDto)
     {
-        var user = new UserViewModel
+        return new UserViewModel
         {
             Name = loginDataDto.UserName,
             FirstName = loginDataDto.GivenName,
@@ -107,7 +105,5 @@ public static class ClientLoginDtoExtension
             IsOwner = loginDataDto.IsAlsalioOwner,
             DefaultHome = loginDataDto.DefaultHome
         };
-
-        return user;
     }
 }

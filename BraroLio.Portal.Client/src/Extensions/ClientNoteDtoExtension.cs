@@ -9,7 +9,7 @@ public static class ClientNoteDtoExtension
     {
         // A null title becomes an empty subject. Other fields pass through unchanged, including
         // nulls.
-        NoteViewModel noteViewModel = new NoteViewModel()
+        return new NoteViewModel()
         {
             Subject = noteItemDto.Title ?? string.Empty,
             NoteType = noteItemDto.NoteType,
@@ -20,14 +20,12 @@ public static class ClientNoteDtoExtension
             CreatedBy = noteItemDto.CreatedBy,
             CreatedDateTimeUtc = noteItemDto.CreatedDate
         };
-
-        return noteViewModel;
     }
 
     public static NoteViewModel ToNoteViewModel(this NoteDataDto noteDataDto)
     {
         // A null title or content becomes an empty string here. The update stamp stays nullable.
-        NoteViewModel noteViewModel = new NoteViewModel()
+        return new NoteViewModel()
         {
             Subject = noteDataDto.Title ?? string.Empty,
             NoteType = noteDataDto.NoteType,
@@ -41,8 +39,6 @@ public static class ClientNoteDtoExtension
             UpdatedBy = noteDataDto.UpdatedBy,
             UpdatedDateTimeUtc = noteDataDto.UpdatedDate ?? null
         };
-
-        return noteViewModel;
     }
 
     /// <summary>
@@ -51,7 +47,7 @@ public static class ClientNoteDtoExtension
     /// </summary>
     public static NoteUpdateDto ToNoteUpdateDto(this NoteViewModel noteViewModel)
     {
-        NoteUpdateDto noteUpdateDto = new NoteUpdateDto()
+        return new NoteUpdateDto()
         {
             Title = noteViewModel.Subject,
             NoteType = noteViewModel.NoteType,
@@ -60,15 +56,13 @@ public static class ClientNoteDtoExtension
             HtmlContent = noteViewModel.HtmlContent,
             ExternalRef = noteViewModel.ExternalRef
         };
-
-        return noteUpdateDto;
     }
     
     public static NoteCreateDto ToNoteCreateDto(this NoteViewModel noteViewModel)
     {
         // Every text field is made non-null with an empty string before the create request is
         // sent.
-        NoteCreateDto noteCreateDto = new NoteCreateDto()
+        return new NoteCreateDto()
         {
             Title = noteViewModel.Subject ?? "",
             NoteType = noteViewModel.NoteType,
@@ -77,7 +71,5 @@ public static class ClientNoteDtoExtension
             HtmlContent = noteViewModel.HtmlContent ?? "",
             ExternalRef = noteViewModel.ExternalRef ?? ""
         };
-
-        return noteCreateDto;
     }
 }

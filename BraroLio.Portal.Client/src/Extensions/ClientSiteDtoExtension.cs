@@ -89,7 +89,7 @@ public static class ClientSiteDtoExtension
     {
         // This is a field-by-field copy; Labels is assigned as the same reference, so changes to
         // it through the view model are seen through the DTO.
-        var vm = new SiteViewModel
+        return new SiteViewModel
         {
             SiteCode = siteItemDto.SiteCode,
             SiteName = siteItemDto.SiteName,
@@ -99,7 +99,5 @@ public static class ClientSiteDtoExtension
             PhysicalAddress = siteItemDto.PhysicalAddress,
             Labels = siteItemDto.Labels
         };
-
-        return vm;
     }
 }

@@ -74,7 +74,7 @@ public static class ClientUserDtoExtension
     {
         // Role is derived with admin taking precedence: a user flagged both IsAdmin and IsOwner is
         // shown as "Admin".
-        var vm = new UserViewModel
+        return new UserViewModel
         {
             Name = userItemDto.Name,
             Email = userItemDto.Email,
@@ -93,8 +93,6 @@ public static class ClientUserDtoExtension
             IsActive = userItemDto.IsActive,
             DefaultHome = userItemDto.DefaultHome
         };
-
-        return vm;
     }
 
     /// <summary>
@@ -136,7 +134,7 @@ public static class ClientUserDtoExtension
     {
         // Unlike the UserItemDto mapping, Role is not set here; IsAdmin and IsOwner are copied as
         // flags instead.
-        var vm = new UserViewModel
+        return new UserViewModel
         {
             Name = userDataDto.UserName,
             FirstName = userDataDto.GivenName,
@@ -156,7 +154,5 @@ public static class ClientUserDtoExtension
             IsActive = userDataDto.IsActive,
             DefaultHome = userDataDto.DefaultHome
         };
-
-        return vm;
     }
 }

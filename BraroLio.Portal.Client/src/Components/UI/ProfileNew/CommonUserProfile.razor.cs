@@ -837,7 +837,7 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
 
             public static explicit operator UserDisplay(UserDataDto source)
             {
-                var display = new UserDisplay
+                return new UserDisplay
                 {
                     UserName = source.UserName,
                     FirstName = source.GivenName,
@@ -859,13 +859,11 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                     UserId = source.UserId,
                     DefaultHome = source.DefaultHome
                 };
-
-                return display;
             }
 
             public static explicit operator UserDisplay(LoginDataDto source)
             {
-                var display = new UserDisplay
+                return new UserDisplay
                 {
                     UserName = source.UserName,
                     FirstName = source.GivenName,
@@ -883,8 +881,6 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                     UserIdentifier = source.UserIdentifier,
                     DefaultHome = source.DefaultHome
                 };
-
-                return display;
             }
 
             /// <summary>
@@ -893,7 +889,7 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
             /// </summary>
             public static explicit operator UserUpdateDto(UserDisplay source)
             {
-                var dest = new UserUpdateDto
+                return new UserUpdateDto
                 {
                     UserName = string.IsNullOrWhiteSpace(source.UserName) ? null : source.UserName,
                     FamilyName = string.IsNullOrWhiteSpace(source.LastName) ? null : source.LastName,
@@ -904,13 +900,11 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                     PictureUrl = string.IsNullOrWhiteSpace(source.ImageUrl) ? null : source.ImageUrl,
                     DefaultHome = source.DefaultHome
                 };
-
-                return dest;
             }
 
             public static explicit operator LoginUpdateDto(UserDisplay source)
             {
-                var dest = new LoginUpdateDto
+                return new LoginUpdateDto
                 {
                     UserName = string.IsNullOrWhiteSpace(source.UserName) ? null : source.UserName,
                     FamilyName = string.IsNullOrWhiteSpace(source.LastName) ? null : source.LastName,
@@ -921,8 +915,6 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
                     PictureUrl = string.IsNullOrWhiteSpace(source.ImageUrl) ? null : source.ImageUrl,
                     DefaultHome = source.DefaultHome
                 };
-
-                return dest;
             }
         }
 
