@@ -125,9 +125,7 @@ namespace BraroLio.Portal.Client.Components.Pages
         {
             if (rowClickEvent.Item != null)
             {
-                var item = rowClickEvent.Item;
-
-                GridPageParameters?.OnRowClick?.Invoke(item);
+                GridPageParameters?.OnRowClick?.Invoke(rowClickEvent.Item);
             }
         }
 

@@ -20,8 +20,7 @@ public class AlsalioOrgPage : MenuPageComponentBase
     {
         await base.OnInitializedAsync();
         // The base initialisation runs first so the access check can rely on whatever it sets up.
-        var oPermission = await IsValidAccess();
-        if (!oPermission)
+        if (!await IsValidAccess())
         {
             // The page still renders after this call, but AuthorizeView hides its content from
             // users outside Roles.

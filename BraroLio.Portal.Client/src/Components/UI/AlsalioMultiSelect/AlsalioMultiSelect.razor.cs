@@ -476,10 +476,9 @@ public class AlsalioMultiSelect<T> : ComponentBase
         }
         else
         {
-            var errorValue = SelectedItems?.Where(it => !it.IsValid)
+            errorList = SelectedItems?.Where(it => !it.IsValid)
                 .Select(itm => itm.ValidationMessage)
                 .ToList() ?? [];
-            errorList = errorValue;
         }
 
 

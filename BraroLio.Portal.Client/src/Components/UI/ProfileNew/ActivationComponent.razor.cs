@@ -194,9 +194,8 @@ public class ActivationComponent:ComponentBase
     private void SetModelFromData(CommonUserProfile.UserDisplay data)
     {
         DisplayUser = data;
-        var initiator = DisplayUser;
         // Stamps the viewer's claim name onto the returned record before it goes to the parent.
-        initiator.LoginUserName = _orgService?.ClaimsPrincipal?.Name() ?? string.Empty;
+        DisplayUser.LoginUserName = _orgService?.ClaimsPrincipal?.Name() ?? string.Empty;
         if (ContentType != ProfileContentType.MyProfile)
         {
             // The parent refresh is not awaited, so it may still be running when this method
