@@ -225,7 +225,7 @@ namespace BraroLio.Portal.Client.Shared
                 bar.AddAttribute(5, "Src", ImageUrl);
                 bar.AddAttribute(6, "Alt", "");
                 bar.AddAttribute(7, "Class", "ms-10 ps-5");
-                bar.AddAttribute(8, "Height", (int?)32);
+                bar.AddAttribute(8, "Height", 32);
                 bar.CloseComponent();
 
                 bar.OpenComponent<MudSpacer>(9);

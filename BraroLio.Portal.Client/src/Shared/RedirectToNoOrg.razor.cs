@@ -154,7 +154,7 @@ public class RedirectToNoOrg : ComponentBase
 
         builder.OpenComponent<AlsalioText>(43);
         builder.AddComponentParameter(44, "Typo", Typo.h4);
-        builder.AddComponentParameter(45, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+        builder.AddComponentParameter(45, "FontWeight", TextFontWeight.Bold);
         builder.AddComponentParameter(46, "Style", "text-align:center;width:100%");
         builder.AddAttribute(47, "ChildContent", (RenderFragment)(text => text.AddContent(48, "Enter Your Invitation Code ")));
         builder.CloseComponent();

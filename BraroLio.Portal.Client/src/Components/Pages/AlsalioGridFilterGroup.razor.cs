@@ -84,7 +84,7 @@ namespace BraroLio.Portal.Client.Components.Pages
               itemBuilder.AddComponentParameter(9, "BreakLine", item.BreakLine);
               itemBuilder.AddComponentParameter(10, "SpaceAhead", item.SpaceAhead);
               itemBuilder.AddComponentParameter(11, "Width", item.Width);
-              itemBuilder.AddComponentParameter(12, "FilterType", (AlsalioGridFilterType?)item.FilterType);
+              itemBuilder.AddComponentParameter(12, "FilterType", item.FilterType);
               itemBuilder.AddComponentParameter(13, "Label", item.Label);
               itemBuilder.AddComponentParameter(14, "CustomTemplate", item.CustomTemplate);
               // The lambda captures the item so each filter reports its own value to OnValueChange

@@ -78,7 +78,7 @@ namespace BraroLio.Portal.Client.Components.Pages
                     {
                         titleBuilder.OpenComponent<AlsalioText>(9);
                         titleBuilder.AddComponentParameter(10, "Typo", Typo.h3);
-                        titleBuilder.AddComponentParameter(11, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+                        titleBuilder.AddComponentParameter(11, "FontWeight", TextFontWeight.Bold);
                         titleBuilder.AddAttribute(12, "ChildContent", (RenderFragment)(textBuilder =>
                         {
                             textBuilder.AddContent(13, Title);

@@ -62,9 +62,8 @@ public class AlsalioSimpleGridPage : ComponentBase
                     b3.AddAttribute(21, "Headings", Headings);
                     b3.AddAttribute(22, "Rows", Rows);
                     b3.AddAttribute(23, "Dense", true);
-                    // The cast to bool? matches the type of NoSearch; rendering fails if the
-                    // attribute value does not match the parameter type.
-                    b3.AddAttribute(24, "NoSearch", (bool?)true);
+                    // NoSearch is a bool? parameter; a boxed bool sets it, as a boxed bool? is one.
+                    b3.AddAttribute(24, "NoSearch", true);
                     b3.CloseComponent();
                 }));
                 b2.CloseComponent();

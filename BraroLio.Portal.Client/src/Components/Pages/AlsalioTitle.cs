@@ -30,7 +30,7 @@ public class AlsalioTitle : ComponentBase
 
             builder.OpenComponent<AlsalioText>(2);
             builder.AddAttribute(3, "Typo", Typo.h3);
-            builder.AddAttribute(4, "FontWeight", (TextFontWeight?)TextFontWeight.ExtraBold);
+            builder.AddAttribute(4, "FontWeight", TextFontWeight.ExtraBold);
             builder.AddAttribute(5, "ChildContent", (RenderFragment)(b =>
             {
                 b.AddContent(6, Title);

@@ -66,12 +66,11 @@ namespace BraroLio.Portal.Client.Components.Pages
             // between renders.
             builder.OpenComponent<MudDataGrid<T>>(0);
             builder.AddComponentParameter(1, "EditDialogOptions", EditDialogOptions);
-            // MudDataGrid declares these as nullable enum parameters, so the cast keeps the
-            // parameter type matching.
-            builder.AddComponentParameter(2, "EditMode", (DataGridEditMode?)EditMode);
+            // MudDataGrid declares these as nullable enum parameters; a boxed enum value sets them.
+            builder.AddComponentParameter(2, "EditMode", EditMode);
             builder.AddComponentParameter(3, "ReadOnly", ReadOnly);
             // Editing only starts when a row or cell calls it explicitly, never on a click.
-            builder.AddComponentParameter(4, "EditTrigger", (DataGridEditTrigger?)DataGridEditTrigger.Manual);
+            builder.AddComponentParameter(4, "EditTrigger", DataGridEditTrigger.Manual);
             builder.AddComponentParameter(5, "CommittedItemChanges",
                 EventCallback.Factory.Create<T>(this, item => OnCommittedItemChanges.InvokeAsync(item)));
             builder.AddComponentParameter(6, "CanceledEditingItem",
@@ -83,7 +82,7 @@ namespace BraroLio.Portal.Client.Components.Pages
             builder.AddComponentParameter(8, "MultiSelection", true);
             builder.AddComponentParameter(9, "SelectedItemsChanged",
                 EventCallback.Factory.Create<HashSet<T>>(this, new Action<HashSet<T>>(SelectedItemsChanged)));
-            builder.AddComponentParameter(10, "Items", (IEnumerable<T>?)Items);
+            builder.AddComponentParameter(10, "Items", Items);
             builder.AddComponentParameter(11, "Elevation", 0);
             builder.AddComponentParameter(12, "Virtualize", Virtualize);
             builder.AddComponentParameter(13, "Height", GridHeight);

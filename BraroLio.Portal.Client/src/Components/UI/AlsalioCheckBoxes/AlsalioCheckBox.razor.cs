@@ -85,8 +85,8 @@ public class AlsalioCheckBox: ComponentBase
             // In read-only mode the checked colour falls back to Default so the box does not look
             // active; the unchecked colour is not changed.
             itemBuilder.AddComponentParameter(22, "Color", ReadOnly ? Color.Default : PrimaryColor);
-            // MudCheckBox takes a nullable colour here, so the value is cast to Color?.
-            itemBuilder.AddComponentParameter(23, "UnCheckedColor", (Color?)UncheckedColor);
+            // MudCheckBox takes a nullable colour here; a boxed Color sets it.
+            itemBuilder.AddComponentParameter(23, "UnCheckedColor", UncheckedColor);
             itemBuilder.AddComponentParameter(24, "Error", Error);
             itemBuilder.AddComponentParameter(25, "ErrorText", ErrorText);
             itemBuilder.AddComponentParameter(26, "RequiredError", RequiredError);

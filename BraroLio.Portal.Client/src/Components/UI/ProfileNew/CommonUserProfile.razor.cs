@@ -329,8 +329,8 @@ namespace BraroLio.Portal.Client.Components.UI.ProfileNew
             {
                 stack.OpenComponent<MudImage>(4);
                 stack.AddComponentParameter(5, "Src", DisplayUser.ImageUrl);
-                stack.AddComponentParameter(6, "Width", (int?)150);
-                stack.AddComponentParameter(7, "Height", (int?)150);
+                stack.AddComponentParameter(6, "Width", 150);
+                stack.AddComponentParameter(7, "Height", 150);
                 stack.AddComponentParameter(8, "ObjectFit", ObjectFit.Cover);
                 stack.CloseComponent();
 
