@@ -535,7 +535,7 @@ public class Accounts : MenuPageComponentBase
             builder.OpenComponent<AlsalioText>(60);
             builder.AddComponentParameter(61, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(62, "Style", "margin-top: 2px");
-            builder.AddComponentParameter(63, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+            builder.AddComponentParameter(63, "FontWeight", TextFontWeight.Medium);
             builder.AddAttribute(64, "ChildContent", (RenderFragment)(textBuilder =>
             {
                 textBuilder.AddContent(65, _accountSelected.Count);
@@ -557,7 +557,7 @@ public class Accounts : MenuPageComponentBase
             builder.OpenComponent<AlsalioText>(74);
             builder.AddComponentParameter(75, "ThemeColor", Theme?.PaletteLight.TextSecondary);
             builder.AddComponentParameter(76, "Style", "margin-top: 2px");
-            builder.AddComponentParameter(77, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+            builder.AddComponentParameter(77, "FontWeight", TextFontWeight.Medium);
             builder.AddAttribute(78, "ChildContent", (RenderFragment)(textBuilder =>
             {
                 // Counts the loaded rows only, not the server's total.
@@ -613,7 +613,7 @@ public class Accounts : MenuPageComponentBase
             // Pagination is turned off, so ItemsPerPage has no visible effect here. The list
             // scrolls within MaxHeight instead.
             menuBuilder.AddComponentParameter(106, "ItemsPerPage", 6);
-            menuBuilder.AddComponentParameter(107, "Items", (IEnumerable<LabelViewModel>)_labels);
+            menuBuilder.AddComponentParameter(107, "Items", _labels);
             menuBuilder.AddComponentParameter(108, "SearchFields", new List<string> { "LabelName" });
             menuBuilder.AddAttribute(109, "ItemTemplate", (RenderFragment<LabelViewModel>)BuildLabelOption);
             menuBuilder.CloseComponent();

@@ -338,28 +338,28 @@ namespace BraroLio.Portal.Client.Pages.Accounts
             // Each filter uses six sequence numbers starting at 36, 42, 48 and 54; the balance
             // filter needs one more for its DataList.
             builder.OpenComponent<AlsalioGridFilter>(36);
-            builder.AddComponentParameter(37, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.MultiSelect);
+            builder.AddComponentParameter(37, "FilterType", AlsalioGridFilterType.MultiSelect);
             builder.AddComponentParameter(38, "Label", "Account Status");
             builder.AddComponentParameter(39, "ValuesChanged", (Func<string, Task>)OnFilterValueChanged_AccountStatus);
             builder.AddComponentReferenceCapture(40, value => _alsalioGridFilterAccountStatus = (AlsalioGridFilter)value);
             builder.CloseComponent();
 
             builder.OpenComponent<AlsalioGridFilter>(42);
-            builder.AddComponentParameter(43, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.Input);
+            builder.AddComponentParameter(43, "FilterType", AlsalioGridFilterType.Input);
             builder.AddComponentParameter(44, "Label", "Suburb");
             builder.AddComponentParameter(45, "ValuesChanged", (Func<string, Task>)OnFilterValueChanged_Suburb);
             builder.AddComponentReferenceCapture(46, value => _alsalioGridFilterSuburb = (AlsalioGridFilter)value);
             builder.CloseComponent();
 
             builder.OpenComponent<AlsalioGridFilter>(48);
-            builder.AddComponentParameter(49, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.Input);
+            builder.AddComponentParameter(49, "FilterType", AlsalioGridFilterType.Input);
             builder.AddComponentParameter(50, "Label", "PostCode");
             builder.AddComponentParameter(51, "ValuesChanged", (Func<string, Task>)OnFilterValueChanged_PostCode);
             builder.AddComponentReferenceCapture(52, value => _alsalioGridFilterPostCode = (AlsalioGridFilter)value);
             builder.CloseComponent();
 
             builder.OpenComponent<AlsalioGridFilter>(54);
-            builder.AddComponentParameter(55, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.Select);
+            builder.AddComponentParameter(55, "FilterType", AlsalioGridFilterType.Select);
             builder.AddComponentParameter(56, "Label", "Account Balance");
             // The two choices offered here are passed on unchanged as the Balance filter value.
             builder.AddComponentParameter(57, "DataList", new List<string> { "Zero", "Negative" });

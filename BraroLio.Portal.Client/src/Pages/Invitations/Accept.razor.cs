@@ -135,7 +135,7 @@ namespace BraroLio.Portal.Client.Pages.Invitations
                                 greeting.OpenComponent<AlsalioText>(29);
                                 greeting.AddComponentParameter(30, "Class", "mb-5 mt-5 mx-2");
                                 greeting.AddComponentParameter(31, "Typo", Typo.body1);
-                                greeting.AddComponentParameter(32, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+                                greeting.AddComponentParameter(32, "FontWeight", TextFontWeight.Bold);
                                 greeting.AddComponentParameter(33, "Style", "text-align:center");
                                 greeting.AddAttribute(34, "ChildContent", (RenderFragment)(text =>
                                 {

@@ -339,7 +339,7 @@ namespace BraroLio.Portal.Client.Pages.Report
         private void BuildFilters(RenderTreeBuilder builder)
         {
             builder.OpenComponent<AlsalioGridFilter>(0);
-            builder.AddComponentParameter(1, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.Select);
+            builder.AddComponentParameter(1, "FilterType", AlsalioGridFilterType.Select);
             builder.AddComponentParameter(2, "Label", "Days Overdue");
             builder.AddComponentParameter(3, "ValuesChanged", (Func<string, Task>)OnFilterValueChanged_Overdues);
             builder.AddComponentParameter(4, "DataList", OverDues.Select(x => x.Key).ToList());
@@ -347,7 +347,7 @@ namespace BraroLio.Portal.Client.Pages.Report
             builder.CloseComponent();
 
             builder.OpenComponent<AlsalioGridFilter>(6);
-            builder.AddComponentParameter(7, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.Select);
+            builder.AddComponentParameter(7, "FilterType", AlsalioGridFilterType.Select);
             builder.AddComponentParameter(8, "ValuesChanged", (Func<string, Task>)OnFilterValueChanged_AccountBalance);
             builder.AddComponentParameter(9, "Label", "Account Balance");
             builder.AddComponentParameter(10, "DataList", AccountBalanceFilter.Select(x => x.Key).ToList());
@@ -355,7 +355,7 @@ namespace BraroLio.Portal.Client.Pages.Report
             builder.CloseComponent();
 
             builder.OpenComponent<AlsalioGridFilter>(12);
-            builder.AddComponentParameter(13, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.DateTime);
+            builder.AddComponentParameter(13, "FilterType", AlsalioGridFilterType.DateTime);
             builder.AddComponentParameter(14, "Label", "Invoice Billed From");
             builder.AddComponentParameter(15, "DateChanged", (Func<DateTime?, Task>)OnFilterValueChanged_InvoiceBilledFrom);
             // The upper bound is read from the captured "to" filter on each render. It is null on
@@ -369,7 +369,7 @@ namespace BraroLio.Portal.Client.Pages.Report
             builder.CloseComponent();
 
             builder.OpenComponent<AlsalioGridFilter>(18);
-            builder.AddComponentParameter(19, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.DateTime);
+            builder.AddComponentParameter(19, "FilterType", AlsalioGridFilterType.DateTime);
             builder.AddComponentParameter(20, "Label", "Invoice Billed To");
             builder.AddComponentParameter(21, "DateChanged", (Func<DateTime?, Task>)OnFilterValueChanged_InvoiceBilledTo);
             // The lower bound comes from the captured "from" filter in the same way. It is null

@@ -99,7 +99,7 @@ public class AlsalioFileDownloadRequest : ComponentBase, IDisposable
             builder.OpenComponent<AlsalioText>(9);
             builder.AddAttribute(10, "Style", "margin-bottom: 10px");
             builder.AddAttribute(11, "Typo", Typo.h5);
-            builder.AddAttribute(12, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
+            builder.AddAttribute(12, "FontWeight", TextFontWeight.SemiBold);
             builder.AddAttribute(13, "Color", Color.Primary);
             builder.AddAttribute(14, "ChildContent", (RenderFragment)(content => content.AddContent(0, "Job status")));
             builder.CloseComponent();

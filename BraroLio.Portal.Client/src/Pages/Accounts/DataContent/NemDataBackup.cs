@@ -174,7 +174,7 @@ public class NemDataBackup : ComponentBase
             __builder2.AddMarkupContent(81, "<div></div>\r\n    ");
             __builder2.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(82);
             __builder2.AddComponentParameter(83, "Typo", Typo.subtitle2);
-            __builder2.AddComponentParameter(84, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+            __builder2.AddComponentParameter(84, "FontWeight", TextFontWeight.Medium);
             __builder2.AddComponentParameter(85, "Style", "color: var(--mud-palette-text-secondary);");
             __builder2.AddAttribute(86, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                 __builder3.AddContent(87, "Existing files: 165/1312");
@@ -194,7 +194,7 @@ public class NemDataBackup : ComponentBase
                     $" cursor: pointer"
                 ));
                 __builder2.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(93);
-                __builder2.AddComponentParameter(94, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+                __builder2.AddComponentParameter(94, "FontWeight", TextFontWeight.Medium);
                 __builder2.AddComponentParameter(95, "Typo", Typo.body1);
                 __builder2.AddAttribute(96, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                     __builder3.AddContent(97, item.Month);
@@ -203,7 +203,7 @@ public class NemDataBackup : ComponentBase
                 __builder2.CloseComponent();
                 __builder2.AddMarkupContent(98, "\r\n                ");
                 __builder2.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(99);
-                __builder2.AddComponentParameter(100, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
+                __builder2.AddComponentParameter(100, "FontWeight", TextFontWeight.SemiBold);
                 __builder2.AddComponentParameter(101, "Typo", Typo.body2);
                 __builder2.AddComponentParameter(102, "Style", "color: var(--mud-palette-text-secondary);");
                 __builder2.AddAttribute(103, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
@@ -222,7 +222,7 @@ public class NemDataBackup : ComponentBase
             __builder2.OpenElement(108, "div");
             __builder2.AddAttribute(109, "style", "margin-top: 12px");
             __builder2.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(110);
-            __builder2.AddComponentParameter(111, "FontWeight", (TextFontWeight?)TextFontWeight.Regular);
+            __builder2.AddComponentParameter(111, "FontWeight", TextFontWeight.Regular);
             __builder2.AddComponentParameter(112, "Typo", Typo.subtitle2);
             __builder2.AddComponentParameter(113, "Style", "color: var(--mud-palette-text-secondary);");
             __builder2.AddAttribute(114, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
@@ -308,7 +308,7 @@ public class NemDataBackup : ComponentBase
         __builder.AddAttribute(152, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(153);
             __builder2.AddComponentParameter(154, "Typo", Typo.subtitle2);
-            __builder2.AddComponentParameter(155, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+            __builder2.AddComponentParameter(155, "FontWeight", TextFontWeight.Medium);
             __builder2.AddComponentParameter(156, "Style", "color: var(--mud-palette-text-secondary);");
             __builder2.AddAttribute(157, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                 __builder3.AddContent(158, "Existing files: 165/1312");
@@ -395,7 +395,7 @@ public class NemDataBackup : ComponentBase
         __builder.AddAttribute(206, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
             __builder2.OpenComponent<global::BraroLio.Portal.Controls.AlsalioText>(207);
             __builder2.AddComponentParameter(208, "Typo", Typo.subtitle2);
-            __builder2.AddComponentParameter(209, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+            __builder2.AddComponentParameter(209, "FontWeight", TextFontWeight.Medium);
             __builder2.AddComponentParameter(210, "Style", "color: var(--mud-palette-text-secondary); margin: 12px 0");
             __builder2.AddAttribute(211, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
                 __builder3.AddContent(212, "Existing files: 165/1312");

@@ -176,7 +176,7 @@ public class SiteMeterNodeWidget : ComponentBase
         {
             // When not bold, FontWeight is omitted rather than set, which leaves AlsalioText's
             // default weight in place.
-            builder.AddComponentParameter(2, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+            builder.AddComponentParameter(2, "FontWeight", TextFontWeight.Bold);
         }
         builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(child => child.AddContent(0, content)));
         builder.CloseComponent();

@@ -118,7 +118,7 @@ public class SiteTypeNodeWidget : ComponentBase
         builder.AddComponentParameter(1, "Typo", typo);
         if (bold)
         {
-            builder.AddComponentParameter(2, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+            builder.AddComponentParameter(2, "FontWeight", TextFontWeight.Bold);
         }
         builder.AddComponentParameter(3, "ChildContent", (RenderFragment)(child => child.AddContent(0, content)));
         builder.CloseComponent();

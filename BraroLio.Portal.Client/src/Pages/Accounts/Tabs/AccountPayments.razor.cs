@@ -185,7 +185,7 @@ public class AccountPayments: ComponentBase
     private void BuildFilters(RenderTreeBuilder builder)
     {
         builder.OpenComponent<AlsalioGridFilter>(30);
-        builder.AddComponentParameter(31, "FilterType", (AlsalioGridFilterType?)AlsalioGridFilterType.DateTime);
+        builder.AddComponentParameter(31, "FilterType", AlsalioGridFilterType.DateTime);
         builder.AddComponentParameter(32, "Label", "Transaction Date");
         builder.AddComponentParameter(33, "DateChanged", new Func<DateTime?, Task>(OnFilterValueChanged_TransactionDate));
         builder.AddComponentReferenceCapture(34, value => _alsalioGridFilterTransactionDate = (AlsalioGridFilter)value);

@@ -706,7 +706,7 @@ public class Groups : ComponentBase
                     foreach (GroupTypeEnum groupType in Enum.GetValues(typeof(GroupTypeEnum)))
                     {
                         selectBuilder.OpenComponent<MudSelectItem<GroupTypeEnum?>>(99);
-                        selectBuilder.AddComponentParameter(100, "Value", (GroupTypeEnum?)groupType);
+                        selectBuilder.AddComponentParameter(100, "Value", groupType);
                         selectBuilder.AddAttribute(101, "ChildContent", (RenderFragment)(itemBuilder =>
                         {
                             itemBuilder.AddContent(102, groupType.GetDescription());
@@ -810,7 +810,7 @@ public class Groups : ComponentBase
 
         builder.OpenComponent<AlsalioText>(158);
         builder.AddComponentParameter(159, "Typo", Typo.body2);
-        builder.AddComponentParameter(160, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
+        builder.AddComponentParameter(160, "FontWeight", TextFontWeight.SemiBold);
         builder.AddComponentParameter(161, "ThemeColor", this.Theme?.PaletteLight.TextSecondary);
         builder.AddAttribute(162, "ChildContent", (RenderFragment)(textBuilder =>
         {

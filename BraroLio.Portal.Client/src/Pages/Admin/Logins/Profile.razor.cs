@@ -86,7 +86,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Logins
 
                         item.OpenComponent<AlsalioText>(22);
                         item.AddComponentParameter(23, "Typo", Typo.body2);
-                        item.AddComponentParameter(24, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
+                        item.AddComponentParameter(24, "FontWeight", TextFontWeight.SemiBold);
                         item.AddComponentParameter(25, "ThemeColor", Theme?.PaletteLight.TextSecondary);
                         item.AddAttribute(26, "ChildContent", (RenderFragment)(text =>
                         {

@@ -124,7 +124,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing
 			builder.OpenComponent<BraroLio.Portal.Controls.AlsalioText>(2);
 			builder.AddComponentParameter(3, "Class", "buy-selector-dialog-content");
 			builder.AddComponentParameter(4, "Typo", Typo.h6);
-			builder.AddComponentParameter(5, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
+			builder.AddComponentParameter(5, "FontWeight", TextFontWeight.SemiBold);
 			builder.AddComponentParameter(6, "ChildContent", (RenderFragment)(title => title.AddContent(0, "Verify OTP ")));
 			builder.CloseComponent();
 			builder.CloseElement();

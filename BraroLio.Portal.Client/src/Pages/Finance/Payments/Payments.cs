@@ -98,7 +98,7 @@ public class Payments : MenuPageComponentBase
     {
         __builder.OpenComponent<AlsalioSecurePage>(0);
         __builder.AddAttribute(1, "Org", (object?)OrgCode);
-        __builder.AddAttribute(2, "Permission", (object?)Permission.ReadWrite);
+        __builder.AddAttribute(2, "Permission", Permission.ReadWrite);
         __builder.AddAttribute(3, "Resource", (object?)"/org/finance");
         __builder.AddAttribute(4, "OnSecuredAsync", (Func<OrgService, Task>)OnSecuredAsync);
         __builder.AddAttribute(5, "ChildContent", (RenderFragment)(__builder1 =>
@@ -130,8 +130,8 @@ public class Payments : MenuPageComponentBase
                         {
                             __builder5.OpenComponent<MudButton>(25);
                             __builder5.AddAttribute(26, nameof(MudButton.OnClick), EventCallback.Factory.Create<MouseEventArgs>(this, OnLookupItems));
-                            __builder5.AddAttribute(27, nameof(MudButton.Variant), (object?)Variant.Filled);
-                            __builder5.AddAttribute(28, nameof(MudButton.Color), (object?)Color.Primary);
+                            __builder5.AddAttribute(27, nameof(MudButton.Variant), Variant.Filled);
+                            __builder5.AddAttribute(28, nameof(MudButton.Color), Color.Primary);
                             __builder5.AddAttribute(29, "ChildContent", (RenderFragment)(__builder6 =>
                             {
                                 __builder6.AddContent(30, "Search payments");
@@ -158,7 +158,7 @@ public class Payments : MenuPageComponentBase
                     if (_loading)
                     {
                         __builder3.OpenComponent<MudProgressLinear>(35);
-                        __builder3.AddAttribute(36, nameof(MudProgressLinear.Color), (object?)MudBlazor.Color.Primary);
+                        __builder3.AddAttribute(36, nameof(MudProgressLinear.Color), MudBlazor.Color.Primary);
                         __builder3.AddAttribute(37, nameof(MudProgressLinear.Indeterminate), true);
                         __builder3.CloseComponent();
                     }
@@ -204,7 +204,7 @@ public class Payments : MenuPageComponentBase
                                     __builder5.OpenElement(55, "div");
                                     __builder5.AddAttribute(56, "style", "padding: 14px; display: flex");
                                     __builder5.OpenComponent<MudIcon>(57);
-                                    __builder5.AddAttribute(58, "Size", (object?)MudBlazor.Size.Small);
+                                    __builder5.AddAttribute(58, "Size", MudBlazor.Size.Small);
                                     __builder5.AddAttribute(59, "Style", "margin:4px 10px 0 0");
                                     __builder5.AddAttribute(60, "Icon", "<path d=\"M0 0h24v24H0V0z\" fill=\"none\"/><path d=\"M4 10.5c-.83 0-1.5.67-1.5 1.5s.67 1.5 1.5 1.5 1.5-.67 1.5-1.5-.67-1.5-1.5-1.5zm0-6c-.83 0-1.5.67-1.5 1.5S3.17 7.5 4 7.5 5.5 6.83 5.5 6 4.83 4.5 4 4.5zm0 12c-.83 0-1.5.68-1.5 1.5s.68 1.5 1.5 1.5 1.5-.68 1.5-1.5-.67-1.5-1.5-1.5zM7 19h14v-2H7v2zm0-6h14v-2H7v2zm0-8v2h14V5H7z\"/>");
                                     __builder5.CloseComponent();
@@ -224,7 +224,7 @@ public class Payments : MenuPageComponentBase
                                     {
                                         __builder5.OpenComponent<MudLink>(69);
                                         __builder5.AddAttribute(70, nameof(MudLink.Style), "margin: 2px 0 0 10px");
-                                        __builder5.AddAttribute(71, nameof(MudLink.Color), (object?)MudBlazor.Color.Primary);
+                                        __builder5.AddAttribute(71, nameof(MudLink.Color), MudBlazor.Color.Primary);
                                         __builder5.AddAttribute(72, nameof(MudLink.OnClick), EventCallback.Factory.Create<MouseEventArgs>(this, OnLoadMore));
                                         __builder5.AddAttribute(73, "ChildContent", (RenderFragment)(__builder6 =>
                                         {

@@ -292,8 +292,8 @@ public class AddUserToGroupOverlay : ComponentBase
             image.OpenComponent<MudImage>(45);
             image.AddComponentParameter(46, "ObjectFit", ObjectFit.Cover);
             image.AddComponentParameter(47, "Src", context.Item.PictureUrl);
-            image.AddComponentParameter(48, "Width", (int?)30);
-            image.AddComponentParameter(49, "Height", (int?)30);
+            image.AddComponentParameter(48, "Width", 30);
+            image.AddComponentParameter(49, "Height", 30);
             image.AddComponentParameter(50, "Style", "border-radius: 100px");
             image.CloseComponent();
         }));

@@ -505,7 +505,7 @@ public class Contracts : ComponentBase
 
             toolbar.OpenComponent<AlsalioText>(53);
             toolbar.AddComponentParameter(54, "Style", "margin-top: 2px");
-            toolbar.AddComponentParameter(55, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+            toolbar.AddComponentParameter(55, "FontWeight", TextFontWeight.Bold);
             toolbar.AddAttribute(56, "ChildContent", (RenderFragment)(text =>
             {
                 // The count is the number of rows loaded so far, not the total on the server.

@@ -519,7 +519,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 						summary.OpenComponent<AlsalioText>(37);
 						summary.AddComponentParameter(38, "Class", "buy-selector-dialog-content");
 						summary.AddComponentParameter(39, "Typo", Typo.h6);
-						summary.AddComponentParameter(40, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+						summary.AddComponentParameter(40, "FontWeight", TextFontWeight.Bold);
 						summary.AddAttribute(41, "ChildContent", (RenderFragment)(title => title.AddContent(42, "New Progressive Purchase Nomination")));
 						summary.CloseComponent();
 						summary.CloseElement();
@@ -731,7 +731,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 									field.AddComponentParameter(181, "HideSpinButtons", true);
 									field.AddComponentParameter(182, "Variant", Variant.Outlined);
 									field.AddComponentParameter(183, "Format", "F0");
-									field.AddComponentParameter(184, "Min", (int?)0);
+									field.AddComponentParameter(184, "Min", 0);
 									field.AddComponentParameter(185, "Margin", Margin.Dense);
 									field.AddComponentParameter(186, "Required", true);
 									field.AddComponentParameter(187, "RequiredError", "Volume is Required");
@@ -776,9 +776,9 @@ public class BuyPurchaseOrderDialog : ComponentBase
 									// The end date can only be edited after "Good For Day" is
 									// unchecked.
 									field.AddComponentParameter(216, "Disabled", IsGoodDate);
-									field.AddComponentParameter(217, "MinDate", (DateTime?)DateTime.Today);
+									field.AddComponentParameter(217, "MinDate", DateTime.Today);
 									field.AddComponentParameter(218, "Required", true);
-									field.AddComponentParameter(219, "MaxDate", (DateTime?)DateTime.MaxValue);
+									field.AddComponentParameter(219, "MaxDate", DateTime.MaxValue);
 									field.AddComponentParameter(220, "Date", _endDate);
 									field.AddComponentParameter(221, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, value => _endDate = value));
 									field.CloseComponent();
@@ -816,7 +816,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 									field.AddComponentParameter(237, "HideSpinButtons", true);
 									field.AddComponentParameter(238, "Variant", Variant.Outlined);
 									field.AddComponentParameter(239, "Format", "F0");
-									field.AddComponentParameter(240, "Min", (int?)0);
+									field.AddComponentParameter(240, "Min", 0);
 									field.AddComponentParameter(241, "Margin", Margin.Dense);
 									field.AddComponentParameter(242, "Validation", new Func<int?, string?>(ValidateEcRequestedVolume));
 									field.AddComponentParameter(243, "Value", selectedPPOrderDetails.Volume);
@@ -834,8 +834,8 @@ public class BuyPurchaseOrderDialog : ComponentBase
 									field.AddComponentParameter(250, "HideSpinButtons", true);
 									field.AddComponentParameter(251, "Variant", Variant.Outlined);
 									field.AddComponentParameter(252, "Margin", Margin.Dense);
-									field.AddComponentParameter(253, "Min", (int?)0);
-									field.AddComponentParameter(254, "Max", (int?)100);
+									field.AddComponentParameter(253, "Min", 0);
+									field.AddComponentParameter(254, "Max", 100);
 									field.AddComponentParameter(255, "Validation", new Func<int?, string?>(ValidateEcVolumePercentage));
 									field.AddComponentParameter(256, "Value", selectedPPOrderDetails.VolumePercentage);
 									field.AddComponentParameter(257, "ValueChanged", EventCallback.Factory.Create<int?>(this, value => selectedPPOrderDetails.VolumePercentage = value));
@@ -904,7 +904,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 										field.AddComponentParameter(292, "HideSpinButtons", true);
 										field.AddComponentParameter(293, "Variant", Variant.Outlined);
 										field.AddComponentParameter(294, "Format", "F0");
-										field.AddComponentParameter(295, "Min", (int?)0);
+										field.AddComponentParameter(295, "Min", 0);
 										field.AddComponentParameter(296, "Margin", Margin.Dense);
 										field.AddComponentParameter(297, "Required", true);
 										field.AddComponentParameter(298, "RequiredError", "Volume voluntary is required");
@@ -924,7 +924,7 @@ public class BuyPurchaseOrderDialog : ComponentBase
 										field.AddComponentParameter(308, "HideSpinButtons", true);
 										field.AddComponentParameter(309, "Variant", Variant.Outlined);
 										field.AddComponentParameter(310, "Format", "F2");
-										field.AddComponentParameter(311, "Min", (decimal?)0m);
+										field.AddComponentParameter(311, "Min", 0m);
 										field.AddComponentParameter(312, "Margin", Margin.Dense);
 										field.AddComponentParameter(313, "Required", true);
 										field.AddComponentParameter(314, "RequiredError", "Voluntary price is required");

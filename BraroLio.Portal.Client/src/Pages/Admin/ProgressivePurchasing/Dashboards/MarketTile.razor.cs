@@ -119,7 +119,7 @@ public class MarketTile : AlsalioControlComponentBase {
 		var textStyle = $"color: {Theme?.PaletteLight.PrimaryContrastText};";
 
 		builder.OpenComponent<AlsalioText>(14);
-		builder.AddComponentParameter(15, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+		builder.AddComponentParameter(15, "FontWeight", TextFontWeight.Medium);
 		builder.AddComponentParameter(16, "style", textStyle);
 		builder.AddComponentParameter(17, "Typo", Typo.h6);
 		builder.AddComponentParameter(18, "Align", Align.Center);
@@ -139,7 +139,7 @@ public class MarketTile : AlsalioControlComponentBase {
 		else if (Price.HasValue)
 		{
 			builder.OpenComponent<AlsalioText>(25);
-			builder.AddComponentParameter(26, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+			builder.AddComponentParameter(26, "FontWeight", TextFontWeight.Bold);
 			builder.AddComponentParameter(27, "style", textStyle);
 			builder.AddComponentParameter(28, "Typo", Typo.h4);
 			builder.AddComponentParameter(29, "Align", Align.Center);
@@ -154,7 +154,7 @@ public class MarketTile : AlsalioControlComponentBase {
 		else if (Volume.HasValue)
 		{
 			builder.OpenComponent<AlsalioText>(41);
-			builder.AddComponentParameter(42, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+			builder.AddComponentParameter(42, "FontWeight", TextFontWeight.Bold);
 			builder.AddComponentParameter(43, "style", textStyle);
 			builder.AddComponentParameter(44, "Typo", Typo.h4);
 			builder.AddComponentParameter(45, "Align", Align.Center);
@@ -167,7 +167,7 @@ public class MarketTile : AlsalioControlComponentBase {
 		else
 		{
 			builder.OpenComponent<AlsalioText>(57);
-			builder.AddComponentParameter(58, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+			builder.AddComponentParameter(58, "FontWeight", TextFontWeight.Bold);
 			builder.AddComponentParameter(59, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText}; margin-top:5px");
 			builder.AddComponentParameter(60, "Typo", Typo.body1);
 			builder.AddComponentParameter(61, "Align", Align.Center);
@@ -184,7 +184,7 @@ public class MarketTile : AlsalioControlComponentBase {
 	private void BuildLastUpdated(RenderTreeBuilder builder, int sequence)
 	{
 		builder.OpenComponent<AlsalioText>(sequence);
-		builder.AddComponentParameter(sequence + 1, "FontWeight", (TextFontWeight?)TextFontWeight.Medium);
+		builder.AddComponentParameter(sequence + 1, "FontWeight", TextFontWeight.Medium);
 		builder.AddComponentParameter(sequence + 2, "style", $"color: {Theme?.PaletteLight.PrimaryContrastText};");
 		builder.AddComponentParameter(sequence + 3, "Typo", Typo.body2);
 		builder.AddComponentParameter(sequence + 4, "Align", Align.Center);

@@ -37,7 +37,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards
       {
          builder.OpenComponent<AlsalioText>(0);
          builder.AddComponentParameter(1, "Style", "margin-left: 15px;  padding: 15px 0;");
-         builder.AddComponentParameter(2, "FontWeight", (TextFontWeight?)TextFontWeight.SemiBold);
+         builder.AddComponentParameter(2, "FontWeight", TextFontWeight.SemiBold);
          builder.AddComponentParameter(3, "Typo", Typo.h6);
          builder.AddAttribute(4, "ChildContent", (RenderFragment)(title => title.AddContent(0, "Nomination History")));
          builder.CloseComponent();
@@ -72,7 +72,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Dashboards
             builder.AddAttribute(15, "style", "min-height: 200px; display: flex; justify-content: center; align-items: center");
             builder.OpenComponent<AlsalioText>(16);
             builder.AddComponentParameter(17, "Align", Align.Center);
-            builder.AddComponentParameter(18, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+            builder.AddComponentParameter(18, "FontWeight", TextFontWeight.Bold);
             // Theme may still be null here when no cascading theme is supplied, so the colour
             // falls back to null.
             builder.AddComponentParameter(19, "ThemeColor", Theme?.PaletteLight.TextSecondary);

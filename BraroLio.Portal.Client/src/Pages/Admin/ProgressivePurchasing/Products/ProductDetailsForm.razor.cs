@@ -774,7 +774,7 @@ public class ProductDetailsForm : ComponentBase
                         continue;
 
                     select.OpenComponent<MudSelectItem<int?>>(171);
-                    select.AddComponentParameter(172, "Value", (int?)year);
+                    select.AddComponentParameter(172, "Value", year);
                     select.AddAttribute(173, "ChildContent", (RenderFragment)(option => option.AddContent(174, year)));
                     select.CloseComponent();
                 }
@@ -826,7 +826,7 @@ public class ProductDetailsForm : ComponentBase
 
                             select.OpenComponent<MudSelectItem<int?>>(198);
                             select.AddComponentParameter(199, "Disabled", isCurrentYear && isPast);
-                            select.AddComponentParameter(200, "Value", (int?)month.Value);
+                            select.AddComponentParameter(200, "Value", month.Value);
                             select.AddAttribute(201, "ChildContent", (RenderFragment)(option => option.AddContent(202, month.Key)));
                             select.CloseComponent();
                         }
@@ -868,7 +868,7 @@ public class ProductDetailsForm : ComponentBase
 
                             select.OpenComponent<MudSelectItem<int?>>(218);
                             select.AddComponentParameter(219, "Disabled", isCurrentYear && isPast);
-                            select.AddComponentParameter(220, "Value", (int?)quarter.Value);
+                            select.AddComponentParameter(220, "Value", quarter.Value);
                             select.AddAttribute(221, "ChildContent", (RenderFragment)(option => option.AddContent(222, quarter.Key)));
                             select.CloseComponent();
                         }
@@ -948,7 +948,7 @@ public class ProductDetailsForm : ComponentBase
                     // stays selectable.
                     select.AddComponentParameter(255, "Disabled", year < SelectedStartYear
                         || (SelectedProduct?.Period == ProductPeriodEnum.Financial && year == SelectedStartYear));
-                    select.AddComponentParameter(256, "Value", (int?)year);
+                    select.AddComponentParameter(256, "Value", year);
                     select.AddAttribute(257, "ChildContent", (RenderFragment)(option => option.AddContent(258, year)));
                     select.CloseComponent();
                 }
@@ -1001,7 +1001,7 @@ public class ProductDetailsForm : ComponentBase
 
                             select.OpenComponent<MudSelectItem<int?>>(282);
                             select.AddComponentParameter(283, "Disabled", (isCurrentYear && isPast) || beforeStart);
-                            select.AddComponentParameter(284, "Value", (int?)month.Value);
+                            select.AddComponentParameter(284, "Value", month.Value);
                             select.AddAttribute(285, "ChildContent", (RenderFragment)(option => option.AddContent(286, month.Key)));
                             select.CloseComponent();
                         }
@@ -1046,7 +1046,7 @@ public class ProductDetailsForm : ComponentBase
 
                             select.OpenComponent<MudSelectItem<int?>>(302);
                             select.AddComponentParameter(303, "Disabled", (isCurrentYear && isPast) || beforeStart);
-                            select.AddComponentParameter(304, "Value", (int?)quarter.Value);
+                            select.AddComponentParameter(304, "Value", quarter.Value);
                             select.AddAttribute(305, "ChildContent", (RenderFragment)(option => option.AddContent(306, quarter.Key)));
                             select.CloseComponent();
                         }
@@ -1252,7 +1252,7 @@ public class ProductDetailsForm : ComponentBase
             {
                 card.OpenComponent<MudStack>(434);
                 card.AddComponentParameter(435, "Row", false);
-                card.AddComponentParameter(436, "AlignItems", (AlignItems?)AlignItems.Start);
+                card.AddComponentParameter(436, "AlignItems", AlignItems.Start);
                 card.AddComponentParameter(437, "Spacing", 1);
                 card.AddAttribute(438, "ChildContent", (RenderFragment)(stack =>
                 {

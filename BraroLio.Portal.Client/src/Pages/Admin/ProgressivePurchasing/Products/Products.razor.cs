@@ -147,8 +147,8 @@ public class Products : AlsalioControlComponentBase
                     iconBuilder.OpenComponent<MudImage>(45);
                     iconBuilder.AddComponentParameter(46, "Src", item.Icon);
                     iconBuilder.AddComponentParameter(47, "ObjectFit", ObjectFit.ScaleDown);
-                    iconBuilder.AddComponentParameter(48, "Height", (int?)50);
-                    iconBuilder.AddComponentParameter(49, "Width", (int?)50);
+                    iconBuilder.AddComponentParameter(48, "Height", 50);
+                    iconBuilder.AddComponentParameter(49, "Width", 50);
                     iconBuilder.CloseComponent();
                 }));
                 avatarBuilder.CloseComponent();
@@ -178,8 +178,8 @@ public class Products : AlsalioControlComponentBase
         }
         builder.OpenComponent<MudStack>(62);
         builder.AddComponentParameter(63, "Row", true);
-        builder.AddComponentParameter(64, "AlignItems", (AlignItems?)AlignItems.Center);
-        builder.AddComponentParameter(65, "Justify", (Justify?)Justify.FlexStart);
+        builder.AddComponentParameter(64, "AlignItems", AlignItems.Center);
+        builder.AddComponentParameter(65, "Justify", Justify.FlexStart);
         builder.AddComponentParameter(66, "Class", "ma-3");
         builder.AddComponentParameter(67, "Style", "justify-content:space-between");
         builder.AddComponentParameter(68, "ChildContent", (RenderFragment)(stackBuilder =>
@@ -200,22 +200,22 @@ public class Products : AlsalioControlComponentBase
                 iconBuilder.OpenComponent<MudImage>(75);
                 iconBuilder.AddComponentParameter(76, "Src", _current.Icon);
                 iconBuilder.AddComponentParameter(77, "ObjectFit", ObjectFit.ScaleDown);
-                iconBuilder.AddComponentParameter(78, "Height", (int?)50);
-                iconBuilder.AddComponentParameter(79, "Width", (int?)50);
+                iconBuilder.AddComponentParameter(78, "Height", 50);
+                iconBuilder.AddComponentParameter(79, "Width", 50);
                 iconBuilder.CloseComponent();
             }));
             stackBuilder.CloseComponent();
             stackBuilder.OpenComponent<MudStack>(81);
             stackBuilder.AddComponentParameter(82, "Row", true);
-            stackBuilder.AddComponentParameter(83, "Justify", (Justify?)Justify.Center);
+            stackBuilder.AddComponentParameter(83, "Justify", Justify.Center);
             stackBuilder.AddComponentParameter(84, "Spacing", 3);
             stackBuilder.AddComponentParameter(85, "Style", "align-items:center;");
             stackBuilder.AddComponentParameter(86, "ChildContent", (RenderFragment)(rowBuilder =>
             {
                 rowBuilder.OpenComponent<MudStack>(87);
                 rowBuilder.AddComponentParameter(88, "Row", false);
-                rowBuilder.AddComponentParameter(89, "AlignItems", (AlignItems?)AlignItems.Start);
-                rowBuilder.AddComponentParameter(90, "Justify", (Justify?)Justify.Center);
+                rowBuilder.AddComponentParameter(89, "AlignItems", AlignItems.Start);
+                rowBuilder.AddComponentParameter(90, "Justify", Justify.Center);
                 rowBuilder.AddComponentParameter(91, "Spacing", 0);
                 rowBuilder.AddComponentParameter(92, "ChildContent", (RenderFragment)(titleBuilder =>
                 {

@@ -190,7 +190,7 @@ public class ReplicationJobsTab: ComponentBase
             columns.AddComponentParameter(14, "Property",
                 (Expression<Func<ReplicationJobInstancesViewModel, string>>)(x => x.JobName.ToString()));
             columns.AddComponentParameter(15, "Title", "Job Name");
-            columns.AddComponentParameter(16, "Groupable", (bool?)true);
+            columns.AddComponentParameter(16, "Groupable", true);
             columns.AddComponentParameter(17, "Grouping", true);
             columns.AddAttribute(18, "GroupTemplate", (RenderFragment<GroupDefinition<ReplicationJobInstancesViewModel>>)(context => group =>
             {

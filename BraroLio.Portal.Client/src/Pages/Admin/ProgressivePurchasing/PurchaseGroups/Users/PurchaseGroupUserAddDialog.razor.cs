@@ -341,8 +341,8 @@ public class PurchaseGroupUserAddDialog : ComponentBase
             imageBuilder.OpenComponent<MudImage>(45);
             imageBuilder.AddAttribute(46, "ObjectFit", ObjectFit.Cover);
             imageBuilder.AddAttribute(47, "Src", context.Item.PictureUrl);
-            imageBuilder.AddAttribute(48, "Width", (int?)30);
-            imageBuilder.AddAttribute(49, "Height", (int?)30);
+            imageBuilder.AddAttribute(48, "Width", 30);
+            imageBuilder.AddAttribute(49, "Height", 30);
             imageBuilder.AddAttribute(50, "Style", "border-radius: 100px");
             imageBuilder.CloseComponent();
         }));

@@ -315,8 +315,8 @@ public class PurchaseGroupUsers() : ComponentBase {
             cellBuilder.OpenComponent<MudImage>(50);
             cellBuilder.AddComponentParameter(51, "ObjectFit", ObjectFit.Cover);
             cellBuilder.AddComponentParameter(52, "Src", context.Item.PictureUrl);
-            cellBuilder.AddComponentParameter(53, "Width", (int?)30);
-            cellBuilder.AddComponentParameter(54, "Height", (int?)30);
+            cellBuilder.AddComponentParameter(53, "Width", 30);
+            cellBuilder.AddComponentParameter(54, "Height", 30);
             cellBuilder.AddComponentParameter(55, "Style", "border-radius: 100px");
             cellBuilder.CloseComponent();
         }));

@@ -93,7 +93,7 @@ public class
             titleBuilder.OpenComponent<AlsalioText>(2);
             titleBuilder.AddComponentParameter(3, "Class", "pa-0");
             titleBuilder.AddComponentParameter(4, "Typo", Typo.h6);
-            titleBuilder.AddComponentParameter(5, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+            titleBuilder.AddComponentParameter(5, "FontWeight", TextFontWeight.Bold);
             titleBuilder.AddComponentParameter(6, "ChildContent", (RenderFragment)(textBuilder =>
                 textBuilder.AddContent(0, "Process Counter Offer Nomination - " + NominationNumber)));
             titleBuilder.CloseComponent();

@@ -80,7 +80,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                             title.OpenComponent<AlsalioText>(17);
                             title.AddComponentParameter(18, "Class", "pa-0");
                             title.AddComponentParameter(19, "Typo", Typo.h6);
-                            title.AddComponentParameter(20, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+                            title.AddComponentParameter(20, "FontWeight", TextFontWeight.Bold);
                             title.AddAttribute(21, "ChildContent", (RenderFragment)(text =>
                             {
                                 text.AddContent(22, "Partially Accept Nomination - " + NominationNumber);
@@ -102,7 +102,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                         {
                             item.OpenComponent<AlsalioText>(33);
                             item.AddComponentParameter(34, "Typo", Typo.body2);
-                            item.AddComponentParameter(35, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+                            item.AddComponentParameter(35, "FontWeight", TextFontWeight.Bold);
                             item.AddAttribute(36, "ChildContent", (RenderFragment)(text =>
                             {
                                 text.AddContent(37, $"Requested Volume: {RequestedVolume}");
@@ -119,7 +119,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                         {
                             item.OpenComponent<AlsalioText>(44);
                             item.AddComponentParameter(45, "Typo", Typo.body2);
-                            item.AddComponentParameter(46, "FontWeight", (TextFontWeight?)TextFontWeight.Bold);
+                            item.AddComponentParameter(46, "FontWeight", TextFontWeight.Bold);
                             item.AddAttribute(47, "ChildContent", (RenderFragment)(text =>
                             {
                                 text.AddContent(48, $"Requested Price: {Math.Round(RequestedPrice, 2)}");
@@ -152,7 +152,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                                 form.AddComponentParameter(63, "Disabled", _maxVolume == 0 && !_isEdit);
                                 form.AddComponentParameter(64, "HideSpinButtons", true);
                                 form.AddComponentParameter(65, "Variant", Variant.Outlined);
-                                form.AddComponentParameter(66, "Min", (int?)0);
+                                form.AddComponentParameter(66, "Min", 0);
                                 form.AddComponentParameter(67, "Margin", Margin.Dense);
                                 form.AddComponentParameter(68, "Required", true);
                                 form.AddComponentParameter(69, "RequiredError", "Volume is Required");
@@ -171,7 +171,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                                 form.AddComponentParameter(78, "Class", "mt-3");
                                 form.AddComponentParameter(79, "HideSpinButtons", true);
                                 form.AddComponentParameter(80, "Variant", Variant.Outlined);
-                                form.AddComponentParameter(81, "Min", (decimal?)0m);
+                                form.AddComponentParameter(81, "Min", 0m);
                                 form.AddComponentParameter(82, "Margin", Margin.Dense);
                                 form.AddComponentParameter(83, "Required", true);
                                 form.AddComponentParameter(84, "RequiredError", "Price is Required");
@@ -253,7 +253,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                                     card.OpenComponent<MudStack>(130);
                                     card.AddComponentParameter(131, "Row", false);
                                     card.AddComponentParameter(132, "Class", "pa-3");
-                                    card.AddComponentParameter(133, "AlignItems", (AlignItems?)AlignItems.Start);
+                                    card.AddComponentParameter(133, "AlignItems", AlignItems.Start);
                                     card.AddComponentParameter(134, "Spacing", 1);
                                     card.AddAttribute(135, "ChildContent", (RenderFragment)(values =>
                                     {
