@@ -72,7 +72,7 @@ public partial class ChartSummary : ComponentBase
     private void UpdateDataTimeOfUse(DataFrame dataFrame)
     {
         var dayLabels = new List<object>();
-        var rtUnitMDQsData = new List<object>();
+        var generationData = new List<object>();
         var consumptionData = new List<object>();
 
         // Each grouped entry gives one x-axis day label. Its consumption and generation values go
@@ -82,7 +82,7 @@ public partial class ChartSummary : ComponentBase
         {
             dayLabels.Add(meterData.day);
             consumptionData.Add(meterData.consumption);
-            rtUnitMDQsData.Add(meterData.generation);
+            generationData.Add(meterData.generation);
         }
         
         _data = new List<ITrace>
@@ -96,7 +96,7 @@ public partial class ChartSummary : ComponentBase
             new Bar
             {
                 X = dayLabels,
-                Y = rtUnitMDQsData,
+                Y = generationData,
                 Name = "Generation"
             }
         };

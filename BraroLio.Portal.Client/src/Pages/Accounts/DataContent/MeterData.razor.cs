@@ -403,8 +403,8 @@ public partial class MeterData
 
             // Only the time of day is formatted, so the base date has no effect on the labels.
             DateTime baseTime = DateTime.MinValue;
-            var interval = baseTime.AddMinutes(i * 30);
-            timeOfDay[i] = $"{interval:hh:mm tt}";
+            var time = baseTime.AddMinutes(i * 30);
+            timeOfDay[i] = $"{time:hh:mm tt}";
         }
 
         // Y - days - DOW
@@ -415,8 +415,8 @@ public partial class MeterData
         // labels in line with the columns of final.
         for (int i = 0; i < 7; i++)
         {
-            var interval = baseDateSun.AddDays(i);
-            dayOfWeek[i] = $"{interval:ddd}";
+            var date = baseDateSun.AddDays(i);
+            dayOfWeek[i] = $"{date:ddd}";
         }
         _chartHeatMapData = new List<ITrace>();
 
@@ -482,8 +482,8 @@ public partial class MeterData
         {
 
             DateTime baseTime = DateTime.MinValue;
-            var interval = baseTime.AddMinutes(i * 30);
-            timeOfDay[i] = $"{interval:hh:mm tt}";
+            var time = baseTime.AddMinutes(i * 30);
+            timeOfDay[i] = $"{time:hh:mm tt}";
         }
 
         // Y - days - DOW
@@ -492,8 +492,8 @@ public partial class MeterData
         var baseDateSun = new DateTime(2000, 1, 2);
         for (int i = 0; i < 7; i++)
         {
-            var interval = baseDateSun.AddDays(i);
-            dayOfWeek[i] = $"{interval:ddd}";
+            var date = baseDateSun.AddDays(i);
+            dayOfWeek[i] = $"{date:ddd}";
         }
         _chart3DData = new List<ITrace>();
 
@@ -547,17 +547,17 @@ public partial class MeterData
         _chartProfileData = new List<ITrace>();
         foreach (var day in labels.GroupBy(x => x.Date))
         {
-            var month = day.Key;
+            var date = day.Key;
             // The group key is midnight, which is always a bucket key, so IndexOf finds where the
             // day starts.
-            var startInterval = Array.IndexOf(labels, month);
+            var startInterval = Array.IndexOf(labels, date);
             // Taking 48 values means one whole day only when intervalMinutes is 30.
             var valuesForDay = s.Skip(startInterval).Take(48).ToArray();
 
 
 
-            var m = $"{month:MMMM}";
-            var d = $"{month:dd-MMM-yy}";
+            var m = $"{date:MMMM}";
+            var d = $"{date:dd-MMM-yy}";
 
             // Only the first day of each month name shows a legend entry. The days that follow
             // join that entry through LegendGroup.
@@ -567,7 +567,7 @@ public partial class MeterData
 
             // Sundays and Saturdays go on their own x axes ("x3" and "x2"), and weekdays share
             // "x".
-            var xa = month.DayOfWeek == DayOfWeek.Sunday ? "x3" : month.DayOfWeek == DayOfWeek.Saturday ? "x2" : "x";
+            var xa = date.DayOfWeek == DayOfWeek.Sunday ? "x3" : date.DayOfWeek == DayOfWeek.Saturday ? "x2" : "x";
             var ya = "Y";
             _chartProfileData.Add(new Scatter
             {
@@ -817,9 +817,9 @@ public partial class MeterData
                         // This rounds down to a whole multiple of _qty minutes counted from
                         // DateTime.MinValue. With _qty 30, 10:47 becomes 10:30. The minute count
                         // is cast to int, which holds it only for dates before roughly year 4083.
-                        int secs = (int)d.Subtract(DateTime.MinValue).TotalMinutes / _qty * _qty;
+                        int minutes = (int)d.Subtract(DateTime.MinValue).TotalMinutes / _qty * _qty;
 
-                        return DateTime.MinValue.AddMinutes(secs);
+                        return DateTime.MinValue.AddMinutes(minutes);
                     }
                 case TimeSeriesUnit.Day:
                     {

@@ -125,7 +125,7 @@ public partial class DailyMeterData
         var dates = new List<DateTime>();
         var peak = new List<decimal>();
         var offPeak = new List<decimal>();
-        var should = new List<decimal>();
+        var shoulder = new List<decimal>();
         var import = new List<decimal>();
         var maxKw = new List<decimal>();
         var maxKVA = new List<decimal>();
@@ -155,7 +155,7 @@ public partial class DailyMeterData
             _categories.Add((dt, v));
             peak.Add(v.Peak);
             offPeak.Add(v.OffPeak);
-            should.Add(v.Shoulder);
+            shoulder.Add(v.Shoulder);
             import.Add(v.Import);
 
             var mxKw = v.MaxKw;
@@ -173,37 +173,37 @@ public partial class DailyMeterData
 
 
         _chartConsumptionData = new List<ITrace>();
-        var ctrl2 = new Plotly.Blazor.Traces.Bar();
-        _chartConsumptionData.Add(ctrl2);
+        var peakBar = new Plotly.Blazor.Traces.Bar();
+        _chartConsumptionData.Add(peakBar);
         // Dates are passed as formatted strings, so Plotly treats the x axis as categories, one
         // per day.
-        ctrl2.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
-        ctrl2.Y = peak.Select(x => (object)x).ToList();
-        ctrl2.Name = "Peak";
-        ctrl2.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
-        ctrl2.Marker.Color = "#2b8cbe";
-        ctrl2.Marker.Line = new MarkerLine();
-        ctrl2.Marker.Line.Width = 0;
+        peakBar.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
+        peakBar.Y = peak.Select(x => (object)x).ToList();
+        peakBar.Name = "Peak";
+        peakBar.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
+        peakBar.Marker.Color = "#2b8cbe";
+        peakBar.Marker.Line = new MarkerLine();
+        peakBar.Marker.Line.Width = 0;
 
-        var ctrl3 = new Plotly.Blazor.Traces.Bar();
-        _chartConsumptionData.Add(ctrl3);
-        ctrl3.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
-        ctrl3.Y = should.Select(x => (object)x).ToList();
-        ctrl3.Name = "Shoulder";
-        ctrl3.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
-        ctrl3.Marker.Color = "#a6bddb";
-        ctrl3.Marker.Line = new MarkerLine();
-        ctrl3.Marker.Line.Width = 0;
+        var shoulderBar = new Plotly.Blazor.Traces.Bar();
+        _chartConsumptionData.Add(shoulderBar);
+        shoulderBar.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
+        shoulderBar.Y = shoulder.Select(x => (object)x).ToList();
+        shoulderBar.Name = "Shoulder";
+        shoulderBar.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
+        shoulderBar.Marker.Color = "#a6bddb";
+        shoulderBar.Marker.Line = new MarkerLine();
+        shoulderBar.Marker.Line.Width = 0;
 
-        var ctrl1 = new Plotly.Blazor.Traces.Bar();
-        _chartConsumptionData.Add(ctrl1);
-        ctrl1.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
-        ctrl1.Y = offPeak.Select(x => (object)x).ToList();
-        ctrl1.Name = "OffPeak";
-        ctrl1.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
-        ctrl1.Marker.Color = "#ece7f2";
-        ctrl1.Marker.Line = new MarkerLine();
-        ctrl1.Marker.Line.Width = 0;
+        var offPeakBar = new Plotly.Blazor.Traces.Bar();
+        _chartConsumptionData.Add(offPeakBar);
+        offPeakBar.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
+        offPeakBar.Y = offPeak.Select(x => (object)x).ToList();
+        offPeakBar.Name = "OffPeak";
+        offPeakBar.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
+        offPeakBar.Marker.Color = "#ece7f2";
+        offPeakBar.Marker.Line = new MarkerLine();
+        offPeakBar.Marker.Line.Width = 0;
 
         // In stack mode the traces pile up in the order they were added: Peak at the bottom, then
         // Shoulder, then OffPeak.
@@ -224,15 +224,15 @@ public partial class DailyMeterData
         #region Generation
 
         _chartGenerationData = new List<ITrace>();
-        var actual1 = new Plotly.Blazor.Traces.Bar();
-        _chartGenerationData.Add(actual1);
-        actual1.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
-        actual1.Y = import.Select(x => (object)x).ToList();
-        actual1.Name = "Generation";
-        actual1.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
-        actual1.Marker.Color = "#2b8cbe";
-        actual1.Marker.Line = new MarkerLine();
-        actual1.Marker.Line.Width = 0;
+        var generationBar = new Plotly.Blazor.Traces.Bar();
+        _chartGenerationData.Add(generationBar);
+        generationBar.X = dates.Select(x => x.ToString("d-MMM-yy")).ToList<object>();
+        generationBar.Y = import.Select(x => (object)x).ToList();
+        generationBar.Name = "Generation";
+        generationBar.Marker = new Plotly.Blazor.Traces.BarLib.Marker();
+        generationBar.Marker.Color = "#2b8cbe";
+        generationBar.Marker.Line = new MarkerLine();
+        generationBar.Marker.Line.Width = 0;
 
         _chartGenerationLayout.BarMode = BarMode.Stack;
         _chartGenerationLayout.BarGap = actualLineWidthPx;
