@@ -155,17 +155,17 @@ namespace BraroLio.Portal.Client.Pages.Accounts
         /// </summary>
         public async Task<List<AlsalioMultiSelectItem<LabelItemDto>>> FetchLabelData(string searchText, int pageSize)
         {
-            var sitelabels = await _orgService.Api.Label["Account"].ListAsync(new LabelQueryDto
+            var accountLabels = await _orgService.Api.Label["Account"].ListAsync(new LabelQueryDto
             {
                 Search = searchText,
                 PageSize = pageSize
             });
             try
             {
-                if (sitelabels != null && sitelabels.Items != null && sitelabels.Items.Count > 0)
+                if (accountLabels != null && accountLabels.Items != null && accountLabels.Items.Count > 0)
                 {
 
-                    return sitelabels.Items.Select(label => new AlsalioMultiSelectItem<LabelItemDto>
+                    return accountLabels.Items.Select(label => new AlsalioMultiSelectItem<LabelItemDto>
                     {
                         IsValid = true,
                         Item = label,
@@ -206,11 +206,11 @@ namespace BraroLio.Portal.Client.Pages.Accounts
             var label = _accountData?.Labels?.FirstOrDefault(label => label.LabelName == labelName);
             if (label is not null)
             {
-               await RemoveLabelFromSite(label); 
+               await RemoveLabelFromAccount(label); 
             }
         }
 
-        private async Task<bool> RemoveLabelFromSite(LabelItemDto labelItemDto) 
+        private async Task<bool> RemoveLabelFromAccount(LabelItemDto labelItemDto) 
         {
             try
             {
@@ -254,7 +254,7 @@ namespace BraroLio.Portal.Client.Pages.Accounts
             }
             else
             {
-                return await RemoveLabelFromSite(label);
+                return await RemoveLabelFromAccount(label);
             }
         }
     }

@@ -343,7 +343,7 @@ public class Accounts : MenuPageComponentBase
     }
   
     
-    private async void RemoveLabelFromSites(string labelName, string[] accounts)
+    private async void RemoveLabelFromAccounts(string labelName, string[] accounts)
     {
         try
         {
@@ -674,7 +674,7 @@ public class Accounts : MenuPageComponentBase
                 actionBuilder.AddComponentParameter(148, "Size", Size.Small);
                 actionBuilder.AddComponentParameter(149, "Color", Color.Error);
                 actionBuilder.AddComponentParameter(150, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(() =>
-                    RemoveLabelFromSites(label.LabelName, _accountSelected.Select(account => account.AccountNumber).ToArray()))));
+                    RemoveLabelFromAccounts(label.LabelName, _accountSelected.Select(account => account.AccountNumber).ToArray()))));
                 actionBuilder.AddAttribute(151, "ChildContent", (RenderFragment)(textBuilder => textBuilder.AddContent(152, "Remove")));
                 actionBuilder.CloseComponent();
             }));
