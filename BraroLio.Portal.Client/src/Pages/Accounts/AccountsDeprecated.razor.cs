@@ -81,12 +81,11 @@ namespace BraroLio.Portal.Client.Pages.Accounts
                 StateHasChanged();
             }
 
-            var tableData = new TableData<AccountViewModel>()
+            return new TableData<AccountViewModel>()
             {
                 Items = sourceItems,
                 TotalItems = result.TotalCount
             };
-            return tableData;
         }
 
         /// <summary>

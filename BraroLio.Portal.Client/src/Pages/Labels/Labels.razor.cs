@@ -110,13 +110,11 @@ public partial class Labels : ComponentBase
             StateHasChanged();
         }
 
-        var tableData = new TableData<LabelViewModel>
+        return new TableData<LabelViewModel>
         {
             Items = result,
             TotalItems = list.TotalCount
         };
-
-        return tableData;
     }
 
     private void _toggleNewLabelForm()

@@ -65,13 +65,11 @@ namespace BraroLio.Portal.Client.Pages.Sites
                 StateHasChanged();
             }
 
-            var data = new TableData<SiteViewModel>()
+            return new TableData<SiteViewModel>()
             {
                 Items = result.Items.Select(r => r.ToSiteViewModel()).ToList(),
                 TotalItems = result.TotalCount,
             };
-
-            return data;
         }
 
         private Task GoToDetails(string siteCode)

@@ -80,7 +80,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
                     }
             }
 
-            var ret = new List<ITrace>()
+            return new List<ITrace>()
 			{
 				new Bar{ X = x, Y = totalUsagePeak, Name = "Peak usage"},
                 new Bar{ X = x, Y = totalUsageOffPeak, Name = "Off-peak usage"},
@@ -90,8 +90,6 @@ namespace BraroLio.Portal.Client.Pages.Usage
                 new Scatter{ X = x, Y = peakDemand, Mode = ModeFlag.Lines, Name = "Peak Demand", YAxis="y2"},
                 new Scatter{ X = x, Y = offPeakDemand, Mode= ModeFlag.Lines, Name = "Off-peak Demand", YAxis="y2"}
             };
-
-            return ret;
 		}
 
 		private static ChartViewModel DataFrameToSingleChartViewModel(DataFrame dataFrame)
@@ -101,7 +99,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
             var legend_x = 1;
             var legend_y = 6;
 
-			var ret = new ChartViewModel
+			return new ChartViewModel
 			{
 				Title = "Consumption",
 				Data = DataFrameToTraces(dataFrame),
@@ -161,8 +159,6 @@ namespace BraroLio.Portal.Client.Pages.Usage
 				},
 				MinHeight = "400px"
 			};
-
-			return ret;
 		}
 
 		/// <summary>

@@ -125,13 +125,12 @@ namespace BraroLio.Portal.Client.Pages.Usage
             if (OrgCode == null) return new List<LabelItemDtoSample>();
             var result = await PortalService?.Org[OrgCode].Label["Site"].ListAsync();
 
-            List<LabelItemDtoSample> labelItems = result.Items.Select(item => new LabelItemDtoSample
+            return result.Items.Select(item => new LabelItemDtoSample
             {
                 Color = item.LabelColor,
                 Name = item.LabelName,
                 Description = item.LabelDescription
             }).ToList();
-            return labelItems;
         }
         /// <summary>
         /// The new level is stored before reloading because LoadMeterDataAsync reads

@@ -180,12 +180,11 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Tabs
 
             SetState(() => _totalItems = paged.TotalCount);
 
-            var gridData = new GridData<AccountDocumentDataDto>()
+            return new GridData<AccountDocumentDataDto>()
             {
                 TotalItems = paged.TotalCount,
                 Items = paged.Items
             };
-            return gridData;
         }
 
 

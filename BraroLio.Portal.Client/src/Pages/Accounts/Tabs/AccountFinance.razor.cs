@@ -68,8 +68,7 @@ namespace BraroLio.Portal.Client.Pages.Accounts.Tabs
             if (transactions.TotalCount != 0)
             {
                 // Only open transactions are listed. Other statuses are dropped after mapping.
-                var items = transactions.Items.Select(r => r.ToTransactionViewModel()).Where(i => i.Status == FinancialStatuses.Open).ToList();
-                _items = items;
+                _items = transactions.Items.Select(r => r.ToTransactionViewModel()).Where(i => i.Status == FinancialStatuses.Open).ToList();
             }
             _loading = false;
         }

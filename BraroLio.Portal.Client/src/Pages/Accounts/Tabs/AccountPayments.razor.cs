@@ -57,12 +57,11 @@ public class AccountPayments: ComponentBase
         {
             StateHasChanged();
         }
-        var returnData = new TableData<PaymentViewModel>()
+        return new TableData<PaymentViewModel>()
         {
             TotalItems = queryData.TotalCount,
             Items = transactions,
         };
-        return returnData;
     }
 
 

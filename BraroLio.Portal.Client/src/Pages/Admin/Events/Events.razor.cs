@@ -215,8 +215,7 @@ public class Events : MenuPageComponentBase
             // empty list even if Items is null.
             if (apiResult.TotalCount > 0)
             {
-                var items = apiResult.Items;
-                entityViewModels = items!.Select(r => r.ToEventViewModel()).ToList();
+                entityViewModels = apiResult.Items!.Select(r => r.ToEventViewModel()).ToList();
             }
 
             // Cleared only after a successful call, so the placeholder animation stays in place

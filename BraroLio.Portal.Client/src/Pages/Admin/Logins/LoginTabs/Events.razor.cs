@@ -46,12 +46,11 @@ public partial class Events : MenuPageComponentBase
         {
             StateHasChanged();
         }
-        var data = new TableData<EventViewModel>
+        return new TableData<EventViewModel>
         {
             Items = viewModels,
             TotalItems = response.TotalCount
         };
-        return data;
     }
 
     private Task GoToDetails(int? eventId)

@@ -346,7 +346,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
             /// </summary>
             public static explicit operator PurchaseContractCreateDto(SelectedPpContractModel model)
             {
-                var createModel = new PurchaseContractCreateDto
+                return new PurchaseContractCreateDto
                 {
                     PurchaseGroupName = model.PpGroupName ?? string.Empty,
                     Products = model.Products,
@@ -368,13 +368,11 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
                     RiskMargin = model.RiskMargin,
                     RiskPercentage = model.RiskPercentage
                 };
-
-                return createModel;
             }
 
             public static explicit operator PurchaseContractUpdateDto(SelectedPpContractModel model)
             {
-                var contractUpdateModel = new PurchaseContractUpdateDto
+                return new PurchaseContractUpdateDto
                 {
                     Products = model.Products,
                     DatePeriod = model.Period.HasValue ? model.Period.Value.GetDescription() : null,
@@ -396,8 +394,6 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
                     RiskMargin = model.RiskMargin,
                     RiskPercentage = model.RiskPercentage
                 };
-
-                return contractUpdateModel;
             }
 
             public static explicit operator SelectedPpContractModel(PurchaseContractDataDto model)
@@ -405,7 +401,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
                 // The products are rebuilt as new DTO instances, so the returned model shares no
                 // product objects with the response. Reading n.Market.MarketCode assumes every
                 // product in the response has a Market.
-                var contractModel = new SelectedPpContractModel
+                return new SelectedPpContractModel
                 {
                     PpGroup = model.PpGroupId,
                     PpGroupName = model.PpGroupName,
@@ -449,7 +445,6 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
                     RiskMargin = model.RiskMargin,
                     RiskPercentage = model.RiskPercentage
                 };
-                return contractModel;
             }
         }
         #endregion

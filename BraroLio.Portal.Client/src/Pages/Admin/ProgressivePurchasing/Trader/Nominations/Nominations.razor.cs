@@ -398,7 +398,7 @@ public partial class Nominations : ComponentBase
     
     private ContractNominationViewModel ToViewModel(ContractNominationItemDto itemDto)
     {
-        var viewModel = new ContractNominationViewModel
+        return new ContractNominationViewModel
         {
             ContractNominationId = itemDto.ContractNominationId,
             NominationNumber = itemDto.NominationNumber,            
@@ -411,7 +411,6 @@ public partial class Nominations : ComponentBase
             CounterOfferNomination = itemDto.CounterOfferNomination,
             LastUpdatedTimeStampUtc = itemDto.ModifiedTimeStampUtc ?? itemDto.CreatedTimeStampUtc
         };
-        return viewModel;
     }
 
     private string GetNominationDetailUrl(ContractNominationViewModel contextItem)
