@@ -343,13 +343,13 @@ namespace BraroLio.Portal.Client.Pages.Usage
                 // same columns: column 1 as consumption and column 3 as demand.
                 maxdemand = Convert.ToDouble(item[1]?.ToString());
                 totalconsumption = Convert.ToDouble(item[3]?.ToString());
-                var timestampQ = item[0]?.ToString();
+                var timestampText = item[0]?.ToString();
                 // Every row must have a timestamp in column 0, because the table rows are keyed on
                 // it.
-                if (timestampQ == null) throw new Exception();
+                if (timestampText == null) throw new Exception();
                 // DateTime.Parse follows the current culture, so ambiguous day/month text may
                 // parse differently on different clients.
-                var timestamp = DateTime.Parse(timestampQ);
+                var timestamp = DateTime.Parse(timestampText);
                 var metricType = item[
                     GetColumnIndex(dataColumns, DataColumnType.Q_Peak)]?.ToString() ?? string.Empty;
                 switch (metricType)

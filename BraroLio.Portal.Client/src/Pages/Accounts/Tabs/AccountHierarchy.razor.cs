@@ -257,13 +257,13 @@ public partial class AccountHierarchy : ComponentBase
         
         try
         {
-		var stub = await OrgService.Api.Account[accountNumber].Data["MonthlyTotalsByTou"]
+		var response = await OrgService.Api.Account[accountNumber].Data["MonthlyTotalsByTou"]
             .Execute(new Dictionary<string, string>());
         if (requestId != _monthlyRequestId)
         {
             return;
         }
-        var data = (MonthlyConsumptionsChartData)stub;
+        var data = (MonthlyConsumptionsChartData)response;
 
         _monthlyTimeList = data.MonthlyTimeList;
         _monthlyGenerationConsumptions = data.MonthlyGenerationConsumptions;

@@ -191,13 +191,13 @@ public class AccountPayments: ComponentBase
         builder.CloseComponent();
     }
 
-    private static void BuildRow(RenderTreeBuilder builder, PaymentViewModel invoiceViewModel)
+    private static void BuildRow(RenderTreeBuilder builder, PaymentViewModel paymentViewModel)
     {
-        AddDataCell(builder, 36, "InvoiceNumber", invoiceViewModel.InvoiceNumber);
-        AddDataCell(builder, 40, "TransactionDate", invoiceViewModel.TransactionDate?.ToString("dd/MM/yyyy"));
-        AddDataCell(builder, 44, "Note", invoiceViewModel.Note);
-        AddDataCell(builder, 48, "Amount", FormatCurrency(invoiceViewModel.Amount));
-        AddDataCell(builder, 52, "Balance", FormatCurrency(invoiceViewModel.Balance));
+        AddDataCell(builder, 36, "InvoiceNumber", paymentViewModel.InvoiceNumber);
+        AddDataCell(builder, 40, "TransactionDate", paymentViewModel.TransactionDate?.ToString("dd/MM/yyyy"));
+        AddDataCell(builder, 44, "Note", paymentViewModel.Note);
+        AddDataCell(builder, 48, "Amount", FormatCurrency(paymentViewModel.Amount));
+        AddDataCell(builder, 52, "Balance", FormatCurrency(paymentViewModel.Balance));
     }
 
     /// <summary>

@@ -20,10 +20,10 @@ public partial class SampleNormalUser : MenuPageComponentBase
         // With no OrgUserData the list keeps its last value, empty at first.
         if( this.OrgUserData != null) 
         {
-            var crsPerms = this.ClientSecurity.GetSecurityInfo(this.OrgUserData);
+            var securityInfo = this.ClientSecurity.GetSecurityInfo(this.OrgUserData);
 
             // A null security info gives an empty list, so the page never holds a null list.
-            _permissions = crsPerms?.Permissions.ToList() ??
+            _permissions = securityInfo?.Permissions.ToList() ??
                 new List<(string, Permission)>();
         }
     }

@@ -433,8 +433,8 @@ public class GroupPermissionAllocation : MenuPageComponentBase
     {
         // Each path segment beyond the first indents the name by 20 pixels. For example,
         // "/org/group" has two slashes, giving 20px. A name with no slash yields -20px.
-        var slashCount = (resourceName.Count(s => s == '/') - 1) * 20;
-        return $"padding-left: {slashCount}px";
+        var padding = (resourceName.Count(s => s == '/') - 1) * 20;
+        return $"padding-left: {padding}px";
     }
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -80,7 +80,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
             // and searches reuse the list.
             if (!_existingUserIdsLoaded)
             {                
-                int _userCounter = 0;
+                int userCounter = 0;
                 do
                 {
                     // Page number follows from the ids already collected at 1000 per page. For
@@ -99,9 +99,9 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                         ExistingUserIds = ExistingUserIds.Distinct().ToList();
                     }
                     
-                    _userCounter += 1000;
+                    userCounter += 1000;
                 }
-                while (_userCounter <= ExistingUserIds.Count);
+                while (userCounter <= ExistingUserIds.Count);
                 
                 // Set only after the loop finishes, so an exception thrown inside the loop leaves
                 // it false and the next request loads again.
@@ -121,7 +121,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                 queryDto.ExcludeUserIdList = ExistingUserIds?.ToArray();
             }
 
-            var result2 = new TableData<AlsalioLookupItem<UserViewModel>>();
+            var tableData = new TableData<AlsalioLookupItem<UserViewModel>>();
             try
             {
                 var response = await _orgService.Api.User.ListAsync(queryDto);
@@ -142,16 +142,16 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                     }
                 }).ToList();
 
-                result2.Items = _lookupParams.Items;
+                tableData.Items = _lookupParams.Items;
                 // Any failure in the call or the mapping goes to the catch below. The caller then
                 // gets an empty TableData and an error snackbar.
-                result2.TotalItems = response.TotalCount;
+                tableData.TotalItems = response.TotalCount;
             }
             catch (Exception)
             {
                 ShowSnackBar("Something Happened in the system. Please contact system administrator", Severity.Error, "mud-snackbar-location-top-center");
             }
-            return result2;
+            return tableData;
         }
 
         public async Task<bool> OnLookupSelectionConfirm()

@@ -158,7 +158,7 @@ public class AddUserToGroupOverlay : ComponentBase
     {
         // Every search builds a new query that starts at page 1, holds up to 1000 rows and asks
         // for non-admin users only.
-        var filterItem = new UserQueryDto()
+        var userQuery = new UserQueryDto()
         {
             PageNum = 1,
             PageSize = Options.MaxPageSize,
@@ -167,9 +167,9 @@ public class AddUserToGroupOverlay : ComponentBase
         var Search = filterItems["Search"];
         if (Search is not null)
         {
-            filterItem.Search = Search;
+            userQuery.Search = Search;
         }
-        return filterItem;
+        return userQuery;
     }
 
     private async Task<List<UserItemDto>> GetUsersList(UserQueryDto userQuery)

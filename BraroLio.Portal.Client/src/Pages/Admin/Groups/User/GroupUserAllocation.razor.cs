@@ -167,14 +167,14 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                     .Group[GroupData.GroupId].Memberships
                     .ListAsync(new MembershipQueryDto() { UserId = userId });
 
-                var isExist = membershipIdResult?.Items?.FirstOrDefault()?.MembershipId;
+                var existingMembershipId = membershipIdResult?.Items?.FirstOrDefault()?.MembershipId;
 
-                if (isExist is null)
+                if (existingMembershipId is null)
                     throw new AlsalioInvalidReferenceException($"Invalid userId {userId}");
 
                 // A missing id has already thrown above, so Value is present here; zero or a
                 // negative id takes the warning branch instead of calling delete.
-                int membershipId = isExist!.Value;
+                int membershipId = existingMembershipId!.Value;
                 if (membershipId > 0)
                 {
                     await PortalService?.Org[AlsalioPortalService.OrgCode].Membership[membershipId].DeleteAsync();

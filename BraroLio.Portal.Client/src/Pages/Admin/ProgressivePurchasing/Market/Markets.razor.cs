@@ -273,13 +273,13 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Market
 		private async Task OnLoadMoreMarkets()
 		{
 			_loading = true;
-			var orgparams = new MarketDataQueryDto
+			var query = new MarketDataQueryDto
 			{
 				PageNum = _currentPage + 1,
 				PageSize = Options.MaxPageSize
 			};
 
-			var nextPage = await GetMarketsListFromApi(orgparams);
+			var nextPage = await GetMarketsListFromApi(query);
 			// An empty page, including the one returned when there is no org service, leaves the
 			// list as it is and only clears the loading state.
 			if (nextPage.Count == 0)
