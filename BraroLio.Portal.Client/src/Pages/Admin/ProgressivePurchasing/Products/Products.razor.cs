@@ -532,7 +532,7 @@ public class Products : AlsalioControlComponentBase
         _addMode = false;
 
         _previousSelectedValue = _selectedValue;
-        _selectedValue = (PpProductModel)value;
+        _selectedValue = productModel;
 
         // Selecting a product updates the address to that product's id route and then loads its
         // detail, using the cached detail when one exists.

@@ -58,7 +58,7 @@ public class ReplicationJobsTab: ComponentBase
         Console.WriteLine("button Clicked");
         _loading = true;
 
-        ((QueryRequest)_jobInstancesQuery).PageNum = 1;
+        _jobInstancesQuery.PageNum = 1;
         jobInstances.Clear();
 
         Console.WriteLine("Mrthod hit");
@@ -273,7 +273,7 @@ public class ReplicationJobsTab: ComponentBase
 
     private async Task LoadMore()
     {
-        ((QueryRequest)_jobInstancesQuery).PageNum = _currentPage + 1;
+        _jobInstancesQuery.PageNum = _currentPage + 1;
         var more = await GetJobInstanceItems();
         jobInstances = jobInstances.Concat(more).ToList();
         _loading = false;
