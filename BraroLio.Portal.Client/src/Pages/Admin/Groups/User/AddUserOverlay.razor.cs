@@ -87,7 +87,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                     // example, with 2000 ids loaded the next request asks for page 3.
                     var result = await _orgService.Api.Group[GroupId].Users.ListAsync(new UserQueryDto()
                     {
-                        PageNum = ExistingUserIds.Count / 1000 + 1,
+                        PageNum = ExistingUserIds.Count / Options.MaxPageSize + 1,
                         PageSize = Options.MaxPageSize
                     });
 
@@ -99,7 +99,7 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.User
                         ExistingUserIds = ExistingUserIds.Distinct().ToList();
                     }
                     
-                    userCounter += 1000;
+                    userCounter += Options.MaxPageSize;
                 }
                 while (userCounter <= ExistingUserIds.Count);
                 
