@@ -133,8 +133,7 @@ public partial class ReplicationJobDetail : IDisposable
     /// </summary>
     private async Task ShowJob(string instanceId)
     {
-        var details = await PortalService.Api.Core.AsyncJob.GetJobInstanceDetail(instanceId);
-        jobDetails = details;
+        jobDetails = await PortalService.Api.Core.AsyncJob.GetJobInstanceDetail(instanceId);
         CreateChildItems();
         await InvokeAsync(StateHasChanged);
         // Any running timer is disposed before a new one may start, so at most one poll timer
