@@ -238,13 +238,13 @@ namespace BraroLio.Portal.Client.Pages.Admin.Logins
                 // Overwrites whatever UserIdentifier the caller set, so the caller's query object
                 // is changed in place and only the current profile's events are ever requested.
                 eventQuery.UserIdentifier = _profile.UserIdentifier;
-                var query = await _orgService.Api.Event.ListAsync(eventQuery);
+                var response = await _orgService.Api.Event.ListAsync(eventQuery);
                
                 // Both checks are needed: a non-zero total can still come with an empty page, for
                 // example when PageNum is beyond the last page.
-                if(query.TotalCount != 0 && query.Items.Count > 0)
+                if(response.TotalCount != 0 && response.Items.Count > 0)
                 {
-                    var result = query.Items.Select(r => r.ToEventViewModel()).ToList();
+                    var result = response.Items.Select(r => r.ToEventViewModel()).ToList();
 
                     if(result != null && result.Any())
                     {

@@ -115,7 +115,7 @@ public partial class OrgEventDetails : MenuPageComponentBase
         return true;
     }
 
-    private void SetEventBreadCrumbs(string? invitationName = null)
+    private void SetEventBreadCrumbs(string? eventName = null)
     {
         List<BreadcrumbItem> items =
         [
@@ -123,9 +123,9 @@ public partial class OrgEventDetails : MenuPageComponentBase
             new BreadcrumbItem("Admin", null, disabled: true),
             new BreadcrumbItem("Events", $"/Org/{AppNotifier?.CurrentOrgCode}/Events"),
         ];
-        if (!string.IsNullOrEmpty(invitationName))
+        if (!string.IsNullOrEmpty(eventName))
         {
-            items.Add(new BreadcrumbItem($"{invitationName}", null, disabled: true));
+            items.Add(new BreadcrumbItem($"{eventName}", null, disabled: true));
         }
 
         AppNotifier?.UpdateBreadcrumb(items);

@@ -179,13 +179,13 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
             // empty model is returned and the page state is left as it was.
             if (!string.IsNullOrEmpty(contractToUpdate.ContractNumber))
             {
-                var updatedProductData = (SelectedPpContractModel)
+                var updatedContractData = (SelectedPpContractModel)
                     await OrgService.Api.PurchaseContract[contractToUpdate.ContractNumber].UpdateAsync(updateModel);
 
-                SelectedContract = updatedProductData;
-                ExistingContract = CopyContract(updatedProductData);
+                SelectedContract = updatedContractData;
+                ExistingContract = CopyContract(updatedContractData);
 
-                return updatedProductData;
+                return updatedContractData;
             }
 
             return new SelectedPpContractModel();

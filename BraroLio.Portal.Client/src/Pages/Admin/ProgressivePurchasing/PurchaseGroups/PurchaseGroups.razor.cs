@@ -382,12 +382,12 @@ public partial class PurchaseGroups
             // completely or throws.
             var buffer = new byte[browserFile.Size];
             await browserFile.OpenReadStream(512000).ReadExactlyAsync(buffer);
-            var imageUri = Convert.ToBase64String(buffer);
-            if (imageUri is null)
+            var base64String = Convert.ToBase64String(buffer);
+            if (base64String is null)
                 throw new Exception("File could not be converted");
             // The image is sent as base64 text, and the returned URI only replaces the icon on
             // success.
-            var uri = await _orgService.Api.Me.CreateAvatar(imageUri);
+            var uri = await _orgService.Api.Me.CreateAvatar(base64String);
             if (!string.IsNullOrWhiteSpace(uri))
             {
                 _current.IconUrl = uri;

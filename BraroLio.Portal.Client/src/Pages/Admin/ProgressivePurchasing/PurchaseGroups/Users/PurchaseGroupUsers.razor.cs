@@ -126,12 +126,12 @@ public class PurchaseGroupUsers() : ComponentBase {
     /// Always returns PageNum 1 and PageSize 1000, matching the initial query.
     /// </summary>
     private UserQueryDto ToUserQueryDto(Dictionary<string, string> filterItems){
-        var entity = new UserQueryDto {PageNum = 1, PageSize = Options.MaxPageSize};
+        var userQueryDto = new UserQueryDto {PageNum = 1, PageSize = Options.MaxPageSize};
 
         // Indexes the dictionary directly, so the "Search" key must be present; the filter item
         // label "Search" supplies that key.
-        if (filterItems["Search"] is {} searchValue) entity.Search = searchValue;
-        return entity;
+        if (filterItems["Search"] is {} searchValue) userQueryDto.Search = searchValue;
+        return userQueryDto;
     }
 
     /// <summary>

@@ -629,10 +629,10 @@ public class NominationDetails : ComponentBase
               if (newNominationDto is not null &&
                   !string.IsNullOrEmpty(newNominationDto.NominationNumber))
               {
-                  var partnerUrl =
+                  var nominationUrl =
                       _orgService.Url("/Nomination/" + newNominationDto.NominationNumber);
 
-            _navManager?.NavigateTo(partnerUrl, false, false);
+            _navManager?.NavigateTo(nominationUrl, false, false);
 
             await GetDataAsync();
             StateHasChanged();
