@@ -288,11 +288,9 @@ namespace BraroLio.Portal.Client.Pages.Admin.Resources
                     // Groups already linked to the resource are removed, so a group cannot be
                     // offered twice. For example, with loaded ids {3, 7, 9} and ExistingGroupIds
                     // {7}, the list holds groups 3 and 9.
-                    var list = groupListResult.Items
+                    GroupList = groupListResult.Items
                             .Where(gr => !ExistingGroupIds.Contains(gr.GroupId))
                             .ToList();
-
-                    GroupList = list;
 
                     
 

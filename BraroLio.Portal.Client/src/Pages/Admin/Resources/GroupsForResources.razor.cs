@@ -387,12 +387,11 @@ public class GroupsForResources : ComponentBase
             
             // After a successful add, the full list is reloaded without the current search text,
             // so any active filter is not applied.
-            var updatedGrantList = await OnFetchGrants(new GrantQueryDto
+            GroupGrantList = await OnFetchGrants(new GrantQueryDto
             {
                 PageNum = 1,
                 PageSize = Options.MaxPageSize
             });
-            GroupGrantList = updatedGrantList;
         }
         catch (Exception e)
         {
@@ -420,12 +419,11 @@ public class GroupsForResources : ComponentBase
                 // Success is set right after the delete, before the reload. If the reload throws,
                 // the message is replaced by the delete error.
                 _isSuccess = true;
-                var updatedGrantList = await OnFetchGrants(new GrantQueryDto
+                GroupGrantList = await OnFetchGrants(new GrantQueryDto
                 {
                     PageNum = 1,
                     PageSize = Options.MaxPageSize
                 });
-                GroupGrantList = updatedGrantList;
             }
             catch (Exception e)
             {
@@ -444,7 +442,6 @@ public class GroupsForResources : ComponentBase
     /// </summary>
     private async Task HandleValueChanged(CellContext<GrantViewModel> context, Permission newPermission)
     {
-        var item = context.Item;
         context.Item.Permission = newPermission;
         await CommittedItemChanges(context.Item);
     }
