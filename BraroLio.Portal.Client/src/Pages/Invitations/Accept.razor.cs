@@ -242,10 +242,10 @@ namespace BraroLio.Portal.Client.Pages.Invitations
 
             if (AuthenticationState != null)
             {
-                var m = (await AuthenticationState).User;
-                if (m?.Identity?.IsAuthenticated == true)
+                var user = (await AuthenticationState).User;
+                if (user?.Identity?.IsAuthenticated == true)
                 {
-                    AuthenticatedUserService? au = await AlsalioPortalService.LoginAsync(m, false);
+                    AuthenticatedUserService? au = await AlsalioPortalService.LoginAsync(user, false);
                     UserName = au.Name;
                     if (string.IsNullOrEmpty(_errorMessage) && !au.Email.Trim().Equals(pendingInvitation.Email.Trim(), StringComparison.OrdinalIgnoreCase))
                     {

@@ -336,13 +336,13 @@ namespace BraroLio.Portal.Client.Pages.Usage
                 double? shoulderConsumption = 0;
                 double? peakdemand = 0;
                 double? offPeakdemand = 0;
-                double? maxdemand = 0;
-                double? totalconsumption = 0;
-                // Column 1 is read into maxdemand and column 3 into totalconsumption, and they are
+                double? consumption = 0;
+                double? demand = 0;
+                // Column 1 is read into consumption and column 3 into demand, and they are
                 // then assigned to Consumption and Demand in that order. The chart side reads the
                 // same columns: column 1 as consumption and column 3 as demand.
-                maxdemand = Convert.ToDouble(item[1]?.ToString());
-                totalconsumption = Convert.ToDouble(item[3]?.ToString());
+                consumption = Convert.ToDouble(item[1]?.ToString());
+                demand = Convert.ToDouble(item[3]?.ToString());
                 var timestampText = item[0]?.ToString();
                 // Every row must have a timestamp in column 0, because the table rows are keyed on
                 // it.
@@ -373,8 +373,8 @@ namespace BraroLio.Portal.Client.Pages.Usage
                 {
                     DataId = Id,
                     Timestamp = timestamp,
-                    Consumption = maxdemand,
-                    Demand = totalconsumption,
+                    Consumption = consumption,
+                    Demand = demand,
                     PeakConsumption = peakConsumption,
                     OffPeakConsumption = offPeakConsumption,
                     ShoulderConsumption = shoulderConsumption,

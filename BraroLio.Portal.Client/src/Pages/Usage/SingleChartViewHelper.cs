@@ -22,8 +22,8 @@ namespace BraroLio.Portal.Client.Pages.Usage
 
 			foreach (DataFrame dataFrame in dataFrames)
 			{
-				var chVM = DataFrameToSingleChartViewModel(dataFrame);
-				chartViewModels?.Add(chVM);
+				var chartViewModel = DataFrameToSingleChartViewModel(dataFrame);
+				chartViewModels?.Add(chartViewModel);
 			}
 
 			return chartViewModels;

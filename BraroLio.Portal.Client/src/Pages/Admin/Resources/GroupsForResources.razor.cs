@@ -372,9 +372,9 @@ public class GroupsForResources : ComponentBase
             {
                 MaxWidth = MaxWidth.Small, FullWidth = true, NoHeader = true,
             };
-            var dialogVisible = DialogService.Show<AddGroupToResourceOverlay>(null, parameters, dialogOptions);
+            var dialog = DialogService.Show<AddGroupToResourceOverlay>(null, parameters, dialogOptions);
 
-            var result = await dialogVisible.Result;
+            var result = await dialog.Result;
             // Cancel clears status and returns without reloading. _loading is reset here because
             // the reset after the try is skipped.
             if (result.Canceled)

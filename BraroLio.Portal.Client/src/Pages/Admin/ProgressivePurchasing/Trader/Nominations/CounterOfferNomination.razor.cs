@@ -167,15 +167,15 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
         /// Editing gives the item's own volume back to the cap, because the edited value will
         /// replace it rather than add to it, e.g. 40 left plus an item of 30 allows up to 70.
         /// </summary>
-        private async void EditItem(OfferItem acceptedQuantity)
+        private async void EditItem(OfferItem offer)
         {
             _isEdit = true;
             await Task.CompletedTask;
-            _volume = acceptedQuantity.Volume;
-            _price = acceptedQuantity.Price;
-            _selectedItemId = acceptedQuantity.AcceptanceId;
+            _volume = offer.Volume;
+            _price = offer.Price;
+            _selectedItemId = offer.AcceptanceId;
             Console.WriteLine(_maxVolume);
-            _maxVolume = _maxVolume + acceptedQuantity.Volume;
+            _maxVolume = _maxVolume + offer.Volume;
             _isValidPrice = true;
             _isValidVolume = true;
             _updateButtonRef?.ResetButton();
@@ -299,10 +299,10 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                     AcceptanceId = x.OfferId,
                     IsNew = false
                 }).ToList();
-            foreach (var acceptedQuantity in _counterOfferItems)
+            foreach (var offer in _counterOfferItems)
             {
-                acceptedQuantity.Index = _index;
-                _totalAcceptedVolume = _totalAcceptedVolume + acceptedQuantity.Volume;
+                offer.Index = _index;
+                _totalAcceptedVolume = _totalAcceptedVolume + offer.Volume;
                 _index++;
             }
             _maxVolume = (int)RequestedVolume - _totalAcceptedVolume;
