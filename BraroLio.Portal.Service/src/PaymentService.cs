@@ -14,11 +14,9 @@ namespace BraroLio.Portal.Service
     public class PaymentService : AccountCustomerBaseService, IPayment
     {
         private IQueryable<Payment> _paymentQuery;
-        private readonly InternalContext _internalContext;
 
         public PaymentService(InternalContext internalContext) : base(internalContext)
         {
-            _internalContext = internalContext;
 
             _paymentQuery = _internalContext.CoreRepo.Payments.Items
                 .AsNoTracking()

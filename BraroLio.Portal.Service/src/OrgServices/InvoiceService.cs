@@ -14,7 +14,6 @@ namespace BraroLio.Portal.Service.OrgServices
     public class InvoiceService : AccountCustomerBaseService, IInvoice
     {
         private readonly IQueryable<Invoice> _invoiceQuery;
-        private readonly InternalContext _internalContext;
 
         /// <summary>
         /// Each access builds a new instance bound to the given name.
@@ -23,7 +22,6 @@ namespace BraroLio.Portal.Service.OrgServices
         public IInvoiceInstance this[int id] => throw new NotImplementedException();
         public InvoiceService(InternalContext internalContext) : base(internalContext)
         {
-            _internalContext = internalContext;
             _invoiceQuery = _internalContext.CoreRepo.Invoices.Items.AsNoTracking()
                 .Include(x => x.Account)
                 .Where(x => x.OrgId == _internalContext.EntityOrg.OrgId)

@@ -8,12 +8,9 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
     {
         private readonly int _fileRequestId;
 
-        private readonly InternalContext _internalContext;
-
         internal FileDownloadRequestInstance(int fileRequestId, InternalContext internalContext) : base(internalContext)
         {
             _fileRequestId = fileRequestId;
-            _internalContext = internalContext;
         }
 
         internal FileDownloadRequestInstance(string downloadToken, InternalContext internalContext) : base(internalContext)
@@ -26,7 +23,6 @@ namespace BraroLio.Portal.Service.OrgServices.Accounts
             }
 
             _fileRequestId = file.FileRequestId;
-            _internalContext = internalContext;
         }
 
         public async Task<Model.Models.FileRequests.FileRequestStatusModel> GetStatusAsync()
