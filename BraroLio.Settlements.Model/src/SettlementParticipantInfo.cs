@@ -43,8 +43,7 @@ public class SettlementParticipantInfo
     if (!Processed)
       return ProcessStatus.NotCompleted;
 
-    // The status check passes the dollar difference and percentage, as ExceedsThreshold does.
-    if (settlementOptions.ExceedsThreshold(DiffDollars, PercentageDiffDollars))
+    if (ExceedsThreshold(settlementOptions))
     {
       if (Authorised)
         return ProcessStatus.ExceedsAuthorised;
