@@ -52,7 +52,7 @@ namespace BraroLio.Taldaza.SharedModel.Dto
         public DateOnly? PeriodEnd { get; set; }
 
         /// <summary>
-        /// Set from the stored status id through an enum parse in InvoiceSummaryDataDto.
+        /// Set from the stored status id in InvoiceSummaryDataDto; a null status gives the default.
         /// </summary>
         public eTaldazaInvoiceStatus InvoiceSummaryStatusId { get; set; }
 

@@ -42,6 +42,7 @@ namespace BraroLio.Taldaza.SharedModel.Dto
                 IsDispute = v.IsDispute,
                 PeriodStart = v.PeriodStart,
                 PeriodEnd = v.PeriodEnd,
+                InvoiceSummaryStatusId = v.InvoiceSummaryStatusId ?? default,
                 ChargeStatus = v.ChargeStatus,
                 IsCredit = v.IsCredit,
                 RemittanceAmountExclGst = v.RemittanceAmountExclGst,
@@ -79,11 +80,6 @@ namespace BraroLio.Taldaza.SharedModel.Dto
                 }).ToList()
             };
 
-            // A null status keeps the property's default.
-            if (v.InvoiceSummaryStatusId.HasValue)
-            {
-                dto.InvoiceSummaryStatusId = (eTaldazaInvoiceStatus)Enum.Parse(typeof(eTaldazaInvoiceStatus), v.InvoiceSummaryStatusId.Value.ToString());
-            }
             // Needs InvoiceFile.Distributor loaded whenever InvoiceFile is present, or the
             // dereference throws.
             if (v.InvoiceFile != null)
