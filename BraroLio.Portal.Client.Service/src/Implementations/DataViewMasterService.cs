@@ -22,22 +22,8 @@ public partial class DataViewMasterService
         ConfigInitial= CopyConfig(config);
         StaticDataService = staticDataService;
         RemoteDataService = remoteDataService;
-        // The Queries list in the config must not be null, or this throws. As in ReloadQueries,
-        // Account and Accounts are copied here.
-        Queries = config.Queries!.Select((n) => new DataViewQuery(this)
-        {
-            Name = n.Name,
-            Series = n.Series,
-            Values = n.Values,
-            DataSource = n.DataSource,
-            Categories = n.Categories,
-            Id = n.Id,
-            Status = DataViewQueryStatus.Ready,
-            Account = n.Account,
-            Accounts = n.Accounts,
-            UseParentDateRange = n.UseParentDateRange,
-            SelfDateRange = new DateRangeWithText(n.SelfFromDate, n.SelfToDate)
-        }).ToList();
+        // The Queries list in the config must not be null, or this throws.
+        ReloadQueries();
     }
 
     #endregion
