@@ -1,5 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using BraroLio.Portal.Model.Enums;
+using BraroLio.Portal.Service.ExtensionMethods;
 
 namespace BraroLio.Portal.Service;
 
@@ -24,8 +25,7 @@ public class BusinessDayCalculatorService : IBusinessDayCalculator
                          .FirstOrDefaultAsync(m => m.MarketId == marketId)
                      ?? throw new ArgumentException($"Market {marketId} not found", nameof(marketId));
 
-        var day = (dateToCheck ?? TimeZoneInfo.ConvertTimeFromUtc(_dateTimeProvider.UtcNow,
-            TimeZoneInfo.FindSystemTimeZoneById(TimeZoneId(GetTimeZoneRegion(market.TimeZoneRegion ?? string.Empty))))).Date;
+        var day = (dateToCheck ?? _dateTimeProvider.UtcNow.ToMarketTime(GetTimeZoneRegion(market.TimeZoneRegion ?? string.Empty))).Date;
 
         if (day.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday)
             return false;
@@ -41,15 +41,4 @@ public class BusinessDayCalculatorService : IBusinessDayCalculator
             ? region
             : throw new ArgumentException($"Time zone not supported {timeZone}", nameof(timeZone));
     }
-
-    private static string TimeZoneId(TimeZoneRegions region) => region switch
-    {
-        TimeZoneRegions.AEST => "E. Australia Standard Time",
-        TimeZoneRegions.AEDT => "AUS Eastern Standard Time",
-        TimeZoneRegions.ACST => "AUS Central Standard Time",
-        TimeZoneRegions.ACDT => "Cen. Australia Standard Time",
-        TimeZoneRegions.AWST => "W. Australia Standard Time",
-        TimeZoneRegions.ATST => "Tasmania Standard Time",
-        _ => throw new ArgumentException($"Time zone not supported {region}")
-    };
 }
