@@ -7,6 +7,7 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
     using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
     using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
     using Microsoft.EntityFrameworkCore;
+    using BraroLio.Portal.Model.Constants;
 
     public class CoreMarketService : ICoreMarketService
     {
@@ -145,7 +146,7 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
 
             return await this.coreRepo.ProductPeriods.Items
                 .Include(x => x.Product)
-                .Where(x => x.Product.Market.MarketCode == "ENV" && x.Product.Active)
+                .Where(x => x.Product.Market.MarketCode == ProgressivePurchasingConstants.ECMarketCode && x.Product.Active)
                 .Where(x => x.PeriodStartDate.Year >= years.Min())
                 .Where(x => schemes.Contains(x.Product.Scheme))
                 .Where(x => eligibleStatuses.Contains(x.Status))

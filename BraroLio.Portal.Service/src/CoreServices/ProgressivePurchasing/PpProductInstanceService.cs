@@ -8,6 +8,7 @@ using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing;
 
@@ -111,7 +112,7 @@ public class PpProductInstanceService : IPpProductInstance
         string productCode = $"{item.Region}{item.DatePeriod}";
         var name = $"{item.Region}{item.DatePeriod} Energy";
         
-        if (market.MarketCode == "ENV")
+        if (market.MarketCode == ProgressivePurchasingConstants.ECMarketCode)
         {
             productCode = $"{item.Scheme}{item.DatePeriod}";
             name = $"{item.Scheme}{item.DatePeriod} Environmental Certificate";
@@ -174,7 +175,7 @@ public class PpProductInstanceService : IPpProductInstance
                     {
                         ProductId = productId,
                         CreatedTimeStampUtc = DateTime.UtcNow,
-                        PeriodCode = market.MarketCode == "ENV" ? $"{item.Scheme}-{day}" : $"{item.Region}-{day}",
+                        PeriodCode = market.MarketCode == ProgressivePurchasingConstants.ECMarketCode ? $"{item.Scheme}-{day}" : $"{item.Region}-{day}",
                         PeriodName = $"{product.DatePeriod}{date.FromDate.Year} Energy",
                         PeriodStartDate = date.FromDate.ToDateOnly(),
                         PeriodEndDate = date.ToDate.ToDateOnly(),

@@ -12,6 +12,7 @@ using BraroLio.Portal.Model.Entities.ProgressivePurchasing;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Service.ExtensionMethods;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
 {
@@ -62,7 +63,7 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
 
             // The market code "ENV" switches the key from region to scheme, so environmental
             // certificates with the same scheme and period collide in the overlap check below.
-            if (marketResult.MarketCode == "ENV")
+            if (marketResult.MarketCode == ProgressivePurchasingConstants.ECMarketCode)
             {
                 productCode = item.Scheme + item.DatePeriod;
                 productName = item.Scheme + item.DatePeriod + " Environmental Certificate";
@@ -137,7 +138,7 @@ namespace BraroLio.Portal.Service.CoreServices.ProgressivePurchasing
                             TtPeriodCode = this.internalContext.PpCommonService.GetTtProductCode(product.TtProductCode, 
                                 product.DatePeriod, dateRange.ToDate.ToDateOnly()),
                             CreatedTimeStampUtc = DateTime.UtcNow,
-                            PeriodCode = marketResult.MarketCode == "ENV" ? $"{item.Scheme}-{key}" : $"{item.Region}-{key}"
+                            PeriodCode = marketResult.MarketCode == ProgressivePurchasingConstants.ECMarketCode ? $"{item.Scheme}-{key}" : $"{item.Region}-{key}"
                         };
 
                         internalContext.CoreRepo.ProductPeriods.Add(periodDto);

@@ -9,6 +9,7 @@ using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Service.ExtensionMethods;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Service.OrgServices.ProgressivePurchasing;
 
@@ -205,6 +206,6 @@ internal static class ProductTypeHelper
             throw new AlsalioArgumentException("Invalid products");
         // The market code comparison uses the Eq extension, and any single non-ENV product makes
         // the contract Energy.
-        return (products.All(x => x.Market.MarketCode.Eq("ENV"))) ? PurchaseContractProductTypeEnum.EnvironmentCertificate : PurchaseContractProductTypeEnum.Energy;
+        return (products.All(x => x.Market.MarketCode.Eq(ProgressivePurchasingConstants.ECMarketCode))) ? PurchaseContractProductTypeEnum.EnvironmentCertificate : PurchaseContractProductTypeEnum.Energy;
     }
 }

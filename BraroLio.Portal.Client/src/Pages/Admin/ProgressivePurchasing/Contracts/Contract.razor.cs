@@ -10,6 +10,7 @@ using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
 using BraroLio.Portal.Model.Interface.ProgressivePurchasing;
 using BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts.Tabs;
+using BraroLio.Portal.Model.Constants;
 
 namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
 {
@@ -331,12 +332,12 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Contracts
             {
                 // A null product list gives false for both this check and HasOnlyEnergyProducts.
                 // An empty list gives true for both, because All holds over no items.
-                return Products?.All(x =>x.Market?.MarketCode == "ENV") ?? false;
+                return Products?.All(x =>x.Market?.MarketCode == ProgressivePurchasingConstants.ECMarketCode) ?? false;
             }
 
             public bool HasOnlyEnergyProducts()
             {
-                return Products?.All(x => x.Market?.MarketCode != "ENV") ?? false;
+                return Products?.All(x => x.Market?.MarketCode != ProgressivePurchasingConstants.ECMarketCode) ?? false;
             }
 
             /// <summary>

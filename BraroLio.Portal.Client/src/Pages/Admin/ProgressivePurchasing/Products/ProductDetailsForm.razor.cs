@@ -83,7 +83,7 @@ public class ProductDetailsForm : ComponentBase
         { "October (Q4)", 4 }
     };
 
-    bool IsEcProductType => SelectedProduct?.Market?.MarketCode == "ENV";
+    bool IsEcProductType => SelectedProduct?.Market?.MarketCode == ProgressivePurchasingConstants.ECMarketCode;
 
     bool AnyProductPeriodsSuspended => SelectedProduct?.ProductPeriods?.Any(x => x.IsSuspended) == true;
 
@@ -125,7 +125,7 @@ public class ProductDetailsForm : ComponentBase
                     // Choosing the ENV market forces the unit to $/Certificate. The Unit select is
                     // disabled for ENV products, so this is the only place that sets the unit for
                     // them.
-                    if (SelectedProduct.Market.MarketCode == "ENV")
+                    if (SelectedProduct.Market.MarketCode == ProgressivePurchasingConstants.ECMarketCode)
                         SelectedProduct.Unit = "$/Certificate";
                 }
             }
