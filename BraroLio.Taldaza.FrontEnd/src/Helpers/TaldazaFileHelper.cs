@@ -94,12 +94,14 @@ public static class TaldazaFileHelper
         }
     }
 
+    private static readonly CsvConfiguration LineConfiguration = new(CultureInfo.InvariantCulture) { BadDataFound = null };
+
     /// <summary>
     /// Splits one line as the export's CsvHelper writer (DataResult.ExportToCsvString) quotes it.
     /// </summary>
     private static string[] SplitCsvLine(string line)
     {
-        using var parser = new CsvParser(new StringReader(line), new CsvConfiguration(CultureInfo.InvariantCulture) { BadDataFound = null });
+        using var parser = new CsvParser(new StringReader(line), LineConfiguration);
         return parser.Read() ? parser.Record! : [];
     }
 
