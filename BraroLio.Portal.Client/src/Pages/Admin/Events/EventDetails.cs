@@ -48,12 +48,10 @@ public class EventDetails : MenuPageComponentBase
     public int EventId { get; set; }
 
     /// <summary>
-    /// Loads before the first render. StateHasChanged then requests another render so the loaded
-    /// rows show.
+    /// The details load in OnParametersSetAsync, which also runs when the route's id changes.
     /// </summary>
     protected override async Task OnInitializedAsync()
     {
-        await LoadDetails();
         await base.OnInitializedAsync();
         StateHasChanged();
     }
@@ -100,9 +98,8 @@ public class EventDetails : MenuPageComponentBase
                 // A null mapping falls back to an empty view model, so the rows below still get
                 // added.
                 _eventDetailDataView = details.ToEventDetailViewModel() ?? new EventDetailViewModel();
-                // Dictionary.Add throws on an existing key. Running this block again on the same
-                // dictionary (for example a forced reload) ends in the catch below unless the
-                // dictionary is cleared first.
+                // Dictionary.Add throws on an existing key, so the dictionary is cleared above
+                // before a forced reload or another event fills it again.
                 _dataDictionary.Add("Event Name", (_eventDetailDataView.EventName,null));
                 _dataDictionary.Add("Organization Code", (_eventDetailDataView.OrgCode,null));
                 _dataDictionary.Add("Entity", (_eventDetailDataView.Entity,null));

@@ -25,7 +25,6 @@ public partial class OrgEventDetails : MenuPageComponentBase
             IsSearchEnabled = false,
             IsToolBarEnabled = false,
         };
-        await LoadDetails();
         await base.OnInitializedAsync();
         StateHasChanged();
     }
