@@ -63,7 +63,6 @@ public class Index : ComponentBase
 
         if (login.Orgs.Count > 0)
         {
-            if (_navigationInProgress) return;
             // The last used organisation is preferred only when it is still in the user's list;
             // otherwise the first organisation is used.
             var org = login.Orgs.FirstOrDefault(x => x == login.LastOrg);
