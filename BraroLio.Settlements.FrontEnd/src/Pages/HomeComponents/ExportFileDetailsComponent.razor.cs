@@ -29,8 +29,6 @@ namespace BraroLio.Settlements.FrontEnd.Pages.HomeComponents
 
         private ISettlementService SettlementService { get; set; } = null!;
 
-        private int _page = 1;
-
         /// <summary>
         /// Job-triggered exports show 7 rows per page, all other triggers 5.
         /// </summary>
@@ -116,13 +114,11 @@ namespace BraroLio.Settlements.FrontEnd.Pages.HomeComponents
 
             try
             {
-                // Asks for page _page, which starts at 1; the page number in the grid state starts
-                // at 0.
-                _page = state.Page + 1;
                 var result = await this.SettlementService.Export.ExportDetails(new BraroLio.Settlements.FrontEnd.SharedModel.PageRequest<ExportDetailRequest>
                 {
                     IsPaged = true,
-                    Page = _page,
+                    // The request's page starts at 1, the grid state's at 0.
+                    Page = state.Page + 1,
                     PageSize = _pageSize,
                     item = new ExportDetailRequest
                     {
