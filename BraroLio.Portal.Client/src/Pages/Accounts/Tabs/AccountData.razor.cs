@@ -85,9 +85,6 @@ public class AccountData : AlsalioControlComponentBase
         // Awaiting here suspends initialization; every item lambda below reads
         // _orgService.UserDataDto, so items must not be built before this assignment.
         _orgService = await this.OrgServiceProvider;
-        // An account counts as a child (sub-site) account only when its SiteCode is non-empty;
-        // this flag is also recomputed in OnParametersSet whenever AccountDetail changes.
-        this._isChildAccount = !string.IsNullOrEmpty(this.AccountDetail?.SiteCode);
     }
 
     protected override void OnParametersSet()
@@ -100,6 +97,7 @@ public class AccountData : AlsalioControlComponentBase
             return;
         }
 
+        // An account counts as a child (sub-site) account only when its SiteCode is non-empty.
         this._isChildAccount = !string.IsNullOrEmpty(this.AccountDetail?.SiteCode);
 
         // The list is rebuilt from scratch on every parameter set, so items added below never
