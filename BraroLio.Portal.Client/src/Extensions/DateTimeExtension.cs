@@ -63,8 +63,7 @@ public static class DateTimeExtension
     public static DateTime ToUtcDate(this string dateString)
     {
         // ParseExact throws a FormatException for any text not in exactly dd/MM/yyyy, e.g.
-        // "3/6/2024". Without AdjustToUniversal the parsed value is converted to local time, so
-        // its Kind is Local rather than Utc.
+        // "3/6/2024". The date is read as UTC and kept in UTC, so its Kind is Utc.
         return DateTime.ParseExact(dateString, "dd/MM/yyyy",
             CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
     }

@@ -82,8 +82,7 @@ namespace BraroLio.Portal.Model.Interface.ProgressivePurchasing
             entity.RetailMargin = RetailMargin ?? entity.RetailMargin;
             entity.MaxNominations = MaxNominations ?? entity.MaxNominations;
             entity.MaxVolumePerNomination = MaxVolumePerNomination ?? entity.MaxVolumePerNomination;
-            // Leaving VolumeIncrement out keeps the stored
-            // increment.
+            // Leaving VolumeIncrement out keeps the stored increment.
             entity.VolumeIncrement = VolumeIncrement ?? entity.VolumeIncrement;
 
             // The modifier and time are always set, even when no other field changed.

@@ -653,7 +653,7 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
             if (Category == "InvoiceMonth")
             {
                 // Rows without a billed invoice are left out of invoice-month grouping. The chosen
-                // time-of-max column is added to the grouping, so there is one row per distinct
+                // time-of-max columns are added to the grouping, so there is one row per distinct
                 // time value.
                 sb.AppendLine($" where InvoiceToDate is not null group by r.InvoiceToDate  , r.[SiteAccount] {(!string.IsNullOrWhiteSpace(timeOfMax) ? ", " + timeOfMax : string.Empty)} order by r.InvoiceToDate , r.[SiteAccount]");
 

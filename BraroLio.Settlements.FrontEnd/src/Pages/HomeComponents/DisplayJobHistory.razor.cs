@@ -49,8 +49,8 @@ public partial class DisplayJobHistory
             return;
 
         // The sequence is sorted and copied to a list before the first await. Replay stops at the
-        // first event whose InstanceId differs from the first item's, so any events after it are
-        // never shown.
+        // first event whose InstanceId differs from the manager's, or once new parameters have
+        // replaced the manager, so any events after it are never shown.
         var mgr = _mgr;
         foreach (var item in History.OrderBy(x => x.HistoryDetail.SequenceNumber).ToList())
         {

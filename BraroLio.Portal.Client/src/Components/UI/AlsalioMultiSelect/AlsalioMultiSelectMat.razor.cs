@@ -620,7 +620,8 @@ namespace BraroLio.Portal.Client.Components.UI.AlsalioMultiSelect
 
             // Not awaited; the parent's handler runs without this method waiting for it.
             SelectedValuesChanged.InvokeAsync(value);
-            // Any shown error is cleared when values are replaced through binding.
+            // Any list-level error is cleared when values are replaced through binding; chips
+            // carried over keep and show their own messages.
             ResetValidation();
         }
 
