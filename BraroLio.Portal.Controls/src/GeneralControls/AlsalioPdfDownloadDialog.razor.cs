@@ -70,6 +70,9 @@ namespace BraroLio.Portal.Controls.GeneralControls
                     _fileDownloadToken = files?.FirstOrDefault()?.DownloadToken;
                     // Falls back to "Sample" as the download name when no file name is returned.
                     _fileName = files?.FirstOrDefault()?.FileName ?? "Sample";
+                    // An exception while fetching the stream is reported through _error too.
+                    if (!string.IsNullOrEmpty(_fileDownloadToken))
+                        _stream = await _orgService.Api.PortalFile[_fileDownloadToken].DownloadFileRequest();
                 }
                 catch (Exception ex)
                 {
@@ -79,17 +82,6 @@ namespace BraroLio.Portal.Controls.GeneralControls
                 }
                 if (!string.IsNullOrEmpty(_fileDownloadToken))
                 {
-                    // An exception while fetching the stream is reported through _error.
-                    try
-                    {
-                        _stream = await _orgService.Api.PortalFile[_fileDownloadToken].DownloadFileRequest();
-                    }
-                    catch (Exception ex)
-                    {
-                        _error = "Sorry, Error fetching data. Reason, " + ex.Message;
-                        StateHasChanged();
-                        return;
-                    }
                     _error = "";
                     if (_stream == null)
                     {
