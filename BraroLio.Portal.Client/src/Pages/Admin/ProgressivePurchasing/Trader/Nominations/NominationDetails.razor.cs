@@ -205,12 +205,7 @@ public class NominationDetails : ComponentBase
         // from the field initializer is kept.
         if (!string.IsNullOrEmpty(NominationNumber))
         {
-            _breadCrumbs = new List<BreadcrumbItem>
-            {
-                new("Home", _navManager?.GetOrgUrl("/Home")),
-                new("Nominations", _navManager?.GetOrgUrl("/Trader/Nominations")),
-                new(NominationNumber, null, true)
-            };
+            _breadCrumbs = BuildBreadCrumbs();
         }
 
         // The nomination is loaded before the traders. An acknowledge click that arrives between
@@ -234,18 +229,20 @@ public class NominationDetails : ComponentBase
             await _orgService.AllowedAccess("/org/pp/history", Permission.Read, true);
         if (_loadedNominationNumber is not null && _loadedNominationNumber != NominationNumber)
         {
-            _breadCrumbs = new List<BreadcrumbItem>
-            {
-                new("Home", _navManager?.GetOrgUrl("/Home")),
-                new("Nominations", _navManager?.GetOrgUrl("/Trader/Nominations")),
-                new(NominationNumber, null, true)
-            };
+            _breadCrumbs = BuildBreadCrumbs();
             _selectedAssignee = new UserItemDto();
             _assigneeErrorMessage = string.Empty;
             await GetDataAsync();
         }
         StateHasChanged();
     }
+
+    private List<BreadcrumbItem> BuildBreadCrumbs() => new()
+    {
+        new("Home", _navManager?.GetOrgUrl("/Home")),
+        new("Nominations", _navManager?.GetOrgUrl("/Trader/Nominations")),
+        new(NominationNumber, null, true)
+    };
 
     private async Task<IEnumerable<UserItemDto>> OnSearchAssignee(string value, CancellationToken token)
     {
