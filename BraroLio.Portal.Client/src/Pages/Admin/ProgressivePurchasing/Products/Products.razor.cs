@@ -480,25 +480,13 @@ public class Products : AlsalioControlComponentBase
         {
             var response = await PortalService.Api.Core.PpProduct.CreateAsync(productToUpdate);
             _addMode = false;
-            await GetProductList();
-            _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId);
-            _current = ConvertToSelectedPpProductModel(response, _selectedValue);
-            _previousSelectedValue = _selectedValue;
-            StateHasChanged();
-            return _current;
+            return await ReloadAndSelect(response, null);
         }
         // An update needs a loaded product. Without one, nothing is sent and null is returned.
         if (_current != null)
         {
             var response = await PortalService.Api.Core.PpProduct[_current.ProductId].UpdateAsync(productToUpdate);
-            // The reload refreshes the names and dates shown in the list; the model is then built
-            // from the response around the reloaded entry, so the selection moves to it.
-            await GetProductList();
-            _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId) ?? _selectedValue;
-            _current = ConvertToSelectedPpProductModel(response, _selectedValue);
-            _previousSelectedValue = _selectedValue;
-            StateHasChanged();
-            return _current;
+            return await ReloadAndSelect(response, _selectedValue);
         }
         return null;
     }
@@ -510,12 +498,23 @@ public class Products : AlsalioControlComponentBase
             // isSuspend is passed straight to the API. The response updates IsActive, which drives
             // the Suspended badge.
             var response = await PortalService.Api.Core.PpProduct[_current.ProductId].SuspendProductAsync(isSuspend);
-            await GetProductList();
-            _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId) ?? _selectedValue;
-            _current = ConvertToSelectedPpProductModel(response, _selectedValue);
-            _previousSelectedValue = _selectedValue;
-            StateHasChanged();
+            await ReloadAndSelect(response, _selectedValue);
         }
+        return _current;
+    }
+
+    /// <summary>
+    /// The reload refreshes the names and dates shown in the list; the model is then built from the
+    /// response around the reloaded entry, so the selection moves to it (or stays on fallback when
+    /// the entry is not in the list).
+    /// </summary>
+    private async Task<SelectedPpProductModel> ReloadAndSelect(PpProductDataDto response, PpProductModel? fallback)
+    {
+        await GetProductList();
+        _selectedValue = _products.FirstOrDefault(p => p.Id == response.ProductId) ?? fallback;
+        _current = ConvertToSelectedPpProductModel(response, _selectedValue);
+        _previousSelectedValue = _selectedValue;
+        StateHasChanged();
         return _current;
     }
     
