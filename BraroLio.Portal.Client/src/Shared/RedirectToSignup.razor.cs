@@ -53,7 +53,6 @@ public partial class RedirectToSignup : AppPageComponentBase
         {
             NavManager?.NavigateErrorPage(ex.Message);
             // The error page navigation reports the failure; the exception is not rethrown.
-            return;
         }
     }
 }

@@ -495,9 +495,8 @@ namespace BraroLio.Portal.Client.Pages.Admin.ProgressivePurchasing.Trader.Nomina
                 var deleted = false;
                 try
                 {
-                    var response = await _orgService.Api.ContractNomination[NominationNumber].DeleteNominationOfferAsync(acceptedQuantity.AcceptanceId);
-                    deleted = response;
-                    if (response)
+                    deleted = await _orgService.Api.ContractNomination[NominationNumber].DeleteNominationOfferAsync(acceptedQuantity.AcceptanceId);
+                    if (deleted)
                     {
                         // After a successful delete, the nomination is fetched again and passed to
                         // the caller.
