@@ -59,21 +59,17 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
 
         private List<GrantItemDto> _existingGrants = new List<GrantItemDto>();
 
-        private bool _grantsLoaded = false;
+        /// <summary>
+        /// The group whose grants this instance last loaded; OnParametersSetAsync compares against it
+        /// to skip a reload when the same group is passed again.
+        /// </summary>
+        public int GroupId { get; set; } = 0;
 
         /// <summary>
-        /// Static, so the value is shared by every instance of this component in the app. It holds
-        /// the group whose grants were last loaded, and OnParametersSetAsync compares against it to
-        /// skip a reload when the same group is passed again.
+        /// Each load assigns a new list, but it is cleared first so that a render during the await
+        /// never shows the previous group's rows.
         /// </summary>
-        public static int GroupId { get; set; } = 0;
-
-        /// <summary>
-        /// Static like GroupId, so the list outlives a single instance of the page. Each load
-        /// assigns a new list, but it is cleared first so that a render during the await never
-        /// shows the previous group's rows.
-        /// </summary>
-        private static List<GrantViewModel> GrantsList { get; set; } = new List<GrantViewModel>();
+        private List<GrantViewModel> GrantsList { get; set; } = new List<GrantViewModel>();
 
         private string _titleButtonAdd = "Add Permission";
 
@@ -122,14 +118,13 @@ namespace BraroLio.Portal.Client.Pages.Admin.Groups.Permission
                 GroupId = 0;
                 return;
             }
-            // The list is fetched only when the selected group changes or this instance has not
-            // loaded it yet. Other parameter updates, such as CanEditGroup, reuse the list already loaded.
-            if (GroupData.GroupId != GroupId || !_grantsLoaded)
+            // The list is fetched only when the selected group changes, or on this instance's first
+            // load. Other parameter updates, such as CanEditGroup, reuse the list already loaded.
+            if (GroupData.GroupId != GroupId)
             {
                 _loading = true;
                 GrantsList.Clear();
                 GrantsList = await GetGrantListDataAsync(_grantQuery);
-                _grantsLoaded = true;
                 _loading = false;
             }
 
