@@ -1,6 +1,5 @@
 using Common.Interfaces;
 using FluentValidation;
-using System.Web;
 using BraroLio.Portal.Client.Service.Helpers;
 
 namespace BraroLio.Portal.Client.Service
@@ -42,9 +41,11 @@ namespace BraroLio.Portal.Client.Service
         }
 
         /// <summary>
-        /// The name is path-encoded so spaces or slashes in it cannot split or change the route.
+        /// The name, path-encoded so spaces, slashes or dots in it cannot split or change the route.
         /// </summary>
-        public virtual string Api => $"api/org/{OrgCode}/{EntityName}/{Uri.EscapeDataString(Name).Replace(".", "%2E")}";
+        protected string EncodedName => Uri.EscapeDataString(Name).Replace(".", "%2E");
+
+        public virtual string Api => $"api/org/{OrgCode}/{EntityName}/{EncodedName}";
 
         public virtual async Task<TDataDto> DataAsync()
         {

@@ -1,6 +1,5 @@
 using Common.Interfaces;
 using FluentValidation;
-using System.Web;
 
 namespace BraroLio.Portal.Client.Service
 {
@@ -25,6 +24,6 @@ namespace BraroLio.Portal.Client.Service
         /// <summary>
         /// Example: "api/org/A1/meter/gas/7". Only Name is path-encoded here, not Type.
         /// </summary>
-        public override string Api => $"api/org/{OrgCode}/{EntityName}/{Type}/{Uri.EscapeDataString(Name).Replace(".", "%2E")}";
+        public override string Api => $"api/org/{OrgCode}/{EntityName}/{Type}/{EncodedName}";
     }
 }

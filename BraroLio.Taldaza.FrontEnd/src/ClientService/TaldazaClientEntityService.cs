@@ -1,4 +1,3 @@
-using System.Web;
 using Common.Interfaces;
 using FluentValidation;
 using BraroLio.Common.Extensions;
