@@ -31,16 +31,10 @@ namespace BraroLio.Portal.Controls.GeneralControls
         /// </summary>
         private void OnOpenEditArea(CommentViewModel item)
         {
-            // A row still in Editable when switched back here gets its backup restored, the same as a
-            // row closed through OnCloseEditArea.
-            ItemList.ForEach(it =>
-            {
-                if (it.State is CommentStateType.Editable)
-                {
-                    it.Text = _backupContent;
-                }
-                it.State = CommentStateType.ReadOnly;
-            });
+            // A row still in Editable when switched back here is closed through OnCloseEditArea,
+            // so its backup is restored.
+            foreach (var open in ItemList.Where(it => it.State is CommentStateType.Editable).ToList())
+                OnCloseEditArea(open);
             // Taken before the state changes, so the backup is the text as it stood when editing
             // began.
             _backupContent = item.Text;
