@@ -128,13 +128,13 @@ namespace BraroLio.Portal.Controls.Replication
                 // matching the order the initial load is shown in.
                 foreach (var entry in logData.OrderBy(x => x.Id))
                 {
-                    await InvokeAsync(() => { logEntries.Insert(0, entry); });
+                    logEntries.Insert(0, entry);
                 }
                 // Only moved when something arrived, so an empty poll keeps the old cursor instead
                 // of resetting it.
                 lastLogEntry = logEntries.Count > 0 ? logEntries.Max(x => x.Id) : 0;
             }
-            await InvokeAsync(StateHasChanged);
+            StateHasChanged();
         }
 
         private async Task RefreshLog(MouseEventArgs x)
