@@ -593,18 +593,18 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
             }
             foreach (var column in ValueParameters)
             {
-                // The timeOfMax variable collects the time column of every demand column seen.
-                // Those times are what get added to GROUP BY.
+                // The timeOfMax variable collects ", " and the time column of every demand column
+                // seen. Those times are what get added to GROUP BY.
                 if (column.Type == DataParameterType.String || column.Type == DataParameterType.Long)
                     switch (column.Name)
                     {
                         case "BilledActualDemandKVA":
-                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKVA";
+                            timeOfMax += ", TimeOfMaxKVA";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKVA ");
                             break;
 
                         case "BilledActualDemandKw":
-                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKW";
+                            timeOfMax += ", TimeOfMaxKW";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKW ");
                             break;
 
@@ -620,12 +620,12 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
                     switch (column.Name)
                     {
                         case "BilledActualDemandKVA":
-                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKVA";
+                            timeOfMax += ", TimeOfMaxKVA";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKVA ");
                             break;
 
                         case "BilledActualDemandKw":
-                            timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKW";
+                            timeOfMax += ", TimeOfMaxKW";
                             sb.AppendLine($@",  Isnull(MAX(r.[{column.ColName}]),0) as [{column.ColName}], TimeOfMaxKW ");
                             break;
 
@@ -655,12 +655,12 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
                 // Rows without a billed invoice are left out of invoice-month grouping. The chosen
                 // time-of-max columns are added to the grouping, so there is one row per distinct
                 // time value.
-                sb.AppendLine($" where InvoiceToDate is not null group by r.InvoiceToDate  , r.[SiteAccount] {(!string.IsNullOrWhiteSpace(timeOfMax) ? ", " + timeOfMax : string.Empty)} order by r.InvoiceToDate , r.[SiteAccount]");
+                sb.AppendLine($" where InvoiceToDate is not null group by r.InvoiceToDate  , r.[SiteAccount] {timeOfMax} order by r.InvoiceToDate , r.[SiteAccount]");
 
             }
             else
             {
-                sb.AppendLine($" group by r.StartDate , r.[SiteAccount] {(!string.IsNullOrWhiteSpace(timeOfMax) ? ", " + timeOfMax : string.Empty)} order by r.StartDate, r.[SiteAccount]");
+                sb.AppendLine($" group by r.StartDate , r.[SiteAccount] {timeOfMax} order by r.StartDate, r.[SiteAccount]");
             }
 
             this.SqlStatement = sb.ToString();
@@ -684,12 +684,12 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
                 switch (column.Name)
                 {
                     case "BilledActualDemandKVA":
-                        timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKVA";
+                        timeOfMax += ", TimeOfMaxKVA";
                         sb.AppendLine($@",  MAX(r.[{column.ColName}]) as [{column.ColName}], TimeOfMaxKVA ");
                         break;
 
                     case "BilledActualDemandKw":
-                        timeOfMax += (timeOfMax.Length > 0 ? ", " : string.Empty) + "TimeOfMaxKW";
+                        timeOfMax += ", TimeOfMaxKW";
                         sb.AppendLine($@",  MAX(r.[{column.ColName}]) as [{column.ColName}], TimeOfMaxKW ");
                         break;
 
@@ -720,7 +720,7 @@ where r.ParentSite_Id = s.Site_Id and r.ReadDate = s.D  and r.IsCurrentVersion=1
         sb.AppendLine(
             $@"  
     from #DateRange dr left join #result r on dr.StartDate >= r.StartDate and dr.EndDate < r.StartDate + 1     
-    group by dr.StartDate , r.InvoiceToDate, r.[SiteAccount] {(!string.IsNullOrWhiteSpace(timeOfMax) ? ", " + timeOfMax : string.Empty)}
+    group by dr.StartDate , r.InvoiceToDate, r.[SiteAccount] {timeOfMax}
     order by ReadDateTime, r.InvoiceToDate , [SiteAccount]");
 
         this.SqlStatement = sb.ToString();
