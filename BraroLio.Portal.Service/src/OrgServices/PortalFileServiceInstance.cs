@@ -36,7 +36,7 @@ class PortalFileServiceInstance : IPortalFileInstance
 		// Permissions are checked before the lookup, so a caller without rights gets that failure
 		// even for a missing file.
 		_internalContext.ValidatePermissions();
-		var portalFile = await _internalContext.CoreRepo.PortalFiles.Items.FirstOrDefaultAsync(n => n.FileId == _id);
+		var portalFile = await _internalContext.CoreRepo.PortalFiles.Items.FirstOrDefaultAsync(n => n.FileId == _id && n.OrgId == _internalContext.EntityOrg.OrgId);
 		if (portalFile == null) throw new AlsalioNotFoundException("File not found");
 		_internalContext.CoreRepo.PortalFiles.Delete(portalFile);
 		await _internalContext.CoreRepo.SaveChangesAsync();
@@ -44,8 +44,9 @@ class PortalFileServiceInstance : IPortalFileInstance
 
 	public async Task<(string name, Stream stream)> DownLoadAsync()
 	{
+		_internalContext.ValidatePermissions();
 		// Read-only lookup, so no tracking is needed.
-		var portalFile = await _internalContext.CoreRepo.PortalFiles.Items.AsNoTracking().FirstOrDefaultAsync(n => n.FileId == _id);
+		var portalFile = await _internalContext.CoreRepo.PortalFiles.Items.AsNoTracking().FirstOrDefaultAsync(n => n.FileId == _id && n.OrgId == _internalContext.EntityOrg.OrgId);
 		if (portalFile == null) throw new AlsalioNotFoundException("File not found");
 		var stream = await _internalContext.Storage.ReadStream(portalFile, false);
 		// A null stored name comes back as an empty string.

@@ -194,6 +194,22 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task AnInvoicePdfIsServedByItsTokenOnlyWithFinanceAccessAndInItsOwnOrg()
+    {
+        var s = await Seed();
+        var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{s.Invoice1}.pdf");
+        Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
+        await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
+        var token = await app.Db(repo => repo.PortalFiles.Items.Where(f => f.FileName == $"{s.Invoice1}.pdf").Select(f => f.DownloadToken).SingleAsync());
+        var finance = await OrgAdministrationTests.MemberOf(app, s.Account, "/org/finance");
+        var accountOnly = await OrgAdministrationTests.MemberOf(app, s.Account, "/org/account");
+
+        Assert.Equal(HttpStatusCode.OK, (await finance.GetAsync($"api/org/demo/file/download/{token}")).StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await accountOnly.GetAsync($"api/org/demo/file/download/{token}")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await app.Admin().GetAsync($"api/org/core/file/download/{token}")).StatusCode);
+    }
+
+    [Fact]
     public async Task AccountFinanceDownloadFindsAPaymentByTheReferenceItsListShows()
     {
         var s = await Seed();
