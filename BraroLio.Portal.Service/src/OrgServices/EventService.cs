@@ -14,8 +14,8 @@ using BraroLio.Portal.Model.Interface;
 namespace BraroLio.Portal.Service.OrgServices;
 
 /// <summary>
-/// Event log listing; the one-argument constructor is unscoped and only used for download
-/// processing, the other restricts to one org code.
+/// Event log listing; the one-argument constructor is unscoped, the other restricts to one org
+/// code.
 /// </summary>
 internal class EventService : IEvent
 {
@@ -116,9 +116,9 @@ internal class EventService : IEvent
     internal static async Task<List<EventItemDto>> ProcessDownLoad(FileRequestItem fileRequestItem,
         InternalContext internalContext)
     {
-        // Built without an org code, so the event query here is not org-filtered; ListAsync still
-        // runs the permission and validation checks.
-        EventService service = new EventService(internalContext);
+        // Built for the context's org, so only its events are listed; ListAsync still runs the
+        // permission and validation checks.
+        EventService service = new EventService(internalContext, internalContext.EntityOrg.OrgCode);
 
         //request params are in the format of a json string. Validation occurs in the service layer
         var fileRequestParametersJson = fileRequestItem.FileRequestParametersJson ?? string.Empty;
