@@ -151,14 +151,13 @@ public class InvoiceDataProvider : IInvoiceDataProvider
     public async Task<List<BillingTimeSeriesDto>> GetNetworkAmountsTimeSeriesForLnsp(
         string lnsp, DateTime fromDate, DateTime toDate)
     {
-        // The interpolated values become SQL parameters. toDate is never applied, so every date
-        // from fromDate onward is returned.
+        // The interpolated values become SQL parameters.
         FormattableString sql = $@"
                 select ili.ToDate as Date, SUM(ili.Total) as Value from dbo.Invoices i
                 left join RemoteSnowyBilling.StandingDataRoles sdr on i.SiteRef = sdr.Nmi
                 left join dbo.InvoiceLineItems ili on i.InvoiceId = ili.InvoiceId
                 where sdr.Role = 'LNSP' and sdr.Party = {lnsp}  and i.InvoiceStatus = 1 and i.IsVoided = 0
-                and ili.Category = 'Network Charges' and ili.BillItem = 1 and ili.ToDate >= {fromDate}
+                and ili.Category = 'Network Charges' and ili.BillItem = 1 and ili.ToDate >= {fromDate} and ili.ToDate <= {toDate}
                 group by ili.ToDate
                 order by ili.ToDate ";
 
@@ -177,13 +176,14 @@ public class InvoiceDataProvider : IInvoiceDataProvider
         var arguments = new List<object> { mdp };
         arguments.AddRange(products);
         arguments.Add(fromDate);
+        arguments.Add(toDate);
 
         string format = @"
                 select ili.ToDate as Date, SUM(ili.Total) as Value from dbo.Invoices i
                 left join RemoteSnowyBilling.StandingDataRoles sdr on i.SiteRef = sdr.Nmi
                 left join dbo.InvoiceLineItems ili on i.InvoiceId = ili.InvoiceId
                 where sdr.Role = 'MDP' and sdr.Party = {0}  and i.InvoiceStatus = 1 and i.IsVoided = 0
-                and ili.ProductOrTariffCode IN(" + productPlaceholders + @") and ili.BillItem = 1 and ili.ToDate >= {" + (products.Count + 1) + @"}
+                and ili.ProductOrTariffCode IN(" + productPlaceholders + @") and ili.BillItem = 1 and ili.ToDate >= {" + (products.Count + 1) + @"} and ili.ToDate <= {" + (products.Count + 2) + @"}
                 group by ili.ToDate
                 order by ili.ToDate ";
 
