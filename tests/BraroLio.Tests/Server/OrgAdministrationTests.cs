@@ -1,12 +1,17 @@
 using System.Net.Http.Json;
 using System.Security.Claims;
 using System.Text.RegularExpressions;
+using BlazorDownloadFile;
+using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Common.Enums;
 using BraroLio.Common.Services;
 using BraroLio.Portal.Client.Extensions;
+using BraroLio.Portal.Client.Helpers;
+using BraroLio.Portal.Client.ViewModel.Org;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.ClientSecurityService;
 using BraroLio.Portal.Client.Service;
@@ -17,6 +22,7 @@ using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Interface;
 using BraroLio.Stubs.Messaging;
 using MudBlazor;
+using MudBlazor.Services;
 
 namespace BraroLio.Tests.Server;
 
@@ -215,6 +221,57 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         var changed = await users[userId].UpdateAsync(new UserUpdateDto { IsActive = true, IsAdmin = true, IsOwner = false });
 
         Assert.Equal("+61 400 000 002", changed.Mobile);
+    }
+
+    /// <summary>A bunit context for the admin's screens over the server, signed in as the admin.</summary>
+    internal static BunitContext Screens(PortalService admin)
+    {
+        var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        ctx.AddAuthorization().SetAuthorized("Ada Admin");
+        ctx.Services.AddSingleton<IService>(admin);
+        ctx.Services.AddSingleton<ClientSecurityService>();
+        ctx.Services.AddSingleton<AppNotifier>();
+        ctx.Services.AddSingleton<UserDataHelper>();
+        ctx.Services.AddSingleton<PortalClipboardService>();
+        ctx.Services.AddSingleton<IBlazorDownloadFileService, BlazorDownloadFileService>();
+        ctx.Services.AddSingleton(sp => new AlsalioPortalService(new TenantConfig(), sp.GetRequiredService<NavigationManager>(), admin,
+            new MemoryCache(new MemoryCacheOptions()), sp.GetRequiredService<ClientSecurityService>()));
+        ctx.Render<MudPopoverProvider>();
+        return ctx;
+    }
+
+    [Fact]
+    public async Task AnAdminSetsAnotherUsersRoleAndGroupOnTheUsersOrganisationsTab()
+    {
+        var (_, userId, _) = await Member(app, $"{Unique("rog")}@example.com");
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin");
+        var support = await admin.Org[Org].Group.CreateAsync(new GroupUpdateDto { GroupName = Unique("Support") });
+        var orgId = (await admin.Org[Org].DataAsync()).OrgId;
+        await using var ctx = Screens(admin);
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo($"/Org/{Org}/Users/{userId}");
+        var orgService = new OrgService(Org, await admin.Org[Org].Me.DataAsync(), ctx.Services.GetRequiredService<AlsalioPortalService>(), new ClaimsPrincipal(), new());
+        var cut = ctx.Render<CascadingValue<OrgService>>(p => p.Add(c => c.Value, orgService)
+            .AddChildContent<BraroLio.Portal.Client.Pages.Admin.Users.UserTabs.Organisations>(o => o
+                .Add(c => c.Type, BraroLio.Portal.Client.Enums.ProfileContentType.User)
+                .Add(c => c.OrgList, [new LoginDataDto.LoginOrgUser { OrgId = orgId, OrgCode = Org, UserId = userId, IsActive = true, IsSelectedOrg = true }])
+                .Add(c => c.GroupList, [new PortalGroupViewModel { OrgId = orgId, OrgCode = Org, GroupId = support.GroupId, GroupName = support.GroupName, UserId = userId }])));
+
+        cut.WaitForAssertion(() => Assert.False(cut.Find(".mud-checkbox-input").HasAttribute("disabled")), TimeSpan.FromSeconds(10));
+        cut.Find(".mud-checkbox-input").Change(true);
+        cut.FindAll(".mud-radio-input")[1].Click(); // "Retailer Staff Member", the Owner role
+
+        // The tab saves without awaiting (async void handlers): read until both changes are in.
+        UserDataDto user = null!;
+        for (var tries = 0; tries < 50; tries++, await Task.Delay(100))
+        {
+            user = await admin.Org[Org].User[userId].DataAsync();
+            if (user.IsOwner && user.Groups.Any(g => g.GroupId == support.GroupId)) break;
+        }
+        Assert.True(user.IsOwner);
+        Assert.False(user.IsAdmin);
+        Assert.Contains(user.Groups, g => g.GroupId == support.GroupId);
     }
 
     [Fact]

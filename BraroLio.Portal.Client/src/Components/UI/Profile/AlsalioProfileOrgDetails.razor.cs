@@ -74,6 +74,8 @@ namespace BraroLio.Portal.Client.Components.UI.Profile
             // switch and role choice render as disabled.
             _canEditUser = await HasPermission(new AlsalioPermissionParameter
             { Resource = "/org/user", Permission = BraroLio.Portal.Model.Permission.Edit });
+            _canEditGroup = await HasPermission(new AlsalioPermissionParameter
+            { Resource = "/org/group", Permission = BraroLio.Portal.Model.Permission.Edit });
         }
 
         /// <summary>

@@ -130,12 +130,12 @@ public class Organisations:MenuPageComponentBase
         // unset on the DTO.
         switch (role)
         {
-            case UserRole.Owner:
+            case UserRole.Admin:
                 userToUpdate.IsAdmin = true;
                 userToUpdate.IsOwner = false;
                 break;
 
-            case UserRole.Admin:
+            case UserRole.Owner:
                 userToUpdate.IsOwner = true;
                 userToUpdate.IsAdmin = false;
                 break;
