@@ -1,6 +1,7 @@
 using MudBlazor;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.Controls.ViewModels.Finance;
+using BraroLio.Portal.Model.Constants;
 using BraroLio.Portal.Model.Interface;
 
 namespace BraroLio.Portal.Client.Extensions;
@@ -39,7 +40,7 @@ public static class ClientTransactionDtoExtension
             : new TransactionQueryDto
             {
                 PageNum = 1,
-                PageSize = 999999,
+                PageSize = Options.MaxPageSize,
                 OrderBy = string.Empty,
             };
 

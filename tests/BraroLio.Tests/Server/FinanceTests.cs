@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -191,6 +193,25 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
         var file = await member.GetAsync($"api/org/demo/file/download/{status!.DownloadToken}");
 
         Assert.Equal(HttpStatusCode.OK, file.StatusCode);
+    }
+
+    [Fact]
+    public async Task AccountPaymentsTabListsTheAccountsTransactionsAndDownloadsThem()
+    {
+        var s = await Seed();
+        var admin = OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin");
+        await using var ctx = OrgAdministrationTests.Screens(admin);
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo($"/Org/demo/Account/{s.Account}");
+        var cut = ctx.Render<BraroLio.Portal.Client.Pages.Accounts.Tabs.AccountPayments>(p => p
+            .Add(c => c.OrgCode, "demo").Add(c => c.AccountNumber, s.Account).Add(c => c.PortalService, admin));
+
+        cut.WaitForAssertion(() => Assert.Contains(s.Invoice2, cut.Markup), TimeSpan.FromSeconds(10));
+        Assert.Contains(s.Payment, cut.Markup);
+        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Download").Click();
+
+        // The export renders nothing when done: wait for the file to be handed to the page.
+        for (var tries = 0; tries < 50 && ctx.JSInterop.Invocations["downloadFileFromStream"].Count == 0; tries++) await Task.Delay(100);
+        Assert.StartsWith($"Payment-{s.Account}-", (string)Assert.Single(ctx.JSInterop.Invocations["downloadFileFromStream"]).Arguments[0]!);
     }
 
     [Fact]

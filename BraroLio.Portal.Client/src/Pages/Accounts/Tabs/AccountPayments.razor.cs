@@ -52,7 +52,7 @@ public class AccountPayments: ComponentBase
             return new TableData<PaymentViewModel>();
         }
         var queryData = await PortalService!.Org[OrgCode].Account[AccountNumber].Transactions.ListAsync(filterItems.ToTransactionQueryDto(state));
-        var transactions = new List<PaymentViewModel> ();
+        var transactions = queryData.Items.Select(ToPaymentViewModel).ToList();
         if(transactions.Any())
         {
             StateHasChanged();
@@ -98,7 +98,7 @@ public class AccountPayments: ComponentBase
         // The query is built without the grid's TableState, so it does not take the paging and
         // sorting the grid passes on line 56.
         var queryData = await PortalService!.Org[OrgCode].Account[AccountNumber].Transactions.ListAsync(filterItems.ToTransactionQueryDto());
-        var transactions = new List<PaymentViewModel> ();
+        var transactions = queryData.Items.Select(ToPaymentViewModel).ToList();
 
         if(transactions.Any())
         {
@@ -220,4 +220,17 @@ public class AccountPayments: ComponentBase
     {
         return value?.ToString("C", CultureInfo.CreateSpecificCulture("en-au"));
     }
+
+    /// <summary>
+    /// A transaction as a row of this tab: its reference as the invoice number, its note's title
+    /// and what is still outstanding on it as the balance.
+    /// </summary>
+    private static PaymentViewModel ToPaymentViewModel(TransactionItemDto item) => new()
+    {
+        InvoiceNumber = item.TransactionRef,
+        TransactionDate = item.Date,
+        Note = item.Note?.Title,
+        Amount = item.Amount,
+        Balance = item.Outstanding,
+    };
 }
