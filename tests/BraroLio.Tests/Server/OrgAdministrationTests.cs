@@ -11,6 +11,7 @@ using BraroLio.Common.Enums;
 using BraroLio.Common.Services;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.Helpers;
+using BraroLio.Portal.Client.Pages.Admin.Resources;
 using BraroLio.Portal.Client.ViewModel.Org;
 using BraroLio.Portal.Client.ViewModel.General;
 using BraroLio.Portal.ClientSecurityService;
@@ -272,6 +273,27 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.True(user.IsOwner);
         Assert.False(user.IsAdmin);
         Assert.Contains(user.Groups, g => g.GroupId == support.GroupId);
+    }
+
+    [Fact]
+    public async Task AddingAGroupToAResourceWithNoGroupChosenIsNotShownAsSaved()
+    {
+        var admin = Api(app, PortalApp.AdminEmail, "Ada Admin");
+        var resource = (await admin.Org[Org].Resource.ListAsync(new ResourceQueryDto())).Items.Single(r => r.ResourceName == "/org/report");
+        var grants = await app.Db(repo => repo.Grants.Items.CountAsync());
+        await using var ctx = Screens(admin);
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo($"/Org/{Org}/Resources");
+        var orgService = new OrgService(Org, await admin.Org[Org].Me.DataAsync(), ctx.Services.GetRequiredService<AlsalioPortalService>(), new ClaimsPrincipal(), new());
+        var cut = ctx.Render<CascadingValue<Task<OrgService>>>(p => p.Add(c => c.Value, Task.FromResult(orgService)).AddChildContent<MudDialogProvider>());
+        await cut.InvokeAsync(() => ctx.Services.GetRequiredService<IDialogService>().ShowAsync<AddGroupToResourceOverlay>(null,
+            new DialogParameters { ["SelectedResource"] = resource, ["ExistingGroupIds"] = new List<int>() }));
+
+        cut.WaitForAssertion(() => Assert.Contains("Add Group", cut.Markup));
+        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Add Group").Click();
+
+        Assert.DoesNotContain("Saved successfully", cut.Markup);
+        Assert.Contains("Select Group and Permission", cut.Markup);
+        Assert.Equal(grants, await app.Db(repo => repo.Grants.Items.CountAsync()));
     }
 
     [Fact]

@@ -336,8 +336,8 @@ namespace BraroLio.Portal.Client.Pages.Admin.Resources
         }
 
         /// <summary>
-        /// OnSave returns false when there is no OrgService or the grant call fails. In every other
-        /// case it returns true.
+        /// OnSave returns false when there is no OrgService, no group is chosen or the grant call
+        /// fails. In every other case it returns true.
         /// </summary>
         public async Task<bool> OnSave()
         {
@@ -379,13 +379,12 @@ namespace BraroLio.Portal.Client.Pages.Admin.Resources
 
 
                 // The dialog closes only when a group with a non-zero id was chosen. Otherwise
-                // nothing is sent, the dialog stays open, and true is still returned to the
-                // button.
+                // nothing is sent, the dialog stays open, and false is returned to the button.
                 MudDialog.Close();
-
+                return true;
             }
 
-            return true;
+            return false;
         }
     }
 
