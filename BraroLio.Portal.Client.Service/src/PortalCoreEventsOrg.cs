@@ -14,9 +14,12 @@ public class PortalCoreEventsOrg(IHttpClientService httpClient, string orgCode)
 {
     public IEventInstance this[string name] => throw new NotImplementedException();
     /// <summary>
-    /// The handle keeps the org code, so single-event reads stay in the same scope as this list.
+    /// The handle keeps the org code, so single-event reads stay in the same scope as this list:
+    /// for "core" the core endpoint, for example "api/Core/Event/5".
     /// </summary>
-    public IEventInstance this[int id] => new PortalEventOrgInstanceService(_httpClient, _orgCode, id);
+    public IEventInstance this[int id] => _orgCode == "core"
+        ? new PortalEventInstanceService(_httpClient, id)
+        : new PortalEventOrgInstanceService(_httpClient, _orgCode, id);
 
     public override string EntityName => "event";
 

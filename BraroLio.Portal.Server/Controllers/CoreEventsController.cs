@@ -7,7 +7,7 @@ namespace BraroLio.Portal.Server.Controllers;
 
 /// <summary>
 /// The portal's events (Portal.Client.Service's PortalCoreEventsOrg for "core", PortalCoreEvents and PortalEventInstanceService,
-/// IService.Core.Event): api/core/event/...; Core.Event[id] is OrgEventController's api/org/core/Event/{id}.
+/// IService.Core.Event): api/core/event/..., and Core.Event[id] as api/core/event/{id}.
 /// </summary>
 [ApiController]
 [Authorize]

@@ -35,6 +35,17 @@ public class ClientEntityServiceTests
         Assert.Equal(["api/org/ORG/report/Sales%2F2024"], http.Urls);
     }
 
+    [Fact]
+    public async Task One_event_is_read_where_its_list_is()
+    {
+        var http = new RecordingHttpClient();
+
+        await new PortalCoreEventsOrg(http, "core")[5].DataAsync();
+        await new PortalCoreEventsOrg(http, "ORG")[6].DataAsync();
+
+        Assert.Equal(["api/Core/Event/5", "api/org/ORG/Event/6"], http.Urls);
+    }
+
     [Theory]
     [InlineData(true, 0, 10)]
     [InlineData(true, 1, 1001)]
