@@ -6,7 +6,10 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
+using BlazorDownloadFile;
 using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Helpers;
+using BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Model.Entities;
@@ -243,6 +246,51 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
         var enabled = await core.ReplicationJobNode[node].DataAsync();
         Assert.Equal(ReplicationJobStatuses.NotStarted, enabled.ReplicationJobStatusId);
         Assert.Null(enabled.ErrorMessage);
+    }
+
+    [Fact]
+    public async Task LogTabStopsPollingOnceClosed_AfterItsParametersWereSetAgain()
+    {
+        var counted = new Counted();
+        var client = app.Portal.CreateDefaultClient(counted);
+        client.DefaultRequestHeaders.Authorization = app.Admin().DefaultRequestHeaders.Authorization;
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.AddAuthorization().SetAuthorized("Ada Admin");
+        ctx.Services.AddMudServices();
+        ctx.Services.AddBlazorDownloadFile();
+        ctx.Services.AddSingleton<IService>(new PortalService(new HttpClientService(new OneClient(client))));
+        ctx.Services.AddSingleton<BraroLio.Portal.ClientSecurityService.ClientSecurityService>();
+        ctx.Services.AddSingleton(sp => new AlsalioPortalService(new TenantConfig(), sp.GetRequiredService<NavigationManager>(), sp.GetRequiredService<IService>(),
+            new MemoryCache(new MemoryCacheOptions()), sp.GetRequiredService<BraroLio.Portal.ClientSecurityService.ClientSecurityService>()));
+        ctx.Services.AddSingleton<UserDataHelper>();
+        ctx.Services.AddSingleton<AppNotifier>();
+        ctx.Render<MudBlazor.MudPopoverProvider>();
+        var cut = ctx.Render<ReplicationLogTab>();
+        cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
+
+        cut.Render(p => p.Add(c => c.OrgCode, "demo"));
+        await ctx.DisposeComponentsAsync();
+        counted.Closed = true;
+        await Task.Delay(1500);
+        var sent = counted.Sent;
+        await Task.Delay(2500);
+
+        Assert.Equal(sent, counted.Sent);
+    }
+
+    /// <summary>Counts the requests; once closed, holds them unanswered, so no poll outlives the server it asks.</summary>
+    private sealed class Counted : DelegatingHandler
+    {
+        public volatile bool Closed;
+        private int _sent;
+        public int Sent => Volatile.Read(ref _sent);
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            Interlocked.Increment(ref _sent);
+            return Closed ? new TaskCompletionSource<HttpResponseMessage>().Task : base.SendAsync(request, cancellationToken);
+        }
     }
 
     [Fact]

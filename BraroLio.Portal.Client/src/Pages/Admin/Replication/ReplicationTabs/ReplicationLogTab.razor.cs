@@ -74,8 +74,9 @@ public class ReplicationLogTab : MenuPageComponentBase, IDisposable
     private void EnableLogAutoRefresh()
     {
         // The first tick comes 1000 ms after creation and then every 1000 ms. The async lambda
-        // returns at its first await, so the timer does not wait for the call to finish.
-        timer = new System.Threading.Timer(async (stateInfo) => await FireTimer(stateInfo), new System.Threading.AutoResetEvent(false), 1000, 1000);
+        // returns at its first await, so the timer does not wait for the call to finish. A later
+        // parameter set keeps the running timer, so Dispose stops the only one.
+        timer ??= new System.Threading.Timer(async (stateInfo) => await FireTimer(stateInfo), new System.Threading.AutoResetEvent(false), 1000, 1000);
     }
 
     public void Dispose()
