@@ -219,8 +219,9 @@ public class Address
                 this.AddressLine = this.AddressLine + "Floor " + floorOrLevelNumber;
             }
 
-            // Lot is used only when there is no positive house number; otherwise line 2 is
-            // "number[suffix][-number2[suffix2]] street type suffix", e.g. 12A-14 Main St N.
+            // Lot takes the number's place only when there is no positive house number; line 2 is
+            // "number[suffix][-number2[suffix2]] street type suffix", e.g. 12A-14 Main St N, or
+            // "Lot n street type suffix", e.g. Lot 7 High Rd.
             if (this.LotNumber.HasValue() && HouseNumber.GetValueOrDefault() <= 0)
             {
                 this.AddressLine2 = this.AddressLine2 + "Lot " + LotNumber;
@@ -235,43 +236,43 @@ public class Address
                         this.AddressLine2 = $"{AddressLine2}-{HouseNumber2}{HouseNumberSuffix2}";
 
                 }
-
-                if (this.AddressLine2.HasValue())
-                    this.AddressLine2 += " ";
-
-                this.AddressLine2 += StreetName;
-
-                if (this.StreetType.HasValue())
-                    this.AddressLine2 = this.AddressLine2 + " " + StreetType;
-
-                if (this.StreetSuffix.HasValue())
-                    this.AddressLine2 = this.AddressLine2 + " " + StreetSuffix;
-
-                if (this.StreetName2.HasValue())
-                {
-                    this.AddressLine2 = this.AddressLine2 + " " + StreetName2;
-
-                    if (this.StreetType2.HasValue())
-                        this.AddressLine2 = this.AddressLine2 + " " + StreetType2;
-
-                    if (this.StreetSuffix2.HasValue())
-                        this.AddressLine2 = this.AddressLine2 + " " + StreetSuffix2;
-                }
-
-                // With no unit, building or floor details, the street line becomes line 1.
-                if (!this.AddressLine.HasValue())
-                {
-                    this.AddressLine = this.AddressLine2;
-                    this.AddressLine2 = "";
-                }
-
-                // clean multiple comma
-
-                this.AddressLine = (this.AddressLine ?? "").Replace(",,", ",");
-                // clean bad ending
-                while (AddressLine.HasValue() && AddressLine.EndsWith(','))
-                    this.AddressLine = AddressLine[..^1].Trim();
             }
+
+            if (this.AddressLine2.HasValue())
+                this.AddressLine2 += " ";
+
+            this.AddressLine2 += StreetName;
+
+            if (this.StreetType.HasValue())
+                this.AddressLine2 = this.AddressLine2 + " " + StreetType;
+
+            if (this.StreetSuffix.HasValue())
+                this.AddressLine2 = this.AddressLine2 + " " + StreetSuffix;
+
+            if (this.StreetName2.HasValue())
+            {
+                this.AddressLine2 = this.AddressLine2 + " " + StreetName2;
+
+                if (this.StreetType2.HasValue())
+                    this.AddressLine2 = this.AddressLine2 + " " + StreetType2;
+
+                if (this.StreetSuffix2.HasValue())
+                    this.AddressLine2 = this.AddressLine2 + " " + StreetSuffix2;
+            }
+
+            // With no unit, building or floor details, the street line becomes line 1.
+            if (!this.AddressLine.HasValue())
+            {
+                this.AddressLine = this.AddressLine2;
+                this.AddressLine2 = "";
+            }
+
+            // clean multiple comma
+
+            this.AddressLine = (this.AddressLine ?? "").Replace(",,", ",");
+            // clean bad ending
+            while (AddressLine.HasValue() && AddressLine.EndsWith(','))
+                this.AddressLine = AddressLine[..^1].Trim();
         }
         else
         {

@@ -21,12 +21,12 @@ public class AddressTests
     }
 
     [Fact]
-    public void A_lot_without_a_house_number_gives_the_lot_and_short_lines_merge_into_the_single_line()
+    public void A_lot_without_a_house_number_stands_before_its_street_and_short_lines_merge_into_the_single_line()
     {
         var lot = new Address { LotNumber = "7", StreetName = "high", StreetType = "rd", SuburbOrPlaceOrLocality = "bendigo", StateOrTerritory = "vic", PostCode = "3550" };
         lot.CorrectAddress();
-        Assert.Equal("Lot 7", lot.AddressLine.Trim());
-        Assert.Equal("Lot 7, Bendigo VIC 3550", lot.SingleLineAddress);
+        Assert.Equal("Lot 7 High Rd", lot.AddressLine);
+        Assert.Equal("Lot 7 High Rd, Bendigo VIC 3550", lot.SingleLineAddress);
 
         var unit = new Address { FlatOrUnitNumber = "2", HouseNumber = 5, StreetName = "main", StreetType = "st" };
         unit.CorrectAddress();
