@@ -13,8 +13,8 @@ namespace BraroLio.Portal.Controls.GeneralControls
     public class AlsalioFilterList<T> : ComponentBase
     {
         /// <summary>
-        /// Only the text field updates this; the page number is not reset when the search text
-        /// changes.
+        /// Only the text field updates this; a changed search text takes the list back to its
+        /// first page.
         /// </summary>
         private string _textValue = string.Empty;
         private int _selectedPage = 1;
@@ -69,7 +69,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
             builder.AddAttribute(5, "Variant", Variant.Outlined);
             builder.AddAttribute(6, "Margin", Margin.Dense);
             builder.AddAttribute(7, "Value", _textValue);
-            builder.AddAttribute(8, "ValueChanged", EventCallback.Factory.Create<string>(this, value => _textValue = value));
+            builder.AddAttribute(8, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { _textValue = value; _selectedPage = 1; }));
             builder.CloseComponent();
             builder.CloseElement();
 
@@ -86,8 +86,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
                 builder.OpenComponent<MudPagination>(12);
                 builder.AddAttribute(13, "BoundaryCount", 1);
                 builder.AddAttribute(14, "MiddleCount", 1);
-                // Derived from the filtered count, so narrowing the search can leave the selected
-                // page past the last page and show no items.
+                // Derived from the filtered count; a new search starts again at page 1.
                 builder.AddAttribute(15, "Count", TotalPages);
                 builder.AddAttribute(16, "Selected", _selectedPage);
                 builder.AddAttribute(17, "SelectedChanged", EventCallback.Factory.Create<int>(this, value => _selectedPage = value));

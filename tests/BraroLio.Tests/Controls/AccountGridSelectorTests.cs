@@ -10,6 +10,7 @@ using BraroLio.Portal.Controls.General;
 using BraroLio.Portal.Controls.GeneralControls;
 using BraroLio.Portal.Model;
 using BraroLio.Portal.Model.Interface;
+using BraroLio.Portal.Model.Models.Label;
 using Security = BraroLio.Portal.ClientSecurityService.ClientSecurityService;
 
 namespace BraroLio.Tests.Controls;
@@ -56,6 +57,26 @@ public class AccountGridSelectorTests
 
         // Page two of "north" would be added to the rows of "south": the user searches again first.
         cut.WaitForAssertion(() => Assert.DoesNotContain("Load more", cut.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task A_search_typed_on_a_later_page_of_the_label_list_shows_its_first_matches()
+    {
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        var labels = Enumerable.Range(1, 15).Select(i => new LabelViewModel { LabelName = $"Tariff {i}" }).ToList();
+        var cut = ctx.Render<AlsalioFilterList<LabelViewModel>>(p => p
+            .Add(l => l.Items, labels).Add(l => l.SearchFields, ["LabelName"])
+            .Add(l => l.ItemTemplate, label => $"<p>{label.LabelName}</p>"));
+
+        cut.FindAll("button").First(b => b.TextContent.Trim() == "3").Click();
+        Assert.Contains("Tariff 11", cut.Markup);
+        // Seven labels match: two pages, the first of which holds Tariff 1 and 10 to 13.
+        var search = cut.FindComponent<MudTextField<string>>().Instance;
+        await cut.InvokeAsync(() => search.ValueChanged.InvokeAsync("tariff 1"));
+
+        Assert.Equal(["Tariff 1", "Tariff 10", "Tariff 11", "Tariff 12", "Tariff 13"], cut.FindAll("p").Select(p => p.TextContent));
     }
 
     /// <summary>The selector inside the org service cascade the portal's pages give it, over the given API.</summary>
