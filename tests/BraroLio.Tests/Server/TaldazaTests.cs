@@ -1,7 +1,11 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text;
+using Bunit;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using MudBlazor;
+using MudBlazor.Services;
 using BraroLio.Common.Services;
 using BraroLio.Taldaza.ClientService;
 using BraroLio.Taldaza.FrontEnd.Pages.HomePage.ViewModels;
@@ -157,6 +161,34 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
 
         Assert.Equal([eDisputeDetailStatus.Raised, eDisputeDetailStatus.Raised], raised.Select(d => d.StatusCode));
         Assert.Empty((await taldaza.Dispute.ListAsync(query)).Items);
+    }
+
+    [Fact]
+    public async Task CancellingTickedDisputesOnTheDisputesScreenClearsTheTicks()
+    {
+        var taldaza = Taldaza();
+        var (_, invoice, _) = await Loaded(taldaza);
+        var line = (await taldaza.InvoiceSummary[invoice].DataAsync()).LineItems.First();
+        var dispute = await taldaza.Dispute.CreateAsync(new DisputeDetailCreateDto { InvoiceLineItemId = line.InvoiceLineId, ReasonCode = "RATE" });
+        await taldaza.Dispute.UpdateDisputeDetailStatus(new() { [dispute.DisputeDetailId] = eDisputeDetailStatus.Cancelled });
+        await using var ctx = new BunitContext();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddMudServices();
+        ctx.Services.AddSingleton<ITaldazaServiceFactory>(new TaldazaClientServiceFactory(new HttpClientService(new OneClient(app.Admin()))));
+        ctx.Render<MudPopoverProvider>();
+        var dialogs = ctx.Render<MudDialogProvider>();
+        var cut = ctx.Render<BraroLio.Taldaza.FrontEnd.Pages.DisputePage.DisputesPage>(p => p.Add(c => c.OrgCode, "demo"));
+        static AngleSharp.Dom.IElement? Button(IEnumerable<AngleSharp.Dom.IElement> buttons, string text) => buttons.FirstOrDefault(b => b.TextContent.Trim() == text);
+
+        cut.WaitForAssertion(() => cut.FindAll("tr").Single(r => r.TextContent.Contains(invoice)), TimeSpan.FromSeconds(10));
+        cut.FindAll("tr").Single(r => r.TextContent.Contains(invoice)).QuerySelector("input[type=checkbox]")!.Change(true);
+        cut.WaitForAssertion(() => Assert.NotNull(Button(cut.FindAll("button"), "Cancel Dispute")));
+        Button(cut.FindAll("button"), "Cancel Dispute")!.Click();
+        dialogs.WaitForAssertion(() => Assert.NotNull(Button(dialogs.FindAll("button"), "Delete")));
+        Button(dialogs.FindAll("button"), "Delete")!.Click();
+
+        cut.WaitForAssertion(() => Assert.DoesNotContain(cut.FindAll("tr"), r => r.TextContent.Contains(invoice)), TimeSpan.FromSeconds(10));
+        Assert.Null(Button(cut.FindAll("button"), "Cancel Dispute"));
     }
 
     [Fact]

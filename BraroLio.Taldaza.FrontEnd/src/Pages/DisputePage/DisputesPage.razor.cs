@@ -173,8 +173,9 @@ namespace BraroLio.Taldaza.FrontEnd.Pages.DisputePage
                 var invoiceSummaryIds = _selectedSummaryItems.Select(x => x.InvoiceSummaryId).ToList() ?? new List<int>();
                 await _taldazaService.Dispute.DeleteInvoiceDisputes(invoiceSummaryIds);
 
-                // Reloading replaces the rows, but the selection set keeps the removed items until
-                // they are unticked.
+                // The deleted summaries leave the selection, so the button hides until new ticks.
+                _selectedSummaryItems.Clear();
+                _isCancelEnabled = false;
                 await _dataGrid.ReloadServerData();
 
             }
