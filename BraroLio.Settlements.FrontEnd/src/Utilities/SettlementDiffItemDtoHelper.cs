@@ -49,8 +49,8 @@ public static class SettlementDiffItemDtoHelper
                 SortOrder = 5,
                 Label = $"Total Settlement kWh",
 
-                Market = tniRow.Sum(x => x.AemoTotalKwh),
-                Billed = tniRow.Sum(x => x.BillingTotalKwh),
+                Market = tniRow.Sum(x => x.AemoTotalKwhWithUfe),
+                Billed = tniRow.Sum(x => x.BillingTotalKwhWithUfe),
                 ItemType = ComparisonItemType.Volume
             },
             new SettlementDiffItemDto

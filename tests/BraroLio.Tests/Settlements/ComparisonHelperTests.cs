@@ -1,7 +1,9 @@
+using BraroLio.Settlements.FrontEnd.Utilities;
 using BraroLio.Settlements.Model.Enums;
 using BraroLio.Settlements.Model.Helpers;
 using BraroLio.Settlements.Model.Interfaces.Services;
 using BraroLio.Settlements.Model.ViewModels;
+using CaseTniTotalDto = BraroLio.Settlements.FrontEnd.SharedModel.CaseTniTotalDto;
 
 namespace BraroLio.Tests.Settlements;
 
@@ -29,6 +31,16 @@ public class ComparisonHelperTests
         Assert.Equal(10m, region.VolumeDiff);
         Assert.Equal(4800m, region.Money);
         Assert.Equal(400m, region.MoneyDIff);
+    }
+
+    [Fact]
+    public void A_nodes_rows_show_the_pre_ufe_kwh_and_the_total_with_ufe()
+    {
+        var rows = SettlementDiffItemDtoHelper.GenerateSettlementDiffItems(
+            [new CaseTniTotalDto { AemoTotalKwh = 620m, BillingTotalKwh = 614m, AemoTotalKwhWithUfe = 632m, BillingTotalKwhWithUfe = 626m }]);
+
+        Assert.Equal((620m, 614m), (rows.Single(r => r.SortOrder == 1).Market, rows.Single(r => r.SortOrder == 1).Billed));
+        Assert.Equal((632m, 626m), (rows.Single(r => r.SortOrder == 5).Market, rows.Single(r => r.SortOrder == 5).Billed));
     }
 
     [Fact]
