@@ -42,9 +42,9 @@ public class SettlementWeekDetails
     public bool Processed => ParticipantDetails.All(x => x.Processed);
     public bool InProgress => ParticipantDetails.Any(x => x.InProgress);
     /// <summary>
-    /// Max throws on an empty participant list, unlike Status, which guards for it.
+    /// The highest participant case number; with no participants it is 0, as Status guards for it.
     /// </summary>
-    public int CaseNumber => ParticipantDetails.Max(x => x.CaseNumber);
+    public int CaseNumber => ParticipantDetails.Any() ? ParticipantDetails.Max(x => x.CaseNumber) : 0;
 
     public DateTime StartDate { get; set; }
     /// <summary>

@@ -1,3 +1,4 @@
+using BraroLio.Settlements.Model;
 using BraroLio.Settlements.Model.Enums;
 using BraroLio.Settlements.Model.Helpers;
 using BraroLio.Settlements.Model.Interfaces.Services;
@@ -32,5 +33,22 @@ public class SettlementDateHelperTests
 
         var past = today.AddDays(-1);
         Assert.Equal("Revision 2", SettlementCalendarHelper.GetNextVersion(weekEnd, past, past, past, rev2, SettlementRunStatus.Estimate));
+    }
+
+    [Fact]
+    public void A_week_without_participants_has_no_case_number()
+    {
+        var week = new SettlementWeekDetails();
+        Assert.Equal(0, week.CaseNumber);
+
+        week.ParticipantDetails.AddRange([new() { CaseNumber = 1001 }, new() { CaseNumber = 1004 }]);
+        Assert.Equal(1004, week.CaseNumber);
+    }
+
+    [Fact]
+    public void An_exception_update_may_carry_its_past_creation_time()
+    {
+        var update = new SettlementExceptionUpdateDto { ExceptionCreatedUtc = new DateTime(2025, 3, 4, 9, 0, 0, DateTimeKind.Utc) };
+        Assert.True(new SettlementExceptionUpdateDtoValidator().Validate(update).IsValid);
     }
 }

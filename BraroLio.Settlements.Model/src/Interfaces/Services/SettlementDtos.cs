@@ -501,10 +501,9 @@ namespace BraroLio.Settlements.Model.Interfaces.Services
             .When(x => x.ProcessReference is not null);
             RuleFor(x => x.ExceptionType).IsInEnum()
             .When(x => x.ExceptionType.HasValue);
-            // DateTime.UtcNow is read once, when the validator is constructed. Every later
-            // validation by the same instance compares against that fixed moment, not the current
-            // time.
-            RuleFor(x => x.ExceptionCreatedUtc).GreaterThanOrEqualTo(DateTime.UtcNow).LessThanOrEqualTo(DateTime.MaxValue)
+            // Any supplied time within DateTime's range passes, so a past creation time is
+            // accepted.
+            RuleFor(x => x.ExceptionCreatedUtc).GreaterThanOrEqualTo(DateTime.MinValue).LessThanOrEqualTo(DateTime.MaxValue)
             .When(x => x.ExceptionCreatedUtc.HasValue);
         }
     }
