@@ -75,9 +75,7 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
         var s = await Seed();
         var client = app.Admin();
         // Nothing here makes the PDFs: the billing system's file is put where its link points, in storage.
-        var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{s.Invoice1}.pdf");
-        Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
-        await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
+        await StoreInvoicePdf(s.Invoice1);
 
         var list = await client.GetFromJsonAsync<QueryResult<InvoiceItemDto>>(
             $"api/org/demo/Invoice?Search={s.Account}&IssueDateFromDate=2025-03-01&IssueDateToDate=2025-03-31");
@@ -171,13 +169,19 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal(HttpStatusCode.Forbidden, otherStatement.StatusCode);
     }
 
+    /// <summary>The invoice's PDF where the storage stand-in keeps it.</summary>
+    private async Task StoreInvoicePdf(string invoice)
+    {
+        var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{invoice}.pdf");
+        Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
+        await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
+    }
+
     [Fact]
     public async Task AMemberDownloadsTheInvoicesItSeesFromTheInvoicesScreen()
     {
         var mine = await Seed();
-        var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{mine.Invoice1}.pdf");
-        Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
-        await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
+        await StoreInvoicePdf(mine.Invoice1);
         var member = await OrgAdministrationTests.MemberOf(app, mine.Account, "/org/finance");
         // As the invoices screen asks for the selected rows' PDFs.
         Task<HttpResponseMessage> Ask(string invoice) => member.PostAsJsonAsync("api/org/demo/FileDownloadRequest/transactions/download", new TransactionRequestDownloadDto
@@ -199,9 +203,7 @@ public class FinanceTests(PortalApp app) : IClassFixture<PortalApp>
     public async Task AnInvoicePdfIsServedByItsTokenOnlyWithFinanceAccessAndInItsOwnOrg()
     {
         var s = await Seed();
-        var pdfPath = Path.Combine(app.Portal.Services.GetRequiredService<IConfiguration>()["Storage:RootPath"]!, "invoices", $"{s.Invoice1}.pdf");
-        Directory.CreateDirectory(Path.GetDirectoryName(pdfPath)!);
-        await File.WriteAllTextAsync(pdfPath, "%PDF-1.4 invoice");
+        await StoreInvoicePdf(s.Invoice1);
         var token = await app.Db(repo => repo.PortalFiles.Items.Where(f => f.FileName == $"{s.Invoice1}.pdf").Select(f => f.DownloadToken).SingleAsync());
         var finance = await OrgAdministrationTests.MemberOf(app, s.Account, "/org/finance");
         var accountOnly = await OrgAdministrationTests.MemberOf(app, s.Account, "/org/account");

@@ -6,9 +6,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
-using BlazorDownloadFile;
 using BraroLio.Common.Services;
-using BraroLio.Portal.Client.Helpers;
 using BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Controls.General;
@@ -254,18 +252,7 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
         var counted = new Counted();
         var client = app.Portal.CreateDefaultClient(counted);
         client.DefaultRequestHeaders.Authorization = app.Admin().DefaultRequestHeaders.Authorization;
-        await using var ctx = new BunitContext();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        ctx.AddAuthorization().SetAuthorized("Ada Admin");
-        ctx.Services.AddMudServices();
-        ctx.Services.AddBlazorDownloadFile();
-        ctx.Services.AddSingleton<IService>(new PortalService(new HttpClientService(new OneClient(client))));
-        ctx.Services.AddSingleton<BraroLio.Portal.ClientSecurityService.ClientSecurityService>();
-        ctx.Services.AddSingleton(sp => new AlsalioPortalService(new TenantConfig(), sp.GetRequiredService<NavigationManager>(), sp.GetRequiredService<IService>(),
-            new MemoryCache(new MemoryCacheOptions()), sp.GetRequiredService<BraroLio.Portal.ClientSecurityService.ClientSecurityService>()));
-        ctx.Services.AddSingleton<UserDataHelper>();
-        ctx.Services.AddSingleton<AppNotifier>();
-        ctx.Render<MudBlazor.MudPopoverProvider>();
+        await using var ctx = OrgAdministrationTests.Screens(new PortalService(new HttpClientService(new OneClient(client))));
         var cut = ctx.Render<ReplicationLogTab>();
         cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
 
