@@ -60,6 +60,7 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
         {
             // This URL has no tab segment. The tab set is given it as TabPageUrl.
             _tabPageUrl = "/Org/" + @OrgCode + "/Taldaza/InvoiceDetails/" + @InvoiceNumber;
+            _pageLoadError = String.Empty;
             await LoadInvoiceData();
         }
         catch (Exception e)
@@ -85,11 +86,15 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
         _relatedFiles = _invoiceSummaryDataDto.RelatedFiles;
         _checkListItems = _invoiceSummaryDataDto.CheckListItems;
 
-        // Only the first remittance detail is shown. If the list is empty, the field keeps its
-        // previous value, which can come from an earlier invoice.
+        // Only the first remittance detail is shown. If the list is empty, the field is cleared so
+        // the tab shows that no remittance was issued.
         if(_invoiceSummaryDataDto.RemittanceDetails.Count > 0)
         {
             _remittanceDetail = _invoiceSummaryDataDto.RemittanceDetails[0];
+        }
+        else
+        {
+            _remittanceDetail = null;
         }
         
         // Dispute codes are fetched only while the list is empty, so later parameter changes reuse

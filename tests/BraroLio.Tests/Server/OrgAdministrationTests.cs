@@ -224,8 +224,11 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal("+61 400 000 002", changed.Mobile);
     }
 
-    /// <summary>A bunit context for the admin's screens over the server, signed in as the admin.</summary>
-    internal static BunitContext Screens(PortalService admin)
+    /// <summary>
+    /// A bunit context for the admin's screens over the server, signed in as the admin; <paramref name="more"/> adds a
+    /// screen's further services before the first render.
+    /// </summary>
+    internal static BunitContext Screens(PortalService admin, Action<IServiceCollection>? more = null)
     {
         var ctx = new BunitContext();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
@@ -239,6 +242,7 @@ public class OrgAdministrationTests(PortalApp app) : IClassFixture<PortalApp>
         ctx.Services.AddSingleton<IBlazorDownloadFileService, BlazorDownloadFileService>();
         ctx.Services.AddSingleton(sp => new AlsalioPortalService(new TenantConfig(), sp.GetRequiredService<NavigationManager>(), admin,
             new MemoryCache(new MemoryCacheOptions()), sp.GetRequiredService<ClientSecurityService>()));
+        more?.Invoke(ctx.Services);
         ctx.Render<MudPopoverProvider>();
         return ctx;
     }

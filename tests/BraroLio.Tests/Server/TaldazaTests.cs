@@ -220,6 +220,35 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task InvoiceDetailsOpenedAfterAPaidInvoiceAndAFailedLoadShowNeitherTheirRemittanceNorTheError()
+    {
+        var taldaza = Taldaza();
+        var (distributor, invoice, _) = await Loaded(taldaza);
+        var paid = await taldaza.InvoiceSummary[invoice].DataAsync();
+        await taldaza.RemittanceDetailSummary.CreateAsync(new RemittanceDetailSummaryCreateDto
+        {
+            DistributorId = distributor.DistributorId, PaymentDate = new DateOnly(2026, 12, 20), PaymentReference = "PAY-" + invoice,
+            TotalAmountPaidIclGst = paid.AmountInclGst,
+            InvoiceAllocations = [new RemittanceInvoiceAllocationDto { InvoiceSummaryId = paid.InvoiceSummaryId, AmountPaidInclGst = paid.AmountInclGst }],
+        });
+        var admin = OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin");
+        await using var ctx = OrgAdministrationTests.Screens(admin, services =>
+            services.AddSingleton<ITaldazaServiceFactory>(new TaldazaClientServiceFactory(new HttpClientService(new OneClient(app.Admin())))));
+        var cut = ctx.Render<BraroLio.Taldaza.FrontEnd.Pages.TaldazaInvoiceDetailsPage>(p => p
+            .Add(c => c.OrgCode, "demo").Add(c => c.InvoiceNumber, invoice).Add(c => c.TabName, "Remittance"));
+        bool ErrorShown() => cut.FindComponent<BraroLio.Portal.Controls.GeneralControls.AlsalioErrorMessage>().Instance.Visible;
+        cut.WaitForAssertion(() => Assert.Contains("PAY-" + invoice, cut.Markup), TimeSpan.FromSeconds(10));
+
+        cut.Render(p => p.Add(c => c.InvoiceNumber, "NONE-" + invoice));
+        cut.WaitForAssertion(() => Assert.True(ErrorShown()), TimeSpan.FromSeconds(10));
+        cut.Render(p => p.Add(c => c.InvoiceNumber, invoice[..^1] + "2"));
+
+        cut.WaitForAssertion(() => Assert.Contains("No remittance advice issued.", cut.Markup), TimeSpan.FromSeconds(10));
+        Assert.DoesNotContain("PAY-" + invoice, cut.Markup);
+        Assert.False(ErrorShown());
+    }
+
+    [Fact]
     public async Task ReconciliationMatchesTheInvoiceLinesAgainstTheBillingLinesAndItsSqlServerStepAnswersItsConnectionError()
     {
         var taldaza = Taldaza();
