@@ -7,9 +7,11 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using BraroLio.Common.Services;
+using BraroLio.Portal.Client.Components.Pages;
 using BraroLio.Portal.Client.Pages.Admin.Replication.ReplicationTabs;
 using BraroLio.Portal.Client.Service;
 using BraroLio.Portal.Controls.General;
+using BraroLio.Portal.Controls.ViewModels.Replication;
 using BraroLio.Portal.Model.Entities;
 using BraroLio.Portal.Model.Enums;
 using BraroLio.Portal.Model.Enums.ProgressivePurchasing;
@@ -266,17 +268,70 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.Equal(sent, counted.Sent);
     }
 
-    /// <summary>Counts the requests; once closed, holds them unanswered, so no poll outlives the server it asks.</summary>
+    [Fact]
+    public async Task LogTabShowsEachEntryOnce_AfterItsParametersWereSetAgain()
+    {
+        var key = Key();
+        await AddLogs(key);
+        await using var ctx = OrgAdministrationTests.Screens(new PortalService(new HttpClientService(new OneClient(app.Admin()))));
+        var cut = ctx.Render<ReplicationLogTab>();
+        cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
+
+        Task SetAgain() => cut.InvokeAsync(() => cut.Instance.SetParametersAsync(ParameterView.FromDictionary(new Dictionary<string, object?> { ["OrgCode"] = "demo" })));
+
+        await SetAgain();
+        Assert.Equal([$"{key} 2", $"{key} 1"], Shown(cut, key));
+        await Task.Delay(1500); // a tick has left the newest id shown on the tab's query
+        await SetAgain();
+        Assert.Equal([$"{key} 2", $"{key} 1"], Shown(cut, key));
+    }
+
+    [Fact]
+    public async Task LogTabAddsEachNewEntryOnce_WhenItsListCallsOutlastTheTimerPeriod()
+    {
+        var counted = new Counted();
+        var client = app.Portal.CreateDefaultClient(counted);
+        client.DefaultRequestHeaders.Authorization = app.Admin().DefaultRequestHeaders.Authorization;
+        await using var ctx = OrgAdministrationTests.Screens(new PortalService(new HttpClientService(new OneClient(client))));
+        var cut = ctx.Render<ReplicationLogTab>();
+        cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
+        counted.Delay = TimeSpan.FromSeconds(2.5);
+        var key = Key();
+
+        await AddLogs(key);
+        cut.WaitForAssertion(() => Assert.Equal(2, Shown(cut, key).Count), TimeSpan.FromSeconds(10));
+        await Task.Delay(2500);
+        counted.Closed = true; // the ticks still waiting are held, so none is answered after the screen is gone
+
+        Assert.Equal([$"{key} 2", $"{key} 1"], await cut.InvokeAsync(() => Shown(cut, key)));
+    }
+
+    /// <summary>Writes the log entries "{key} 1" and "{key} 2" under a new job node of org demo.</summary>
+    private Task<int> AddLogs(string key) => app.Db(async repo =>
+    {
+        var node = new ReplicationJobNode { OrgId = (await repo.Orgs.Items.FirstAsync(x => x.OrgCode == "demo")).OrgId, EntityName = key, LastTimeCheckedUtc = DateTime.UtcNow };
+        repo.ReplicationLogs.AddRange(new[] { 1, 2 }.Select(n => new ReplicationLog { ReplicationJobNode = node, LogMessage = $"{key} {n}", CreatedUtc = DateTime.UtcNow }).ToArray());
+        await repo.SaveChangesAsync();
+        return node.ReplicationJobNodeId;
+    });
+
+    /// <summary>The messages of the key's entries in the log tab's grid, top first.</summary>
+    private static List<string> Shown(IRenderedComponent<ReplicationLogTab> cut, string key) =>
+        cut.FindComponent<AlsalioVirtualizeDataGrid<LogViewModel>>().Instance.Items!.Select(x => x.Message).Where(x => x.StartsWith(key)).ToList();
+
+    /// <summary>Counts the requests and answers each after Delay; once closed, holds them unanswered, so no poll outlives the server it asks.</summary>
     private sealed class Counted : DelegatingHandler
     {
         public volatile bool Closed;
+        public TimeSpan Delay;
         private int _sent;
         public int Sent => Volatile.Read(ref _sent);
 
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             Interlocked.Increment(ref _sent);
-            return Closed ? new TaskCompletionSource<HttpResponseMessage>().Task : base.SendAsync(request, cancellationToken);
+            await Task.Delay(Delay);
+            return await (Closed ? new TaskCompletionSource<HttpResponseMessage>().Task : base.SendAsync(request, cancellationToken));
         }
     }
 

@@ -22,6 +22,8 @@ public class ReplicationLogTab : MenuPageComponentBase, IDisposable
     string lastTimeLogUpdated = string.Empty;
     private System.Threading.Timer timer;
     private int lastLogEntry = 0;
+    // 1 while a load or a tick is asking for the log.
+    private int fetching = 0;
 
     protected override async Task OnParametersSetAsync()
     {
@@ -33,42 +35,65 @@ public class ReplicationLogTab : MenuPageComponentBase, IDisposable
 
     private async Task GetLogs()
     {
-        var res = await AlsalioPortalService.Api.Core.ReplicationLog
-            .ListAsync(query);
-
-        // Day-month-two-digit-year with a 24-hour clock, in local time.
-        lastTimeLogUpdated = DateTime.Now.ToString("dd-MM-yy HH:mm:ss");
-
-        foreach (var log in res.Items)
+        // A load or tick still running keeps the list whole, so this one is skipped rather than
+        // adding the same entries beside it.
+        if (Interlocked.Exchange(ref fetching, 1) == 1) return;
+        try
         {
-            logItems.Add((LogViewModel)log);
+            // Loads the whole log again, so the id a tick left on the query is dropped and the
+            // entries already shown are replaced.
+            query.LastRequestedId = 0;
+            var res = await AlsalioPortalService.Api.Core.ReplicationLog
+                .ListAsync(query);
+
+            // Day-month-two-digit-year with a 24-hour clock, in local time.
+            lastTimeLogUpdated = DateTime.Now.ToString("dd-MM-yy HH:mm:ss");
+
+            logItems.Clear();
+            foreach (var log in res.Items)
+            {
+                logItems.Add((LogViewModel)log);
+            }
+            lastLogEntry = logItems.Count > 0 ? logItems.Max(x => x.Id) : 0;
         }
-        lastLogEntry = logItems.Count > 0 ? logItems.Max(x => x.Id) : 0;
+        finally
+        {
+            Interlocked.Exchange(ref fetching, 0);
+        }
     }
 
     private async Task FireTimer(object stateInfo)
     {
-        if (logItems == null) return;
-        // Asks only for entries newer than the highest id already shown.
-        query.LastRequestedId = lastLogEntry;
-        var res = await AlsalioPortalService.Api.Core.ReplicationLog
-            .ListAsync(query);
-        lastTimeLogUpdated = DateTime.Now.ToString("dd-MM-yy HH:mm:ss");
-        if (res.Items.Count > 0)
+        // A tick that comes while a load or an earlier tick is still running returns at once, so
+        // two never ask after the same id and add the same entries twice.
+        if (logItems == null || Interlocked.Exchange(ref fetching, 1) == 1) return;
+        try
         {
-            // Sorting ascending and then inserting each item at index 0 leaves the newest entry on
-            // top. For example, ids 5, 6, 7 end up in the list as 7, 6, 5 ahead of the older rows.
-            foreach (var item in res.Items.OrderBy(x => x.ReplicationLogId))
+            // Asks only for entries newer than the highest id already shown.
+            query.LastRequestedId = lastLogEntry;
+            var res = await AlsalioPortalService.Api.Core.ReplicationLog
+                .ListAsync(query);
+            lastTimeLogUpdated = DateTime.Now.ToString("dd-MM-yy HH:mm:ss");
+            if (res.Items.Count > 0)
             {
-                // The timer callback runs outside the renderer's context, so the list is changed
-                // through InvokeAsync to keep it from being altered while a render reads it.
-                await InvokeAsync(() => logItems.Insert(0, (LogViewModel)item));
+                // Sorting ascending and then inserting each item at index 0 leaves the newest entry on
+                // top. For example, ids 5, 6, 7 end up in the list as 7, 6, 5 ahead of the older rows.
+                foreach (var item in res.Items.OrderBy(x => x.ReplicationLogId))
+                {
+                    // The timer callback runs outside the renderer's context, so the list is changed
+                    // through InvokeAsync to keep it from being altered while a render reads it.
+                    await InvokeAsync(() => logItems.Insert(0, (LogViewModel)item));
+                }
+                // Recomputed after the inserts so the next tick starts after the newest entry just
+                // added.
+                lastLogEntry = logItems.Count > 0 ? logItems.Max(x => x.Id) : 0;
             }
-            // Recomputed after the inserts so the next tick starts after the newest entry just
-            // added.
-            lastLogEntry = logItems.Count > 0 ? logItems.Max(x => x.Id) : 0;
+            await InvokeAsync(StateHasChanged);
         }
-        await InvokeAsync(StateHasChanged);
+        finally
+        {
+            Interlocked.Exchange(ref fetching, 0);
+        }
     }
 
     private void EnableLogAutoRefresh()
