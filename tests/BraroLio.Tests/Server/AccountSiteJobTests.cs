@@ -1,6 +1,8 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using Microsoft.EntityFrameworkCore;
+using Plotly.Blazor;
 using BraroLio.Common.Services;
 using BraroLio.Portal.Client.Extensions;
 using BraroLio.Portal.Client.Helpers;
@@ -231,6 +233,33 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.True(top.Items.Single(x => x.AccountNumber == parent).IsHasChild);
         Assert.Equal([first, second], children.Items.Select(x => x.AccountNumber));
         Assert.All(consumption, bar => Assert.Equal(("1", "48"), (bar.X.Count.ToString(), Assert.Single(bar.Y).ToString())));
+    }
+
+    [Fact]
+    public void UsageChartsPlotOffPeakRowsAtTheirOwnTimes()
+    {
+        // A meter's frame as the usage page reads it (time, consumption, time of use, demand, quality,
+        // generation), with its off-peak row at a time that has no peak row.
+        var frame = new DataFrame
+        {
+            Title = "S1",
+            DataColumns = new[] { DataColumnType.ReadingDateTime, DataColumnType.Consumption, DataColumnType.Tou, DataColumnType.DemandKva,
+                DataColumnType.Quality, DataColumnType.Generation }.Select(x => new DataFrame.DataColumn { DataColumnType = x }).ToList(),
+            Data = JsonSerializer.Deserialize<List<object[]>>("""
+                [["2024-07-01T12:00:00", 5, 0, 2, 0, 0], ["2024-07-01T23:00:00", 1, 1, 0.5, 0, 0], ["2024-07-02T12:00:00", 6, 0, 3, 0, 0]]
+                """)!,
+        };
+        // A trace's points as "day and hour=value".
+        static string Points(IList<object> x, IList<object> y) => string.Join(" ", x.Zip(y, (time, value) => $"{time.ToString()![8..13]}={value}"));
+        static string Pairs(ITrace trace) => trace is Plotly.Blazor.Traces.Bar bar ? Points(bar.X, bar.Y)
+            : Points(((Plotly.Blazor.Traces.Scatter)trace).X, ((Plotly.Blazor.Traces.Scatter)trace).Y);
+
+        // Consumption, demand, peak, peak demand, off-peak, off-peak demand.
+        Assert.Equal(["01T12=5 01T23=1 02T12=6", "01T12=2 01T23=0.5 02T12=3", "01T12=5 02T12=6", "01T12=2 02T12=3", "01T23=1", "01T23=0.5"],
+            ComparisonChartViewHelper.GetChartList([frame]).Select(chart => Pairs(Assert.Single(chart.Data))));
+        // The single view's peak, off-peak, shoulder, generation, peak demand and off-peak demand.
+        Assert.Equal(["01T12=5 02T12=6", "01T23=1", "", "01T12=0 02T12=0", "01T12=2 02T12=3", "01T23=0.5"],
+            Assert.Single(SingleChartViewHelper.GetChartList([frame])).Data.Select(Pairs));
     }
 
     [Fact]

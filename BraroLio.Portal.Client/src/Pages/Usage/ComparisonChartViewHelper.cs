@@ -297,24 +297,15 @@ namespace BraroLio.Portal.Client.Pages.Usage
             var timestamps = new List<object>();
             if (dataframe.Data.Count > 0)
             {
+                // One entry per distinct text of column 0, in first-seen order: the groups that
+                // GetTotalConsumptionValues and GetDemand give one value each, whatever the rows'
+                // period flags.
+                var seen = new HashSet<string>();
                 foreach (var item in dataframe.Data)
                 {
-                    // Rows with three or fewer cells are skipped entirely and add no timestamp.
-                    if (item.Length > 2)
+                    if (seen.Add(item[0].ToString()))
                     {
-                        // Column 2 holds the period flag; rows flagged "1" or "2" add no x-axis
-                        // entry, so only rows flagged "0", or carrying any other value, set the
-                        // timestamps.
-                        switch (item[2]?.ToString())
-                        {
-                            case "1":
-                            case "2":
-                                continue;
-                            case "0":
-                            default:
-                                timestamps.Add(item[0]);
-                                break;
-                        }
+                        timestamps.Add(item[0]);
                     }
                 }
             }
@@ -399,8 +390,9 @@ namespace BraroLio.Portal.Client.Pages.Usage
             IList<ITrace> offPeakDemandChartData = new List<ITrace>();
             var chartData = new MultiChartDataModel();
 
-            // Every trace shares the x-axis built from the first dataframe only, so an empty list
-            // throws here, and other meters line up with these timestamps purely by position.
+            // The consumption and demand traces share the x-axis built from the first dataframe
+            // only, so an empty list throws here, and other meters line up with these timestamps
+            // purely by position.
             timestamps = GetTimesFromDataframe(dataframes[0]);
 
             foreach (var frame in dataframes)
@@ -415,6 +407,11 @@ namespace BraroLio.Portal.Client.Pages.Usage
                 var demand = GetDemand(frame);
                 var peakDemand = new List<object>();
                 var offPeakDemand = new List<object>();
+                // The peak, off-peak and shoulder traces (and their demand) each take the times of
+                // their own rows.
+                var peakTimes = new List<object>();
+                var offPeakTimes = new List<object>();
+                var shoulderTimes = new List<object>();
                 foreach (var item in frame.Data)
                 {
                     // An index of -1 from a missing Q_Peak column makes this indexer throw, so
@@ -426,21 +423,27 @@ namespace BraroLio.Portal.Client.Pages.Usage
                         case "0":
                             peak.Add(item[1]);
                             peakDemand.Add(item[3]);
+                            peakTimes.Add(item[0]);
                             break;
                         case "1":
                             offPeak.Add(item[1]);
                             offPeakDemand.Add(item[3]);
+                            offPeakTimes.Add(item[0]);
                             break;
                         case "2":
                             shoulder.Add(item[1]);
+                            shoulderTimes.Add(item[0]);
                             break;
-                        // An unrecognised flag adds a null to both peak and off-peak, which keeps
-                        // a gap in those series, but the demand series get no entry for it. Flag
-                        // "2" adds only to shoulder. As a result these series need not line up
-                        // with the timestamps by position.
+                        // An unrecognised flag adds a null at the row's time to peak and off-peak
+                        // and their demand, which keeps a gap in those series. Flag "2" adds only
+                        // to shoulder.
                         default:
                             peak.Add(null);
                             offPeak.Add(null);
+                            peakDemand.Add(null);
+                            offPeakDemand.Add(null);
+                            peakTimes.Add(item[0]);
+                            offPeakTimes.Add(item[0]);
                             break;
                     }
                 }
@@ -456,14 +459,14 @@ namespace BraroLio.Portal.Client.Pages.Usage
 
                 peakChartData.Add(new Plotly.Blazor.Traces.Bar
                 {
-                    X = timestamps,
+                    X = peakTimes,
                     Y = peak,
                     Name = Id
                 });
 
                 offPeakChartData.Add(new Plotly.Blazor.Traces.Bar
                 {
-                    X = timestamps,
+                    X = offPeakTimes,
                     Y = offPeak,
                     Name = Id
                 });
@@ -472,7 +475,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
                 // from them.
                 shoulderChartData.Add(new Plotly.Blazor.Traces.Bar
                 {
-                    X = timestamps,
+                    X = shoulderTimes,
                     Y = shoulder,
                     Name = Id
                 });
@@ -487,7 +490,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
 
                 peakDemandChartData.Add(new Plotly.Blazor.Traces.Scatter
                 {
-                    X = timestamps,
+                    X = peakTimes,
                     Y = peakDemand,
                     Mode = ModeFlag.Lines,
                     Name = Id,
@@ -495,7 +498,7 @@ namespace BraroLio.Portal.Client.Pages.Usage
 
                 offPeakDemandChartData.Add(new Plotly.Blazor.Traces.Scatter
                 {
-                    X = timestamps,
+                    X = offPeakTimes,
                     Y = offPeakDemand,
                     Mode = ModeFlag.Lines,
                     Name = Id,

@@ -33,6 +33,8 @@ namespace BraroLio.Portal.Client.Pages.Usage
 		{
 			var traces = new List<ITrace>();
 			var x = new List<object>();
+			var offPeakX = new List<object>();
+			var shoulderX = new List<object>();
 			var totalUsageTotal = new List<object>();
 			var totalUsagePeak = new List<object>();
 			var totalUsageOffPeak = new List<object>();
@@ -49,10 +51,9 @@ namespace BraroLio.Portal.Client.Pages.Usage
                 if (item.Length > 2)
                     switch (item[2]?.ToString())
                     {
-                        // Only segment "0" rows add an x value, so every bar and demand series is
-                        // positioned against the x values gathered from segment "0" and default
-                        // rows. Off-peak and shoulder rows are assumed to follow in the same order
-                        // as those x values.
+                        // Segment "0" and default rows add to x, the times of the peak, generation
+                        // and peak demand series; the off-peak and shoulder series take their own
+                        // rows' times.
                         case "0":
                             totalUsagePeak.Add(item[1]);
                             x.Add(item[0]);
@@ -62,14 +63,18 @@ namespace BraroLio.Portal.Client.Pages.Usage
                         case "1":
                             totalUsageOffPeak.Add(item[1]);
                             offPeakDemand.Add(item[3]);
+                            offPeakX.Add(item[0]);
                             break;
                         case "2":
                             totalUsageShoulder.Add(item[1]);
+                            shoulderX.Add(item[0]);
                             break;
-                        // A row with no recognised segment still gets an x slot, with nulls in
-                        // every series so they stay aligned with x.
+                        // A row with no recognised segment still gets a slot at its time, with
+                        // nulls in every series so they stay aligned with their times.
                         default:
                             x.Add(item[0]);
+                            offPeakX.Add(item[0]);
+                            shoulderX.Add(item[0]);
                             totalUsagePeak.Add(null);
                             totalUsageOffPeak.Add(null);
                             totalUsageShoulder.Add(null);
@@ -83,12 +88,12 @@ namespace BraroLio.Portal.Client.Pages.Usage
             return new List<ITrace>()
 			{
 				new Bar{ X = x, Y = totalUsagePeak, Name = "Peak usage"},
-                new Bar{ X = x, Y = totalUsageOffPeak, Name = "Off-peak usage"},
-                new Bar{ X = x, Y = totalUsageShoulder, Name = "Shoulder usage"},
+                new Bar{ X = offPeakX, Y = totalUsageOffPeak, Name = "Off-peak usage"},
+                new Bar{ X = shoulderX, Y = totalUsageShoulder, Name = "Shoulder usage"},
                 new Bar{ X = x, Y = generationTotal, Name = "Generation"},
 
                 new Scatter{ X = x, Y = peakDemand, Mode = ModeFlag.Lines, Name = "Peak Demand", YAxis="y2"},
-                new Scatter{ X = x, Y = offPeakDemand, Mode= ModeFlag.Lines, Name = "Off-peak Demand", YAxis="y2"}
+                new Scatter{ X = offPeakX, Y = offPeakDemand, Mode= ModeFlag.Lines, Name = "Off-peak Demand", YAxis="y2"}
             };
 		}
 
