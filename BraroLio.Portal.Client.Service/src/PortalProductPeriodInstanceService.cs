@@ -13,8 +13,8 @@ namespace BraroLio.Portal.Client.Service
         private readonly IHttpClientService _httpClient;
         private readonly string _productPeriodCode;
         /// <summary>
-        /// Only the suspend call uses the id; the other calls use the code and so need the string
-        /// constructor.
+        /// Only the suspend call uses the id (built with the code, it reads the id from the period's
+        /// data); the other calls use the code and so need the string constructor.
         /// </summary>
         private readonly int? _productPeriodId;
 
@@ -37,12 +37,12 @@ namespace BraroLio.Portal.Client.Service
         }
 
         /// <summary>
-        /// Built with the string constructor, the id is null and the URL gets an empty id segment.
+        /// Built with the string constructor, the id is taken from the period's data first.
         /// </summary>
         public async Task<PpProductPeriodDataDto> SuspendProductPeriodAsync(bool isSuspend)
         {
             return await _httpClient.PutAsync<bool, PpProductPeriodDataDto>(
-                $"/api/core/ProductPeriod/{_productPeriodId}/suspend",
+                $"/api/core/ProductPeriod/{_productPeriodId ?? (await DataAsync()).Id}/suspend",
                 isSuspend
             );
         }

@@ -7,7 +7,8 @@ namespace BraroLio.Portal.Controls.GeneralControls
 {
 	/// <summary>
 	/// Shows a PDF stream inside the iframe with id pdfIframe through the JS function
-	/// displayPdfInIframe. Only one instance can work on a page, because the id is fixed.
+	/// displayPdfInIframe, or a Url as that iframe's source. Only one instance can work on a page,
+	/// because the id is fixed.
 	/// </summary>
 	public class AlsalioPdfViewer : ComponentBase
 	{
@@ -111,7 +112,7 @@ namespace BraroLio.Portal.Controls.GeneralControls
 					}
 					// Added as raw markup so the renderer leaves the iframe alone and does not
 					// overwrite content loaded by JS.
-					builder.AddMarkupContent(17, "<div class=\"mt-2\" style=\"height:95%; width:100%;\"><iframe id=\"pdfIframe\" style=\"height: 100%; width: 100%\" frameborder=\"0\"></iframe></div>");
+					builder.AddMarkupContent(17, $"<div class=\"mt-2\" style=\"height:95%; width:100%;\"><iframe id=\"pdfIframe\"{(string.IsNullOrEmpty(Url) ? "" : $" src=\"{System.Net.WebUtility.HtmlEncode(Url)}\"")} style=\"height: 100%; width: 100%\" frameborder=\"0\"></iframe></div>");
 				}
 				builder.CloseElement();
 			}

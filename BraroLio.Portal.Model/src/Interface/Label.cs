@@ -81,10 +81,9 @@ namespace BraroLio.Portal.Model.Interface
         public string? LabelDescription { get; set; } 
         public string? Colour { get; set; } 
         /// <summary>
-        /// Defaults to false rather than null. An update that omits this field therefore clears the
-        /// read-only flag unless the serializer sends null.
+        /// Null (the default) leaves the read-only flag unchanged.
         /// </summary>
-        public bool? ReadOnlyLabel { get; set; } = false;
+        public bool? ReadOnlyLabel { get; set; }
 
         public void ApplyTo(Label entity)
         {

@@ -29,7 +29,8 @@ namespace BraroLio.Portal.Service.FileCreationServices
 
         /// <summary>
         /// With ValidateOnly set, the validated entity is returned without being saved or queued. A
-        /// request that validates as already Completed is saved once and no job is created for it.
+        /// request that validates as already Completed, or as Failed, is saved once and no job is
+        /// created for it.
         /// </summary>
         public async Task<FileDownloadRequestDataDto> CreateFileRequestAsync<T>(FileDownloadRequestCreateExtendedDto<T> payloadRequest) where T : FileDownloadRequestBase
         {
@@ -46,7 +47,7 @@ namespace BraroLio.Portal.Service.FileCreationServices
                 }
 
 
-                if (requestEntity.Status != FileDownloadStatus.Completed)
+                if (requestEntity.Status != FileDownloadStatus.Completed && requestEntity.Status != FileDownloadStatus.Failed)
                 {
                     //start the job order 
 
@@ -64,8 +65,8 @@ namespace BraroLio.Portal.Service.FileCreationServices
                     requestEntity.OrchestrationId = orchestrationId;
                 }
 
-                // This second save stores the OrchestrationId, or saves a Completed entity for the
-                // first time.
+                // This second save stores the OrchestrationId, or saves a Completed or Failed entity
+                // for the first time.
                 await Dependencies.Database.SaveFileRequest(requestEntity, false);
 
                 return (FileDownloadRequestDataDto)requestEntity;

@@ -269,6 +269,21 @@ public class AccountSiteJobTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task ReadOnlyLabelRenamedOnTheLabelsScreenStaysReadOnly()
+    {
+        var (_, first, _) = await AccountsAsync();
+        var client = app.Admin();
+        var (name, renamed) = ($"Fixed {first}", $"Kept {first}");
+        await client.PostAsJsonAsync("api/org/demo/label/Account", new LabelCreateDto { LabelName = name, LabelDescription = "Fixed", Colour = "#f00", ReadOnlyLabel = true });
+
+        var updated = await client.PutAsJsonAsync($"api/org/demo/label/Account/{Uri.EscapeDataString(name)}", new LabelUpdateDto { LabelName = renamed });
+        var label = await client.GetFromJsonAsync<LabelDataDto>($"api/org/demo/label/Account/{Uri.EscapeDataString(renamed)}");
+
+        Assert.Equal(HttpStatusCode.OK, updated.StatusCode);
+        Assert.True(label!.ReadOnly);
+    }
+
+    [Fact]
     public async Task DocumentAddedToAnAccountRecordsWhoAddedItAndWhen()
     {
         var (_, first, _) = await AccountsAsync();

@@ -133,6 +133,7 @@ public class FileRequestTests(PortalApp app) : IClassFixture<PortalApp>
         Assert.False(created.ValidRequest);
         Assert.Equal("Date range is invalid", created.ErrorMessage);
         Assert.Equal(FileDownloadStatus.Failed, (await Demo.Account.GetFileRequestById(payload)).Status);
+        Assert.Null(await app.Db(repo => repo.FileRequestDownloads.Items.Where(r => r.FileRequestId == created.FileDownloadRequestId).Select(r => r.OrchestrationId).SingleAsync()));
     }
 
     [Fact]

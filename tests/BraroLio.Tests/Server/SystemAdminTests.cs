@@ -157,6 +157,8 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
 
         await core.PpProductPeriod[period.Id].SuspendProductPeriodAsync(true);
         Assert.True((await core.PpProductPeriod[period.Code].DataAsync()).IsSuspended);
+        await core.PpProductPeriod[period.Code].SuspendProductPeriodAsync(false);
+        Assert.False((await core.PpProductPeriod[period.Code].DataAsync()).IsSuspended);
     }
 
     [Fact]
