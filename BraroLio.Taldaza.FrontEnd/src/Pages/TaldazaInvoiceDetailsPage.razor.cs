@@ -79,7 +79,8 @@ public class TaldazaInvoiceDetailsPage : ComponentBase
         // A new service is created on every load so that a change of OrgCode takes effect.
         _taldazaService = TaldazaServiceFactory.CreateService(OrgCode);
 
-        _invoiceSummaryDataDto = await _taldazaService.InvoiceSummary[InvoiceNumber].DataAsync();
+        // An invoice the service does not answer (null) fails the load, so the tabs keep a summary to render.
+        _invoiceSummaryDataDto = await _taldazaService.InvoiceSummary[InvoiceNumber].DataAsync() ?? throw new Exception("Invoice " + InvoiceNumber + " was not found");
 
         _invoiceDisputes = ExtractDisputeDetails(_invoiceSummaryDataDto);
 

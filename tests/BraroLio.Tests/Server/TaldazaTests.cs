@@ -249,6 +249,17 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
     }
 
     [Fact]
+    public async Task InvoiceDetailsOfAnUnknownInvoiceShowTheLoadError()
+    {
+        await using var ctx = OrgAdministrationTests.Screens(OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin"), services =>
+            services.AddSingleton<ITaldazaServiceFactory>(new TaldazaClientServiceFactory(new HttpClientService(new OneClient(app.Admin())))));
+        var cut = ctx.Render<BraroLio.Taldaza.FrontEnd.Pages.TaldazaInvoiceDetailsPage>(p => p
+            .Add(c => c.OrgCode, "demo").Add(c => c.InvoiceNumber, "NONE-" + Guid.NewGuid().ToString("N")[..8]).Add(c => c.TabName, "Details"));
+
+        cut.WaitForAssertion(() => Assert.True(cut.FindComponent<BraroLio.Portal.Controls.GeneralControls.AlsalioErrorMessage>().Instance.Visible), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
     public async Task ReconciliationMatchesTheInvoiceLinesAgainstTheBillingLinesAndItsSqlServerStepAnswersItsConnectionError()
     {
         var taldaza = Taldaza();
