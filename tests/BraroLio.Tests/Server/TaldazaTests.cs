@@ -30,6 +30,10 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
     private ITaldazaService Taldaza() =>
         new TaldazaClientServiceFactory(new HttpClientService(new OneClient(app.Admin()))).CreateService("demo");
 
+    /// <summary>A bunit context for the invoice details screen over the server, signed in as the admin.</summary>
+    private BunitContext InvoiceScreen() => OrgAdministrationTests.Screens(OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin"), services =>
+        services.AddSingleton<ITaldazaServiceFactory>(new TaldazaClientServiceFactory(new HttpClientService(new OneClient(app.Admin())))));
+
     private static string Base64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
 
     /// <summary>A network-invoice file of two invoices (NSW layout) for the ABN.</summary>
@@ -231,9 +235,7 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
             TotalAmountPaidIclGst = paid.AmountInclGst,
             InvoiceAllocations = [new RemittanceInvoiceAllocationDto { InvoiceSummaryId = paid.InvoiceSummaryId, AmountPaidInclGst = paid.AmountInclGst }],
         });
-        var admin = OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin");
-        await using var ctx = OrgAdministrationTests.Screens(admin, services =>
-            services.AddSingleton<ITaldazaServiceFactory>(new TaldazaClientServiceFactory(new HttpClientService(new OneClient(app.Admin())))));
+        await using var ctx = InvoiceScreen();
         var cut = ctx.Render<BraroLio.Taldaza.FrontEnd.Pages.TaldazaInvoiceDetailsPage>(p => p
             .Add(c => c.OrgCode, "demo").Add(c => c.InvoiceNumber, invoice).Add(c => c.TabName, "Remittance"));
         bool ErrorShown() => cut.FindComponent<BraroLio.Portal.Controls.GeneralControls.AlsalioErrorMessage>().Instance.Visible;
@@ -251,8 +253,7 @@ public class TaldazaTests(PortalApp app) : IClassFixture<PortalApp>
     [Fact]
     public async Task InvoiceDetailsOfAnUnknownInvoiceShowTheLoadError()
     {
-        await using var ctx = OrgAdministrationTests.Screens(OrgAdministrationTests.Api(app, PortalApp.AdminEmail, "Ada Admin"), services =>
-            services.AddSingleton<ITaldazaServiceFactory>(new TaldazaClientServiceFactory(new HttpClientService(new OneClient(app.Admin())))));
+        await using var ctx = InvoiceScreen();
         var cut = ctx.Render<BraroLio.Taldaza.FrontEnd.Pages.TaldazaInvoiceDetailsPage>(p => p
             .Add(c => c.OrgCode, "demo").Add(c => c.InvoiceNumber, "NONE-" + Guid.NewGuid().ToString("N")[..8]).Add(c => c.TabName, "Details"));
 
