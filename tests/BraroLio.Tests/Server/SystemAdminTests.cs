@@ -254,11 +254,8 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
     public async Task LogTabStopsPollingOnceClosed_AfterItsParametersWereSetAgain()
     {
         var counted = new Counted();
-        var client = app.Portal.CreateDefaultClient(counted);
-        client.DefaultRequestHeaders.Authorization = app.Admin().DefaultRequestHeaders.Authorization;
-        await using var ctx = OrgAdministrationTests.Screens(new PortalService(new HttpClientService(new OneClient(client))));
-        var cut = ctx.Render<ReplicationLogTab>();
-        cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
+        await using var ctx = LogScreens(counted);
+        var cut = OpenLogTab(ctx);
 
         cut.Render(p => p.Add(c => c.OrgCode, "demo"));
         await ctx.DisposeComponentsAsync();
@@ -275,9 +272,8 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
     {
         var key = Key();
         await AddLogs(key);
-        await using var ctx = OrgAdministrationTests.Screens(new PortalService(new HttpClientService(new OneClient(app.Admin()))));
-        var cut = ctx.Render<ReplicationLogTab>();
-        cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
+        await using var ctx = LogScreens();
+        var cut = OpenLogTab(ctx);
 
         Task SetAgain() => cut.InvokeAsync(() => cut.Instance.SetParametersAsync(ParameterView.FromDictionary(new Dictionary<string, object?> { ["OrgCode"] = "demo" })));
 
@@ -292,11 +288,8 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
     public async Task LogTabAddsEachNewEntryOnce_WhenItsListCallsOutlastTheTimerPeriod()
     {
         var counted = new Counted();
-        var client = app.Portal.CreateDefaultClient(counted);
-        client.DefaultRequestHeaders.Authorization = app.Admin().DefaultRequestHeaders.Authorization;
-        await using var ctx = OrgAdministrationTests.Screens(new PortalService(new HttpClientService(new OneClient(client))));
-        var cut = ctx.Render<ReplicationLogTab>();
-        cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
+        await using var ctx = LogScreens(counted);
+        var cut = OpenLogTab(ctx);
         counted.Delay = TimeSpan.FromSeconds(2.5);
         var key = Key();
 
@@ -306,6 +299,22 @@ public class SystemAdminTests(PortalApp app) : IClassFixture<PortalApp>
         counted.Closed = true; // the ticks still waiting are held, so none is answered after the screen is gone
 
         Assert.Equal([$"{key} 2", $"{key} 1"], await cut.InvokeAsync(() => Shown(cut, key)));
+    }
+
+    /// <summary>The admin's screens over the server, through <paramref name="counted"/> when one is given.</summary>
+    private BunitContext LogScreens(Counted? counted = null)
+    {
+        var client = counted == null ? app.Admin() : app.Portal.CreateDefaultClient(counted);
+        client.DefaultRequestHeaders.Authorization = app.Admin().DefaultRequestHeaders.Authorization;
+        return OrgAdministrationTests.Screens(new PortalService(new HttpClientService(new OneClient(client))));
+    }
+
+    /// <summary>Renders the log tab and waits for its first load.</summary>
+    private static IRenderedComponent<ReplicationLogTab> OpenLogTab(BunitContext ctx)
+    {
+        var cut = ctx.Render<ReplicationLogTab>();
+        cut.WaitForAssertion(() => Assert.NotEqual(string.Empty, cut.Find(".blink").TextContent), TimeSpan.FromSeconds(10));
+        return cut;
     }
 
     /// <summary>Writes the log entries "{key} 1" and "{key} 2" under a new job node of org demo.</summary>
